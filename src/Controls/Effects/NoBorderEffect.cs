@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace commerce.Controls.Effects
+{
+    /// <summary>
+    /// Empty type with no members, and not a RoutingEffect.
+    /// </summary>
+    public class NoBorderEffect
+    {
+    }
+}

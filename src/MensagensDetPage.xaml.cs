@@ -1,0 +1,20 @@
+using Acr.UserDialogs;
+using Xamarin.Forms;
+using commerce.code;
+using SQLite;
+using Newtonsoft.Json;
+using commerce.Controls;
+using System.Xml.Linq;
+using aka = Nextdata.Extensions;
+
+namespace commerce
+{
+    public partial class MensagensDetPage : BasePage
+    {
+        public MensagensDetPage()
+        {
+            // Loads the XAML layout; its bindings read from the page's BindingContext.
+            InitializeComponent();            
+        }
+    }
+}

@@ -1,0 +1,69 @@
+using commerce.Resources;
+using Nextdata.Extensions;
+using System;
+using System.Collections.Generic;
+
+namespace commerce.Models.Pedidos
+{
+    public class Operacao
+    {
+        /// <summary> Venda = 1 </summary>
+        public static readonly Guid Venda = 1.ToGuid();
+
+        /// <summary> Troca = 2 </summary>
+        public static readonly Guid Troca = 2.ToGuid();
+
+        /// <summary> Bonificação = 3 </summary>
+        public static readonly Guid Bonificacao = 3.ToGuid();
+
+        /// <summary> Comodato = 4 </summary>
+        public static readonly Guid Comodato = 4.ToGuid();
+
+        /// <summary> Brinde = 5 </summary>
+        public static readonly Guid Brinde = 5.ToGuid();
+
+        /// <summary>
+        /// A new list is built on every read from the current settings. Venda is always present and
+        /// always first.
+        /// </summary>
+        public static List<Guid> OperacoesDisponiveis {
+            get {
+                var list = new List<Guid>();
+
+                // venda
+                list.Add(Venda);
+
+                // defs
+                var troca = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAV, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTAVVD, false);
+                // Each type is offered when either of its two settings is set; a missing setting
+                // counts as false.
+                var bonif = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAB, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTABVD, false);
+                var comod = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAC, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTACVD, false);
+                var brind = A.A.Instance.getBoolean(DBCache.CODESP_TNOTABR, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTABRVD, false);
+
+                var empTroc = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEV, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEVVD, false);
+                var empBonf = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEB, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEBVD, false);
+                var empBind = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEBR, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEBRVD, false);
+
+                if (troca || empTroc) list.Add(Troca);
+                if (bonif || empBonf) list.Add(Bonificacao);
+                // Comodato depends only on its own pair of settings.
+                if (comod) list.Add(Comodato);
+                if (brind || empBind) list.Add(Brinde);
+
+                // retorna
+                return list;
+            }
+        }
+
+        /// <summary>
+        /// The index is the operation's number, so slots 0 and 1 both hold Venda. Guid.Empty maps
+        /// to 1, so it reads as Venda. Bonificacao (3) picks the fourth entry. Any number above 5
+        /// throws IndexOutOfRangeException.
+        /// </summary>
+        public static string GetOperacaoDesc(Guid operacao) => new[] {
+            AppResources.Venda, AppResources.Venda,
+            AppResources.Troca, AppResources.Bonificacao, AppResources.Comodato, AppResources.Brinde
+        }[(operacao == Guid.Empty ? 1 : operacao.ToLong())];
+    }
+}

@@ -1,0 +1,17 @@
+using Nextdata.Extensions;
+using commerce.Controls;
+using Xamarin.Forms;
+using Xamarin.Forms.Xaml;
+using Nextdata.Extensions.Thread;
+using Nextdata.Extensions.Xamarin.Forms;
+using Nextdata.Models;
+using commerce.Controllers;
+
+namespace commerce.Pages.Clientes.Pendentes
+{
+	[XamlCompilation(XamlCompilationOptions.Compile)]
+	public partial class ClienteEdit_CapaPage : BasePage
+	{
+		
+	}
+}

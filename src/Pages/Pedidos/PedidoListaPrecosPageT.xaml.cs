@@ -1,0 +1,27 @@
+using commerce.Classes.BO.Enum;
+using commerce.Classes.CloudLog;
+using commerce.Classes.Model;
+using commerce.Controls;
+using commerce.Controls.Log;
+using commerce.Controls.Toast;
+using commerce.Controls.Xaml;
+using commerce.Models;
+using commerce.Services.Banco;
+using Nextdata.Extensions;
+using Xamarin.Forms;
+
+namespace commerce.Pages.Pedidos
+{
+    [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]
+    public partial class PedidoListaPrecosPageT : BasePage
+    {
+        /// <summary>
+        /// Code-behind only builds the XAML; toolbar visibility, commands and panels all come from
+        /// bindings on the BindingContext, which this constructor never sets.
+        /// </summary>
+        public PedidoListaPrecosPageT()
+        {
+            InitializeComponent();
+        }
+    }
+}

@@ -1,0 +1,433 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.Linq;
+using commerce.Infrastructure.SQLite;
+
+namespace commerce.Util
+{
+    public class AppConfig
+    {
+
+        private static AppConfig instance;
+        Dictionary<string, string> values = new Dictionary<string, string>();
+
+        public AppConfig()
+        {
+            Reload();
+        }
+
+        public static AppConfig Instance
+        {
+            get
+            {
+                if (instance == null)
+                {
+                    instance = new AppConfig();
+                }
+                return instance;
+            }
+        }
+
+
+        /// <summary>
+        /// An empty table triggers FactoryDefaults, which writes one row and calls Reload again.
+        /// That second pass finds the row and stops.
+        /// </summary>
+        public void Reload()
+        {
+            values.Clear();
+            var db = Database.Connection(false);
+            using (db.Lock("AppConfig.Reload")) {
+                foreach (var r in db.Query<DB.APPCONFIG>("SELECT DESCRICAO, VALOR FROM APPCONFIG" ).ToList())
+                {
+                    // When DESCRICAO repeats, the first row read is kept and later ones are
+                    // ignored.
+                    if (!values.ContainsKey(r.DESCRICAO)) { 
+                        values.Add(r.DESCRICAO, r.VALOR);
+                    }
+                }
+            }
+
+            if (values.Count == 0)
+            {
+                // Buscar os valores Default.
+                FactoryDefaults();
+            }
+    
+        }
+
+        public string this[string opt]
+        {
+            set
+            {
+                setParam(opt, value);
+            }
+            get
+            {
+                return getString(opt);
+            }
+
+        }
+
+
+        /// <summary>
+        /// A missing key gives an empty string rather than null, and the numeric getters give zero.
+        /// </summary>
+        public string getString(string opt)
+        {
+            return (values.ContainsKey(opt) ? values[opt] : string.Empty);
+        }
+
+        public Guid getGuid(string opt)
+        {
+            Guid g = Guid.Empty;
+            if (values.ContainsKey(opt))
+            {
+                Guid.TryParse(values[opt], out g);
+            }
+            return g;
+        }
+
+
+        public long getLong(string opt)
+        {
+            long l = 0;
+            if (values.ContainsKey(opt))
+            {
+                long.TryParse(values[opt], out l);
+            }
+            return l;
+        }
+
+        public int getInt(string opt)
+        {
+            int i = 0;
+            if (values.ContainsKey(opt))
+            {
+                int.TryParse(values[opt], out i);
+            }
+            return i;
+        }
+
+        public decimal getDecimal(string opt)
+        {
+            decimal d = 0;
+            if (values.ContainsKey(opt))
+            {
+                // Parsing uses the invariant culture, matching the invariant text written by the
+                // numeric setParam overloads.
+                decimal.TryParse(values[opt], NumberStyles.Number, CultureInfo.InvariantCulture, out d);
+            }
+            return d;
+        }
+
+
+        public double getDouble(string opt)
+        {
+            double d = 0;
+            if (values.ContainsKey(opt))
+            {
+                double.TryParse(values[opt], NumberStyles.Number, CultureInfo.InvariantCulture, out d);
+            }
+            return d;
+        }
+
+
+        public bool getBoolean(string opt)
+        {
+            // Only the exact text "T" counts as true. Any other value, or a missing key, is false.
+            return values.ContainsKey(opt) && values[opt] == "T";
+        }
+
+        public ConfigBooleanArray getBooleanArray(string opt)
+        {
+            return new ConfigBooleanArray(getString(opt));
+        }
+
+
+        public void setParam(string opt, long value)
+        {
+            setParam(opt, value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        public void setParam(string opt, double value)
+        {
+            setParam(opt, value.ToString(CultureInfo.InvariantCulture));
+        }
+
+        #region "Métodos de Acesso ao Banco de Dados"
+
+        /// <summary>
+        /// Writes the row and then mirrors it into the dictionary, so getters see the new value
+        /// without a reload.
+        /// </summary>
+        public void setParam(string opt, string value)
+        {
+            var db = Database.Connection(false);
+            using (db.Lock("Par\u00e2metros Terminal"))
+            {
+                var r = db.Find<DB.APPCONFIG>(s => s.DESCRICAO == opt);
+
+                // Both branches go through insert-or-replace, so an existing key is overwritten
+                // rather than duplicated.
+                if (r != null) { 
+                    r.VALOR = value;
+                    db.InternalInsertOrReplace(r);
+                }
+                else {
+                    r = new DB.APPCONFIG() { DESCRICAO = opt, VALOR = value };
+                    db.InternalInsertOrReplace(r);
+                }
+
+                // Mantém o Dictionary Atualizado.
+                if (values.ContainsKey(opt))
+                {
+                    values[opt] = value;
+                }
+                else
+                {
+                    values.Add(opt, value);
+                }
+            }
+        }
+
+        public void FactoryDefaults()
+        {
+            var db = Database.Connection(false);
+            using (db.Lock("AppConfig.FactoryDefaults"))
+            {
+                // Every stored setting is wiped before the defaults are written, so
+                // FactoryDefaults is a full reset and not a merge.
+                db.DeleteAll<DB.APPCONFIG>();
+                db.InsertAll(new[] {
+                    new DB.APPCONFIG() { DESCRICAO = "NUMERO_MAQUINA", VALOR = "0" }
+                }.AsEnumerable());
+            }
+            
+            Reload();
+        }
+        #endregion
+
+
+    }
+
+}
+
+namespace commerce.Terminal
+{
+    using System;
+    using System.Collections.Generic;
+    using System.Globalization;
+    using System.Linq;
+    using commerce.DB;
+    using commerce.Util;
+
+    /// <summary>
+    /// Singleton holding CONFIG rows under their own names and PARAM rows under "PDV." plus
+    /// PARAM_DESC, read once when the instance is built. Values stay as loaded until Reload drops
+    /// the instance.
+    /// </summary>
+    class TerminalParams
+    {
+
+        public static event EventHandler ReloadedEvent;
+
+        private static TerminalParams instance;       //Parametros
+        private Dictionary<string, string> values;
+        private TerminalParams()
+        {
+            var db = Util.Database.Connection(false);
+            using ((db).Lock("Par\u0103metros do terminal"))
+            {
+
+#region posVenda
+                // CONFIG is loaded first, so when a CONFIG name matches a "PDV." key, the CONFIG
+                // value wins.
+                var CONFIG = db.Table<CONFIG>().ToList();
+                values = new Dictionary<string, string>(CONFIG.Count);
+                foreach (var r in CONFIG)
+                {
+                    if (!values.ContainsKey(r.DESCRICAO))
+                    {
+                        values.Add(r.DESCRICAO, r.VALOR);
+                    }
+                }
+
+                var PARAM = db.Table<PARAM>().ToList();
+                foreach (var r in PARAM)
+                {
+                    if (!values.ContainsKey("PDV." + r.PARAM_DESC))
+                    {
+                        // VNUM is stored as text and turned back into a number by the typed
+                        // getters.
+                        values.Add("PDV." + r.PARAM_DESC, r.VNUM.ToString());
+                    }
+                }
+#endregion
+            }
+        }
+
+        public string getString(string opt)
+        {
+            return (values.ContainsKey(opt) ? values[opt] : string.Empty);
+        }
+
+        public long getLong(string opt)
+        {
+            long l = 0;
+            if (values.ContainsKey(opt)) { long.TryParse(values[opt], out l); }
+            return l;
+        }
+
+        public int getInt(string opt)
+        {
+            int i = 0;
+            if (values.ContainsKey(opt)) { int.TryParse(values[opt], out i); }
+            return i;
+        }
+
+        public decimal getDecimal(string opt)
+        {
+            decimal d = 0;
+            // A comma is turned into a dot before parsing with the invariant culture, so "12,50"
+            // reads as 12.50.
+            if (values.ContainsKey(opt)) { decimal.TryParse(values[opt].Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out d); }
+            return d;
+        }
+
+
+        public double getDouble(string opt)
+        {
+            double d = 0;
+            if (values.ContainsKey(opt)) { double.TryParse(values[opt].Replace(',', '.'), NumberStyles.Number, CultureInfo.InvariantCulture, out d); }
+            return d;
+        }
+
+        /// <summary>
+        /// Unlike AppConfig, a missing key here returns the caller's default, while a present key
+        /// is true only for "T".
+        /// </summary>
+        public bool getBoolean(string opt, bool defaultValue = false)
+        {
+            if (!values.ContainsKey(opt))
+            {
+                return defaultValue;
+            }
+            return values[opt] == "T";
+        }
+
+
+        public ConfigBooleanArray getBooleanArray(string opt)
+        {
+            return new ConfigBooleanArray(getString(opt));
+        }
+
+
+        public bool setParam(string opt, long value)
+        {
+            return setParam(opt, value.ToString());
+        }
+
+        public bool setParam(string opt, string value)
+        {
+            bool resultado = false;
+
+            opt = opt.Substring(5);
+
+            var db = Util.Database.Connection(false);
+            using ((db).Lock("Par\u00e2metros Terminal"))
+            {
+                var r = db.Find<PARAM>(s => s.PARAM_DESC == opt);
+
+                if (r != null)
+                {
+                    decimal i;
+                    i = 0;
+                    if (decimal.TryParse(value, NumberStyles.Number, CultureInfo.InvariantCulture, out i)) { r.VNUM = i; }
+
+                    // The cached value changes only when the row update reports at least one row,
+                    // which keeps the dictionary in step with the table.
+                    resultado = db.Update(r) > 0;
+                    if (resultado)
+                    {
+                        // Atualizar o Dictionary
+                        values["PDV." + opt] = value;
+                    }
+                }
+            }
+            return resultado;
+        }
+
+        private static object syncRoot = new object();
+        public static TerminalParams Instance
+        {
+            get
+            {
+                // The lock covers only creation, so two threads arriving at once still share one
+                // instance.
+                lock (syncRoot)
+                {
+                    if (instance == null) { instance = new TerminalParams(); }
+                }
+                return (instance);
+            }
+        }
+
+        /// <summary>
+        /// Clearing the instance means the next Instance access rebuilds from the database, so
+        /// listeners fired here read fresh values. The event is raised outside the lock with a null
+        /// sender and null args.
+        /// </summary>
+        public static void Reload()
+        {
+            lock (syncRoot)
+            {
+                instance = null;       // Causará um refresh no Singleton no próximo acesso.
+            }
+            if (ReloadedEvent != null) ReloadedEvent(null, null);
+        }
+
+    }
+
+
+}
+
+namespace commerce.Util
+{
+    /// <summary>
+    /// Wraps a flag string such as "1010", where each position is one flag: [0] true, [1] false,
+    /// [2] true, [3] false.
+    /// </summary>
+    public class ConfigBooleanArray
+    {
+
+        private string values;
+
+        public ConfigBooleanArray(string values)
+        {
+            this.values = values;
+        }
+
+        public bool this[int index]
+        {
+            get
+            {
+                // An empty or null string, or an index past the end, reads as false, so flags
+                // added later default to off.
+                if (string.IsNullOrEmpty(values) || index >= values.Length)
+                {
+                    return false;
+                }
+                return values[index] == '1';
+            }
+        }
+
+        public override string ToString()
+        {
+            return values;
+        }
+
+    }
+
+}

@@ -1,0 +1,27 @@
+using Acr.UserDialogs;
+using commerce.Infrastructure;
+using commerce.Infrastructure.Extensions;
+using commerce.Infrastructure.Security;
+using commerce.Models;
+using commerce.Resources;
+using ZXing.Net.Mobile.Forms;
+using commerce.ViewModels.Services;
+using Xamarin.Forms;
+using A;
+
+namespace commerce.Util
+{
+    class VerificaModulos
+    {
+        /// <summary>
+        /// Reads the second flag only when the first one is false; the value read is not kept.
+        /// </summary>
+        internal static void Verificar()
+        {
+            if (!Autorizacao_Estabelecimento.Instance.getBoolean(aka.bje.jh(), false))
+            {
+                Autorizacao_Estabelecimento.Instance.getBoolean(aka.bje.jH(), false);
+            }
+        }
+    }
+}

@@ -1,0 +1,129 @@
+using System;
+using System.Windows.Input;
+
+using Xamarin.Forms;
+using Acr.UserDialogs;
+
+using commerce.Infrastructure.Mvvm;
+using commerce.ViewModels.Services;
+
+namespace commerce.ViewModels
+{
+	public abstract class Base : AsyncBindableBase
+	{
+		public event EventHandler<EventArgs> OnError;
+		protected void RaiseOnError(EventArgs e)
+		{
+			OnError?.Invoke(this, e);
+		}
+
+		internal INavigationService navigationService { get; private set; }
+		internal IMessageServices messageServices { get; private set; }
+		internal IUserDialogs dialogServices { get; private set; }
+
+		private string title = aka.bje.aAn();
+		public string Title
+		{
+			get
+			{
+				return title;
+			}
+
+			set
+			{
+				SetProperty(ref title, value, aka.bje.cW());
+			}
+		}
+
+		/// <summary>
+		/// Services come from DependencyService and UserDialogs.Instance, so they must be
+		/// registered before any view model is built.
+		/// </summary>
+		internal Base()
+		{
+			messageServices = DependencyService.Get<IMessageServices>();
+			navigationService = DependencyService.Get<INavigationService>();
+			OkCommand = new Command(Toolbar_OkCommand);
+			CancelCommand = new Command(Toolbar_CancelCommand);
+			dialogServices = UserDialogs.Instance;
+		}
+
+		public struct TapLockedVars
+		{
+			public bool Locked;
+		}
+		/// <summary>
+		/// Held as a struct field, so every copy of TapLockedVars carries its own flag apart from
+		/// this one.
+		/// </summary>
+		TapLockedVars TapLocked = new TapLockedVars { Locked = false };
+
+		/// <summary>
+		/// Returns true only to the caller that flips the flag from false; later callers get false
+		/// until ReleaseTapLock runs. Check and set are not atomic, so this only guards taps on a
+		/// single thread.
+		/// </summary>
+		protected bool AcquireTapLock()
+		{
+			if (!TapLocked.Locked)
+			{
+				TapLocked.Locked = true;
+				if (TapLocked.Locked)
+					return true;
+			}
+			return false;
+		}
+
+		protected void ReleaseTapLock()
+		{
+			TapLocked.Locked = false;
+		}
+		#region Toolbar
+		/// <summary>
+		/// Setters raise PropertyChanged even when the value is unchanged.
+		/// </summary>
+		public bool ShowToolbarOkCommand
+		{
+			get
+			{
+				return _ShowToolbarOkCommand;
+			}
+			set
+			{
+				_ShowToolbarOkCommand = value;
+				OnPropertyChanged(nameof(ShowToolbarOkCommand));
+			}
+		}
+		bool _ShowToolbarOkCommand;
+
+		public bool ShowToolbarCancelCommand
+		{
+			get
+			{
+				return _ShowToolbarCancelCommand;
+			}
+			set
+			{
+				_ShowToolbarCancelCommand = value;
+				OnPropertyChanged(nameof(ShowToolbarCancelCommand));
+			}
+		}
+		bool _ShowToolbarCancelCommand;
+
+		public ICommand OkCommand { get; set; }
+		protected virtual void Toolbar_OkCommand(object args) { }
+
+		public ICommand CancelCommand { get; set; }
+		protected virtual void Toolbar_CancelCommand(object args) { }
+		#endregion
+
+		/// <summary>
+		/// Default no-ops; ToogleMenu returns null when not overridden.
+		/// </summary>
+		internal virtual void AtualizaPago(object sender, EventArgs e) { }
+		internal virtual void Sincronizar(object sender, EventArgs e) { }
+		internal virtual bool? ToogleMenu(object sender, EventArgs e) { return null; }
+		internal virtual void DesHabilitaMenu() { }
+		internal virtual void ContextOnResume() { }
+	}
+}

@@ -1,0 +1,715 @@
+using commerce.DB;
+using commerce.Infrastructure.Mvvm;
+using commerce.Interfaces;
+using commerce.Models;
+using commerce.Resources;
+using commerce.View;
+using commerce.ViewModels.Pedido;
+using Nextdata.Extensions;
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xamarin.Forms;
+
+namespace commerce.ViewModels.Produtos
+{
+    internal partial class ProdutosBusca : ViewModels.Base
+    {
+        #region Members, Constructors
+
+        private void ClearForm()
+        {
+            // Produto is cleared first, so the DESCONTO and PRECOUNIT setters below skip their
+            // price and total recalculation, which depends on a product.
+            Produto = null;
+            QUANTIDADE = Decimal.Zero;
+            QUANTIDADEDEFAULT = Decimal.Zero;
+            // ExtraFieldsValues keeps its length; only its entries are reset to zero. It must be
+            // non-null here, or Array.Clear throws.
+            Array.Clear(ExtraFieldsValues, 0, ExtraFieldsValues.Length);
+            DESCONTO = Decimal.Zero;
+            PRECOVENST = Decimal.Zero;
+            PRECOTAB = Decimal.Zero;
+            PRECOUNIT = Decimal.Zero;
+            PRECOVEN = Decimal.Zero;
+            NotifyPropertyChanged(a.uZ);
+            NotifyPropertyChanged(a.vv);
+            NotifyPropertyChanged(a.wv);
+            NotifyPropertyChanged(a.aDz);
+        }
+
+        #endregion
+
+        #region Properties
+
+        public bool USARTABPRECOUNIT => this.useTabPrecoUnit();
+
+        public bool CamposAddFocused
+        {
+            get
+            {
+                return Ps;
+            }
+            set
+            {
+                // The stored flag is forced to true on tablets, or when the a.jI preference is
+                // set, so assigning false has no effect there. Dependent visibility properties are
+                // notified only when the stored value actually changes.
+                if (SetProperty(ref Ps, value || Device.Idiom == TargetIdiom.Tablet || Preferencias.Instance.getBoolean(a.jI, false), a.Hl))
+                {
+                    NotifyPropertyChanged(a.uc);
+                    NotifyPropertyChanged(a.cT);
+                    NotifyPropertyChanged(a.HK);
+                    NotifyPropertyChanged(a.uk);
+                }
+            }
+        }
+
+        public bool ISVISIBLEMODOPADRAO => !Pf;
+
+        public bool VISIBLEQNTCOMMAND
+        {
+            get
+            {
+                // Both quantity visibility flags are also gated by CamposAddFocused, so they
+                // report false while the add fields are hidden, whatever their own backing value.
+                return PT && CamposAddFocused;
+            }
+            set
+            {
+                SetProperty(ref PT, value, a.cT);
+            }
+        }
+
+        public bool VISIBLEQNT
+        {
+            get
+            {
+                return Pt && CamposAddFocused;
+            }
+            set
+            {
+                SetProperty(ref Pt, value, a.uc);
+            }
+        }
+
+        public bool VISIBLEESTOQUELOC => S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem;
+
+        public bool DESCONTOIsVisible => DescontoMaximo() && CamposAddFocused;
+
+        public decimal DESCONTO
+        {
+            get
+            {
+                return PU;
+            }
+            set
+            {
+                if (SetProperty(ref PU, value, a.uW))
+                {
+                    // With no product selected, the discount is stored and notified, but no prices
+                    // or totals are derived.
+                    if (Produto != null)
+                    {
+                        // A zero discount restores both prices to the product's table values
+                        // exactly, with no truncation applied.
+                        if (DESCONTO == Decimal.Zero)
+                        {
+                            Py = Produto.PrecoTab;
+                            pB = Produto.PrecoTabST;
+                        }
+                        else
+                        {
+                            Py = GetPrecoTab();
+                            // A non-zero discount recomputes the ST unit price from the table ST
+                            // price, truncated (not rounded) to 2 places. Example: DESCONTO 12.5
+                            // and PrecoTabST 10.00 give 0.875 * 10.00 = 8.75.
+                            pB = ((Decimal.One - (DESCONTO / 100)) * Produto.PrecoTabST).TruncateDigits(2);
+                        }
+                        CalcularTotaisDoItem();
+                    }
+                }
+            }
+        }
+
+        public decimal STEPMULTQUANTIDADE
+        {
+            get
+            {
+                return Pu;
+            }
+            set
+            {
+                SetProperty(ref Pu, value, a.uX);
+            }
+        }
+        public string LULTVEND
+        {
+            get
+            {
+                return PV;
+            }
+            set
+            {
+                SetProperty(ref PV, value, a.vl);
+            }
+        }
+        public bool MOSTRAFILTRO => !Pf;
+
+        public bool ENABLEQUANT
+        {
+            get
+            {
+                return Pv;
+            }
+            set
+            {
+                SetProperty(ref Pv, value, a.vo);
+            }
+        }
+
+        public decimal QUANTIDADE
+        {
+            get
+            {
+                return PW;
+            }
+            set
+            {
+                // The value is truncated to PH decimal places before comparison, so input that
+                // differs only beyond that precision raises no change and does not call
+                // AtualizarQuantidade.
+                if (SetProperty(ref PW, value.TruncateDigits(PH), a.ug))
+                {
+                    // SetProperty has already been given a.ug, so the same property change is
+                    // raised a second time here.
+                    NotifyPropertyChanged(a.ug);
+                    AtualizarQuantidade();
+                }
+            }
+        }
+
+        public decimal QUANTIDADEDEFAULT
+        {
+            get
+            {
+                return Pw;
+            }
+            set
+            {
+                SetProperty(ref Pw, value, a.uu);
+            }
+        }
+
+        public decimal PRECOVEN
+        {
+            get
+            {
+                return PX;
+            }
+            set
+            {
+                SetProperty(ref PX, value, a.uq);
+            }
+        }
+
+        public decimal PRECOVENST
+        {
+            get
+            {
+                return Px;
+            }
+            set
+            {
+                SetProperty(ref Px, value, a.ux);
+            }
+        }
+
+        public decimal PRECOTAB
+        {
+            get
+            {
+                return PY;
+            }
+            set
+            {
+                SetProperty(ref PY, value, a.vp);
+            }
+        }
+
+        public decimal PRECOUNIT
+        {
+            get
+            {
+                return Py;
+            }
+            set
+            {
+                if (SetProperty(ref Py, value, a.uY) && Produto != null)
+                {
+                    // This writes the backing field PU directly rather than DESCONTO, so the
+                    // DESCONTO setter does not run again and overwrite the unit price just
+                    // entered. The discount is derived as a percentage off the table price,
+                    // truncated to 2 places. Example: PrecoTab 20.00 and PRECOUNIT 17.00 give 100
+                    // - 85 = 15.00. A table price of zero or less yields a discount of zero and
+                    // avoids dividing by zero.
+                    PU = Produto.PrecoTab > Decimal.Zero ? (100 - 100 * PRECOUNIT / Produto.PrecoTab).TruncateDigits(2) : Decimal.Zero;
+                    // Because the discount was just refreshed from the new unit price, the ST
+                    // price follows it. When the derived discount is zero, the ST price becomes
+                    // zero rather than the table ST price, unlike in the DESCONTO setter.
+                    pB = DESCONTO != Decimal.Zero ? ((Decimal.One - (DESCONTO / 100)) * Produto.PrecoTabST).TruncateDigits(2) : Decimal.Zero;
+                    CalcularTotaisDoItem();
+                }
+            }
+        }
+
+        public decimal LTOTALPED
+        {
+            get
+            {
+                return PZ;
+            }
+            set
+            {
+                SetProperty(ref PZ, value, a.wr);
+            }
+        }
+
+
+        public decimal LFLEX
+        {
+            get
+            {
+                return Pz;
+            }
+            set
+            {
+                SetProperty(ref Pz, value, a.vb);
+            }
+        }
+
+        public string LCOMIS
+        {
+            get
+            {
+                return pA;
+            }
+            set
+            {
+                SetProperty(ref pA, value, a.wS);
+            }
+        }
+
+        /// <summary>
+        /// Price per fraction unit. It yields zero when there is no product or FRACIONAMENTO is not
+        /// positive. Example: PRECOUNIT 12.00 with FRACIONAMENTO 4 gives 3.00.
+        /// </summary>
+        public decimal LPUNIT => Produto?.FRACIONAMENTO > Decimal.Zero ? PRECOUNIT / Produto.FRACIONAMENTO : Decimal.Zero;
+
+        public decimal IPI
+        {
+            get
+            {
+                return pa;
+            }
+            set
+            {
+                SetProperty(ref pa, value, a.vE);
+            }
+        }
+
+        public decimal PRECOUNITFRACIONADO => Produto?.FRACIONAMENTO > Decimal.Zero ? PRECOUNIT / Produto.FRACIONAMENTO : Decimal.Zero;
+
+        public decimal PRECOUNITST
+        {
+            get
+            {
+                return pB;
+            }
+            set
+            {
+                SetProperty(ref pB, value, a.vA);
+            }
+        }
+
+        private bool Eh_Bonificacao_Pronta_Entrega
+        {
+            get
+            {
+                return pb;
+            }
+            set
+            {
+                pb = value;
+            }
+        }
+
+        private Guid PRODGRUPOESPBONIF_ID
+        {
+            get
+            {
+                return pC;
+            }
+            set
+            {
+                pC = value;
+            }
+        }
+
+        private Guid KIT_ID
+        {
+            get
+            {
+                return pc;
+            }
+            set
+            {
+                pc = value;
+            }
+        }
+
+        private Guid PROMO_ID
+        {
+            get
+            {
+                return pD;
+            }
+            set
+            {
+                pD = value;
+            }
+        }
+
+        private int TOP_BONIF_ITEM_PEDIDO
+        {
+            get
+            {
+                return pd;
+            }
+            set
+            {
+                pd = value;
+            }
+        }
+
+        private decimal[] ExtraFieldsValues
+        {
+            get
+            {
+                return pE;
+            }
+            set
+            {
+                pE = value;
+            }
+        }
+
+        public Xamarin.Forms.Command ADDCommand
+        {
+            get
+            {
+                return pe;
+            }
+            private set
+            {
+                pe = value;
+            }
+        }
+
+        /// <summary>
+        /// async void fits the command handler signature; any exception from navigation is not
+        /// observed by a caller.
+        /// </summary>
+        public async void _ADDCommand(object obj)
+        {
+            // The tap lock keeps repeated taps from starting several navigations at once.
+            if (AcquireTapLock())
+            {
+                await NAV.PopToRootAsync();
+            }
+        }
+
+        /// <summary>
+        /// Only the first discount level is tied to DESCONTO; DESC2 through DESC10 are stored
+        /// independently.
+        /// </summary>
+        public decimal DESC1 => DESCONTO;
+
+        public decimal DESC2
+        {
+            get
+            {
+                return pf;
+            }
+            set
+            {
+                SetProperty(ref pf, value, a.aGF);
+            }
+        }
+
+        public decimal DESC3
+        {
+            get
+            {
+                return pG;
+            }
+            set
+            {
+                SetProperty(ref pG, value, a.aGf);
+            }
+        }
+
+        public decimal DESC4
+        {
+            get
+            {
+                return pg;
+            }
+            set
+            {
+                SetProperty(ref pg, value, a.aGG);
+            }
+        }
+
+        public decimal DESC5
+        {
+            get
+            {
+                return pH;
+            }
+            set
+            {
+                SetProperty(ref pH, value, a.aGg);
+            }
+        }
+
+        public decimal DESC6
+        {
+            get
+            {
+                return ph;
+            }
+            set
+            {
+                SetProperty(ref ph, value, a.aGH);
+            }
+        }
+
+        public decimal DESC7
+        {
+            get
+            {
+                return pI;
+            }
+            set
+            {
+                SetProperty(ref pI, value, a.aGh);
+            }
+        }
+
+        public decimal DESC8
+        {
+            get
+            {
+                return pi;
+            }
+            set
+            {
+                SetProperty(ref pi, value, a.aGI);
+            }
+        }
+
+        public decimal DESC9
+        {
+            get
+            {
+                return pJ;
+            }
+            set
+            {
+                SetProperty(ref pJ, value, a.aGi);
+            }
+        }
+
+        public decimal DESC10
+        {
+            get
+            {
+                return pj;
+            }
+            set
+            {
+                SetProperty(ref pj, value, a.aGJ);
+            }
+        }
+
+        public string OBS
+        {
+            get
+            {
+                return pK;
+            }
+            set
+            {
+                SetProperty(ref pK, value, a.be);
+            }
+        }
+
+        private void Buscar()
+        {
+            Search();
+        }
+
+        /// <summary>
+        /// Builds a summary of the active product filters. Entries that are null, an empty Guid, an
+        /// empty Guid list or false count as inactive and are skipped.
+        /// </summary>
+        private string DescricaoFiltros()
+        {
+            Dictionary<string, object> filtros = Produtos.Current().Dictionary;
+            List<string> descricoes = new List<string>(filtros.Count);
+            foreach (KeyValuePair<string, object> filtro in filtros)
+            {
+                if (filtro.Value == null)
+                    continue;
+                if (filtro.Value is Guid guid && guid == Guid.Empty)
+                    continue;
+                if (filtro.Value is List<Guid> guids && guids.Count == 0)
+                    continue;
+                if (filtro.Value is bool ativo && !ativo)
+                    continue;
+
+                string key = filtro.Key;
+                if (key == a.ow)
+                {
+                    // The stock location filter is listed only when locations are not chosen per
+                    // item.
+                    if (!S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem)
+                        descricoes.Add(AppResources.LocalDeEstoque);
+                }
+                else if (key == a.aEE)
+                {
+                    // Filters that match a value already fixed on this screen, such as a
+                    // representative, group, subgroup, special group or favorite, are omitted from
+                    // the summary, since that value is not a user choice.
+                    if (PA == Guid.Empty)
+                        descricoes.Add(AppResources.repres);
+                }
+                else if (key == a.aEe)
+                {
+                    descricoes.Add(AppResources.marca);
+                }
+                else if (key == a.aEF)
+                {
+                    if (Pa == Guid.Empty)
+                        descricoes.Add(AppResources.grupo);
+                }
+                else if (key == a.aEf)
+                {
+                    if (PB == Guid.Empty)
+                        descricoes.Add(AppResources.subgrupo);
+                }
+                else if (key == a.tx)
+                {
+                    // Kit filters are hidden from the summary while the a.aBb preference is set.
+                    if (!Preferencias.Instance.getBoolean(a.aBb, false))
+                        descricoes.Add(AppResources.kit);
+                }
+                else if (key == a.aEG)
+                {
+                    if (!Preferencias.Instance.getBoolean(a.aBb, false))
+                        descricoes.Add(AppResources.kitPromo);
+                }
+                else if (key == a.aEg)
+                {
+                    if (ID_PRODGRUPOESP == Guid.Empty)
+                        descricoes.Add(AppResources.grupoesp);
+                }
+                else if (key == a.Uf)
+                {
+                    descricoes.Add(AppResources.CaixaAberta);
+                }
+                else if (key == a.aEH)
+                {
+                    descricoes.Add(AppResources.genero);
+                }
+                else if (key == a.aEh)
+                {
+                    descricoes.Add(AppResources.linha);
+                }
+                else if (key == a.UA)
+                {
+                    if (ID_FAVORITO == Guid.Empty)
+                        descricoes.Add(AppResources.Favorito);
+                }
+                else if (key == a.aEi)
+                {
+                    descricoes.Add(AppResources.PerfilCliente);
+                }
+                else if (key == a.Uh)
+                {
+                    descricoes.Add(AppResources.Operacao);
+                }
+                else if (key == a.aEK)
+                {
+                    descricoes.Add(AppResources.PrecoIntervalo);
+                }
+            }
+
+            // Free-text search text counts as one more active filter.
+            if (!String.IsNullOrEmpty(Filter))
+                descricoes.Add(AppResources.buscar);
+
+            // Returns a.G when no filter is active.
+            if (descricoes.Count != 0)
+                return String.Join(a.FE, descricoes);
+
+            return a.G;
+        }
+        #endregion
+
+        #region Commands
+
+        private void SelecionarVenda()
+        {
+            SetCommand(commerce.Models.Pedidos.Operacao.Venda);
+        }
+
+        private void SelecionarTroca()
+        {
+            SetCommand(commerce.Models.Pedidos.Operacao.Troca);
+        }
+
+        private void SelecionarBonificacao()
+        {
+            SetCommand(commerce.Models.Pedidos.Operacao.Bonificacao);
+        }
+
+        private void SelecionarComodato()
+        {
+            SetCommand(commerce.Models.Pedidos.Operacao.Comodato);
+        }
+
+        private void SelecionarBrinde()
+        {
+            SetCommand(commerce.Models.Pedidos.Operacao.Brinde);
+        }
+
+        #endregion
+
+        #region Loaders
+        /// <summary>
+        /// Both comparisons assume Produto is not null; they throw otherwise.
+        /// </summary>
+        private bool MesmoCodigoAlt(ProdutoLst prod)
+        {
+            return prod.CODIGOALT == Produto.CODIGOALT;
+        }
+
+        private bool MesmoProdutoId(ProdutoLst prod)
+        {
+            return prod.PRODUTO_ID == Produto.PRODUTO_ID;
+        }
+        #endregion
+    }
+}
