@@ -70,6 +70,372 @@ namespace commerce.Infrastructure
 		}
 	}
 
+	[Obfuscation(Exclude=true)]
+	public class Tuple<T1,T2>
+	{
+		public Tuple()
+		{
+		}
+
+		public Tuple(T1 Item1, T2 Item2)
+		{
+			this.Item1 = Item1;
+			this.Item2 = Item2;
+		}
+
+		public T1 Item1 { get; set; }
+		public T2 Item2 { get; set; }
+
+		public override bool Equals(object obj)
+		{
+			if (obj is Tuple<T1,T2>)
+			{
+				var t = (Tuple<T1, T2>)obj;
+				return object.Equals(Item1, t.Item1) &&
+					object.Equals(Item2, t.Item2);
+			}
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			return (Item1 != null ? Item1.GetHashCode() : 0) ^
+				(Item2 != null ? Item2.GetHashCode() : 0);
+		}
+
+		public static bool operator ==(Tuple<T1,T2> left, Tuple<T1,T2> right)
+		{
+			if ((object)left == null)
+			{
+				if ((object)right == null)
+				{
+					return true;
+				}
+				return false;
+			}
+			return left.Equals(right);
+		}
+
+		public static bool operator !=(Tuple<T1,T2> left, Tuple<T1,T2> right)
+		{
+			return !(left == right);
+		}
+	}
+	[Obfuscation(Exclude=true)]
+	public class Tuple<T1,T2,T3>
+	{
+		public Tuple()
+		{
+		}
+
+		public Tuple(T1 Item1, T2 Item2, T3 Item3)
+		{
+			this.Item1 = Item1;
+			this.Item2 = Item2;
+			this.Item3 = Item3;
+		}
+
+		public T1 Item1 { get; set; }
+		public T2 Item2 { get; set; }
+		public T3 Item3 { get; set; }
+
+		public override bool Equals(object obj)
+		{
+			if (obj is Tuple<T1,T2,T3>)
+			{
+				var t = (Tuple<T1, T2, T3>)obj;
+				return object.Equals(Item1, t.Item1) &&
+					object.Equals(Item2, t.Item2) &&
+					object.Equals(Item3, t.Item3);
+			}
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			return (Item1 != null ? Item1.GetHashCode() : 0) ^
+				(Item2 != null ? Item2.GetHashCode() : 0) ^
+				(Item3 != null ? Item3.GetHashCode() : 0);
+		}
+
+		public static bool operator ==(Tuple<T1,T2,T3> left, Tuple<T1,T2,T3> right)
+		{
+			if ((object)left == null)
+			{
+				if ((object)right == null)
+				{
+					return true;
+				}
+				return false;
+			}
+			return left.Equals(right);
+		}
+
+		public static bool operator !=(Tuple<T1,T2,T3> left, Tuple<T1,T2,T3> right)
+		{
+			return !(left == right);
+		}
+	}
+	[Obfuscation(Exclude=true)]
+	public class Tuple<T1,T2,T3,T4>
+	{
+		public Tuple()
+		{
+		}
+
+		public Tuple(T1 Item1, T2 Item2, T3 Item3, T4 Item4)
+		{
+			this.Item1 = Item1;
+			this.Item2 = Item2;
+			this.Item3 = Item3;
+			this.Item4 = Item4;
+		}
+
+		public T1 Item1 { get; set; }
+		public T2 Item2 { get; set; }
+		public T3 Item3 { get; set; }
+		public T4 Item4 { get; set; }
+
+		public override bool Equals(object obj)
+		{
+			if (obj is Tuple<T1,T2,T3,T4>)
+			{
+				var t = (Tuple<T1, T2, T3, T4>)obj;
+				return object.Equals(Item1, t.Item1) &&
+					object.Equals(Item2, t.Item2) &&
+					object.Equals(Item3, t.Item3) &&
+					object.Equals(Item4, t.Item4);
+			}
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			return (Item1 != null ? Item1.GetHashCode() : 0) ^
+				(Item2 != null ? Item2.GetHashCode() : 0) ^
+				(Item3 != null ? Item3.GetHashCode() : 0) ^
+				(Item4 != null ? Item4.GetHashCode() : 0);
+		}
+
+		public static bool operator ==(Tuple<T1,T2,T3,T4> left, Tuple<T1,T2,T3,T4> right)
+		{
+			if ((object)left == null)
+			{
+				if ((object)right == null)
+				{
+					return true;
+				}
+				return false;
+			}
+			return left.Equals(right);
+		}
+
+		public static bool operator !=(Tuple<T1,T2,T3,T4> left, Tuple<T1,T2,T3,T4> right)
+		{
+			return !(left == right);
+		}
+	}
+	[Obfuscation(Exclude=true)]
+	public class Tuple<T1,T2,T3,T4,T5>
+	{
+		public Tuple()
+		{
+		}
+
+		public Tuple(T1 Item1, T2 Item2, T3 Item3, T4 Item4, T5 Item5)
+		{
+			this.Item1 = Item1;
+			this.Item2 = Item2;
+			this.Item3 = Item3;
+			this.Item4 = Item4;
+			this.Item5 = Item5;
+		}
+
+		public T1 Item1 { get; set; }
+		public T2 Item2 { get; set; }
+		public T3 Item3 { get; set; }
+		public T4 Item4 { get; set; }
+		public T5 Item5 { get; set; }
+
+		public override bool Equals(object obj)
+		{
+			if (obj is Tuple<T1,T2,T3,T4,T5>)
+			{
+				var t = (Tuple<T1, T2, T3, T4, T5>)obj;
+				return object.Equals(Item1, t.Item1) &&
+					object.Equals(Item2, t.Item2) &&
+					object.Equals(Item3, t.Item3) &&
+					object.Equals(Item4, t.Item4) &&
+					object.Equals(Item5, t.Item5);
+			}
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			return (Item1 != null ? Item1.GetHashCode() : 0) ^
+				(Item2 != null ? Item2.GetHashCode() : 0) ^
+				(Item3 != null ? Item3.GetHashCode() : 0) ^
+				(Item4 != null ? Item4.GetHashCode() : 0) ^
+				(Item5 != null ? Item5.GetHashCode() : 0);
+		}
+
+		public static bool operator ==(Tuple<T1,T2,T3,T4,T5> left, Tuple<T1,T2,T3,T4,T5> right)
+		{
+			if ((object)left == null)
+			{
+				if ((object)right == null)
+				{
+					return true;
+				}
+				return false;
+			}
+			return left.Equals(right);
+		}
+
+		public static bool operator !=(Tuple<T1,T2,T3,T4,T5> left, Tuple<T1,T2,T3,T4,T5> right)
+		{
+			return !(left == right);
+		}
+	}
+	[Obfuscation(Exclude=true)]
+	public class Tuple<T1,T2,T3,T4,T5,T6>
+	{
+		public Tuple()
+		{
+		}
+
+		public Tuple(T1 Item1, T2 Item2, T3 Item3, T4 Item4, T5 Item5, T6 Item6)
+		{
+			this.Item1 = Item1;
+			this.Item2 = Item2;
+			this.Item3 = Item3;
+			this.Item4 = Item4;
+			this.Item5 = Item5;
+			this.Item6 = Item6;
+		}
+
+		public T1 Item1 { get; set; }
+		public T2 Item2 { get; set; }
+		public T3 Item3 { get; set; }
+		public T4 Item4 { get; set; }
+		public T5 Item5 { get; set; }
+		public T6 Item6 { get; set; }
+
+		public override bool Equals(object obj)
+		{
+			if (obj is Tuple<T1,T2,T3,T4,T5,T6>)
+			{
+				var t = (Tuple<T1, T2, T3, T4, T5, T6>)obj;
+				return object.Equals(Item1, t.Item1) &&
+					object.Equals(Item2, t.Item2) &&
+					object.Equals(Item3, t.Item3) &&
+					object.Equals(Item4, t.Item4) &&
+					object.Equals(Item5, t.Item5) &&
+					object.Equals(Item6, t.Item6);
+			}
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			return (Item1 != null ? Item1.GetHashCode() : 0) ^
+				(Item2 != null ? Item2.GetHashCode() : 0) ^
+				(Item3 != null ? Item3.GetHashCode() : 0) ^
+				(Item4 != null ? Item4.GetHashCode() : 0) ^
+				(Item5 != null ? Item5.GetHashCode() : 0) ^
+				(Item6 != null ? Item6.GetHashCode() : 0);
+		}
+
+		public static bool operator ==(Tuple<T1,T2,T3,T4,T5,T6> left, Tuple<T1,T2,T3,T4,T5,T6> right)
+		{
+			if ((object)left == null)
+			{
+				if ((object)right == null)
+				{
+					return true;
+				}
+				return false;
+			}
+			return left.Equals(right);
+		}
+
+		public static bool operator !=(Tuple<T1,T2,T3,T4,T5,T6> left, Tuple<T1,T2,T3,T4,T5,T6> right)
+		{
+			return !(left == right);
+		}
+	}
+	[Obfuscation(Exclude=true)]
+	public class Tuple<T1,T2,T3,T4,T5,T6,T7>
+	{
+		public Tuple()
+		{
+		}
+
+		public Tuple(T1 Item1, T2 Item2, T3 Item3, T4 Item4, T5 Item5, T6 Item6, T7 Item7)
+		{
+			this.Item1 = Item1;
+			this.Item2 = Item2;
+			this.Item3 = Item3;
+			this.Item4 = Item4;
+			this.Item5 = Item5;
+			this.Item6 = Item6;
+			this.Item7 = Item7;
+		}
+
+		public T1 Item1 { get; set; }
+		public T2 Item2 { get; set; }
+		public T3 Item3 { get; set; }
+		public T4 Item4 { get; set; }
+		public T5 Item5 { get; set; }
+		public T6 Item6 { get; set; }
+		public T7 Item7 { get; set; }
+
+		public override bool Equals(object obj)
+		{
+			if (obj is Tuple<T1,T2,T3,T4,T5,T6,T7>)
+			{
+				var t = (Tuple<T1, T2, T3, T4, T5, T6, T7>)obj;
+				return object.Equals(Item1, t.Item1) &&
+					object.Equals(Item2, t.Item2) &&
+					object.Equals(Item3, t.Item3) &&
+					object.Equals(Item4, t.Item4) &&
+					object.Equals(Item5, t.Item5) &&
+					object.Equals(Item6, t.Item6) &&
+					object.Equals(Item7, t.Item7);
+			}
+			return false;
+		}
+
+		public override int GetHashCode()
+		{
+			return (Item1 != null ? Item1.GetHashCode() : 0) ^
+				(Item2 != null ? Item2.GetHashCode() : 0) ^
+				(Item3 != null ? Item3.GetHashCode() : 0) ^
+				(Item4 != null ? Item4.GetHashCode() : 0) ^
+				(Item5 != null ? Item5.GetHashCode() : 0) ^
+				(Item6 != null ? Item6.GetHashCode() : 0) ^
+				(Item7 != null ? Item7.GetHashCode() : 0);
+		}
+
+		public static bool operator ==(Tuple<T1,T2,T3,T4,T5,T6,T7> left, Tuple<T1,T2,T3,T4,T5,T6,T7> right)
+		{
+			if ((object)left == null)
+			{
+				if ((object)right == null)
+				{
+					return true;
+				}
+				return false;
+			}
+			return left.Equals(right);
+		}
+
+		public static bool operator !=(Tuple<T1,T2,T3,T4,T5,T6,T7> left, Tuple<T1,T2,T3,T4,T5,T6,T7> right)
+		{
+			return !(left == right);
+		}
+	}
 	/// <summary>
 	/// Compares by content like Tuple&lt;T1&gt;, but over all eight items.
 	/// </summary>
