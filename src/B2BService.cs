@@ -3,11 +3,9 @@ using System.Threading;
 using System.Threading.Tasks;
 using commerce.Infrastructure;
 using commerce.Infrastructure.IoC;
-using commerce.Infrastructure.Http.Services;
 using commerce.Services.Messages;
 using commerce.Services.Platform;
 using commerce.Services.Platform.Device;
-using commerce.Services.Xml;
 using commerce.Util;
 
 namespace commerce

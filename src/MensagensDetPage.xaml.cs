@@ -1,6 +1,5 @@
 using Acr.UserDialogs;
 using Xamarin.Forms;
-using commerce.code;
 using SQLite;
 using Newtonsoft.Json;
 using commerce.Controls;

@@ -1,6 +1,5 @@
 using commerce.Controls;
 using commerce.Controls.Xaml;
-using commerce.Pages.Mensagens;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,12 +1,8 @@
 using commerce.Controls;
 using commerce.Controls.Xaml;
 using commerce.DB;
-using commerce.Infrastructure.Helpers;
 using commerce.Resources;
-using commerce.Services.UserDialog;
 using commerce.Util;
-using commerce.Util.HTTP;
-using commerce.ViewModels.LogIn;
 using Nextdata.Extensions;
 using System;
 using Xamarin.Forms;

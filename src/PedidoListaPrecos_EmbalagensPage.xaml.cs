@@ -1,6 +1,5 @@
 using commerce.DB;
 using commerce.Infrastructure;
-using commerce.ViewModels.WebSocket;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -4,7 +4,6 @@ using commerce.Controls;
 using commerce.Controls.Xaml;
 using commerce.Models.Pedidos;
 using commerce;
-using commerce.Services.WebService;
 using commerce.Util;
 
 

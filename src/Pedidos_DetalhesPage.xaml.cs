@@ -1,5 +1,4 @@
 using commerce.Controls;
-using commerce.Domain;
 using commerce.Services;
 using commerce.ViewModels;
 using Newtonsoft.Json;

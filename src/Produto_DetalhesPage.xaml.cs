@@ -1,4 +1,3 @@
-using commerce.ViewModels.Auxiliar;
 using commerce.ViewModels.Produtos;
 using Xamarin.Forms;
 using System;

@@ -1,5 +1,4 @@
 using commerce.Infrastructure;
-using commerce.Json;
 using commerce.Util;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
@@ -7,7 +6,6 @@ using commerce.Services.Messages;
 using SQLite;
 using System;
 using System.Reflection;
-using commerce.Services.Sync;
 
 namespace commerce
 {

@@ -2,9 +2,7 @@ using System;
 using Xamarin.Forms;
 using commerce.Controls;
 using System.Collections.Generic;
-using commerce.Styles;
 using commerce.Resources;
-using commerce.Pages.PdfView;
 using commerce.Util;
 using System.Threading.Tasks;
 

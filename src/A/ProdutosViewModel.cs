@@ -20,10 +20,6 @@ using static commerce.Resources.G;
 using static A.G;
 using static A.S;
 using commerce.Resources;
-using commerce.Util.mKit;
-using commerce.Util.mCampanha;
-using commerce.Util.mPromocao;
-using commerce.ViewModels.Util;
 
 namespace A
 {

@@ -5,8 +5,6 @@ using System.Runtime.CompilerServices;
 using commerce.DB;
 using commerce.Resources;
 using commerce.ViewModels;
-using commerce.Views.Utils;
-using Lang;
 using Xamarin.Forms;
 
 namespace commerce.Controls

@@ -1,4 +1,3 @@
-using commerce.Services.Configuration;
 using Xamarin.Forms;
 
 namespace commerce.Controls

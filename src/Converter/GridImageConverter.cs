@@ -6,7 +6,6 @@ using commerce.Util;
 using Xamarin.Forms;
 using System.Linq;
 using commerce.DB;
-using commerce.Views.Utils;
 
 namespace commerce.Converter
 {

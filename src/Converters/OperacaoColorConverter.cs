@@ -1,6 +1,5 @@
 using commerce.Infrastructure;
 using commerce.Models.Pedidos;
-using commerce.Views.Utils;
 using Nextdata.Extensions;
 using System;
 using System.Globalization;

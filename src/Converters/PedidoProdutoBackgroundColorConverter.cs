@@ -1,7 +1,6 @@
 using System;
 using System.Globalization;
 using commerce.Models.Pedidos;
-using commerce.Views.Utils;
 using Xamarin.Forms;
 
 namespace commerce.Converters

@@ -1,4 +1,3 @@
-using commerce.Control;
 using commerce.Models;
 using commerce.Models.Sistema;
 using commerce.Models.Sistema.Pagamentos;

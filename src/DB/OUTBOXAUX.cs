@@ -1,4 +1,3 @@
-using commerce.Managers;
 using commerce.Util;
 using SQLite;
 using System;

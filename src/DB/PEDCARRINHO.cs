@@ -1,4 +1,3 @@
-using commerce.Managers;
 using commerce.Models.Sistema;
 using commerce.Util;
 using SQLite;

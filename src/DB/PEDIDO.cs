@@ -1,5 +1,4 @@
 using aka;
-using commerce.Control;
 using commerce.Models;
 using commerce.Models.Sistema;
 using commerce.Models.Sistema.Pagamentos;

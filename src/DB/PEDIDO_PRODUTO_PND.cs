@@ -1,4 +1,3 @@
-using commerce.Managers;
 using commerce.Resources;
 using commerce.Util;
 using Xamarin.Forms;

@@ -7,7 +7,6 @@ using SQLite;
 using System.Linq.Expressions;
 using System.Reflection;
 using commerce.Infrastructure.SQLite;
-using StringResources;
 using A;
 
 namespace commerce.Infrastructure

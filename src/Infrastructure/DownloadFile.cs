@@ -1,10 +1,7 @@
 using System;
 using Xamarin.Forms;
-using commerce.UserForms;
-using commerce.API;
 using Plugin.Connectivity;
 using commerce.Controls;
-using commerce.Services.Localization;
 using System.Net.Http;
 
 namespace commerce.Infrastructure

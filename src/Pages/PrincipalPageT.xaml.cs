@@ -1,4 +1,3 @@
-using commerce.Permissions;
 using commerce.ViewModels;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -1,11 +1,6 @@
-using commerce.Controles;
-using commerce.Extensoes;
 using commerce.Models;
 using commerce.Models.Sistema;
-using commerce.Persistence;
-using commerce.Services.Communication;
 using commerce.Services.Platform.Compression;
-using commerce.Services.Platform.Connectivity;
 using commerce.Services.Platform.Device;
 using commerce.Util;
 using Newtonsoft.Json;
@@ -18,7 +13,6 @@ using System.IO;
 using System.Threading;
 using System.Threading.Tasks;
 using Xamarin.Forms;
-using commerce.Services.Platform.BackgroundTasks;
 using commerce.Infrastructure.IoC;
 using Microsoft.AppCenter.Analytics;
 

@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using commerce.Infrastructure;
 using commerce.Infrastructure.IoC;
-using commerce.Infrastructure.ORM;
 using commerce.Infrastructure.SQLite;
 using commerce.Services.Platform.Log;
 

@@ -4,12 +4,9 @@ using System.Linq;
 using System.Threading.Tasks;
 using commerce.DB;
 using commerce.Models;
-using commerce.Services.Helpers;
-using commerce.Services.Service;
 using commerce.ViewModels.Services;
 using commerce.Resources;
 using Acr.UserDialogs;
-using commerce.Models.Nextdata.Body;
 using Xamarin.Forms;
 
 namespace commerce.Util

@@ -1,7 +1,5 @@
 using Acr.UserDialogs;
 using commerce.Infrastructure;
-using commerce.Infrastructure.Extensions;
-using commerce.Infrastructure.Security;
 using commerce.Models;
 using commerce.Resources;
 using ZXing.Net.Mobile.Forms;

@@ -6,7 +6,6 @@ namespace commerce.ViewModels
 	using System.Threading.Tasks;
 	using commerce.Util;
 	using commerce.DB;
-	using commerce.Navigation;
 	using Xamarin.Forms;
 	using commerce.ViewModels;
 

@@ -1,9 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using commerce.Models.Estatistica;
-using commerce.Models.Financeiro;
-using commerce.Services.DominioWS;
 using SQLite;
 
 namespace commerce.Models.Pedidos {

@@ -7,13 +7,9 @@ using commerce.Resources;
 using commerce.Controllers;
 using Xamarin.Forms;
 using commerce.Util;
-using commerce.Controllers.ViewControllers;
 using static commerce.Controllers.ExceptionControl;
 using commerce.DB;
-using commerce.Views.ContentPages.UserInput;
-using commerce.Controllers.ViewControllers.UserInput;
 using commerce.Models.Sistema.Pagamentos;
-using commerce.DB.JsonResults;
 using A;
 
 namespace commerce.Models.Pedidos

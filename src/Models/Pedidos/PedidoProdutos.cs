@@ -7,11 +7,9 @@ using commerce.Controllers;
 using commerce.DB;
 using commerce.Infrastructure;
 using commerce.ViewModels;
-using commerce.Enums;
 using commerce.Util;
 using commerce.Infrastructure.SQLite;
 using commerce.Resources;
-using commerce.Syncronizers;
 using commerce.ViewModels.Pedidos;
 using static commerce.Controllers.NFEController;
 

@@ -1,17 +1,14 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using commerce.Controllers.Shared;
 using commerce.DB;
 using Nextdata.Extensions;
 using SQLite;
 using Xamarin.Forms;
-using commerce.DB.UIExtension;
 using commerce.Models.Sistema.Pagamentos;
 using commerce.Resources;
 using commerce.Services;
 using commerce.Infrastructure;
-using commerce.Controllers.Financeiro;
 using commerce.Extensions;
 using commerce.Util;
 

@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using commerce.Services;
-using commerce.Models.Clientes;
 
 namespace commerce.Models.Pedidos
 {

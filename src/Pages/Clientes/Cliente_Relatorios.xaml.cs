@@ -1,7 +1,6 @@
 using commerce.Controls;
 using commerce.DB;
 using commerce.Pages.Relatorios;
-using commerce.Static;
 using commerce.ViewModels.Relatorios.Internos;
 using commerce.ViewModels.Relatorios.Servidor;
 using commerce.ViewModels.Services;

@@ -1,5 +1,4 @@
 using commerce.Controls;
-using commerce.Controls.ModalPages;
 using Syncfusion.SfChart.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

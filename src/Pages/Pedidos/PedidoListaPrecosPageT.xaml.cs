@@ -1,12 +1,6 @@
-using commerce.Classes.BO.Enum;
-using commerce.Classes.CloudLog;
-using commerce.Classes.Model;
 using commerce.Controls;
-using commerce.Controls.Log;
-using commerce.Controls.Toast;
 using commerce.Controls.Xaml;
 using commerce.Models;
-using commerce.Services.Banco;
 using Nextdata.Extensions;
 using Xamarin.Forms;
 

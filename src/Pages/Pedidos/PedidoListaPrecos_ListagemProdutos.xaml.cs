@@ -1,5 +1,4 @@
 using commerce.Controls;
-using commerce.Pages.ProdutosPages;
 using Xamarin.Forms;
 
 namespace commerce.Pages.Pedidos

@@ -1,6 +1,5 @@
 using commerce.Controls.Xaml;
 using commerce.Helpers;
-using commerce.Pages.Controles;
 using commerce.Pages.Produtos;
 using commerce.Resources;
 using commerce.Util;

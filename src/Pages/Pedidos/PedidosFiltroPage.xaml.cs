@@ -1,10 +1,7 @@
 using System.Xml.Serialization;
 using Newtonsoft.Json;
 using Nextdata.Extensions;
-using commerce.Methods;
 using commerce.Controls.Xaml;
-using commerce.Methods.Db;
-using commerce.Services.ERP.TableScripts;
 using commerce.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -3,7 +3,6 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.Util;
-using commerce.Custom;
 
 namespace commerce.Pages.Produtos
 {

@@ -1,10 +1,5 @@
 using commerce.Classes;
 using commerce.Controls;
-using commerce.Controls.Utils;
-using commerce.Managers;
-using commerce.Servicos;
-using commerce.Servicos.Interface;
-using commerce.Servicos.WSCommerce;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

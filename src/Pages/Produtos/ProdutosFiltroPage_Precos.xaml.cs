@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.Controls;
 using commerce.Views;
-using commerce.Pages.Core;
 using commerce.Helpers;
 
 namespace commerce.Pages.Produtos

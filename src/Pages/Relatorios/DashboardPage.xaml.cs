@@ -1,7 +1,6 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Syncfusion.SfChart.XForms;
-using commerce.Model;
 using Xamarin.Forms.Internals;
 using commerce.Controls;
 using commerce.Helpers;

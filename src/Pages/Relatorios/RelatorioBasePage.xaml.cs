@@ -1,5 +1,3 @@
-using commerce.Models.Usuarios;
-using commerce.Services.API;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using commerce.Controls;
-using commerce.Singleton;
 
 namespace commerce.Pages.Relatorios
 {

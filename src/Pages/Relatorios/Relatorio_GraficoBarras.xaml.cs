@@ -1,12 +1,10 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using commerce.Resx;
 using commerce.Controls;
 using commerce.Services;
 using Plugin.Connectivity;
 using Nextdata.Extensions;
 using Newtonsoft.Json;
-using commerce.DTO;
 using Syncfusion.SfDataGrid.XForms;
 using Acr.UserDialogs;
 

@@ -1,5 +1,4 @@
 using commerce.Controls;
-using commerce.Servidor;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 

@@ -1,7 +1,5 @@
 using System.Runtime.CompilerServices;
-using commerce.Business;
 using commerce.Controls;
-using commerce.Style;
 using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -2,16 +2,12 @@ using commerce.Classes;
 using Newtonsoft.Json;
 using Nextdata.Utility;
 using Nextdata.Classes.Docto;
-using commerce.Modelo;
 using Xamarin.Forms;
 using commerce.Services;
 using commerce.Controls;
 using ZXing.Net.Mobile.Forms;
 using Plugin.Permissions.Abstractions;
-using commerce.Helper;
 using Acr.UserDialogs;
-using commerce.Controles;
-using commerce.Carrinho;
 
 namespace commerce.Pages.Sistema
 {

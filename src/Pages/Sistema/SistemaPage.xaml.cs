@@ -12,7 +12,6 @@ using Xamarin.Forms;
 using System.Threading;
 using System.Reflection;
 using commerce.Controls;
-using commerce.Infrastructure.UI;
 using Plugin.Connectivity;
 using Plugin.Connectivity.Abstractions;
 using Plugin.Geolocator;

@@ -1,4 +1,3 @@
-using commerce.Infrastructure.Commands;
 using commerce.Resources;
 using commerce.Util;
 using System;

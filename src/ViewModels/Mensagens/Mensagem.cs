@@ -8,7 +8,6 @@ namespace commerce.ViewModels.Mensagens
 	using System.Collections.Generic;
 	using System.Linq;
 	using System.Linq.Expressions;
-	using VIEW;
 	using Xamarin.Forms;
 
 	public class Mensagem : Base

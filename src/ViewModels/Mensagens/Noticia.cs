@@ -5,7 +5,6 @@ using System.Reflection;
 using System.Threading.Tasks;
 using commerce.DB;
 using commerce.Infrastructure.SQLite;
-using commerce.Models.Comum;
 using commerce.Models.Mensagens.Noticia;
 using commerce.Resources;
 using Xamarin.Forms;

@@ -4,7 +4,6 @@ using System.Linq;
 using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using commerce.DB;
-using commerce.Models.Comum;
 using commerce.Resources;
 using commerce.ViewModels.Sistema;
 

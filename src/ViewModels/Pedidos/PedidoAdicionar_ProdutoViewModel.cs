@@ -1,15 +1,12 @@
 using System;
 using System.Linq;
 using commerce.Infrastructure.Mvvm;
-using commerce.Infrastructure.Mvvm.Commands;
 using commerce.ViewModels.Services;
 using commerce.Models.Pedidos;
-using commerce.Models.Base;
 using commerce.DB;
 using commerce.Util;
 using commerce.Resources;
 using Xamarin.Forms;
-using commerce.Models.Produtos;
 
 namespace commerce.ViewModels.Pedidos
 {

@@ -5,7 +5,6 @@ using paweenum = commerce.Infrastructure.Enums.PedidoAcaoWorkFlowEnum;
 using paei = commerce.Infrastructure.Enums.PedidoAcaoEnum;
 using paws = commerce.Models.Pedidos.PedidoAcaoWorkFlowState;
 using commerce.DB;
-using commerce.Infrastructure.Enums;
 using tef = commerce.Configurations.Tef;
 using static commerce.Services.Endpoints.Endpoint;
 using Newtonsoft.Json;

@@ -1,7 +1,5 @@
 using commerce.DB;
 using commerce.Resources;
-using commerce.Views.Common.QRCode;
-using commerce.Views.Pedidos.Modals;
 using System;
 using System.Threading.Tasks;
 using commerce.Infrastructure.SQLite;

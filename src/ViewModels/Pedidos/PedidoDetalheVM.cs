@@ -9,13 +9,10 @@ using System.Runtime.CompilerServices;
 using System.Threading;
 using System.Threading.Tasks;
 using commerce.DB;
-using commerce.Http;
 using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
-using commerce.Repositories;
 using commerce.Resources;
 using commerce.Util;
-using commerce.Views.Pedidos;
 using Xamarin.Forms;
 
 namespace commerce.ViewModels.Pedidos

@@ -13,10 +13,8 @@ using Acr.UserDialogs;
 using commerce.DB;
 using commerce.Infrastructure;
 using commerce.Models.Sistema.Pagamentos;
-using commerce.Models.Sistema.Robo;
 using commerce.Resources;
 using commerce.Util;
-using commerce.Views.MainTabbedPage;
 
 using Microsoft.AppCenter.Analytics;
 

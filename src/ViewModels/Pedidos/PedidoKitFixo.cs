@@ -6,14 +6,12 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using commerce.Resources;
 using commerce.Controls;
-using commerce.Services.Device;
 using commerce.Util;
 using commerce.DB;
 using commerce.Models.Pedidos;
 using commerce.Infrastructure.SQLite;
 using System.Windows.Input;
 using System.Linq.Expressions;
-using commerce.Models.Trocas;
 
 namespace commerce.ViewModels.Pedidos
 {

@@ -2,7 +2,6 @@ namespace commerce.ViewModels.Pedidos
 {
     using commerce.Infrastructure.Mvvm;
     using commerce.Infrastructure.SQLite;
-    using Infrastructure.Services;
     using commerce.Resources;
     using commerce.Util;
 	using System;

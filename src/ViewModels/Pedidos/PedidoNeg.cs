@@ -1,10 +1,8 @@
 using Acr.UserDialogs;
-using commerce.Behaviors;
 using commerce.DB;
 using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
 using commerce.Models.Sistema;
-using commerce.Models.UI;
 using commerce.Resources;
 using commerce.Util;
 using Plugin.Media;
@@ -18,7 +16,6 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using A;
-using A.Models.Messages;
 using aka;
 using Nextdata.Extensions;
 

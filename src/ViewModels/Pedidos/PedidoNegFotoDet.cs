@@ -1,4 +1,3 @@
-using KSite;
 
 using System;
 using Xamarin.Forms;

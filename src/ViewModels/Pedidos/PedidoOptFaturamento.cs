@@ -2,11 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
-using commerce.Core;
 using commerce.DB;
 using commerce.Models.Pedidos;
 using commerce.Resources;
-using commerce.Resources.Pedidos;
 using commerce.Util;
 using Nextdata.Extensions;
 

@@ -13,7 +13,6 @@ using commerce.Models.Pedidos;
 using commerce.Pages.Pedidos;
 using commerce.Resources;
 using commerce.Util;
-using commerce.ViewModels.Properties;
 using commerce.ViewModels.Services;
 using commerce.ViewModels.Sistema;
 using Xamarin.Forms;

@@ -9,9 +9,7 @@ using aka;
 
 using commerce.Models.Pedidos;
 using commerce.Infrastructure;
-using commerce.Infrastructure.Db.Config;
 using commerce.Infrastructure.Db.Queries;
-using commerce.Infrastructure.Extensions;
 using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
 using commerce.Resources;

@@ -8,7 +8,6 @@ using Nextdata.Extensions;
 using commerce.DB;
 using commerce.Util;
 using commerce.Services;
-using commerce.Services.Mvvm;
 using commerce.Infrastructure.Mvvm;
 
 namespace commerce.ViewModels.Produtos

@@ -3,20 +3,15 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using commerce.DB;
-using commerce.DB.Manager;
 using commerce.Infrastructure.Mvvm;
 using Xamarin.Forms;
 using commerce.Util;
 using commerce.Helpers;
-using commerce.Models.Api;
 using commerce.Resources;
 using Plugin.ExternalMaps;
 using Syncfusion.DataSource;
 using Syncfusion.SfDataGrid.XForms;
 using commerce.Models.Pedidos;
-using commerce.Models.Produtos;
-using commerce.Views.Pedidos;
-using commerce.Views.Produtos;
 
 namespace commerce.ViewModels.Produtos
 {

@@ -1,10 +1,7 @@
 using commerce.DB;
 using commerce.Infrastructure.Mvvm;
-using commerce.Interfaces;
 using commerce.Models;
 using commerce.Resources;
-using commerce.View;
-using commerce.ViewModels.Pedido;
 using Nextdata.Extensions;
 using System;
 using System.Collections.Generic;

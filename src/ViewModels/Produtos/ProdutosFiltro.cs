@@ -1,12 +1,9 @@
 using aka;
 using commerce.Infrastructure.Mvvm;
-using commerce.Infrastructure.Extension;
 using commerce.Models.Pedidos;
-using commerce.Services.Produtos;
 using commerce.Util;
 using commerce.Models;
 using commerce.Pages.Clientes;
-using commerce.Services.Repres;
 using SQLite;
 using System;
 using System.Threading.Tasks;

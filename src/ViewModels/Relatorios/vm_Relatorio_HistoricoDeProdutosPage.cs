@@ -6,7 +6,6 @@ using System.Threading.Tasks;
 using commerce.DB;
 using commerce.Infrastructure.SQLite;
 using commerce.Models;
-using commerce.Page.Premissoes.Relatorios;
 using commerce.Util;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;

@@ -1,5 +1,4 @@
 using Acr.UserDialogs;
-using commerce.Configuracoes;
 using commerce.DB;
 using commerce.Models.Rotas;
 using commerce.Pages.Clientes;

@@ -1,7 +1,5 @@
 using commerce.DB;
 using commerce.Infrastructure;
-using commerce.Infrastructure.Models;
-using commerce.Infrastructure.Utils;
 using commerce.Util;
 using System;
 using System.Collections.Generic;

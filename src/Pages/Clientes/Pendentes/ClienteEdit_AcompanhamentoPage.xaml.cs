@@ -1,6 +1,5 @@
 using commerce.Controls;
 using Syncfusion.SfDataGrid.XForms;
-using commerce.Pages.Clientes.Details.Acompanhamentos;
 
 namespace commerce.Pages.Clientes.Pendentes {   
     [Xamarin.Forms.Xaml.XamlCompilation(Xamarin.Forms.Xaml.XamlCompilationOptions.Compile)]

@@ -1,4 +1,3 @@
-using commerce.Infrastructure.ContentView;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -5,16 +5,11 @@ using Xamarin.Forms;
 
 using commerce.Resources;
 using commerce.Services;
-using commerce.Services.Rest;
-using commerce.Services.Storage;
-using commerce.Services.Ocorrencias;
 using commerce.Infrastructure;
 using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
 using commerce.DB;
-using commerce.Servicos;
 using commerce.Util;
-using commerce.ViewModels.Clientes.Posicao;
 
 namespace commerce.ViewModels.Clientes.Pendentes
 {

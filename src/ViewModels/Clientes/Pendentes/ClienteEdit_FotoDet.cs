@@ -6,8 +6,6 @@ using A;
 
 using commerce.DB;
 using commerce.Infrastructure;
-using commerce.Infrastructure.Db.Config;
-using commerce.Infrastructure.Extensions;
 using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
 using commerce.Resources;

@@ -11,7 +11,6 @@ using commerce.Util;
 using commerce.ViewModels;
 using commerce.Infrastructure.SQLite;
 using commerce.Models;
-using commerce.Infrastructure.Navigation;
 
 namespace commerce.ViewModels.Relatorios.Dashboard
 {

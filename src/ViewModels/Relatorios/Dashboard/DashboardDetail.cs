@@ -4,9 +4,7 @@ using System.Linq;
 using Xamarin.Forms;
 using commerce.Infrastructure.Mvvm;
 using commerce.Util;
-using commerce.ViewModels.Orders;
 using commerce.ViewModels.Relatorios.Metas;
-using commerce.Views.Relatorios.Metas;
 using commerce.Resources;
 using commerce.Services;
 
