@@ -4,7 +4,6 @@ using SQLite;
 using Newtonsoft.Json;
 using commerce.Controls;
 using System.Xml.Linq;
-using aka = Nextdata.Extensions;
 
 namespace commerce
 {

@@ -1,7 +1,5 @@
 using commerce.Classes;
 using Newtonsoft.Json;
-using Nextdata.Utility;
-using Nextdata.Classes.Docto;
 using Xamarin.Forms;
 using commerce.Services;
 using commerce.Controls;

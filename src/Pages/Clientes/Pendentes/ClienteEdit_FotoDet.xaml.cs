@@ -2,9 +2,6 @@ using Nextdata.Extensions;
 using commerce.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Nextdata.Extensions.Thread;
-using Nextdata.Extensions.Xamarin.Forms;
-using Nextdata.Models;
 using commerce.Controllers;
 using commerce.Controls.Behaviors;
 
