@@ -4,7 +4,6 @@ using commerce.Controls.Xaml;
 using Syncfusion.SfDataGrid.XForms;
 using commerce.Converters;
 using commerce.Controls;
-using Syncfusion.SfDataGrid.XForms.DataPager;
 using static commerce.Controls.Xaml.Config;
 
 namespace commerce

@@ -12,7 +12,6 @@ using Xamarin.Forms;
 
 using Nextdata.Extensions;
 
-using Syncfusion.DataSource.Extensions;
 
 using commerce.Infrastructure.Mvvm;
 using commerce.Pages.Clientes;

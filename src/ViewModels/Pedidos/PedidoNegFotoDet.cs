@@ -1,7 +1,6 @@
 
 using System;
 using Xamarin.Forms;
-using Syncfusion.XForms.Buttons;
 
 namespace commerce.ViewModels.Pedidos
 {

@@ -18,7 +18,6 @@ using commerce.Util;
 using Nextdata.Extensions;
 
 using SignaturePad.Forms;
-using Syncfusion.DataSource.Extensions;
 using commerce.DB;
 using A;
 

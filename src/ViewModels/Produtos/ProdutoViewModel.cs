@@ -9,7 +9,6 @@ using commerce.Util;
 using commerce.Helpers;
 using commerce.Resources;
 using Plugin.ExternalMaps;
-using Syncfusion.DataSource;
 using Syncfusion.SfDataGrid.XForms;
 using commerce.Models.Pedidos;
 

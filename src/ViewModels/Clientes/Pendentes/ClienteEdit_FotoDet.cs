@@ -17,9 +17,7 @@ using Plugin.Permissions.Abstractions;
 using Newtonsoft.Json;
 using System.Net.Http;
 using Plugin.Connectivity;
-using Syncfusion.DataSource;
 using commerce.Infrastructure.Db.Queries;
-using Syncfusion.XForms.ComboBox;
 
 using Xamarin.Forms;
 
