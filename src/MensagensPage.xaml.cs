@@ -6,6 +6,7 @@ using commerce.Resources;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.ViewModels.Mensagens;
+using commerce.Terminal;
 
 namespace commerce
 {
@@ -30,8 +31,8 @@ namespace commerce
 
 			var cell = (ViewCell)sender;
 
-			bool mostrarCap = global::A.A.Instance.getBoolean (S.MostrarCancelarPedido, false);
-			bool mostrarEp = global::A.A.Instance.getBoolean (S.MostrarExcluirPedido, false);
+			bool mostrarCap = TerminalParams.Instance.getBoolean (S.MostrarCancelarPedido, false);
+			bool mostrarEp = TerminalParams.Instance.getBoolean (S.MostrarExcluirPedido, false);
 
 			if (!mostrarCap)
 			{

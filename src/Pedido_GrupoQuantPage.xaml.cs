@@ -3,6 +3,7 @@ using commerce.DB;
 using commerce.Infrastructure.SQLite;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
@@ -23,7 +24,7 @@ namespace commerce
 
             // Example: with 2 decimal places the format string is "00000", since the pad length is
             // places plus three.
-            int casasDecimais = Param.Instance.getInt(PARAMETROS.UNIDADEMEDIDA_CASASDECIMAIS);
+            int casasDecimais = TerminalParams.Instance.getInt(PARAMETROS.UNIDADEMEDIDA_CASASDECIMAIS);
             string format = "0".PadRight(casasDecimais + 3, '0');
 
             var grupos = new List<PRODGRUPO>();

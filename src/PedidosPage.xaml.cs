@@ -6,6 +6,7 @@ using System;
 using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using commerce.Terminal;
 
 namespace commerce
 {
@@ -54,7 +55,7 @@ namespace commerce
 					case TipoPedido.Orcamento:
 						// A quote becomes read-only once its status is 20 or higher or the current
 						// user isn't its supervisor, unless PODEEDITAR is positive.
-						if (pedido.ID_TPPEDIDOSTATUS.ToLong() >= 20 || pedido.ID_SUPERVISOR != AppSettings.Instance.getLong("ID_USUARIO").ToGuid())
+						if (pedido.ID_TPPEDIDOSTATUS.ToLong() >= 20 || pedido.ID_SUPERVISOR != TerminalParams.Instance.getLong("ID_USUARIO").ToGuid())
 						{
 							if (pedido.PODEEDITAR <= 0)
 							{

@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.Pages.Clientes;
 using commerce.DB;
+using commerce.Terminal;
 
 namespace commerce
 {
@@ -22,38 +23,38 @@ namespace commerce
             // only when its setting is true, and a missing setting counts as false.
             Children.Add(new Cliente_DetalhesPage());
 
-            if (global::A.A.Instance.getBoolean(aka.bje.am(), false))
+            if (TerminalParams.Instance.getBoolean(aka.bje.am(), false))
             {
                 Children.Add(new Cliente_ContatosPage(Cliente.CLIENTE_ID));
             }
 
-            if (global::A.A.Instance.getBoolean(aka.bje.aN(), false))
+            if (TerminalParams.Instance.getBoolean(aka.bje.aN(), false))
             {
                 Children.Add(new Cliente_EnderecosPage(Cliente.CLIENTE_ID));
             }
 
-            if (global::A.A.Instance.getBoolean(aka.bje.an(), false))
+            if (TerminalParams.Instance.getBoolean(aka.bje.an(), false))
             {
                 Children.Add(new Cliente_InfoBancPage(Cliente.CLIENTE_ID));
             }
 
-            if (global::A.A.Instance.getBoolean(aka.bje.aO(), false))
+            if (TerminalParams.Instance.getBoolean(aka.bje.aO(), false))
             {
                 Children.Add(new Cliente_TitulosPage(){BindingContext = new commerce.ViewModels.Clientes.Cliente(){CLIENTE_ID = Cliente.CLIENTE_ID} });
             }
 
-            if (global::A.A.Instance.getBoolean(aka.bje.ao(), false))
+            if (TerminalParams.Instance.getBoolean(aka.bje.ao(), false))
             {
                 Children.Add(new Cliente_AcompanhamentosPage());
             }
 
-            if (global::A.A.Instance.getBoolean(aka.bje.aP(), false))
+            if (TerminalParams.Instance.getBoolean(aka.bje.aP(), false))
             {
                 Children.Add(new Cliente_ObsPage(Cliente.CLIENTE_ID));
             }
 
 
-            if (global::A.A.Instance.getBoolean(aka.bje.ap(), false))
+            if (TerminalParams.Instance.getBoolean(aka.bje.ap(), false))
             {
                 Children.Add(new Cliente_MapaPage(Cliente.CLIENTE_ID));
             }

@@ -1,3 +1,4 @@
+using commerce.Terminal;
 namespace A
 {
     using System;
@@ -19,12 +20,12 @@ namespace A
 
     internal class E
     {
-        internal static string BD = global::A.A.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitcggjcj());
-        internal static string Bd = global::A.A.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitegggbdcgfi());
+        internal static string BD = TerminalParams.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitcggjcj());
+        internal static string Bd = TerminalParams.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitegggbdcgfi());
 
-        internal static string BE = global::A.A.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitcdbgahicbje());
-        internal static string Be = global::A.A.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitegggbeegii());
-        internal static string BF = global::A.A.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitcdbgahiccba());
+        internal static string BE = TerminalParams.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitcdbgahicbje());
+        internal static string Be = TerminalParams.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitegggbeegii());
+        internal static string BF = TerminalParams.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitcdbgahiccba());
 
         /// <summary>
         /// Opens a gateway checkout for the sub-order, stores the returned token and date on it,

@@ -9,6 +9,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Reflection;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace A
 {
@@ -33,7 +34,7 @@ namespace A
     {
       this.reservados = new Dictionary<commerce.Infrastructure.Tuple<Guid, Guid>, decimal>();
       this.estoqueLocId = new Guid(aka.bje.aau());
-      int num = global::A.A.Instance.getInt(aka.bje.aR());
+      int num = TerminalParams.Instance.getInt(aka.bje.aR());
       // Numeric format string whose length is the configured setting plus three, right-padded with
       // '0'.
       this.formato = aka.bje.ar().PadRight(num + 3, '0');

@@ -4,6 +4,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using commerce.Util;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace A
 {
@@ -12,7 +13,7 @@ namespace A
         internal static async Task<bool> VerificaFeriado()
         {
             // With the flag off, the holiday check always passes.
-            if (!A.Instance.getBoolean(aka.bje.Qh(), false))
+            if (!TerminalParams.Instance.getBoolean(aka.bje.Qh(), false))
             {
                 return true;
             }
@@ -71,8 +72,8 @@ namespace A
 
         internal static bool VerificaPeriodoSincronizacao()
         {
-            if (!A.Instance.getBoolean(aka.bje.CV(), false) &&
-                !A.Instance.getBoolean(aka.bje.Cv(), false))
+            if (!TerminalParams.Instance.getBoolean(aka.bje.CV(), false) &&
+                !TerminalParams.Instance.getBoolean(aka.bje.Cv(), false))
             {
                 return true;
             }
@@ -80,21 +81,21 @@ namespace A
             // A device that has never synced passes both sync-period rules.
             if ( ultimaSincronizacao != DateTime.MinValue)
             {
-                if (A.Instance.getBoolean(aka.bje.CV(), false))
+                if (TerminalParams.Instance.getBoolean(aka.bje.CV(), false))
                 {
                     // Fails when the clock reads more than CW() hours before the last sync. With a
                     // sync at 10:00 and CW() = 2, anything before 08:00 fails.
-                    var day = ultimaSincronizacao.AddHours(-A.Instance.getInt(aka.bje.CW()));
+                    var day = ultimaSincronizacao.AddHours(-TerminalParams.Instance.getInt(aka.bje.CW()));
                     if (DateTime.Now < day)
                     {
                         return false;
                     }
                 }
 
-                if (A.Instance.getBoolean(aka.bje.Cv(), false))
+                if (TerminalParams.Instance.getBoolean(aka.bje.Cv(), false))
                 {
                     // Fails once more than Cw() days have passed since the last sync.
-                    var day = ultimaSincronizacao.AddDays(A.Instance.getInt(aka.bje.Cw()));
+                    var day = ultimaSincronizacao.AddDays(TerminalParams.Instance.getInt(aka.bje.Cw()));
                     if (DateTime.Now > day)
                     {
                         return false;
@@ -106,11 +107,11 @@ namespace A
 
         internal static bool VerificaHorarioPermitido(int tolerancia)
         {
-            if (A.Instance.getLong(aka.bje.Cs()) > 0)
+            if (TerminalParams.Instance.getLong(aka.bje.Cs()) > 0)
             {
                 // Indexed by DayOfWeek, where Sunday is 0 and Saturday is 6, so the array needs
                 // seven entries. The check runs only when the stored value is positive.
-                if (!A.Instance.getBooleanArray(aka.bje.Cs())[(int) DateTime.Today.DayOfWeek])
+                if (!TerminalParams.Instance.getBooleanArray(aka.bje.Cs())[(int) DateTime.Today.DayOfWeek])
                 {
                     return false;
                 }
@@ -118,8 +119,8 @@ namespace A
             
             // An unparsable value leaves TimeSpan.Zero. When both times are zero, or when the
             // start is not before the end, no hour limit applies.
-            TimeSpan.TryParse(A.Instance.getString(aka.bje.CX()), out var inicio);
-            TimeSpan.TryParse(A.Instance.getString(aka.bje.Cx()), out var fim);
+            TimeSpan.TryParse(TerminalParams.Instance.getString(aka.bje.CX()), out var inicio);
+            TimeSpan.TryParse(TerminalParams.Instance.getString(aka.bje.Cx()), out var fim);
 
             if (inicio < fim)
             {
@@ -135,7 +136,7 @@ namespace A
 
         internal static bool VerificaProximaSincronizacao()
         {
-            if (!A.Instance.getBoolean(aka.bje.CY(), false))
+            if (!TerminalParams.Instance.getBoolean(aka.bje.CY(), false))
             {
                 return true;
             }
@@ -154,7 +155,7 @@ namespace A
         internal static bool VerificaVersaoMinima()
         {
             // Without a parsable minimum version, the check passes.
-            if (Version.TryParse(A.Instance.getString(aka.bje.CZ()), out var versao))
+            if (Version.TryParse(TerminalParams.Instance.getString(aka.bje.CZ()), out var versao))
             {
                 var currentVersion = new System.Reflection.AssemblyName(typeof(Validacoes).GetTypeInfo().Assembly.FullName).Version;
                 return currentVersion >= versao;
@@ -171,9 +172,9 @@ namespace A
             // Only the two platforms matched here are checked; any other platform passes.
             if (deviceOS == aka.bje.Cz())
             {
-                if (Version.TryParse(A.Instance.getString(aka.bje.ca()), out versao))
+                if (Version.TryParse(TerminalParams.Instance.getString(aka.bje.ca()), out versao))
                 {
-                    versao = new Version(A.Instance.getString(aka.bje.ca()));
+                    versao = new Version(TerminalParams.Instance.getString(aka.bje.ca()));
                 }
                 else
                 {
@@ -182,9 +183,9 @@ namespace A
             }
             else if (deviceOS == aka.bje.cA())
             {
-                if (Version.TryParse(A.Instance.getString(aka.bje.cB()), out versao))
+                if (Version.TryParse(TerminalParams.Instance.getString(aka.bje.cB()), out versao))
                 {
-                    versao = new Version(A.Instance.getString(aka.bje.cB()));
+                    versao = new Version(TerminalParams.Instance.getString(aka.bje.cB()));
                 }
                 else
                 {
@@ -213,7 +214,7 @@ namespace A
 
         internal static bool VerificaVersaoObrigatoria()
         {
-            if(A.Instance.getBoolean(aka.bje.cC(), false))
+            if(TerminalParams.Instance.getBoolean(aka.bje.cC(), false))
             {
                 var currentVersion = new System.Reflection.AssemblyName(
                     typeof(Validacoes).GetTypeInfo().Assembly.FullName
@@ -235,7 +236,7 @@ namespace A
         {
             commerce.Services.Platform.Device.IDevice device = commerce.Infrastructure.IoC.Resolver.Resolve<commerce.Services.Platform.Device.IDevice>();
             var timeZoneOffset = device.TimeZoneOffset;
-            string _ntpServer1 = A.Instance.getString(aka.bje.cc());
+            string _ntpServer1 = TerminalParams.Instance.getString(aka.bje.cc());
             if (!string.IsNullOrEmpty(_ntpServer1))
             {
                 var ntpOffsetPortuguese = System.Text.RegularExpressions.Regex.Split(_ntpServer1, aka.bje.cD());
@@ -270,9 +271,9 @@ namespace A
         internal static async Task<bool> VerificaReceptores(bool MostraMensagens)
         {
             // Runs the check when any one of the three flags is set.
-            if (A.Instance.getBoolean(aka.bje.JC(), false) ||
-                A.Instance.getBoolean(aka.bje.Jc(), false)  ||
-                A.Instance.getBoolean(aka.bje.JD(), false)  
+            if (TerminalParams.Instance.getBoolean(aka.bje.JC(), false) ||
+                TerminalParams.Instance.getBoolean(aka.bje.Jc(), false)  ||
+                TerminalParams.Instance.getBoolean(aka.bje.JD(), false)  
             ){
                 return await new w().A(MostraMensagens);
             }

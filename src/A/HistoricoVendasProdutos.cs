@@ -5,6 +5,7 @@ using commerce.DB;
 using commerce.Models.Pedidos;
 using commerce.Util;
 using Nextdata.Extensions.Linq;
+using commerce.Terminal;
 
 namespace A
 {
@@ -21,7 +22,7 @@ namespace A
             var db = commerce.Util.Database.A(false);
             // The stored setting picks one of two queries; any value other than 1 takes the
             // second.
-            if (global::A.A.Instance.getInt(aka.bje.Mr()) == 1)
+            if (TerminalParams.Instance.getInt(aka.bje.Mr()) == 1)
             {
                 using (db.Lock(aka.bje.r()))
                 {

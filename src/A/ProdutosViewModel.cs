@@ -20,6 +20,7 @@ using static commerce.Resources.G;
 using static A.G;
 using static A.S;
 using commerce.Resources;
+using commerce.Terminal;
 
 namespace A
 {
@@ -153,7 +154,7 @@ namespace A
                     Message = "(orderByDesc)*",
                     UseBottomSheet = false,
                 };
-                ConfigBooleanArray a = A.Instance.getBooleanArray(app_opcao_config);
+                ConfigBooleanArray a = TerminalParams.Instance.getBooleanArray(app_opcao_config);
 
                 config.Add(AppResources.Padrao, OrdenarPadrao, null);
                 config.Add(AppResources.codigo + am, OrdenarPorCodigoAsc, null);
@@ -846,16 +847,16 @@ namespace A
                     // The configured order applies only when the app's order option is enabled.
                     if (string.IsNullOrEmpty(OrderByColumn))
                     {
-                        if (A.Instance.getBoolean(app_order_config))
+                        if (TerminalParams.Instance.getBoolean(app_order_config))
                         {
                             Dictionary<string, int> opcoes = new Dictionary<string, int>
                             {
-                                { "PR_CODINTERNO", A.Instance.getInt(app_order_config_cod_int) },
-                                { "PR_CODPRINCIPAL", A.Instance.getInt(app_order_config_cod_principal) },
-                                { DEFAULT_ORDER, A.Instance.getInt(app_order_config_cod_fabrica) },
-                                { "PR_DEC2", A.Instance.getInt(app_order_config_dec2) },
-                                { "PR_QTBASE", A.Instance.getInt(app_order_config_qtbase) },
-                                { "PR_PESO", A.Instance.getInt(app_order_config_peso) }
+                                { "PR_CODINTERNO", TerminalParams.Instance.getInt(app_order_config_cod_int) },
+                                { "PR_CODPRINCIPAL", TerminalParams.Instance.getInt(app_order_config_cod_principal) },
+                                { DEFAULT_ORDER, TerminalParams.Instance.getInt(app_order_config_cod_fabrica) },
+                                { "PR_DEC2", TerminalParams.Instance.getInt(app_order_config_dec2) },
+                                { "PR_QTBASE", TerminalParams.Instance.getInt(app_order_config_qtbase) },
+                                { "PR_PESO", TerminalParams.Instance.getInt(app_order_config_peso) }
                             };
                             List<string> ordenar_por_opcao = new List<string>();
                             // Options with weight 0 are off, and the rest are sorted by weight.
@@ -1172,7 +1173,7 @@ namespace A
                     if (_holder.ContainsKey(filtroAgruparPorCodigoAlt))
                         return (bool)_holder[filtroAgruparPorCodigoAlt];
                     else if (!UserConfig.Instance.ExistConfig(filtroAgruparCodAlt))
-                        return A.Instance.getBoolean(app_agrup);
+                        return TerminalParams.Instance.getBoolean(app_agrup);
                     else
                         return UserConfig.Instance.getBoolean(filtroAgruparCodAlt);
                 }

@@ -1,3 +1,4 @@
+using commerce.Terminal;
 namespace A
 {
     using commerce.DB;
@@ -195,7 +196,7 @@ namespace A
             {
                 if (this.operacoesPermitidas == null)
                 {
-                    ConfigBooleanArray input = A.Instance.getBooleanArray(aka.bje.aBS());
+                    ConfigBooleanArray input = TerminalParams.Instance.getBooleanArray(aka.bje.aBS());
                     // A flag array that is all zeros is treated as "nothing configured", and every
                     // operation is then allowed.
                     bool flag = input.ToString().TrimEnd(new char[0]).All<char>(c => c == '0');

@@ -13,6 +13,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace A
 {
@@ -65,7 +66,7 @@ namespace A
             foreach (var subpedido in S.Instance.H())
                 if (!subpedido.A(out string msgBloq))
                 {
-                    String tituloBloq = !S.Instance.Orcamento ? AppResources.Pedido : global::A.A.Instance.getString(aka.bje.Kh());
+                    String tituloBloq = !S.Instance.Orcamento ? AppResources.Pedido : TerminalParams.Instance.getString(aka.bje.Kh());
                     Mensagem = tituloBloq + aka.bje.gz() + subpedido.A() + aka.bje.aGK() + msgBloq;
                     return false;
                 }

@@ -25,6 +25,7 @@ using commerce.Infrastructure.SQLite;
 using commerce.ViewModels.Services;
 using Nextdata.Extensions;
 using System.Linq.Expressions;
+using commerce.Terminal;
 
 namespace a
 {
@@ -289,42 +290,42 @@ namespace a
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.CFP:
                         // A configured text, when not empty, overrides the built-in resource
                         // message. The same pattern repeats for the group-rule cases below.
-                        Mensagem = global::A.A.Instance.getString("");
+                        Mensagem = TerminalParams.Instance.getString("");
                         if (Mensagem.Length > 0)
                             await B().DisplayAlert(AppResources.Atencao, Mensagem, AppResources.Ok);
                         else
                             await B().DisplayAlert(AppResources.Atencao, AppResources.RES_STLPEDIDOS26, AppResources.Ok);
                         return;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.GRUPMARCAOBRIG:
-                        Mensagem = global::A.A.Instance.getString("");
+                        Mensagem = TerminalParams.Instance.getString("");
                         if (Mensagem.Length > 0)
                             await B().DisplayAlert(AppResources.Atencao, Mensagem, AppResources.Ok);
                         else
                             await B().DisplayAlert(AppResources.Atencao, AppResources.RES_STLPEDIDOS36, AppResources.Ok);
                         return;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.AGRUPFAMILIAOBRIG:
-                        Mensagem = global::A.A.Instance.getString("");
+                        Mensagem = TerminalParams.Instance.getString("");
                         if (Mensagem.Length > 0)
                             await B().DisplayAlert(AppResources.Atencao, Mensagem, AppResources.Ok);
                         else
                             await B().DisplayAlert(AppResources.Atencao, AppResources.RES_STLPEDIDOS27, AppResources.Ok);
                         return;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.QTDGZLIMIT:
-                        Mensagem = global::A.A.Instance.getString("");
+                        Mensagem = TerminalParams.Instance.getString("");
                         if (Mensagem.Length > 0)
                             await B().DisplayAlert(AppResources.Atencao, Mensagem, AppResources.Ok);
                         else
                             await B().DisplayAlert(AppResources.Atencao, AppResources.RES_STLPEDIDOS28, AppResources.Ok);
                         return;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.GRUPPROFOBRIG:
-                        Mensagem = global::A.A.Instance.getString("");
+                        Mensagem = TerminalParams.Instance.getString("");
                         if (Mensagem.Length > 0)
                             await B().DisplayAlert(AppResources.Atencao, Mensagem, AppResources.Ok);
                         else
                             await B().DisplayAlert(AppResources.Atencao, AppResources.RES_STLPEDIDOS37, AppResources.Ok);
                         return;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.DTENTGZLIMIT:
-                        Mensagem = global::A.A.Instance.getString("");
+                        Mensagem = TerminalParams.Instance.getString("");
                         if (Mensagem.Length > 0)
                             await B().DisplayAlert(AppResources.Atencao, Mensagem, AppResources.Ok);
                         else
@@ -394,10 +395,10 @@ namespace a
                 // cast to uint, so an ARGB value with the top bit set survives as a negative int.
                 // Other operations leave the colour unchanged.
                 if (OPERACAO == commerce.Models.Pedidos.Operacao.Venda) Produto.BackgroundColor = Color.Gray;
-                if (OPERACAO == commerce.Models.Pedidos.Operacao.Troca) Produto.BackgroundColor = Color.FromUint((uint)global::A.A.Instance.getInt(Dictionary.RPC_F_COR_TROCA));
-                if (OPERACAO == commerce.Models.Pedidos.Operacao.Bonificacao) Produto.BackgroundColor = Color.FromUint((uint)global::A.A.Instance.getInt(Dictionary.RPC_F_COR_BONIFICACAO));
-                if (OPERACAO == commerce.Models.Pedidos.Operacao.Comodato) Produto.BackgroundColor = Color.FromUint((uint)global::A.A.Instance.getInt(Dictionary.RPC_F_COR_COMODATO));
-                if (OPERACAO == commerce.Models.Pedidos.Operacao.Brinde) Produto.BackgroundColor = Color.FromUint((uint)global::A.A.Instance.getInt(Dictionary.RPC_F_COR_BRINDE));
+                if (OPERACAO == commerce.Models.Pedidos.Operacao.Troca) Produto.BackgroundColor = Color.FromUint((uint)TerminalParams.Instance.getInt(Dictionary.RPC_F_COR_TROCA));
+                if (OPERACAO == commerce.Models.Pedidos.Operacao.Bonificacao) Produto.BackgroundColor = Color.FromUint((uint)TerminalParams.Instance.getInt(Dictionary.RPC_F_COR_BONIFICACAO));
+                if (OPERACAO == commerce.Models.Pedidos.Operacao.Comodato) Produto.BackgroundColor = Color.FromUint((uint)TerminalParams.Instance.getInt(Dictionary.RPC_F_COR_COMODATO));
+                if (OPERACAO == commerce.Models.Pedidos.Operacao.Brinde) Produto.BackgroundColor = Color.FromUint((uint)TerminalParams.Instance.getInt(Dictionary.RPC_F_COR_BRINDE));
 
                 ProdutoLst PQ;
                 // The visible list row is matched by either the alternate code or the normal key,

@@ -13,6 +13,7 @@ using commerce.ViewModels.Produtos;
 using Nextdata.Extensions;
 using SQLite;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace a {
     internal partial class aA: commerce.ViewModels.Base {
@@ -73,7 +74,7 @@ namespace a {
             // Checking the subtotal first avoids dividing by zero. For example, a commission of 5
             // on a subtotal of 100 shows the formatted 5 followed by "5.00%".
             if (global::A.S.Instance.Totais.Subtotal > 0) {
-                var comissao = global::A.S.Instance.Totais.Total_Comissao.ToString(global::A.A.Instance.GetAppNumericFormat());
+                var comissao = global::A.S.Instance.Totais.Total_Comissao.ToString(TerminalParams.Instance.GetAppNumericFormat());
                 comissao += !string.IsNullOrEmpty(comissao)
                                 ? "   "
                                 : "";
@@ -133,15 +134,15 @@ namespace a {
         /// </summary>
         private void S() {
             if (!Pg) {
-                if (global::A.A.Instance.getBoolean(ParamEnum.PED_PROD_ESTOQUEZERAR, false)) QUANTIDADE = 0;
-                if (global::A.A.Instance.getBoolean(ParamEnum.PED_QNTSALTAR, false)) {
+                if (TerminalParams.Instance.getBoolean(ParamEnum.PED_PROD_ESTOQUEZERAR, false)) QUANTIDADE = 0;
+                if (TerminalParams.Instance.getBoolean(ParamEnum.PED_QNTSALTAR, false)) {
                     // With closed packaging, the step and the default are the package size, so
                     // quantities move in whole packages.
                     if (Produto.EMBFECHADA) {
                         STEPMULTQUANTIDADE = Produto.EMBALAGEM;
                         QUANTIDADEDEFAULT = STEPMULTQUANTIDADE;
                     } else {
-                        STEPMULTQUANTIDADE = global::A.A.Instance.getDecimal(ParamEnum.PED_QNTSALTARQTDE);
+                        STEPMULTQUANTIDADE = TerminalParams.Instance.getDecimal(ParamEnum.PED_QNTSALTARQTDE);
                     }
                 }
 
@@ -367,7 +368,7 @@ namespace a {
             if (Produto != null && U().Count >= 2)
                 Pp = true;
             else
-                Pp = !global::A.A.Instance.getBoolean(ParamEnum.PED_PROD_OPCAO_BENEF_ESCONDER, false);
+                Pp = !TerminalParams.Instance.getBoolean(ParamEnum.PED_PROD_OPCAO_BENEF_ESCONDER, false);
             A(nameof(OPERACAOIsVisible));
         }
         public ICommand GradeQuantCommand {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.Controls
 {
@@ -142,7 +143,7 @@ namespace commerce.Controls
             this.ChangeViewCommand = new Command(this.ChangeView);
             // The saved layout index wins. If none is saved, the fourth flag of the options array
             // picks layout 1, otherwise layout 0.
-            this.changeCount = commerce.Util.UserConfig.Instance.getInt(Resources.Layout.ListaProduto.chave_DefaultView, global::A.A.Instance.getBooleanArray(Resources.Layout.ListaProduto.opcoes_DefaultView)[3] ? 1 : 0);
+            this.changeCount = commerce.Util.UserConfig.Instance.getInt(Resources.Layout.ListaProduto.chave_DefaultView, TerminalParams.Instance.getBooleanArray(Resources.Layout.ListaProduto.opcoes_DefaultView)[3] ? 1 : 0);
         }
         private static void changed(BindableObject c, object o, object n)
         {

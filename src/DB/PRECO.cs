@@ -1,5 +1,6 @@
 using SQLite;
 using System;
+using commerce.Terminal;
 
 namespace commerce.DB
 {
@@ -26,7 +27,7 @@ namespace commerce.DB
             get
             {
                 // Falls back to the localized ND text when the lookup gives null.
-                return (string)Util.Database.GetPropertyValueFromId<TABPRECO>(App.Database.connection, ID_TAB, false) ?? Resources.AppResources.ND;
+                return (string)Util.Database.GetPropertyValueFromId<TABPRECO>(TerminalParams.Instance.db(), ID_TAB, false) ?? Resources.AppResources.ND;
             }
         }
         [Indexed("IDX_PRECO_IDTAB_IDPROD", Order = 2)]        

@@ -1,5 +1,6 @@
 using SQLite;
 using System;
+using commerce.Terminal;
 
 namespace commerce.DB
 {
@@ -20,7 +21,7 @@ namespace commerce.DB
             get
             {
                 // Falls back to the localized ND text when no name is found.
-                return (string)Util.Database.GetPropertyValueFromId<REPRES>(App.Database.connection, ID_REPRES, false) ?? Resources.AppResources.ND;
+                return (string)Util.Database.GetPropertyValueFromId<REPRES>(TerminalParams.Instance.db(), ID_REPRES, false) ?? Resources.AppResources.ND;
             }
         }
         public Guid ID_MARCA { get; set; }

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using SQLite;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.DB
 {
@@ -41,7 +42,7 @@ namespace commerce.DB
         /// shows the ND resource text.
         /// </summary>
         [Ignore]
-        public string MARCA_DESC => Util.Database.GetPropertyValueFromId<MARCA>(A.A.Instance.db(), ID_MARCA) as string ?? Resources.AppResources.ND;
+        public string MARCA_DESC => Util.Database.GetPropertyValueFromId<MARCA>(TerminalParams.Instance.db(), ID_MARCA) as string ?? Resources.AppResources.ND;
 
         // -------------------------------------------------------------------------------------------------------------------
 
@@ -53,7 +54,7 @@ namespace commerce.DB
         /// ID_GRUPO.
         /// </summary>
         [Ignore]
-        public string NOME_GRUPO => Util.Database.GetPropertyValueFromId<PRODGRUPO>(A.A.Instance.db(), ID_GRUPO) as string ?? Resources.AppResources.ND;
+        public string NOME_GRUPO => Util.Database.GetPropertyValueFromId<PRODGRUPO>(TerminalParams.Instance.db(), ID_GRUPO) as string ?? Resources.AppResources.ND;
 
         // -------------------------------------------------------------------------------------------------------------------
 
@@ -61,7 +62,7 @@ namespace commerce.DB
         public Guid ID_SUBG { get; set; }
 
         [Ignore]
-        public string NOME_SUBGRUPO => Util.Database.GetPropertyValueFromId<PRODSUBGRUPO>(A.A.Instance.db(), ID_SUBG) as string ?? Resources.AppResources.ND;
+        public string NOME_SUBGRUPO => Util.Database.GetPropertyValueFromId<PRODSUBGRUPO>(TerminalParams.Instance.db(), ID_SUBG) as string ?? Resources.AppResources.ND;
 
         // -------------------------------------------------------------------------------------------------------------------
 
@@ -112,7 +113,7 @@ namespace commerce.DB
         public Guid ID_REPRES { get; set; }
 
         [Ignore]
-        public string REPRES_DESC => Util.Database.GetPropertyValueFromId<REPRES>(A.A.Instance.db(), ID_REPRES) as string ?? Resources.AppResources.ND;
+        public string REPRES_DESC => Util.Database.GetPropertyValueFromId<REPRES>(TerminalParams.Instance.db(), ID_REPRES) as string ?? Resources.AppResources.ND;
 
         // -------------------------------------------------------------------------------------------------------------------
         
@@ -120,7 +121,7 @@ namespace commerce.DB
 
 
         [Ignore]
-        public string PRODGRPESP_DESC => Util.Database.GetPropertyValueFromId<PRODGRPESP>(A.A.Instance.db(), ID_PRODGRPESP) as string ?? Resources.AppResources.ND;
+        public string PRODGRPESP_DESC => Util.Database.GetPropertyValueFromId<PRODGRPESP>(TerminalParams.Instance.db(), ID_PRODGRPESP) as string ?? Resources.AppResources.ND;
 
         // -------------------------------------------------------------------------------------------------------------------
 
@@ -221,7 +222,7 @@ namespace commerce.DB
         // -------------------------------------------------------------------------------------------------------------------
 
         [Ignore]
-        public string ID_PRODORIGEM_DESC => Util.Database.GetPropertyValueFromId<PRODORIG>(A.A.Instance.db(), ID_PRODORIGEM) as string ?? Resources.AppResources.ND;
+        public string ID_PRODORIGEM_DESC => Util.Database.GetPropertyValueFromId<PRODORIG>(TerminalParams.Instance.db(), ID_PRODORIGEM) as string ?? Resources.AppResources.ND;
 
         // -------------------------------------------------------------------------------------------------------------------
 
@@ -238,7 +239,7 @@ namespace commerce.DB
         // -------------------------------------------------------------------------------------------------------------------
 
         [Ignore]
-        public string PRODGENERO_DESC => Util.Database.GetPropertyValueFromId<PRODGENERO>(A.A.Instance.db(), ID_PRODGENERO) as string ?? Resources.AppResources.ND;
+        public string PRODGENERO_DESC => Util.Database.GetPropertyValueFromId<PRODGENERO>(TerminalParams.Instance.db(), ID_PRODGENERO) as string ?? Resources.AppResources.ND;
 
         // -------------------------------------------------------------------------------------------------------------------
 
@@ -247,7 +248,7 @@ namespace commerce.DB
         // -------------------------------------------------------------------------------------------------------------------
 
         [Ignore]
-        public string PRODCOLECAO_DESC => Util.Database.GetPropertyValueFromId<PRODCOLECAO>(A.A.Instance.db(), ID_PRODCOLECAO) as string ?? Resources.AppResources.ND;
+        public string PRODCOLECAO_DESC => Util.Database.GetPropertyValueFromId<PRODCOLECAO>(TerminalParams.Instance.db(), ID_PRODCOLECAO) as string ?? Resources.AppResources.ND;
 
         // -------------------------------------------------------------------------------------------------------------------
 
@@ -258,7 +259,7 @@ namespace commerce.DB
         // -------------------------------------------------------------------------------------------------------------------
 
         [Ignore]
-        public string PRODLINHA_DESC => Util.Database.GetPropertyValueFromId<PRODLINHA>(A.A.Instance.db(), ID_PRODLINHA) as string ?? Resources.AppResources.ND;
+        public string PRODLINHA_DESC => Util.Database.GetPropertyValueFromId<PRODLINHA>(TerminalParams.Instance.db(), ID_PRODLINHA) as string ?? Resources.AppResources.ND;
 
         // -------------------------------------------------------------------------------------------------------------------
 
@@ -267,19 +268,19 @@ namespace commerce.DB
         // -------------------------------------------------------------------------------------------------------------------
 
         [Ignore]
-        public string PRODCOR1_DESC => Util.Database.GetPropertyValueFromId<PRODCOR>(A.A.Instance.db(), ID_PRODCOR1) as string ?? Resources.AppResources.ND;
+        public string PRODCOR1_DESC => Util.Database.GetPropertyValueFromId<PRODCOR>(TerminalParams.Instance.db(), ID_PRODCOR1) as string ?? Resources.AppResources.ND;
 
         /// <summary>
-        /// Uses the dbIgnoreGridCalc connection rather than db(). A null result becomes 0.
+        /// Reads the first colour column named by dbIgnoreGridCalc. A null result becomes 0.
         /// </summary>
         [Ignore]
-        public int PRODCOR1_COR1 => (int?) Util.Database.GetPropertyValueFromId<PRODCOR>(A.A.Instance.dbIgnoreGridCalc(), ID_PRODCOR1) ?? 0;
+        public int PRODCOR1_COR1 => (int?) Util.Database.GetPropertyValueFromId<PRODCOR>(TerminalParams.Instance.dbIgnoreGridCalc(), ID_PRODCOR1) ?? 0;
 
         /// <summary>
-        /// Same lookup and same call as PRODUCOR1_COR1, so both read the same value.
+        /// The second colour of the same row.
         /// </summary>
         [Ignore]
-        public int PRODCOR1_COR2 => (int?) Util.Database.GetPropertyValueFromId<PRODCOR>(A.A.Instance.dbIgnoreGridCalc(), ID_PRODCOR1) ?? 0;
+        public int PRODCOR1_COR2 => (int?) Util.Database.GetPropertyValueFromId<PRODCOR>(nameof(PRODCOR.COR2), ID_PRODCOR1) ?? 0;
 
         
         public Guid ID_PRODCOR2 { get; set; }
@@ -287,16 +288,16 @@ namespace commerce.DB
         // -------------------------------------------------------------------------------------------------------------------
 
         [Ignore]
-        public string PRODCOR2_DESC => Util.Database.GetPropertyValueFromId<PRODCOR>(A.A.Instance.db(), ID_PRODCOR2) as string ?? Resources.AppResources.ND;
+        public string PRODCOR2_DESC => Util.Database.GetPropertyValueFromId<PRODCOR>(TerminalParams.Instance.db(), ID_PRODCOR2) as string ?? Resources.AppResources.ND;
 
         /// <summary>
         /// Reads through dbIgnoreGridCalc like the first colour pair, with null mapped to 0.
         /// </summary>
         [Ignore]
-        public int PRODCOR2_COR1 => (int?) Util.Database.GetPropertyValueFromId<PRODCOR>(A.A.Instance.dbIgnoreGridCalc(), ID_PRODCOR2) ?? 0;
+        public int PRODCOR2_COR1 => (int?) Util.Database.GetPropertyValueFromId<PRODCOR>(TerminalParams.Instance.dbIgnoreGridCalc(), ID_PRODCOR2) ?? 0;
 
         [Ignore]
-        public int PRODCOR2_COR2 => (int?)Util.Database.GetPropertyValueFromId<PRODCOR>(A.A.Instance.dbIgnoreGridCalc(), ID_PRODCOR2) ?? 0;
+        public int PRODCOR2_COR2 => (int?)Util.Database.GetPropertyValueFromId<PRODCOR>(nameof(PRODCOR.COR2), ID_PRODCOR2) ?? 0;
 
         // -------------------------------------------------------------------------------------------------------------------
 
@@ -341,7 +342,7 @@ namespace commerce.DB
                         if (A.S.Instance.g().Count > 0 && A.S.Instance.g().Any(x => x.ID_PRODUTO == PRODUTO_ID))
                             c = A.S.CorProdutoOperacao(A.S.Instance.g().A(x => x.ID_PRODUTO == PRODUTO_ID), false);
                         else if (ATRIB == 1) // CORES DE PREÇO
-                            c = Color.FromUint((uint)(0xFF000000 | A.A.Instance.getInt("PedidoCorCorPreco")));
+                            c = Color.FromUint((uint)(0xFF000000 | TerminalParams.Instance.getInt("PedidoCorCorPreco")));
                         else if (dc.ContainsKey(PRODUTO_ID))
                             c = Color.FromUint((uint)(0xFF000000 | A.S.CoresPreco[PRODUTO_ID]));
                     }

@@ -14,6 +14,7 @@ using System;
 using System.Threading.Tasks;
 using aka;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.Pages
 {
@@ -23,7 +24,7 @@ namespace commerce.Pages
 		/// Read from stored settings on every access, defaulting to true. Only the pop methods use
 		/// it.
 		/// </summary>
-		bool animated { get { return A.A.Instance.getBoolean(bje.RA(), true); } }
+		bool animated { get { return TerminalParams.Instance.getBoolean(bje.RA(), true); } }
 
 		TaskCompletionSource<bool> tsc_MainPage;
 		WeakReference<Page> wr_MainPage;

@@ -359,6 +359,104 @@ namespace commerce.Terminal
             return resultado;
         }
 
+        // Setting names read through the aliases that point here; each is stored under its own name.
+        public const string HABILITAR_KIT_PROMOCIONAL = nameof(HABILITAR_KIT_PROMOCIONAL);
+        public const string acrt_usrm5_motivodesc_obrigatorio = nameof(acrt_usrm5_motivodesc_obrigatorio);
+        public const string PJPFLABELINTYUPUBXLVX = nameof(PJPFLABELINTYUPUBXLVX);
+        public const string PED_COND_DE_TABELA_DE_PRECO = nameof(PED_COND_DE_TABELA_DE_PRECO);
+        public const string ORCAMENTO_COND_DE_TABELA_DE_PRECO = nameof(ORCAMENTO_COND_DE_TABELA_DE_PRECO);
+        public const string OPT_MULTI_REPRES_SEL_INICIO = nameof(OPT_MULTI_REPRES_SEL_INICIO);
+        public const string DDSESCEXOKYMOXEYGO = nameof(DDSESCEXOKYMOXEYGO);
+        public const string WSNHFYRIROYWWKPM = nameof(WSNHFYRIROYWWKPM);
+        public const string VALIDA_CLI_TITULO_VENC_MODULO = nameof(VALIDA_CLI_TITULO_VENC_MODULO);
+        public const string VALIDA_CLI_TITULO_VENC = nameof(VALIDA_CLI_TITULO_VENC);
+        public const string VALIDA_CLI_LIMITE_CREDITO_MODULO = nameof(VALIDA_CLI_LIMITE_CREDITO_MODULO);
+        public const string VALIDA_CLI_LIMITE_CREDITO = nameof(VALIDA_CLI_LIMITE_CREDITO);
+        public const string SHOW_INFO_ADICIONAIS_FIELD = nameof(SHOW_INFO_ADICIONAIS_FIELD);
+        public const string PedUrgEmitidosHoje = nameof(PedUrgEmitidosHoje);
+        public const string PED_UTILIZAR_PARAM_FORMA_PGTO = nameof(PED_UTILIZAR_PARAM_FORMA_PGTO);
+        public const string PED_UTILIZAR_PARAM_COND_PGTO = nameof(PED_UTILIZAR_PARAM_COND_PGTO);
+        public const string PED_UTILIZAR_FORMA_PGTO = nameof(PED_UTILIZAR_FORMA_PGTO);
+        public const string PED_UTILIZAR_COND_PGTO = nameof(PED_UTILIZAR_COND_PGTO);
+        public const string PED_UTILIZAR_ALTERAR_PARCELAS = nameof(PED_UTILIZAR_ALTERAR_PARCELAS);
+        public const string PED_USAR_PARCELAS = nameof(PED_USAR_PARCELAS);
+        public const string PED_USAR_DATA_FATURAMENTO = nameof(PED_USAR_DATA_FATURAMENTO);
+        public const string PED_PARCELA_MINIMA = nameof(PED_PARCELA_MINIMA);
+        public const string PED_PARCELAS_NO_CHECKOUT = nameof(PED_PARCELAS_NO_CHECKOUT);
+        public const string PED_MOSTRAR_PED_INCOMPLETO = nameof(PED_MOSTRAR_PED_INCOMPLETO);
+        public const string PED_COND_TABELA_PRECO = nameof(PED_COND_TABELA_PRECO);
+        public const string PEDIDO_PERMITIR_COND_MANUAL = nameof(PEDIDO_PERMITIR_COND_MANUAL);
+        public const string PEDIDO_PARCELA_MINIMA = nameof(PEDIDO_PARCELA_MINIMA);
+        public const string PEDIDO_COND_PERMITIDA_LIBERADA_POR_ORDEM = nameof(PEDIDO_COND_PERMITIDA_LIBERADA_POR_ORDEM);
+        public const string OptEntrega_PedUrgente = nameof(OptEntrega_PedUrgente);
+        public const string OptEntrega_MaxPedUrgDia = nameof(OptEntrega_MaxPedUrgDia);
+        public const string OptEntrega_MaxDiasProgramacao = nameof(OptEntrega_MaxDiasProgramacao);
+        public const string OptEntrega_Hora = nameof(OptEntrega_Hora);
+        public const string OptEntrega_EnderecoEntrega = nameof(OptEntrega_EnderecoEntrega);
+        public const string OptEntrega_EditarEnderecoEntrega = nameof(OptEntrega_EditarEnderecoEntrega);
+        public const string OptEntrega_DataBloqFeriado = nameof(OptEntrega_DataBloqFeriado);
+        public const string OptEntrega_Data = nameof(OptEntrega_Data);
+        public const string OptEntregaOrc_PedUrgente = nameof(OptEntregaOrc_PedUrgente);
+        public const string OptEntregaOrc_MaxPedUrgDia = nameof(OptEntregaOrc_MaxPedUrgDia);
+        public const string OptEntregaOrc_MaxDiasProgramacao = nameof(OptEntregaOrc_MaxDiasProgramacao);
+        public const string OptEntregaOrc_Hora = nameof(OptEntregaOrc_Hora);
+        public const string OptEntregaOrc_EnderecoEntrega = nameof(OptEntregaOrc_EnderecoEntrega);
+        public const string OptEntregaOrc_EditarEnderecoEntrega = nameof(OptEntregaOrc_EditarEnderecoEntrega);
+        public const string OptEntregaOrc_DataBloqFeriado = nameof(OptEntregaOrc_DataBloqFeriado);
+        public const string OptEntregaOrc_Data = nameof(OptEntregaOrc_Data);
+        public const string ORCAMENTO_UTILIZAR_PARAM_FORMA_PGTO = nameof(ORCAMENTO_UTILIZAR_PARAM_FORMA_PGTO);
+        public const string ORCAMENTO_UTILIZAR_PARAM_COND_PGTO = nameof(ORCAMENTO_UTILIZAR_PARAM_COND_PGTO);
+        public const string ORCAMENTO_UTILIZAR_FORMA_PGTO = nameof(ORCAMENTO_UTILIZAR_FORMA_PGTO);
+        public const string ORCAMENTO_UTILIZAR_COND_PGTO = nameof(ORCAMENTO_UTILIZAR_COND_PGTO);
+        public const string ORCAMENTO_USAR_PARCELAS = nameof(ORCAMENTO_USAR_PARCELAS);
+        public const string ORCAMENTO_USAR_DATA_FATURAMENTO = nameof(ORCAMENTO_USAR_DATA_FATURAMENTO);
+        public const string ORCAMENTO_PERMITIR_COND_MANUAL = nameof(ORCAMENTO_PERMITIR_COND_MANUAL);
+        public const string ORCAMENTO_MOSTRAR_PED_INCOMPLETO = nameof(ORCAMENTO_MOSTRAR_PED_INCOMPLETO);
+        public const string ORCAMENTO_COND_TABELA_PRECO = nameof(ORCAMENTO_COND_TABELA_PRECO);
+        public const string ORCAMENTO_COND_PERMITIDA_LIBERADA_POR_ORDEM = nameof(ORCAMENTO_COND_PERMITIDA_LIBERADA_POR_ORDEM);
+        public const string OPT_FINANCEIRO_QT_TIT_REBAIXA_COND_PGTO = nameof(OPT_FINANCEIRO_QT_TIT_REBAIXA_COND_PGTO);
+        public const string OPT_FINANCEIRO_COND_PGTO_TIT_VENCIDOS = nameof(OPT_FINANCEIRO_COND_PGTO_TIT_VENCIDOS);
+        public const string HEXCOR_OP_TROCA = nameof(HEXCOR_OP_TROCA);
+        public const string HEXCOR_OP_COMODATO = nameof(HEXCOR_OP_COMODATO);
+        public const string HEXCOR_OP_BRINDE = nameof(HEXCOR_OP_BRINDE);
+        public const string HEXCOR_OP_BONIFICA = nameof(HEXCOR_OP_BONIFICA);
+        public const string HEXCOR_KITPROM = nameof(HEXCOR_KITPROM);
+        public const string CamposVisiveis = nameof(CamposVisiveis);
+        public const string COND_PGTO_SEM_VLR_MIN = nameof(COND_PGTO_SEM_VLR_MIN);
+        public const string AUTPED_DTINI_PEDIDO = nameof(AUTPED_DTINI_PEDIDO);
+        public const string AUTPED_DTINI_ORC = nameof(AUTPED_DTINI_ORC);
+
+        /// <summary>
+        /// Long date with short time, the standard "f" pattern of the current culture.
+        /// </summary>
+        public const string DATE_FORMAT_LONG_DATE_SHORT_TIME = "f";
+
+        /// <summary>
+        /// Initial search texts of the message boxes: none.
+        /// </summary>
+        public static class MSGSettings
+        {
+            public const string FilterINBOX = "";
+            public const string FilterOUTBOX = "";
+        }
+
+        public string this[string opt] => getString(opt);
+
+        /// <summary>
+        /// Column that the description look-ups by id read.
+        /// </summary>
+        public string db() => nameof(DB.PRODCOR.DESCRICAO);
+
+        /// <summary>
+        /// Column of the first colour of a product colour row.
+        /// </summary>
+        public string dbIgnoreGridCalc() => nameof(DB.PRODCOR.COR1);
+
+        /// <summary>
+        /// Money values are shown with two decimals.
+        /// </summary>
+        public string GetAppNumericFormat() => "N2";
+
         private static object syncRoot = new object();
         public static TerminalParams Instance
         {

@@ -9,6 +9,7 @@ using commerce.Views;
 using Xamarin.Forms ;
 using A;
 using System.Linq;
+using commerce.Terminal;
 
 namespace commerce.Util
 {
@@ -21,7 +22,7 @@ namespace commerce.Util
         /// </summary>
         async internal static Task<bool> verificaAberturaCaixa()
         {
-            if (Autorizacao_Estabelecimento.Instance.getBoolean(aka.bje.adP(), false)) {
+            if (TerminalParams.Instance.getBoolean(aka.bje.adP(), false)) {
                 // Only the newest session by DATAINI counts; older unclosed sessions are not
                 // looked at.
                 KM caixa = await Database.getAsyncConnection(false).Table<KM>().OrderByDescending(x => x.DATAINI).FirstOrDefaultAsync();

@@ -3,6 +3,7 @@ using System.Linq;
 using commerce.DB;
 using commerce.Infrastructure.SQLite;
 using Nextdata.Extensions;
+using commerce.Terminal;
 
 namespace commerce.Util
 {
@@ -14,7 +15,7 @@ namespace commerce.Util
         /// </summary>
         public static string leEstoqueStr(Guid produtoid)
         {
-            int digits = Config.Instance.getInt(Configurations.QUANTITY_DECIMAL);
+            int digits = TerminalParams.Instance.getInt(Configurations.QUANTITY_DECIMAL);
             return leEstoque(produtoid).TruncateDigits(digits).ToString();
         }
         #region leEstoque

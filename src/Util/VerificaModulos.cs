@@ -6,6 +6,7 @@ using ZXing.Net.Mobile.Forms;
 using commerce.ViewModels.Services;
 using Xamarin.Forms;
 using A;
+using commerce.Terminal;
 
 namespace commerce.Util
 {
@@ -16,9 +17,9 @@ namespace commerce.Util
         /// </summary>
         internal static void Verificar()
         {
-            if (!Autorizacao_Estabelecimento.Instance.getBoolean(aka.bje.jh(), false))
+            if (!TerminalParams.Instance.getBoolean(aka.bje.jh(), false))
             {
-                Autorizacao_Estabelecimento.Instance.getBoolean(aka.bje.jH(), false);
+                TerminalParams.Instance.getBoolean(aka.bje.jH(), false);
             }
         }
     }

@@ -19,6 +19,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.ViewModels
 {
@@ -60,7 +61,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                return App.Instance.getBoolean(Resource_acesso_rota, false) || App.Instance.getBoolean(Resource_acesso_rota_visualiza, false);
+                return TerminalParams.Instance.getBoolean(Resource_acesso_rota, false) || TerminalParams.Instance.getBoolean(Resource_acesso_rota_visualiza, false);
             }
         }
 
@@ -68,7 +69,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                return App.Instance.getBoolean(Resource_acesso_mensagem, false);
+                return TerminalParams.Instance.getBoolean(Resource_acesso_mensagem, false);
             }
         }
 
@@ -76,7 +77,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                return App.Instance.getBoolean(Resource_acesso_mensagem_noticia, false);
+                return TerminalParams.Instance.getBoolean(Resource_acesso_mensagem_noticia, false);
             }
         }
 
@@ -84,7 +85,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                var visibilidadeBotoes = App.Instance.getBooleanArray(Resource_visibilidade_botoes);
+                var visibilidadeBotoes = TerminalParams.Instance.getBooleanArray(Resource_visibilidade_botoes);
                 return visibilidadeBotoes[2];
             }
         }
@@ -93,7 +94,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                var visibilidadeBotoes = App.Instance.getBooleanArray(Resource_visibilidade_botoes);
+                var visibilidadeBotoes = TerminalParams.Instance.getBooleanArray(Resource_visibilidade_botoes);
                 return visibilidadeBotoes[5];
             }
         }
@@ -102,7 +103,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                var visibilidadeBotoes = App.Instance.getBooleanArray(Resource_visibilidade_botoes);
+                var visibilidadeBotoes = TerminalParams.Instance.getBooleanArray(Resource_visibilidade_botoes);
                 return visibilidadeBotoes[4];
             }
         }
@@ -111,7 +112,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                return App.Instance.getBoolean(Resource_visibilidade_km, false);
+                return TerminalParams.Instance.getBoolean(Resource_visibilidade_km, false);
             }
         }
 
@@ -136,7 +137,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                var valor = App.Instance.getString(pvm_botao_red_orcamentos);
+                var valor = TerminalParams.Instance.getString(pvm_botao_red_orcamentos);
                 // A configured label is used only when it differs from the default setting.
                 // Otherwise the localized resource text is used.
                 if (valor != AppConfig.Instance.Default_pvm_botao_red_orcamentos)
@@ -151,7 +152,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                var valor = App.Instance.getString(pvm_botao_red_orcamentos);
+                var valor = TerminalParams.Instance.getString(pvm_botao_red_orcamentos);
                 // The button grows to 100 only for a label longer than 5 characters that contains
                 // a space after its first character. For example, "Pedido" gives 80 and "Meus
                 // pedidos" gives 100.
@@ -359,7 +360,7 @@ namespace commerce.ViewModels
             try
             {
                 // The seller's integer id is turned into a Guid with ToGuid before querying.
-                var ID_VENDEDOR = App.Instance.getInt(VENDEDOR_ID_ACESSO_VENDAS).ToGuid();
+                var ID_VENDEDOR = TerminalParams.Instance.getInt(VENDEDOR_ID_ACESSO_VENDAS).ToGuid();
                 // Guid.Empty and the seller id are bound, in that order, to the parameters of the
                 // stored SQL.
                 return await db.QueryAsync<commerce.Infrastructure.Tuple<DateTime, string, Guid>>(Resource_sql_ped_diferenciado, Guid.Empty, ID_VENDEDOR);
@@ -508,15 +509,15 @@ namespace commerce.ViewModels
         }
 
         [Obfuscation(Exclude = true)]
-        public bool UsarQuadroDeAvisos { get => App.Instance.getBoolean(pvm_usar_avisos, false); }
+        public bool UsarQuadroDeAvisos { get => TerminalParams.Instance.getBoolean(pvm_usar_avisos, false); }
 
         [Obfuscation(Exclude = true)]
         public List<Alerta> AlertasItemSource { get => Property.Get(GetAlertasItemSource); }
         private async Task<List<Alerta>> GetAlertasItemSource()
         {
             var result = new List<Alerta>();
-            Guid uiIDVendedor = App.Instance.getInt(VENDEDOR_ID_ACESSO_VENDAS).ToGuid();
-            if (App.Instance.getBoolean(_pvm_alertar_orcamentos, false))
+            Guid uiIDVendedor = TerminalParams.Instance.getInt(VENDEDOR_ID_ACESSO_VENDAS).ToGuid();
+            if (TerminalParams.Instance.getBoolean(_pvm_alertar_orcamentos, false))
             {
                 try
                 {
@@ -528,7 +529,7 @@ namespace commerce.ViewModels
                         p.ID_SUPERVISOR == uiIDVendedor).CountAsync();
                     if (qtdePedenteAprovacao > 0)
                     {
-                        var strOrcamento = App.Instance.getString(_pvm_texto_botao_orcamentos);
+                        var strOrcamento = TerminalParams.Instance.getString(_pvm_texto_botao_orcamentos);
                         result.Add(new Principal.Alerta(String.Format(commerce.Resources.AppResources.PossuiParaAprovar, strOrcamento), TipoAlerta.Orcamento, () =>
                         {
                             Orcamentos(string.Empty);
@@ -578,7 +579,7 @@ namespace commerce.ViewModels
                 }));
             }
 
-            if (!App.Instance.getBoolean(Resource_acesso_mensagem_noticia, false) && App.Instance.getBoolean(pvm_alerta_novidade, false))
+            if (!TerminalParams.Instance.getBoolean(Resource_acesso_mensagem_noticia, false) && TerminalParams.Instance.getBoolean(pvm_alerta_novidade, false))
             {
                 try
                 {
@@ -629,16 +630,16 @@ namespace commerce.ViewModels
             (value as Alerta)?.CommandAction();
         }
 
-        public bool MetaNumeroDeClientesHeaderIsVisible => App.Instance.getInt(_pvm_tipo_exibicao_percentual_meta) == (int)TipoExibicaoPercentualMeta.Percentual;
+        public bool MetaNumeroDeClientesHeaderIsVisible => TerminalParams.Instance.getInt(_pvm_tipo_exibicao_percentual_meta) == (int)TipoExibicaoPercentualMeta.Percentual;
 
         /// <summary>
         /// On Android the normal chart needs SDK 19 or higher. Below that, the alternative view is
         /// used instead, so exactly one of the two is visible when percentage mode is on.
         /// </summary>
-        public bool MetaNumeroDeClientesIsVisible => App.Instance.getInt(_pvm_tipo_exibicao_percentual_meta) == (int)TipoExibicaoPercentualMeta.Percentual
+        public bool MetaNumeroDeClientesIsVisible => TerminalParams.Instance.getInt(_pvm_tipo_exibicao_percentual_meta) == (int)TipoExibicaoPercentualMeta.Percentual
                     && (Device.RuntimePlatform == Device.iOS || (Device.RuntimePlatform == Device.Android && Resolver.Resolve<Services.Platform.Device.IDevice>().Sdk >= 19));
 
-        public bool MetaNumeroDeClientesAlternativoIsVisible => App.Instance.getInt(_pvm_tipo_exibicao_percentual_meta) == (int)TipoExibicaoPercentualMeta.Percentual
+        public bool MetaNumeroDeClientesAlternativoIsVisible => TerminalParams.Instance.getInt(_pvm_tipo_exibicao_percentual_meta) == (int)TipoExibicaoPercentualMeta.Percentual
                     && Device.RuntimePlatform == Device.Android && Resolver.Resolve<Services.Platform.Device.IDevice>().Sdk < 19;
 
         public IList<object> ItemsSourceMetaNumeroDeClientes { get => Property.Get(GetItemsSourceMetaNumeroDeClientes); }
@@ -669,7 +670,7 @@ namespace commerce.ViewModels
             TutorialCommand = new Command(TutorialLink);
             // The view model subscribes to static events here, so those events keep it alive and
             // it reacts to every reload.
-            App.ReloadedEvent += App_ReloadedEvent;
+            TerminalParams.ReloadedEvent += App_ReloadedEvent;
             Services.FileSync.FileDownloaded += FileSyncFileDownloaded;
             Services.FileSync.Finished += App_ReloadedEvent;
             NotificacaoPedidos.OnPedidosChanged += OnPedidosRecebidos;
@@ -750,13 +751,13 @@ namespace commerce.ViewModels
         {
             // Index 10 of the home alert settings array switches this alert on. When it is off,
             // the database is never queried.
-            if (!App.Instance.getBooleanArray(Resource_alertas_principal)[10])
+            if (!TerminalParams.Instance.getBooleanArray(Resource_alertas_principal)[10])
                 return false;
 
             // The tolerance moves the cutoff back in days. With a tolerance of 5 and today the
             // 20th, only open or partly paid titles due before the 15th with a positive value
             // count.
-            var dtTitTolerancia = DateTime.Today.AddDays(-App.Instance.getInt(pvm_dias_tolerancia_titulo));
+            var dtTitTolerancia = DateTime.Today.AddDays(-TerminalParams.Instance.getInt(pvm_dias_tolerancia_titulo));
             int qtdeTitulos = 0;
             try
             {
@@ -780,7 +781,7 @@ namespace commerce.ViewModels
         /// </summary>
         internal async void AnunciarAlertas()
         {
-            if (App.Instance.getBoolean(pvm_usar_avisos, false))
+            if (TerminalParams.Instance.getBoolean(pvm_usar_avisos, false))
                 return;
 
             try
@@ -790,12 +791,12 @@ namespace commerce.ViewModels
                 if (!alertaOrcamentosJaAnunciado)
                 {
                     alertaOrcamentosJaAnunciado = true;
-                    if (App.Instance.getBoolean(_pvm_alertar_orcamentos, false))
+                    if (TerminalParams.Instance.getBoolean(_pvm_alertar_orcamentos, false))
                     {
                         var alerta = AlertasItemSource?.FirstOrDefault(x => x.Tipo == TipoAlerta.Orcamento);
                         if (alerta != null)
                         {
-                            var strOrcamento = App.Instance.getString(_pvm_texto_botao_orcamentos);
+                            var strOrcamento = TerminalParams.Instance.getString(_pvm_texto_botao_orcamentos);
                             await DisplayAlert(commerce.Resources.AppResources.Atencao, String.Format(commerce.Resources.AppResources.PossuiParaAprovar, strOrcamento), commerce.Resources.AppResources.Ok);
                             alerta.CommandAction();
                             return;
@@ -841,7 +842,7 @@ namespace commerce.ViewModels
                     // When the novelty alert is enabled, the first FLASH row is shown once and
                     // then deleted, whatever the user does. The news branch runs only when that
                     // alert is off.
-                    if (App.Instance.getBoolean(pvm_alerta_novidade, false))
+                    if (TerminalParams.Instance.getBoolean(pvm_alerta_novidade, false))
                     {
                         FLASH flash = null;
                         try
@@ -866,7 +867,7 @@ namespace commerce.ViewModels
                             }
                         }
                     }
-                    else if (App.Instance.getBoolean(Resource_acesso_mensagem_noticia, false))
+                    else if (TerminalParams.Instance.getBoolean(Resource_acesso_mensagem_noticia, false))
                     {
                         var alerta = AlertasItemSource?.FirstOrDefault(x => x.Tipo == TipoAlerta.Noticia);
                         if (alerta != null)
@@ -1099,7 +1100,7 @@ namespace commerce.ViewModels
 
                 // A view-only route permission opens the zone pages. Otherwise the editable route
                 // page opens.
-                if (App.Instance.getBoolean(Resource_acesso_rota_visualiza, false))
+                if (TerminalParams.Instance.getBoolean(Resource_acesso_rota_visualiza, false))
                 {
                     //Navega para página Rotas para visualização
                     await PushAsync(PageName.ZonaTabPage, new commerce.ViewModels.Rotas.Zonas());
@@ -1257,13 +1258,13 @@ namespace commerce.ViewModels
                     return;
                 }
 
-                var url = App.Instance.getString(bottao_tutorial_url);
+                var url = TerminalParams.Instance.getString(bottao_tutorial_url);
                 // The browser receives the base-URL token and the auth token, and the tutorial URL
                 // is passed separately.
                 var dictionary = new Dictionary<string, object>
                 {
                     { Constants.BrowserUrlKey, UserConfig.Instance.getString(Constants.BrowserReplaceBaseUrlToken) },
-                    { Constants.BrowserAuthenticationTokenKey, App.Instance.getString(bottao_tutorial_auth_token) }
+                    { Constants.BrowserAuthenticationTokenKey, TerminalParams.Instance.getString(bottao_tutorial_auth_token) }
                 };
                 await PushAsync(PageName.BrowserPage, new Browser(url, dictionary) { Title = commerce.Resources.AppResources.Tutoriais }, true);
                 ReleaseTapLock();

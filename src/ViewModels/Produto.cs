@@ -17,6 +17,7 @@ using commerce.Util;
 using commerce.ViewModels.Produtos;
 using Nextdata.Extensions;
 using SQLite;
+using commerce.Terminal;
 
 namespace commerce.ViewModels
 {
@@ -823,7 +824,7 @@ namespace commerce.ViewModels
                 var emb = AppResources.Nenhuma;
                 // Character 16 of the general settings string decides whether packaging is shown.
                 // A string shorter than 16 characters throws here.
-                var permiteExibir = global::A.A.Instance.getString(SQLCommand.SQLGERAL)[15] == '1';
+                var permiteExibir = TerminalParams.Instance.getString(SQLCommand.SQLGERAL)[15] == '1';
                 if (permiteExibir && EMBALAGENS.Count > 0)
                 {
                     var embalagem = EMBALAGENS[0];
@@ -1077,9 +1078,9 @@ namespace commerce.ViewModels
                 // When the selected table has no base price and a client default table is
                 // configured, all four lists are rebuilt against that default table. The promotion
                 // and tier lists then come only from the default table.
-                if (PRECO.Count == 0 && global::A.A.Instance.getLong(SQLCommand.TABPRECO_CLIENTE_DEFAULT) != 0L)
+                if (PRECO.Count == 0 && TerminalParams.Instance.getLong(SQLCommand.TABPRECO_CLIENTE_DEFAULT) != 0L)
                 {
-                    var tabPrecoClienteDefault = global::A.A.Instance.getLong(SQLCommand.TABPRECO_CLIENTE_DEFAULT).ToGuid();
+                    var tabPrecoClienteDefault = TerminalParams.Instance.getLong(SQLCommand.TABPRECO_CLIENTE_DEFAULT).ToGuid();
 
                     PRECO = new DeferredList<PRECO>(() =>
                     {
@@ -1711,25 +1712,25 @@ namespace commerce.ViewModels
             if (S.Instance.g().ProdutoInclusoSemRegras(PRODUTO_ID, Operacao.Troca, default(Guid), estoqueLocId))
             {
                 // troca
-                BackgroundColor = Color.FromUint((uint)global::A.A.Instance.getInt("BKCOLORTROCA"));
+                BackgroundColor = Color.FromUint((uint)TerminalParams.Instance.getInt("BKCOLORTROCA"));
             }
 
             if (S.Instance.g().ProdutoInclusoSemRegras(PRODUTO_ID, Operacao.Bonificacao, default(Guid), estoqueLocId))
             {
                 // bonificacao
-                BackgroundColor = Color.FromUint((uint)global::A.A.Instance.getInt("BKCOLORBONIFICACAO"));
+                BackgroundColor = Color.FromUint((uint)TerminalParams.Instance.getInt("BKCOLORBONIFICACAO"));
             }
 
             if (S.Instance.g().ProdutoInclusoSemRegras(PRODUTO_ID, Operacao.Comodato, default(Guid), estoqueLocId))
             {
                 // comodato
-                BackgroundColor = Color.FromUint((uint)global::A.A.Instance.getInt("BKCOLORCOMODATO"));
+                BackgroundColor = Color.FromUint((uint)TerminalParams.Instance.getInt("BKCOLORCOMODATO"));
             }
 
             if (S.Instance.g().ProdutoInclusoSemRegras(PRODUTO_ID, Operacao.Brinde, default(Guid), estoqueLocId))
             {
                 // brinde
-                BackgroundColor = Color.FromUint((uint)global::A.A.Instance.getInt("BKCOLORBRINDE"));
+                BackgroundColor = Color.FromUint((uint)TerminalParams.Instance.getInt("BKCOLORBRINDE"));
             }
         }
 

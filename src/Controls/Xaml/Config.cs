@@ -1,6 +1,7 @@
 using System;
 using Xamarin.Forms.Xaml;
 using A;
+using commerce.Terminal;
 
 namespace commerce.Controls.Xaml
 {
@@ -21,44 +22,44 @@ namespace commerce.Controls.Xaml
             {
                 case ConfigReturnType.String:
                     {
-                        return A.A.Instance.getString(Parametro);
+                        return TerminalParams.Instance.getString(Parametro);
                     }
                 case ConfigReturnType.Integer:
                     {
-                        return A.A.Instance.getInt(Parametro);
+                        return TerminalParams.Instance.getInt(Parametro);
                     }
                 case ConfigReturnType.Double:
                     {
-                        return A.A.Instance.getDouble(Parametro);
+                        return TerminalParams.Instance.getDouble(Parametro);
                     }
                 case ConfigReturnType.Decimal:
                     {
-                        return A.A.Instance.getDecimal(Parametro);
+                        return TerminalParams.Instance.getDecimal(Parametro);
                     }
                 case ConfigReturnType.Boolean:
                     {
                         // XOR with BoolInverter flips the setting when set. A missing setting
                         // reads as false, so with BoolInverter true this yields true.
-                        return BoolInverter ^ A.A.Instance.getBoolean(Parametro, false);
+                        return BoolInverter ^ TerminalParams.Instance.getBoolean(Parametro, false);
                     }
                 case ConfigReturnType.BooleanArray:
                     {
                         // Indice picks one element of the array, and BoolInverter flips it the
                         // same way.
-                        return BoolInverter ^ A.A.Instance.getBooleanArray(Parametro)[Indice];
+                        return BoolInverter ^ TerminalParams.Instance.getBooleanArray(Parametro)[Indice];
                     }
                 case ConfigReturnType.GridLengthPercent:
                     {
                         // The setting becomes a star weight, e.g. 2 takes twice the space of 1.
-                        return new Xamarin.Forms.GridLength(A.A.Instance.getDouble(Parametro),Xamarin.Forms.GridUnitType.Star);
+                        return new Xamarin.Forms.GridLength(TerminalParams.Instance.getDouble(Parametro),Xamarin.Forms.GridUnitType.Star);
                     }
                 case ConfigReturnType.GridLengthAbsolute:
                     {
-                        return new Xamarin.Forms.GridLength(A.A.Instance.getDouble(Parametro), Xamarin.Forms.GridUnitType.Absolute);
+                        return new Xamarin.Forms.GridLength(TerminalParams.Instance.getDouble(Parametro), Xamarin.Forms.GridUnitType.Absolute);
                     }
             }
             // Any Tipo not matched above falls back to the string form.
-            return A.A.Instance.getString(Parametro);
+            return TerminalParams.Instance.getString(Parametro);
         }
 
         public enum ConfigReturnType

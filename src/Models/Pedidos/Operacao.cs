@@ -2,6 +2,7 @@ using commerce.Resources;
 using Nextdata.Extensions;
 using System;
 using System.Collections.Generic;
+using commerce.Terminal;
 
 namespace commerce.Models.Pedidos
 {
@@ -34,16 +35,16 @@ namespace commerce.Models.Pedidos
                 list.Add(Venda);
 
                 // defs
-                var troca = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAV, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTAVVD, false);
+                var troca = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAV, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAVVD, false);
                 // Each type is offered when either of its two settings is set; a missing setting
                 // counts as false.
-                var bonif = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAB, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTABVD, false);
-                var comod = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAC, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTACVD, false);
-                var brind = A.A.Instance.getBoolean(DBCache.CODESP_TNOTABR, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTABRVD, false);
+                var bonif = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAB, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTABVD, false);
+                var comod = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAC, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTACVD, false);
+                var brind = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTABR, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTABRVD, false);
 
-                var empTroc = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEV, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEVVD, false);
-                var empBonf = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEB, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEBVD, false);
-                var empBind = A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEBR, false) || A.A.Instance.getBoolean(DBCache.CODESP_TNOTAEBRVD, false);
+                var empTroc = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEV, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEVVD, false);
+                var empBonf = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEB, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEBVD, false);
+                var empBind = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEBR, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEBRVD, false);
 
                 if (troca || empTroc) list.Add(Troca);
                 if (bonif || empBonf) list.Add(Bonificacao);

@@ -3,6 +3,7 @@ using Nextdata.Extensions;
 using commerce.DB;
 using commerce.Resources;
 using commerce.Sincronizer;
+using commerce.Terminal;
 
 namespace commerce.Models.Pedidos
 {
@@ -33,7 +34,7 @@ namespace commerce.Models.Pedidos
 			string txt = "";
 			bool Data, Hora, Endereco, Urgente;
 
-			var settings = global::A.A.Instance;
+			var settings = TerminalParams.Instance;
 
 			// Order and quote (Orcamento) modes read separate display settings, so each mode
 			// chooses which fields appear.

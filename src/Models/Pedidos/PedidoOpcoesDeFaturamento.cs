@@ -4,6 +4,7 @@ using commerce.DB;
 using commerce.Resources;
 using commerce.Infrastructure;
 using commerce.Sincronizer;
+using commerce.Terminal;
 
 namespace commerce.Models.Pedidos
 {
@@ -116,7 +117,7 @@ namespace commerce.Models.Pedidos
             // controls the payment condition and Condicao controls the portador.
             bool Semana, Condicao, Data;
 
-            var settings = global::A.A.Instance;
+            var settings = TerminalParams.Instance;
 
             if(!global::A.S.Instance.Orcamento)
             {

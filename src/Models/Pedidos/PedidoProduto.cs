@@ -7,6 +7,7 @@ using commerce.Resources;
 using commerce.Controllers;
 using Xamarin.Forms;
 using commerce.Util;
+using commerce.Terminal;
 using static commerce.Controllers.ExceptionControl;
 using commerce.DB;
 using commerce.Models.Sistema.Pagamentos;
@@ -77,7 +78,7 @@ namespace commerce.Models.Pedidos
                 // A promotional kit line shows no colour while kit handling is enabled; this runs
                 // on every read, so a value set through the setter is cleared for such lines.
                 if (ID_KITPROM != Guid.Empty
-                    && A.A.Instance.getBoolean(Settings.HABILITAR_KIT_PROMOCIONAL))
+                    && TerminalParams.Instance.getBoolean(TerminalParams.HABILITAR_KIT_PROMOCIONAL))
                     _cores = string.Empty;
 
                 // Without a product the result is an empty string, which also stops the lookups
@@ -169,7 +170,7 @@ namespace commerce.Models.Pedidos
                 // Kit lines hide the size range while kit handling is enabled, clearing any cached
                 // or assigned value on each read.
                 if (ID_KITPROM != Guid.Empty
-                    && A.A.Instance.getBoolean(Settings.HABILITAR_KIT_PROMOCIONAL))
+                    && TerminalParams.Instance.getBoolean(TerminalParams.HABILITAR_KIT_PROMOCIONAL))
                     _grade = string.Empty;
 
                 if (_produto == null)
@@ -475,7 +476,7 @@ namespace commerce.Models.Pedidos
             _imageSourceSet = true;
 
             if (ID_KITPROM != Guid.Empty
-                && A.A.Instance.getBoolean(Settings.HABILITAR_KIT_PROMOCIONAL))
+                && TerminalParams.Instance.getBoolean(TerminalParams.HABILITAR_KIT_PROMOCIONAL))
             {
                 _imagesource = ImageSource.FromFile("sem_foto_produto.png");
                 OnPropertyChanged(nameof(IMAGESOURCE));
@@ -522,7 +523,7 @@ namespace commerce.Models.Pedidos
             {
                 var name = _produto?.NOME;
                 if (ID_KITPROM != Guid.Empty
-                    && A.A.Instance.getBoolean(Settings.HABILITAR_KIT_PROMOCIONAL))
+                    && TerminalParams.Instance.getBoolean(TerminalParams.HABILITAR_KIT_PROMOCIONAL))
                 {
                     var connection = Database.GetReadLockConnection();
 
@@ -550,19 +551,19 @@ namespace commerce.Models.Pedidos
             get
             {
                 if (ID_KITPROM != Guid.Empty)
-                    return Color.FromHex(A.A.Instance[Settings.HEXCOR_KITPROM]);
+                    return Color.FromHex(TerminalParams.Instance[TerminalParams.HEXCOR_KITPROM]);
 
                 if (ID_PEDPRODOPERACAO == Operacao.Troca)
-                    return Color.FromUint((uint)A.A.Instance.getInt(Settings.HEXCOR_OP_TROCA));
+                    return Color.FromUint((uint)TerminalParams.Instance.getInt(TerminalParams.HEXCOR_OP_TROCA));
 
                 if (ID_PEDPRODOPERACAO == Operacao.Bonificacao)
-                    return Color.FromUint((uint)A.A.Instance.getInt(Settings.HEXCOR_OP_BONIFICA));
+                    return Color.FromUint((uint)TerminalParams.Instance.getInt(TerminalParams.HEXCOR_OP_BONIFICA));
 
                 if (ID_PEDPRODOPERACAO == Operacao.Comodato)
-                    return Color.FromUint((uint)A.A.Instance.getInt(Settings.HEXCOR_OP_COMODATO));
+                    return Color.FromUint((uint)TerminalParams.Instance.getInt(TerminalParams.HEXCOR_OP_COMODATO));
 
                 if (ID_PEDPRODOPERACAO == Operacao.Brinde)
-                    return Color.FromUint((uint)A.A.Instance.getInt(Settings.HEXCOR_OP_BRINDE));
+                    return Color.FromUint((uint)TerminalParams.Instance.getInt(TerminalParams.HEXCOR_OP_BRINDE));
 
 
                 return Color.Transparent;
@@ -615,7 +616,7 @@ namespace commerce.Models.Pedidos
             // off, dtinicial stays at its previous value and only dtfinal is reset.
             if (S.Instance.Orcamento)
             {
-                if(A.A.Instance.getBoolean(Settings.AUTPED_DTINI_ORC))
+                if(TerminalParams.Instance.getBoolean(TerminalParams.AUTPED_DTINI_ORC))
                 {
                     // Window is the current calendar month; for a run in March it spans 1 March
                     // 00:00:00 to 31 March 23:59:59, the second before 1 April.
@@ -624,7 +625,7 @@ namespace commerce.Models.Pedidos
                 }
             }
             else
-                if(A.A.Instance.getBoolean(Settings.AUTPED_DTINI_PEDIDO))
+                if(TerminalParams.Instance.getBoolean(TerminalParams.AUTPED_DTINI_PEDIDO))
                 {
                     dtinicial = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
                     dtfinal = dtinicial.AddMonths(1).AddSeconds(-1);

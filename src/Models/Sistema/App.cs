@@ -12,6 +12,7 @@ using commerce.Services;
 using commerce.Services.Platform.Device;
 using commerce.Services.Platform.Localization;
 using commerce.Util;
+using commerce.Terminal;
 using commerce.ViewModels.Services;
 using commerce.ViewModels.Sistema;
 using System;
@@ -230,10 +231,10 @@ namespace commerce.Models.Sistema
         {
             // Location is wanted when any of the four service flags is set; all default to false
             // when missing.
-            bool l = Parametros.Instance.getBoolean(Constants.LOG_SERVICO, false)
-                    || Parametros.Instance.getBoolean(Constants.LOG_SERVICO_BAIXA, false)
-                    || Parametros.Instance.getBoolean(Constants.SER_SERVICO, false)
-                    || Parametros.Instance.getBoolean(Constants.SER_SERVICO_BAIXA, false);
+            bool l = TerminalParams.Instance.getBoolean(Constants.LOG_SERVICO, false)
+                    || TerminalParams.Instance.getBoolean(Constants.LOG_SERVICO_BAIXA, false)
+                    || TerminalParams.Instance.getBoolean(Constants.SER_SERVICO, false)
+                    || TerminalParams.Instance.getBoolean(Constants.SER_SERVICO_BAIXA, false);
 
             // Only state changes act: listening starts when wanted and not running, stops when
             // running and not wanted; otherwise nothing is done.
@@ -350,7 +351,7 @@ namespace commerce.Models.Sistema
                 return;
             }
             else // Continuação de pedidos
-            if (Parametros.Instance.getBoolean(Constants.LOG_CONTINUAR_PEDIDO, false) && AppConfig.Instance[Constants.TIPO_VENDEDOR] == Constants.VENDEDOR)
+            if (TerminalParams.Instance.getBoolean(Constants.LOG_CONTINUAR_PEDIDO, false) && AppConfig.Instance[Constants.TIPO_VENDEDOR] == Constants.VENDEDOR)
             {
                 // Dispara uma sincronização em background
                 DataSync.Instance.Sync();

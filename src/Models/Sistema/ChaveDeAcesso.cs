@@ -4,6 +4,7 @@ using A;
 using aka;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 
 namespace commerce.Models.Sistema
 {
@@ -68,7 +69,7 @@ namespace commerce.Models.Sistema
                     if (validationRelease == 0 || validationTest == 0)
                     {
                         Util.Util.utilizaChaveDeOperacao(codeInt);
-                        global::A.A.Instance.setParam(bje.aAT(), 0L);
+                        TerminalParams.Instance.setParam(bje.aAT(), 0L);
                         input = true;
                     }
                     else if (validationRelease == 4 || validationTest == 4)

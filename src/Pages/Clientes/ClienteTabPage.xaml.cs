@@ -6,7 +6,7 @@ using commerce.ViewModels.Clientes;
 using System;
 using System.Collections.Generic;
 using Xamarin.Forms;
-using Config = A.A;
+using commerce.Terminal;
 
 namespace commerce.Pages.Clientes
 {
@@ -36,7 +36,7 @@ namespace commerce.Pages.Clientes
         /// </summary>
         private async void AdicionaPaginas(Guid CLIENTE_ID)
         {
-            Config config = Config.Instance;
+            TerminalParams config = TerminalParams.Instance;
             Children.Add(new Cliente_DetalhesPage());
 
             if (config.getBoolean(bje.am(), false))

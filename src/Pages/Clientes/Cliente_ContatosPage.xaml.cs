@@ -7,6 +7,7 @@ using Xamarin.Forms.Xaml;
 using commerce.DB;
 using commerce.Util;
 using commerce.Infrastructure.SQLite;
+using commerce.Terminal;
 
 namespace commerce.Pages.Clientes
 {
@@ -26,7 +27,7 @@ namespace commerce.Pages.Clientes
         {
             int StackSpace = (int)new StackLayout().Spacing;
             int rowHeight = 0;
-            ConfigBooleanArray config = A.A.Instance.getBooleanArray(aka.bje.iE());
+            ConfigBooleanArray config = TerminalParams.Instance.getBooleanArray(aka.bje.iE());
             if (config[0])
             {
                 Label lbl2 = new Label()

@@ -6,6 +6,7 @@ using commerce.ViewModels.Clientes;
 
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using commerce.Terminal;
 
 namespace commerce.Pages.Clientes {
 
@@ -41,7 +42,7 @@ namespace commerce.Pages.Clientes {
 			// seen while it is still negative get a cell. Afterwards it equals the count not
 			// shown. For example, with a limit of 3 and 5 titulos, 3 cells are added and qdt ends
 			// at 2.
-			int qdt = -App.Settings.getInt(KEYS.LIST_TITULOS_QTD_ITENS);
+			int qdt = -TerminalParams.Instance.getInt(KEYS.LIST_TITULOS_QTD_ITENS);
 
 			foreach (ClienteTitulo ttl in titulos.Titulos) {
 				if (qdt++ < 0)

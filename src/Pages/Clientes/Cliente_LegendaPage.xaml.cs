@@ -2,6 +2,7 @@ using commerce.Controls;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.Pages.Clientes
 {
@@ -25,7 +26,7 @@ namespace commerce.Pages.Clientes
         }
 
         protected List<Legenda> dataSource;
-        readonly private A.A config = A.A.Instance;
+        readonly private A.A config = TerminalParams.Instance;
 
         public Cliente_LegendaPage()
         {

@@ -12,6 +12,7 @@ using commerce.Infrastructure;
 using commerce.DB;
 using commerce.Models.Pedidos;
 using commerce.Resources;
+using commerce.Terminal;
 
 #endregion
 
@@ -44,30 +45,30 @@ namespace commerce.Pages.Pedidos
             // Works on a clone so that Cancel leaves Session.Instance.OpcoesDeEntrega untouched;
             // the clone is written back only on OK.
             optEntrega = Session.Instance.OpcoesDeEntrega.Clone();
-            var settings = Settings.Instance;
+            var settings = TerminalParams.Instance;
             // Quotes (Orcamento) read their own parameter set; orders and quotes can be configured
             // differently.
             if (!Session.Instance.Orcamento)
             {
-                mbOptEntrega_Data = settings.getBoolean(Parametros.OptEntrega_Data, false);
-                mbOptEntrega_Hora = settings.getBoolean(Parametros.OptEntrega_Hora, false);
-                mbOptEntrega_EnderecoEntrega = settings.getBoolean(Parametros.OptEntrega_EnderecoEntrega, false);
-                mbOptEntrega_EditarEnderecoEntrega = settings.getBoolean(Parametros.OptEntrega_EditarEnderecoEntrega, false);
-                mbOptEntrega_BloqueiaFeriado = settings.getBoolean(Parametros.OptEntrega_DataBloqFeriado, false);
-                mbOptEntrega_PedUrgente = settings.getBoolean(Parametros.OptEntrega_PedUrgente, false);
-                muiOptEntrega_MaxUrgente = settings.getInt(Parametros.OptEntrega_MaxPedUrgDia);
-                muiOptEntrega_MaxDiasProgramacao = settings.getInt(Parametros.OptEntrega_MaxDiasProgramacao);
+                mbOptEntrega_Data = settings.getBoolean(TerminalParams.OptEntrega_Data, false);
+                mbOptEntrega_Hora = settings.getBoolean(TerminalParams.OptEntrega_Hora, false);
+                mbOptEntrega_EnderecoEntrega = settings.getBoolean(TerminalParams.OptEntrega_EnderecoEntrega, false);
+                mbOptEntrega_EditarEnderecoEntrega = settings.getBoolean(TerminalParams.OptEntrega_EditarEnderecoEntrega, false);
+                mbOptEntrega_BloqueiaFeriado = settings.getBoolean(TerminalParams.OptEntrega_DataBloqFeriado, false);
+                mbOptEntrega_PedUrgente = settings.getBoolean(TerminalParams.OptEntrega_PedUrgente, false);
+                muiOptEntrega_MaxUrgente = settings.getInt(TerminalParams.OptEntrega_MaxPedUrgDia);
+                muiOptEntrega_MaxDiasProgramacao = settings.getInt(TerminalParams.OptEntrega_MaxDiasProgramacao);
             }
             else
             {
-                mbOptEntrega_Data = settings.getBoolean(Parametros.OptEntregaOrc_Data, false);
-                mbOptEntrega_Hora = settings.getBoolean(Parametros.OptEntregaOrc_Hora, false);
-                mbOptEntrega_EnderecoEntrega = settings.getBoolean(Parametros.OptEntregaOrc_EnderecoEntrega, false);
-                mbOptEntrega_EditarEnderecoEntrega = settings.getBoolean(Parametros.OptEntregaOrc_EditarEnderecoEntrega, false);
-                mbOptEntrega_BloqueiaFeriado = settings.getBoolean(Parametros.OptEntregaOrc_DataBloqFeriado, false);
-                mbOptEntrega_PedUrgente = settings.getBoolean(Parametros.OptEntregaOrc_PedUrgente, false);
-                muiOptEntrega_MaxUrgente = settings.getInt(Parametros.OptEntregaOrc_MaxPedUrgDia);
-                muiOptEntrega_MaxDiasProgramacao = settings.getInt(Parametros.OptEntregaOrc_MaxDiasProgramacao);
+                mbOptEntrega_Data = settings.getBoolean(TerminalParams.OptEntregaOrc_Data, false);
+                mbOptEntrega_Hora = settings.getBoolean(TerminalParams.OptEntregaOrc_Hora, false);
+                mbOptEntrega_EnderecoEntrega = settings.getBoolean(TerminalParams.OptEntregaOrc_EnderecoEntrega, false);
+                mbOptEntrega_EditarEnderecoEntrega = settings.getBoolean(TerminalParams.OptEntregaOrc_EditarEnderecoEntrega, false);
+                mbOptEntrega_BloqueiaFeriado = settings.getBoolean(TerminalParams.OptEntregaOrc_DataBloqFeriado, false);
+                mbOptEntrega_PedUrgente = settings.getBoolean(TerminalParams.OptEntregaOrc_PedUrgente, false);
+                muiOptEntrega_MaxUrgente = settings.getInt(TerminalParams.OptEntregaOrc_MaxPedUrgDia);
+                muiOptEntrega_MaxDiasProgramacao = settings.getInt(TerminalParams.OptEntregaOrc_MaxDiasProgramacao);
             }
 
             // Definicao de regras para data entrega e habilitacao de funcoes
@@ -310,7 +311,7 @@ namespace commerce.Pages.Pedidos
                 // Today's count is the stored counter of urgent orders already sent plus urgent
                 // orders still in the local PEDIDO table. Example: limit 3, 2 sent and 1 local
                 // gives 3, so a new urgent order is refused.
-                int contPedidosteUrgHoje = Settings.Instance.getInt(Parametros.PedUrgEmitidosHoje);
+                int contPedidosteUrgHoje = TerminalParams.Instance.getInt(TerminalParams.PedUrgEmitidosHoje);
 
                 var db = Util.Database.Connection(false);
                 using (db.Lock())

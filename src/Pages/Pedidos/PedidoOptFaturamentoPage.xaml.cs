@@ -8,6 +8,7 @@ using commerce.Infrastructure.SQLite;
 using commerce.Models.Pedidos;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 using Nextdata.Extensions;
 using SQLite;
 using Xamarin.Forms;
@@ -63,43 +64,43 @@ namespace commerce.Pages.Pedidos
 			Subpedido = subpedido;
 			InitializeComponent();
 
-			var appParams = A.A.Instance;
+			var appParams = TerminalParams.Instance;
 
 			if (Instance.Orcamento)
 			{
-				mbForma = appParams.getBoolean(Param.ORCAMENTO_UTILIZAR_FORMA_PGTO, false);
-				mbCond = (appParams.getBoolean(Param.ORCAMENTO_UTILIZAR_COND_PGTO, false) &&
-										(!appParams.getBoolean(Param.ORCAMENTO_COND_DE_TABELA_DE_PRECO, false) || appParams.getBoolean(Param.ORCAMENTO_PERMITIR_COND_MANUAL, false)));
-				mbDataFat = (appParams.getBoolean(Param.ORCAMENTO_USAR_DATA_FATURAMENTO, false) || Subpedido.e().Faturamento.UsarDataFaturamento);
-				mbParcelas = (appParams.getBoolean(Param.ORCAMENTO_USAR_PARCELAS, false));
-				mbUsarParamCond = appParams.getBoolean(Param.ORCAMENTO_UTILIZAR_PARAM_COND_PGTO, false);
-				mbUsarParamForma = appParams.getBoolean(Param.ORCAMENTO_UTILIZAR_PARAM_FORMA_PGTO, false);
-				mbCondTabP = appParams.getBoolean(Param.ORCAMENTO_COND_TABELA_PRECO, false);
-				mbOptMultiRepres_SelInicio = appParams.getBoolean(Param.OPT_MULTI_REPRES_SEL_INICIO, false);
-				mdOptFinanceiro_ParcelaMinima = appParams.getDecimal(Param.PED_PARCELA_MINIMA);
-				mbOptFinanceiro_CndPLibOrd = appParams.getBoolean(Param.ORCAMENTO_COND_PERMITIDA_LIBERADA_POR_ORDEM, false);
-				mbOptFinanceiro_TabPrecoDaCondPgto = appParams.getBoolean(Param.ORCAMENTO_COND_DE_TABELA_DE_PRECO, false);
-				mbOptFinanceiro_UsaPedIncompleto = appParams.getBoolean(Param.ORCAMENTO_MOSTRAR_PED_INCOMPLETO, false);
+				mbForma = appParams.getBoolean(TerminalParams.ORCAMENTO_UTILIZAR_FORMA_PGTO, false);
+				mbCond = (appParams.getBoolean(TerminalParams.ORCAMENTO_UTILIZAR_COND_PGTO, false) &&
+										(!appParams.getBoolean(TerminalParams.ORCAMENTO_COND_DE_TABELA_DE_PRECO, false) || appParams.getBoolean(TerminalParams.ORCAMENTO_PERMITIR_COND_MANUAL, false)));
+				mbDataFat = (appParams.getBoolean(TerminalParams.ORCAMENTO_USAR_DATA_FATURAMENTO, false) || Subpedido.e().Faturamento.UsarDataFaturamento);
+				mbParcelas = (appParams.getBoolean(TerminalParams.ORCAMENTO_USAR_PARCELAS, false));
+				mbUsarParamCond = appParams.getBoolean(TerminalParams.ORCAMENTO_UTILIZAR_PARAM_COND_PGTO, false);
+				mbUsarParamForma = appParams.getBoolean(TerminalParams.ORCAMENTO_UTILIZAR_PARAM_FORMA_PGTO, false);
+				mbCondTabP = appParams.getBoolean(TerminalParams.ORCAMENTO_COND_TABELA_PRECO, false);
+				mbOptMultiRepres_SelInicio = appParams.getBoolean(TerminalParams.OPT_MULTI_REPRES_SEL_INICIO, false);
+				mdOptFinanceiro_ParcelaMinima = appParams.getDecimal(TerminalParams.PED_PARCELA_MINIMA);
+				mbOptFinanceiro_CndPLibOrd = appParams.getBoolean(TerminalParams.ORCAMENTO_COND_PERMITIDA_LIBERADA_POR_ORDEM, false);
+				mbOptFinanceiro_TabPrecoDaCondPgto = appParams.getBoolean(TerminalParams.ORCAMENTO_COND_DE_TABELA_DE_PRECO, false);
+				mbOptFinanceiro_UsaPedIncompleto = appParams.getBoolean(TerminalParams.ORCAMENTO_MOSTRAR_PED_INCOMPLETO, false);
 			}
 			else
 			{
-				mbForma = appParams.getBoolean(Param.PED_UTILIZAR_FORMA_PGTO, false);
-				mbCond = (appParams.getBoolean(Param.PED_UTILIZAR_COND_PGTO, false) &&
-										(!appParams.getBoolean(Param.PED_COND_DE_TABELA_DE_PRECO, false) || appParams.getBoolean(Param.PEDIDO_PERMITIR_COND_MANUAL, false)));
-				mbDataFat = (appParams.getBoolean(Param.PED_USAR_DATA_FATURAMENTO, false) || Subpedido.e().Faturamento.UsarDataFaturamento);
-				mbParcelas = (appParams.getBoolean(Param.PED_USAR_PARCELAS, false));
-				mbUsarParamCond = appParams.getBoolean(Param.PED_UTILIZAR_PARAM_COND_PGTO, false);
-				mbUsarParamForma = appParams.getBoolean(Param.PED_UTILIZAR_PARAM_FORMA_PGTO, false);
-				mbCondTabP = appParams.getBoolean(Param.PED_COND_TABELA_PRECO, false);
-				mbOptMultiRepres_SelInicio = appParams.getBoolean(Param.OPT_MULTI_REPRES_SEL_INICIO, false);
-				mdOptFinanceiro_ParcelaMinima = appParams.getDecimal(Param.PEDIDO_PARCELA_MINIMA);
-				mbOptFinanceiro_CndPLibOrd = appParams.getBoolean(Param.PEDIDO_COND_PERMITIDA_LIBERADA_POR_ORDEM, false);
-				mbOptFinanceiro_TabPrecoDaCondPgto = appParams.getBoolean(Param.PED_COND_DE_TABELA_DE_PRECO, false);
-				mbOptFinanceiro_UsaPedIncompleto = appParams.getBoolean(Param.PED_MOSTRAR_PED_INCOMPLETO, false);
+				mbForma = appParams.getBoolean(TerminalParams.PED_UTILIZAR_FORMA_PGTO, false);
+				mbCond = (appParams.getBoolean(TerminalParams.PED_UTILIZAR_COND_PGTO, false) &&
+										(!appParams.getBoolean(TerminalParams.PED_COND_DE_TABELA_DE_PRECO, false) || appParams.getBoolean(TerminalParams.PEDIDO_PERMITIR_COND_MANUAL, false)));
+				mbDataFat = (appParams.getBoolean(TerminalParams.PED_USAR_DATA_FATURAMENTO, false) || Subpedido.e().Faturamento.UsarDataFaturamento);
+				mbParcelas = (appParams.getBoolean(TerminalParams.PED_USAR_PARCELAS, false));
+				mbUsarParamCond = appParams.getBoolean(TerminalParams.PED_UTILIZAR_PARAM_COND_PGTO, false);
+				mbUsarParamForma = appParams.getBoolean(TerminalParams.PED_UTILIZAR_PARAM_FORMA_PGTO, false);
+				mbCondTabP = appParams.getBoolean(TerminalParams.PED_COND_TABELA_PRECO, false);
+				mbOptMultiRepres_SelInicio = appParams.getBoolean(TerminalParams.OPT_MULTI_REPRES_SEL_INICIO, false);
+				mdOptFinanceiro_ParcelaMinima = appParams.getDecimal(TerminalParams.PEDIDO_PARCELA_MINIMA);
+				mbOptFinanceiro_CndPLibOrd = appParams.getBoolean(TerminalParams.PEDIDO_COND_PERMITIDA_LIBERADA_POR_ORDEM, false);
+				mbOptFinanceiro_TabPrecoDaCondPgto = appParams.getBoolean(TerminalParams.PED_COND_DE_TABELA_DE_PRECO, false);
+				mbOptFinanceiro_UsaPedIncompleto = appParams.getBoolean(TerminalParams.PED_MOSTRAR_PED_INCOMPLETO, false);
 			}
 
-			muiOptFinanceiro_CondPgtoTitVencidos = appParams.getInt(Param.OPT_FINANCEIRO_COND_PGTO_TIT_VENCIDOS);
-			muiOptFinanceiro_QtTitRebaixaCondPgto = appParams.getInt(Param.OPT_FINANCEIRO_QT_TIT_REBAIXA_COND_PGTO);
+			muiOptFinanceiro_CondPgtoTitVencidos = appParams.getInt(TerminalParams.OPT_FINANCEIRO_COND_PGTO_TIT_VENCIDOS);
+			muiOptFinanceiro_QtTitRebaixaCondPgto = appParams.getInt(TerminalParams.OPT_FINANCEIRO_QT_TIT_REBAIXA_COND_PGTO);
 
 			optFaturamento = Subpedido.c();
 
@@ -198,7 +199,7 @@ namespace commerce.Pages.Pedidos
 						{
 							if (cond.VALIDADE.IsDateValid(true))
 							{
-								if (vlrBruto >= cond.VALORMIN || appParams.getBoolean(Param.COND_PGTO_SEM_VLR_MIN, false))
+								if (vlrBruto >= cond.VALORMIN || appParams.getBoolean(TerminalParams.COND_PGTO_SEM_VLR_MIN, false))
 								{
 									// Starts valid only when no table, rep-table or order rule is
 									// in force. Otherwise a later rule must switch it on.
@@ -597,8 +598,8 @@ namespace commerce.Pages.Pedidos
 
 		private void DesenhaParcelas()
 		{
-			var mostrarValorAlt = A.A.Instance.getBoolean(Param.PED_PARCELAS_NO_CHECKOUT, false);
-			var mostrarDataAlt = A.A.Instance.getBoolean(Param.PED_UTILIZAR_ALTERAR_PARCELAS, false);
+			var mostrarValorAlt = TerminalParams.Instance.getBoolean(TerminalParams.PED_PARCELAS_NO_CHECKOUT, false);
+			var mostrarDataAlt = TerminalParams.Instance.getBoolean(TerminalParams.PED_UTILIZAR_ALTERAR_PARCELAS, false);
 
 			// Rebuilds every row from Parcelas. The two parameters choose read-only, value-entry,
 			// date-picker or disclosure rows.

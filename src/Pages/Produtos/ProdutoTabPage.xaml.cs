@@ -3,6 +3,7 @@ using System.Linq;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.Util;
+using commerce.Terminal;
 
 namespace commerce.Pages.Produtos
 {
@@ -27,7 +28,7 @@ namespace commerce.Pages.Produtos
         /// </summary>
         public void TrocaInfoGeralProduto(Guid PRODUTO_ID, bool bLimpaImagem = true)
         {
-            ConfigBooleanArray configBooleanArray = ConfigManager.Instance.getBooleanArray(aka.bje.gP());
+            ConfigBooleanArray configBooleanArray = TerminalParams.Instance.getBooleanArray(aka.bje.gP());
 
             // Tabs are added in call order, so on a first build the order is photos, details,
             // prices, stock. Turning a flag on later appends that tab at the end.

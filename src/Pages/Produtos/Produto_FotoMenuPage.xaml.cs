@@ -7,6 +7,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 using commerce.Util;
+using commerce.Terminal;
 using commerce.Controls;
 using SQLite;
 using commerce.DB;
@@ -39,7 +40,7 @@ namespace commerce.Pages.Produtos
 
       // The flags are read once here, and TrocaProduto checks the same flags, so a cell is only
       // written to when it was created below.
-      var c = ConfigManager.Instance.getBooleanArray(ConfigBooleanArray.ARRAY_SISTEMA);
+      var c = TerminalParams.Instance.getBooleanArray(ConfigBooleanArray.ARRAY_SISTEMA);
       mbMostrarMARCA = c[(int)ConfigBooleanArray.ORDEM_SIS.mostraMarca];
       mbMostrarGENERO = c[(int)ConfigBooleanArray.ORDEM_SIS.mostraGenero];
       mbMostrarLINHA = c[(int)ConfigBooleanArray.ORDEM_SIS.mostraLinha];

@@ -2,6 +2,7 @@ using System;
 using commerce.Controls;
 using commerce.Helpers;
 using commerce.Util;
+using commerce.Terminal;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
@@ -35,7 +36,7 @@ namespace commerce.Pages.Produtos
 			int Spacing = (int) new StackLayout().Spacing;
 			int result = 0;
 
-			var dados = Config.Instance.getBooleanArray(K.Configs.produtos_registros_campos);
+			var dados = TerminalParams.Instance.getBooleanArray(K.Configs.produtos_registros_campos);
 
 			// Flags 0 and 3 share grid row 0 in the template, so one measurement covers both; the
 			// same holds for 2, 5 and 6 in row 2.

@@ -6,6 +6,7 @@ using commerce.Util;
 using System;
 using Xamarin.Forms;
 using commerce.Infrastructure;
+using commerce.Terminal;
 
 
 namespace commerce.Pages.Produtos
@@ -96,7 +97,7 @@ namespace commerce.Pages.Produtos
             MENUTableView.BackgroundColor = Color.White;
 
             //Parâmetros e Configurações
-            var parametros = A.A.Instance.getBooleanArray(bje.gQ());
+            var parametros = TerminalParams.Instance.getBooleanArray(bje.gQ());
             // The flags come from fixed positions in the parameter array, so the array must have
             // at least 19 entries.
             mbMostrarMARCA = parametros[10];

@@ -8,6 +8,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using static commerce.Util.Consts;
+using commerce.Terminal;
 
 namespace commerce.Pages.Relatorios
 {
@@ -20,7 +21,7 @@ namespace commerce.Pages.Relatorios
             // Reports stored locally are listed first. The server-enabled built-in reports are
             // added after them, and the whole list is sorted by name.
             List<DB.RELAT> Relatorios = await Util.Database.AsyncConnection(false).Table<DB.RELAT>().ToListAsync() ?? new List<DB.RELAT>();
-            Util.ConfigBooleanArray Relatorios_servidor = Settings.Instance.getBooleanArray(cfgRelatoriosServidor);
+            Util.ConfigBooleanArray Relatorios_servidor = TerminalParams.Instance.getBooleanArray(cfgRelatoriosServidor);
 
             // The position in this array is the report type given to the built-in entries, so
             // reordering it changes which handler opens each report. The server flag array is

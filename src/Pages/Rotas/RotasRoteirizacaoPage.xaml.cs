@@ -7,6 +7,7 @@ using commerce.Infrastructure.SQLite;
 using commerce.DB;
 using commerce.Models.Rotas;
 using commerce.Util;
+using commerce.Terminal;
 using commerce.ViewModels.Rotas;
 using SQLite;
 using Xamarin.Forms;
@@ -41,7 +42,7 @@ namespace commerce.Pages.Rotas
                 // A route is looked up only when this setting is on. When it is off, rRota stays
                 // null, the list is not reloaded, and only the status pass below runs on whatever
                 // ROTADataSource already holds.
-                if (Preferences.Instance.getBoolean("config_usa_esquema_de_cores_para_visitas", false))
+                if (TerminalParams.Instance.getBoolean("config_usa_esquema_de_cores_para_visitas", false))
                 {
                     using (conn.Lock(nameof(GetDataSource)))
                     {
@@ -159,7 +160,7 @@ namespace commerce.Pages.Rotas
                         // The remaining count is the configured maximum minus the visits dated
                         // from DataDaRota through the next day. A negative value is possible when
                         // more visits are logged than the maximum.
-                        VisitasRestantes = Preferences.Instance.getInt("rota_visitas_quantidade_maxima") - conn.ExecuteScalar<int>("SELECT Count(VISITA_ID) FROM VISITA where DATA >= ? and DATA <= ?", DataDaRota, DataDaRota.AddDays(1));
+                        VisitasRestantes = TerminalParams.Instance.getInt("rota_visitas_quantidade_maxima") - conn.ExecuteScalar<int>("SELECT Count(VISITA_ID) FROM VISITA where DATA >= ? and DATA <= ?", DataDaRota, DataDaRota.AddDays(1));
                     }
 
                     // This orders the list by ORDEM. The subtraction works for small positive
@@ -180,7 +181,7 @@ namespace commerce.Pages.Rotas
                 // With this setting on, only the first entry that is empty or PENDENTE gets
                 // PENDENTE. This pass runs after the list was handed to the UI, on the same
                 // instances.
-                if (Preferences.Instance.getBoolean("config_primeira_visita_entregue", false))
+                if (TerminalParams.Instance.getBoolean("config_primeira_visita_entregue", false))
                 {
                     foreach (var v in ROTADataSource)
                     {
@@ -255,7 +256,7 @@ namespace commerce.Pages.Rotas
                             rVisitaNeg.LATLONGPREC = Models.Sistema.App.Current.Coords.Accuracy;
                         }
 
-                        if (!Preferences.Instance.getBoolean("config_nao_registrar_data_abertura", false))
+                        if (!TerminalParams.Instance.getBoolean("config_nao_registrar_data_abertura", false))
                         {
                             rVisitaNeg.DATA_ABERTURA = DateTime.Now;
                         }
@@ -291,7 +292,7 @@ namespace commerce.Pages.Rotas
             {
                 setspc = int.MaxValue;
             }
-            var settings = Preferences.Instance.getBooleanArray("config_habilitar_visualizacao_das_visitas_na_rota");
+            var settings = TerminalParams.Instance.getBooleanArray("config_habilitar_visualizacao_das_visitas_na_rota");
 
             // Indices 4, 0 and 6 match the small labels Texto1, Texto2 and Texto3 in the first
             // XAML row, so their height is measured with a small font.

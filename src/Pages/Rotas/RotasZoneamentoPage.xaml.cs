@@ -1,6 +1,7 @@
 using commerce.Controls;
 using commerce.Models.Rotas;
 using commerce.Util;
+using commerce.Terminal;
 using commerce.ViewModels.Rotas;
 using System.Linq;
 using Xamarin.Forms;
@@ -24,7 +25,7 @@ namespace commerce.Pages.Rotas
         public int ClientesListView_GetRowHeight()
         {
             int row_height = 20;
-            ConfigBooleanArray campos_visiveis = global::A.A.Instance.getBooleanArray(Config.CamposVisiveis);
+            ConfigBooleanArray campos_visiveis = TerminalParams.Instance.getBooleanArray(TerminalParams.CamposVisiveis);
 
             int padding = 0;
             // These indices are the fields placed in grid row 0 of the item template; keep them in

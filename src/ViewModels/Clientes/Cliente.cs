@@ -18,6 +18,7 @@ using commerce.Pages.Clientes;
 using commerce.DB;
 using commerce.Util;
 using commerce.Resources;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Clientes
 {
@@ -452,7 +453,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     // The whole section stays hidden (null) unless entry 22 of this settings array
                     // is true.
-                    if (!A.A.Instance.getBooleanArray(A.A.SHOW_INFO_ADICIONAIS_FIELD)[22])
+                    if (!TerminalParams.Instance.getBooleanArray(TerminalParams.SHOW_INFO_ADICIONAIS_FIELD)[22])
                         return null;
 
                     // Database.Get(false) is used here and in Titulos, while the record and
@@ -483,7 +484,7 @@ namespace commerce.ViewModels.Clientes
                                     valorString = valor.VAL_TEXTO ?? AppResources.ND;
                                     break;
                                 case (long)A.TPCAMPO.DATETIME:
-                                    valorString = valor.VAL_DATA.ToString(A.A.DATE_FORMAT_LONG_DATE_SHORT_TIME);
+                                    valorString = valor.VAL_DATA.ToString(TerminalParams.DATE_FORMAT_LONG_DATE_SHORT_TIME);
                                     break;
                                 case (long)A.TPCAMPO.INTEGER:
                                     valorString = valor.VAL_INTEGER.ToString();
@@ -664,10 +665,10 @@ namespace commerce.ViewModels.Clientes
                     var limiteCredito = await database.ExecuteScalarAsync<decimal>($@"SELECT LIMITECRED FROM cliente where cli_cliente_id = ? ", CLIENTE_ID);
 
                     ret.UsaLimiteCredito =
-                         A.A.Instance.getBoolean(A.A.VALIDA_CLI_TITULO_VENC, false)
-                      || A.A.Instance.getBoolean(A.A.VALIDA_CLI_TITULO_VENC_MODULO, false)
-                      || A.A.Instance.getBoolean(A.A.VALIDA_CLI_LIMITE_CREDITO, false)
-                      || A.A.Instance.getBoolean(A.A.VALIDA_CLI_LIMITE_CREDITO_MODULO, false);
+                         TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_TITULO_VENC, false)
+                      || TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_TITULO_VENC_MODULO, false)
+                      || TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_LIMITE_CREDITO, false)
+                      || TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_LIMITE_CREDITO_MODULO, false);
 
                     foreach (var titulo in ret.Titulos)
                     {

@@ -6,7 +6,7 @@ using commerce.ViewModels.Pedidos;
 using commerce.Util;
 using System;
 using Xamarin.Forms;
-using AppCenter = A.A;
+using commerce.Terminal;
 using travel = A.S;
 
 namespace commerce.ViewModels.Clientes
@@ -19,7 +19,7 @@ namespace commerce.ViewModels.Clientes
         /// The same setting also decides in the constructor whether PedidoCommand is created; when
         /// it is false, the command stays null.
         /// </summary>
-        private bool _pedidoIsVisible = AppCenter.Instance.getBoolean(aka.bje.aFS(), false);
+        private bool _pedidoIsVisible = TerminalParams.Instance.getBoolean(aka.bje.aFS(), false);
 
         public CLIENTE_PND ClientePnd { get => _clientePnd; set => _clientePnd = value; }
         public bool PedidoIsVisible { get => _pedidoIsVisible; set => SetProperty(ref _pedidoIsVisible, value); }
@@ -76,7 +76,7 @@ namespace commerce.ViewModels.Clientes
         public ClientesPentendes()
         {
             Title = AppResources.clientepnd;
-            if (AppCenter.Instance.getBoolean(aka.bje.aFS(), false))
+            if (TerminalParams.Instance.getBoolean(aka.bje.aFS(), false))
             {
                 PedidoCommand = new Command(Pedido);
             }

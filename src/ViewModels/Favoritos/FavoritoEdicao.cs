@@ -11,6 +11,7 @@ using Syncfusion.SfDataGrid.XForms;
 using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
 using commerce.Extensions;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Favoritos
 {
@@ -292,7 +293,7 @@ namespace commerce.ViewModels.Favoritos
             var res = Produtos.Load();
             // A per-user setting, when present, takes precedence over the global one. Grouping is
             // false when neither setting is found.
-            res.AgruparPorCodigoAlt = UserConfig.Instance.ExistConfig(Resources.AppResources.AgruparPorCodigoAlt) ? UserConfig.Instance.getBoolean(Resources.AppResources.AgruparPorCodigoAlt, false) : global::A.A.Instance.getBoolean(Resources.AppResources.AgruparPorCodigoAlt, false);
+            res.AgruparPorCodigoAlt = UserConfig.Instance.ExistConfig(Resources.AppResources.AgruparPorCodigoAlt) ? UserConfig.Instance.getBoolean(Resources.AppResources.AgruparPorCodigoAlt, false) : TerminalParams.Instance.getBoolean(Resources.AppResources.AgruparPorCodigoAlt, false);
             Produtos.Load().Dictionary = res.Dictionary;
         }
     }

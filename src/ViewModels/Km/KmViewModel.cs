@@ -1,5 +1,6 @@
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
@@ -79,7 +80,7 @@ namespace commerce.ViewModels.Km
 		{
 			// Each expense field also needs its app setting turned on; the setting defaults to
 			// hidden.
-			get { return IsVisibleKmFim && AppSettings.Instance.getBoolean(Constants.SETTING_VALOR_ALMOCO, false); }
+			get { return IsVisibleKmFim && TerminalParams.Instance.getBoolean(Constants.SETTING_VALOR_ALMOCO, false); }
 		}
 
 		decimal _vlAlmoco;
@@ -91,7 +92,7 @@ namespace commerce.ViewModels.Km
 
 		public bool IsVisibleJanta
 		{
-			get { return IsVisibleKmFim && AppSettings.Instance.getBoolean(Constants.SETTING_VALOR_JANTA, false); }
+			get { return IsVisibleKmFim && TerminalParams.Instance.getBoolean(Constants.SETTING_VALOR_JANTA, false); }
 		}
 
 		decimal _vlJanta;
@@ -103,7 +104,7 @@ namespace commerce.ViewModels.Km
 
 		public bool IsVisibleHotel
 		{
-			get { return IsVisibleKmFim && AppSettings.Instance.getBoolean(Constants.SETTING_VALOR_HOTEL, false); }
+			get { return IsVisibleKmFim && TerminalParams.Instance.getBoolean(Constants.SETTING_VALOR_HOTEL, false); }
 		}
 
 		decimal _vlHotel;
@@ -115,7 +116,7 @@ namespace commerce.ViewModels.Km
 
 		public bool IsVisiblePedagio
 		{
-			get { return IsVisibleKmFim && AppSettings.Instance.getBoolean(Constants.SETTING_VALOR_PEDAGIO, false); }
+			get { return IsVisibleKmFim && TerminalParams.Instance.getBoolean(Constants.SETTING_VALOR_PEDAGIO, false); }
 		}
 
 		decimal _vlPedagio;
@@ -173,8 +174,8 @@ namespace commerce.ViewModels.Km
 					// did.
 					if (!autorized)
 					{
-						var KmLimitMax = AppSettings.Instance.getInt(Constants.SETTING_KM_MAXIMO);
-						var KmLimitMin = AppSettings.Instance.getInt(Constants.SETTING_KM_MINIMO);
+						var KmLimitMax = TerminalParams.Instance.getInt(Constants.SETTING_KM_MAXIMO);
+						var KmLimitMin = TerminalParams.Instance.getInt(Constants.SETTING_KM_MINIMO);
 
 						// Only checked when the previous day was closed. Example: last KMFINAL
 						// 1000, minimum 50, maximum 300 accepts 950 to 1300 without a code.
@@ -208,13 +209,13 @@ namespace commerce.ViewModels.Km
 							return;
 						}
 
-						decimal KmMaximo = AppSettings.Instance.getDecimal(Constants.SETTING_KM_LIMITE);
+						decimal KmMaximo = TerminalParams.Instance.getDecimal(Constants.SETTING_KM_LIMITE);
 						// First and last day of the current month, so the daily allowance comes
 						// from this month's working-day count.
 						var datNow = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
 						var datNow2 = datNow.AddMonths(1).AddDays(-1);
 						int diasUteis = Util.Util.diasUteisEntreDatas(datNow, datNow2, DayOfWeek.Saturday, true);
-						var Margem = 1 + AppSettings.Instance.getDecimal(Constants.SETTING_KM_MARGEM_LIMITE) / 100;
+						var Margem = 1 + TerminalParams.Instance.getDecimal(Constants.SETTING_KM_MARGEM_LIMITE) / 100;
 						// Monthly limit spread over working days, widened by the margin percent.
 						// Example: 2200 km over 22 days with a 10% margin allows 110 km per day.
 						var Limite = (KmMaximo / (decimal)diasUteis) * Margem;

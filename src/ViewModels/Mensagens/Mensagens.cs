@@ -5,6 +5,7 @@ using System.Linq;
 using System.Linq.Expressions;
 using System.Threading.Tasks;
 using commerce.Util;
+using commerce.Terminal;
 using Xamarin.Forms;
 
 namespace commerce.ViewModels.Mensagens
@@ -215,7 +216,7 @@ namespace commerce.ViewModels.Mensagens
         #endregion
 
         #region body
-        string _FiltroINBOX = Settings.MSGSettings.FilterINBOX;
+        string _FiltroINBOX = TerminalParams.MSGSettings.FilterINBOX;
         public string FiltroINBOX
         {
             get
@@ -384,7 +385,7 @@ namespace commerce.ViewModels.Mensagens
         #endregion
 
         #region body
-        string _FiltroOUTBOX = Settings.MSGSettings.FilterOUTBOX;
+        string _FiltroOUTBOX = TerminalParams.MSGSettings.FilterOUTBOX;
         public string FiltroOUTBOX
         {
             get

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using commerce.Infrastructure.SQLite;
 using commerce.Models.Pedidos;
 using commerce.Util;
+using commerce.Terminal;
 using paweenum = commerce.Infrastructure.Enums.PedidoAcaoWorkFlowEnum;
 
 namespace commerce.ViewModels.Pedidos
@@ -20,14 +21,14 @@ namespace commerce.ViewModels.Pedidos
         {
             get
             {
-                return !global::A.A.Instance.getBoolean(aka.bje.jJ(), false);
+                return !TerminalParams.Instance.getBoolean(aka.bje.jJ(), false);
             }
         }
         public bool CNPJEntryIsVisible
         {
             get
             {
-                return global::A.A.Instance.getBoolean(aka.bje.jJ(), false);
+                return TerminalParams.Instance.getBoolean(aka.bje.jJ(), false);
             }
         }
         public string CNPJConfirm { get; set; }
@@ -45,7 +46,7 @@ namespace commerce.ViewModels.Pedidos
                 return;
             // The same flag drives CNPJEntryIsVisible, so the retyped tax ID is only checked when
             // the entry is shown. An empty entry never matches, even if Cliente.CNPJ is empty.
-            if (global::A.A.Instance.getBoolean(aka.bje.jJ(), false))
+            if (TerminalParams.Instance.getBoolean(aka.bje.jJ(), false))
             {
                 if (!String.IsNullOrEmpty(CNPJConfirm) && CNPJConfirm == Cliente.CNPJ)
                     Finish(true);

@@ -13,6 +13,7 @@ using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 using Xamarin.Forms;
 
 namespace commerce.ViewModels.Pedidos
@@ -463,14 +464,14 @@ namespace commerce.ViewModels.Pedidos
         /// This is shown only for quotes, and only when the ForcarNaoCalcularFlexSupervisor setting
         /// is on.
         /// </summary>
-        public bool NaoCalculaFlexSupervisorIsVisible => DescontoIsVisible && Settings.Instance.getBoolean(SettingsKeys.ForcarNaoCalcularFlexSupervisor, ExpectedNULL: false);
+        public bool NaoCalculaFlexSupervisorIsVisible => DescontoIsVisible && TerminalParams.Instance.getBoolean(SettingsKeys.ForcarNaoCalcularFlexSupervisor, ExpectedNULL: false);
         public bool CopiarObsIsVisible => TIPO_PEDIDO == TipoPedido.Orcamento;
-        public bool PrepostoIsVisible => Settings.Instance.getBoolean(SettingsKeys.VisibilidadePrepostoPedido, ExpectedNULL: false) && !string.IsNullOrEmpty(KMSUSERINFO);
+        public bool PrepostoIsVisible => TerminalParams.Instance.getBoolean(SettingsKeys.VisibilidadePrepostoPedido, ExpectedNULL: false) && !string.IsNullOrEmpty(KMSUSERINFO);
         public bool CondicaoPagamentoIsVisible
         {
             get
             {
-                var configuracao = Settings.Instance.getBooleanArray(SettingsKeys.ConfiguracaoOrcamento);
+                var configuracao = TerminalParams.Instance.getBooleanArray(SettingsKeys.ConfiguracaoOrcamento);
                 // Positions 6 and 29 of the ConfiguracaoOrcamento boolean array each turn on the
                 // payment-condition field. The array must have at least 30 entries.
                 return configuracao[6] || configuracao[29];
@@ -502,14 +503,14 @@ namespace commerce.ViewModels.Pedidos
                 }
                 else if (DESCONTOLabel == AppResources.Desconto)
                 {
-                    if (DESCONTO > Settings.Instance.getDecimal(SettingsKeys.DescontoMaximoPedidos))
+                    if (DESCONTO > TerminalParams.Instance.getDecimal(SettingsKeys.DescontoMaximoPedidos))
                     {
                         Log.AppendLog(string.Format("!!! Aprovação Barrada: {0} !!!", AppResources.DescMaiorPerm), "Pedido_Detalhe_Aprovar_Button_Clicked");
                         await GetPage().DisplayAlert(AppResources.Atencao, AppResources.DescMaiorPerm, AppResources.Ok);
                         return;
                     }
                 }
-                else if (DESCONTO > Settings.Instance.getDecimal(SettingsKeys.AcrescimoMaximoPedidos))
+                else if (DESCONTO > TerminalParams.Instance.getDecimal(SettingsKeys.AcrescimoMaximoPedidos))
                 {
                     Log.AppendLog(string.Format("!!! Aprovação Barrada: {0} !!!", AppResources.AcrescMaiorPerm), "Pedido_Detalhe_Aprovar_Button_Clicked");
                     await GetPage().DisplayAlert(AppResources.Atencao, AppResources.AcrescMaiorPerm, AppResources.Ok);
@@ -524,7 +525,7 @@ namespace commerce.ViewModels.Pedidos
             if (descontoAuxiliar != 0m)
                 VALOR_TOTAL = VALOR_TOTAL * (1m - (descontoAuxiliar / 100m));
 
-            var OBSAuxiliar = Settings.Instance.getString(SettingsKeys.OBSAutomaticaPedidosIPI);
+            var OBSAuxiliar = TerminalParams.Instance.getString(SettingsKeys.OBSAutomaticaPedidosIPI);
             
             if (!string.IsNullOrWhiteSpace(OBSAuxiliar))
             {
@@ -559,7 +560,7 @@ namespace commerce.ViewModels.Pedidos
             if (O.ID_TPPEDIDOSTATUS.ToLong() >= 20)
             {
                 Log.AppendLog("Aprovação de pedido inválida.", "Pedido_Detalhe_Aprovar_Button_Clicked");
-                var auxiliar = Settings.Instance.getString(SettingsKeys.NomenclaturaPreposto);
+                var auxiliar = TerminalParams.Instance.getString(SettingsKeys.NomenclaturaPreposto);
                 // An empty naming setting falls back to the default quote wording in the message.
                 auxiliar = auxiliar == string.Empty ? AppResources.Orcamento : auxiliar;
                 await GetPage().DisplayAlert(AppResources.Atencao, string.Format(AppResources.NaoPermNovaAprovOrc, auxiliar), AppResources.Ok);

@@ -5,6 +5,7 @@ using commerce;
 using commerce.Infrastructure.SQLite;
 using commerce.Models.Pedidos;
 using commerce.Util;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -21,7 +22,7 @@ namespace commerce.ViewModels.Pedidos
 			// Totais
 			Title = commerce.Resources.AppResources.Total;
 
-			int ctdd = A.Instance.getInt(Definicao.QUANTIDADE_CASAS_DECIMAIS_QUANTIDADE);
+			int ctdd = TerminalParams.Instance.getInt(Definicao.QUANTIDADE_CASAS_DECIMAIS_QUANTIDADE);
 			// Zero places gives an integer-only pattern; n places gives n+1 zeros, so 2 gives
 			// "000". Because only '0' digits are used, no decimal separator appears, which makes
 			// the count of zeros a minimum digit width rather than a number of decimals.
@@ -122,9 +123,9 @@ namespace commerce.ViewModels.Pedidos
 
 			// The statistic is off unless the setting is present and true. Its quantity column is
 			// null because a markup has no quantity.
-			if (A.Instance.getBoolean(Definicao.MOSTRAR_ESTATISTICAS, false))
+			if (TerminalParams.Instance.getBoolean(Definicao.MOSTRAR_ESTATISTICAS, false))
 			{
-				ItemsSource.Add(new Tuple<string, string, string, string>(commerce.Resources.AppResources.Estatisticas, Configuracao.REPRESENTANTE_TABELA_MARKUP, A.Instance.Representante().Markup().ToString(DefinicaoTabela.MarkupFormat), null));
+				ItemsSource.Add(new Tuple<string, string, string, string>(commerce.Resources.AppResources.Estatisticas, Configuracao.REPRESENTANTE_TABELA_MARKUP, TerminalParams.Instance.Representante().Markup().ToString(DefinicaoTabela.MarkupFormat), null));
 			}
 		}
 

@@ -15,6 +15,7 @@ using commerce.Infrastructure;
 using commerce.Models.Sistema.Pagamentos;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 
 using Microsoft.AppCenter.Analytics;
 
@@ -167,9 +168,9 @@ namespace commerce.ViewModels.Pedidos
         {
             get
             {
-                if (this.TIPO_PEDIDO == TipoPedido.PedidoAnt && AppSettings.Instance.getBoolean(AppConfig.enablePedidoEnviarEmail, false))
+                if (this.TIPO_PEDIDO == TipoPedido.PedidoAnt && TerminalParams.Instance.getBoolean(AppConfig.enablePedidoEnviarEmail, false))
                 {
-                    return AppSettings.Instance.getString(UserConfig.emailStatusEnviarPedido)
+                    return TerminalParams.Instance.getString(UserConfig.emailStatusEnviarPedido)
                         .Replace(Constants.sStrSep, Constants.S)
                         .Split(',')
                         .Contains(this.ID_TPPEDIDOSTATUS.ToLong().ToString());
@@ -192,7 +193,7 @@ namespace commerce.ViewModels.Pedidos
                 return;
             }
 
-            var webService = AppSettings.Instance.getString(AppConfig.urlWsEnvioEmailPedido);
+            var webService = TerminalParams.Instance.getString(AppConfig.urlWsEnvioEmailPedido);
             string toEmail = string.Empty;
 
             var result = await this.PageCurrent().DisplayActionSheet(commerce.Resources.AppResources.enviarEmail, commerce.Resources.AppResources.Cancelar, null, commerce.Resources.AppResources.emailPedCli, commerce.Resources.AppResources.emailPedVen, commerce.Resources.AppResources.emailPedVenCli);
@@ -327,8 +328,8 @@ namespace commerce.ViewModels.Pedidos
             get
             {
                 return !this.mbModalPage
-                && AppSettings.Instance.getBoolean(AppConfig.approveOrNotEnabled, false) && this.TIPO_PEDIDO == TipoPedido.Orcamento && this.ID_TPPEDIDOSTATUS.ToLong() < 10
-                && this.ID_SUPERVISOR == AppSettings.Instance.getLong(UserConfig.userVendorId).ToGuid()
+                && TerminalParams.Instance.getBoolean(AppConfig.approveOrNotEnabled, false) && this.TIPO_PEDIDO == TipoPedido.Orcamento && this.ID_TPPEDIDOSTATUS.ToLong() < 10
+                && this.ID_SUPERVISOR == TerminalParams.Instance.getLong(UserConfig.userVendorId).ToGuid()
                 || this.TIPO_PEDIDO == TipoPedido.OrcamentoB2B;
             }
         }
@@ -359,7 +360,7 @@ namespace commerce.ViewModels.Pedidos
             // be the row itself.
             if ((arg as PedidoGeral)?.TIPO_PEDIDO == TipoPedido.OrcamentoB2B)
             {
-                string statusCancelado = ((string)AppSettings.Instance.getString(AppConfig.orcamentoB2BStatusCancelado));
+                string statusCancelado = ((string)TerminalParams.Instance.getString(AppConfig.orcamentoB2BStatusCancelado));
 
                 var result = await this.PageCurrent().DisplayActionSheet(commerce.Resources.AppResources.OrcamentoB2B, commerce.Resources.AppResources.Cancelar, null, commerce.Resources.AppResources.Aprovar, string.Format (commerce.Resources.AppResources.BaixarPara, statusCancelado));
 
@@ -385,7 +386,7 @@ namespace commerce.ViewModels.Pedidos
                         // the local copy picks up the change.
                         if (sendToServer)
                         {
-                            await this.PageCurrent().DisplayAlert(commerce.Resources.AppResources.OrcamentoB2B, string.Format(commerce.Resources.AppResources.SincronizeDadosPedidoB2B, AppSettings.Instance.getString(AppConfig.orcamentoB2BService)), commerce.Resources.AppResources.Ok);
+                            await this.PageCurrent().DisplayAlert(commerce.Resources.AppResources.OrcamentoB2B, string.Format(commerce.Resources.AppResources.SincronizeDadosPedidoB2B, TerminalParams.Instance.getString(AppConfig.orcamentoB2BService)), commerce.Resources.AppResources.Ok);
                         }
                         else
                         {
@@ -404,7 +405,7 @@ namespace commerce.ViewModels.Pedidos
             }
             else if (this.ID_TPPEDIDOSTATUS.ToLong() >= 20)
             {
-                string labelOrcamento2 = AppSettings.Instance.getString(AppConfig.nomeOrcamentoEditar);
+                string labelOrcamento2 = TerminalParams.Instance.getString(AppConfig.nomeOrcamentoEditar);
                 // The configured label equal to the default constant means it was not set, so the
                 // stock quote label is used.
                 labelOrcamento2 = labelOrcamento2 == Constants.S ? commerce.Resources.AppResources.Orcamento : labelOrcamento2;
@@ -456,7 +457,7 @@ namespace commerce.ViewModels.Pedidos
 
             // Blocked statuses come from settings as comma-separated numbers. Entries that are not
             // numbers are dropped, so "10,x,20" gives two GUIDs. The list feeds PRIORIDADE.
-            var lAppConfig_vTPPEDIDOSTATUS_BLOQ = AppSettings.Instance.getString(AppConfig.vTPPEDIDOSTATUS_BLOQ).Split(',');
+            var lAppConfig_vTPPEDIDOSTATUS_BLOQ = TerminalParams.Instance.getString(AppConfig.vTPPEDIDOSTATUS_BLOQ).Split(',');
             long iaux = 0;
             this.vTPPEDIDOSTATUS = lAppConfig_vTPPEDIDOSTATUS_BLOQ.Where(w => long.TryParse(w, out iaux)).Select(s => long.Parse(s).ToGuid()).ToList();
         }

@@ -1,3 +1,4 @@
+using commerce.Terminal;
 namespace commerce.ViewModels.Pedidos
 {
     using commerce.Infrastructure.Mvvm;
@@ -52,7 +53,7 @@ namespace commerce.ViewModels.Pedidos
         {
             mvQuantidades = new decimal[21];
             mvEstoque = new decimal[21];
-            int iPrecisao = App.Instance.getInt(SysConfigKeys.PRECISAO_VALORES);
+            int iPrecisao = TerminalParams.Instance.getInt(SysConfigKeys.PRECISAO_VALORES);
             msFormatDec = Constant.Z;
             // Decimal format grows with configured precision: with precision 2 the pattern is
             // padded to 5 characters.
@@ -67,13 +68,13 @@ namespace commerce.ViewModels.Pedidos
             // orders and budgets.
             if (!S.Instance.Orcamento)
             {
-                mbOptEstoque_ConferirEstoque = App.Instance.getBoolean(SysConfigKeys.OPT_ESTOQUE_CONFERIR, false);
-                mbOptEstoque_AlertarEstoque = App.Instance.getBoolean(SysConfigKeys.OPT_ESTOQUE_ALERTAR, false);
+                mbOptEstoque_ConferirEstoque = TerminalParams.Instance.getBoolean(SysConfigKeys.OPT_ESTOQUE_CONFERIR, false);
+                mbOptEstoque_AlertarEstoque = TerminalParams.Instance.getBoolean(SysConfigKeys.OPT_ESTOQUE_ALERTAR, false);
             }
             else
             {
-                mbOptEstoque_ConferirEstoque = App.Instance.getBoolean(SysConfigKeys.OPT_ESTOQUE_ORCAMENTO_CONFERIR, false);
-                mbOptEstoque_AlertarEstoque = App.Instance.getBoolean(SysConfigKeys.OPT_ESTOQUE_ORCAMENTO_ALERTAR, false);
+                mbOptEstoque_ConferirEstoque = TerminalParams.Instance.getBoolean(SysConfigKeys.OPT_ESTOQUE_ORCAMENTO_CONFERIR, false);
+                mbOptEstoque_AlertarEstoque = TerminalParams.Instance.getBoolean(SysConfigKeys.OPT_ESTOQUE_ORCAMENTO_ALERTAR, false);
             }
 
             // Stock is loaded into the same 1-based layout as the quantities, so mvEstoque[i] is

@@ -18,6 +18,7 @@ using Xamarin.Forms;
 using A;
 using aka;
 using Nextdata.Extensions;
+using commerce.Terminal;
 
 
 namespace commerce.ViewModels.Pedidos
@@ -204,7 +205,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 // A reason is required when no notes were typed. When the boolean parameter read
                 // here is true, a reason is required even if notes were typed.
-                if (MOTIVO == null && (string.IsNullOrEmpty(OBSERVACAO) || global::A.A.Instance.getBoolean(bje.aJc(), false)))
+                if (MOTIVO == null && (string.IsNullOrEmpty(OBSERVACAO) || TerminalParams.Instance.getBoolean(bje.aJc(), false)))
                 {
                     await B().DisplayAlert(AppResources.Atencao, AppResources.VoceDeveInformarUmMotivo, AppResources.Ok);
                     ReleaseTapLock();
@@ -226,7 +227,7 @@ namespace commerce.ViewModels.Pedidos
                             // With no per-client tolerance, the global setting is divided by 1000
                             // before the comparison, so a setting of 500 gives a limit of 0.5 in
                             // the units returned by Util.A.
-                            double distanciaMaxMetros = cli.TOLERANCIA_GPS.IsZero() ? global::A.A.Instance.getDouble(bje.aJD()) / 1000 : cli.TOLERANCIA_GPS;
+                            double distanciaMaxMetros = cli.TOLERANCIA_GPS.IsZero() ? TerminalParams.Instance.getDouble(bje.aJD()) / 1000 : cli.TOLERANCIA_GPS;
                             if(distancia > distanciaMaxMetros){
                                 await B().DisplayAlert(bje.aAn(), bje.aJd(), AppResources.Ok);
                                 ReleaseTapLock();
@@ -269,12 +270,12 @@ namespace commerce.ViewModels.Pedidos
                     // below.
                     if (_visita.ZONA == 1 && _visita.ESTADO == bje.fc()) 
                     {
-                        global::A.A.Instance.setParam(bje.aaq(), _visita.ID_CLIENTE.ToLong());
+                        TerminalParams.Instance.setParam(bje.aaq(), _visita.ID_CLIENTE.ToLong());
                     }
          
                     // The closing time is stamped only when the boolean parameter read here is
                     // false.
-                    if (!global::A.A.Instance.getBoolean(bje.rY(), false)) 
+                    if (!TerminalParams.Instance.getBoolean(bje.rY(), false)) 
                     {
                         _visita.DATA_FECHAMENTO = DateTime.Now;
                     }
@@ -385,7 +386,7 @@ namespace commerce.ViewModels.Pedidos
                 opt.Add(AppResources.Galeria, bje.aiR());
                 // The gallery option is offered only when this boolean parameter is true;
                 // otherwise the camera is used directly.
-                var action = (global::A.A.Instance.getBoolean(bje.air(), false) ? await B().DisplayActionSheet(bje.aiS(), AppResources.Cancelar, null, opt.Keys.ToArray()) : AppResources.Fotos);
+                var action = (TerminalParams.Instance.getBoolean(bje.air(), false) ? await B().DisplayActionSheet(bje.aiS(), AppResources.Cancelar, null, opt.Keys.ToArray()) : AppResources.Fotos);
 
                 // The capture work is queued to the main thread without being awaited, so the tap
                 // lock is released at the end of the method, usually before a photo exists.

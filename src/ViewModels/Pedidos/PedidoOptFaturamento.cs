@@ -6,6 +6,7 @@ using commerce.DB;
 using commerce.Models.Pedidos;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 using Nextdata.Extensions;
 
 namespace commerce.ViewModels.Pedidos
@@ -77,8 +78,8 @@ namespace commerce.ViewModels.Pedidos
 
                 // Orders and quotes read separate parameter sets. The picker is shown when it is
                 // enabled and either not mandatory or configured as the first option.
-                return (!Sessao.Instance.Orcamento && Parametros.Instance.getBoolean(_PEDNOW14subpedCondPgtoVisible, false) && (!Parametros.Instance.getBoolean(_PEDNOW14subpedCondPgtoObrigatoria, false) || Parametros.Instance.getBoolean(_PEDNOW14subpedCondPgtoPrimeiraOpc, false))) ||
-                    (Sessao.Instance.Orcamento && (Parametros.Instance.getBoolean(_ORCNOW14subpedCondPgtoVisible, false) && (!Parametros.Instance.getBoolean(_ORCNOW14subpedCondPgtoObrigatoria, false) || Parametros.Instance.getBoolean(_ORCNOW14subpedCondPgtoPrimeiraOpc, false))));
+                return (!Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoVisible, false) && (!TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoObrigatoria, false) || TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoPrimeiraOpc, false))) ||
+                    (Sessao.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoVisible, false) && (!TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoObrigatoria, false) || TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoPrimeiraOpc, false))));
             }
         }
         public List<COND_PGTO> CondPgtoItemsSource
@@ -96,8 +97,8 @@ namespace commerce.ViewModels.Pedidos
                     var bool_subped_FiltroPorTabpreco = Sessao.Instance.GetConfiguracao().OptFinanceiro_CondPgtoDaTabPreco || Sessao.Instance.TemTabPrecoSelecionada();
                     var bool_REPRES_DEFINE_CONDPGTO = Sessao.Instance.GetConfiguracao().OptMultiRepres_SelInicio;
                     var bool_FATURAMENTO_PEDIDO_LIQUIDO_FILTRA_ORDEM = Sessao.Instance.GetConfiguracao().OptFinanceiro_CndPLibOrd;
-                    var vINT_FATURAMENTO_PEDIDO_LIQUIDO_CONCETIQUE = Parametros.Instance.getInt(_PEDCON14subpedFatLiqFiltraOrdemLibOrd);
-                    var vINT_FATURAMENTO_PEDIDO_QTDE_TIT_VENCIDOS_CONCETIQUE = Parametros.Instance.getInt(_PEDCON14subpedFatLiqFiltraOrdemNTitVencLibera);
+                    var vINT_FATURAMENTO_PEDIDO_LIQUIDO_CONCETIQUE = TerminalParams.Instance.getInt(_PEDCON14subpedFatLiqFiltraOrdemLibOrd);
+                    var vINT_FATURAMENTO_PEDIDO_QTDE_TIT_VENCIDOS_CONCETIQUE = TerminalParams.Instance.getInt(_PEDCON14subpedFatLiqFiltraOrdemNTitVencLibera);
 
 
                     var db = Database.GetConnection(false);
@@ -188,7 +189,7 @@ namespace commerce.ViewModels.Pedidos
                                 continue;
                             if (!cond.VALIDADE.IsDateValid(true))
                                 continue;
-                            if (pedTotal < cond.VALORMIN && !Parametros.Instance.getBoolean(_PEDNOW14subpedCondPgtoCanSkipVlrMin, false))
+                            if (pedTotal < cond.VALORMIN && !TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoCanSkipVlrMin, false))
                                 continue;
 
                             // Open by default only when no filter at all applies.
@@ -275,8 +276,8 @@ namespace commerce.ViewModels.Pedidos
         {
             get
             {
-                return (!Sessao.Instance.Orcamento && Parametros.Instance.getBoolean(_PEDNOW14subpedPortadorVisible, false)) ||
-                    (Sessao.Instance.Orcamento && Parametros.Instance.getBoolean(_ORCNOW14subpedPortadorVisible, false));
+                return (!Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14subpedPortadorVisible, false)) ||
+                    (Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_ORCNOW14subpedPortadorVisible, false));
 
             }
         }
@@ -284,8 +285,8 @@ namespace commerce.ViewModels.Pedidos
         {
             get
             {
-                return (!Sessao.Instance.Orcamento && Parametros.Instance.getBoolean(_PEDNOW14subpedSolicitarLiberacaoSaldoVisible, false)) ||
-                    (Sessao.Instance.Orcamento && Parametros.Instance.getBoolean(_ORCNOW14subpedSolicitarLiberacaoSaldoVisible, false));
+                return (!Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14subpedSolicitarLiberacaoSaldoVisible, false)) ||
+                    (Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_ORCNOW14subpedSolicitarLiberacaoSaldoVisible, false));
             }
         }
         /// <summary>
@@ -296,11 +297,11 @@ namespace commerce.ViewModels.Pedidos
         {
             get {
                 // Faturamento pode ter um dos três tipos: Fix Data, escolher data ou escolher ANOMES/semana
-                var useDataFat = ((!Sessao.Instance.Orcamento && (Parametros.Instance.getBoolean(_PEDNOW14faturamentoUsarDataFat, false) || SubPedido.GetPedido().Faturamento.UsarDataFaturamento))
-                || (Sessao.Instance.Orcamento && (Parametros.Instance.getBoolean(_ORCNOW14faturamentoUsarDataFat, false) || SubPedido.GetPedido().Faturamento.UsarDataFaturamento)));
+                var useDataFat = ((!Sessao.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_PEDNOW14faturamentoUsarDataFat, false) || SubPedido.GetPedido().Faturamento.UsarDataFaturamento))
+                || (Sessao.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_ORCNOW14faturamentoUsarDataFat, false) || SubPedido.GetPedido().Faturamento.UsarDataFaturamento)));
 
                 if (useDataFat)
-                    return ((!Sessao.Instance.Orcamento && Parametros.Instance.getBoolean(_PEDNOW14diadoFatIntervalo, false)) || (Sessao.Instance.Orcamento && Parametros.Instance.getBoolean(_ORCNOW14diadoFatIntervalo, false))) ? 1 : 2;
+                    return ((!Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14diadoFatIntervalo, false)) || (Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_ORCNOW14diadoFatIntervalo, false))) ? 1 : 2;
                 
                 // The weekly mode applies when any week bit is set. It becomes year/month when an
                 // ordered product's group has programmed billing (FATPROG_USAR).
@@ -523,11 +524,11 @@ namespace commerce.ViewModels.Pedidos
                             PardMinValue = repre.PARCELA_MINIMA;
                     }
                     if (PardMinValue < 0.01M)
-                        PardMinValue = Sessao.Instance.Orcamento ? Parametros.Instance.getDecimal(_ORC14mobMinValPrestRepres) : Parametros.Instance.getDecimal(_PED14mobMinValPrestRepres);
+                        PardMinValue = Sessao.Instance.Orcamento ? TerminalParams.Instance.getDecimal(_ORC14mobMinValPrestRepres) : TerminalParams.Instance.getDecimal(_PED14mobMinValPrestRepres);
                 }
 
                 // verifica se alguma parcela está abaixo do minimo estipulado
-                if (Sessao.Instance.Orcamento ? Parametros.Instance.getBoolean(_ORCNOW14diadoFatIntervalo, false) : Parametros.Instance.getBoolean(_PEDNOW14diadoFatIntervalo, false))
+                if (Sessao.Instance.Orcamento ? TerminalParams.Instance.getBoolean(_ORCNOW14diadoFatIntervalo, false) : TerminalParams.Instance.getBoolean(_PEDNOW14diadoFatIntervalo, false))
                 {
                     foreach (var parcela in _parcelas)
                     {
@@ -560,7 +561,7 @@ namespace commerce.ViewModels.Pedidos
                         await GetMessageServices().DisplayAlert(AppResources.Atencao, string.Format(AppResources.PedValorMinParaNaoAting, OptFaturamento.Condicao.VALORMIN.ToString(_FormatoValor), AppResources.condPagto.ToLower()), AppResources.Ok);
                     }
                     
-                    if (Sessao.Instance.Orcamento ? Parametros.Instance.getBoolean(_ORCNOW14subpedCondPgtoObrigatoria, false) : Parametros.Instance.getBoolean(_PEDNOW14subpedCondPgtoObrigatoria, false)) {
+                    if (Sessao.Instance.Orcamento ? TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoObrigatoria, false) : TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoObrigatoria, false)) {
                         var cp = OptFaturamento.Condicao;
                         List<TABP_CPGTO> tabCond;
                         using (db.Lock(_KeyOptFaturamentoOk))

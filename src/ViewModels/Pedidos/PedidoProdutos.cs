@@ -13,6 +13,7 @@ using commerce.Models.Pedidos;
 using commerce.Pages.Pedidos;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 using commerce.ViewModels.Services;
 using commerce.ViewModels.Sistema;
 using Xamarin.Forms;
@@ -40,16 +41,16 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         public string ClienteTitulo => getCliente();
         public bool TotalIsVisible => true;
-        public bool FlexIsVisible => Config.Instance.getBoolean("flexvendedor", false);
+        public bool FlexIsVisible => TerminalParams.Instance.getBoolean("flexvendedor", false);
         public string Flex => $"{Sessao.Instance.Totais.Total_Flex}";
-        public bool QuantidadeIsVisible => Config.Instance.getBoolean(conferenciaQtd, false);
+        public bool QuantidadeIsVisible => TerminalParams.Instance.getBoolean(conferenciaQtd, false);
         public string Quantidade => $"{Util.Util.EstoqueToString(Sessao.Instance.Itens().QuantidadeTotal(), null)}";
         public string Total => $"{Sessao.Instance.Totais.Subtotal}";
-        public bool ComissaoIsVisible => Config.Instance.getBoolean(convCom, false);
+        public bool ComissaoIsVisible => TerminalParams.Instance.getBoolean(convCom, false);
         public string Comissao => $"{Sessao.Instance.Totais.Total_Comissao}";
-        public bool TotalSTIsVisible => Config.Instance.getBoolean("tela_orcamento_subtotalst", false);
+        public bool TotalSTIsVisible => TerminalParams.Instance.getBoolean("tela_orcamento_subtotalst", false);
         public string TotalST => $"{Sessao.Instance.Totais.SubtotalST}";
-        public bool TotalIPIIsVisible => Config.Instance.getBoolean("tela_orcamento_total_ipi", false);
+        public bool TotalIPIIsVisible => TerminalParams.Instance.getBoolean("tela_orcamento_total_ipi", false);
         public string TotalIPI => $"{Sessao.Instance.Totais.Total_IPI}";
 
         PedidoProduto itemSelected;
@@ -77,7 +78,7 @@ namespace commerce.ViewModels.Pedidos
             FinalizarCommand = new Command(whenFinalizarPedidoTapped);
         }
 
-        bool isKitProm() => Config.Instance.getBoolean("utilizakitprom_ped", false);
+        bool isKitProm() => TerminalParams.Instance.getBoolean("utilizakitprom_ped", false);
 
         async void whenMenuTapped()
         {
@@ -99,7 +100,7 @@ namespace commerce.ViewModels.Pedidos
                 // Each position in the menu_pedido flag array turns one menu entry on. The same
                 // position is read for import and for backup, so those two entries always show or
                 // hide together.
-                var conf = Config.Instance.getBooleanArray("menu_pedido");
+                var conf = TerminalParams.Instance.getBooleanArray("menu_pedido");
 
                 if (conf[0])
                     sheet.Add(AppResources.cliDet, DetalheCliente);
@@ -130,16 +131,16 @@ namespace commerce.ViewModels.Pedidos
 
                 //se for pedido
                 if (!Sessao.Instance.Orcamento && conf[5]) //convert_ped_orc
-                    sheet.Add(string.Concat(AppResources.convertePara, " ", Config.Instance.getString(vlOrc)), ConverteParaOrcamento);
+                    sheet.Add(string.Concat(AppResources.convertePara, " ", TerminalParams.Instance.getString(vlOrc)), ConverteParaOrcamento);
 
-                if (Config.Instance.getBoolean("use_tabpreco", false) && !Sessao.Instance.PedidoSemTabelaDePreco())
+                if (TerminalParams.Instance.getBoolean("use_tabpreco", false) && !Sessao.Instance.PedidoSemTabelaDePreco())
                     sheet.Add(AppResources.trocaTabP, TrocaTabelaDePrecos);
 
                 sheet.Add(AppResources.Legendas, _LegendasCommand);
 
                 if (conf[3])
                 {
-                    string pedOrOrc = !Sessao.Instance.Orcamento ? AppResources.sairDoPed : string.Format("{0} {1}", AppResources.sairDo, Config.Instance.getString(vlOrc));
+                    string pedOrOrc = !Sessao.Instance.Orcamento ? AppResources.sairDoPed : string.Format("{0} {1}", AppResources.sairDo, TerminalParams.Instance.getString(vlOrc));
 
                     sheet.Add(pedOrOrc, whenCancelTapped);
                 }
@@ -223,7 +224,7 @@ namespace commerce.ViewModels.Pedidos
                 Sessao.Instance.IsBusy = true;
 
                 //verifica se vai usar o estoqueLoc do cliente
-                if (Config.Instance.getBoolean(!Sessao.Instance.Orcamento ? "usarestocloccli" : "CLIENTE_NV_estoqueloc", false))
+                if (TerminalParams.Instance.getBoolean(!Sessao.Instance.Orcamento ? "usarestocloccli" : "CLIENTE_NV_estoqueloc", false))
                 {
                     var connection = Database.Get(false);
 
@@ -323,22 +324,22 @@ namespace commerce.ViewModels.Pedidos
                 },
                 new LegendaVM.Legenda
                 {
-                    COR = Color.FromUint((uint)Config.Instance.getInt(c_ExcederQtdEstoque_Normal)),
+                    COR = Color.FromUint((uint)TerminalParams.Instance.getInt(c_ExcederQtdEstoque_Normal)),
                     TITULO = AppResources.itemAcimaEstBaixo
                 },
                 new LegendaVM.Legenda
                 {
-                    COR = Color.FromUint((uint)Config.Instance.getInt(RowColorOutOfPoliticalRule)),
+                    COR = Color.FromUint((uint)TerminalParams.Instance.getInt(RowColorOutOfPoliticalRule)),
                     TITULO = AppResources.itemDescontAdd
                 },
                 new LegendaVM.Legenda
                 {
-                    COR = Color.FromUint((uint)Config.Instance.getInt(ExceedQtdEstoqueDevice_Normal)),
+                    COR = Color.FromUint((uint)TerminalParams.Instance.getInt(ExceedQtdEstoqueDevice_Normal)),
                     TITULO = AppResources.itemAcImEstDisp
                 },
                 new LegendaVM.Legenda
                 {
-                    COR = Color.FromUint((uint)Config.Instance.getInt(RowColorOutOfPoliticalRuleAndExceedQtdEstoque)),
+                    COR = Color.FromUint((uint)TerminalParams.Instance.getInt(RowColorOutOfPoliticalRuleAndExceedQtdEstoque)),
                     TITULO = AppResources.itemDescontAdc_Est
                 }
                 },
@@ -449,12 +450,12 @@ namespace commerce.ViewModels.Pedidos
                         if (Sessao.Instance.PedProdOperacaoID.In(Guid.Empty, Operacao.Venda))
                             if (Sessao.Instance.Orcamento)
                             {
-                                if (Config.Instance.getBoolean("avisaratu_prodoocond_orc", false))
+                                if (TerminalParams.Instance.getBoolean("avisaratu_prodoocond_orc", false))
                                     Dialog().DisplayAlert(AppResources.Atencao, AppResources.RemoveItemCondPgto, AppResources.Ok);
                             }
                             else
                             {
-                                if (Config.Instance.getBoolean("avisaratu_prodoocond_ped", false))
+                                if (TerminalParams.Instance.getBoolean("avisaratu_prodoocond_ped", false))
                                     Dialog().DisplayAlert(AppResources.Atencao, AppResources.RemoveItemCondPgto, AppResources.Ok);
                             }
                 }
@@ -483,7 +484,7 @@ namespace commerce.ViewModels.Pedidos
             // no-sale for the client or only shows a warning.
             if (Sessao.Instance.Produtos().Count == 0)
             {
-                if (Config.Instance.getBoolean("fic_vend.multpergpedvaz", false))
+                if (TerminalParams.Instance.getBoolean("fic_vend.multpergpedvaz", false))
                 {
                     if (await Dialog().DisplayAlert(AppResources.Atencao, AppResources.SemProdutoNegCli, AppResources.sim, AppResources.nao))
                     {
@@ -492,7 +493,7 @@ namespace commerce.ViewModels.Pedidos
                         var tmpVisita = Sessao.Instance.Visita;
                         Sessao.DisposeInstance();
 
-                        if (Config.Instance.getBoolean("acessofinvendedor", false))
+                        if (TerminalParams.Instance.getBoolean("acessofinvendedor", false))
                             await new Rotas.Zonas().AcessaFinanceiroCliente(tmpVisita, true, 0);
                         else
                             await App().SetMainPageAsync(Constantes.PedidoNegPage, new PedidoNeg(tmpVisita, true, 0));
@@ -539,7 +540,7 @@ namespace commerce.ViewModels.Pedidos
 
         protected async void ConverteParaOrcamento()
         {
-            string msg = string.Concat(AppResources.ConverterParaOrc, Config.Instance.getString("valoresItOc"), "?");
+            string msg = string.Concat(AppResources.ConverterParaOrc, TerminalParams.Instance.getString("valoresItOc"), "?");
 
             if (await Dialog().DisplayAlert(AppResources.Atencao, msg, AppResources.sim, AppResources.nao))
             {
@@ -566,7 +567,7 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         public void AtualizaBindings()
         {
-            Title = Sessao.Instance.Orcamento ? string.Format("{0} {1}", AppResources.itensDo, Config.Instance.getString(vlOrc)) : AppResources.itensPed;
+            Title = Sessao.Instance.Orcamento ? string.Format("{0} {1}", AppResources.itensDo, TerminalParams.Instance.getString(vlOrc)) : AppResources.itensPed;
 
             OnPropertyChanged(discrPed);
 
@@ -576,7 +577,7 @@ namespace commerce.ViewModels.Pedidos
             // items with quantities 2 and 3 priced 10 and 5 show quantity 5 and price 15.
             var t = new ObservableCollection<PedidoProduto>(Sessao.Instance.Produtos().ProdutosDoPedido(isKitProm()).Select(p =>
             {
-                if (p.ID_KITPROM != Guid.Empty && Config.Instance.getBoolean("utilizakitprom_ped", false))
+                if (p.ID_KITPROM != Guid.Empty && TerminalParams.Instance.getBoolean("utilizakitprom_ped", false))
                 {
                     return new PedidoProduto
                     {

@@ -14,6 +14,7 @@ using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 
 using Nextdata.Extensions;
 
@@ -42,7 +43,7 @@ namespace commerce.ViewModels.Pedidos
 
         internal PedidoSubpedidos()
         {
-            Title = Market.Instance.Orcamento ? AppSettings.Instance.getString(nameof(R.ttl_orcamento)) : AppResources.pedidos;
+            Title = Market.Instance.Orcamento ? TerminalParams.Instance.getString(nameof(R.ttl_orcamento)) : AppResources.pedidos;
 
             GravaCommand = new Command(GravaCommand_Execute);
         }
@@ -63,7 +64,7 @@ namespace commerce.ViewModels.Pedidos
                     {
                         var ret = new List<Infrastructure.Tuple<Int32, String, decimal, Color>>();
 
-                        var title_pedido = Market.Instance.Orcamento ? AppSettings.Instance.getString(nameof(R.lbl_orcamento)) : AppResources.Pedido;
+                        var title_pedido = Market.Instance.Orcamento ? TerminalParams.Instance.getString(nameof(R.lbl_orcamento)) : AppResources.Pedido;
 
                         // Sub-orders are listed in ascending index order.
                         foreach (commerce.Models.Pedidos.PedidoSubpedido sp in Market.Instance.H().OrderBy(om => om.A()))

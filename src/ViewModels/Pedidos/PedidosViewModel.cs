@@ -18,6 +18,7 @@ using System.Linq;
 using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -63,7 +64,7 @@ namespace commerce.ViewModels.Pedidos
                 if (miTipoPedido == TipoPedido.OrcamentoB2B)
                     return AppResources.OrcamentoB2B;
 
-                string label = App.Config.getString(ConfiguracaoConsts.Label_EntidadePedido);
+                string label = TerminalParams.Instance.getString(ConfiguracaoConsts.Label_EntidadePedido);
                 if (!string.IsNullOrWhiteSpace(label))
                     return label;
                 else
@@ -81,7 +82,7 @@ namespace commerce.ViewModels.Pedidos
                 if (miTipoPedido == TipoPedido.OrcamentoB2B)
                     return AppResources.OrcamentosB2B;
 
-                string label = App.Config.getString(ConfiguracaoConsts.Label_EntidadePedidoPlural);
+                string label = TerminalParams.Instance.getString(ConfiguracaoConsts.Label_EntidadePedidoPlural);
                 if (!string.IsNullOrWhiteSpace(label))
                     return label;
                 else
@@ -93,7 +94,7 @@ namespace commerce.ViewModels.Pedidos
         /// Reads the order or budget GPS requirement depending on the current type. New entries are
         /// blocked when it is on and no coordinates are known.
         /// </summary>
-        private bool mbExigeGpsEntreTentativas { get { return (App.Config.getBoolean(mbIsPedido ? ConfiguracaoConsts.Pedido_ExigirGPS : ConfiguracaoConsts.Orcamento_ExigirGPS, false)); } }
+        private bool mbExigeGpsEntreTentativas { get { return (TerminalParams.Instance.getBoolean(mbIsPedido ? ConfiguracaoConsts.Pedido_ExigirGPS : ConfiguracaoConsts.Orcamento_ExigirGPS, false)); } }
 
         public bool NovoIsVisible
         {
@@ -104,8 +105,8 @@ namespace commerce.ViewModels.Pedidos
                 // mirrors the checks in Novo.
                 return (miTipoPedido != TipoPedido.OrcamentoB2B &&
                         !mbModalPage &&
-                        (!App.Config.getBoolean(ConfiguracaoConsts.VendaForaRota, false) || App.Config.getBoolean(ConfiguracaoConsts.Rota_PropostaComercial, false)) &&
-                        !App.Config.getBoolean(ConfiguracaoConsts.Ped_InativarPedidos, false));
+                        (!TerminalParams.Instance.getBoolean(ConfiguracaoConsts.VendaForaRota, false) || TerminalParams.Instance.getBoolean(ConfiguracaoConsts.Rota_PropostaComercial, false)) &&
+                        !TerminalParams.Instance.getBoolean(ConfiguracaoConsts.Ped_InativarPedidos, false));
             }
         }
 
@@ -120,7 +121,7 @@ namespace commerce.ViewModels.Pedidos
             if (AcquireTapLock())
             {
                 bool lbPermiteNovo = true;
-                if (App.Config.getBoolean(ConfiguracaoConsts.VendaForaRota, false) && !App.Config.getBoolean(ConfiguracaoConsts.Rota_PropostaComercial, false))
+                if (TerminalParams.Instance.getBoolean(ConfiguracaoConsts.VendaForaRota, false) && !TerminalParams.Instance.getBoolean(ConfiguracaoConsts.Rota_PropostaComercial, false))
                 {
                     lbPermiteNovo = false;
                     await base.DisplayAlert(AppResources.Atencao, string.Format(AppResources.NaoPermOrcForaRota, LabelPedido.ToLower()), AppResources.Ok);
@@ -130,7 +131,7 @@ namespace commerce.ViewModels.Pedidos
                     lbPermiteNovo = false;
                     await base.DisplayAlert(AppResources.Atencao, string.Format(AppResources.NaoPermPedSemGPS, LabelPedido.ToLower()), AppResources.Ok);
                 }
-                if (App.Config.getBoolean(ConfiguracaoConsts.Ped_InativarPedidos, false))
+                if (TerminalParams.Instance.getBoolean(ConfiguracaoConsts.Ped_InativarPedidos, false))
                 {
                     lbPermiteNovo = false;
                     await base.DisplayAlert(AppResources.Atencao, string.Format(AppResources.NaoPermPedForaRota, LabelPedido), AppResources.Ok);
@@ -222,7 +223,7 @@ namespace commerce.ViewModels.Pedidos
                 // other value including 0.
                 if (await base.DisplayAlert(AppResources.Atencao, string.Format((itensCount == 1 ? AppResources.RemoverPedidoSingular : AppResources.RemoverPedidoPlural), LabelPedido.ToLower(), itensCount), AppResources.Ok, AppResources.Cancelar))
                 {
-                    if (mbIsPedido && App.Config.getBoolean(ConfiguracaoConsts.VendaForaRota, false) && App.Config.getBoolean(ConfiguracaoConsts.Agenda_LiberarNaoVenda, false))
+                    if (mbIsPedido && TerminalParams.Instance.getBoolean(ConfiguracaoConsts.VendaForaRota, false) && TerminalParams.Instance.getBoolean(ConfiguracaoConsts.Agenda_LiberarNaoVenda, false))
                     {
                         // Matches only a visit whose DATA equals the current instant exactly. A
                         // visit is relinked only when that match succeeds; otherwise the lost-sale
@@ -398,7 +399,7 @@ namespace commerce.ViewModels.Pedidos
             }
         }
 
-        public bool mbOptCotacao_SupervisorAutCot { get { return App.Config.getBoolean(ConfiguracaoConsts.OptCotacao_SupervisorAutCot, false); } }
+        public bool mbOptCotacao_SupervisorAutCot { get { return TerminalParams.Instance.getBoolean(ConfiguracaoConsts.OptCotacao_SupervisorAutCot, false); } }
 
         public ObservableCollection<PedidoGeral> DataSource
         {
@@ -412,7 +413,7 @@ namespace commerce.ViewModels.Pedidos
                     IsLoading = true;
                     ObservableCollection<PedidoGeral> result = null;
 
-                    Guid repId = App.Config.getLong(Models.Action.Consts.Comon.USER_ID).ToGuid();
+                    Guid repId = TerminalParams.Instance.getLong(Models.Action.Consts.Comon.USER_ID).ToGuid();
                     IEnumerable<PedidoGeral> mvCollection = null;
 
                     if (miTipoPedido.HasValue && miTipoPedido.Value == TipoPedido.OrcamentoB2B)
@@ -441,9 +442,9 @@ namespace commerce.ViewModels.Pedidos
                             string strOrdenamento = Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__OrdenamentoDefault;
                             // The televendas budget condition is appended only in modal selection,
                             // and the variant depends on whether the user may approve discounts.
-                            if (App.Config.getBoolean(ConfiguracaoConsts.Orcamento_Televendas, false) && mbModalPage)
+                            if (TerminalParams.Instance.getBoolean(ConfiguracaoConsts.Orcamento_Televendas, false) && mbModalPage)
                             {
-                                if (App.Config.getBoolean(ConfiguracaoConsts.Televendas_AprovarDescontos, false))
+                                if (TerminalParams.Instance.getBoolean(ConfiguracaoConsts.Televendas_AprovarDescontos, false))
                                 {
                                     strCondition += Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__ConditionCondicaoOrcamentoTelevendas;
                                 }
@@ -462,7 +463,7 @@ namespace commerce.ViewModels.Pedidos
                             // filter is added only when viewing other representatives' orders is
                             // disabled and a device id is configured.
                             sql = (string.Format(Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__TipoPedido, (int)miTipoPedido.Value) + Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__SupervisorComSubordinados);
-                            if (!App.Config.getBoolean(Models.Action.Pedidos.ConfiguracaoConsts.Rep_VisualizarPedidosOutros, false))
+                            if (!TerminalParams.Instance.getBoolean(Models.Action.Pedidos.ConfiguracaoConsts.Rep_VisualizarPedidosOutros, false))
                             {
                                 if (!string.IsNullOrEmpty(UserConfig.Instance.getString(ConfiguracaoConsts.Device_Id)))
                                 {
@@ -692,7 +693,7 @@ namespace commerce.ViewModels.Pedidos
         public void EscolhePedidoImportar()
         {
             mbModalPage = true;
-            Qtd_Pedido = App.Config.getInt(ConfiguracaoConsts.Norvitra_Qtd_Dias_Recuperar_Pedido);
+            Qtd_Pedido = TerminalParams.Instance.getInt(ConfiguracaoConsts.Norvitra_Qtd_Dias_Recuperar_Pedido);
             this.mtcsPedidoEscolhido = new TaskCompletionSource<PedidoGeral>();
         }
 

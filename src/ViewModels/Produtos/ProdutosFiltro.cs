@@ -11,6 +11,7 @@ using System.Windows.Input;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Produtos
 {
@@ -56,14 +57,14 @@ namespace commerce.ViewModels.Produtos
 
                 // The stock location is only loaded when its field is shown; otherwise ESTOQUELOC
                 // stays null and the group list ignores it.
-                if (global::A.A.Instance.getBoolean(bje.kf(), false))
+                if (TerminalParams.Instance.getBoolean(bje.kf(), false))
                 {
                     ESTOQUELOCIsVisible = true;
                     ESTOQUELOC = conn.Find<A.ESTOQUELOC>(selESTOQUELOC);
                 }
 
                 //descobrir quais parametros devo exibir
-                ConfigBooleanArray ParametrosFiltro = global::A.A.Instance.getBooleanArray(bje.aw());
+                ConfigBooleanArray ParametrosFiltro = TerminalParams.Instance.getBooleanArray(bje.aw());
 
                 //Exibir repres e suas dependentes
                 if (ParametrosFiltro[(Int32)eParametersPageFiltroPos.MostrarRepres])
@@ -106,7 +107,7 @@ namespace commerce.ViewModels.Produtos
                     {
                         KITIsVisible = false;
                     }
-                    if (!global::A.A.Instance.getBoolean(bje.aBb(), false) && KIT != null)
+                    if (!TerminalParams.Instance.getBoolean(bje.aBb(), false) && KIT != null)
                     {
                         // Unless the setting read above is on, a preselected kit with TIPO 2 to 5
                         // locks the kit field, which also stops Clear from resetting it.
@@ -166,7 +167,7 @@ namespace commerce.ViewModels.Produtos
                 PERFILCLIENTE = conn.Find<A.CLIENTE>(selPERFILCLIENTE);
 
                 //Operação
-                if (global::A.A.Instance.getBoolean(bje.aFA(), false))
+                if (TerminalParams.Instance.getBoolean(bje.aFA(), false))
                 {
                     OPERACAOIsVisible = true;
                     if (selOPERACAO != null)
@@ -523,7 +524,7 @@ namespace commerce.ViewModels.Produtos
                             // When this setting equals 2, groups come from the products of the
                             // representative (distinct non-empty ID_GRUPO) instead of the
                             // ID_REPRES column of the group itself.
-                            if (global::A.A.Instance.getInt(bje.aeZ()) == 2)
+                            if (TerminalParams.Instance.getInt(bje.aeZ()) == 2)
                             {
                                 // ToList materialises the products before GroupBy, so the grouping
                                 // runs in memory and not as SQL.
@@ -642,7 +643,7 @@ namespace commerce.ViewModels.Produtos
                         }
                         else if (REPRES != null)
                         {
-                            if (global::A.A.Instance.getInt(bje.aeZ()) == 2)
+                            if (TerminalParams.Instance.getInt(bje.aeZ()) == 2)
                             {
                                 var produtos = conn.Table<A.PRODUTO>().Where(x => x.ID_SUBG != Guid.Empty && x.ID_REPRES == REPRES.REPRES_ID).ToList().GroupBy(x => x.ID_SUBG).Select(x => x.Key);
 

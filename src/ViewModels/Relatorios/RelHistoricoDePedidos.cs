@@ -7,6 +7,7 @@ using commerce.Resources;
 using commerce.ViewModels.Relatorios.Internos;
 using commerce.Util;
 using Syncfusion.SfDataGrid.XForms;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Relatorios
 {
@@ -20,7 +21,7 @@ namespace commerce.ViewModels.Relatorios
 			this.Title = AppResources.HistoricoDePedidos;
 			// The setting holds a number of days; the period starts that many days before today,
 			// e.g. 30 gives today minus 30 days.
-			var minDate = DateTime.Today.AddDays(-global::A.A.Instance.getInt(bje.ahD()));
+			var minDate = DateTime.Today.AddDays(-TerminalParams.Instance.getInt(bje.ahD()));
 			var sql = bje.aKL();
 			var conexao = Database.A(false);
 			// The query runs while the connection lock is held, so the whole result list is built

@@ -9,6 +9,7 @@ using commerce.Models;
 using commerce.Util;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Relatorios
 {
@@ -116,7 +117,7 @@ namespace commerce.ViewModels.Relatorios
         // Each index switches on one column group: 0 code, 1 reference, 2 barcode, 3 name, 4 last
         // price, 5 last quantity, 6 last date, 7 year, 8 semester, 9 quarter, 10 month, 11
         // average. The array needs at least 12 entries or indexing throws inside the task.
-        var booleanConfigArray = global::A.A.Instance.getBooleanArray(Constantes.Pref_Contantes.HISTORICO_PROD_DET1_ARRAY);
+        var booleanConfigArray = TerminalParams.Instance.getBooleanArray(Constantes.Pref_Contantes.HISTORICO_PROD_DET1_ARRAY);
         // Columns come only from the settings array; with automatic generation the grid would also
         // add a column for every public property of CLIINFOPROD.
         dgHistoricoProdutos.AutoGenerateColumns = false;

@@ -4,6 +4,7 @@ using commerce.Models.Rotas;
 using commerce.Resources;
 using commerce.Services;
 using commerce.Util;
+using commerce.Terminal;
 using System;
 using System.Threading.Tasks;
 using commerce.Infrastructure.Mvvm;
@@ -26,7 +27,7 @@ namespace commerce.ViewModels.Rotas
         public bool VISITAABRIRIsVisible { get; set; }
         public bool VISITAFECHARIsVisible { get; set; }
         public bool NOVAIsVisible { get; set; }
-        public bool EDITARIsVisible { get { return AppSettings.Instance.getBoolean(bje.SI(), false); } }
+        public bool EDITARIsVisible { get { return TerminalParams.Instance.getBoolean(bje.SI(), false); } }
         public Command DetalhesClienteCommand { get; set; }
         public Command PedidosCommand { get; set; }
         public Command PedidoNegadoCommand { get; set; }
@@ -87,7 +88,7 @@ namespace commerce.ViewModels.Rotas
             // Counts visits already made today; with a limit of 10 and 7 done, VisitasRestantes is
             // 3, and it can go negative.
             var te = await Database.GetConnection(false).ExecuteScalarAsync<int>(bje.ajj(), DateTime.Today);
-            VisitasRestantes = AppSettings.Instance.getInt(bje.fb()) - te;
+            VisitasRestantes = TerminalParams.Instance.getInt(bje.fb()) - te;
 
             // Ordering is offered for one status only while visits remain, and for the other
             // status regardless of the remaining count.
@@ -96,7 +97,7 @@ namespace commerce.ViewModels.Rotas
                 if (PEDIDOIsVisible == false) { PEDIDOIsVisible = true; }
                 // The refused-order action also needs its setting enabled and at least one visit
                 // left.
-                if (PEDIDONEGIsVisible == false) { PEDIDONEGIsVisible = AppSettings.Instance.getBoolean(bje.ajK(), false) && VisitasRestantes > 0; }
+                if (PEDIDONEGIsVisible == false) { PEDIDONEGIsVisible = TerminalParams.Instance.getBoolean(bje.ajK(), false) && VisitasRestantes > 0; }
             }
             else 
             {

@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using commerce.Services;
 using commerce.Util;
+using commerce.Terminal;
 using Acr.UserDialogs;
 using Plugin.Geolocator;
 using Plugin.Geolocator.Abstractions;
@@ -163,26 +164,26 @@ namespace commerce.ViewModels.Rotas
         void VisitasLegendas()
         {
             List<commerce.ViewModels.Sistema.LegendaVM.Legenda> lega = new List<commerce.ViewModels.Sistema.LegendaVM.Legenda>();
-            if (Parametros.Instance.getInt(K.LEGENDA_CLIENTEEXTRA_SELECIONADO) != 0)
-                legenda_add(lega, Parametros.Instance.getInt(K.COR_CLIENTEEXTRA_SELECIONADO), K.TITULO_CLIENTEEXTRA_SELECIONADO);
-            if (Parametros.Instance.getInt(K.LEGENDA_VISITAS_SELECIONADO) != 0)
-                legenda_add(lega, Parametros.Instance.getInt(K.COR_VISITAS_SELECIONADO), K.TITULO_VISITAS_SELECIONADO);
-            if (Parametros.Instance.getInt(K.LEGENDA_VISITAS_EMANDAMENTO) != 0)
-                legenda_add(lega, Parametros.Instance.getInt(K.COR_VISITAS_EMANDAMENTO), K.TITULO_VISITAS_EMANDAMENTO);
-            if (Parametros.Instance.getInt(K.LEGENDA_VISITAS_EMANDAMENTO_SELECIONADO) != 0)
-                legenda_add(lega, Parametros.Instance.getInt(K.COR_VISITAS_EMANDAMENTO_SELECIONADO), K.TITULO_VISITAS_EMANDAMENTO_SELECIONADO);
-            if (Parametros.Instance.getInt(K.LEGENDA_VISITAS_VISITADO) != 0)
-                legenda_add(lega, Parametros.Instance.getInt(K.COR_VISITAS_VISITADO), K.TITULO_VISITAS_VISITADO);
-            if (Parametros.Instance.getInt(K.LEGENDA_VISITAS_VISITADO_SELECIONADO) != 0)
-                legenda_add(lega, Parametros.Instance.getInt(K.COR_VISITAS_VISITADO_SELECIONADO), K.TITULO_VISITAS_VISITADO_SELECIONADO);
-            if (Parametros.Instance.getInt(K.LEGENDA_VISITAS_FUTURO) != 0)
-                legenda_add(lega, Parametros.Instance.getInt(K.COR_VISITAS_FUTURO), K.TITULO_VISITAS_FUTURO);
-            if (Parametros.Instance.getInt(K.LEGENDA_VISITAS_FUTURO_SELECIONADO) != 0)
-                legenda_add(lega, Parametros.Instance.getInt(K.COR_VISITAS_FUTURO_SELECIONADO), K.TITULO_VISITAS_FUTURO_SELECIONADO);
-            if (Parametros.Instance.getInt(K.LEGENDA_VISITAS_PENDENTE) != 0)
-                legenda_add(lega, Parametros.Instance.getInt(K.COR_VISITAS_PENDENTE), K.TITULO_VISITAS_PENDENTE);
-            if (Parametros.Instance.getInt(K.LEGENDA_VISITAS_PENDENTE_SELECIONADO) != 0)
-                legenda_add(lega, Parametros.Instance.getInt(K.COR_VISITAS_PENDENTE_SELECIONADO), K.TITULO_VISITAS_PENDENTE_SELECIONADO);
+            if (TerminalParams.Instance.getInt(K.LEGENDA_CLIENTEEXTRA_SELECIONADO) != 0)
+                legenda_add(lega, TerminalParams.Instance.getInt(K.COR_CLIENTEEXTRA_SELECIONADO), K.TITULO_CLIENTEEXTRA_SELECIONADO);
+            if (TerminalParams.Instance.getInt(K.LEGENDA_VISITAS_SELECIONADO) != 0)
+                legenda_add(lega, TerminalParams.Instance.getInt(K.COR_VISITAS_SELECIONADO), K.TITULO_VISITAS_SELECIONADO);
+            if (TerminalParams.Instance.getInt(K.LEGENDA_VISITAS_EMANDAMENTO) != 0)
+                legenda_add(lega, TerminalParams.Instance.getInt(K.COR_VISITAS_EMANDAMENTO), K.TITULO_VISITAS_EMANDAMENTO);
+            if (TerminalParams.Instance.getInt(K.LEGENDA_VISITAS_EMANDAMENTO_SELECIONADO) != 0)
+                legenda_add(lega, TerminalParams.Instance.getInt(K.COR_VISITAS_EMANDAMENTO_SELECIONADO), K.TITULO_VISITAS_EMANDAMENTO_SELECIONADO);
+            if (TerminalParams.Instance.getInt(K.LEGENDA_VISITAS_VISITADO) != 0)
+                legenda_add(lega, TerminalParams.Instance.getInt(K.COR_VISITAS_VISITADO), K.TITULO_VISITAS_VISITADO);
+            if (TerminalParams.Instance.getInt(K.LEGENDA_VISITAS_VISITADO_SELECIONADO) != 0)
+                legenda_add(lega, TerminalParams.Instance.getInt(K.COR_VISITAS_VISITADO_SELECIONADO), K.TITULO_VISITAS_VISITADO_SELECIONADO);
+            if (TerminalParams.Instance.getInt(K.LEGENDA_VISITAS_FUTURO) != 0)
+                legenda_add(lega, TerminalParams.Instance.getInt(K.COR_VISITAS_FUTURO), K.TITULO_VISITAS_FUTURO);
+            if (TerminalParams.Instance.getInt(K.LEGENDA_VISITAS_FUTURO_SELECIONADO) != 0)
+                legenda_add(lega, TerminalParams.Instance.getInt(K.COR_VISITAS_FUTURO_SELECIONADO), K.TITULO_VISITAS_FUTURO_SELECIONADO);
+            if (TerminalParams.Instance.getInt(K.LEGENDA_VISITAS_PENDENTE) != 0)
+                legenda_add(lega, TerminalParams.Instance.getInt(K.COR_VISITAS_PENDENTE), K.TITULO_VISITAS_PENDENTE);
+            if (TerminalParams.Instance.getInt(K.LEGENDA_VISITAS_PENDENTE_SELECIONADO) != 0)
+                legenda_add(lega, TerminalParams.Instance.getInt(K.COR_VISITAS_PENDENTE_SELECIONADO), K.TITULO_VISITAS_PENDENTE_SELECIONADO);
 
             var legendas = new commerce.ViewModels.Sistema.LegendaVM(lega, true, false, false);
             Navegacao().PushModalAsync(Paginas.Legendas, legendas, true);
@@ -223,8 +224,8 @@ namespace commerce.ViewModels.Rotas
             // The stored next-client id may be a Guid string. If parsing fails it is read as a
             // long and converted, so older numeric ids still resolve.
             Guid idProximoCliente = Guid.Empty;
-            if (!Guid.TryParse(Parametros.Instance.getString(K.ID_PROXIMO_CLIENTE), out idProximoCliente))
-                idProximoCliente = Parametros.Instance.getLong(K.ID_PROXIMO_CLIENTE).ToGuid();
+            if (!Guid.TryParse(TerminalParams.Instance.getString(K.ID_PROXIMO_CLIENTE), out idProximoCliente))
+                idProximoCliente = TerminalParams.Instance.getLong(K.ID_PROXIMO_CLIENTE).ToGuid();
 
             var connection = commerce.Util.Database.GetConnection(false);
             using (connection.Lock(K.LOCK_ZONAS))
@@ -248,7 +249,7 @@ namespace commerce.ViewModels.Rotas
                 // them, so this must run before the objects are built.
                 visitados = connection.Query<Infrastructure.Tuple<Guid>>(FIELD.SQL_CLIENTES_VISITADOS, DateTime.Today, DateTime.Today.AddDays(1)).ToHashSet();
                 agendados = connection.Query<Infrastructure.Tuple<Guid>>(FIELD.SQL_CLIENTES_AGENDADOS, DateTime.Today, DateTime.Today.AddDays(1)).ToHashSet();
-                VisitasRestantes = Parametros.Instance.getLong(K.NUM_VISITAS_DIA);
+                VisitasRestantes = TerminalParams.Instance.getLong(K.NUM_VISITAS_DIA);
                 long visitasHoje = connection.ExecuteScalar<long>(FIELD.SQL_QTD_VISITAS_HOJE, DateTime.Today, DateTime.Today.AddDays(1));
                 // Can go negative once today's visits pass the daily target.
                 VisitasRestantes -= visitasHoje;
@@ -403,7 +404,7 @@ namespace commerce.ViewModels.Rotas
         {
             get
             {
-                return Parametros.Instance.getBoolean(K.SOLICITACAOCLIENTEEXTRA_CLIENTENORMAL, false) || Parametros.Instance.getBoolean(K.SOLICITACAOCLIENTEEXTRA_CLIENTENEGOCIACAO, false);
+                return TerminalParams.Instance.getBoolean(K.SOLICITACAOCLIENTEEXTRA_CLIENTENORMAL, false) || TerminalParams.Instance.getBoolean(K.SOLICITACAOCLIENTEEXTRA_CLIENTENEGOCIACAO, false);
             }
         }
 
@@ -697,7 +698,7 @@ namespace commerce.ViewModels.Rotas
                 oVisita.LATLONGDATA = commerce.Models.Sistema.App.Current.Coords.Timestamp.DateTime;
             }
             // When zone geolocation is on, the opening time is not set here.
-            if (!Parametros.Instance.getBoolean(K.GEOLOCZONA, false))
+            if (!TerminalParams.Instance.getBoolean(K.GEOLOCZONA, false))
             {
                 oVisita.DATA_ABERTURA = DateTime.Now;
             }
@@ -717,7 +718,7 @@ namespace commerce.ViewModels.Rotas
                 return;
             }
             int ZonaGPS_Timeout = 0;
-            if (Parametros.Instance.getBoolean(K.GPS_ACTIVE, false))
+            if (TerminalParams.Instance.getBoolean(K.GPS_ACTIVE, false))
             {
                 if (!CoordenadasValidas())
                 {
@@ -760,7 +761,7 @@ namespace commerce.ViewModels.Rotas
                 return;
             }
             int ZonaGPS_Timeout = 0;
-            if (Parametros.Instance.getBoolean(K.GPS_ACTIVE, false))
+            if (TerminalParams.Instance.getBoolean(K.GPS_ACTIVE, false))
             {
                 if (!CoordenadasValidas())
                 {
@@ -785,7 +786,7 @@ namespace commerce.ViewModels.Rotas
                     // A client tolerance of zero falls back to the global parameter, divided by
                     // 1000 so it is in the same unit as the client value. For example, a parameter
                     // of 500 gives 0.5.
-                    double tolerancia = cliente.TOLERANCIA_GPS.IsZero() ? Parametros.Instance.getDouble(K.TOLERANCIA_GPS) / 1000 : cliente.TOLERANCIA_GPS;
+                    double tolerancia = cliente.TOLERANCIA_GPS.IsZero() ? TerminalParams.Instance.getDouble(K.TOLERANCIA_GPS) / 1000 : cliente.TOLERANCIA_GPS;
                     if (distancia > tolerancia)
                     {
                         // Only warns. The order still opens after the alert when the rep is
@@ -842,7 +843,7 @@ namespace commerce.ViewModels.Rotas
                 await Navegacao().PopToRootAsync();
                 // When the visit closes, orders are sent immediately only if the parameter allows
                 // it.
-                if (Parametros.Instance.getBoolean(K.VISITA_FINALIZADA_ENVIAPEDIDOS, false))
+                if (TerminalParams.Instance.getBoolean(K.VISITA_FINALIZADA_ENVIAPEDIDOS, false))
                 {
                     await Navegacao().PushAsync(Paginas.SincronismoPage, new Sincronismo(), true);
                     DataSync.Instance.Sync();
@@ -855,7 +856,7 @@ namespace commerce.ViewModels.Rotas
             // Blocking needs all three conditions: the unsynced count has reached the limit, the
             // daily release check with argument 6 fails, and the zone exemption check fails. The
             // two awaited checks only run once the count reaches the limit.
-            if (VisitasNaoSincronizadas >= Parametros.Instance.getInt(K.NUM_MAX_VISITAS_SEM_SINC) && !await commerce.Util.Util.verificaLiberacaoDiaria(6) && ! await commerce.Util.Util.liberaZonasCadastradasDeTravVisitas())
+            if (VisitasNaoSincronizadas >= TerminalParams.Instance.getInt(K.NUM_MAX_VISITAS_SEM_SINC) && !await commerce.Util.Util.verificaLiberacaoDiaria(6) && ! await commerce.Util.Util.liberaZonasCadastradasDeTravVisitas())
             {
                 // Returns false when the user chooses to sync. Otherwise it returns whatever the
                 // access-key screen reports.
@@ -903,7 +904,7 @@ namespace commerce.ViewModels.Rotas
                 visita.LATLONGPREC = commerce.Models.Sistema.App.Current.Coords.Accuracy;
                 visita.LATLONGDATA = commerce.Models.Sistema.App.Current.Coords.Timestamp.DateTime;
             }
-            if (!Parametros.Instance.getBoolean(K.GEOLOCZONA, false))
+            if (!TerminalParams.Instance.getBoolean(K.GEOLOCZONA, false))
             {
                 visita.DATA_ABERTURA = DateTime.Now;
             }

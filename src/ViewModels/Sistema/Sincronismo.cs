@@ -7,6 +7,7 @@ using commerce.Infrastructure.Mvvm;
 using commerce.Resources;
 using commerce.Services;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Sistema {
 
@@ -87,7 +88,7 @@ namespace commerce.ViewModels.Sistema {
         {
             if (AcquireTapLock())
             {
-                var rest = global::A.A.Instance.getBoolean(bje.aAQ(), false);
+                var rest = TerminalParams.Instance.getBoolean(bje.aAQ(), false);
 
                 if (rest)
                 {

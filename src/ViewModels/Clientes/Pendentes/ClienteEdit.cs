@@ -5,6 +5,7 @@ using System.Threading.Tasks;
 using commerce.Pages.Clientes;
 using commerce.Resources;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Clientes.Pendentes
 {
@@ -36,7 +37,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
 
             // The order button exists only for RCA users, and it is shown only for a customer that
             // is not new.
-            if (A.A.Instance.getBoolean(A.K.IS_RCA(), false))
+            if (TerminalParams.Instance.getBoolean(A.K.IS_RCA(), false))
             {
                 PedidoCommand = new Command(PedidoCommandExecute);
                 PedidoIsVisible = !Capa.CadastroNovo;

@@ -10,6 +10,7 @@ using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
 using commerce.DB;
 using commerce.Util;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Clientes.Pendentes
 {
@@ -68,7 +69,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                             {
                                 // The follow-up section needs either of the two e-mail settings
                                 // enabled, and each counts as off when unset.
-                                IsVisible = App.Instance.getBoolean(Constants.CONFIG_EMAIL_VENDA_HABILITA, false) || App.Instance.getBoolean(Constants.CONFIG_EMAIL_PARA_ENVIO_HABILITA, false);
+                                IsVisible = TerminalParams.Instance.getBoolean(Constants.CONFIG_EMAIL_VENDA_HABILITA, false) || TerminalParams.Instance.getBoolean(Constants.CONFIG_EMAIL_PARA_ENVIO_HABILITA, false);
                             }
                         }
 

@@ -8,6 +8,7 @@ using System;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Clientes.Pendentes
 {
@@ -431,7 +432,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         {
             get
             {
-                return A.A.Instance.getBoolean(A.A.PJPFLABELINTYUPUBXLVX, false) ? Resources.AppResources.CPFCNPJ : Resources.AppResources.CNPJ;
+                return TerminalParams.Instance.getBoolean(TerminalParams.PJPFLABELINTYUPUBXLVX, false) ? Resources.AppResources.CPFCNPJ : Resources.AppResources.CNPJ;
             }
         }
 
@@ -442,7 +443,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         {
             get
             {
-                return A.A.Instance.getBoolean(A.A.PJPFLABELINTYUPUBXLVX, false) ? Resources.AppResources.RG : Resources.AppResources.InscricaoEstadual;
+                return TerminalParams.Instance.getBoolean(TerminalParams.PJPFLABELINTYUPUBXLVX, false) ? Resources.AppResources.RG : Resources.AppResources.InscricaoEstadual;
             }
         }
 
@@ -709,7 +710,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
             // as new, so existing records open read-only. The flag indices are not contiguous (for
             // example, 5 is contact name, 22 is second phone, and 26 and 27 are contact e-mail and
             // cell), so the array read here must hold at least 28 entries.
-            var EnableCampos = A.A.Instance.getBooleanArray(A.A.DDSESCEXOKYMOXEYGO);
+            var EnableCampos = TerminalParams.Instance.getBooleanArray(TerminalParams.DDSESCEXOKYMOXEYGO);
             NOME_ISENABLE = EnableCampos[0] && CadastroNovo;
             RSOCIAL_ISENABLE = EnableCampos[1] && CadastroNovo;
             CNPJ_ISENABLE = EnableCampos[2] && CadastroNovo;
@@ -747,9 +748,9 @@ namespace commerce.ViewModels.Clientes.Pendentes
         /// </summary>
         internal async Task<bool> ValidCampos()
         {
-            var config = A.A.Instance;
-            var EnableCampos = config.getBooleanArray(A.A.DDSESCEXOKYMOXEYGO);
-            var ObrigCampos = config.getBooleanArray(A.A.WSNHFYRIROYWWKPM);
+            var config = TerminalParams.Instance;
+            var EnableCampos = config.getBooleanArray(TerminalParams.DDSESCEXOKYMOXEYGO);
+            var ObrigCampos = config.getBooleanArray(TerminalParams.WSNHFYRIROYWWKPM);
             var db = Database.A(false);
 
             using (db.Lock())
@@ -763,7 +764,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                     }
                     // The same flag that switches the label to CPF/CNPJ lets the document pass as
                     // either a CNPJ or a CPF. Otherwise only a CNPJ is accepted.
-                    if (config.getBoolean(A.A.PJPFLABELINTYUPUBXLVX, false))
+                    if (config.getBoolean(TerminalParams.PJPFLABELINTYUPUBXLVX, false))
                     {
                         if (!Util.Util.validaCNPJ(CNPJ) && !Util.Util.validaCPF(CNPJ))
                         {

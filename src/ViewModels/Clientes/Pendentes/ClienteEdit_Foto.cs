@@ -14,6 +14,7 @@ using commerce.Resources;
 using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 #endregion
 
@@ -108,7 +109,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 opt.Add(AppResources.Galeria, AppResources.AbrirGaleria);
 
                 // For submenus
-                var action = Settings.Instance.getBoolean(AppResources.Variavel_PedirSubmenu)
+                var action = TerminalParams.Instance.getBoolean(AppResources.Variavel_PedirSubmenu)
                            ? await GetPage().DisplayActionSheet(AppResources.QueroAdicionar, AppResources.Cancelar, null, opt.Keys.ToArray())
                            : AppResources.Fotos;
 
@@ -175,10 +176,10 @@ namespace commerce.ViewModels.Clientes.Pendentes
                     // For an existing record, IsVisible is only set when the record is still new.
                     // With no record id, the setting applies directly.
                     if (c.__ATTRIB__ == DB.CLIENTE_PND.enuAttrib.New)
-                        IsVisible = Settings.Instance.getBoolean(AppResources.Variavel_FotosDepois);
+                        IsVisible = TerminalParams.Instance.getBoolean(AppResources.Variavel_FotosDepois);
                 }
                 else
-                    IsVisible = Settings.Instance.getBoolean(AppResources.Variavel_FotosDepois);
+                    IsVisible = TerminalParams.Instance.getBoolean(AppResources.Variavel_FotosDepois);
 
                 // Ordering by photo id keeps the display order stable between loads.
                 var list = await db.Table<CLIENTE_PND_FOTO>()
@@ -205,8 +206,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
         internal async Task<bool> Validate(List<Guid> MarcasSelecionadas)
         {
             // Verifica se o mínimo de fotos foi atingido
-            if (Settings.Instance.getBoolean(AppResources.Variavel_FotosDepois) && 
-                FOTOS.Count < Settings.Instance.getInt(AppResources.Variavel_NumFotosDepois))
+            if (TerminalParams.Instance.getBoolean(AppResources.Variavel_FotosDepois) && 
+                FOTOS.Count < TerminalParams.Instance.getInt(AppResources.Variavel_NumFotosDepois))
             {
                 await GetPage().DisplayAlert(AppResources.Variavel_MensagemFotosTitulo, AppResources.Variavel_MensagemFotos, AppResources.Ok);
 

@@ -13,6 +13,7 @@ using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 
 using Nextdata.Extensions;
 
@@ -44,7 +45,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         {
             get
             {
-                return AppSettings.Instance.getBoolean(nameof(AppSettings.acrt_usrm5_motivodesc_obrigatorio), false);
+                return TerminalParams.Instance.getBoolean(nameof(TerminalParams.acrt_usrm5_motivodesc_obrigatorio), false);
             }
         }
 
@@ -92,7 +93,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 // The flag is formatted into the query text as 0 when brand marking is mandatory
                 // and 1 otherwise.
                 if (ClientePndId == Guid.Empty)
-                    ret = await CONN.QueryAsync<Infrastructure.Tuple<Guid, string, bool, Guid>>(String.Format(Queries.MARCAS_SEM_ORIGEM_BY_CLIENTE_MARCA, AppSettings.Instance.getBoolean(nameof(AppSettings.acrt_usrm5_motivodesc_obrigatorio), false) ? 0 : 1));
+                    ret = await CONN.QueryAsync<Infrastructure.Tuple<Guid, string, bool, Guid>>(String.Format(Queries.MARCAS_SEM_ORIGEM_BY_CLIENTE_MARCA, TerminalParams.Instance.getBoolean(nameof(TerminalParams.acrt_usrm5_motivodesc_obrigatorio), false) ? 0 : 1));
                 else if (CadastroNovo)
                 {
                     ret = await CONN.QueryAsync<Infrastructure.Tuple<Guid, string, bool, Guid>>(Queries.MARCAS_COM_ORIGEM_BY_CLIENTE, ClientePndId);
@@ -137,7 +138,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
 
             // Validation applies only to new registrations, and only when the setting makes it
             // mandatory.
-            if (AppSettings.Instance.getBoolean(nameof(AppSettings.acrt_usrm5_motivodesc_obrigatorio), false)
+            if (TerminalParams.Instance.getBoolean(nameof(TerminalParams.acrt_usrm5_motivodesc_obrigatorio), false)
                 && CadastroNovo
                 && !MARCAS.Any(d => d.Item3 == true))
             {

@@ -4,6 +4,7 @@ using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 using commerce.ViewModels.Pedidos;
 using Nextdata.Extensions;
 using Plugin.Permissions.Abstractions;
@@ -179,7 +180,7 @@ namespace commerce.ViewModels.Relatorios.Internos
                 } );
             }
 
-            if ( Settings.Instance.getBoolean ( Chave.CadastroClienteExibirVendedorAssociado , false ) )
+            if ( TerminalParams.Instance.getBoolean ( Chave.CadastroClienteExibirVendedorAssociado , false ) )
             {
                 // This runs after the customer insert, so Vendedor also lands at index 5. The
                 // order becomes Situação, Vendedor, nome, rsocial, cnpj, Observação.
@@ -309,7 +310,7 @@ namespace commerce.ViewModels.Relatorios.Internos
             datas1.AddRange ( datas );
             datas1.AddRange ( datas );
 
-            var UID_MODULO_VENDEDOR = Settings.Instance.getLong ( Chave.UID_MODULO_VENDEDOR ).ToGuid ( );
+            var UID_MODULO_VENDEDOR = TerminalParams.Instance.getLong ( Chave.UID_MODULO_VENDEDOR ).ToGuid ( );
 
             var Sql =
 $@"SELECT
@@ -335,10 +336,10 @@ WHERE {where}";
 
             // In this mode the UNION repeats where, so one more copy of datas is appended. The
             // seller id goes last because its ? comes after that where.
-            if ( Settings.Instance.getBoolean ( Chave.ModoPiloto , false ) )
+            if ( TerminalParams.Instance.getBoolean ( Chave.ModoPiloto , false ) )
             {
                 datas1.AddRange ( datas );
-                if ( Settings.Instance.getBoolean ( Chave.FilterByVendedor , false ) )
+                if ( TerminalParams.Instance.getBoolean ( Chave.FilterByVendedor , false ) )
                 {
                     Sql += $" UNION SELECT 2 AS P , * FROM {nameof ( PEDIDOVENDA )} WHERE {where} AND ID_CLIENTE in ( select ID_CLIENTE from TMP_PILOTO_CLIENTES_VENDEDOR where ID_VENDEDOR = ? ) AND ATIVO = 1";
                     datas1.Add ( UID_MODULO_VENDEDOR );

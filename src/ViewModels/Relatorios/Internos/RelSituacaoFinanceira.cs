@@ -11,6 +11,7 @@ using commerce.ViewModels.Clientes;
 using commerce.ViewModels.Relatorios;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
+using commerce.Terminal;
 
 namespace commerce.ViewModels.Relatorios.Internos
 {
@@ -19,7 +20,7 @@ namespace commerce.ViewModels.Relatorios.Internos
 		public RelSituacaoFinanceira()
 		{
 			Title = AppResources.RelSituacaoFinanceira;
-			var minDate = DateTime.Today.AddDays(-global::A.A.Instance.getInt(bje.ahD()));
+			var minDate = DateTime.Today.AddDays(-TerminalParams.Instance.getInt(bje.ahD()));
 			var sql = bje.aKm();
 			var conexao = Database.A(false);
 			using (conexao.Lock(bje.r()))
