@@ -18,7 +18,7 @@ namespace commerce
         /// </summary>
         static public async Task<B2BPedido> GetOrders()
         {
-            using (var resolver = new ServiceClient())
+            using (var resolver = new A.SyncClient())
             {
                 //Cancellation
                 var tokenSource = new CancellationTokenSource();
@@ -32,7 +32,7 @@ namespace commerce
 
                     // Logs in with the stored credentials before every request; the argument 3 is
                     // passed through unchanged.
-                    var result = await resolver.UpdateSchemaAsync(login, password, schema, 3, tokenSource.Token);
+                    var result = await resolver.AuthenticateAsync(login, password, schema, 3, tokenSource.Token);
                     Log.AppendLog("UpdateSchemaAsync " + result, "LogCommerce", "B2BService", 28);
 
                     if (!result)
@@ -44,7 +44,7 @@ namespace commerce
                     return null;
                 }
 
-                return await resolver.GETB2BOrders(tokenSource.Token);
+                return await resolver.GetB2BOrderAsync(tokenSource.Token);
             }
         }
 
@@ -54,7 +54,7 @@ namespace commerce
         /// </summary>
         static public async Task<int> UpdateOrderStatus(Guid Pedido, long Status, long SincID,string Obs)
         {
-            using (var resolver = new ServiceClient())
+            using (var resolver = new A.SyncClient())
             {
                 //Cancellation
                 var tokenSource = new CancellationTokenSource();
@@ -66,7 +66,7 @@ namespace commerce
                     var password = UserConfig.Instance.getString("PASSWORD");
                     var schema = UserConfig.Instance.getString("SCHEMA");
 
-                    var result = await resolver.UpdateSchemaAsync(login, password, schema, 3, tokenSource.Token);
+                    var result = await resolver.AuthenticateAsync(login, password, schema, 3, tokenSource.Token);
                     Log.AppendLog("UpdateSchemaAsync " + result, "LogCommerce", "B2BService", 67);
 
                     if (!result)
@@ -90,7 +90,7 @@ namespace commerce
                     KMSUSERINFO = UserConfig.Instance.getString("KMSUSER_ID_ALT"),
                     OBS = Obs
                 };
-                return await resolver.PUTB2BOrder(ord, tokenSource.Token);
+                return await resolver.SendB2BOrderStatusAsync(ord, tokenSource.Token);
             }
         }
     }

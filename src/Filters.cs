@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Linq.Expressions;
+using A;
 
 namespace commerce
 {
@@ -200,7 +201,7 @@ namespace commerce
 
 				// A match means the current order already holds an item from a rep paired with
 				// RepresId at this stock location; the first such item's rep is reported.
-				PedidoProduto pedprod = S.Instance.SelectedPedido.ProductsOrder_Imutable.FirstOrDefault(p => repres.Contains(p.ID_REPRES));
+				PedidoProduto pedprod = S.Instance.Produtos.FirstOrDefault(p => repres.Contains(p.ID_REPRES));
 
 				if (pedprod != null)
 				{
@@ -233,7 +234,7 @@ namespace commerce
 
 				// Only groups already in the selected order count. A blocked pair with nothing
 				// from it in the order reports no block.
-				PedidoProduto pedprod = S.Instance.SelectedPedido.ProductsOrder_Imutable.FirstOrDefault(p => bloq.Contains(p.ID_PRODGRUPO));
+				PedidoProduto pedprod = S.Instance.Produtos.FirstOrDefault(p => bloq.Contains(p.ID_PRODGRUPO));
 
 				if (pedprod != null)
 				{

@@ -5,6 +5,7 @@ using Xamarin.Forms.Xaml;
 using commerce.Models.Pedidos;
 using commerce.Controls;
 using commerce.Resources;
+using A;
 
 namespace commerce
 {
@@ -23,7 +24,7 @@ namespace commerce
 			InitializeComponent ();
 
             // Opções de entrega
-            if (!AppSession.Instance.Orcamento)
+            if (!S.Instance.Orcamento)
             {
                 mbOptEntrega_Frete = Preferences.getBoolean(aka.bje.W(), false);
                 mbOptEntrega_Transp = Preferences.getBoolean(aka.bje.w(), false);
@@ -36,7 +37,7 @@ namespace commerce
 
             // The pickers are bound to this session object, so each choice is written straight
             // into it as the user picks.
-            pedido = AppSession.Instance.OpcoesDeTransporte;
+            pedido = S.Instance.OpcoesDeTransporte;
             rootOptionsView.BindingContext = pedido;
 
             // Removing the section as well as its cells keeps an empty titled section off the
@@ -74,7 +75,7 @@ namespace commerce
                 return;
             }
                 
-            AppSession.Instance.OpcoesDeTransporte = pedido;
+            S.Instance.OpcoesDeTransporte = pedido;
             escolhido.SetResult(true);
 
             Navigation.PopModalAsync();

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using commerce.Models.Pedidos;
 using Nextdata.Extensions;
+using A;
 
 namespace commerce
 {

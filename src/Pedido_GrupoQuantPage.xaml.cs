@@ -11,6 +11,7 @@ using Xamarin.Forms.Xaml;
 using commerce.Controls;
 using commerce.Models.Pedidos;
 using commerce;
+using A;
 
 
 namespace commerce

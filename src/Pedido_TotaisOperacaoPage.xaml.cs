@@ -7,6 +7,7 @@ using Xamarin.Forms.Xaml;
 using commerce.Controls;
 using commerce.Models.Pedidos;
 using commerce;
+using A;
 
 using Product_PrecosTabelasModel = commerce.Models.Products.PrecosTabelasModel;
 

@@ -8,6 +8,7 @@ using commerce.Infrastructure;
 using commerce.Infrastructure.Mvvm;
 using System.Threading.Tasks;
 using Syncfusion.SfDataGrid.XForms;
+using A;
 
 namespace commerce
 {

@@ -64,10 +64,10 @@ namespace A
 
             // The first blocked sub-order stops validation, and its message becomes Mensagem.
             foreach (var subpedido in S.Instance.H())
-                if (!subpedido.A(out string msgBloq))
+                if (!subpedido.ValidaRegrasDeDescontoDoSubpedido(out string msgBloq))
                 {
                     String tituloBloq = !S.Instance.Orcamento ? AppResources.Pedido : TerminalParams.Instance.getString(aka.bje.Kh());
-                    Mensagem = tituloBloq + aka.bje.gz() + subpedido.A() + aka.bje.aGK() + msgBloq;
+                    Mensagem = tituloBloq + aka.bje.gz() + subpedido.SUBPEDIDO + aka.bje.aGK() + msgBloq;
                     return false;
                 }
 
@@ -76,7 +76,7 @@ namespace A
             // priority over the hard block.
             if ((S.Instance.C().OptFinanceiro_AltLimCred || S.Instance.C().OptFinanceiro_BloqLimCred) && !(opcoesDeFaturamento.Condicao?.IGNORA_LIMCRED ?? false))
             {
-                var situacoes = new Guid[] { g.Aberto, g.QuitadoParcialmente, g.AguardandoCompensacao };
+                var situacoes = new Guid[] { TituloStatus.Aberto, TituloStatus.QuitadoParcialmente, TituloStatus.AguardandoCompensacao };
                 List<TITULO> tituloList;
 
                 var conexaoTitulos = Database.A(false);
@@ -132,7 +132,7 @@ namespace A
                 return false;
             }
 
-            if (!S.Instance.e().A(out string msgBloqDesc))
+            if (!S.Instance.e().TodosKits(out string msgBloqDesc))
             {
                 await messageServices.DisplayAlert(AppResources.Atencao, msgBloqDesc, AppResources.Ok);
                 return false;
@@ -242,13 +242,13 @@ namespace A
                         // Only the smallest sub-order total is checked, divided by the instalment
                         // count and truncated to cents, not rounded. For example, 100.00 over 3
                         // instalments gives 33.33, which fails a minimum of 33.34.
-                        if ((S.Instance.H().Min(a => a.C().TotalFinal) / num).TruncateDigits(2) < val2)
+                        if ((S.Instance.H().Min(a => a.Negociacao().TotalFinal) / num).TruncateDigits(2) < val2)
                         {
                             await messageServices.DisplayAlert(AppResources.Atencao, String.Format(AppResources.PedValorDaParcInf, val2), AppResources.Ok);
                             return false;
                         }
                     }
-                    else if ((S.Instance.H().Min(a => a.C().TotalFinal).TruncateDigits(2) / num) < 0)
+                    else if ((S.Instance.H().Min(a => a.Negociacao().TotalFinal).TruncateDigits(2) / num) < 0)
                     {
                         await messageServices.DisplayAlert(AppResources.Atencao, String.Format(AppResources.PedValorDaParcInf, val2), AppResources.Ok);
                         return false;

@@ -18,5 +18,8 @@ namespace commerce.DB
         public int SUBPEDIDO { get; set; }
         public DateTime DATA { get; set; }
         public decimal VALOR { get; set; }
+
+        // Column names, under which PedidoParcela notifies its changes.
+        public const string DATAColumn = nameof(DATA), VALORColumn = nameof(VALOR), SUBPEDIDOColumn = nameof(SUBPEDIDO);
     }
 }

@@ -12,6 +12,9 @@ namespace commerce.Util
         private static AppConfig instance;
         Dictionary<string, string> values = new Dictionary<string, string>();
 
+        // Setting names read by name (nameof) through the indexer.
+        public const string FOTOPROD_DIR = nameof(FOTOPROD_DIR), ImageExtension = nameof(ImageExtension);
+
         public AppConfig()
         {
             Reload();
@@ -361,6 +364,25 @@ namespace commerce.Terminal
 
         // Setting names read through the aliases that point here; each is stored under its own name.
         public const string HABILITAR_KIT_PROMOCIONAL = nameof(HABILITAR_KIT_PROMOCIONAL);
+        public const string CODESP_TNOTAV = nameof(CODESP_TNOTAV);
+        public const string CODESP_TNOTAVVD = nameof(CODESP_TNOTAVVD);
+        public const string CODESP_TNOTAB = nameof(CODESP_TNOTAB);
+        public const string CODESP_TNOTABVD = nameof(CODESP_TNOTABVD);
+        public const string CODESP_TNOTAC = nameof(CODESP_TNOTAC);
+        public const string CODESP_TNOTACVD = nameof(CODESP_TNOTACVD);
+        public const string CODESP_TNOTABR = nameof(CODESP_TNOTABR);
+        public const string CODESP_TNOTABRVD = nameof(CODESP_TNOTABRVD);
+        public const string CODESP_TNOTAEV = nameof(CODESP_TNOTAEV);
+        public const string CODESP_TNOTAEVVD = nameof(CODESP_TNOTAEVVD);
+        public const string CODESP_TNOTAEB = nameof(CODESP_TNOTAEB);
+        public const string CODESP_TNOTAEBVD = nameof(CODESP_TNOTAEBVD);
+        public const string CODESP_TNOTAEBR = nameof(CODESP_TNOTAEBR);
+        public const string CODESP_TNOTAEBRVD = nameof(CODESP_TNOTAEBRVD);
+        public const string badge = nameof(badge);
+        public const string verba = nameof(verba);
+        public const string summit = nameof(summit);
+        public const string etam = nameof(etam);
+        public const string crip = nameof(crip);
         public const string acrt_usrm5_motivodesc_obrigatorio = nameof(acrt_usrm5_motivodesc_obrigatorio);
         public const string PJPFLABELINTYUPUBXLVX = nameof(PJPFLABELINTYUPUBXLVX);
         public const string PED_COND_DE_TABELA_DE_PRECO = nameof(PED_COND_DE_TABELA_DE_PRECO);

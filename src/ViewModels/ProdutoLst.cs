@@ -9,6 +9,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Xamarin.Forms;
+using A;
 
 namespace commerce.ViewModels
 {

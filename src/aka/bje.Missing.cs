@@ -489,6 +489,9 @@ namespace aka
 		public static string aaV() => eqy[834];
 		public static string aaW() => eqy[835];
 		public static string aaX() => eqy[836];
+		public static string aax() => eqy[1261];
+		public static string aaY() => eqy[1262];
+		public static string aay() => eqy[1263];
 		public static string aaq() => eqy[837];
 		public static string aau() => eqy[838];
 		public static string aav() => eqy[839];

@@ -35,16 +35,16 @@ namespace commerce.Models.Pedidos
                 list.Add(Venda);
 
                 // defs
-                var troca = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAV, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAVVD, false);
+                var troca = TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTAV, false) || TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTAVVD, false);
                 // Each type is offered when either of its two settings is set; a missing setting
                 // counts as false.
-                var bonif = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAB, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTABVD, false);
-                var comod = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAC, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTACVD, false);
-                var brind = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTABR, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTABRVD, false);
+                var bonif = TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTAB, false) || TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTABVD, false);
+                var comod = TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTAC, false) || TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTACVD, false);
+                var brind = TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTABR, false) || TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTABRVD, false);
 
-                var empTroc = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEV, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEVVD, false);
-                var empBonf = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEB, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEBVD, false);
-                var empBind = TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEBR, false) || TerminalParams.Instance.getBoolean(DBCache.CODESP_TNOTAEBRVD, false);
+                var empTroc = TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTAEV, false) || TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTAEVVD, false);
+                var empBonf = TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTAEB, false) || TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTAEBVD, false);
+                var empBind = TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTAEBR, false) || TerminalParams.Instance.getBoolean(TerminalParams.CODESP_TNOTAEBRVD, false);
 
                 if (troca || empTroc) list.Add(Troca);
                 if (bonif || empBonf) list.Add(Bonificacao);

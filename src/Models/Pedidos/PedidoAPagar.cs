@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using SQLite;
+using A;
 
 namespace commerce.Models.Pedidos {
     internal class PedidoAPagar : IEnumerable<PedidoSubpedido> {
@@ -43,7 +44,7 @@ namespace commerce.Models.Pedidos {
                 // When editing an order that has several sub-orders, billing options are built per
                 // sub-order and product values are left as they are.
                 if (S.Instance.EmEdicao && TotalSubpedidos > 1) {
-                    subpedido.Opcoes = new PedidoOpcoesDeFaturamento(subpedido.GetProdutos());
+                    subpedido.Opcoes = subpedido.OpcoesDeFaturamento();
                 }
                 else {
                     if (subpedido.GetProdutos().Select(f => f.ID_COND_PGTO).Distinct().Count() > 1) {

@@ -7,6 +7,8 @@ using commerce.Util;
 using System.Threading.Tasks;
 using commerce.Resources;
 using commerce.Infrastructure.SQLite;
+using SQLite;
+using A;
 
 namespace commerce.Models.Pedidos
 {
@@ -41,7 +43,7 @@ namespace commerce.Models.Pedidos
         {
             sRet = string.Empty;
 
-            foreach(Guid kitpromid in S.Instance.Pedido.KitsPromocionais())
+            foreach(Guid kitpromid in S.Instance.b().KitsPromocionais())
             {
                 if (!S.Instance.PedidoKitsPromocionais.ValidaKitPromocional(kitpromid, out sRet))
                 {
@@ -688,7 +690,7 @@ namespace commerce.Models.Pedidos
 
             foreach (Guid id in produtos)
             {
-                S.Instance.Produtos.GravaValidaProduto(id);
+                S.Instance.Produtos.PedidoProduto_ValidadoKit(id);
             }
         }
 
@@ -704,7 +706,7 @@ namespace commerce.Models.Pedidos
 
             var conn = Database.Conexao();
 
-            var kits = await conn.QueryAsync<KITPROM>(SQ.aax(), DateTime.Today, DateTime.Today);
+            var kits = await conn.QueryAsync<KITPROM>(aka.bje.aax(), DateTime.Today, DateTime.Today);
 
             foreach (var kit in kits)
             {
@@ -717,7 +719,7 @@ namespace commerce.Models.Pedidos
 
                 var itens3 = await conn.Table<KITPROMESTLOC>().Where(p => p.ID_KITPROM == kit.KITPROM_ID).ToListAsync();
 
-                if (itens3.Count > 0 && itens3.Find(p => p.ID_ESTOQUELOC == S.Instance.Estoque.EstoqueLocalParaConsignacao()) == null)
+                if (itens3.Count > 0 && itens3.Find(p => p.ID_ESTOQUELOC == S.Instance.Estoque.EstoqueLocal) == null)
                 {
                     continue;
                 }
@@ -774,7 +776,7 @@ namespace commerce.Models.Pedidos
                         continue;
                     }
 
-                    qtdbenefic += await conn.ExecuteScalarAsync<decimal>(SQ.aaY(), S.Instance.Cliente.CLIENTE_ID, kit.KITPROM_ID);
+                    qtdbenefic += await conn.ExecuteScalarAsync<decimal>(aka.bje.aaY(), S.Instance.Cliente.CLIENTE_ID, kit.KITPROM_ID);
 
                     if (kit.QNTMAXKITCLIENTE > 0 && (qtdbenefic) > kit.QNTMAXKITCLIENTE)
                     {
@@ -792,7 +794,7 @@ namespace commerce.Models.Pedidos
                     // kit with no stock row counts as 0 and is skipped.
                     if (estoqueKit > 0)
                     {
-                        estoqueKit -= await conn.ExecuteScalarAsync<decimal?>(SQ.aay(), S.Instance.IDPedido, kit.KITPROM_ID) ?? 0;
+                        estoqueKit -= await conn.ExecuteScalarAsync<decimal?>(aka.bje.aay(), S.Instance.IDPedido, kit.KITPROM_ID) ?? 0;
                     }
 
                     if (estoqueKit <= 0)

@@ -149,7 +149,7 @@ namespace commerce.Models.Pedidos
             {
                 // For a subpedido, Faturamento.UsarDataFaturamento can turn the billing date on
                 // even when the setting leaves it off.
-                Data |= global::A.S.Instance.H().A(Subpedido).e().Faturamento.UsarDataFaturamento;
+                Data |= global::A.S.Instance.H()[Subpedido].EstoqueControllerDoSubPedido().Faturamento.UsarDataFaturamento;
             }
 
             if (Data && this.Data > new DateTime(2000, 1, 1))

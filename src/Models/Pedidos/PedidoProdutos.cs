@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using SQLite;
-using commerce.Controllers;
 using commerce.DB;
 using commerce.Infrastructure;
 using commerce.ViewModels;
@@ -11,7 +10,6 @@ using commerce.Util;
 using commerce.Infrastructure.SQLite;
 using commerce.Resources;
 using commerce.ViewModels.Pedidos;
-using static commerce.Controllers.NFEController;
 
 namespace commerce.Models.Pedidos
 {
@@ -57,7 +55,7 @@ namespace commerce.Models.Pedidos
             // Remove can delete the same row later. An item that already has a backup id, such as
             // one reloaded from the backup, is not written again.
             if (item.PEDPRODBCK_ID == Guid.Empty) {
-                var pedidoProdutoAdicionado = item.ToPEDIDO_PRODUTO_BCK();
+                var pedidoProdutoAdicionado = item.ConvertTo<PEDIDO_PRODUTO_BCK>();
                 PedidoBck.InsertItem(pedidoProdutoAdicionado);
                 item.PEDPRODBCK_ID = pedidoProdutoAdicionado.PEDIDO_PRODUTO_ID;
             }
@@ -139,7 +137,7 @@ namespace commerce.Models.Pedidos
                 A.S.Instance.OpcoesDeFaturamento.Condicao = null;
                 A.S.Instance.OpcoesDeFaturamento.AnoMes = (DateTime.Today.Year * 100) + DateTime.Today.Month;
 
-                PedidoSubpedido subped = A.S.Instance.subPedidos().getSubPedido(subPedidoId);
+                PedidoSubpedido subped = A.S.Instance.subPedidos()[subPedidoId];
                 // A fixed condition is kept. Otherwise the sub-order gets a modified clone, so its
                 // options are replaced rather than changed in place.
                 if ((subped?.OpcoesDeFaturamento() != null) && !A.S.Instance.condPgtoFixa()) {
@@ -148,7 +146,7 @@ namespace commerce.Models.Pedidos
                     opcoesDeFaturamentoSubped.Condicao = null;
                     opcoesDeFaturamentoSubped.AnoMes = (DateTime.Today.Year * 100) + DateTime.Today.Month;
                     opcoesDeFaturamentoSubped.Semana = 0;
-                    subped.OpcoesDeFaturamento(opcoesDeFaturamentoSubped);
+                    subped.Atualiza(opcoesDeFaturamentoSubped);
                 }
             }
 
@@ -230,49 +228,49 @@ namespace commerce.Models.Pedidos
             // of the checks decides which message is returned when several apply.
             if ((ID_KITPROM == Guid.Empty) || !LIBERAKITFECHADO)
             {
-                if (A.S.Instance.produtosBloqueados().bloqueioProdGrupoRamoAtivException(ID_PRODGRUPO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByClient(ID_PRODGRUPO))
                 {
                     s = aka.bje.aBg();
                     return false;
                 }
 
-                if (A.S.Instance.produtosBloqueados().bloqueioProdGrupoRamoAtiv(ID_PRODGRUPO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClient(ID_PRODGRUPO))
                 {
                     s = aka.bje.aBH();
                     return false;
                 }
 
-                if (A.S.Instance.produtosBloqueados().bloqueioProdSubGrupoRamoAtiv(ID_PRODSUBGRUPO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientSubGrupos(ID_PRODSUBGRUPO))
                 {
                     s = aka.bje.aBh();
                     return false;
                 }
 
-                if (A.S.Instance.produtosBloqueados().bloqueioProdutoRamoAtiv(ID_PRODUTO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientProdutos(ID_PRODUTO))
                 {
                     s = aka.bje.aBI();
                     return false;
                 }
 
-                if (A.S.Instance.produtosBloqueados().bloqueioProdGrupoConceitoRmAtv(ID_PRODGRUPO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClient(ID_PRODGRUPO))
                 {
                     s = aka.bje.aBi();
                     return false;
                 }
 
-                if (A.S.Instance.produtosBloqueados().bloqueioProdSubGrupoConceito(ID_PRODSUBGRUPO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientSubGrupos(ID_PRODSUBGRUPO))
                 {
                     s = aka.bje.aBJ();
                     return false;
                 }
 
-                if (A.S.Instance.produtosBloqueados().bloqueioProdutoConceito(ID_PRODUTO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientProdutos(ID_PRODUTO))
                 {
                     s = aka.bje.aBj();
                     return false;
                 }
 
-                if (A.S.Instance.produtosBloqueados().bloqueioProdutoCliente(ID_PRODUTO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByProvenanceProducts(ID_PRODUTO))
                 {
                     s = aka.bje.aBK();
                     return false;
@@ -280,7 +278,7 @@ namespace commerce.Models.Pedidos
             }
 
             // The brand and stock location block applies to every item, kits included.
-            if (A.S.Instance.produtosBloqueados().bloqueioProdMarcaEstoqueloc(ID_MARCA, ID_ESTOQUELOC))
+            if (A.S.Instance.produtosBloqueados().IsBlockedBrandStock(ID_MARCA, ID_ESTOQUELOC))
             {
                 s = aka.bje.aBk();
                 return false;
@@ -441,54 +439,54 @@ namespace commerce.Models.Pedidos
             // Sets the quantity on the view model first, with the kit id or Guid.Empty, so the
             // price properties read below (PrecoTab, PrecoQntMax, PrecoDescMax and so on) reflect
             // this quantity and kit.
-            Produto.setQuant(QUANTIDADE, KITPROM?.KITPROM_ID ?? Guid.Empty);
+            Produto.LoadEstatisticas(QUANTIDADE, KITPROM?.KITPROM_ID ?? Guid.Empty);
 
             // Steps 1 to 7 use the same block rules as AdicionaProduto. Here they only report and
             // never stop the later checks.
             if (ValidacoesAIgnorar < 1) {
-                if (A.S.Instance.produtosBloqueados().bloqueioProdGrupoRamoAtiv(Produto.ID_PRODGRUPO)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClient(Produto.ID_PRODGRUPO)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODGRUPORAMOATIV));
                 }
                 ValidacoesAIgnorar = 1;
             }
 
             if (ValidacoesAIgnorar < 2) {
-                if (A.S.Instance.produtosBloqueados().bloqueioProdSubGrupoRamoAtiv(Produto.ID_PRODSUBGRP)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientSubGrupos(Produto.ID_PRODSUBGRP)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODSUBGRUPORAMOATIV));
                 }
                 ValidacoesAIgnorar = 2;
             }
 
             if (ValidacoesAIgnorar < 3) {
-                if (A.S.Instance.produtosBloqueados().bloqueioProdutoRamoAtiv(Produto.PRODUTO_ID)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientProdutos(Produto.PRODUTO_ID)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODUTORAMOATIV));
                 }
                 ValidacoesAIgnorar = 3;
             }
 
             if (ValidacoesAIgnorar < 4) {
-                if (A.S.Instance.produtosBloqueados().bloqueioProdGrupoConceitoRmAtv(Produto.ID_PRODGRUPO)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClient(Produto.ID_PRODGRUPO)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODGRUPOCONCEITO));
                 }
                 ValidacoesAIgnorar = 4;
             }
 
             if (ValidacoesAIgnorar < 5) {
-                if (A.S.Instance.produtosBloqueados().bloqueioProdSubGrupoConceito(Produto.ID_PRODSUBGRP)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientSubGrupos(Produto.ID_PRODSUBGRP)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODSUBGRUPOCONCEITO));
                 }
                 ValidacoesAIgnorar = 5;
             }
 
             if (ValidacoesAIgnorar < 6) {
-                if (A.S.Instance.produtosBloqueados().bloqueioProdutoConceito(Produto.PRODUTO_ID)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientProdutos(Produto.PRODUTO_ID)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODUTOCONCEITO));
                 }
                 ValidacoesAIgnorar = 6;
             }
 
             if (ValidacoesAIgnorar < 7) {
-                if (A.S.Instance.produtosBloqueados().bloqueioProdutoCliente(Produto.PRODUTO_ID)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByProvenanceProducts(Produto.PRODUTO_ID)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODUTOCLIENTE));
                 }
                 ValidacoesAIgnorar = 7;
@@ -497,18 +495,18 @@ namespace commerce.Models.Pedidos
             Guid ReprProdBloqProdFabrica;
             // The factory checks only run while the block option is on. Neither moves the cursor
             // to 8, so they run again whenever the cursor is still below 8 or 9.
-            if ((A.S.Instance.produtosBloqueados().bloqueioProdFabrica()) && (ValidacoesAIgnorar < 8)) {
+            if ((A.S.Instance.produtosBloqueados().HasRepresBlocks) && (ValidacoesAIgnorar < 8)) {
 
-                if (A.S.Instance.produtosBloqueados().bloqueioProdFabricaComFabrica(A.S.Instance.estoque().getEstoqueLocal(), Produto.ID_REPRES, out ReprProdBloqProdFabrica)) {
+                if (A.S.Instance.produtosBloqueados().GetBlockedRepres(A.S.Instance.estoque().EstoqueLocal, Produto.ID_REPRES, out ReprProdBloqProdFabrica)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOFABRICACOMFABRICA, Produto.ID_REPRES, ReprProdBloqProdFabrica));
                 }
             }
             Guid ReprBloqProdFabrica;
             // This check adds no result. When it matches, it moves the cursor to 9, which also
             // skips the factory check above on any later pass with the same value.
-            if ((A.S.Instance.produtosBloqueados().bloqueioProdFabInc()) && (ValidacoesAIgnorar < 9)) {
+            if ((A.S.Instance.produtosBloqueados().HasGroupsBlocks) && (ValidacoesAIgnorar < 9)) {
 
-                if (A.S.Instance.produtosBloqueados().bloqueioProdFabIncProdConceito(A.S.Instance.estoque().getEstoqueLocal(), Produto.ID_PRODGRUPO, out ReprBloqProdFabrica)) {
+                if (A.S.Instance.produtosBloqueados().GetBlockedGroup(A.S.Instance.estoque().EstoqueLocal, Produto.ID_PRODGRUPO, out ReprBloqProdFabrica)) {
                     ValidacoesAIgnorar = 9;
                 }
             }
@@ -540,7 +538,7 @@ namespace commerce.Models.Pedidos
             }
 
             if (ValidacoesAIgnorar < 13) {
-                if (!Produto.ExisteTabPreco()) {
+                if (!Produto.TemPreco) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_TABPRECOINEXISTENTE));
                 }
                 ValidacoesAIgnorar = 13;
@@ -588,7 +586,7 @@ namespace commerce.Models.Pedidos
                 // alert option nor the check option is on, a shortage adds nothing. The alert
                 // option wins when both are on.
                 if (!Produto.Estoque_NaoConferir) {
-                    decimal EstoqueLocalAtual = A.S.Instance.estoque().leEstoque(Produto.PRODUTO_ID, A.S.Instance.estoque().getEstoqueLocal());
+                    decimal EstoqueLocalAtual = A.S.Instance.estoque().leEstoque(Produto.PRODUTO_ID, A.S.Instance.estoque().EstoqueLocal);
                     {
                         if (QUANTIDADE > EstoqueLocalAtual) {
                             if (A.S.Instance.parEmpresa().OptEstoque_AlertarEstoque) {
@@ -1057,8 +1055,8 @@ namespace commerce.Models.Pedidos
 
             // A differentiated group discount adds its DESCMAX on top, but only when the caller
             // passed an ID_PRODGRPDESC.
-            if (!(ID_PRODGRPDESC == Guid.Empty) && (A.S.Instance.kitProm().DescontoDifenciado().ContainsKey(Produto.ID_PRODGRUPO)))
-                PrecoMinimo += A.S.Instance.kitProm().DescontoDifenciado()[Produto.ID_PRODGRUPO].DESCMAX;
+            if (!(ID_PRODGRPDESC == Guid.Empty) && (A.S.Instance.kitProm().GrpProdRow.ContainsKey(Produto.ID_PRODGRUPO)))
+                PrecoMinimo += A.S.Instance.kitProm().GrpProdRow[Produto.ID_PRODGRUPO].DESCMAX;
 
             decimal PERCDESC;
             PERCDESC = 0;
@@ -1192,7 +1190,7 @@ namespace commerce.Models.Pedidos
             {
                 List<PEDIDO_PRODUTO> PedidoProdutos = null;
                 KITPROM rKitProm = null;
-                commerce.Infrastructure.SQLite.SQLiteAsyncConnection cn = Database.getAsyncConnection(false);
+                SQLiteAsyncConnection cn = Database.GetAsyncConnection(false);
                 // Only PedidoAnt and PedidoPalm are handled. Any other type leaves the list null
                 // and returns null.
                 switch (Tipo)
@@ -1235,7 +1233,7 @@ namespace commerce.Models.Pedidos
                         if (produto != null)
                         {
                             var p = new ViewModels.Produto(produto.PRODUTO_ID);
-                            p.setQuant(item.QUANTIDADE, item.ID_KITPROM);
+                            p.LoadEstatisticas(item.QUANTIDADE, item.ID_KITPROM);
                            
                             int iValida = 0;
                             decimal PERC_DESC1 = item.DESC1;
@@ -1469,7 +1467,7 @@ namespace commerce.Models.Pedidos
                                             item.QNTKIT,
                                             ControlaFlex,
                                             p.ID_PRODORIGEM,
-                                            A.S.Instance.estoque().getEstoqueLocal(),
+                                            A.S.Instance.estoque().EstoqueLocal,
                                             p.ID_MARCA,
                                             p.PrecoTabOriginal,
                                             p.PrecoFlex,
@@ -1517,7 +1515,7 @@ namespace commerce.Models.Pedidos
         internal void PedidoProduto_ValidadoKit(Guid pedidoProdutoId)
         {
             PedidoProduto item = this.FirstOrDefault(x => x.PEDPRODBCK_ID == pedidoProdutoId);
-            PEDIDO_PRODUTO_BCK ItemAtualizado = item.ToPEDIDO_PRODUTO_BCK();
+            PEDIDO_PRODUTO_BCK ItemAtualizado = item.ConvertTo<PEDIDO_PRODUTO_BCK>();
             // The backup row is matched by the id stored when the item was added, not by the
             // item's own id.
             ItemAtualizado.PEDIDO_PRODUTO_ID = item.PEDPRODBCK_ID;

@@ -9,8 +9,9 @@ using commerce.Models.Sistema.Pagamentos;
 using commerce.Resources;
 using commerce.Services;
 using commerce.Infrastructure;
-using commerce.Extensions;
 using commerce.Util;
+using A;
+using commerce.Terminal;
 
 namespace commerce.Models.Pedidos
 {
@@ -40,10 +41,21 @@ namespace commerce.Models.Pedidos
         internal IEnumerable<PedidoProduto> PedidoProdutos()
         {
             if (_pedidoProdutos == null)
-                _pedidoProdutos = Sessao.Instance.Produtos.Where(h => h.SUBPEDIDO == this.SUBPEDIDO);
+                _pedidoProdutos = S.Instance.Produtos.Where(h => h.SUBPEDIDO == this.SUBPEDIDO);
 
             return _pedidoProdutos;
         }
+
+        // The items under the names other callers use.
+        internal IEnumerable<PedidoProduto> a() => PedidoProdutos();
+        internal IEnumerable<PedidoProduto> GetProdutos() => PedidoProdutos();
+        internal IEnumerable<PedidoProduto> Produtos => PedidoProdutos();
+
+        /// <summary>
+        /// Billing options kept for this sub-order while an order with several sub-orders is
+        /// edited; the items keep their own values.
+        /// </summary>
+        internal PedidoOpcoesDeFaturamento Opcoes { get; set; }
 
         /// <summary>
         /// Objeto auxiliar utilizado para criar a tela de produtos.
@@ -56,31 +68,31 @@ namespace commerce.Models.Pedidos
 	        return new PedidoProdutoFiltros(SUBPEDIDO);
 	    }
 
-        private PedidoProdutoPesquisa _pesquisa;
+        private PedidoSubpedidoAssociacoes _pesquisa;
 
         /// <summary>
         /// Objeto auxiliar utilizado para criar a tela de pesquisa de produtos.
         /// </summary>
-        /// <returns>O objeto auxiliar <see cref="PedidoProdutoPesquisa"/> para manipular os dados ligados à tela Pesquisa.</returns>
-        internal PedidoProdutoPesquisa Pesquisa()
+        /// <returns>O objeto auxiliar <see cref="PedidoSubpedidoAssociacoes"/> para manipular os dados ligados à tela Pesquisa.</returns>
+        internal PedidoSubpedidoAssociacoes Pesquisa()
         {
             // The search helper is created once per sub-order and reused, so any state it keeps
             // lasts as long as this PedidoSubpedido.
-            return _pesquisa ?? (_pesquisa = new PedidoProdutoPesquisa(this));
+            return _pesquisa ?? (_pesquisa = new PedidoSubpedidoAssociacoes(this));
         }
 
-        private PedidoProdutoNegociacao _produtoNegociacao;
+        private A.T _produtoNegociacao;
 
 
         /// <summary>
         /// Objeto auxiliar utilizado para criar a tela de opções de faturamento e para validar condições de pagamento.
         /// </summary>
-        /// <returns>O objeto auxiliar <see cref="PedidoProdutoNegociacao"/> para manipular os dados ligados à tela Opções de faturamento.</returns>
-        internal PedidoProdutoNegociacao Negociacao()
+        /// <returns>O objeto auxiliar <see cref="A.T"/> para manipular os dados ligados à tela Opções de faturamento.</returns>
+        internal A.T Negociacao()
         {
             // The negotiation helper is created once and reused. Totals requested through it are
             // recomputed by its own members and are not cached here.
-            return _produtoNegociacao ?? (_produtoNegociacao = new PedidoProdutoNegociacao(this));
+            return _produtoNegociacao ?? (_produtoNegociacao = new A.T(this));
         }
 
         /// <summary>
@@ -183,7 +195,7 @@ namespace commerce.Models.Pedidos
             var backup = new List<SQLiteObject>();
             foreach (var prod in PedidoProdutos())
             {
-                var bck = prod.CopiarParaBackup<PEDIDO_PRODUTO_BCK>();
+                var bck = prod.ConvertTo<PEDIDO_PRODUTO_BCK>();
                 // The backup row keeps its own key, taken from PEDPRODBCK_ID, so UpdateAll targets
                 // the existing backup record for each product.
                 bck.PEDIDO_PRODUTO_ID = prod.PEDPRODBCK_ID;
@@ -228,11 +240,11 @@ namespace commerce.Models.Pedidos
             return estoqueLocID.Value;
         }
 
-        internal EstoqueLocalController EstoqueControllerDoSubPedido()
+        internal Classes.EstoqueLoc.Util EstoqueControllerDoSubPedido()
         {
             // Builds a new controller on every call. Callers that call this repeatedly inside one
             // validation rebuild it each time.
-            return new EstoqueLocalController(EstoqueLocDoSubpedido());
+            return new Classes.EstoqueLoc.Util(EstoqueLocDoSubpedido());
         }
 
         private Guid? estoqueLocID;
@@ -312,7 +324,7 @@ namespace commerce.Models.Pedidos
         {
             // The value is also stored in the session, so the session and the products must be
             // kept in sync by calling this setter instead of writing ORDEMC directly.
-            Sessao.Instance.OrdemDeCompra = ordemDeCompra;
+            S.Instance.OrdemDeCompra = ordemDeCompra;
             foreach (var prod in PedidoProdutos())
             {
                 prod.ORDEMC = ordemDeCompra;
@@ -337,7 +349,7 @@ namespace commerce.Models.Pedidos
         {
             // Mirrors the notes into the session as well as into each product, in the same way as
             // the purchase order.
-            Sessao.Instance.Observacoes = pedidoObservacao;
+            S.Instance.Observacoes = pedidoObservacao;
             foreach (var prod in PedidoProdutos())
             {
                 prod.PEDIDO_OBS = pedidoObservacao;
@@ -405,14 +417,14 @@ namespace commerce.Models.Pedidos
         {
             // The error message starts as the "none" resource and is overwritten only by the first
             // rule that fails. The checks below run in order, and the first failure returns.
-            mensagemDeErro = Idioma.AppResources.Nenhum;
+            mensagemDeErro = AppResources.Nenhum;
             // Reading the first product assumes the sub-order is not empty. An empty sub-order
             // throws here.
             var estoqueLocId = PedidoProdutos().FirstOrDefault().ID_ESTOQUELOC;
 
             //Permitir Editar Preço
             //Desconto Automático Máximo
-            if (Sessao.Instance.Configuracao.OptEditarPreco_AltPedDescAut != 0)
+            if (S.Instance.Configuracao.OptEditarPreco_AltPedDescAut != 0)
             {
                 var totaltabela = PedidoProdutos().Where(g => g.ID_PEDPRODOPERACAO == Operacao.Venda).Sum(h => h.QUANTIDADE * h.PRECOTAB);
                 var totalapurado = PedidoProdutos().Where(h => h.ID_PEDPRODOPERACAO == Operacao.Venda).Sum(h => h.QUANTIDADE * h.PRECOUNIT);
@@ -420,9 +432,9 @@ namespace commerce.Models.Pedidos
                 // The option is a percentage floor of the list total. For example, with the option
                 // at 90 and a list total of 1000, a computed total below 900 is rejected. Only
                 // Venda lines are counted.
-                if (totalapurado < (totaltabela * Sessao.Instance.Configuracao.OptEditarPreco_AltPedDescAut / 100))
+                if (totalapurado < (totaltabela * S.Instance.Configuracao.OptEditarPreco_AltPedDescAut / 100))
                 {
-                    mensagemDeErro = Sessao.Instance.Configuracao.OptEditarPreco_AltPedDescAutMsg;
+                    mensagemDeErro = S.Instance.Configuracao.OptEditarPreco_AltPedDescAutMsg;
                     return false;
                 }
             }
@@ -430,7 +442,7 @@ namespace commerce.Models.Pedidos
             //Regras Para pedidos com operações diferentes
             //Bloqueia se maior que pedido
             //Bloqueia se percentual do pedido for maior que permitido
-            if ((Sessao.Instance.Configuracao.OptTroca_BloqMaiorPedido || Sessao.Instance.Configuracao.OptBonif_BloqMaiorPedido || Sessao.Instance.Configuracao.OptComodato_BloqMaiorPedido || Sessao.Instance.Configuracao.OptBrinde_BloqMaiorPedido || Sessao.Instance.Configuracao.OptTroca_BloqPercMaiorPed || Sessao.Instance.Configuracao.OptBonif_BloqPercMaiorPed || Sessao.Instance.Configuracao.OptComodato_BloqPercMaiorPed || Sessao.Instance.Configuracao.OptBrinde_BloqPercMaiorPed)) {
+            if ((S.Instance.Configuracao.OptTroca_BloqMaiorPedido || S.Instance.Configuracao.OptBonif_BloqMaiorPedido || S.Instance.Configuracao.OptComodato_BloqMaiorPedido || S.Instance.Configuracao.OptBrinde_BloqMaiorPedido || S.Instance.Configuracao.OptTroca_BloqPercMaiorPed || S.Instance.Configuracao.OptBonif_BloqPercMaiorPed || S.Instance.Configuracao.OptComodato_BloqPercMaiorPed || S.Instance.Configuracao.OptBrinde_BloqPercMaiorPed)) {
                 // Non-sale totals are compared with the sale total. The 0.01 threshold skips
                 // operations that have no value. The percentage checks also require a positive
                 // sale total, so the division can never be by zero.
@@ -441,46 +453,46 @@ namespace commerce.Models.Pedidos
                 var totalBrinde = Negociacao().TotalPorOperacao(Operacao.Brinde);
                 var totalBonifSemKit = Negociacao().TotalPorOperacao(Operacao.Bonificacao, true);
 
-                if (Sessao.Instance.Configuracao.OptTroca_BloqMaiorPedido && totalTroca >= (decimal)0.01 && totalTroca >= totalVenda) {
+                if (S.Instance.Configuracao.OptTroca_BloqMaiorPedido && totalTroca >= (decimal)0.01 && totalTroca >= totalVenda) {
                     mensagemDeErro = AppResources.ValorTrocaExPed;
                     return false;
                 }
                 // For example, exchange 150 against sales 1000 is 15%, which fails when the
                 // configured limit is 10.
-                if (Sessao.Instance.Configuracao.OptTroca_BloqPercMaiorPed && totalTroca >= (decimal)0.01 && totalVenda >= (decimal)0.01 && 100 * totalTroca / totalVenda > Sessao.Instance.Configuracao.OptTroca_BloqPercMaiorPedVlr) {
+                if (S.Instance.Configuracao.OptTroca_BloqPercMaiorPed && totalTroca >= (decimal)0.01 && totalVenda >= (decimal)0.01 && 100 * totalTroca / totalVenda > S.Instance.Configuracao.OptTroca_BloqPercMaiorPedVlr) {
                     mensagemDeErro = AppResources.ValorTrocaExLim;
                     return false;
                 }
-                if (Sessao.Instance.Configuracao.OptBonif_BloqMaiorPedido && totalBonif >= (decimal)0.01 && totalBonif >= totalVenda) {
+                if (S.Instance.Configuracao.OptBonif_BloqMaiorPedido && totalBonif >= (decimal)0.01 && totalBonif >= totalVenda) {
                     mensagemDeErro = AppResources.ValorBonifExPed;
                     return false;
                 }
                 // When the kit-ignoring option is set, only the percentage check uses the bonus
                 // total without kits. The absolute check above always uses the full bonus total.
-                if (Sessao.Instance.Configuracao.OptBonif_IgnKitBloqMPed) {
-                    if (Sessao.Instance.Configuracao.OptBonif_BloqPercMaiorPed && totalBonifSemKit >= (decimal)0.01 && totalVenda >= (decimal)0.01 && 100 * totalBonifSemKit / totalVenda > Sessao.Instance.Configuracao.OptBonif_BloqPercMaiorPedVlr) {
+                if (S.Instance.Configuracao.OptBonif_IgnKitBloqMPed) {
+                    if (S.Instance.Configuracao.OptBonif_BloqPercMaiorPed && totalBonifSemKit >= (decimal)0.01 && totalVenda >= (decimal)0.01 && 100 * totalBonifSemKit / totalVenda > S.Instance.Configuracao.OptBonif_BloqPercMaiorPedVlr) {
                         mensagemDeErro = AppResources.ValorBonifExLim;
                         return false;
                     }
                 } else {
-                    if ( Sessao.Instance.Configuracao.OptBonif_BloqPercMaiorPed && totalBonif >= (decimal)0.01 && totalVenda >= (decimal)0.01 && 100 * totalBonif / totalVenda > Sessao.Instance.Configuracao.OptBonif_BloqPercMaiorPedVlr) {
+                    if ( S.Instance.Configuracao.OptBonif_BloqPercMaiorPed && totalBonif >= (decimal)0.01 && totalVenda >= (decimal)0.01 && 100 * totalBonif / totalVenda > S.Instance.Configuracao.OptBonif_BloqPercMaiorPedVlr) {
                         mensagemDeErro = AppResources.ValorBonifExLim;
                         return false;
                     }
                 }
-                if (Sessao.Instance.Configuracao.OptComodato_BloqMaiorPedido && totalComodato >= (decimal)0.01 && totalComodato >= totalVenda) {
+                if (S.Instance.Configuracao.OptComodato_BloqMaiorPedido && totalComodato >= (decimal)0.01 && totalComodato >= totalVenda) {
                     mensagemDeErro = AppResources.ValorComodExPed;
                     return false;
                 }
-                if (Sessao.Instance.Configuracao.OptComodato_BloqPercMaiorPed && totalComodato >= (decimal)0.01 && totalVenda >= (decimal)0.01 && 100 * totalComodato / totalVenda > Sessao.Instance.Configuracao.OptComodato_BloqPercMaiorPedVlr) {
+                if (S.Instance.Configuracao.OptComodato_BloqPercMaiorPed && totalComodato >= (decimal)0.01 && totalVenda >= (decimal)0.01 && 100 * totalComodato / totalVenda > S.Instance.Configuracao.OptComodato_BloqPercMaiorPedVlr) {
                     mensagemDeErro = AppResources.ValorComodExLim;
                     return false;
                 }
-                if (Sessao.Instance.Configuracao.OptBrinde_BloqMaiorPedido && totalBrinde >= (decimal)0.01 && totalBrinde >= totalVenda) {
+                if (S.Instance.Configuracao.OptBrinde_BloqMaiorPedido && totalBrinde >= (decimal)0.01 && totalBrinde >= totalVenda) {
                     mensagemDeErro = AppResources.ValorBrindExPed;
                     return false;
                 }
-                if (Sessao.Instance.Configuracao.OptBrinde_BloqPercMaiorPed && totalBrinde >= (decimal)0.01 && totalVenda >= (decimal)0.01 && 100 * totalBrinde / totalVenda > Sessao.Instance.Configuracao.OptBrinde_BloqPercMaiorPedVlr) {
+                if (S.Instance.Configuracao.OptBrinde_BloqPercMaiorPed && totalBrinde >= (decimal)0.01 && totalVenda >= (decimal)0.01 && 100 * totalBrinde / totalVenda > S.Instance.Configuracao.OptBrinde_BloqPercMaiorPedVlr) {
                     mensagemDeErro = AppResources.ValorBrindExLim;
                     return false;
                 }
@@ -488,7 +500,7 @@ namespace commerce.Models.Pedidos
 
             // Gift items cannot be worth more than the positive flex balance when this option is
             // enabled.
-            if (Sessao.Instance.Configuracao.OptBrinde_ValMaiorFlexPos && Negociacao().TotalPorOperacao(Operacao.Brinde) > Negociacao().Total_FlexPos) {
+            if (S.Instance.Configuracao.OptBrinde_ValMaiorFlexPos && Negociacao().TotalPorOperacao(Operacao.Brinde) > Negociacao().Total_FlexPos) {
                 mensagemDeErro = AppResources.ValorBrindMaiorFlex;
                 return false;
             }
@@ -532,8 +544,8 @@ namespace commerce.Models.Pedidos
             {
                 // The descriptions are read fresh from the database, not from memory. A missing
                 // row is shown as the "not available" text.
-                var subgrupoOriginal = Database.GetPropertyValueFromId<PRODSUBGRUPO>(nameof(PRODSUBGRUPO.DESCRICAO), subgruposXoperacaoBloqueado.Item1, getIfAlreadyOnRam: false) ?? AppResources.ND;
-                var subgrupoExigido = Database.GetPropertyValueFromId<PRODSUBGRUPO>(nameof(PRODSUBGRUPO.DESCRICAO), subgruposXoperacaoBloqueado.Item2, getIfAlreadyOnRam: false) ?? AppResources.ND;
+                var subgrupoOriginal = Database.GetPropertyValueFromId<PRODSUBGRUPO>(nameof(PRODSUBGRUPO.DESCRICAO), subgruposXoperacaoBloqueado.Item1, UseCache: false) ?? AppResources.ND;
+                var subgrupoExigido = Database.GetPropertyValueFromId<PRODSUBGRUPO>(nameof(PRODSUBGRUPO.DESCRICAO), subgruposXoperacaoBloqueado.Item2, UseCache: false) ?? AppResources.ND;
                 var operacao = Operacao.GetOperacaoDesc(subgruposXoperacaoBloqueado.Item3);
                 mensagemDeErro = string.Format(AppResources.ProdsubgrupoBloqProdsubgrupoOperacao, subgrupoExigido, operacao, subgrupoOriginal);
                 return false;
@@ -545,13 +557,13 @@ namespace commerce.Models.Pedidos
             // against the group minimum. Each group is checked once.
             foreach (var grupo in PedidoProdutos().Where(prodg => prodg.ID_CLIDSCGPRD != Guid.Empty && prodg.ID_PRODGRUPO != Guid.Empty).GroupBy(prodg => prodg.ID_PRODGRUPO).ToList().Select(g => g.Key).ToList())
             {
-                var grupoMin = Sessao.Instance.Pedido.ProdGruposQtdMin(grupo);
+                var grupoMin = S.Instance.d().getMinOrderValue(grupo);
 
                 // The indexer assumes TotalPorProdGrupo has an entry for every group yielded
                 // above. A missing key throws.
                 if (grupoMin > totalPorGrupo[grupo])
                 {
-                    mensagemDeErro = string.Format(AppResources.GrupoRequerValorDesc, grupo, grupoMin.ToString(Sessao.Instance.Parametros.ValueFormat));
+                    mensagemDeErro = string.Format(AppResources.GrupoRequerValorDesc, grupo, grupoMin.ToString(TerminalParams.Instance.GetAppNumericFormat()));
                     return false;
                 }
             }
@@ -579,24 +591,24 @@ namespace commerce.Models.Pedidos
             }
 
             //Paramentros de financeiro
-            var exigeCondPgto = Sessao.Instance.Configuracao.OptFinanceiro_CondPgto;
-            var exigePortador = Sessao.Instance.Configuracao.OptFinanceiro_Portador;
+            var exigeCondPgto = S.Instance.Configuracao.OptFinanceiro_CondPgto;
+            var exigePortador = S.Instance.Configuracao.OptFinanceiro_Portador;
             // The empty Guid is treated as a sale, as is Operacao.Venda. Any other session
             // operation turns off the payment-condition and carrier requirements.
-            if (!(Sessao.Instance.PedProdOperacaoID).In(new Guid(), Operacao.Venda))
+            if (!(S.Instance.PedProdOperacaoID).In(new Guid(), Operacao.Venda))
             {
                 //se não for operação de venda (0000...) ignora parametros que exigem prenchimento de cond pgto/form. pgto
                 exigeCondPgto = false;
                 exigePortador = false;
             }
             bool precisaSetarCondOuPortador = false;
-            if (Sessao.Instance.Configuracao.OptPedido_UsarTroca || Sessao.Instance.Configuracao.OptPedido_UsarBonif || Sessao.Instance.Configuracao.OptPedido_UsarComodato || Sessao.Instance.Configuracao.OptPedido_UsarBrinde)
+            if (S.Instance.Configuracao.OptPedido_UsarTroca || S.Instance.Configuracao.OptPedido_UsarBonif || S.Instance.Configuracao.OptPedido_UsarComodato || S.Instance.Configuracao.OptPedido_UsarBrinde)
             {
                 // For loan (comodato) orders, the payment condition is required only when the
                 // loan-specific option also asks for it.
-                if (Sessao.Instance.PedProdOperacaoID == Operacao.Comodato)
+                if (S.Instance.PedProdOperacaoID == Operacao.Comodato)
                 {
-                    precisaSetarCondOuPortador |= exigeCondPgto && Sessao.Instance.Configuracao.OptComodato_CondPagto;//Se operação permite comodato e parametro de comodato exige cond pgto
+                    precisaSetarCondOuPortador |= exigeCondPgto && S.Instance.Configuracao.OptComodato_CondPagto;//Se operação permite comodato e parametro de comodato exige cond pgto
                 }
                 else
                 {
@@ -608,7 +620,7 @@ namespace commerce.Models.Pedidos
                 precisaSetarCondOuPortador |= exigeCondPgto;
             }
             precisaSetarCondOuPortador |= exigePortador;
-            precisaSetarCondOuPortador |= Sessao.Instance.Configuracao.OptFinanceiro_DataFaturamento;
+            precisaSetarCondOuPortador |= S.Instance.Configuracao.OptFinanceiro_DataFaturamento;
             precisaSetarCondOuPortador |= this.EstoqueControllerDoSubPedido().Faturamento.UsarDataFaturamento;
 
             // These billing checks run only when some option or the stock location's billing
@@ -640,7 +652,7 @@ namespace commerce.Models.Pedidos
 
                 // A billing week is required only when neither billing date mode is active and the
                 // stock location uses billing weeks. A week of 0 means none was chosen.
-                if (!this.EstoqueControllerDoSubPedido().Faturamento.UsarDataFaturamento && !Sessao.Instance.Configuracao.OptFinanceiro_DataFaturamento && this.EstoqueControllerDoSubPedido().Faturamento.UsarSemanaFaturamento != 0 && this.OpcoesDeFaturamento().Semana == 0)
+                if (!this.EstoqueControllerDoSubPedido().Faturamento.UsarDataFaturamento && !S.Instance.Configuracao.OptFinanceiro_DataFaturamento && this.EstoqueControllerDoSubPedido().Faturamento.UsarSemanaFaturamento != 0 && this.OpcoesDeFaturamento().Semana == 0)
                 {
                     mensagemDeErro = AppResources.VoceDeveEscPeriodoFat;
                     return false;
@@ -648,7 +660,7 @@ namespace commerce.Models.Pedidos
 
 
                 //verifica datafatprod (realizar antes das validacoes de datafatcond [data mais restritiva em caso de conflito])
-                if (Sessao.Instance.Configuracao.OptFinanceiro_DataFatProd)
+                if (S.Instance.Configuracao.OptFinanceiro_DataFatProd)
                 {
                     foreach (var prPed in PedidoProdutos())
                     {
@@ -675,7 +687,7 @@ namespace commerce.Models.Pedidos
                 }
 
 
-                if (Sessao.Instance.Configuracao.OptFinanceiro_DataFaturamento)
+                if (S.Instance.Configuracao.OptFinanceiro_DataFaturamento)
                 {
                     //Data Faturamento foi ativado para Cliente e a data selecionada será o dia de hoje.
                             if (OpcoesDeFaturamento().Data < DateTime.Today)
@@ -687,7 +699,7 @@ namespace commerce.Models.Pedidos
 
                 // If no payment condition was chosen but billing checks are required for another
                 // reason, Condicao is null here and this line throws.
-                if (OpcoesDeFaturamento().Condicao.SOMENTEORC && !Sessao.Instance.Orcamento)
+                if (OpcoesDeFaturamento().Condicao.SOMENTEORC && !S.Instance.Orcamento)
                 {
                     mensagemDeErro = AppResources.PedCondPgtoSomenteOrc;
                     return false;
@@ -695,7 +707,7 @@ namespace commerce.Models.Pedidos
 
                 // The condition's minimum value applies only to sale orders, using the same
                 // empty-Guid-or-Venda rule as above.
-                if ((Sessao.Instance.PedProdOperacaoID).In(new Guid(), Operacao.Venda))
+                if ((S.Instance.PedProdOperacaoID).In(new Guid(), Operacao.Venda))
                 {
                     if (Negociacao().TotalBruto < OpcoesDeFaturamento().Condicao.VALORMIN)
                     {
@@ -706,7 +718,7 @@ namespace commerce.Models.Pedidos
 
             }
 
-            var TABPRECOID = Sessao.Instance.IDTabPreco;
+            var TABPRECOID = S.Instance.IDTabPreco;
             // The rules below are looked up using the first product's payment condition, so
             // products with a different condition are not considered.
             var CONDPGTOID = PedidoProdutos().FirstOrDefault().ID_COND_PGTO;
@@ -732,11 +744,11 @@ namespace commerce.Models.Pedidos
                     // with ", ".
                     if (gruposDoPedidoNaoUtilizados.Count() == 1)
                     {
-                        mensagemDeErro = string.Format(Idioma.AppResources.PedCondPgtoExigGrupoSpace, dados.FirstOrDefault());
+                        mensagemDeErro = string.Format(AppResources.PedCondPgtoExigGrupoSpace, dados.FirstOrDefault());
                     }
                     else
                     {
-                        mensagemDeErro = string.Format(Idioma.AppResources.PedCondPgtoExigGrupos, string.Join(", ", dados));
+                        mensagemDeErro = string.Format(AppResources.PedCondPgtoExigGrupos, string.Join(", ", dados));
                     }
                     return false;
                 }
@@ -760,11 +772,11 @@ namespace commerce.Models.Pedidos
                     var dados = conn.Table<PRODSUBGRUPO>().AsEnumerable().Where(g => subgruposDoPedidoNaoUtilizados.Contains(g.PRODSUBGRUPO_ID)).Select(h => h.DESCRICAO);
                     if (subgruposDoPedidoNaoUtilizados.Count() == 1)
                     {
-                        mensagemDeErro = string.Format(Idioma.AppResources.PedCondPgtoSubExigGrup, dados.FirstOrDefault());
+                        mensagemDeErro = string.Format(AppResources.PedCondPgtoSubExigGrup, dados.FirstOrDefault());
                     }
                     else
                     {
-                        mensagemDeErro = string.Format(Idioma.AppResources.PedCondPgtoExigSubgrupos, string.Join(", ", dados));
+                        mensagemDeErro = string.Format(AppResources.PedCondPgtoExigSubgrupos, string.Join(", ", dados));
                     }
                     return false;
                 }
@@ -788,20 +800,20 @@ namespace commerce.Models.Pedidos
                     var dados = conn.Table<PRODGRUPO>().AsEnumerable().Where(g => bloc.Contains(g.PRODGRUPO_ID)).Select(h => h.DESCRICAO);
                     if (bloc.Count() == 1)
                     {
-                        mensagemDeErro = string.Format(Idioma.AppResources.PedCondPgtoExigGrupoSpace, dados.FirstOrDefault());
+                        mensagemDeErro = string.Format(AppResources.PedCondPgtoExigGrupoSpace, dados.FirstOrDefault());
                     }
                     else
                     {
-                        mensagemDeErro = string.Format(Idioma.AppResources.PedCondPgtoExigGrupos, string.Join(", ", dados));
+                        mensagemDeErro = string.Format(AppResources.PedCondPgtoExigGrupos, string.Join(", ", dados));
                     }
                     return false;
                 }
             }
 
             // The global minimum order value applies only to sale orders.
-            if ((Sessao.Instance.PedProdOperacaoID).In(new Guid(), Operacao.Venda))
+            if ((S.Instance.PedProdOperacaoID).In(new Guid(), Operacao.Venda))
             {
-                if (Negociacao().TotalBruto < Sessao.Instance.Configuracao.OptFinanceiro_PedidoMinimo)
+                if (Negociacao().TotalBruto < S.Instance.Configuracao.OptFinanceiro_PedidoMinimo)
                 {
                     mensagemDeErro = AppResources.PedValorPedidoMinimo;
                     return false;
@@ -810,9 +822,9 @@ namespace commerce.Models.Pedidos
             
             // The order total must reach the minimum of every zone the customer belongs to. The
             // first zone that is not reached returns.
-            if (Sessao.Instance.ClienteZonas.Count > 0)
+            if (S.Instance.ClienteZonas.Count > 0)
             {
-                foreach (var z in Sessao.Instance.ClienteZonas)
+                foreach (var z in S.Instance.ClienteZonas)
                 {
                     if (Negociacao().TotalBruto < z.PEDMIN)
                     {
@@ -825,7 +837,7 @@ namespace commerce.Models.Pedidos
 
             //Parametros de Representante
             //Valor Mínimo Representante
-            if (Sessao.Instance.Configuracao.OptPedido_RepresLimPed)
+            if (S.Instance.Configuracao.OptPedido_RepresLimPed)
             {
                 // Totals per representative, leaving out products with no representative.
                 var represUsadosPedido = this.Negociacao().TotalPorRepres().Where(g => g.Key != Guid.Empty).ToList();
@@ -836,16 +848,16 @@ namespace commerce.Models.Pedidos
                     List<REPRES> represCadastrados = null;
                     using (conn.Lock())
                     {
-                        if (Sessao.Instance.Configuracao.OptPedido_RepresLimPedIni)
+                        if (S.Instance.Configuracao.OptPedido_RepresLimPedIni)
                         {
-                            repclienteini = conn.Table<CLIREPRES>().Where(h => h.ID_CLIENTE == Sessao.Instance.Cliente.CLIENTE_ID).ToList();
+                            repclienteini = conn.Table<CLIREPRES>().Where(h => h.ID_CLIENTE == S.Instance.Cliente.CLIENTE_ID).ToList();
                         }
                         repuf = conn.Table<REPRESPEDMIN>().Where(represped => (represped.ID_ESTOQUELOC == Guid.Empty || represped.ID_ESTOQUELOC == estoqueLocId) &&
-                            (represped.ID_UF == Guid.Empty || represped.ID_UF == Sessao.Instance.Cliente.ID_UF)).ToList();
+                            (represped.ID_UF == Guid.Empty || represped.ID_UF == S.Instance.Cliente.ID_UF)).ToList();
                         // Keeps rows for the customer's city or rows with no city. The descending
                         // sorts put specific rows (location, state, city) before generic rows with
                         // empty values, so the first match found below is the most specific one.
-                        repuf = repuf.Where(g => string.IsNullOrEmpty(g.CIDADE) || g.CIDADE.CompareCaseAndAccentInsensitive(Sessao.Instance.Cliente.CIDADE) == 0)
+                        repuf = repuf.Where(g => string.IsNullOrEmpty(g.CIDADE) || g.CIDADE.CompareCaseAndAccentInsensitive(S.Instance.Cliente.CIDADE) == 0)
                             .OrderByDescending(g => g.ID_ESTOQUELOC).ThenByDescending(g => g.ID_UF).ThenByDescending(g => g.CIDADE).ToList();
                         represCadastrados = conn.Table<REPRES>().ToList();
                     }
@@ -855,7 +867,7 @@ namespace commerce.Models.Pedidos
                         // A representative counts as "initial" for this customer only when the
                         // initial-limit option is on and the customer has no CLIREPRES link to
                         // that representative. Otherwise the regular minimum is used.
-                        var repIni = repclienteini?.Find(h => h.ID_REPRES == repres.Key) == null ? (Sessao.Instance.Configuracao.OptPedido_RepresLimPedIni ? true : false) : false ;
+                        var repIni = repclienteini?.Find(h => h.ID_REPRES == repres.Key) == null ? (S.Instance.Configuracao.OptPedido_RepresLimPedIni ? true : false) : false ;
                         var represCadastro = represCadastrados.Find(h => h.REPRES_ID == repres.Key);
                         // The minimum comes from the representative's own record first. A missing
                         // record gives 0, which means no minimum.
@@ -863,7 +875,7 @@ namespace commerce.Models.Pedidos
                         var repidini = repres.Key;
                         if (repIni)
                         {
-                            if (Sessao.Instance.Configuracao.OptEditarPreco_LimiteMinPriCot)
+                            if (S.Instance.Configuracao.OptEditarPreco_LimiteMinPriCot)
                             {
                                 // Regional minimums override the representative's own value when
                                 // enabled. The first matching row wins, and because of the sort
@@ -880,7 +892,7 @@ namespace commerce.Models.Pedidos
                         }
                         else
                         {
-                            if (Sessao.Instance.Configuracao.OptEditarPreco_LimiteMinCot)
+                            if (S.Instance.Configuracao.OptEditarPreco_LimiteMinCot)
                             {
                                 foreach (var regpedmin in repuf)
                                 {
@@ -912,7 +924,7 @@ namespace commerce.Models.Pedidos
             List<PRODGRPESPCONC> resumo;
             using (conn.Lock())
             {
-                resumo = conn.Table<PRODGRPESPCONC>().Where(h => h.ID_CLICONCEITO == Sessao.Instance.Cliente.ID_CLICONCEITO).ToList();
+                resumo = conn.Table<PRODGRPESPCONC>().Where(h => h.ID_CLICONCEITO == S.Instance.Cliente.ID_CLICONCEITO).ToList();
             }
 
             if (resumo.Count > 0)
@@ -951,7 +963,7 @@ namespace commerce.Models.Pedidos
                     {
                         using (conn.Lock())
                         {
-                            mensagemDeErro = string.Format(AppResources.PedQntMinParaNaoAting, resumoQtd.QTDMINOBRIGATORIA.ToString(Sessao.Instance.Parametros.Format), conn.Find<PRODGRPESP>(resumoQtd.ID_PRODGRPESP)?.DESCRICAO);
+                            mensagemDeErro = string.Format(AppResources.PedQntMinParaNaoAting, resumoQtd.QTDMINOBRIGATORIA.ToString(S.Instance.Estoque.Format), conn.Find<PRODGRPESP>(resumoQtd.ID_PRODGRPESP)?.DESCRICAO);
                         }
                         return false;
                     }
@@ -959,7 +971,7 @@ namespace commerce.Models.Pedidos
                     {
                         using (conn.Lock())
                         {
-                            mensagemDeErro = string.Format(AppResources.PedValorMinParaNaoAting, resumoQtd.VALORMINOBRIGATORIO.ToString(Sessao.Instance.Parametros.ValueFormat), conn.Find<PRODGRPESP>(resumoQtd.ID_PRODGRPESP)?.DESCRICAO);
+                            mensagemDeErro = string.Format(AppResources.PedValorMinParaNaoAting, resumoQtd.VALORMINOBRIGATORIO.ToString(TerminalParams.Instance.GetAppNumericFormat()), conn.Find<PRODGRPESP>(resumoQtd.ID_PRODGRPESP)?.DESCRICAO);
                         }
                         return false;
                     }
@@ -1008,9 +1020,9 @@ namespace commerce.Models.Pedidos
                 return false;
             }
 
-            if (Sessao.Instance.Configuracao.OptFinanceiro_UsarParamFlex)
+            if (S.Instance.Configuracao.OptFinanceiro_UsarParamFlex)
             {
-                if (Sessao.Instance.Configuracao.OptEditarPreco_LimiteFlexMinProd)
+                if (S.Instance.Configuracao.OptEditarPreco_LimiteFlexMinProd)
                 {
                     decimal TFlex = Negociacao().Total_Flex;
                     // Fails when any single product's minimum flex times its quantity is greater
@@ -1022,24 +1034,24 @@ namespace commerce.Models.Pedidos
                         return false;
                     }
                 }
-                var valoraSerVerificado = Sessao.Instance.Configuracao.OptFinanceiro_UsarSldFlexPosPed ? Negociacao().Total_FlexNeg : Negociacao().Total_Flex;
+                var valoraSerVerificado = S.Instance.Configuracao.OptFinanceiro_UsarSldFlexPosPed ? Negociacao().Total_FlexNeg : Negociacao().Total_Flex;
                 // The check is skipped only when the balance is non-negative (above -0.009, to
                 // allow for rounding) and the ignore option is set. A negative balance is always
                 // checked.
-                if (!(valoraSerVerificado > (decimal)-0.009) || !Sessao.Instance.Configuracao.OptFinanceiro_IgnSldFlex)
+                if (!(valoraSerVerificado > (decimal)-0.009) || !S.Instance.Configuracao.OptFinanceiro_IgnSldFlex)
                 {
                     // Stored balances from Armazenamento are added to the order's flex before it
                     // is compared with the required flex minimum.
-                    if (valoraSerVerificado + Armazenamento.Instance.getDecimal(Armazenamento.badge) + Armazenamento.Instance.getDecimal(Armazenamento.verba) + Armazenamento.Instance.getDecimal(Armazenamento.summit) + Armazenamento.Instance.getDecimal(Armazenamento.etam) + (Sessao.Instance.Configuracao.OptFinanceiro_UsarSldFlexNEnvPos ? Armazenamento.Instance.getDecimal(Armazenamento.crip) : 0) < Sessao.Instance.Configuracao.OptFinanceiro_FlexMinimo)
+                    if (valoraSerVerificado + TerminalParams.Instance.getDecimal(TerminalParams.badge) + TerminalParams.Instance.getDecimal(TerminalParams.verba) + TerminalParams.Instance.getDecimal(TerminalParams.summit) + TerminalParams.Instance.getDecimal(TerminalParams.etam) + (S.Instance.Configuracao.OptFinanceiro_UsarSldFlexNEnvPos ? TerminalParams.Instance.getDecimal(TerminalParams.crip) : 0) < S.Instance.Configuracao.OptFinanceiro_FlexMinimo)
                     {
                         mensagemDeErro = AppResources.PedSaldoFlexInsufFecharPed;
                         return false;
                     }
                 }
-                if (Sessao.Instance.Configuracao.OptTroca_BloqFlexGrpProd)
+                if (S.Instance.Configuracao.OptTroca_BloqFlexGrpProd)
                 {
                     valoraSerVerificado = 0;
-                    if (Sessao.Instance.Configuracao.OptTroca_UsarSldFlexPosPed)
+                    if (S.Instance.Configuracao.OptTroca_UsarSldFlexPosPed)
                     {
                         valoraSerVerificado = Negociacao().Total_FlexNeg;
                     }
@@ -1049,15 +1061,15 @@ namespace commerce.Models.Pedidos
                         // 999999999 works as a marker meaning "skip the check". It is compared
                         // against below, so a real balance at or above that value would also skip
                         // the group check.
-                        if (valoraSerVerificado > (decimal)-0.009 && Sessao.Instance.Configuracao.OptTroca_IgnSldFlex)
+                        if (valoraSerVerificado > (decimal)-0.009 && S.Instance.Configuracao.OptTroca_IgnSldFlex)
                             valoraSerVerificado = 999999999;
 
                     }
-                    valoraSerVerificado += Armazenamento.Instance.getDecimal(Armazenamento.badge);
-                    valoraSerVerificado += Armazenamento.Instance.getDecimal(Armazenamento.verba);
-                    valoraSerVerificado += Armazenamento.Instance.getDecimal(Armazenamento.summit);
-                    valoraSerVerificado += Armazenamento.Instance.getDecimal(Armazenamento.etam);
-                    valoraSerVerificado += (Sessao.Instance.Configuracao.OptTroca_UsarSldFlexNEnvPos ? Armazenamento.Instance.getDecimal(Armazenamento.crip) : 0);
+                    valoraSerVerificado += TerminalParams.Instance.getDecimal(TerminalParams.badge);
+                    valoraSerVerificado += TerminalParams.Instance.getDecimal(TerminalParams.verba);
+                    valoraSerVerificado += TerminalParams.Instance.getDecimal(TerminalParams.summit);
+                    valoraSerVerificado += TerminalParams.Instance.getDecimal(TerminalParams.etam);
+                    valoraSerVerificado += (S.Instance.Configuracao.OptTroca_UsarSldFlexNEnvPos ? TerminalParams.Instance.getDecimal(TerminalParams.crip) : 0);
                     
                     if (valoraSerVerificado < 999999999)
                     {
@@ -1073,9 +1085,9 @@ namespace commerce.Models.Pedidos
                                 // The flex left after keeping the global minimum must cover each
                                 // exchange group's FLEXMIN. For example, with flex 500 and a
                                 // minimum of 100, a group needing 450 fails.
-                                if (flexMin > (valoraSerVerificado - Sessao.Instance.Configuracao.OptFinanceiro_FlexMinimo))
+                                if (flexMin > (valoraSerVerificado - S.Instance.Configuracao.OptFinanceiro_FlexMinimo))
                                 {
-                                    mensagemDeErro = string.Format(AppResources.PedGrupoRequerFlexMin, prodgrp?.DESCRICAO ?? AppResources.naodisponivel, flexMin.ToString(Sessao.Instance.Parametros.ValueFormat));
+                                    mensagemDeErro = string.Format(AppResources.PedGrupoRequerFlexMin, prodgrp?.DESCRICAO ?? AppResources.naodisponivel, flexMin.ToString(TerminalParams.Instance.GetAppNumericFormat()));
                                     return false;
                                 }
                             }
@@ -1095,13 +1107,13 @@ namespace commerce.Models.Pedidos
             }
 
             // Notes that differ between products give null, and a null length skips this check.
-            if (ObservacoesDoSubpedido()?.Length > Sessao.Instance.Configuracao.OptPedido_TamObs)
+            if (ObservacoesDoSubpedido()?.Length > S.Instance.Configuracao.OptPedido_TamObs)
             {
-                mensagemDeErro = string.Format(AppResources.TamObsExcLimMax, Sessao.Instance.Configuracao.OptPedido_TamObs);
+                mensagemDeErro = string.Format(AppResources.TamObsExcLimMax, S.Instance.Configuracao.OptPedido_TamObs);
                 return false;
             }
             
-            if (Sessao.Instance.Configuracao.OptPedido_SuperEnvPedVend)
+            if (S.Instance.Configuracao.OptPedido_SuperEnvPedVend)
             {
                 if (VendedorComumDoSubpedido() == null)
                 {
@@ -1120,7 +1132,7 @@ namespace commerce.Models.Pedidos
                 }
             }
 
-            if (Sessao.Instance.Configuracao.OptCotacao_SupervisorAutCot)
+            if (S.Instance.Configuracao.OptCotacao_SupervisorAutCot)
             {
                 if (SupervisorComumDoSubpedido() == null)
                 {
@@ -1137,18 +1149,18 @@ namespace commerce.Models.Pedidos
                 }
             }
 
-            if (Sessao.Instance.Configuracao.OptPed_NumCxAberta > 1)
+            if (S.Instance.Configuracao.OptPed_NumCxAberta > 1)
             {
                 decimal qtdFora;
                 // The open-box quantity must be a whole multiple of the box size. For example, a
                 // size of 6 with 14 units gives a remainder of 2, so the message says 4 are
                 // missing.
-                if ((qtdFora = this.Pesquisa().QuantidadeEmCaixaAberta() % Sessao.Instance.Configuracao.OptPed_NumCxAberta) != 0)
+                if ((qtdFora = this.Pesquisa().QuantidadeEmCaixaAberta() % S.Instance.Configuracao.OptPed_NumCxAberta) != 0)
                 {
-                    if ((Sessao.Instance.Configuracao.OptPed_NumCxAberta - qtdFora) == 1)
+                    if ((S.Instance.Configuracao.OptPed_NumCxAberta - qtdFora) == 1)
                         mensagemDeErro = AppResources.PedFaltamProdutosCxAberta1;
                     else
-                        mensagemDeErro = string.Format(AppResources.PedFaltamProdutosCxAberta, Sessao.Instance.Configuracao.OptPed_NumCxAberta - qtdFora);
+                        mensagemDeErro = string.Format(AppResources.PedFaltamProdutosCxAberta, S.Instance.Configuracao.OptPed_NumCxAberta - qtdFora);
                     
                     return false;
                 }
@@ -1204,7 +1216,7 @@ namespace commerce.Models.Pedidos
             var conn = Database.Open();
             using (conn.Lock())
             {
-                dscfor = conn.Table<PRODGRPDESC>().Where(h => (h.ID_UF == Guid.Empty || h.ID_UF == Sessao.Instance.Cliente.ID_UF) && (h.ID_TABPRECO == Guid.Empty || h.ID_TABPRECO == tabPreco) && (h.ID_ESTOQUELOC == Guid.Empty || h.ID_ESTOQUELOC == estoqueLoc)).ToList();
+                dscfor = conn.Table<PRODGRPDESC>().Where(h => (h.ID_UF == Guid.Empty || h.ID_UF == S.Instance.Cliente.ID_UF) && (h.ID_TABPRECO == Guid.Empty || h.ID_TABPRECO == tabPreco) && (h.ID_ESTOQUELOC == Guid.Empty || h.ID_ESTOQUELOC == estoqueLoc)).ToList();
             }
             if (dscfor != null && dscfor.Count > 0)
             {
@@ -1214,7 +1226,7 @@ namespace commerce.Models.Pedidos
                     {
                         if (dscfors.ID_TABPRECO == Guid.Empty || dscfors.ID_TABPRECO == tabPreco) //se o pedido tem a tabela de preço ou se é nulo
                         {
-                            if (dscfors.ID_UF == Guid.Empty || dscfors.ID_UF == Sessao.Instance.Cliente.ID_UF) //se o cliente tem a uf ou se é nulo
+                            if (dscfors.ID_UF == Guid.Empty || dscfors.ID_UF == S.Instance.Cliente.ID_UF) //se o cliente tem a uf ou se é nulo
                             {
                                 if (guiPrevProdGrupo != dscfors.ID_PRODGRUPO || guiPrevProdOrigem != dscfors.ID_PRODORIGEM)
                                 {

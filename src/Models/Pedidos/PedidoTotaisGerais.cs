@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using commerce.Services;
+using A;
 
 namespace commerce.Models.Pedidos
 {
@@ -11,16 +12,16 @@ namespace commerce.Models.Pedidos
     /// </summary>
     public class PedidoTotaisGerais : Base
     {
-        public decimal Total_IPI => PedidoService.Instance.GetSubpedidos().Sum(f => f.GetTotais().Total_IPI);
-        public decimal Total_Flex => PedidoService.Instance.GetSubpedidos().Sum(f => f.GetTotais().Total_Flex);
-        public decimal Total_FlexPos => PedidoService.Instance.GetSubpedidos().Sum(f=>f.GetTotais().Total_FlexPos);
-        public decimal Total_FlexNeg => PedidoService.Instance.GetSubpedidos().Sum(f => f.GetTotais().Total_FlexNeg);
-        public decimal Subtotal => PedidoService.Instance.GetSubpedidos().Sum(f => f.GetTotais().Subtotal);
-        public decimal SubtotalST => PedidoService.Instance.GetSubpedidos().Sum(f => f.GetTotais().SubtotalST);
-        public decimal TotalFinal => PedidoService.Instance.GetSubpedidos().Sum(f => f.GetTotais().TotalFinal);
-        public decimal Total_Comissao => PedidoService.Instance.GetSubpedidos().Sum(f => f.GetTotais().Total_Comissao);
-        public decimal Total_PrecoCusto => PedidoService.Instance.GetSubpedidos().Sum(f=>f.GetTotais().TotalPrecoCusto);
-        public decimal Total_PrecoReposicao => PedidoService.Instance.GetSubpedidos().Sum(f => f.GetTotais().TotalPrecoReposicao);
+        public decimal Total_IPI => S.Instance.GetSubpedidos().Sum(f => f.Negociacao().Total_IPI);
+        public decimal Total_Flex => S.Instance.GetSubpedidos().Sum(f => f.Negociacao().Total_Flex);
+        public decimal Total_FlexPos => S.Instance.GetSubpedidos().Sum(f=>f.Negociacao().Total_FlexPos);
+        public decimal Total_FlexNeg => S.Instance.GetSubpedidos().Sum(f => f.Negociacao().Total_FlexNeg);
+        public decimal Subtotal => S.Instance.GetSubpedidos().Sum(f => f.Negociacao().Subtotal);
+        public decimal SubtotalST => S.Instance.GetSubpedidos().Sum(f => f.Negociacao().SubtotalST);
+        public decimal TotalFinal => S.Instance.GetSubpedidos().Sum(f => f.Negociacao().TotalFinal);
+        public decimal Total_Comissao => S.Instance.GetSubpedidos().Sum(f => f.Negociacao().Total_Comissao);
+        public decimal Total_PrecoCusto => S.Instance.GetSubpedidos().Sum(f=>f.Negociacao().TotalPrecoCusto);
+        public decimal Total_PrecoReposicao => S.Instance.GetSubpedidos().Sum(f => f.Negociacao().TotalPrecoReposicao);
 
         /// <summary>
         /// Items without a special group share the key Guid.Empty, so they are summed together
@@ -29,19 +30,19 @@ namespace commerce.Models.Pedidos
         public Dictionary<Guid,decimal> TotalPorProdGrupoEsp()
         {
             // The sums add PRECOVEN from every item, whatever its operation.
-            return PedidoService.Instance.GetProdutos()
+            return S.Instance.GetProdutos()
                 .GroupBy(f=> f.ID_PRODGRPESP)
                 .ToDictionary(f => f.Key, f => f.Sum(e => e.PRECOVEN));
         }
         public Dictionary<Guid, decimal> TotalPorProdGrupo()
         {
-            return PedidoService.Instance.GetProdutos()
+            return S.Instance.GetProdutos()
                 .GroupBy(f => f.ID_PRODGRUPO)
                 .ToDictionary(f => f.Key, f => f.Sum(e => e.PRECOVEN));
         }
         public Dictionary<Guid, decimal> TotalPorRepres()
         {
-            return PedidoService.Instance.GetProdutos()
+            return S.Instance.GetProdutos()
                 .GroupBy(f => f.ID_REPRES)
                 .ToDictionary(f => f.Key, f => f.Sum(e => e.PRECOVEN));
         }
@@ -51,11 +52,11 @@ namespace commerce.Models.Pedidos
         /// </summary>
         public decimal TotalPorProdGrupo(Guid idProdGrupo)
         {
-            return PedidoService.Instance.GetProdutos().Where(c => c.ID_PRODGRUPO == idProdGrupo && c.ID_PEDPRODOPERACAO == Operacao.Venda).Sum(c => c.PRECOVEN);
+            return S.Instance.GetProdutos().Where(c => c.ID_PRODGRUPO == idProdGrupo && c.ID_PEDPRODOPERACAO == Operacao.Venda).Sum(c => c.PRECOVEN);
         }
         public Dictionary<Guid, decimal> TotalPorOperacao()
         {
-            return PedidoService.Instance.GetProdutos()
+            return S.Instance.GetProdutos()
                 .GroupBy(f => f.ID_PEDPRODOPERACAO)
                 .ToDictionary(f => f.Key, f => f.Sum(e => e.PRECOVEN));
         }
@@ -67,9 +68,9 @@ namespace commerce.Models.Pedidos
         public decimal TotalPorOperacao(Guid Operacao, bool ExcluirKit = false)
         {
             if (ExcluirKit)
-                return PedidoService.Instance.GetProdutos().Where(c => c.ID_PEDPRODOPERACAO == Operacao && c.ID_KITPROM == Guid.Empty).Sum(c => c.PRECOVEN);
+                return S.Instance.GetProdutos().Where(c => c.ID_PEDPRODOPERACAO == Operacao && c.ID_KITPROM == Guid.Empty).Sum(c => c.PRECOVEN);
             else
-                return PedidoService.Instance.GetProdutos().Where(c => c.ID_PEDPRODOPERACAO == Operacao).Sum(c => c.PRECOVEN);
+                return S.Instance.GetProdutos().Where(c => c.ID_PEDPRODOPERACAO == Operacao).Sum(c => c.PRECOVEN);
         }
     }
 }

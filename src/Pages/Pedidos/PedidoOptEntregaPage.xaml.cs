@@ -13,6 +13,7 @@ using commerce.DB;
 using commerce.Models.Pedidos;
 using commerce.Resources;
 using commerce.Terminal;
+using A;
 
 #endregion
 
@@ -44,11 +45,11 @@ namespace commerce.Pages.Pedidos
 
             // Works on a clone so that Cancel leaves Session.Instance.OpcoesDeEntrega untouched;
             // the clone is written back only on OK.
-            optEntrega = Session.Instance.OpcoesDeEntrega.Clone();
+            optEntrega = S.Instance.OpcoesDeEntrega.Clone();
             var settings = TerminalParams.Instance;
             // Quotes (Orcamento) read their own parameter set; orders and quotes can be configured
             // differently.
-            if (!Session.Instance.Orcamento)
+            if (!S.Instance.Orcamento)
             {
                 mbOptEntrega_Data = settings.getBoolean(TerminalParams.OptEntrega_Data, false);
                 mbOptEntrega_Hora = settings.getBoolean(TerminalParams.OptEntrega_Hora, false);
@@ -73,7 +74,7 @@ namespace commerce.Pages.Pedidos
 
             // Definicao de regras para data entrega e habilitacao de funcoes
             MinimoDiasEntrega = 0;
-            foreach (ZONA zona in Session.Instance.ClienteZonas)
+            foreach (ZONA zona in S.Instance.ClienteZonas)
             {
                 // Urgent orders are allowed only if the setting allows them and every customer
                 // zone does; one zone without PEDURGENTE turns the option off. With no zones the
@@ -124,7 +125,7 @@ namespace commerce.Pages.Pedidos
                                  where f.DATA >= DateTime.Today
                                     && ((f.CIDADE == vazio)
                                      || (f.CIDADE == null)
-                                     || (f.CIDADE == Session.Instance.Cliente.CIDADE))
+                                     || (f.CIDADE == S.Instance.Cliente.CIDADE))
                                  select f).ToList().Select(f => f.DATA.Date));
                 }
 
@@ -139,9 +140,9 @@ namespace commerce.Pages.Pedidos
                     }
                 }
 
-                if (Session.Instance.ClienteZonas.Count > 0)
+                if (S.Instance.ClienteZonas.Count > 0)
                 {
-                    DateTime dateAux = Util.Util.AdicionaDiasUteis(MinimoDiasEntrega, DateTime.Today, Session.Instance.Cliente.CIDADE, mbOptEntrega_BloqueiaFeriado);
+                    DateTime dateAux = Util.Util.AdicionaDiasUteis(MinimoDiasEntrega, DateTime.Today, S.Instance.Cliente.CIDADE, mbOptEntrega_BloqueiaFeriado);
                     // Blocks every day from today up to, not including, the first date reached
                     // after MinimoDiasEntrega working days. This only runs when the customer has
                     // zones, because MinimoDiasEntrega stays 0 without them.
@@ -150,7 +151,7 @@ namespace commerce.Pages.Pedidos
                         DatasBloqueadas.Add(DateTime.Today.AddDays(i));
                     }
 
-                    foreach (ZONA zona in Session.Instance.ClienteZonas)
+                    foreach (ZONA zona in S.Instance.ClienteZonas)
                     {
                         // adiciona dias bloqueados desde hoje ate 1 ano
                         for (int i = 0; i < 365; i++)
@@ -198,7 +199,7 @@ namespace commerce.Pages.Pedidos
                 var db = Util.Database.Connection(false);
                 using (db.Lock())
                 {
-                    ENDEALTPickerCell.ItemsSource = db.Table<ENDEALT>().Where(e => e.ID_CLIENTE == Session.Instance.Cliente.CLIENTE_ID).OrderBy(e => e.NOME).ToList();
+                    ENDEALTPickerCell.ItemsSource = db.Table<ENDEALT>().Where(e => e.ID_CLIENTE == S.Instance.Cliente.CLIENTE_ID).OrderBy(e => e.NOME).ToList();
                 }
 
                 // Also wired in XAML, so this subscription adds a second call of the handler per
@@ -287,7 +288,7 @@ namespace commerce.Pages.Pedidos
                     // An urgent order always goes out on the next working day, skipping holidays
                     // when that option is on; the date and time pickers are locked while the
                     // switch is on.
-                    DATAPickerCell.Date = Util.Util.AdicionaDiasUteis(1, DateTime.Today, Session.Instance.Cliente.CIDADE, mbOptEntrega_BloqueiaFeriado);
+                    DATAPickerCell.Date = Util.Util.AdicionaDiasUteis(1, DateTime.Today, S.Instance.Cliente.CIDADE, mbOptEntrega_BloqueiaFeriado);
                 }
             }
         }
@@ -328,7 +329,7 @@ namespace commerce.Pages.Pedidos
 
                 // The picked date is ignored for urgent orders; the date is recomputed here as in
                 // the switch handler.
-                optEntrega.Data = Util.Util.AdicionaDiasUteis(1, DateTime.Today, Session.Instance.Cliente.CIDADE, mbOptEntrega_BloqueiaFeriado);
+                optEntrega.Data = Util.Util.AdicionaDiasUteis(1, DateTime.Today, S.Instance.Cliente.CIDADE, mbOptEntrega_BloqueiaFeriado);
             }
             else
             {
@@ -343,7 +344,7 @@ namespace commerce.Pages.Pedidos
                         return;
                     }
 
-                    if (MinimoDiasEntrega != 0 && DATAPickerCell.Date < Util.Util.AdicionaDiasUteis(MinimoDiasEntrega, DateTime.Today, Session.Instance.Cliente.CIDADE, mbOptEntrega_BloqueiaFeriado))
+                    if (MinimoDiasEntrega != 0 && DATAPickerCell.Date < Util.Util.AdicionaDiasUteis(MinimoDiasEntrega, DateTime.Today, S.Instance.Cliente.CIDADE, mbOptEntrega_BloqueiaFeriado))
                     {
                         DisplayAlert(AppResources.Atencao, AppResources.PedDataEntInfMinZona, AppResources.Ok);
                         ReleaseTapLock();
@@ -393,7 +394,7 @@ namespace commerce.Pages.Pedidos
             }
 
             // The session is updated only after all checks pass.
-            Session.Instance.OpcoesDeEntrega = optEntrega;
+            S.Instance.OpcoesDeEntrega = optEntrega;
 
             Navigation.PopModalAsync();
             // Completes the Task returned by Result(); true means the options were saved.

@@ -8,6 +8,7 @@ using Nextdata.Extensions;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using A;
 
 namespace commerce.Pages.Pedidos
 {
@@ -22,7 +23,7 @@ namespace commerce.Pages.Pedidos
 					Command = new Command (async () =>
 						{
 							if (AcquireTapLock ()) {
-								await ((App)Application.Current).PushAsync (new ClienteTabPage (AppSession.Instance.Cliente.CLIENTE_ID));
+								await ((App)Application.Current).PushAsync (new ClienteTabPage (S.Instance.Cliente.CLIENTE_ID));
 								ReleaseTapLock ();
 							}
 						})
@@ -38,11 +39,11 @@ namespace commerce.Pages.Pedidos
                 SQLiteConnectionWithLock conn = Database.GetConnection(false);
                 using (conn.Lock("PedidoProdutosPage()"))
                 {
-                    if (AppSession.Instance.Config().OptPedido_SepararPorLocalDeEstoque)
+                    if (S.Instance.Config().OptPedido_SepararPorLocalDeEstoque)
                     {
                         conn.CacheTable<DB.ESTOQUELOC>();
                     }
-                    if (AppSession.Instance.Config().OptPedido_SepararPorRepres)
+                    if (S.Instance.Config().OptPedido_SepararPorRepres)
                     {
                         conn.CacheTable<DB.REPRES>();
                     }
@@ -59,13 +60,13 @@ namespace commerce.Pages.Pedidos
                 SQLiteConnectionWithLock conn = Database.GetConnection(false);
                 using (conn.Lock("GroupCaptionConverter"))
                 {
-                    if (AppSession.Instance.Config().OptPedido_SepararPorLocalDeEstoque)
+                    if (S.Instance.Config().OptPedido_SepararPorLocalDeEstoque)
                     {
                         DB.ESTOQUELOC estoqueLoc = conn.FindInCache<DB.ESTOQUELOC>(pedidoProduto.ID_ESTOQUELOC);
                         string caption = text;
                         text = caption + " / " + (estoqueLoc?.DESCRICAO ?? pedidoProduto.ID_ESTOQUELOC.ToLong().ToString());
                     }
-                    if (AppSession.Instance.Config().OptPedido_SepararPorRepres)
+                    if (S.Instance.Config().OptPedido_SepararPorRepres)
                     {
                         DB.REPRES repres = conn.FindInCache<DB.REPRES>(pedidoProduto.ID_REPRES);
                         string caption = text;
@@ -93,7 +94,7 @@ namespace commerce.Pages.Pedidos
                     }
                 }
             };
-            if (AppSession.Instance.Config().OptPedido_SepararPorLocalDeEstoque || AppSession.Instance.Config().OptPedido_SepararPorRepres)
+            if (S.Instance.Config().OptPedido_SepararPorLocalDeEstoque || S.Instance.Config().OptPedido_SepararPorRepres)
             {
                 ProdutosSfDataGrid.GroupColumnDescriptions.Add(new Syncfusion.SfDataGrid.XForms.GroupColumnDescription
                 {

@@ -21,6 +21,7 @@ using Nextdata.Extensions.Tasks;
 using SignaturePad.Forms;
 using SkiaSharp;
 using Xamarin.Forms;
+using A;
 
 namespace commerce.ViewModels.Pedidos
 {

@@ -12,6 +12,7 @@ using commerce.Models.Pedidos;
 using commerce.Infrastructure.SQLite;
 using System.Windows.Input;
 using System.Linq.Expressions;
+using A;
 
 namespace commerce.ViewModels.Pedidos
 {

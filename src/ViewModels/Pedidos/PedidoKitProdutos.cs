@@ -9,6 +9,7 @@ using commerce.Models.Pedidos;
 using commerce.Pages.Pedidos.Kits;
 using commerce.Resources;
 using Xamarin.Forms;
+using A;
 
 namespace commerce.ViewModels.Pedidos
 {

@@ -1,4 +1,5 @@
 using commerce.Terminal;
+using A;
 namespace commerce.ViewModels.Pedidos
 {
     using commerce.Infrastructure.Mvvm;

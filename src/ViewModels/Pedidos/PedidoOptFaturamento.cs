@@ -8,6 +8,7 @@ using commerce.Resources;
 using commerce.Util;
 using commerce.Terminal;
 using Nextdata.Extensions;
+using A;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -78,8 +79,8 @@ namespace commerce.ViewModels.Pedidos
 
                 // Orders and quotes read separate parameter sets. The picker is shown when it is
                 // enabled and either not mandatory or configured as the first option.
-                return (!Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoVisible, false) && (!TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoObrigatoria, false) || TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoPrimeiraOpc, false))) ||
-                    (Sessao.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoVisible, false) && (!TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoObrigatoria, false) || TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoPrimeiraOpc, false))));
+                return (!S.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoVisible, false) && (!TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoObrigatoria, false) || TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoPrimeiraOpc, false))) ||
+                    (S.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoVisible, false) && (!TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoObrigatoria, false) || TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoPrimeiraOpc, false))));
             }
         }
         public List<COND_PGTO> CondPgtoItemsSource
@@ -94,9 +95,9 @@ namespace commerce.ViewModels.Pedidos
 
                     // True when terms come from the price table, either by configuration or
                     // because a table is already selected.
-                    var bool_subped_FiltroPorTabpreco = Sessao.Instance.GetConfiguracao().OptFinanceiro_CondPgtoDaTabPreco || Sessao.Instance.TemTabPrecoSelecionada();
-                    var bool_REPRES_DEFINE_CONDPGTO = Sessao.Instance.GetConfiguracao().OptMultiRepres_SelInicio;
-                    var bool_FATURAMENTO_PEDIDO_LIQUIDO_FILTRA_ORDEM = Sessao.Instance.GetConfiguracao().OptFinanceiro_CndPLibOrd;
+                    var bool_subped_FiltroPorTabpreco = S.Instance.GetConfiguracao().OptFinanceiro_CondPgtoDaTabPreco || S.Instance.TemTabPrecoSelecionada();
+                    var bool_REPRES_DEFINE_CONDPGTO = S.Instance.GetConfiguracao().OptMultiRepres_SelInicio;
+                    var bool_FATURAMENTO_PEDIDO_LIQUIDO_FILTRA_ORDEM = S.Instance.GetConfiguracao().OptFinanceiro_CndPLibOrd;
                     var vINT_FATURAMENTO_PEDIDO_LIQUIDO_CONCETIQUE = TerminalParams.Instance.getInt(_PEDCON14subpedFatLiqFiltraOrdemLibOrd);
                     var vINT_FATURAMENTO_PEDIDO_QTDE_TIT_VENCIDOS_CONCETIQUE = TerminalParams.Instance.getInt(_PEDCON14subpedFatLiqFiltraOrdemNTitVencLibera);
 
@@ -107,12 +108,12 @@ namespace commerce.ViewModels.Pedidos
                         List<TABP_CPGTO> cpgtoTab = null;
                         // cpgtoTab stays null unless this holds. Both later reads of it sit behind
                         // conditions that imply this one.
-                        if (bool_subped_FiltroPorTabpreco || (Sessao.Instance.GetConfiguracao().OptFinanceiro_TabPrecoDaCondPgto && Sessao.Instance.TemTabPrecoSelecionada()))
-                            cpgtoTab = db.Table<TABP_CPGTO>().Where(a => a.ID_TABPRECO == Sessao.Instance.IDTabPreco).ToList();
+                        if (bool_subped_FiltroPorTabpreco || (S.Instance.GetConfiguracao().OptFinanceiro_TabPrecoDaCondPgto && S.Instance.TemTabPrecoSelecionada()))
+                            cpgtoTab = db.Table<TABP_CPGTO>().Where(a => a.ID_TABPRECO == S.Instance.IDTabPreco).ToList();
 
                         var cpgtoRepres = new List<REPRES_CPGTO>();
                         if (bool_subped_FiltroPorTabpreco) {
-                            cpgtoRepres = db.Table<REPRES_CPGTO>().Where(a => a.ID_TABPRECO == Sessao.Instance.IDTabPreco).ToList();
+                            cpgtoRepres = db.Table<REPRES_CPGTO>().Where(a => a.ID_TABPRECO == S.Instance.IDTabPreco).ToList();
                         } else {
                             cpgtoRepres = db.Table<REPRES_CPGTO>().ToList();
                         }
@@ -121,36 +122,36 @@ namespace commerce.ViewModels.Pedidos
                         var lstRepresCPgto = (cpgtoRepres.Count > 0);
                         var cpgtoGrupoesp = new List<PRDGE_CPGTO>();
                         if (bool_subped_FiltroPorTabpreco) {
-                            cpgtoGrupoesp = db.Table<PRDGE_CPGTO>().Where(a => a.ID_TABPRECO == Sessao.Instance.IDTabPreco).ToList();
+                            cpgtoGrupoesp = db.Table<PRDGE_CPGTO>().Where(a => a.ID_TABPRECO == S.Instance.IDTabPreco).ToList();
                         } else {
                             cpgtoGrupoesp = db.Table<PRDGE_CPGTO>().ToList();
                         }
                         var cpgtoGrupo = new List<PRDG_CPGTO>();
                         if (bool_subped_FiltroPorTabpreco) {
-                            cpgtoGrupo = db.Table<PRDG_CPGTO>().Where(a => a.ID_TABPRECO == Sessao.Instance.IDTabPreco).ToList();
+                            cpgtoGrupo = db.Table<PRDG_CPGTO>().Where(a => a.ID_TABPRECO == S.Instance.IDTabPreco).ToList();
                         } else {
                             cpgtoGrupo = db.Table<PRDG_CPGTO>().ToList();
                         }
                         var cpgtoSubgrupo = new List<PRDSG_CPGTO>();
                         if (bool_subped_FiltroPorTabpreco) {
-                            cpgtoSubgrupo = db.Table<PRDSG_CPGTO>().Where(a => a.ID_TABPRECO == Sessao.Instance.IDTabPreco).ToList();
+                            cpgtoSubgrupo = db.Table<PRDSG_CPGTO>().Where(a => a.ID_TABPRECO == S.Instance.IDTabPreco).ToList();
                         } else {
                             cpgtoSubgrupo = db.Table<PRDSG_CPGTO>().ToList();
                         }
                         var cpgtoGrBloqueio = new List<PRDGBCPGTO>();
                         if (bool_subped_FiltroPorTabpreco) {
-                            cpgtoGrBloqueio = db.Table<PRDGBCPGTO>().Where(a => a.ID_TABPRECO == Sessao.Instance.IDTabPreco).ToList();
+                            cpgtoGrBloqueio = db.Table<PRDGBCPGTO>().Where(a => a.ID_TABPRECO == S.Instance.IDTabPreco).ToList();
                         } else {
                             cpgtoGrBloqueio = db.Table<PRDGBCPGTO>().ToList();
                         }
 
-                        var cpgtoCliente = db.Table<CLI_CNDPGTO>().Where(a => a.ID_TABPRECO == Sessao.Instance.IDTabPreco && a.ID_CLIENTE == Sessao.Instance.Cliente.CLIENTE_ID).ToList();
-                        var cpgtoUF = db.Table<UF_CPGTO>().Where(a => a.ID_TABPRECO == Sessao.Instance.IDTabPreco && a.ID_UF == Sessao.Instance.Cliente.ID_UF).ToList();
+                        var cpgtoCliente = db.Table<CLI_CNDPGTO>().Where(a => a.ID_TABPRECO == S.Instance.IDTabPreco && a.ID_CLIENTE == S.Instance.Cliente.CLIENTE_ID).ToList();
+                        var cpgtoUF = db.Table<UF_CPGTO>().Where(a => a.ID_TABPRECO == S.Instance.IDTabPreco && a.ID_UF == S.Instance.Cliente.ID_UF).ToList();
 
                         List<ORC_CPGTO> cpgtoOrc = null;
                         // Se é Orçamento, filtra pelas ORC_CPGTOs:
-                        if (Sessao.Instance.Orcamento)
-                            cpgtoOrc = db.Table<ORC_CPGTO>().Where(a => a.ID_TABPRECO == Sessao.Instance.IDTabPreco).ToList();
+                        if (S.Instance.Orcamento)
+                            cpgtoOrc = db.Table<ORC_CPGTO>().Where(a => a.ID_TABPRECO == S.Instance.IDTabPreco).ToList();
 
                         List<COND_PGTO> listaOrig;
                         if (bool_REPRES_DEFINE_CONDPGTO)
@@ -160,7 +161,7 @@ namespace commerce.ViewModels.Pedidos
 
 
                         // Orçamento: Filtra exceto REQUERGATEWAYPAGAMENTO:
-                        if (Sessao.Instance.Orcamento)
+                        if (S.Instance.Orcamento)
                             listaOrig = listaOrig.Where(d => !d.REQUERGATEWAYPAGAMENTO).ToList();
 
                         // Filtrando as cond. de Pgto:
@@ -170,10 +171,10 @@ namespace commerce.ViewModels.Pedidos
                         // replaces it. With no default term found and no override, the cap stays
                         // 0.
                         if (bool_FATURAMENTO_PEDIDO_LIQUIDO_FILTRA_ORDEM) {
-                            var cp = db.Find<COND_PGTO>(Sessao.Instance.Cliente.ID_COND_PGTO);
+                            var cp = db.Find<COND_PGTO>(S.Instance.Cliente.ID_COND_PGTO);
                             if (cp != null)
                                 cndFlt_ConcLibOrd = cp.ORDEM;
-                            if (vINT_FATURAMENTO_PEDIDO_QTDE_TIT_VENCIDOS_CONCETIQUE > 0 && Sessao.Instance.TitVencidos >= vINT_FATURAMENTO_PEDIDO_QTDE_TIT_VENCIDOS_CONCETIQUE)
+                            if (vINT_FATURAMENTO_PEDIDO_QTDE_TIT_VENCIDOS_CONCETIQUE > 0 && S.Instance.TitVencidos >= vINT_FATURAMENTO_PEDIDO_QTDE_TIT_VENCIDOS_CONCETIQUE)
                                 cndFlt_ConcLibOrd = vINT_FATURAMENTO_PEDIDO_LIQUIDO_CONCETIQUE;
                         }
 
@@ -185,7 +186,7 @@ namespace commerce.ViewModels.Pedidos
                             // Cheap per-term exclusions come first: quote-only terms on orders,
                             // expired validity, and a minimum order value not met unless the
                             // parameter allows skipping it.
-                            if (cond.SOMENTEORC && !Sessao.Instance.Orcamento)
+                            if (cond.SOMENTEORC && !S.Instance.Orcamento)
                                 continue;
                             if (!cond.VALIDADE.IsDateValid(true))
                                 continue;
@@ -212,27 +213,27 @@ namespace commerce.ViewModels.Pedidos
                             if (!habProgra && cpgtoOrc != null) {
                                 // Quote rules grant the term when their product group is absent
                                 // from the order, meaning its quantity is below 0.01.
-                                habProgra = cpgtoOrc.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == Sessao.Instance.IDTabPreco) && a.ID_PRODGRUPO != Guid.Empty && SubPedido.GetProdutos().QuantidadeDoGrupo(a.ID_PRODGRUPO) < 0.01M) != null;
+                                habProgra = cpgtoOrc.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && a.ID_PRODGRUPO != Guid.Empty && SubPedido.GetProdutos().QuantidadeDoGrupo(a.ID_PRODGRUPO) < 0.01M) != null;
                             }
                             // Rep, special-group, group and subgroup rules grant a term when the
                             // order holds at least QUANT of the matching items. An empty location
                             // or price table on a rule matches any.
                             if (!habProgra && lstRepresCPgto && bool_subped_FiltroPorTabpreco)
-                                habProgra = cpgtoRepres.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == Sessao.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDaRepres(a.ID_REPRES)) != null;
+                                habProgra = cpgtoRepres.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDaRepres(a.ID_REPRES)) != null;
                             if (!habProgra && cpgtoGrupoesp.Count > 0)
-                                habProgra = cpgtoGrupoesp.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == Sessao.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDoGrupoEspecial(a.ID_PRODGRPESP)) != null;
+                                habProgra = cpgtoGrupoesp.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDoGrupoEspecial(a.ID_PRODGRPESP)) != null;
                             // Only group and subgroup rules can exempt a term from the order cap
                             // applied further down.
                             bool ignoraOrdem = false;
                             if (!habProgra && cpgtoGrupo.Count > 0) {
                                 // Unlike the rep and special-group rules, an empty stock location
                                 // on the sub-order also matches here.
-                                var obj = cpgtoGrupo.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == Sessao.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || SubPedido.GetLocalEstoqueID() == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDoGrupo(a.ID_PRODGRUPO));
+                                var obj = cpgtoGrupo.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || SubPedido.GetLocalEstoqueID() == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDoGrupo(a.ID_PRODGRUPO));
                                 if ((habProgra = obj != null))
                                     ignoraOrdem = obj.IGNORAORDEM;
                             }
                             if (!habProgra && cpgtoSubgrupo.Count > 0) {
-                                var obj = cpgtoSubgrupo.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == Sessao.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || SubPedido.GetLocalEstoqueID() == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDoSubgrupo(a.ID_PRODSUBGRUPO));
+                                var obj = cpgtoSubgrupo.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || SubPedido.GetLocalEstoqueID() == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDoSubgrupo(a.ID_PRODSUBGRUPO));
                                 if ((habProgra = obj != null))
                                     ignoraOrdem = obj.IGNORAORDEM;
                             }
@@ -260,7 +261,7 @@ namespace commerce.ViewModels.Pedidos
 
                             // When the price table follows the term, only terms present in the
                             // selected table survive.
-                            if (habProgra && Sessao.Instance.GetConfiguracao().OptFinanceiro_TabPrecoDaCondPgto && Sessao.Instance.TemTabPrecoSelecionada() && cpgtoTab.All(a => a.ID_COND_PGTO != cond.COND_PGTO_ID))
+                            if (habProgra && S.Instance.GetConfiguracao().OptFinanceiro_TabPrecoDaCondPgto && S.Instance.TemTabPrecoSelecionada() && cpgtoTab.All(a => a.ID_COND_PGTO != cond.COND_PGTO_ID))
                                 habProgra = false;
 
                             if (habProgra)
@@ -276,8 +277,8 @@ namespace commerce.ViewModels.Pedidos
         {
             get
             {
-                return (!Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14subpedPortadorVisible, false)) ||
-                    (Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_ORCNOW14subpedPortadorVisible, false));
+                return (!S.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14subpedPortadorVisible, false)) ||
+                    (S.Instance.Orcamento && TerminalParams.Instance.getBoolean(_ORCNOW14subpedPortadorVisible, false));
 
             }
         }
@@ -285,8 +286,8 @@ namespace commerce.ViewModels.Pedidos
         {
             get
             {
-                return (!Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14subpedSolicitarLiberacaoSaldoVisible, false)) ||
-                    (Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_ORCNOW14subpedSolicitarLiberacaoSaldoVisible, false));
+                return (!S.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14subpedSolicitarLiberacaoSaldoVisible, false)) ||
+                    (S.Instance.Orcamento && TerminalParams.Instance.getBoolean(_ORCNOW14subpedSolicitarLiberacaoSaldoVisible, false));
             }
         }
         /// <summary>
@@ -297,11 +298,11 @@ namespace commerce.ViewModels.Pedidos
         {
             get {
                 // Faturamento pode ter um dos três tipos: Fix Data, escolher data ou escolher ANOMES/semana
-                var useDataFat = ((!Sessao.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_PEDNOW14faturamentoUsarDataFat, false) || SubPedido.GetPedido().Faturamento.UsarDataFaturamento))
-                || (Sessao.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_ORCNOW14faturamentoUsarDataFat, false) || SubPedido.GetPedido().Faturamento.UsarDataFaturamento)));
+                var useDataFat = ((!S.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_PEDNOW14faturamentoUsarDataFat, false) || SubPedido.GetPedido().Faturamento.UsarDataFaturamento))
+                || (S.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_ORCNOW14faturamentoUsarDataFat, false) || SubPedido.GetPedido().Faturamento.UsarDataFaturamento)));
 
                 if (useDataFat)
-                    return ((!Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14diadoFatIntervalo, false)) || (Sessao.Instance.Orcamento && TerminalParams.Instance.getBoolean(_ORCNOW14diadoFatIntervalo, false))) ? 1 : 2;
+                    return ((!S.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14diadoFatIntervalo, false)) || (S.Instance.Orcamento && TerminalParams.Instance.getBoolean(_ORCNOW14diadoFatIntervalo, false))) ? 1 : 2;
                 
                 // The weekly mode applies when any week bit is set. It becomes year/month when an
                 // ordered product's group has programmed billing (FATPROG_USAR).
@@ -356,7 +357,7 @@ namespace commerce.ViewModels.Pedidos
                                 // Takes the smallest FATPROG_NMESES among ordered groups whose
                                 // minimum value is met by the smallest order in the session.
                                 // Example: groups allowing 6 and 3 months give 3.
-                                if (Sessao.Instance.PedidosDaSessao().Min(a => a.GetTotalObj().TotalBruto) >= grupo.FATPROG_VLMIN && (qtdeMonthsPermitidos == -1 || qtdeMonthsPermitidos > grupo.FATPROG_NMESES))
+                                if (S.Instance.PedidosDaSessao().Min(a => a.GetTotalObj().TotalBruto) >= grupo.FATPROG_VLMIN && (qtdeMonthsPermitidos == -1 || qtdeMonthsPermitidos > grupo.FATPROG_NMESES))
                                     qtdeMonthsPermitidos = grupo.FATPROG_NMESES;
                             }
                         }
@@ -437,7 +438,7 @@ namespace commerce.ViewModels.Pedidos
                         foreach (var grupo in db.Table<PRODGRUPO>())
                         {
                             if (SubPedido.GetProdutos().QuantidadeDoGrupo(grupo.PRODGRUPO_ID)>0) {
-                                if (Sessao.Instance.PedidosDaSessao().Min(a => a.GetTotalObj().TotalBruto) >= grupo.FATPROG_VLMIN && (qtdeMonthsPermitidos == -1 || qtdeMonthsPermitidos > grupo.FATPROG_NMESES))
+                                if (S.Instance.PedidosDaSessao().Min(a => a.GetTotalObj().TotalBruto) >= grupo.FATPROG_VLMIN && (qtdeMonthsPermitidos == -1 || qtdeMonthsPermitidos > grupo.FATPROG_NMESES))
                                     qtdeMonthsPermitidos = grupo.FATPROG_NMESES;
                             }
                         }
@@ -514,7 +515,7 @@ namespace commerce.ViewModels.Pedidos
                     }
 #region Verificando o valor mínimo da prestação:
                     // Ve o valor minimo da parcela:
-                    var idsRepres = Sessao.Instance.ProdutosDaSessao().Select(a => a.ID_REPRES).Distinct();
+                    var idsRepres = S.Instance.ProdutosDaSessao().Select(a => a.ID_REPRES).Distinct();
                     // The strictest minimum instalment among the reps in the session's products
                     // wins. Below 0.01, the quote or order parameter applies instead.
                     var repreMin = db.Table<REPRES>().Where(a => idsRepres.Contains(a.REPRES_ID));
@@ -524,11 +525,11 @@ namespace commerce.ViewModels.Pedidos
                             PardMinValue = repre.PARCELA_MINIMA;
                     }
                     if (PardMinValue < 0.01M)
-                        PardMinValue = Sessao.Instance.Orcamento ? TerminalParams.Instance.getDecimal(_ORC14mobMinValPrestRepres) : TerminalParams.Instance.getDecimal(_PED14mobMinValPrestRepres);
+                        PardMinValue = S.Instance.Orcamento ? TerminalParams.Instance.getDecimal(_ORC14mobMinValPrestRepres) : TerminalParams.Instance.getDecimal(_PED14mobMinValPrestRepres);
                 }
 
                 // verifica se alguma parcela está abaixo do minimo estipulado
-                if (Sessao.Instance.Orcamento ? TerminalParams.Instance.getBoolean(_ORCNOW14diadoFatIntervalo, false) : TerminalParams.Instance.getBoolean(_PEDNOW14diadoFatIntervalo, false))
+                if (S.Instance.Orcamento ? TerminalParams.Instance.getBoolean(_ORCNOW14diadoFatIntervalo, false) : TerminalParams.Instance.getBoolean(_PEDNOW14diadoFatIntervalo, false))
                 {
                     foreach (var parcela in _parcelas)
                     {
@@ -543,7 +544,7 @@ namespace commerce.ViewModels.Pedidos
                     }
                 } else {
                     // valor total da parcela
-                    SubPedido.GetTotalObj().CalculaTotais(OptFaturamento.Condicao, OptFaturamento.Portador, Sessao.Instance.OpcoesDeTransporte.Frete, out decimal strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out Decimal Total);
+                    SubPedido.GetTotalObj().CalculaTotais(OptFaturamento.Condicao, OptFaturamento.Portador, S.Instance.OpcoesDeTransporte.Frete, out decimal strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out Decimal Total);
 
                     if (((Total / OptFaturamento.Condicao.NPARC).TruncateDigits(2) < PardMinValue))
                     {
@@ -561,7 +562,7 @@ namespace commerce.ViewModels.Pedidos
                         await GetMessageServices().DisplayAlert(AppResources.Atencao, string.Format(AppResources.PedValorMinParaNaoAting, OptFaturamento.Condicao.VALORMIN.ToString(_FormatoValor), AppResources.condPagto.ToLower()), AppResources.Ok);
                     }
                     
-                    if (Sessao.Instance.Orcamento ? TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoObrigatoria, false) : TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoObrigatoria, false)) {
+                    if (S.Instance.Orcamento ? TerminalParams.Instance.getBoolean(_ORCNOW14subpedCondPgtoObrigatoria, false) : TerminalParams.Instance.getBoolean(_PEDNOW14subpedCondPgtoObrigatoria, false)) {
                         var cp = OptFaturamento.Condicao;
                         List<TABP_CPGTO> tabCond;
                         using (db.Lock(_KeyOptFaturamentoOk))
@@ -581,7 +582,7 @@ namespace commerce.ViewModels.Pedidos
                             }
                             // If the table switch is refused, the screen stays open without
                             // saving.
-                            if (tabsId[0].Key.ID_TABPRECO != Sessao.Instance.IDTabPreco && !(await Sessao.Instance.TrocaTabelaDePrecos(tabsId[0].Key.ID_TABPRECO)))
+                            if (tabsId[0].Key.ID_TABPRECO != S.Instance.IDTabPreco && !(await S.Instance.TrocaTabelaDePrecos(tabsId[0].Key.ID_TABPRECO)))
                             {
                                 ReleaseTapLock();
                                 return;

@@ -18,6 +18,7 @@ using commerce.ViewModels.Services;
 using commerce.ViewModels.Sistema;
 using Xamarin.Forms;
 using static commerce.Resources.Valores;
+using A;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -42,16 +43,16 @@ namespace commerce.ViewModels.Pedidos
         public string ClienteTitulo => getCliente();
         public bool TotalIsVisible => true;
         public bool FlexIsVisible => TerminalParams.Instance.getBoolean("flexvendedor", false);
-        public string Flex => $"{Sessao.Instance.Totais.Total_Flex}";
+        public string Flex => $"{S.Instance.Totais.Total_Flex}";
         public bool QuantidadeIsVisible => TerminalParams.Instance.getBoolean(conferenciaQtd, false);
-        public string Quantidade => $"{Util.Util.EstoqueToString(Sessao.Instance.Itens().QuantidadeTotal(), null)}";
-        public string Total => $"{Sessao.Instance.Totais.Subtotal}";
+        public string Quantidade => $"{Util.Util.EstoqueToString(S.Instance.Itens().QuantidadeTotal(), null)}";
+        public string Total => $"{S.Instance.Totais.Subtotal}";
         public bool ComissaoIsVisible => TerminalParams.Instance.getBoolean(convCom, false);
-        public string Comissao => $"{Sessao.Instance.Totais.Total_Comissao}";
+        public string Comissao => $"{S.Instance.Totais.Total_Comissao}";
         public bool TotalSTIsVisible => TerminalParams.Instance.getBoolean("tela_orcamento_subtotalst", false);
-        public string TotalST => $"{Sessao.Instance.Totais.SubtotalST}";
+        public string TotalST => $"{S.Instance.Totais.SubtotalST}";
         public bool TotalIPIIsVisible => TerminalParams.Instance.getBoolean("tela_orcamento_total_ipi", false);
-        public string TotalIPI => $"{Sessao.Instance.Totais.Total_IPI}";
+        public string TotalIPI => $"{S.Instance.Totais.Total_IPI}";
 
         PedidoProduto itemSelected;
 
@@ -130,17 +131,17 @@ namespace commerce.ViewModels.Pedidos
                     sheet.Add(AppResources.kitPromo, whenKitPromTapped);
 
                 //se for pedido
-                if (!Sessao.Instance.Orcamento && conf[5]) //convert_ped_orc
+                if (!S.Instance.Orcamento && conf[5]) //convert_ped_orc
                     sheet.Add(string.Concat(AppResources.convertePara, " ", TerminalParams.Instance.getString(vlOrc)), ConverteParaOrcamento);
 
-                if (TerminalParams.Instance.getBoolean("use_tabpreco", false) && !Sessao.Instance.PedidoSemTabelaDePreco())
+                if (TerminalParams.Instance.getBoolean("use_tabpreco", false) && !S.Instance.PedidoSemTabelaDePreco())
                     sheet.Add(AppResources.trocaTabP, TrocaTabelaDePrecos);
 
                 sheet.Add(AppResources.Legendas, _LegendasCommand);
 
                 if (conf[3])
                 {
-                    string pedOrOrc = !Sessao.Instance.Orcamento ? AppResources.sairDoPed : string.Format("{0} {1}", AppResources.sairDo, TerminalParams.Instance.getString(vlOrc));
+                    string pedOrOrc = !S.Instance.Orcamento ? AppResources.sairDoPed : string.Format("{0} {1}", AppResources.sairDo, TerminalParams.Instance.getString(vlOrc));
 
                     sheet.Add(pedOrOrc, whenCancelTapped);
                 }
@@ -161,7 +162,7 @@ namespace commerce.ViewModels.Pedidos
 
         internal async Task AccessKitPromUser(Guid? idKitProm = null)
         {
-            var kitsProm = await Sessao.Instance.Kits().Lista();
+            var kitsProm = await S.Instance.Kits().Lista();
             // With an id the kit is looked up directly and no picker is shown. An id that is not
             // in the list gives null, and then nothing happens.
             var kitProm = (idKitProm != null) ? kitsProm.FirstOrDefault(d => d.KITPROM_ID == idKitProm) : (await new BuscaPage(kitsProm)
@@ -197,7 +198,7 @@ namespace commerce.ViewModels.Pedidos
 
         private void RelatorioVendas()
         {
-            var page = new Relatorios.Internos.RelHistoricoDePedidos(Sessao.Instance.Cliente.CLIENTE_ID);
+            var page = new Relatorios.Internos.RelHistoricoDePedidos(S.Instance.Cliente.CLIENTE_ID);
 
             App().PushAsync(Constantes.RelatorioBuscaPedidoPage, page, true);
         }
@@ -207,7 +208,7 @@ namespace commerce.ViewModels.Pedidos
             // A new price list page is pushed only when one is not already on top of the stack, so
             // repeated taps do not stack duplicate pages.
             if (!(Application.Current.MainPage.Navigation.NavigationStack.Last() is PedidoListaPrecosPageT || Application.Current.MainPage.Navigation.NavigationStack.Last() is PedidoListaPrecosPageP))
-                Sessao.Instance.abreListaPrecos(true);
+                S.Instance.abreListaPrecos(true);
         }
 
         async void ImportarPedido()
@@ -221,10 +222,10 @@ namespace commerce.ViewModels.Pedidos
             {
                 // IsBusy stays true for the whole import so OnShowing does not rebuild the list
                 // while pages return over this one. Every exit path must set it back to false.
-                Sessao.Instance.IsBusy = true;
+                S.Instance.IsBusy = true;
 
                 //verifica se vai usar o estoqueLoc do cliente
-                if (TerminalParams.Instance.getBoolean(!Sessao.Instance.Orcamento ? "usarestocloccli" : "CLIENTE_NV_estoqueloc", false))
+                if (TerminalParams.Instance.getBoolean(!S.Instance.Orcamento ? "usarestocloccli" : "CLIENTE_NV_estoqueloc", false))
                 {
                     var connection = Database.Get(false);
 
@@ -273,12 +274,12 @@ namespace commerce.ViewModels.Pedidos
                         {
                             // Cancelling the stock-location picker ends the import. IsBusy is
                             // reset first, or OnShowing would keep skipping refreshes.
-                            Sessao.Instance.IsBusy = false;
+                            S.Instance.IsBusy = false;
                             return;
                         }
                     }
 
-                    Sessao.Instance.Estoque().Seleciona(selEstoqueLoc);
+                    S.Instance.Estoque().Seleciona(selEstoqueLoc);
                 }
 
                 List<Infrastructure.Tuple<string, string, string, string>> itensExcluidosKits;
@@ -286,7 +287,7 @@ namespace commerce.ViewModels.Pedidos
                 // The using block closes the progress dialog as soon as Importa finishes, before
                 // any confirmation page opens.
                 using (var progressDialog = UserDialogs.Instance.Progress(AppResources.AguardeElipsis))
-                    itensExcluidosKits = await Sessao.Instance.Produtos().Importa(ped.TIPO_PEDIDO, ped.ID_PEDIDO, i => progressDialog.PercentComplete = i);
+                    itensExcluidosKits = await S.Instance.Produtos().Importa(ped.TIPO_PEDIDO, ped.ID_PEDIDO, i => progressDialog.PercentComplete = i);
 
                 // A null result and an empty list both skip the confirmation page. Only a
                 // non-empty list of changed kit items is shown to the user.
@@ -307,7 +308,7 @@ namespace commerce.ViewModels.Pedidos
 
                 AtualizaBindings();
 
-                Sessao.Instance.IsBusy = false;
+                S.Instance.IsBusy = false;
             }
         }
 
@@ -375,7 +376,7 @@ namespace commerce.ViewModels.Pedidos
                 var page = Application.Current.MainPage.Navigation.NavigationStack.Last();
 
                 if (!(page is PedidoListaPrecosPageT || page is PedidoListaPrecosPageP))
-                    Sessao.Instance.abreListaPrecos(false);
+                    S.Instance.abreListaPrecos(false);
 
                 ReleaseTapLock();
             }
@@ -439,16 +440,16 @@ namespace commerce.ViewModels.Pedidos
 
                 // The payment-condition check only warns. The item is removed whatever the user
                 // answers.
-                if (!Sessao.Instance.condPgtoFixa())
+                if (!S.Instance.condPgtoFixa())
                 {
-                    var opFaturamento = Sessao.Instance.Subpedidos().Get(p.SUBPEDIDO).OpcoesDeFaturamento();
+                    var opFaturamento = S.Instance.Subpedidos().Get(p.SUBPEDIDO).OpcoesDeFaturamento();
 
                     // AnoMes is compared with year * 100 + month, so month 3 gives a value ending
                     // in 03. A stored condition, or a month other than the current one, leads to
                     // the warning for sale operations.
                     if (opFaturamento.Condicao != null || (DateTime.Today.Year * 100) + DateTime.Today.Month != opFaturamento.AnoMes)
-                        if (Sessao.Instance.PedProdOperacaoID.In(Guid.Empty, Operacao.Venda))
-                            if (Sessao.Instance.Orcamento)
+                        if (S.Instance.PedProdOperacaoID.In(Guid.Empty, Operacao.Venda))
+                            if (S.Instance.Orcamento)
                             {
                                 if (TerminalParams.Instance.getBoolean("avisaratu_prodoocond_orc", false))
                                     Dialog().DisplayAlert(AppResources.Atencao, AppResources.RemoveItemCondPgto, AppResources.Ok);
@@ -465,9 +466,9 @@ namespace commerce.ViewModels.Pedidos
                     // An item that belongs to a kit removes the whole kit, because the list shows
                     // a kit as one row.
                     if (p.ID_KITPROM != Guid.Empty && isKitProm())
-                        Sessao.Instance.Kits().RemoveKit(p.ID_KITPROM);
+                        S.Instance.Kits().RemoveKit(p.ID_KITPROM);
                     else
-                        Sessao.Instance.Produtos().Remove(p.ID_PRODUTO, p.ID_PEDPRODOPERACAO, p.ID_KITPROM, p.ID_ESTOQUELOC);
+                        S.Instance.Produtos().Remove(p.ID_PRODUTO, p.ID_PEDPRODOPERACAO, p.ID_KITPROM, p.ID_ESTOQUELOC);
 
                     AtualizaBindings();
                 }
@@ -482,7 +483,7 @@ namespace commerce.ViewModels.Pedidos
 
             // An empty order is not closed. Depending on the setting, it either offers to record a
             // no-sale for the client or only shows a warning.
-            if (Sessao.Instance.Produtos().Count == 0)
+            if (S.Instance.Produtos().Count == 0)
             {
                 if (TerminalParams.Instance.getBoolean("fic_vend.multpergpedvaz", false))
                 {
@@ -490,8 +491,8 @@ namespace commerce.ViewModels.Pedidos
                     {
                         // The visit is kept before DisposeInstance, since the pages opened next
                         // need it after the session is gone.
-                        var tmpVisita = Sessao.Instance.Visita;
-                        Sessao.DisposeInstance();
+                        var tmpVisita = S.Instance.Visita;
+                        S.DisposeInstance();
 
                         if (TerminalParams.Instance.getBoolean("acessofinvendedor", false))
                             await new Rotas.Zonas().AcessaFinanceiroCliente(tmpVisita, true, 0);
@@ -506,14 +507,14 @@ namespace commerce.ViewModels.Pedidos
             {
                 // One alert is shown for each discount group that still has a product without a
                 // discount. These alerts do not stop the order from being closed.
-                foreach (var subpedido in Sessao.Instance.Subpedidos())
+                foreach (var subpedido in S.Instance.Subpedidos())
                     foreach (var desconto in subpedido.DescontosPorGrupoDeProdutos())
                         if (subpedido.existeProdutoSemDesconto(desconto.Key.Item1, desconto.Key.Item2))
                             await Dialog().DisplayAlert(AppResources.Produto_Sem_Desconto, AppResources.Produto_Sem_Desconto_Info, AppResources.Ok);
 
                 // With a single subpedido the closing page opens directly for subpedido 1.
                 // Otherwise the user first picks one from the subpedido list.
-                if (Sessao.Instance.Subpedidos().Quantidade() == 1)
+                if (S.Instance.Subpedidos().Quantidade() == 1)
                     await DependencyService.Get<INavigationService>().PushAsync(Constantes.PedidoFechamentoPage, new PedidoFechamento(1));
                 else
                     await DependencyService.Get<INavigationService>().PushAsync(Constantes.PedidoSubpedidosPage);
@@ -532,7 +533,7 @@ namespace commerce.ViewModels.Pedidos
 
             if (selected is TABPRECO)
             {
-                await Sessao.Instance.TrocaTabelaDePrecos((selected as TABPRECO).TABPRECO_ID);
+                await S.Instance.TrocaTabelaDePrecos((selected as TABPRECO).TABPRECO_ID);
                 AtualizaBindings();
             }
 
@@ -544,14 +545,14 @@ namespace commerce.ViewModels.Pedidos
 
             if (await Dialog().DisplayAlert(AppResources.Atencao, msg, AppResources.sim, AppResources.nao))
             {
-                await Sessao.Instance.ConvertePedidoParaOrcamento();
+                await S.Instance.ConvertePedidoParaOrcamento();
                 AtualizaBindings();
             }
         }
 
         internal void AtualizaTotais()
         {
-            Sessao.Instance.CalculaTotal();
+            S.Instance.CalculaTotal();
 
             OnPropertyChanged("Flex");
             OnPropertyChanged("QuantidadeTotal");
@@ -567,7 +568,7 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         public void AtualizaBindings()
         {
-            Title = Sessao.Instance.Orcamento ? string.Format("{0} {1}", AppResources.itensDo, TerminalParams.Instance.getString(vlOrc)) : AppResources.itensPed;
+            Title = S.Instance.Orcamento ? string.Format("{0} {1}", AppResources.itensDo, TerminalParams.Instance.getString(vlOrc)) : AppResources.itensPed;
 
             OnPropertyChanged(discrPed);
 
@@ -575,7 +576,7 @@ namespace commerce.ViewModels.Pedidos
 
             // When kits are enabled, each kit row is replaced by a summary row. For example, kit
             // items with quantities 2 and 3 priced 10 and 5 show quantity 5 and price 15.
-            var t = new ObservableCollection<PedidoProduto>(Sessao.Instance.Produtos().ProdutosDoPedido(isKitProm()).Select(p =>
+            var t = new ObservableCollection<PedidoProduto>(S.Instance.Produtos().ProdutosDoPedido(isKitProm()).Select(p =>
             {
                 if (p.ID_KITPROM != Guid.Empty && TerminalParams.Instance.getBoolean("utilizakitprom_ped", false))
                 {
@@ -585,9 +586,9 @@ namespace commerce.ViewModels.Pedidos
                         ID_KITPROM = p.ID_KITPROM,
                         ID_REPRES = p.ID_REPRES,
                         ID_ESTOQUELOC = p.ID_ESTOQUELOC,
-                        QUANTIDADE = Sessao.Instance.Kits().ProdutosDoKit(p.ID_KITPROM).Sum(k => k.QUANTIDADE),
-                        PRECOVEN = Sessao.Instance.Kits().ProdutosDoKit(p.ID_KITPROM).Sum(k => k.PRECOVEN),
-                        PRECOVENST = Sessao.Instance.Kits().ProdutosDoKit(p.ID_KITPROM).Sum(k => k.PRECOVENST)
+                        QUANTIDADE = S.Instance.Kits().ProdutosDoKit(p.ID_KITPROM).Sum(k => k.QUANTIDADE),
+                        PRECOVEN = S.Instance.Kits().ProdutosDoKit(p.ID_KITPROM).Sum(k => k.PRECOVEN),
+                        PRECOVENST = S.Instance.Kits().ProdutosDoKit(p.ID_KITPROM).Sum(k => k.PRECOVENST)
                     };
                 }
 
@@ -614,7 +615,7 @@ namespace commerce.ViewModels.Pedidos
                 // user is warned instead of blocked.
                 if (!Horario.Liberado(10))
                 {
-                    Sessao.DisposeInstance();
+                    S.DisposeInstance();
                     await App().SetMainPageAsync(Constantes.PrincipalPage, null);
 
                     return true;
@@ -645,7 +646,7 @@ namespace commerce.ViewModels.Pedidos
                 return false;
             }
 
-            Sessao.DisposeInstance();
+            S.DisposeInstance();
             await App().SetMainPageAsync(Constantes.PrincipalPage, null);
 
             return true;
@@ -677,13 +678,13 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         internal override void OnShowing()
         {
-            if (!Sessao.Instance.IsBusy)
+            if (!S.Instance.IsBusy)
                 AtualizaBindings();
         }
 
         string getCliente()
         {
-            var cli = Sessao.Instance.Cliente;
+            var cli = S.Instance.Cliente;
 
             string clienteTit = AppResources.cliente;
 
@@ -692,13 +693,13 @@ namespace commerce.ViewModels.Pedidos
                 if (!string.IsNullOrEmpty(cli?.CODIGO))
                     clienteTit += cli.CODIGO + ": ";
 
-            if (!string.IsNullOrEmpty(Sessao.Instance.ClienteNome))
-                clienteTit += Sessao.Instance.ClienteNome;
+            if (!string.IsNullOrEmpty(S.Instance.ClienteNome))
+                clienteTit += S.Instance.ClienteNome;
             else if (!string.IsNullOrEmpty(cli?.NOME))
                 clienteTit += cli.NOME;
 
-            if (!string.IsNullOrEmpty(Sessao.Instance.ClienterazaoSocial))
-                clienteTit += string.IsNullOrEmpty(Sessao.Instance.ClienteNome) ? AppResources.cliente : " / " + Sessao.Instance.ClienterazaoSocial;
+            if (!string.IsNullOrEmpty(S.Instance.ClienterazaoSocial))
+                clienteTit += string.IsNullOrEmpty(S.Instance.ClienteNome) ? AppResources.cliente : " / " + S.Instance.ClienterazaoSocial;
             else if (!string.IsNullOrEmpty(cli?.RSOCIAL))
                 clienteTit += string.IsNullOrEmpty(cli?.NOME) ? AppResources.cliente : " / " + cli?.RSOCIAL;
 
@@ -712,7 +713,7 @@ namespace commerce.ViewModels.Pedidos
 
         async void DetalheCliente()
         {
-            await ((App)Application.Current).PushAsync(new Pages.Clientes.ClienteTabPage(Sessao.Instance.Cliente.CLIENTE_ID));
+            await ((App)Application.Current).PushAsync(new Pages.Clientes.ClienteTabPage(S.Instance.Cliente.CLIENTE_ID));
         }
 
     }

@@ -38,12 +38,12 @@ namespace commerce.ViewModels.Pedidos
         {
             // The signature is shown only when the option is on and the order has more than one
             // sub-order.
-            get { return Market.Instance.C().OptPedido_UsaAssinatura && Market.Instance.H().A() > 1; }
+            get { return S.Instance.C().OptPedido_UsaAssinatura && S.Instance.H().A() > 1; }
         }
 
         internal PedidoSubpedidos()
         {
-            Title = Market.Instance.Orcamento ? TerminalParams.Instance.getString(nameof(R.ttl_orcamento)) : AppResources.pedidos;
+            Title = S.Instance.Orcamento ? TerminalParams.Instance.getString(nameof(R.ttl_orcamento)) : AppResources.pedidos;
 
             GravaCommand = new Command(GravaCommand_Execute);
         }
@@ -64,15 +64,15 @@ namespace commerce.ViewModels.Pedidos
                     {
                         var ret = new List<Infrastructure.Tuple<Int32, String, decimal, Color>>();
 
-                        var title_pedido = Market.Instance.Orcamento ? TerminalParams.Instance.getString(nameof(R.lbl_orcamento)) : AppResources.Pedido;
+                        var title_pedido = S.Instance.Orcamento ? TerminalParams.Instance.getString(nameof(R.lbl_orcamento)) : AppResources.Pedido;
 
                         // Sub-orders are listed in ascending index order.
-                        foreach (commerce.Models.Pedidos.PedidoSubpedido sp in Market.Instance.H().OrderBy(om => om.A()))
+                        foreach (commerce.Models.Pedidos.PedidoSubpedido sp in S.Instance.H().OrderBy(om => om.A()))
                         {
                             var title_subpedido = String.Format(Queries.title_subpedido, sp.A(), title_pedido);
 
                             // Checa a configuração de separar por estoque local.
-                            if (Market.Instance.C().OptPedido_SepararPorLocalDeEstoque)
+                            if (S.Instance.C().OptPedido_SepararPorLocalDeEstoque)
                             {
                                 // When the stock location is not found in the cache, its id is
                                 // shown as a number instead of a description.
@@ -83,7 +83,7 @@ namespace commerce.ViewModels.Pedidos
                             }
 
                             // Checa a configuração de separar por representada.
-                            if (Market.Instance.C().OptPedido_SepararPorRepres)
+                            if (S.Instance.C().OptPedido_SepararPorRepres)
                             {
                                 // Same fallback as for stock location: the raw id appears when the
                                 // representative is not cached.

@@ -7,6 +7,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
+using A;
 
 namespace commerce.ViewModels.Produtos
 {
