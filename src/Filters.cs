@@ -15,19 +15,30 @@ namespace commerce
 	internal class Filters
 	{
 		internal HashSet<Guid> GroupsAllowedByProvenance;
-		internal HashSet<Guid> GroupsAllowedByActivityBranch;
-		internal HashSet<Guid> GroupsAllowedByConcept;
+		// The sets Initialize leaves unassigned for a client without a business sector, concept
+		// or state start empty (they were null, and the look-ups on them threw).
+		internal HashSet<Guid> GroupsAllowedByActivityBranch = new HashSet<Guid>();
+		internal HashSet<Guid> GroupsAllowedByConcept = new HashSet<Guid>();
 		internal HashSet<Guid> GroupsAllowedByBonification;
-		internal HashSet<Guid> SubGroupsAllowedByActivityBranch;
-		internal HashSet<Guid> SubGroupsAllowedByConcept;
-		internal HashSet<Guid> ProductsAllowedByActivityBranch;
-		internal HashSet<Guid> ProductsAllowedByConcept;
+		internal HashSet<Guid> SubGroupsAllowedByActivityBranch = new HashSet<Guid>();
+		internal HashSet<Guid> SubGroupsAllowedByConcept = new HashSet<Guid>();
+		internal HashSet<Guid> ProductsAllowedByActivityBranch = new HashSet<Guid>();
+		internal HashSet<Guid> ProductsAllowedByConcept = new HashSet<Guid>();
 		internal HashSet<Guid> GroupsAllowedByProvenance_AllClients;
 		
 		protected List<REPBLQREPRES> RepresBlqDB;
 		protected List<PRDGBLQPRDG> GroupsBlqDB;
 
-		internal List<Infrastructure.Tuple<Guid, Guid>> BrandAndStockBlocked;
+		internal List<Infrastructure.Tuple<Guid, Guid>> BrandAndStockBlocked = new List<Infrastructure.Tuple<Guid, Guid>>();
+
+		// The blocked groups, subgroups and brand/stock pairs under the names the catalogue uses.
+		internal HashSet<Guid> dB => GroupsAllowedByProvenance;
+		internal HashSet<Guid> dC => GroupsAllowedByActivityBranch;
+		internal HashSet<Guid> dc => GroupsAllowedByConcept;
+		internal HashSet<Guid> db => GroupsAllowedByBonification;
+		internal HashSet<Guid> dd => SubGroupsAllowedByActivityBranch;
+		internal HashSet<Guid> dD => SubGroupsAllowedByConcept;
+		internal List<Infrastructure.Tuple<Guid, Guid>> dg => BrandAndStockBlocked;
 
 
 

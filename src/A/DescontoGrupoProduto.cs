@@ -20,6 +20,8 @@ namespace A
         internal Guid getServ(Guid GrpProd) =>
             GrpProdRow.ContainsKey(GrpProd) ? GrpProdRow[GrpProd].CLIDSCGPRD_ID : Guid.Empty;
 
+        internal Guid A(Guid GrpProd) => getServ(GrpProd);
+
         /// <summary>
         /// A group that is not in the dictionary gives 0 as the minimum order value.
         /// </summary>

@@ -159,6 +159,13 @@ namespace A
       }
     }
 
+    /// <summary>
+    /// The current stock location, as the order screens read and set it.
+    /// </summary>
+    internal Guid A() => EstoqueLocal;
+
+    internal void A(Guid estoqueLocal) => EstoqueLocal = estoqueLocal;
+
     public string Format
     {
       get

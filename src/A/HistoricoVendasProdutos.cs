@@ -59,6 +59,13 @@ namespace A
         {
             return historico.Where(p => p.ID_SUBG != Guid.Empty).Select(p => p.ID_SUBG).GroupBy(p => p).Select(g => g.Key).ToHashSet();
         }
+        // The same sets under the names the product filters use.
+        internal HashSet<Guid> A() => Grupos();
+        internal HashSet<Guid> B() => Marcas();
+        internal HashSet<Guid> b() => Subgrupos();
+        internal HashSet<Guid> C() => Produtos();
+        internal List<PedidoHistoricoVendasProduto> a() => UltimasVendasPorRepresentante();
+
         internal HashSet<Guid> Produtos()
         {
             // Unlike the other sets, an empty PRODUTO_ID is kept.

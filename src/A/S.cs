@@ -396,7 +396,36 @@ namespace A
             .Query<commerce.Infrastructure.Tuple<Guid, int>>("SELECT ID_PROD AS Item1, COR AS Item2 FROM PRECO WHERE ID_TAB = ? AND COR <> 0", Instance.IDTabPreco)
             .GroupBy(t => t.Item1).ToDictionary(t => t.Key, t => t.First().Item2));
 
-        internal static Task<CLIENTE> GetCliente(Guid clienteId) => Database.GetAsyncConnection().FindAsync<CLIENTE>(clienteId);
+        /// <summary>
+        /// Opens an order, or a quote, for the client with this id. When the credit limit blocks
+        /// orders and the client has no credit left (limit minus open titles), says so and opens
+        /// nothing.
+        /// </summary>
+        internal static async Task<bool> VerificarLimiteCredito(Guid clienteId, bool orcamento)
+        {
+            var conn = Database.GetConnection();
+            var cliente = conn.Find<CLIENTE>(clienteId);
+            if (cliente == null)
+                return false;
+            if (Instance.C().OptFinanceiro_BloqLimCred)
+            {
+                var disponivel = cliente.LIMCRED - conn.ExecuteScalar<decimal>("SELECT TOTAL(VALOR) FROM TITULO WHERE ID_CLIENTE = ? AND VALOR > 0 AND ID_TITULOSTATUS IN (?, ?, ?)", clienteId, TituloStatus.Aberto, TituloStatus.QuitadoParcialmente, TituloStatus.AguardandoCompensacao);
+                if (disponivel <= 0)
+                {
+                    await DependencyService.Get<IMessageServices>().DisplayAlert(commerce.Resources.AppResources.Atencao, string.Format(commerce.Resources.AppResources.ValorPedExLimCredPro, 0M, disponivel), commerce.Resources.AppResources.Ok);
+                    return false;
+                }
+            }
+            Abre(cliente, orcamento);
+            return true;
+        }
+
+        /// <summary>
+        /// Opens an order for the client (see VerificarLimiteCredito) and returns the client.
+        /// </summary>
+        internal static async Task<CLIENTE> GetCliente(Guid clienteId) => await VerificarLimiteCredito(clienteId, false) ? Instance.Cliente : null;
+
+        internal string S_EMPRESA_CODIGO => TerminalParams.Instance.getString(TerminalParams.S_EMPRESA_CODIGO);
 
         internal static string leEstoqueStr(Guid produtoId) => Instance.Estoque.leEstoqueStr(produtoId);
     }

@@ -379,6 +379,7 @@ namespace commerce.Terminal
         public const string CODESP_TNOTAEBR = nameof(CODESP_TNOTAEBR);
         public const string CODESP_TNOTAEBRVD = nameof(CODESP_TNOTAEBRVD);
         public const string badge = nameof(badge);
+        public const string S_EMPRESA_CODIGO = nameof(S_EMPRESA_CODIGO);
         public const string verba = nameof(verba);
         public const string summit = nameof(summit);
         public const string etam = nameof(etam);

@@ -857,7 +857,7 @@ namespace commerce.ViewModels
             // pending.
             if (AcquireTapLock())
             {
-                await "PRODUTO_EMBALAGEM".PushAsync(this, true);
+                await navigationService.PushAsync(Common.PageName.ProdutoEmbalagem, this, true);
                 ReleaseTapLock();
             }
         }
@@ -892,7 +892,7 @@ namespace commerce.ViewModels
                 if (obj is ProdutoFoto foto)
                 {
                     ProdutoImagem = foto.ProdutoImagem;
-                    Notify(() => ProdutosImagens);
+                    OnPropertyChanged(() => ProdutosImagens);
                     // Forces a young-generation collection after switching photos, to release the
                     // previous image sooner.
                     GC.Collect(1);
@@ -1203,7 +1203,7 @@ namespace commerce.ViewModels
                     .ToList();
             }
 
-            Notify(() => FOTOS); 
+            OnPropertyChanged(() => FOTOS); 
 
             // The placeholder is set first, so a missing or unreadable first photo still leaves an
             // image. Errors are logged, not thrown.
@@ -1224,7 +1224,7 @@ namespace commerce.ViewModels
                 }
             }
 
-            Notify(() => ProdutosImagens);
+            OnPropertyChanged(() => ProdutosImagens);
         }
 
         private void gradesCoresDeCarga(PRODUTO level)
@@ -1402,7 +1402,7 @@ namespace commerce.ViewModels
                     });
                 }
             }
-            Notify(() => ProdutosCores);
+            OnPropertyChanged(() => ProdutosCores);
         }
 
         private void estoqueProdutoDeCarga(PRODUTO level)

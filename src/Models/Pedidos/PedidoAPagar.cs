@@ -163,5 +163,11 @@ namespace commerce.Models.Pedidos {
         internal long TotalSubpedidos {
             get { return S.Instance.PEDIDOPRODUTOS.GroupBy(f => f.SUBPEDIDO).Count(); }
         }
+
+        // The same under the names other callers use.
+        internal long A() => TotalSubpedidos;
+        internal long Quantidade() => TotalSubpedidos;
+        internal PedidoSubpedido A(int subpedido) => this[subpedido];
+        internal PedidoSubpedido Get(int subpedido) => this[subpedido];
     }
 }

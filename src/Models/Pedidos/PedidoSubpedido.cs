@@ -57,6 +57,16 @@ namespace commerce.Models.Pedidos
         /// </summary>
         internal PedidoOpcoesDeFaturamento Opcoes { get; set; }
 
+        // Its parts under the short names other callers use.
+        internal int A() => SUBPEDIDO;
+        internal bool A(out string mensagemDeErro) => ValidaRegrasDeDescontoDoSubpedido(out mensagemDeErro);
+        internal global::A.T C() => Negociacao();
+        internal Guid E() => EstoqueLocDoSubpedido();
+        internal Guid d() => RepresentanteDoSubPedido();
+        internal PedidoSubpedidoAssociacoes b() => Pesquisa();
+        internal PedidoOpcoesDeFaturamento c() => OpcoesDeFaturamento();
+        internal Classes.EstoqueLoc.Util e() => EstoqueControllerDoSubPedido();
+
         /// <summary>
         /// Objeto auxiliar utilizado para criar a tela de produtos.
         /// </summary>
@@ -81,18 +91,18 @@ namespace commerce.Models.Pedidos
             return _pesquisa ?? (_pesquisa = new PedidoSubpedidoAssociacoes(this));
         }
 
-        private A.T _produtoNegociacao;
+        private global::A.T _produtoNegociacao;
 
 
         /// <summary>
         /// Objeto auxiliar utilizado para criar a tela de opções de faturamento e para validar condições de pagamento.
         /// </summary>
-        /// <returns>O objeto auxiliar <see cref="A.T"/> para manipular os dados ligados à tela Opções de faturamento.</returns>
-        internal A.T Negociacao()
+        /// <returns>O objeto auxiliar <see cref="global::A.T"/> para manipular os dados ligados à tela Opções de faturamento.</returns>
+        internal global::A.T Negociacao()
         {
             // The negotiation helper is created once and reused. Totals requested through it are
             // recomputed by its own members and are not cached here.
-            return _produtoNegociacao ?? (_produtoNegociacao = new A.T(this));
+            return _produtoNegociacao ?? (_produtoNegociacao = new global::A.T(this));
         }
 
         /// <summary>
@@ -535,7 +545,9 @@ namespace commerce.Models.Pedidos
             List<Infrastructure.Tuple<Guid, Guid, Guid>> subgruposXoperacaoBloqueados;
             using (conn.Lock())
             {
-                subgruposXoperacaoBloqueados = conn.Query<Infrastructure.Tuple<Guid, Guid, Guid>>("SELECT PRODSG_ID, PRODSG_BLQ_ID, ID_PEDPRODUTOOPERACAO FROM PRODSUBGRUPOBLOQ WHERE PRODSG_ID IN (" + oPerParam + ")", subgruposXoperacaoDoPedidoQueRequeremOutroGrupo.Cast<object>().ToArray());
+                // The rules are the PRDSGBLQPRDSG rows (the query named a table PRODSUBGRUPOBLOQ,
+                // which does not exist, and columns that did not map to the tuple).
+                subgruposXoperacaoBloqueados = conn.Query<Infrastructure.Tuple<Guid, Guid, Guid>>("SELECT ID_PRODSUBGRUPO1 AS Item1, ID_PRODSUBGRUPO2 AS Item2, ID_PEDPRODOPERACAO AS Item3 FROM PRDSGBLQPRDSG WHERE ID_PRODSUBGRUPO1 IN (" + oPerParam + ")", subgruposXoperacaoDoPedidoQueRequeremOutroGrupo.Cast<object>().ToArray());
             }
             // A rule applies when the blocked subgroup is present in the order under the blocked
             // operation. The first matching rule is the one reported.

@@ -95,6 +95,8 @@ namespace commerce.Models.Sistema.Pagamentos.Moip.V2.Model
 				sb.Append(this.ExpirationMonth);
 				sb.Append("\",\"ExpirationYear\":\"");
 				sb.Append(this.ExpirationYear);
+				// Closes the JSON object (it was left open).
+				sb.Append("\"}");
 				// The key passed first is PublicKey as it stands at the moment of reading.
 				return EncrypIt(this.PublicKey, sb.ToString());
 			}
