@@ -83,7 +83,7 @@ namespace commerce {
 
 			listSection.Title = Translate(aka.bje.bD());
 			listSection.SetBinding(BindableObject.BindingContextProperty, aka.bje.bd());
-			listSection.BindingContextChanged += ListSectionChanged_BindingContextChanged;
+			listSection.BindingContextChanged += TableSection_PropertyChanged;
 			var listCell = new global::commerce.Controls.TextDetailViewCell();
 			listCell.IsVisible = ConfigFlag(18);
 			listSection.Add(listCell);

@@ -2,11 +2,22 @@ using commerce.ViewModels.Produtos;
 using Xamarin.Forms;
 using System;
 using System.Collections.Generic;
+using Xamarin.Forms.Xaml;
 
 namespace commerce
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class Produto_DetalhesPage : ContentPage
     {
+        TableSection m_MainSection;
+
+        /// <summary>
+        /// Only loads the compiled XAML layout; this page has no code-behind logic of its own.
+        /// </summary>
+        public Produto_DetalhesPage()
+        {
+            InitializeComponent();
+        }
 
         public Produto_DetalhesPage (Guid produtoId)
         {

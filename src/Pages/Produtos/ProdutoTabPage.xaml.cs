@@ -75,7 +75,7 @@ namespace commerce.Pages.Produtos
 
                 // The prices page is kept and only gets a new view model, unlike the details and
                 // stock pages, which are rebuilt.
-                produtoPagePrecosPage.BindingContext = new Produto_PrecosViewModel(PRODUTO_ID);
+                produtoPagePrecosPage.BindingContext = new ProdutosPrecosViewModel(PRODUTO_ID);
             }
 
             if (configBooleanArray[4])

@@ -19,7 +19,7 @@ namespace commerce.Pages.Produtos
             // ProdutoListaFavorito, nothing is loaded.
             base.OnAppearing();
 
-			(BindingContext as commerce.ViewModels.Produtos.ProdutoListaFavorito)?.ConsultarProdutosAsync();
+			(BindingContext as commerce.ViewModels.Produtos.ProdutoListaFavorito)?.CarregarFavoritos();
         }
     }
 }

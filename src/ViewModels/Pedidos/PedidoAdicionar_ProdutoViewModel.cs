@@ -101,7 +101,7 @@ namespace commerce.ViewModels.Pedidos
 
         public async void PaginaPrecos() {
             if (N() && Produto != null) {
-                var viewModel = new global::A.Y(Produto.PRODUTO_ID);
+                var viewModel = new global::commerce.ProdutosPrecosViewModel(Produto.PRODUTO_ID);
                 viewModel.Modal();
                 decimal? result = await viewModel.Result();
                 // A null result leaves the unit price unchanged.

@@ -9,6 +9,7 @@ namespace commerce.ViewModels.Produtos {
     using global::System.Linq;
     using global::System.Windows.Input;
     using global::Xamarin.Forms;
+    using SQLiteConnectionWithLock = global::commerce.Infrastructure.SQLite.SQLiteConnectionWithLock;
     
     public class ProdutoListaFavorito : commerce.ViewModels.Base {
         
@@ -69,7 +70,7 @@ namespace commerce.ViewModels.Produtos {
             if (this.AcquireTapLock()) {
                 // A new favorite opens the same screen with an empty filter object, while an
                 // existing one gets filters built from it.
-                await base.a().PushAsync(global::A.G.ProdutoFavorito, new global::A.X(), true);
+                await base.a().PushAsync(global::A.G.ProdutoFavorito, new global::commerce.ViewModels.Favoritos.FavoritoEdicao(), true);
                 this.ReleaseTapLock();
             }
         }
@@ -79,7 +80,7 @@ namespace commerce.ViewModels.Produtos {
             // after PushAsync completes.
             if (this.AcquireTapLock()) {
                 if (this.SelectedFavorito != null) {
-                    global::A.X filtros = new global::A.X();
+                    global::commerce.ViewModels.Favoritos.FavoritoEdicao filtros = new global::commerce.ViewModels.Favoritos.FavoritoEdicao();
                     filtros.AplicaFiltro(this.SelectedFavorito);
                     await base.a().PushAsync(global::A.G.ProdutoFavorito, filtros, true);
                 }
