@@ -236,7 +236,7 @@ namespace commerce.ViewModels
                 return;
             }
 
-            var produtosArgs = new ProdutosArgs();
+            var produtosArgs = new global::A.ProdutosViewModel();
             var filtro = produtosArgs.Filtro;
             // A banner opens the product list pre-filtered by its brand and kit.
             filtro.Marca = ((PrincipalBanner)args).ID_MARCA;
@@ -991,7 +991,7 @@ namespace commerce.ViewModels
                         return;
                     }
 
-                    await PushAsync(PageName.ProdutosPage, new ProdutosArgs());
+                    await PushAsync(PageName.ProdutosPage, new global::A.ProdutosViewModel());
                     
                     if (!string.IsNullOrEmpty(param as string) && UserConfig.Instance.getBoolean(Constants.SPF_ACEITANDO_TERMOS_TTS, false))
                         await CrossTextToSpeech.Current.Speak((string) param);

@@ -857,7 +857,7 @@ namespace commerce.ViewModels
             // pending.
             if (AcquireTapLock())
             {
-                await "PRODUTO_EMBALAGEM".PushAsync(this, true);
+                await PushAsync(commerce.Common.PageName.ProdutoEmbalagem, this, true);
                 ReleaseTapLock();
             }
         }

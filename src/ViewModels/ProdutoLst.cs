@@ -38,7 +38,7 @@ namespace commerce.ViewModels
             {
                 // A stored size of 1 selects the small Micro font; any other value selects the
                 // default size, and which setting is read depends on whether an operation is open.
-                return AConfig.Instance.getInt(S.Instance.Aberto ? CustomConfig.FONTE_TAMANHO_OPERACAO.Trim() : CustomConfig.FONTE_TAMANHO_CONFIG.Trim()) == 1
+                return Terminal.TerminalParams.Instance.getInt(S.Instance.Aberto ? CustomConfig.FONTE_TAMANHO_OPERACAO.Trim() : CustomConfig.FONTE_TAMANHO_CONFIG.Trim()) == 1
                     ? Device.GetNamedSize(NamedSize.Micro, typeof(Label))
                     : Device.GetNamedSize(NamedSize.Default, typeof(Label));
             }
@@ -152,7 +152,7 @@ namespace commerce.ViewModels
                         else
                         {
                             if (this.ATRIB == 1)
-                                cor = Color.FromUint((uint)(0xFF000000 | AConfig.Instance.getInt(CustomConfig.CORATRIBURADO)));
+                                cor = Color.FromUint((uint)(0xFF000000 | Terminal.TerminalParams.Instance.getInt(CustomConfig.CORATRIBURADO)));
                             else if (S.CoresPreco.ContainsKey(this.PRODUTO_ID))
                                 cor = Color.FromUint((uint)(0xFF000000 | S.CoresPreco[this.PRODUTO_ID]));
                         }

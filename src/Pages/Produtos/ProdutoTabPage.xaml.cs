@@ -104,7 +104,7 @@ namespace commerce.Pages.Produtos
             {
                 if (i is Produto_FotoDetailPage)
                 {
-                    Produto_FotoDetailViewModel produtoFotoDetailViewModel = new Produto_FotoDetailViewModel(produtoId);
+                    ViewModels.ProdutoPageViewModel produtoFotoDetailViewModel = new ViewModels.ProdutoPageViewModel(produtoId);
 
                     ((Produto_FotoDetailPage)i).BindingContext = produtoFotoDetailViewModel;
                 }

@@ -34,10 +34,10 @@ namespace commerce.Pages.Produtos
         {
             // Reuses the existing view model, so bindings stay attached when stepping between
             // products.
-            var vm = this.BindingContext as ProdutoFotoViewModel;
+            var vm = this.BindingContext as ProdutoPageViewModel;
             if (vm == null)
             {
-                this.BindingContext = vm = new ProdutoFotoViewModel(ProdutoID);
+                this.BindingContext = vm = new ProdutoPageViewModel(ProdutoID);
             }
             vm.CarregaDados(ProdutoID);
             // The menu is built once, for the first product shown. Later SetProduto calls from the
@@ -155,11 +155,11 @@ namespace commerce.Pages.Produtos
         private bool MoveProduto(MultiView control, bool bBefore)
         {
             var blret = false;
-            if (control != null && control.em != null)
+            if (control != null && control.SelectedItem != null)
             {
                 // Once a list page has a current item, this counts as handled even when no
                 // neighbour id comes back, so the search stops at the nearest list page.
-                Guid guid = control.NextAndBeforeProduto(((ProdutoLst)control.em).PRODUTO_ID, bBefore);
+                Guid guid = control.NextAndBeforeProduto(((ProdutoLst)control.SelectedItem).PRODUTO_ID, bBefore);
                 if (guid != default(Guid))
                 {
                     // Updates whichever page is on top of the stack, which may not be this

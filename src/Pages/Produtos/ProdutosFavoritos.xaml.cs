@@ -5,8 +5,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.Infrastructure;
 
-using ViewModel = commerce.ViewModels.Produtos.ProdutosFavoritosViewModel;
-using ViewModelAux = commerce.ViewModels.Produtos.ProdutoFotoDetailViewModel;
+using ViewModel = commerce.ViewModels.Favoritos.FavoritoEdicao;
+using ViewModelAux = commerce.ViewModels.ProdutoPageViewModel;
 using Dependencies = commerce.ViewModels.Services.PageKeys;
 
 namespace commerce.Pages.Produtos
@@ -32,7 +32,7 @@ namespace commerce.Pages.Produtos
         {
             ViewModel vm = (ViewModel)BindingContext;
 
-            var pesq = vm.Produtos.filtro();
+            var pesq = vm.Produtos.Filtro;
 
             // Copies the current filter into a new editor object, so changes only apply when the
             // modal returns a result.
@@ -46,7 +46,7 @@ namespace commerce.Pages.Produtos
             var filtro = await mFiltro.Result();
 
             if (filtro != null)
-                vm.Produtos.filtro().Dictionary = filtro;
+                vm.Produtos.Filtro.Dictionary = filtro;
         }
 
         private async void MultiView_ItemTapped(object sender, Infrastructure.EventArgs<object> e)

@@ -2,6 +2,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.Controls;
 using commerce.Controls.Xaml;
+using Button = Xamarin.Forms.Button;
 
 namespace commerce.Pages.Produtos
 {

@@ -3,6 +3,7 @@ namespace commerce.Pages.Produtos {
     using Xamarin.Forms.Xaml;
     using commerce.Controls;
     using commerce.ViewModels.Produtos;
+    using ListView = Xamarin.Forms.ListView;
     
     
     public partial class PromocoesPage : BasePage {

@@ -22,8 +22,8 @@ namespace commerce.ViewModels.Favoritos
     /// </summary>
     class FavoritoEdicao : Base
     {
-        ProdutoLstPopulation _Produtos = new ProdutoLstPopulation();
-        public ProdutoLstPopulation Produtos
+        global::A.ProdutosViewModel _Produtos = new global::A.ProdutosViewModel();
+        public global::A.ProdutosViewModel Produtos
         {
             get { return _Produtos; }
             private set
@@ -84,8 +84,8 @@ namespace commerce.ViewModels.Favoritos
             // favourites" flag that CarregaLista set.
             FavoritosExtensions.Instance.Favorito_ID = _oFavorito.FAVORITO_ID;
             FavoritosExtensions.Instance.NaoProcurarFavoritos = false;
-            ProdutoLstPopulation.Result oResult = Produtos.Load();
-            Produtos.Load().Dictionary = oResult.Dictionary;
+            global::A.ProdutosViewModel.ProdutoFiltro oResult = Produtos.Filtro;
+            Produtos.Filtro.Dictionary = oResult.Dictionary;
             CarregaListaProdutos();
         }
 
@@ -290,11 +290,11 @@ namespace commerce.ViewModels.Favoritos
 
         void _CarregaListaProdutos()
         {
-            var res = Produtos.Load();
+            var res = Produtos.Filtro;
             // A per-user setting, when present, takes precedence over the global one. Grouping is
             // false when neither setting is found.
             res.AgruparPorCodigoAlt = UserConfig.Instance.ExistConfig(Resources.AppResources.AgruparPorCodigoAlt) ? UserConfig.Instance.getBoolean(Resources.AppResources.AgruparPorCodigoAlt, false) : TerminalParams.Instance.getBoolean(Resources.AppResources.AgruparPorCodigoAlt, false);
-            Produtos.Load().Dictionary = res.Dictionary;
+            Produtos.Filtro.Dictionary = res.Dictionary;
         }
     }
 }
