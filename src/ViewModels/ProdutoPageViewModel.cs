@@ -12,6 +12,8 @@ using SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Maps;
 using PD = commerce.Pages.Produtos;
+using System.Reflection;
+using SQLiteConnectionWithLock = commerce.Infrastructure.SQLite.SQLiteConnectionWithLock;
 
 namespace commerce.ViewModels
 {
@@ -187,7 +189,7 @@ namespace commerce.ViewModels
         private void CarregaListaEstoque(PRODUTO iPRODUTO)
         {
             // Se o estoque deve ser exibido ou não
-            bool hasEstoque = Extensions.Extensions.Instance.getBooleanArray("booleanArr")[7];
+            bool hasEstoque = Terminal.TerminalParams.Instance.getBooleanArray("booleanArr")[7];
 
             // When stock display is off, the list is not cleared and keeps its previous value.
             if (hasEstoque)
@@ -205,7 +207,7 @@ namespace commerce.ViewModels
 
         private void CarregaListaPreco(PRODUTO iPRODUTO)
         {
-            bool hasPrecoMenos1 = Extensions.Extensions.Instance.getBoolean("precoMenos1", false);
+            bool hasPrecoMenos1 = Terminal.TerminalParams.Instance.getBoolean("precoMenos1", false);
             var mLPreco = string.Empty;
             mLPreco = Constantes.PrecoFrom;
             // The optional second price source is joined with UNION ALL. The filter and the
@@ -229,7 +231,7 @@ namespace commerce.ViewModels
 
         private string CarregaBind(PRODUTO iPRODUTO)
         {
-            var l_booleanArr = Extensions.Extensions.Instance.getBooleanArray("booleanArr");
+            var l_booleanArr = Terminal.TerminalParams.Instance.getBooleanArray("booleanArr");
 
             // The title is rebuilt from scratch on every load, so nothing from the previous
             // product is kept.

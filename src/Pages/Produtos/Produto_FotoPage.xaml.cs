@@ -34,7 +34,7 @@ namespace commerce.Pages.Produtos
     public void TrocaProduto(Guid PRODUTO_ID)
     {
       ((Produto_FotoMenuPage)Master).TrocaProduto(PRODUTO_ID);
-      var data = new Produto_FotoPageData(PRODUTO_ID);
+      var data = new ViewModels.ProdutoPageViewModel(PRODUTO_ID);
       data.CarregaDados(PRODUTO_ID);
       ((Produto_FotoDetailPage)Detail).BindingContext = data;
     }

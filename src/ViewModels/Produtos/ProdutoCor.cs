@@ -16,13 +16,20 @@ namespace commerce.ViewModels.Produtos
         public string COR2 { get; set; }
         public int ORDEM { get; set; }
 
+        static class Formats
+        {
+            public const string ImageExtension = ".png";
+            public const string AppConfig = CustomConfig.PATH_IMAGES;
+            public const string ImageSourceProp = nameof(ProdutoCor.ProdutoImagem);
+            public const string ClassCaller = "ProdutoCor.cs";
+        }
 
-        [Prop]
+
         public Xamarin.Forms.ImageSource ProdutoImagem
         {
             get
             {
-                return Get(() =>
+                return Property.Get(() =>
                 {
                     if (!string.IsNullOrEmpty(ProdutoImagemFileName))
                     {
@@ -74,7 +81,7 @@ namespace commerce.ViewModels.Produtos
                 // Unsubscribe before invalidating so the static event no longer holds this
                 // instance.
                 FileSync.FileDownloaded -= OnFileDownloaded;
-                Invalidate(Formats.ImageSourceProp);
+                Property.Invalidate(Formats.ImageSourceProp);
                 return;
             }
 

@@ -173,6 +173,9 @@ namespace commerce.ViewModels.Produtos
         /// Builds one entry per PRODCAMPO, keyed by field name, with an empty string when the
         /// product has no value for that field. Returns null when the custom-field option is off.
         /// </summary>
+        // The custom-field option: the same flag (18) of the product page options that shows the section.
+        bool config_campinfo => commerce.Terminal.TerminalParams.Instance.getBooleanArray( aka.bje.aw() )[18];
+
         private
         async Task<Dictionary<string, string>> genInfoAdicionais( )
         {

@@ -49,7 +49,7 @@ namespace commerce.ViewModels.Produtos
             return resultado.Task;
         }
 
-        public List<Promocao> ItemsSource => Property.Get(CarregarPromocoes, null, aka.bje.HB());
+        public List<Promocao> ItemsSource => Property.Get<List<Promocao>>(CarregarPromocoes, null, aka.bje.HB());
 
         private async Task<List<Promocao>> CarregarPromocoes()
         {
