@@ -334,13 +334,13 @@ namespace commerce.DB
                         // A line sharing this product's alternate code gets the operation colour,
                         // but a later match on ID takes precedence.
                         if (A.S.Instance.g().Count > 0 && A.S.Instance.g().Any(x => x.CODIGOALT == CODIGOALT))
-                            c = A.S.CorProdutoOperacao(A.S.Instance.g().A(x => x.CODIGOALT == CODIGOALT), false);
+                            c = A.S.CorProdutoOperacao(A.S.Instance.g().Find(x => x.CODIGOALT == CODIGOALT), false);
 
                         // A line for this exact product wins. Failing that, ATRIB 1 uses the
                         // configured price colour, and after that the per-product price-colour map
                         // is checked.
                         if (A.S.Instance.g().Count > 0 && A.S.Instance.g().Any(x => x.ID_PRODUTO == PRODUTO_ID))
-                            c = A.S.CorProdutoOperacao(A.S.Instance.g().A(x => x.ID_PRODUTO == PRODUTO_ID), false);
+                            c = A.S.CorProdutoOperacao(A.S.Instance.g().Find(x => x.ID_PRODUTO == PRODUTO_ID), false);
                         else if (ATRIB == 1) // CORES DE PREÇO
                             c = Color.FromUint((uint)(0xFF000000 | TerminalParams.Instance.getInt("PedidoCorCorPreco")));
                         else if (dc.ContainsKey(PRODUTO_ID))

@@ -7,7 +7,6 @@ using commerce.Util;
 using System.Threading.Tasks;
 using commerce.Resources;
 using commerce.Infrastructure.SQLite;
-using SQLite;
 using A;
 
 namespace commerce.Models.Pedidos
