@@ -499,6 +499,7 @@ namespace commerce.ViewModels.Pedidos
                 {
                     Log.AppendLog(string.Format("!!! Aprovação Barrada: {0} !!!", AppResources.ValorDeveSerPositivo), "Pedido_Detalhe_Aprovar_Button_Clicked");
                     await GetPage().DisplayAlert(AppResources.Atencao, AppResources.ValorDeveSerPositivo, AppResources.Ok);
+                    ReleaseTapLock();
                     return;
                 }
                 else if (DESCONTOLabel == AppResources.Desconto)
@@ -507,6 +508,7 @@ namespace commerce.ViewModels.Pedidos
                     {
                         Log.AppendLog(string.Format("!!! Aprovação Barrada: {0} !!!", AppResources.DescMaiorPerm), "Pedido_Detalhe_Aprovar_Button_Clicked");
                         await GetPage().DisplayAlert(AppResources.Atencao, AppResources.DescMaiorPerm, AppResources.Ok);
+                        ReleaseTapLock();
                         return;
                     }
                 }
@@ -514,6 +516,7 @@ namespace commerce.ViewModels.Pedidos
                 {
                     Log.AppendLog(string.Format("!!! Aprovação Barrada: {0} !!!", AppResources.AcrescMaiorPerm), "Pedido_Detalhe_Aprovar_Button_Clicked");
                     await GetPage().DisplayAlert(AppResources.Atencao, AppResources.AcrescMaiorPerm, AppResources.Ok);
+                    ReleaseTapLock();
                     return;
                 }
                 else descontoAuxiliar *= -1m;
@@ -571,6 +574,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 Log.AppendLog("Erro ao Aprovar.", "Pedido_Detalhe_Aprovar_Button_Clicked");
                 await GetPage().DisplayAlert(AppResources.Atencao, AppResources.ErroAprov, AppResources.Ok);
+                ReleaseTapLock();
                 return;
             }
 

@@ -369,6 +369,8 @@ namespace commerce.ViewModels.Pedidos
                 {
                     S.DisposeInstance();
                     await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    ReleaseTapLock();
+                    return;
                 }
             }
 
@@ -388,6 +390,8 @@ namespace commerce.ViewModels.Pedidos
                 {
                     S.DisposeInstance();
                     await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    ReleaseTapLock();
+                    return;
                 }
             }
             #endregion
@@ -536,20 +540,22 @@ namespace commerce.ViewModels.Pedidos
                 #endregion
 
                 // The order is written first, then the working instance is released, and only
-                // after that do the post-save steps run.
+                // after that do the post-save steps run; what they need is read before.
+                bool orcamento = S.Instance.Orcamento;
+                var config = S.Instance.Config();
                 S.Instance.grava();
                 S.DisposeInstance();
                 PosGravacao.Executar();
 
                 string MensagemArmazenadoSucesso = $"{AppResources.Pedido}{AppResources.ArmazenadoSucesso}";
-                if (S.Instance.Orcamento)
-                    MensagemArmazenadoSucesso = $"{S.Instance.Config().OptOrcamento_NomeSingMai}{AppResources.ArmazenadoSucesso}";
+                if (orcamento)
+                    MensagemArmazenadoSucesso = $"{config.OptOrcamento_NomeSingMai}{AppResources.ArmazenadoSucesso}";
 
                 // The alert is not awaited, so navigation continues while it is on screen.
                 DisplayAlert(AppResources.Atencao, MensagemArmazenadoSucesso, AppResources.Ok).Forget(); //dont await it
 
                 //Na opção de "Sincronizar pedido armazenado", habilitadapor padrão em Configuração geral\Gerais\Configuração de Tabelas"             
-                if (S.Instance.Config().OptPedido_SincAposPedido)
+                if (config.OptPedido_SincAposPedido)
                 {
                     DataSync.Instance.Sync();
 

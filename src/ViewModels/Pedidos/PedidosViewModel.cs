@@ -225,10 +225,10 @@ namespace commerce.ViewModels.Pedidos
                 {
                     if (mbIsPedido && TerminalParams.Instance.getBoolean(ConfiguracaoConsts.VendaForaRota, false) && TerminalParams.Instance.getBoolean(ConfiguracaoConsts.Agenda_LiberarNaoVenda, false))
                     {
-                        // Matches only a visit whose DATA equals the current instant exactly. A
-                        // visit is relinked only when that match succeeds; otherwise the lost-sale
-                        // record is not written.
-                        VISITA visita = await conn.FindAsync<VISITA>(f => f.DATA == DateTime.Now && f.ID_PEDIDO == ped.PEDIDO_ID);
+                        // Matches today's visit of the order. A visit is relinked only when that
+                        // match succeeds; otherwise the lost-sale record is not written.
+                        DateTime hoje = DateTime.Today, amanha = hoje.AddDays(1);
+                        VISITA visita = await conn.FindAsync<VISITA>(f => f.DATA >= hoje && f.DATA < amanha && f.ID_PEDIDO == ped.PEDIDO_ID);
                         if (visita != null)
                         {
                             // The lost-sale record is inserted before the visit is updated, so its
