@@ -41,7 +41,7 @@ namespace commerce
 			// keep.
 			this.OnBindingContextChanged();
 
-			var cell = (ViewCell)sender;
+			var cell = (Xamarin.Forms.ViewCell)sender;
 
 			var editarPedido = true;
 			var excluirPedido = true;
@@ -92,7 +92,7 @@ namespace commerce
 				}
 
 				// Any gateway payment locks editing and deletion, whatever the order type.
-				if (pedido.PAGAMENTO_GATEWAY != PedidoGeral.PedidoPagamentoGateway.Nenhum)
+				if (pedido.PAGAMENTO_GATEWAY != commerce.Models.Sistema.Pagamentos.Gateway.None)
 				{
 					editarPedido = false;
 					excluirPedido = false;

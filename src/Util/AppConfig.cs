@@ -29,6 +29,31 @@ namespace commerce.Util
             }
         }
 
+        // Order list seals, by image name.
+        public const string pedidoSeloLiberado = nameof(pedidoSeloLiberado);
+        public const string pedidoSeloAtendido = nameof(pedidoSeloAtendido);
+        public const string pedidoSeloFaturado = nameof(pedidoSeloFaturado);
+        public const string pedidoSeloAprovado = nameof(pedidoSeloAprovado);
+        public const string pedidoSeloPendente = nameof(pedidoSeloPendente);
+        public const string pedidoSeloOrcamento = nameof(pedidoSeloOrcamento);
+        public const string pedidoSeloEmAnalise = nameof(pedidoSeloEmAnalise);
+        // Setting names of the order screens; each is stored under its own name.
+        public const string enablePedidoEnviarEmail = nameof(enablePedidoEnviarEmail);
+        public const string urlWsEnvioEmailPedido = nameof(urlWsEnvioEmailPedido);
+        public const string approveOrNotEnabled = nameof(approveOrNotEnabled);
+        public const string orcamentoB2BStatusCancelado = nameof(orcamentoB2BStatusCancelado);
+        public const string orcamentoB2BService = nameof(orcamentoB2BService);
+        public const string nomeOrcamentoEditar = nameof(nomeOrcamentoEditar);
+        public const string vTPPEDIDOSTATUS_BLOQ = nameof(vTPPEDIDOSTATUS_BLOQ);
+        public const string pedidoFotoProdutoFolder = nameof(pedidoFotoProdutoFolder);
+        // Reasons sent with a B2B quote status change; {0} is the moment of the change.
+        public const string orcamentoB2BMotivoCancelamento = "Cancelado pelo vendedor em {0}";
+        public const string orcamentoB2BMotivoAprovacao = "Aprovado pelo vendedor em {0}";
+        // Columns read by the description look-ups by id of the order detail.
+        public const string poupancaTopCamposLojasEstoques = nameof(DB.REPRES.DESCRICAO);
+        public const string poupancaTopCamposEstados = nameof(DB.UF.NOME);
+        public const string descriptionField = nameof(DB.UF.SIGLA);
+
 
         /// <summary>
         /// An empty table triggers FactoryDefaults, which writes one row and calls Reload again.
@@ -374,6 +399,28 @@ namespace commerce.Terminal
         public const string VALIDA_CLI_LIMITE_CREDITO = nameof(VALIDA_CLI_LIMITE_CREDITO);
         public const string SHOW_INFO_ADICIONAIS_FIELD = nameof(SHOW_INFO_ADICIONAIS_FIELD);
         public const string PedUrgEmitidosHoje = nameof(PedUrgEmitidosHoje);
+        public const string ID_USUARIO = nameof(ID_USUARIO);
+        public const string Agenda_LiberarNaoVenda = nameof(Agenda_LiberarNaoVenda);
+        public const string Device_Id = nameof(Device_Id);
+        public const string Label_EntidadePedido = nameof(Label_EntidadePedido);
+        public const string Label_EntidadePedidoPlural = nameof(Label_EntidadePedidoPlural);
+        public const string Norvitra_Qtd_Dias_Recuperar_Pedido = nameof(Norvitra_Qtd_Dias_Recuperar_Pedido);
+        public const string OptCotacao_SupervisorAutCot = nameof(OptCotacao_SupervisorAutCot);
+        public const string Orcamento_ExigirGPS = nameof(Orcamento_ExigirGPS);
+        public const string Orcamento_Televendas = nameof(Orcamento_Televendas);
+        public const string Ped_InativarPedidos = nameof(Ped_InativarPedidos);
+        public const string Pedido_ExigirGPS = nameof(Pedido_ExigirGPS);
+        public const string Rep_VisualizarPedidosOutros = nameof(Rep_VisualizarPedidosOutros);
+        public const string Rota_PropostaComercial = nameof(Rota_PropostaComercial);
+        public const string Televendas_AprovarDescontos = nameof(Televendas_AprovarDescontos);
+        public const string VendaForaRota = nameof(VendaForaRota);
+        public const string AcrescimoMaximoPedidos = nameof(AcrescimoMaximoPedidos);
+        public const string ConfiguracaoOrcamento = nameof(ConfiguracaoOrcamento);
+        public const string DescontoMaximoPedidos = nameof(DescontoMaximoPedidos);
+        public const string ForcarNaoCalcularFlexSupervisor = nameof(ForcarNaoCalcularFlexSupervisor);
+        public const string NomenclaturaPreposto = nameof(NomenclaturaPreposto);
+        public const string OBSAutomaticaPedidosIPI = nameof(OBSAutomaticaPedidosIPI);
+        public const string VisibilidadePrepostoPedido = nameof(VisibilidadePrepostoPedido);
         public const string PED_UTILIZAR_PARAM_FORMA_PGTO = nameof(PED_UTILIZAR_PARAM_FORMA_PGTO);
         public const string PED_UTILIZAR_PARAM_COND_PGTO = nameof(PED_UTILIZAR_PARAM_COND_PGTO);
         public const string PED_UTILIZAR_FORMA_PGTO = nameof(PED_UTILIZAR_FORMA_PGTO);

@@ -34,6 +34,11 @@ namespace commerce.Util
             }
         }
 
+        // Setting names read by the order screens; each is stored under its own name.
+        public const string emailStatusEnviarPedido = nameof(emailStatusEnviarPedido);
+        public const string tenant = nameof(tenant);
+        public const string user = nameof(user);
+
         /// <summary>
         /// Faz a recarga das configs.
         /// </summary>

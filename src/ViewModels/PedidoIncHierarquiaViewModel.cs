@@ -113,7 +113,7 @@ namespace commerce.ViewModels
 
                         if (Historico)
                         {
-                            var hist = PedidoUtil.Instance.GetHistoricoVendas().GetRepresHistorico();
+                            var hist = global::A.S.Instance.F().UltimasVendasPorRepresentante();
                             // An inner join, so reps with no sales history drop out. The label is
                             // rebuilt with the last sale date, and the list is re-sorted on that
                             // label.
@@ -206,7 +206,7 @@ namespace commerce.ViewModels
 
                         if (Historico)
                         {
-                            var hist = PedidoUtil.Instance.GetHistoricoVendas().GetGrupoHistorico();
+                            var hist = global::A.S.Instance.F().Grupos();
                             // Keep only groups that appear in the sales history, then re-sort by
                             // description.
                             Datasource = Datasource.Where(g => hist.Contains(g.Item1)).OrderBy(d => d.Item2).ToList();
@@ -272,7 +272,7 @@ namespace commerce.ViewModels
 
                         if (Historico)
                         {
-                            var hist = PedidoUtil.Instance.GetHistoricoVendas().GetSubGrupoHistorico();
+                            var hist = global::A.S.Instance.F().Subgrupos();
                             Datasource = Datasource.Where(d => hist.Contains(d.Item1)).OrderBy(d => d.Item2).ToList();
                         }
 
@@ -482,7 +482,7 @@ namespace commerce.ViewModels
             // model. Any of them may be empty, meaning unfiltered.
             if (vm.mEtapa == Etapas.Produtos)
             {
-                var viewModel = new PedidoGetProdPreFiltroViewModel(isEdit: false, isTransferencia: false);
+                var viewModel = new global::a.aA(isEdit: false, isTransferencia: false);
 
                 viewModel.Load(vm.mRepres, vm.mGrupo, vm.mSubgrupo, vm.Historico);
 

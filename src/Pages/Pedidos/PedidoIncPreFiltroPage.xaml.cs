@@ -1,4 +1,4 @@
-using A;
+using commerce.ViewModels;
 
 using commerce.Controls;
 using Xamarin.Forms;
@@ -15,8 +15,8 @@ namespace commerce.Pages.Pedidos {
         /// the tap does nothing.
         /// </summary>
         protected void ListView_ItemTapped(object sender, ItemTappedEventArgs e) {
-            if (BindingContext is PedidoIncPreFiltroPageViewModel viewModel) {
-                viewModel.ItemSelectedCommand(sender, e);
+            if (BindingContext is PedidoIncHierarquiaViewModel viewModel) {
+                viewModel.ListDatasource_ItemTapped(sender, e);
             }
         }
     }

@@ -15,7 +15,7 @@ namespace commerce.Pages.Pedidos
         {
             // Returning true after running BackCommand stops the default navigation, so the view
             // model decides whether to leave.
-            var vm = BindingContext as PedidoListaPrecosViewModel;
+            var vm = BindingContext as global::a.aA;
 
             if (vm != null)
             {
@@ -31,7 +31,7 @@ namespace commerce.Pages.Pedidos
         {
             base.OnBindingContextChanged();
 
-            var viewModel = BindingContext as PedidoListaPrecosViewModel;
+            var viewModel = BindingContext as global::a.aA;
 
             if (viewModel != null)
             {

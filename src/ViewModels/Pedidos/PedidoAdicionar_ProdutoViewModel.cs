@@ -6,11 +6,12 @@ using commerce.Models.Pedidos;
 using commerce.DB;
 using commerce.Util;
 using commerce.Resources;
+using commerce.ViewModels.Pedidos;
 using Xamarin.Forms;
 
-namespace commerce.ViewModels.Pedidos
+namespace a
 {
-    partial class PedidoAdicionar_ProdutoViewModel : ViewModels.Base
+    partial class aA : commerce.ViewModels.Base
     {
         public async void Adicionar(object args)
         {

@@ -14,6 +14,7 @@ using commerce.Infrastructure.SQLite;
 using commerce.Resources;
 using commerce.Util;
 using commerce.Terminal;
+using SettingsKeys = commerce.Terminal.TerminalParams;
 using Xamarin.Forms;
 
 namespace commerce.ViewModels.Pedidos
@@ -464,9 +465,9 @@ namespace commerce.ViewModels.Pedidos
         /// This is shown only for quotes, and only when the ForcarNaoCalcularFlexSupervisor setting
         /// is on.
         /// </summary>
-        public bool NaoCalculaFlexSupervisorIsVisible => DescontoIsVisible && TerminalParams.Instance.getBoolean(SettingsKeys.ForcarNaoCalcularFlexSupervisor, ExpectedNULL: false);
+        public bool NaoCalculaFlexSupervisorIsVisible => DescontoIsVisible && TerminalParams.Instance.getBoolean(SettingsKeys.ForcarNaoCalcularFlexSupervisor, defaultValue: false);
         public bool CopiarObsIsVisible => TIPO_PEDIDO == TipoPedido.Orcamento;
-        public bool PrepostoIsVisible => TerminalParams.Instance.getBoolean(SettingsKeys.VisibilidadePrepostoPedido, ExpectedNULL: false) && !string.IsNullOrEmpty(KMSUSERINFO);
+        public bool PrepostoIsVisible => TerminalParams.Instance.getBoolean(SettingsKeys.VisibilidadePrepostoPedido, defaultValue: false) && !string.IsNullOrEmpty(KMSUSERINFO);
         public bool CondicaoPagamentoIsVisible
         {
             get
@@ -696,7 +697,7 @@ namespace commerce.ViewModels.Pedidos
 
             Log.AppendLog(string.Format("Inserção {0}", InsertResult), "Pedido_Detalhe_Aprovar_Button_Clicked");
 
-            Synchronization.Start();
+            commerce.Services.DataSync.Instance.Sync();
 
             RefreshDataSource();
             // Two pages are popped, which assumes this screen sits two levels above the list it
@@ -744,7 +745,7 @@ namespace commerce.ViewModels.Pedidos
                     await Pedido_Detalhe_AtualizarNoServidor(O, Produtos, db, false);
                 }
 
-                Synchronization.Start();
+                commerce.Services.DataSync.Instance.Sync();
                 RefreshDataSource();
                 await GetNavigation().PopAsync();
                 await GetNavigation().PopAsync();
@@ -782,7 +783,7 @@ namespace commerce.ViewModels.Pedidos
             if (!aprovar)
             {
                 P.ID_TPPEDIDOSTATUS = 99.ToGuid();
-                P.STATUS = Buyers.Util.Mensagem.EM_Aberto;
+                P.STATUS = "Em aberto";
                 P.OBS = string.Format("REJEITADO PELO VENDEDOR! MOTIVO: {0}", P.OBS);
                 P.ORIGEM_PEDIDO = 1;
                 P.PODEEDITAR = 0;

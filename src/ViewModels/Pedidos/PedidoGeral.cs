@@ -23,7 +23,7 @@ using Nextdata.Extensions;
 
 using Xamarin.Forms;
 
-using static SQLiteObject;
+using static commerce.SQLiteObject;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -51,7 +51,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 if (this.TIPO_PEDIDO == TipoPedido.Orcamento || this.TIPO_PEDIDO == TipoPedido.OrcamentoB2B)
                 {
-                    if(this.ATTRIB == enuAttrib.None)
+                    if(this.ATTRIB == enuAttrib.Normal)
                     {
                         if (this.ID_TPPEDIDOSTATUS == Guid.Empty)
                         {
@@ -329,7 +329,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 return !this.mbModalPage
                 && TerminalParams.Instance.getBoolean(AppConfig.approveOrNotEnabled, false) && this.TIPO_PEDIDO == TipoPedido.Orcamento && this.ID_TPPEDIDOSTATUS.ToLong() < 10
-                && this.ID_SUPERVISOR == TerminalParams.Instance.getLong(UserConfig.userVendorId).ToGuid()
+                && this.ID_SUPERVISOR == TerminalParams.Instance.getLong(TerminalParams.ID_USUARIO).ToGuid()
                 || this.TIPO_PEDIDO == TipoPedido.OrcamentoB2B;
             }
         }
@@ -494,7 +494,7 @@ namespace commerce.ViewModels.Pedidos
                         case TipoPedido.OrcamentoB2B:
                             // B2B quotes exist only in the in-memory list and are not stored in
                             // the local database.
-                            lPEDIDO = PedidosViewModel.GetInstance().ORCAMENTOS.Find(f => f.PEDIDO_ID == this.ID_PEDIDO);
+                            lPEDIDO = PedidosViewModel.Pedidos_B2B.ORCAMENTOS.Find(f => f.PEDIDO_ID == this.ID_PEDIDO);
                             break;
                         default:
                             throw new Exception(AppResources.indefinidoTipoPed);
@@ -582,7 +582,7 @@ namespace commerce.ViewModels.Pedidos
                 {
                     // Copies each cached B2B tuple before changing Item7 and Item11, so the shared
                     // cached list is left untouched.
-                    var produtosOrcamentoB2BCP = PedidosViewModel.GetInstance().ORCAMENTOS_PRODUTOS
+                    var produtosOrcamentoB2BCP = PedidosViewModel.Pedidos_B2B.ORCAMENTOS_PRODUTOS
                         .Where(p => p.Item17 == this.ID_PEDIDO)
                         .Select(p => new Tuple<string, string, string, decimal, decimal, decimal, string, decimal, decimal, decimal, string, string, string, string, int, int, Guid, string, Guid>(p.Item1, p.Item2, p.Item3, p.Item4, p.Item5, p.Item6, p.Item7, p.Item8, p.Item9, p.Item10, p.Item11, p.Item12, p.Item13, p.Item14, p.Item15, p.Item16, p.Item17, p.Item18, p.Item19))
                         .ToArray();
@@ -598,7 +598,7 @@ namespace commerce.ViewModels.Pedidos
 
                 // Indexed by TIPO_PEDIDO - 1, so the enum values 1..5 must follow this order. Both
                 // quote types map to the quote item table.
-                var tableName = new string[] { AppConfig.ANY_TABLE + AppResources.pedidoItem, AppConfig.ANY_TABLE + AppResources.pedidoItemAnt, AppConfig.ANY_TABLE + AppResources.pedidoItemPnd, AppConfig.ANY_TABLE + AppResources.orcamentoItem, AppConfig.ANY_TABLE + AppResources.orcamentoItem };
+                var tableName = new string[] { nameof(PEDIDO_PRODUTO), nameof(PEDIDO_PRODUTO_ANT), nameof(PEDIDO_PRODUTO_PND), nameof(ORCAMENT_PRODUTO), nameof(ORCAMENT_PRODUTO) };
                 const string marcadorFoto = "__foto__";
                 // Combines the folder with a marker and then strips the marker, which yields the
                 // folder with a trailing separator. That prefix is removed from the stored photo

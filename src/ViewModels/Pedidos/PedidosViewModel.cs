@@ -19,6 +19,8 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using commerce.Terminal;
+using SQLiteAsyncConnection = SQLite.SQLiteAsyncConnection;
+using ConfiguracaoConsts = commerce.Terminal.TerminalParams;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -28,7 +30,7 @@ namespace commerce.ViewModels.Pedidos
 
         private TipoPedido? miTipoPedido;
 
-        private FiltroViewModel.Filtro Filter;
+        private PedidosFiltroViewModel.Filtro Filter;
 
         private TaskCompletionSource<PedidoGeral> mtcsPedidoEscolhido;
 
@@ -413,7 +415,7 @@ namespace commerce.ViewModels.Pedidos
                     IsLoading = true;
                     ObservableCollection<PedidoGeral> result = null;
 
-                    Guid repId = TerminalParams.Instance.getLong(Models.Action.Consts.Comon.USER_ID).ToGuid();
+                    Guid repId = TerminalParams.Instance.getLong(TerminalParams.ID_USUARIO).ToGuid();
                     IEnumerable<PedidoGeral> mvCollection = null;
 
                     if (miTipoPedido.HasValue && miTipoPedido.Value == TipoPedido.OrcamentoB2B)
@@ -463,7 +465,7 @@ namespace commerce.ViewModels.Pedidos
                             // filter is added only when viewing other representatives' orders is
                             // disabled and a device id is configured.
                             sql = (string.Format(Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__TipoPedido, (int)miTipoPedido.Value) + Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__SupervisorComSubordinados);
-                            if (!TerminalParams.Instance.getBoolean(Models.Action.Pedidos.ConfiguracaoConsts.Rep_VisualizarPedidosOutros, false))
+                            if (!TerminalParams.Instance.getBoolean(ConfiguracaoConsts.Rep_VisualizarPedidosOutros, false))
                             {
                                 if (!string.IsNullOrEmpty(UserConfig.Instance.getString(ConfiguracaoConsts.Device_Id)))
                                 {
@@ -618,7 +620,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 // A null filter result means the dialog was dismissed, and the current filter and
                 // list are kept.
-                FiltroViewModel filtro = new FiltroViewModel(Filter);
+                PedidosFiltroViewModel filtro = new PedidosFiltroViewModel(Filter);
                 var tmpFilter = await filtro.Result();
                 if (tmpFilter != null)
                 {

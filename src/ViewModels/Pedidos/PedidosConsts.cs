@@ -1,0 +1,34 @@
+namespace commerce.ViewModels.Pedidos
+{
+    /// <summary>
+    /// Status icons of the order list legend, by image name.
+    /// </summary>
+    internal static class StyleConsts
+    {
+        public const string StatusNaoEnviado = nameof(StatusNaoEnviado);
+        public const string StatusPendente = nameof(StatusPendente);
+        public const string StatusAprovadoSupervisor = nameof(StatusAprovadoSupervisor);
+        public const string StatusNovoIncompleto = nameof(StatusNovoIncompleto);
+        public const string StatusEnviado = nameof(StatusEnviado);
+        public const string StatusCancelado = nameof(StatusCancelado);
+        public const string StatusCompleto = nameof(StatusCompleto);
+    }
+
+    internal static class PedidoGeralConsts
+    {
+        public const string PARAM_PEDIDO = "pedido";
+        public const string MSG_PEDIDO_NULO = "Pedido nulo";
+        /// <summary>
+        /// Order-number property of PedidoGeral that breaks ties in the list order.
+        /// </summary>
+        public const string CAMPO_NUMERO_PEDIDO = nameof(PedidoGeral.CODIGO);
+    }
+
+    internal static class AppConstant
+    {
+        /// <summary>
+        /// Order statuses set on a quote: approved 20, refused 99 (as PedidoDetalheVM stores them).
+        /// </summary>
+        public enum EnumTPPEDIDOSTATUS : long { APROVADO = 20, CANCELADO = 99 }
+    }
+}
