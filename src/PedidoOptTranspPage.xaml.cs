@@ -5,6 +5,7 @@ using Xamarin.Forms.Xaml;
 using commerce.Models.Pedidos;
 using commerce.Controls;
 using commerce.Resources;
+using AppPreferences = commerce.Terminal.TerminalParams;
 
 namespace commerce
 {

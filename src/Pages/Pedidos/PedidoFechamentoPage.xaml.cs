@@ -21,7 +21,7 @@ namespace commerce.Pages.Pedidos
       // Hands the model the pad's image-export method, so the signature is read on demand; a
       // context other than PedidoFechamento gets nothing.
       if (BindingContext is PedidoFechamento f)
-        f.GetImageStream = signatureView.GetImageStreamAsync;
+        f.ObterImagemAssinaturaAsync = signatureView.GetImageStreamAsync;
     }
   }
 }

@@ -6,7 +6,6 @@ using System.Runtime.CompilerServices;
 
 namespace commerce.Pages.Pedidos
 {
-    [XamlFilePath("Pages/Pedidos/PedidoListaPrecos_CamposVenda.xaml")]
     public partial class PedidoListaPrecos_CamposVenda : StackLayout
     {
         /// <summary>

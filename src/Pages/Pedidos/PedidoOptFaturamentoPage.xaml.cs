@@ -619,7 +619,7 @@ namespace commerce.Pages.Pedidos
                 }
                 else if (mostrarValorAlt && !mostrarDataAlt)
                 {
-                    var sec1 = new EntryCell
+                    var sec1 = new Controls.EntryCell
                     {
                         Label = string.Format("{0:d}", parc.Data),
                         Text = string.Format(AppResources.MtPedParcela, parc.Valor),

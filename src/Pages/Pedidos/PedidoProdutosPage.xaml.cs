@@ -8,10 +8,10 @@ using Nextdata.Extensions;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using AppPreferences = commerce.Terminal.TerminalParams;
 
 namespace commerce.Pages.Pedidos
 {
-	[XamlFilePath("Pages/Pedidos/PedidoProdutosPage.xaml")]
 	public partial class PedidoProdutosPage : BasePage
 	{
 		public PedidoProdutosPage ()

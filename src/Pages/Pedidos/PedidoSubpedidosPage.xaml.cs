@@ -16,7 +16,7 @@ namespace commerce.Pages.Pedidos
             var viewModel = new PedidoSubpedidos();
             // The view model gets the pad's image-stream method rather than the view itself, so it
             // can read the customer's signature while the pad remains owned by this page.
-            viewModel.GetSignatureStream = signatureView.GetImageStreamAsync;
+            viewModel.ObterImagemAssinaturaAsync = signatureView.GetImageStreamAsync;
             BindingContext = viewModel;
         }
 
@@ -26,7 +26,7 @@ namespace commerce.Pages.Pedidos
             // The cast expects each item to be (id, name, total, colour), matching the
             // Item2/Item3/Item4 bindings in the template.
             var ent = (Tuple<int, string, decimal, Color>) e.Item;
-            viewModel?.AbrirTela(ent.Item1);
+            viewModel?.AbrirSubpedido(ent.Item1);
             ((ListView) sender).SelectedItem = null;
         }
 

@@ -1,12 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using paweenum = commerce.Infrastructure.Enums.PedidoAcaoWorkFlowEnum;
-using paei = commerce.Infrastructure.Enums.PedidoAcaoEnum;
-using paws = commerce.Models.Pedidos.PedidoAcaoWorkFlowState;
 using commerce.DB;
-using tef = commerce.Configurations.Tef;
-using static commerce.Services.Endpoints.Endpoint;
 using Newtonsoft.Json;
 using commerce.Infrastructure;
 using Xamarin.Forms;

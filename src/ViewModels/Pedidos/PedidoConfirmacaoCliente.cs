@@ -6,7 +6,6 @@ using commerce.Infrastructure.SQLite;
 using commerce.Models.Pedidos;
 using commerce.Util;
 using commerce.Terminal;
-using paweenum = commerce.Infrastructure.Enums.PedidoAcaoWorkFlowEnum;
 
 namespace commerce.ViewModels.Pedidos
 {

@@ -17,7 +17,6 @@ using commerce.Util;
 
 using commerce.Infrastructure.SQLite;
 using commerce.Models.Pedidos;
-using paweenum = commerce.Infrastructure.Enums.PedidoAcaoWorkFlowEnum;
 using commerce.Infrastructure;
 using Nextdata.Extensions;
 

@@ -6,6 +6,7 @@ using commerce.Infrastructure.SQLite;
 using commerce.Models.Pedidos;
 using commerce.Util;
 using commerce.Terminal;
+using Definicao = commerce.Terminal.TerminalParams;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -125,7 +126,7 @@ namespace commerce.ViewModels.Pedidos
 			// null because a markup has no quantity.
 			if (TerminalParams.Instance.getBoolean(Definicao.MOSTRAR_ESTATISTICAS, false))
 			{
-				ItemsSource.Add(new Tuple<string, string, string, string>(commerce.Resources.AppResources.Estatisticas, Configuracao.REPRESENTANTE_TABELA_MARKUP, TerminalParams.Instance.Representante().Markup().ToString(DefinicaoTabela.MarkupFormat), null));
+				ItemsSource.Add(new Tuple<string, string, string, string>(commerce.Resources.AppResources.Estatisticas, "Markup", new PedidoTotalService().Markup().ToString(DefinicaoTabela.MarkupFormat), null));
 			}
 		}
 

@@ -1,4 +1,5 @@
 using commerce.Terminal;
+using SysConfigKeys = commerce.Terminal.TerminalParams;
 namespace commerce.ViewModels.Pedidos
 {
     using commerce.Infrastructure.Mvvm;
@@ -380,6 +381,27 @@ namespace commerce.ViewModels.Pedidos
         // Grades
         ObservableCollection<CustomGrade> grades;
 
+
+        static class Constant
+        {
+            public const string Z = "";
+            public const string SPACE = " ";
+            public const string COMMA_SPACE = ", ";
+            /// <summary>
+            /// Name of the PRODGRADE size column of a size number.
+            /// </summary>
+            public const string ND3 = "DESC_{0}";
+        }
+
+        static class ConfigurationKeys
+        {
+            /// <summary>
+            /// Start of the quantity pattern, padded with zeros to the configured precision.
+            /// </summary>
+            public const string SIMPLE_FORMAT_DEC = "#0.";
+            public const string P = nameof(TITLE);
+            public const string GRAD = nameof(GRADES);
+        }
 
         /// <summary>
         /// Returns Async Task

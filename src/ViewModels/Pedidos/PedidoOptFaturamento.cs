@@ -603,6 +603,55 @@ namespace commerce.ViewModels.Pedidos
             }
         }
 
+        // Setting names of the billing options (orders _PED*, quotes _ORC*), each stored under its own name.
+        const string _PEDNOW14subpedCondPgtoVisible = nameof(_PEDNOW14subpedCondPgtoVisible);
+        const string _PEDNOW14subpedCondPgtoObrigatoria = nameof(_PEDNOW14subpedCondPgtoObrigatoria);
+        const string _PEDNOW14subpedCondPgtoPrimeiraOpc = nameof(_PEDNOW14subpedCondPgtoPrimeiraOpc);
+        const string _PEDNOW14subpedCondPgtoCanSkipVlrMin = nameof(_PEDNOW14subpedCondPgtoCanSkipVlrMin);
+        const string _PEDNOW14subpedPortadorVisible = nameof(_PEDNOW14subpedPortadorVisible);
+        const string _PEDNOW14subpedSolicitarLiberacaoSaldoVisible = nameof(_PEDNOW14subpedSolicitarLiberacaoSaldoVisible);
+        const string _PEDNOW14faturamentoUsarDataFat = nameof(_PEDNOW14faturamentoUsarDataFat);
+        const string _PEDNOW14diadoFatIntervalo = nameof(_PEDNOW14diadoFatIntervalo);
+        const string _PEDCON14subpedFatLiqFiltraOrdemLibOrd = nameof(_PEDCON14subpedFatLiqFiltraOrdemLibOrd);
+        const string _PEDCON14subpedFatLiqFiltraOrdemNTitVencLibera = nameof(_PEDCON14subpedFatLiqFiltraOrdemNTitVencLibera);
+        const string _PED14mobMinValPrestRepres = nameof(_PED14mobMinValPrestRepres);
+        const string _ORCNOW14subpedCondPgtoVisible = nameof(_ORCNOW14subpedCondPgtoVisible);
+        const string _ORCNOW14subpedCondPgtoObrigatoria = nameof(_ORCNOW14subpedCondPgtoObrigatoria);
+        const string _ORCNOW14subpedCondPgtoPrimeiraOpc = nameof(_ORCNOW14subpedCondPgtoPrimeiraOpc);
+        const string _ORCNOW14subpedPortadorVisible = nameof(_ORCNOW14subpedPortadorVisible);
+        const string _ORCNOW14subpedSolicitarLiberacaoSaldoVisible = nameof(_ORCNOW14subpedSolicitarLiberacaoSaldoVisible);
+        const string _ORCNOW14faturamentoUsarDataFat = nameof(_ORCNOW14faturamentoUsarDataFat);
+        const string _ORCNOW14diadoFatIntervalo = nameof(_ORCNOW14diadoFatIntervalo);
+        const string _ORC14mobMinValPrestRepres = nameof(_ORC14mobMinValPrestRepres);
+        // Lock names and the value format.
+        const string _KeyCondPgtoItemsSource = nameof(_KeyCondPgtoItemsSource);
+        const string _KeyDataFatIsVisible = nameof(_KeyDataFatIsVisible);
+        const string _KeySemanaFatItemsSource = nameof(_KeySemanaFatItemsSource);
+        const string _KeyANOMESItemsSource = nameof(_KeyANOMESItemsSource);
+        const string _KeyOptFaturamentoOk = nameof(_KeyOptFaturamentoOk);
+        const string _FormatoValor = "N2";
+
+        /// <summary>
+        /// Week-of-month bits of UsarSemanaFaturamento.
+        /// </summary>
+        enum Semanas : uint { Um = 1, Dois = 2, Tres = 4, Quatro = 8, Cinco = 16 }
+
+        static class _ped
+        {
+            internal static class _Faturamento
+            {
+                internal const string sem1_no_mes = "1ª semana do mês";
+                internal const string sem2_no_mes = "2ª semana do mês";
+                internal const string sem3_no_mes = "3ª semana do mês";
+                internal const string sem1_do_mes = "1ª semana de {0:MM/yyyy}";
+                internal const string sem2_do_mes = "2ª semana de {0:MM/yyyy}";
+                internal const string sem3_do_mes = "3ª semana de {0:MM/yyyy}";
+                internal const string sem4_do_mes = "4ª semana de {0:MM/yyyy}";
+                internal const string sem5_do_mes = "5ª semana de {0:MM/yyyy}";
+                internal const string anomesonly_xxxx_xx = "{0:yyyy/MM}";
+            }
+        }
+
         public Task<bool> Result()
         {
             return _cs.Task;

@@ -32,7 +32,7 @@ namespace commerce.ViewModels.Pedidos
         ICommand _GravaCommand;
 
         //Configurações sobre como renderizar a assinatura, e quais informações são necessárias renderizar.
-        internal Func<SignatureImageFormat, ImageConstructionSettings, Task<Stream>> acallb;
+        internal Func<SignatureImageFormat, ImageConstructionSettings, Task<Stream>> ObterImagemAssinaturaAsync;
 
         public bool AssinaturaIsVisible
         {
@@ -127,7 +127,7 @@ namespace commerce.ViewModels.Pedidos
             // receives the signature callback so the signature can be rendered when saving.
             var vm = new PedidoFechamento(1)
             {
-                acallback_GetSignature = acallb
+                ObterImagemAssinaturaAsync = ObterImagemAssinaturaAsync
             };
 
             vm.GravaCommand.Execute(null);

@@ -31,4 +31,45 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         public enum EnumTPPEDIDOSTATUS : long { APROVADO = 20, CANCELADO = 99 }
     }
+
+    internal static class DefinicaoTabela
+    {
+        public const string Empty = "";
+        public const string QuantidadeFormarCalculo = "N2";
+        /// <summary>
+        /// The markup is a share from 0 to 1, shown as a percentage.
+        /// </summary>
+        public const string MarkupFormat = "P2";
+    }
+
+    internal static class ApplicationConstants
+    {
+        public const string SHORT_TIMEOUT = nameof(SHORT_TIMEOUT);
+    }
+}
+
+namespace commerce.Util
+{
+    internal static class FormUtils
+    {
+        /// <summary>
+        /// Lock names of the billing options page.
+        /// </summary>
+        internal static class Monitors
+        {
+            public const string PedidoOptFaturamentoPage_PedidoOptFaturamentoPage2 = nameof(PedidoOptFaturamentoPage_PedidoOptFaturamentoPage2);
+            public const string PedidoOptFaturamentoPage_OK_OnClick = nameof(PedidoOptFaturamentoPage_OK_OnClick);
+        }
+    }
+}
+
+namespace commerce.Pages.Pedidos
+{
+    internal static class Textos
+    {
+        /// <summary>
+        /// The empty text that clears a field or matches a holiday without a city.
+        /// </summary>
+        internal static string Vazio() => string.Empty;
+    }
 }
