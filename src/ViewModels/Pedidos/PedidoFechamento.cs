@@ -351,9 +351,9 @@ namespace commerce.ViewModels.Pedidos
 
             // A licence that fails check 0 but passes check 10 only warns; failing both discards
             // the order in progress and returns to the main page.
-            if (!LiberacaoDoSistema.FuncaoLiberada(0))
+            if (!global::A.Validacoes.VerificaHorarioPermitido(0))
             {
-                if (LiberacaoDoSistema.FuncaoLiberada(10))
+                if (global::A.Validacoes.VerificaHorarioPermitido(10))
                 {
                     // A shared flag records that a licence or schedule warning has been shown, so
                     // only the first warning ever appears. Nothing here clears it.
@@ -376,9 +376,9 @@ namespace commerce.ViewModels.Pedidos
 
             // The allowed-hours check follows the same two-step pattern as the licence check above
             // and uses the same shown-once flag.
-            if (!await LiberacaoDoSistema.HorarioLiberadoAsync(0))
+            if (!await global::A.Validacoes.VerificaHorarioAlmoco(0))
             {
-                if (await LiberacaoDoSistema.HorarioLiberadoAsync(10))
+                if (await global::A.Validacoes.VerificaHorarioAlmoco(10))
                 {
                     if (!commerce.Util.AppConfig.Instance.getBoolean(AvisoLiberacaoExibidoKey))
                     {

@@ -166,8 +166,8 @@ namespace commerce.ViewModels.Pedidos
             //Estoque
             decimal[] natur = new decimal[21];
 
-            var db = Util.Database.GetConnection(false);
-            var lstKitprom = await db.Table<KITPROMITM>().Where(k => k.KITPROM_ID == _currentKit.KITPROM_ID).ToListAsync();
+            var db = Util.Database.GetAsyncConnection(false);
+            var lstKitprom = await db.Table<KITPROMITM>().Where(k => k.ID_KITPROM == _currentKit.KITPROM_ID).ToListAsync();
             string sErro = AppResources.Vazio;
 
             foreach (var kitpromitm in lstKitprom)
@@ -217,7 +217,7 @@ namespace commerce.ViewModels.Pedidos
                     }
                 }
 
-                prod.Load(quantidade, Guid.Empty);
+                prod.LoadEstatisticas(quantidade, Guid.Empty);
 
                 // A VALOR under 0.01 means the item has no fixed kit price, so the table price for
                 // the loaded quantity is used instead.
@@ -301,8 +301,8 @@ namespace commerce.ViewModels.Pedidos
                 }
                 else
                 {
-                    var db = Util.Database.GetConnection(false);
-                    var lstKitprom = await db.Table<KITPROMITM>().Where(k => k.KITPROM_ID == _currentKit.KITPROM_ID).ToListAsync();
+                    var db = Util.Database.GetAsyncConnection(false);
+                    var lstKitprom = await db.Table<KITPROMITM>().Where(k => k.ID_KITPROM == _currentKit.KITPROM_ID).ToListAsync();
                     decimal somaKitprom = 0;
                     decimal somaTotKitprom = 0;
                     foreach (var kitpromitm in lstKitprom)
@@ -317,7 +317,7 @@ namespace commerce.ViewModels.Pedidos
                             var prod = new Produto(produto.PRODUTO_ID);
                             // The table price may depend on quantity, so it is loaded with the
                             // per-kit amount.
-                            prod.Load(kitpromitm.QNTMAXBENEF, Guid.Empty);
+                            prod.LoadEstatisticas(kitpromitm.QNTMAXBENEF, Guid.Empty);
                             precoUnit = prod.PrecoTab;
                         }
                         var qtdtotal = kitpromitm.QNTMAXBENEF * Quantidade;

@@ -249,9 +249,9 @@ namespace commerce.ViewModels.Pedidos
             }
             else
             {
-                ListaPrecoPedidoStruct args = new ListaPrecoPedidoStruct(false, false);
+                var args = new global::a.aA(false, false);
 
-                args.AddParamsPedidoKit(this.currKit, 1);
+                args.SetKitPromo(this.currKit, 1);
 
                 await this.Navigation.PushAsync(RotasPaginas.PedidoListaPrecosPage, args, true);
             }
@@ -275,9 +275,9 @@ namespace commerce.ViewModels.Pedidos
             }
             else
             {
-                ListaPrecoPedidoStruct args = new ListaPrecoPedidoStruct(false, false);
+                var args = new global::a.aA(false, false);
 
-                args.AddParamsPedidoKit(this.currKit, 2);
+                args.SetKitPromo(this.currKit, 2);
 
                 await this.Navigation.PushAsync(RotasPaginas.PedidoListaPrecosPage, args, true);
             }

@@ -19,10 +19,12 @@ using A;
 using aka;
 using Nextdata.Extensions;
 using commerce.Terminal;
+using SQLiteAsyncConnection = SQLite.SQLiteAsyncConnection;
 
 
 namespace commerce.ViewModels.Pedidos
 {
+    using App = commerce.Models.Sistema.App;
     public class PedidoNeg : Base 
     {
         private VISITA _visita;

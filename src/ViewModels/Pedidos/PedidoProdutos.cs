@@ -156,7 +156,7 @@ namespace commerce.ViewModels.Pedidos
         async void BackupSistema()
         {
             using (UserDialogs.Instance.Loading(AppResources.AguardeElipsis))
-                await Backup.Executar();
+                await global::A.e.A();
         }
 
         internal async Task AccessKitPromUser(Guid? idKitProm = null)
@@ -422,7 +422,7 @@ namespace commerce.ViewModels.Pedidos
 
                     }
                     else
-                        new EditarItemDoPedidoProdutos(true, false).EditarItemDoPedido(p);
+                        new global::a.aA(true, false).Selecionar(p);
                 }
             }
             ReleaseTapLock();
@@ -608,11 +608,11 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         async Task<bool> VerificaBloqueio()
         {
-            if (!Horario.Liberado(0))
+            if (!global::A.Validacoes.VerificaHorarioPermitido(0))
             {
                 // Outside the window checked with 0 but still inside the one checked with 10, the
                 // user is warned instead of blocked.
-                if (!Horario.Liberado(10))
+                if (!global::A.Validacoes.VerificaHorarioPermitido(10))
                 {
                     Sessao.DisposeInstance();
                     await App().SetMainPageAsync(Constantes.PrincipalPage, null);
@@ -631,10 +631,10 @@ namespace commerce.ViewModels.Pedidos
 
             // Once the working-hours check passes, the lunch check decides. If the lunch check
             // fails with both 0 and 10, the code falls through to the block below.
-            if (await Horario.AlmocoLiberado(0))
+            if (await global::A.Validacoes.VerificaHorarioAlmoco(0))
                 return false;
 
-            if (await Horario.AlmocoLiberado(10))
+            if (await global::A.Validacoes.VerificaHorarioAlmoco(10))
             {
                 if (!AppConfig.Instance.getBoolean("aviso_bloqueio"))
                 {

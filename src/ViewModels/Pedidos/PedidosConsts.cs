@@ -48,6 +48,60 @@ namespace commerce.ViewModels.Pedidos
     }
 }
 
+namespace commerce.ViewModels.Pedidos
+{
+    internal static class BibliotecaTraducao
+    {
+        /// <summary>
+        /// Texts of the promotional kit screens.
+        /// </summary>
+        internal static class Biblioteca
+        {
+            internal const string msgKitPromDesejaVoltarEditar = "Deseja voltar e continuar editando o kit?";
+            internal const string msgKitPromDe = "{0}";
+            internal const string msgKitPromAte = " até ";
+            internal const string mskDataReduzida = "dd/MM/yy";
+        }
+    }
+
+    /// <summary>
+    /// Opens the price list on a promotional kit's requisites (1) or benefits (2); the phone or
+    /// tablet layout of that list is chosen by the navigation.
+    /// </summary>
+    internal static class ListaPrecosDuasJanelas
+    {
+        internal static async System.Threading.Tasks.Task AbrirKit(bool isEdit, System.Guid kitId, int tipo)
+        {
+            DB.KITPROM kit;
+            var db = Util.Database.GetConnection(false);
+            using (db.Lock(nameof(AbrirKit)))
+                kit = db.Find<DB.KITPROM>(kitId);
+            var vm = new global::a.aA(isEdit, false);
+            vm.SetKitPromo(kit, tipo);
+            await Xamarin.Forms.DependencyService.Get<Services.INavigationService>().PushAsync(Common.PageName.PedidoListaPrecosPage, vm, true);
+        }
+    }
+}
+
+namespace commerce.Resources
+{
+    /// <summary>
+    /// Setting names read by the order items screen (each stored under its own name), and the
+    /// property it refreshes after a rebuild.
+    /// </summary>
+    internal static class Valores
+    {
+        public const string vlOrc = nameof(vlOrc);
+        public const string convCom = nameof(convCom);
+        public const string conferenciaQtd = nameof(conferenciaQtd);
+        public const string c_ExcederQtdEstoque_Normal = nameof(c_ExcederQtdEstoque_Normal);
+        public const string RowColorOutOfPoliticalRule = nameof(RowColorOutOfPoliticalRule);
+        public const string ExceedQtdEstoqueDevice_Normal = nameof(ExceedQtdEstoqueDevice_Normal);
+        public const string RowColorOutOfPoliticalRuleAndExceedQtdEstoque = nameof(RowColorOutOfPoliticalRuleAndExceedQtdEstoque);
+        public const string discrPed = nameof(ViewModels.Pedidos.PedidoProdutos.ClienteTitulo);
+    }
+}
+
 namespace commerce.Util
 {
     internal static class FormUtils
