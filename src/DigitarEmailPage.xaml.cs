@@ -45,7 +45,7 @@ namespace commerce
 
                     if (String.IsNullOrEmpty(Email))
                     {
-                        UserDialogs.DisplayActionSheet(AppResources.campoEmailVazio, null, null, AppResources.Ok);
+                        Acr.UserDialogs.UserDialogs.Instance.Alert(AppResources.campoEmailVazio);
                     }
                     else
                     {

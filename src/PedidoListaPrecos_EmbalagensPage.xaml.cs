@@ -33,7 +33,7 @@ namespace commerce
 
             Label _label = new Label
             {
-                Text = Resources.AppResources.quantidade,
+                Text = commerce.Resources.AppResources.quantidade,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 BackgroundColor = Color.Blue,
@@ -44,7 +44,7 @@ namespace commerce
 
             Label _label1 = new Label
             {
-                Text = Resources.AppResources.descricao,
+                Text = commerce.Resources.AppResources.descricao,
                 VerticalOptions = LayoutOptions.FillAndExpand,
                 HorizontalOptions = LayoutOptions.FillAndExpand,
                 BackgroundColor = Color.Blue,

@@ -8,7 +8,6 @@ using commerce.Controls;
 using commerce.Models.Pedidos;
 using commerce;
 
-using Product_PrecosTabelasModel = commerce.Models.Products.PrecosTabelasModel;
 
 namespace commerce
 {

@@ -399,6 +399,13 @@ namespace commerce.Terminal
         public const string VALIDA_CLI_LIMITE_CREDITO = nameof(VALIDA_CLI_LIMITE_CREDITO);
         public const string SHOW_INFO_ADICIONAIS_FIELD = nameof(SHOW_INFO_ADICIONAIS_FIELD);
         public const string PedUrgEmitidosHoje = nameof(PedUrgEmitidosHoje);
+        public const string QUANTIDADE_CASAS_DECIMAIS_QUANTIDADE = nameof(QUANTIDADE_CASAS_DECIMAIS_QUANTIDADE);
+        public const string MOSTRAR_ESTATISTICAS = nameof(MOSTRAR_ESTATISTICAS);
+        public const string PRECISAO_VALORES = nameof(PRECISAO_VALORES);
+        public const string OPT_ESTOQUE_CONFERIR = nameof(OPT_ESTOQUE_CONFERIR);
+        public const string OPT_ESTOQUE_ALERTAR = nameof(OPT_ESTOQUE_ALERTAR);
+        public const string OPT_ESTOQUE_ORCAMENTO_CONFERIR = nameof(OPT_ESTOQUE_ORCAMENTO_CONFERIR);
+        public const string OPT_ESTOQUE_ORCAMENTO_ALERTAR = nameof(OPT_ESTOQUE_ORCAMENTO_ALERTAR);
         public const string ID_USUARIO = nameof(ID_USUARIO);
         public const string Agenda_LiberarNaoVenda = nameof(Agenda_LiberarNaoVenda);
         public const string Device_Id = nameof(Device_Id);
