@@ -275,20 +275,35 @@ namespace A
                 TerminalParams.Instance.getBoolean(aka.bje.Jc(), false)  ||
                 TerminalParams.Instance.getBoolean(aka.bje.JD(), false)  
             ){
-                return await new w().A(MostraMensagens);
+                return await new commerce.Views.Permissoes().VerificaPermissaoGps(MostraMensagens);
             }
             return true;
         } 
 
         internal static async Task<bool> ValidaReceptor( bool MostraMensagens)
         {
-            return await new w().a(MostraMensagens);
+            return await new commerce.Views.Permissoes().VerificaPermissaoCamera(MostraMensagens);
         }
 
         internal static async Task<bool> ValidaReceptorSecundario( bool MostraMensagens)
         {
-            return await new w().B(MostraMensagens);
+            return await new commerce.Views.Permissoes().VerificaPermissaoGaleria(MostraMensagens);
         }
+
+        // The names Principal calls these checks by.
+        internal static bool MemoriaSuficiente() => VerificaEspacoLivre();
+        internal static bool VersaoSistemaOperacionalValida() => VerificaVersaoFirmware();
+        internal static bool VersaoAparelhoValida() => VerificaVersaoObrigatoria();
+        internal static bool UsandoUltimaVersao() => VerificaVersaoMinima();
+        internal static Task<bool> PermissaoGps(bool MostraMensagens) => VerificaReceptores(MostraMensagens);
+        internal static Task<bool> PermissaoCamera(bool MostraMensagens) => ValidaReceptor(MostraMensagens);
+        internal static Task<bool> PermissaoGaleria(bool MostraMensagens) => ValidaReceptorSecundario(MostraMensagens);
+        internal static bool FusoHorarioValido(bool MostraMensagens) => VerificaFusoHorario(MostraMensagens);
+        internal static Task<bool> SistemaLiberadoFeriado() => VerificaFeriado();
+        internal static bool DataPermitida() => VerificaPeriodoSincronizacao();
+        internal static bool DentroHorarioTrabalho(int tolerancia) => VerificaHorarioPermitido(tolerancia);
+        internal static bool DataHoraValida() => VerificaProximaSincronizacao();
+        internal static Task<bool> ForaHorarioAlmoco(int tolerancia) => VerificaHorarioAlmoco(tolerancia);
     }
 
     /// <summary>

@@ -372,6 +372,7 @@ namespace commerce.Terminal
         public const string VALIDA_CLI_TITULO_VENC = nameof(VALIDA_CLI_TITULO_VENC);
         public const string VALIDA_CLI_LIMITE_CREDITO_MODULO = nameof(VALIDA_CLI_LIMITE_CREDITO_MODULO);
         public const string VALIDA_CLI_LIMITE_CREDITO = nameof(VALIDA_CLI_LIMITE_CREDITO);
+        public const string IS_RCA = nameof(IS_RCA);
         public const string SHOW_INFO_ADICIONAIS_FIELD = nameof(SHOW_INFO_ADICIONAIS_FIELD);
         public const string PedUrgEmitidosHoje = nameof(PedUrgEmitidosHoje);
         public const string PED_UTILIZAR_PARAM_FORMA_PGTO = nameof(PED_UTILIZAR_PARAM_FORMA_PGTO);

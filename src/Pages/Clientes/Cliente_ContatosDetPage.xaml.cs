@@ -13,8 +13,8 @@ public partial class Cliente_ContatosDetPage : ContentPage
 	public Cliente_ContatosDetPage(Guid CONTATO_ID)
 	{
 		InitializeComponent();
-		var connection = Database.GetConnection(forceCreate: false);
-		using (connection.Lock(typeof(CONTATO)))
+		var connection = Database.GetConnection(false);
+		using (connection.Lock())
 		{
 			// Find returns null for an unknown identifier, leaving every row's detail blank.
 			base.BindingContext = connection.Find<CONTATO>(CONTATO_ID);

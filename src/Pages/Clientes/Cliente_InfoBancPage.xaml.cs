@@ -1,6 +1,7 @@
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System;
+using System.Linq;
 
 namespace commerce.Pages.Clientes
 {
@@ -9,11 +10,14 @@ namespace commerce.Pages.Clientes
     {
 
         /// <summary>
-        /// CLIENTE_ID is accepted but not used; the page shows nothing yet.
+        /// Lists the client's bank details (CLIINFOBANC rows).
         /// </summary>
         public Cliente_InfoBancPage(Guid CLIENTE_ID)
         {
             InitializeComponent();
+            var db = Util.Database.GetConnection(false);
+            using (db.Lock())
+                INFOBANCListView.ItemsSource = db.Table<DB.CLIINFOBANC>().Where(i => i.ID_CLIENTE == CLIENTE_ID).ToList();
         }
     }
 }

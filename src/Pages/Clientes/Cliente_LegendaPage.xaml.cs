@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using commerce.Terminal;
+using ListView = Xamarin.Forms.ListView;
 
 namespace commerce.Pages.Clientes
 {
@@ -26,7 +27,7 @@ namespace commerce.Pages.Clientes
         }
 
         protected List<Legenda> dataSource;
-        readonly private A.A config = TerminalParams.Instance;
+        readonly private TerminalParams config = TerminalParams.Instance;
 
         public Cliente_LegendaPage()
         {

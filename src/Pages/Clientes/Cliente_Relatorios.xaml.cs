@@ -13,7 +13,6 @@ using Xamarin.Forms.Xaml;
 
 namespace commerce.Pages.Clientes
 {
-	[XamlFilePath("Pages/Clientes/Cliente_Relatorios.xaml")]
 	public partial class Cliente_Relatorios : ContentPage
 	{
 		public List<RELAT> DataSource;

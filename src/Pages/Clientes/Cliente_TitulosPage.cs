@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace commerce.Pages.Clientes
 {
-    [XamlFilePath("Pages/Clientes/Cliente_TitulosPage.xaml")]
     public partial class Cliente_TitulosPage : Controls.BasePage
     {
         public Cliente_TitulosPage()

@@ -3,7 +3,8 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using commerce.Controls;
-using commerce.Controls.ListView;
+using static commerce.Controls.ListView;
+using ViewCell = Xamarin.Forms.ViewCell;
 using commerce.Controls.Xaml;
 using commerce.DB;
 using commerce.Helpers;
@@ -89,7 +90,7 @@ namespace commerce.Pages.Clientes
 
         private void Handle_Scrolled(object sender, commerce.Infrastructure.EventArgs<ListViewScrollDirection> e)
         {
-            if(e.Value == ListViewScrollDirection.Down)
+            if(e.Value == ListViewScrollDirection.Begin)
             {
                 // Scrolling down fades the search bar and slides it up 70 units. It is hidden only
                 // after both animations and a 250 ms delay have finished, so it is never cut off
@@ -257,11 +258,12 @@ namespace commerce.Pages.Clientes
 
                             }
 
-                            // An empty CNPJ string likewise adds no condition.
+                            // An empty CNPJ or city string likewise adds no condition.
                             if (item.Value is string && !string.IsNullOrEmpty((string) item.Value))
                             {
                                 switch (item.Key)
                                 {
+                                    case TEXTOS.CIDADE:
                                     case TEXTOS.CNPJ:
                                         where.Add(TEXTOS.STRING_2 + item.Key + TEXTOS.STMPT);
                                         args.Add(item.Value);
@@ -552,7 +554,7 @@ namespace commerce.Pages.Clientes
 				return;
 
             // The casts assume the filter page stores Guid values under these keys and a string
-            // under the CNPJ key.
+            // under the city key.
             Guid estadoId = advWhere != null && advWhere.ContainsKey(TEXTOS.STATE_ID) ? (Guid)advWhere[TEXTOS.STATE_ID] : Guid.Empty;
             Guid tipoClienteId = advWhere != null && advWhere.ContainsKey(TEXTOS.TGRUPOCLIENTE) ? (Guid)advWhere[TEXTOS.TGRUPOCLIENTE] : Guid.Empty;
             Guid holdingId = advWhere != null && advWhere.ContainsKey(TEXTOS.HOLDING_ID) ? (Guid)advWhere[TEXTOS.HOLDING_ID] : Guid.Empty;
@@ -561,11 +563,11 @@ namespace commerce.Pages.Clientes
 			        ? (Guid)advWhere[TEXTOS.STRING_4]
 			        : Guid.Empty;
             Guid zonaId = advWhere != null && advWhere.ContainsKey(TEXTOS.ZONA_ID) ? (Guid)advWhere[TEXTOS.ZONA_ID] : Guid.Empty;
-            string cnpj = advWhere != null && advWhere.ContainsKey(TEXTOS.CNPJ) ? (string) advWhere[TEXTOS.CNPJ] : String.Empty;
+            string cnpj = advWhere != null && advWhere.ContainsKey(TEXTOS.CIDADE) ? (string) advWhere[TEXTOS.CIDADE] : String.Empty;
             Guid corporativoId = advWhere != null && advWhere.ContainsKey(TEXTOS.WHERE_CORPORATIVO) ? (Guid)advWhere[TEXTOS.WHERE_CORPORATIVO] : Guid.Empty;
 
             var m = DependencyService.Get<INavigationService>();
-            ClientesFiltro page = new ClientesFiltro(estadoId, tipoClienteId, holdingId, ramoAtividadeId, zonaId, cnpj, corporativoId);
+            var page = new A.FiltroClientes(zonaId, estadoId, ramoAtividadeId, corporativoId, tipoClienteId, cnpj, holdingId);
             await m.PushModalAsync(PAGES.ClientesFiltroPage, page, true);
             // The list reloads only after the filter page returns its result.
             advWhere = await page.Result();
@@ -667,7 +669,7 @@ namespace commerce.Pages.Clientes
 
             // When this setting is off, the Editar context action is removed from each cell as it
             // binds.
-            if (!AppConfig.Instance.getBoolean(PARAMETROS.STRING_32, false))
+            if (!AppConfig.Instance.getBoolean(PARAMETROS.STRING_32))
             {
                 MenuItem r = cell.ContextActions.FirstOrDefault(x => x.Text == AppResources.Editar);
                 if (r != null)

@@ -38,6 +38,11 @@ namespace commerce.ViewModels.Clientes
         }
 
         /// <summary>
+        /// Text shown for a missing value.
+        /// </summary>
+        private static string ND => AppResources.ND;
+
+        /// <summary>
         /// The record is fetched through Property.Get, which passes this instance, while the lookup
         /// properties pass null. Every plain field reads its value from this one property.
         /// </summary>
@@ -639,30 +644,27 @@ namespace commerce.ViewModels.Clientes
 
                     var database = Database.Get(false);
 
-                    // The status filter in the WHERE clause turns the LEFT JOIN on TITULOSTATUS
-                    // into an inner match, so bills with no status row are left out. In the NOME
-                    // column, if TPTIT is missing on the non-ledger branch, the bracketed type
-                    // becomes NULL.
+                    // Columns as TITULO and TITULOSTATUS hold them (the query named SERIE, PARCELA,
+                    // LEDGER, EXIBIR_MOVIMENTO and a TPTIT table that exist nowhere). A bill with no
+                    // status row keeps a null status text.
                     ret.Titulos = await database.QueryAsync<ClienteTitulo>(@"                             
                                         SELECT 
                                         TITULO.TITULO_ID as TITULO_ID,
                                         TITULO.VENCIMENTO as VENCIMENTO,
-                                        TITULO.SERIE as SERIE,
                                         TITULO.NUMERO as NUMERO,
-                                        TITULO.PARCELA as PARCELA,
                                         TITULO.VALOR as VALOR,
-                                        TITULOSTATUS.ID_TITULOSTATUS as ID_TITULOSTATUS,
-                                        CASE WHEN TITULOSTATUS.LEDGER = -1 THEN COALESCE(TPTIT.NOME, TITULO.TIPO) ELSE '[' || TPTIT.NOME || ']' || COALESCE('' || TITULO.DESCRICAO, '') END as NOME
+                                        TITULO.SALDO as SALDO, TITULO.ORDEM as ORDEM, TITULO.DT_QUIT as DT_QUIT, TITULO.OBS as OBS,
+                                        TITULO.ID_TITULOSTATUS as ID_TITULOSTATUS,
+                                        TITULOSTATUS.DESCRICAO as TITULOSTATUS
                                         FROM TITULO    
-                                        LEFT JOIN TITULOSTATUS ON TITULO.ID_TITULOSTATUS = TITULOSTATUS.ID_TITULOSTATUS
-                                        LEFT JOIN TPTIT ON TITULO.ID_TPTIT = TPTIT.ID_TPTIT
-                                        WHERE TITULO.ID_CLIENTE = ? AND TITULOSTATUS.EXIBIR_MOVIMENTO = 1
+                                        LEFT JOIN TITULOSTATUS ON TITULO.ID_TITULOSTATUS = TITULOSTATUS.TITULOSTATUS_ID
+                                        WHERE TITULO.ID_CLIENTE = ?
                                         ORDER BY TITULO.VENCIMENTO ASC
                                         ", CLIENTE_ID);
 
                     // If there is no row or the limit is null, the result comes back as the
                     // default decimal (0), so the available limit can go negative.
-                    var limiteCredito = await database.ExecuteScalarAsync<decimal>($@"SELECT LIMITECRED FROM cliente where cli_cliente_id = ? ", CLIENTE_ID);
+                    var limiteCredito = await database.ExecuteScalarAsync<decimal>($@"SELECT LIMCRED FROM CLIENTE WHERE CLIENTE_ID = ? ", CLIENTE_ID);
 
                     ret.UsaLimiteCredito =
                          TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_TITULO_VENC, false)
@@ -670,43 +672,7 @@ namespace commerce.ViewModels.Clientes
                       || TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_LIMITE_CREDITO, false)
                       || TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_LIMITE_CREDITO_MODULO, false);
 
-                    foreach (var titulo in ret.Titulos)
-                    {
-                        if (
-                            titulo.ID_TITULOSTATUS == g.Aberto ||
-                            titulo.ID_TITULOSTATUS == g.QuitadoParcialmente ||
-                            titulo.ID_TITULOSTATUS == g.AguardandoCompensacao)
-                        {
-                            if (titulo.VALOR > 0)
-                            {
-                                // A bill due before today counts as overdue. One due today counts
-                                // only as open, and an overdue bill is counted in both totals.
-                                if (titulo.VENCIMENTO < DateTime.Today)
-                                {
-                                    ret.TotalVencido += titulo.VALOR;
-                                }
-
-                                ret.TotalAberto += titulo.VALOR;
-                            }
-                        }
-                    }
-
-                    if (ret.TotalVencido > 0)
-                    {
-                        ret.TotalVencidoCor = Color.Red;
-                    }
-
-                    // The open total is taken off the limit only when one of these validation
-                    // settings is on. Example: a limit of 1000 and 300 open leaves 700 available;
-                    // with every setting off it stays at 1000.
-                    if (ret.UsaLimiteCredito)
-                    {
-                        ret.LimiteDeCreditoDisponivel = limiteCredito - ret.TotalAberto;
-                    }
-                    else
-                    {
-                        ret.LimiteDeCreditoDisponivel = limiteCredito;
-                    }
+                    ret.Totaliza(limiteCredito);
 
                     return ret;
                 }, null, nameof(Titulos));

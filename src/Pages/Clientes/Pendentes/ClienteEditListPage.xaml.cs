@@ -14,11 +14,11 @@ namespace commerce.Pages.Clientes.Pendentes {
 		private void ViewCell_OnBindingContextChanged(object sender, EventArgs e) {
 			base.OnBindingContextChanged();
 			//Se o cliente já foi sincronizado
-			if(((Xamarin.Forms.ViewCell)sender).BindingContext != null && ((DB.CLIENTE_PND)((Xamarin.Forms.ViewCell)sender).BindingContext).__ATTRIB__ != SQLite.SQLiteObject.enuAttrib.New) {
+			if(((Xamarin.Forms.ViewCell)sender).BindingContext != null && ((DB.CLIENTE_PND)((Xamarin.Forms.ViewCell)sender).BindingContext).__ATTRIB__ != SQLiteObject.enuAttrib.New) {
 				var sendercell = (Xamarin.Forms.ViewCell)sender;
 
 				//Então não mostra a opção de excluir
-				var menuitem = sendercell.ContextActions.FirstOrDefault(x => x.Text == Resources.AppResources.Apagar);
+				var menuitem = sendercell.ContextActions.FirstOrDefault(x => x.Text == commerce.Resources.AppResources.Apagar);
 				if(menuitem != null)
 					sendercell.ContextActions.Remove(menuitem);
 			}

@@ -2,7 +2,6 @@ using Nextdata.Extensions;
 using commerce.Controls;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using commerce.Controllers;
 using commerce.Controls.Behaviors;
 
 namespace commerce.Pages.Clientes.Pendentes

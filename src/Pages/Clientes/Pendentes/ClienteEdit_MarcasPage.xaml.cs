@@ -1,6 +1,8 @@
 using Xamarin.Forms;
 
 using commerce.Controls;
+using ListView = Xamarin.Forms.ListView;
+using ViewCell = Xamarin.Forms.ViewCell;
 
 namespace commerce.Pages.Clientes.Pendentes
 {
@@ -19,7 +21,7 @@ namespace commerce.Pages.Clientes.Pendentes
 		{
 			Title = aka.bje.za();
 			SetValue(Page.IconProperty, new FileImageSourceConverter().ConvertFromInvariantString(aka.bje.aAm()));
-			SetBinding(VisualElement.IsVisibleProperty, aka.bje.dr());
+			this.SetBinding(VisualElement.IsVisibleProperty, aka.bje.dr());
 
 			var listView = new ListView();
 			listView.SetBinding(ListView.ItemsSourceProperty, aka.bje.aAN());

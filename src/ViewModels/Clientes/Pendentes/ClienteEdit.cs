@@ -37,7 +37,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
 
             // The order button exists only for RCA users, and it is shown only for a customer that
             // is not new.
-            if (TerminalParams.Instance.getBoolean(A.K.IS_RCA(), false))
+            if (TerminalParams.Instance.getBoolean(TerminalParams.IS_RCA, false))
             {
                 PedidoCommand = new Command(PedidoCommandExecute);
                 PedidoIsVisible = !Capa.CadastroNovo;
@@ -51,14 +51,14 @@ namespace commerce.ViewModels.Clientes.Pendentes
         /// </summary>
         public async Task<bool> Salvar()
         {
-            if (await Capa.Validar() == false)
+            if (await Capa.ValidCampos() == false)
                 return false;
 
             List<Guid> marcas = null;
 
             if (Marcas.IsVisible)
             {
-                if(await Marcas.Validar() == false)
+                if(await Marcas.ValidarMarcasAsync() == false)
                     return false;
 
                 // Keeps the IDs of the checked brands (Item3 true). They are handed to the photo
@@ -68,12 +68,12 @@ namespace commerce.ViewModels.Clientes.Pendentes
 
             if (Fotos.IsVisible)
             {
-                if (await Fotos.Validar(marcas) == false)
+                if (await Fotos.Validate(marcas) == false)
                     return false;
             }
             await Capa.Salvar();
-            await Marcas.Salvar(Capa.CLIENTEPND_ID);
-            await Fotos.Salvar(Capa.CLIENTEPND_ID);
+            await Marcas.GravarMarcasAsync(Capa.CLIENTEPND_ID);
+            await Fotos.Save(Capa.CLIENTEPND_ID);
 
             return true;
         }
@@ -161,9 +161,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
 
                 var result = await clipage.Result();
 
-                // When a customer was picked, the tap lock stays held and the pending customer's
-                // data is stored on A.S.Instance. Any other result releases the lock after the
-                // alert.
+                // When a customer was picked, the pending customer's data is stored on
+                // A.S.Instance; otherwise an alert is shown. The lock is released on both paths.
                 if(result is commerce.DB.CLIENTE client)
                 {
                     var clientePnd = await A.S.GetCliente(client.CLIENTE_ID);
@@ -176,8 +175,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 else
                 {
                     await PageCliente.DisplayAlert(AppResources.msgAlertTitle, AppResources.CriarPedidoClientePendente3, AppResources.Ok);
-                    ReleaseTapLock();
                 }
+                ReleaseTapLock();
             }
 
         }

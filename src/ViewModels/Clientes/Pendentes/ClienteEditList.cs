@@ -16,7 +16,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         #region Constructors
         public ClienteEditList()
         {
-            string title = Localization.Instance.getString(aka.bje.aFs());
+            string title = Terminal.TerminalParams.Instance.getString(aka.bje.aFs());
             Title = !string.IsNullOrEmpty(title) ? title : Resources.AppResources.clientepnd;
 
             this.CLIENTESPNDItemTappedCommand = new Command(this.ExecuteCLIENTESPNDItemTappedCommand);
@@ -42,7 +42,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                     {
                         // A failed query is logged and yields an empty list, so the screen shows
                         // nothing instead of throwing.
-                        ex.AppendError(Library.Name, commerce.Resources.AppResources.ClienteList_vm, 38);
+                        Log.AppendError(ex);
                         return new List<CLIENTE_PND>();
                     }
                 });
@@ -65,13 +65,13 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 // it is.
                 if (tappedItem.__ATTRIB__ == SQLiteObject.enuAttrib.New)
                 {
-                    await this.Navigation.PushModalAsync(typeof(Pages.Pendentes.ClienteEditPage), vm);
+                    await this.Navigation.PushModalAsync(typeof(commerce.Pages.Clientes.Pendentes.ClienteEditPage), vm);
 
                     if (await vm.Result())
                         Property.Invalidate(aka.bje.Zw());
                 } else
                 {
-                    await this.Navigation.PushAsync(typeof(Pages.Pendentes.ClienteEditPage), vm);
+                    await this.Navigation.PushAsync(typeof(commerce.Pages.Clientes.Pendentes.ClienteEditPage), vm);
                 }
 
                 ReleaseTapLock();
@@ -86,12 +86,12 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 if (await DisplayAlert(Resources.AppResources.msgAlertTitle, "Tem a certeza de que se pretende eliminar este registo?", Resources.AppResources.sim, Resources.AppResources.nao))
                 {
                     CLIENTE_PND o = obj as CLIENTE_PND; var db = Database.a(false);
-                    // Children go first: F_CLIENTE_PND rows keyed by this id, then C_CLIENTE_PND
-                    // rows pointing at it as child, then the CLIENTE_PND row itself, so no linked
-                    // row outlives its parent.
-                    await db.ExecuteNonQueryAsync($"DELETE FROM {typeof(F_CLIENTE_PND).ToFirebaseTable()} WHERE CLIENTEPND_ID = ?", o.CLIENTEPND_ID);
-                    await db.ExecuteNonQueryAsync($"DELETE FROM {typeof(C_CLIENTE_PND).ToFirebaseTable()} WHERE CLIENTEPND_FILHO_ID = ?", o.CLIENTEPND_ID);
-                    await db.ExecuteNonQueryAsync($"DELETE FROM {typeof(CLIENTE_PND).ToFirebaseTable()} WHERE CLIENTEPND_ID = ?", o.CLIENTEPND_ID);
+                    // Children go first: the photos and brands keyed by this id (the tables were
+                    // named F_/C_CLIENTE_PND, which exist nowhere), then the CLIENTE_PND row itself,
+                    // so no linked row outlives its parent.
+                    await db.ExecuteNonQueryAsync($"DELETE FROM {nameof(CLIENTE_PND_FOTO)} WHERE ID_CLIENTEPND = ?", o.CLIENTEPND_ID);
+                    await db.ExecuteNonQueryAsync($"DELETE FROM {nameof(CLIENTE_PND_MARCA)} WHERE ID_CLIENTEPND = ?", o.CLIENTEPND_ID);
+                    await db.ExecuteNonQueryAsync($"DELETE FROM {nameof(CLIENTE_PND)} WHERE CLIENTEPND_ID = ?", o.CLIENTEPND_ID);
                     // Drops the cached list so the next read of CLIENTEPNDItemSource queries the
                     // table again and the deleted entry disappears.
                     Property.Invalidate(aka.bje.Zw());
@@ -108,7 +108,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 // one.
                 var vm = new ClienteEdit(Guid.Empty, true);
 
-                await this.Navigation.PushModalAsync(typeof(Pages.Pendentes.ClienteEditPage), vm);
+                await this.Navigation.PushModalAsync(typeof(commerce.Pages.Clientes.Pendentes.ClienteEditPage), vm);
 
                 if (await vm.Result())
                     Property.Invalidate(aka.bje.Zw());

@@ -479,7 +479,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                         {
                             using (UserDialogs.Instance.Loading(Resources.AppResources.AguardeElipsis))
                             {
-                                var cep = new A.b();
+                                var cep = new A.ConsultaCep();
                                 // Only the digits of the typed CEP are sent, so a formatted entry
                                 // and a bare one give the same query.
                                 await cep.RunAsync(Util.Util.SomenteNumeros(CEP));
@@ -554,7 +554,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                                     // between the two checks.
                                     if (await Util.Util.IsConnect())
                                     {
-                                        var cnpj = new A.C();
+                                        var cnpj = new Util.WebServices.ConsultaCNPJ.ConsultaCNPJReceitaFederal();
                                         await cnpj.RunAsync(Util.Util.SomenteNumeros(this.CNPJ));
                                         var result = await cnpj.Result();
                                         if (result != null)
@@ -928,19 +928,20 @@ namespace commerce.ViewModels.Clientes.Pendentes
                     await this.DisplayAlert(Resources.AppResources.Atencao, Resources.AppResources.Ramodeatividade + " " + Resources.AppResources.EmBranco, Resources.AppResources.Ok);
                     return false;
                 }
-                if (ObrigCampos[16] && EnableCampos[16] && ID_CLICONCEITO == null)
+                if (ObrigCampos[18] && EnableCampos[18] && ID_CLICONCEITO == null)
                 {
                     await this.DisplayAlert(Resources.AppResources.Atencao, Resources.AppResources.ConceitoCliente + " " + Resources.AppResources.EmBranco, Resources.AppResources.Ok);
                     return false;
                 }
                 // SUFRAMA and OBS use IsNullOrEmpty, so a value of only spaces passes these two
-                // checks, unlike the other text fields.
-                if (ObrigCampos[17] && EnableCampos[17] && String.IsNullOrEmpty(SUFRAMA))
+                // checks, unlike the other text fields. Flags as the constructor enables the
+                // fields: 18 concept, 16 SUFRAMA, 17 notes.
+                if (ObrigCampos[16] && EnableCampos[16] && String.IsNullOrEmpty(SUFRAMA))
                 {
                     await this.DisplayAlert(Resources.AppResources.Atencao, Resources.AppResources.Suframa + " " + Resources.AppResources.EmBranco, Resources.AppResources.Ok);
                     return false;
                 }
-                if (ObrigCampos[18] && EnableCampos[18] && String.IsNullOrEmpty(OBS))
+                if (ObrigCampos[17] && EnableCampos[17] && String.IsNullOrEmpty(OBS))
                 {
                     await this.DisplayAlert(Resources.AppResources.Atencao, Resources.AppResources.OBS + " " + Resources.AppResources.EmBranco, Resources.AppResources.Ok);
                     return false;

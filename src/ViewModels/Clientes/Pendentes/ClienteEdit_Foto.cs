@@ -273,8 +273,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
             if (CrossMedia.Current.IsCameraAvailable)
             {
 
-                var h = new AppHandler();
-                var granted = await h.Request(true);
+                var h = new Views.Permissoes();
+                var granted = await h.VerificaPermissaoCamera(true);
 
                 if (granted)
                 {
@@ -296,8 +296,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
             await CrossMedia.Current.Initialize();
             if (CrossMedia.Current.IsPickPhotoSupported)
             {
-                var h = new Controls.AppHandler();
-                var granted = await h.RequestStorage(true);
+                var h = new Views.Permissoes();
+                var granted = await h.VerificaPermissaoGaleria(true);
 
                 if (granted)
                 {

@@ -17,7 +17,6 @@ using Plugin.Permissions.Abstractions;
 using Newtonsoft.Json;
 using System.Net.Http;
 using Plugin.Connectivity;
-using commerce.Infrastructure.Db.Queries;
 
 using Xamarin.Forms;
 

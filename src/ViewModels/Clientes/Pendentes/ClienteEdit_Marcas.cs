@@ -63,7 +63,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
             {
                 // Loaded lazily and cached; changing ClientePndId invalidates the cache so the
                 // list is reloaded for the new record.
-                return Property.Get(() => MARCASAsync(), null, nameof(MARCAS));
+                return Property.Get(() => MARCASAsync(), (ITaskListener)null, nameof(MARCAS));
             }
         }
 

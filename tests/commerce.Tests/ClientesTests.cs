@@ -1,0 +1,87 @@
+using System;
+using System.Collections.Generic;
+using commerce.ViewModels.Clientes;
+using Xamarin.Forms;
+using Xunit;
+using Nextdata.Extensions;
+using V = commerce.Util.Util;
+
+namespace commerce.Tests
+{
+    public class ClientesTests
+    {
+        static ClienteTitulo Titulo(long status, decimal valor, int diasParaVencer) =>
+            new ClienteTitulo { ID_TITULOSTATUS = status.ToGuid(), VALOR = valor, VENCIMENTO = DateTime.Today.AddDays(diasParaVencer) };
+
+        static ClienteTitulos Titulos(bool usaLimite) => new ClienteTitulos
+        {
+            UsaLimiteCredito = usaLimite,
+            Titulos = new List<ClienteTitulo>
+            {
+                Titulo(1, 100m, -3),   // open, overdue
+                Titulo(2, 50m, 0),     // partly paid, due today: open only
+                Titulo(3, 30m, 10),    // awaiting clearing, not due
+                Titulo(4, 999m, -30),  // settled: not counted
+                Titulo(5, 999m, -30),  // cancelled: not counted
+                Titulo(1, -20m, -5),   // open but not positive: not counted
+            }
+        };
+
+        [Fact]
+        public void Open_and_overdue_totals_count_only_open_positive_bills_and_credit_left_follows_the_setting()
+        {
+            var t = Titulos(true);
+            t.Totaliza(1000m);
+            Assert.Equal(180m, t.TotalAberto);
+            Assert.Equal(100m, t.TotalVencido);
+            Assert.Equal(Color.Red, t.TotalVencidoCor);
+            Assert.Equal(820m, t.LimiteDeCreditoDisponivel);
+
+            var semLimite = Titulos(false);
+            semLimite.Totaliza(1000m);
+            Assert.Equal(1000m, semLimite.LimiteDeCreditoDisponivel);
+        }
+
+        [Fact]
+        public void Nothing_overdue_keeps_the_default_colour_and_a_small_limit_can_go_negative()
+        {
+            var t = new ClienteTitulos { UsaLimiteCredito = true, Titulos = new List<ClienteTitulo> { Titulo(1, 300m, 1) } };
+            t.Totaliza(100m);
+            Assert.Equal(0m, t.TotalVencido);
+            Assert.Equal(Color.Default, t.TotalVencidoCor);
+            Assert.Equal(-200m, t.LimiteDeCreditoDisponivel);
+        }
+
+        [Theory]
+        [InlineData("11.222.333/0001-81", true)]
+        [InlineData("11222333000181", true)]
+        [InlineData("11.222.333/0001-82", false)]
+        [InlineData("11.111.111/1111-11", false)]
+        [InlineData("1122233300018", false)]
+        [InlineData(null, false)]
+        public void Cnpj_check_digits(string cnpj, bool valido) => Assert.Equal(valido, V.validaCNPJ(cnpj));
+
+        [Theory]
+        [InlineData("529.982.247-25", true)]
+        [InlineData("52998224725", true)]
+        [InlineData("529.982.247-24", false)]
+        [InlineData("111.111.111-11", false)]
+        [InlineData("11222333000181", false)]
+        public void Cpf_check_digits(string cpf, bool valido) => Assert.Equal(valido, V.validaCPF(cpf));
+
+        [Theory]
+        [InlineData("ana@loja.com.br", true)]
+        [InlineData(" ana@loja.com ", true)]
+        [InlineData("ana@loja", false)]
+        [InlineData("ana loja@x.com", false)]
+        [InlineData("@loja.com", false)]
+        [InlineData("", false)]
+        public void Email_check(string email, bool valido) => Assert.Equal(valido, V.validaEmail(email));
+
+        [Theory]
+        [InlineData("(11) 3333-4444", true)]
+        [InlineData("11 98888-7777", true)]
+        [InlineData("3333-4444", false)]
+        public void Phone_needs_area_code_and_number(string telefone, bool valido) => Assert.Equal(valido, V.validaTelefone(telefone));
+    }
+}
