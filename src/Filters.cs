@@ -36,7 +36,7 @@ namespace commerce
 		/// </summary>
 		internal Filters()
 		{
-			var DB = Database.Get(false);
+			var DB = Database.GetConnection(false);
 
 
 			// Reads go through the shared connection's lock so other threads do not use it at the
@@ -51,7 +51,7 @@ namespace commerce
 
 		internal void Initialize(CLIENTE cliente)
 		{
-			var DB = Database.Get(false);
+			var DB = Database.GetConnection(false);
 
 			using (DB.Lock())
 			{

@@ -28,7 +28,7 @@ namespace commerce
             string format = "0".PadRight(casasDecimais + 3, '0');
 
             var grupos = new List<PRODGRUPO>();
-            SQLiteConnectionWithLock db = Database.getInstance(false);
+            SQLiteConnectionWithLock db = Database.GetConnection(false);
             // The lock is held only while the group table is read into memory, not while the grid
             // is built.
             using (db.Lock())

@@ -31,7 +31,7 @@ namespace commerce
         {
             List<ProdutoEstoqueViewmodel> ITENS;
 
-            SQLiteConnectionWithLock CONEXAO = Database.DATABASE_APP(WRITE_MODE: false);
+            SQLiteConnectionWithLock CONEXAO = Database.GetConnection(false);
             // The connection lock is held only while the query runs; the rows are materialised
             // with ToList before the lock is released.
             using (CONEXAO.Lock())

@@ -436,7 +436,7 @@ namespace commerce
 
 		private async Task<List<ProdutosPrecosViewModel.ProdutoPreco>> CarregarPrecos()
 		{
-			List<ProdutosPrecosViewModel.ProdutoPreco> result = await commerce.Util.Database.a(false).QueryAsync<ProdutosPrecosViewModel.ProdutoPreco>(aka.bje.aId(), this.produtoId);
+			List<ProdutosPrecosViewModel.ProdutoPreco> result = await commerce.Util.Database.GetAsyncConnection(false).QueryAsync<ProdutosPrecosViewModel.ProdutoPreco>(aka.bje.aId(), this.produtoId);
 			// In modal use the list is narrowed either to the one price table in S.Instance or,
 			// otherwise, to tables not restricted to a single client.
 			if (this.isModal && S.Instance.i())
@@ -455,7 +455,7 @@ namespace commerce
 			// With no regular row selected, Guid.Empty picks the query variant that does not
 			// filter by price table.
 			Guid tabPrecoPreferencial = this.PrecoSelected == null ? Guid.Empty : this.PrecoSelected.IdTabPreco;
-			List<ProdutosPrecosViewModel.ProdutoPreco> result = await commerce.Util.Database.a(false).QueryAsync<ProdutosPrecosViewModel.ProdutoPreco>(aka.bje.aIe() + ((tabPrecoPreferencial != default(Guid)) ? aka.bje.aIF() : aka.bje.G()), this.produtoId, tabPrecoPreferencial);
+			List<ProdutosPrecosViewModel.ProdutoPreco> result = await commerce.Util.Database.GetAsyncConnection(false).QueryAsync<ProdutosPrecosViewModel.ProdutoPreco>(aka.bje.aIe() + ((tabPrecoPreferencial != default(Guid)) ? aka.bje.aIF() : aka.bje.G()), this.produtoId, tabPrecoPreferencial);
 			// Here the filter depends on S.Instance.Aberto rather than on isModal, unlike
 			// CarregarPrecos.
 			if (S.Instance.Aberto && S.Instance.i())

@@ -111,14 +111,14 @@ namespace A
         if (estoque != null)
         {
           estoque.QUANT = estoque.QUANT + Quantidade;
-          var connection = Database.A(false);
+          var connection = Database.GetConnection(false);
           using (connection.Lock(aka.bje.aaV()))
             connection.Update(estoque);
         }
       }
       else
       {
-        var connection = Database.A(false);
+        var connection = Database.GetConnection(false);
         using (connection.Lock(aka.bje.aaV()))
           connection.Execute(aka.bje.aav(), Quantidade, ProdutoId, EstoqueLocId);
       }
@@ -138,20 +138,20 @@ namespace A
           return;
         this.estoques = new DeferredList<ESTOQUE>((Func<IList<ESTOQUE>>) (() =>
         {
-          var connection = Database.A(false);
+          var connection = Database.GetConnection(false);
           using (connection.Lock(aka.bje.aaW()))
             return connection.Table<ESTOQUE>().Where(ex => ex.ID_ESTOQUELOC == value).ToList();
         }));
         this.estoquesGrade = new DeferredList<ESTOQUEGRADE>((Func<IList<ESTOQUEGRADE>>) (() =>
         {
-          var connection = Database.A(false);
+          var connection = Database.GetConnection(false);
           using (connection.Lock(aka.bje.aaW()))
             return connection.Table<ESTOQUEGRADE>().Where(ex => ex.ID_ESTOQUELOC == value).ToList();
         }));
         // The location lookup runs only for a non-empty location, and its result is discarded.
         if (!(this.estoqueLocId != Guid.Empty))
           return;
-        var locConnection = Database.A(false);
+        var locConnection = Database.GetConnection(false);
         using (locConnection.Lock(aka.bje.aaW()))
         {
           ((SQLite.SQLiteConnection)locConnection).Find<ESTOQUELOC>((object)this.estoqueLocId);
@@ -188,7 +188,7 @@ namespace A
       decimal valor = 0M;
       List<PEDIDO_PRODUTO> produtos;
       List<Guid> pedidos = new List<Guid>();
-      var connection = Database.A(false);
+      var connection = Database.GetConnection(false);
       using (connection.Lock(aka.bje.aaw()))
         produtos = connection.Table<PEDIDO_PRODUTO>().Where(ex => ex.ID_KITPROM == idKitProm).ToList();
       foreach (PEDIDO_PRODUTO produto in produtos)
@@ -211,7 +211,7 @@ namespace A
       decimal num;
       KITPROMEST kitpromest;
 
-      var connection = Database.A(false);
+      var connection = Database.GetConnection(false);
       using (connection.Lock(aka.bje.aaX()))
       {
         kitpromest = ((SQLite.SQLiteConnection)connection).Find<KITPROMEST>((object)idKitProm);

@@ -18,7 +18,7 @@ namespace A
                 return true;
             }
 
-            var db = commerce.Util.Database.a(false);
+            var db = commerce.Util.Database.GetAsyncConnection(false);
             try
             {
                 // Matches only rows whose DATA is exactly today's midnight, so stored dates must
@@ -43,7 +43,7 @@ namespace A
         {
             var horarioAlmoco = TimeSpan.FromSeconds(0);
             var horarioFimAlmoco = TimeSpan.FromSeconds(0);
-            var db = commerce.Util.Database.a(false);
+            var db = commerce.Util.Database.GetAsyncConnection(false);
             try
             {
                 // Only the zone with the lowest ZONA_ID is used.

@@ -42,7 +42,7 @@ namespace A
 				// same state again keeps the current city list.
 				if (SetProperty(ref _uf, value))
 				{
-					var instance = commerce.Util.Database.GetInstance(false);
+					var instance = commerce.Util.Database.GetConnection(false);
 					using (instance.Lock())
 					{
 						// A null state or an empty UF_ID lists cities from every state; either way
@@ -172,7 +172,7 @@ namespace A
 
             LIMPARTODOSCommand = new Command(_LIMPARTODOSCommand);
 
-			var instance = commerce.Util.Database.GetInstance(false);
+			var instance = commerce.Util.Database.GetConnection(false);
             using (instance.Lock())
             {
 				if (zona != Guid.Empty)

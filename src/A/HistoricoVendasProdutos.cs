@@ -19,7 +19,7 @@ namespace A
 
         internal HistoricoVendasProdutos(Guid id)
         {
-            var db = commerce.Util.Database.A(false);
+            var db = commerce.Util.Database.GetConnection(false);
             // The stored setting picks one of two queries; any value other than 1 takes the
             // second.
             if (TerminalParams.Instance.getInt(aka.bje.Mr()) == 1)

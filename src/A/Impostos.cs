@@ -37,7 +37,7 @@ namespace A
 
             carregado = true;
 
-            var db = Database.A(false);
+            var db = Database.GetConnection(false);
             using (db.Lock(aka.bje.MT()))
             {
                 // Rates not found in the table stay at zero; a repeated name leaves the last row's

@@ -325,7 +325,7 @@ namespace A
                 // both count; each stores the same kind of result, and the last one wins.
                 if (!kitPromExiste.HasValue)
                 {
-                    var dbRead = commerce.Util.Database.A(false);
+                    var dbRead = commerce.Util.Database.GetConnection(false);
                     // The count runs inside the lock so it does not overlap other work that takes
                     // the same lock on this connection.
                     using (var lockobj = dbRead.Lock(aka.bje.MR()))

@@ -82,7 +82,7 @@ namespace A
         {
             get
             {
-                return Property.Get<bool>(async () => (await Database.GetDB().Table<BANNER>().Where(b => b.ID_KIT != Guid.Empty).ToListAsync()).Any(), null, "PromocoesIsVisible");
+                return Property.Get<bool>(async () => (await Database.GetAsyncConnection().Table<BANNER>().Where(b => b.ID_KIT != Guid.Empty).ToListAsync()).Any(), null, "PromocoesIsVisible");
             }
         }
 
@@ -522,7 +522,7 @@ namespace A
                     // to the concept. If no client matches the id, nothing is added.
                     if (filtros.ContainsKey(filtroPerfilCliente))
                     {
-                        var SQL = Database.GetDB();
+                        var SQL = Database.GetConnection();
                         using (SQL.Lock())
                         {
                             CLIENTE cliente;

@@ -54,7 +54,7 @@ namespace A
             var opcoesDeFaturamento = S.Instance.OpcoesDeFaturamento;
             Decimal val2 = 0;
 
-            sqLiteConnectionWithLock = Database.A(false);
+            sqLiteConnectionWithLock = Database.GetConnection(false);
             if (S.Instance.C().OptEntrega_ConfirmaData)
             {
                 Boolean result = await messageServices.DisplayAlert(AppResources.Atencao, String.Format(AppResources.ConfirmaDataEntrega, opcoesDeEntrega.Data), AppResources.sim, AppResources.nao);
@@ -79,7 +79,7 @@ namespace A
                 var situacoes = new Guid[] { g.Aberto, g.QuitadoParcialmente, g.AguardandoCompensacao };
                 List<TITULO> tituloList;
 
-                var conexaoTitulos = Database.A(false);
+                var conexaoTitulos = Database.GetConnection(false);
                 using (conexaoTitulos.Lock(aka.bje.aBN()))
                     tituloList = conexaoTitulos.Table<TITULO>().Where(a => a.ID_CLIENTE == S.Instance.Cliente.CLIENTE_ID && situacoes.Contains(a.ID_TITULOSTATUS) && a.VALOR > 0).ToList();
 
@@ -142,7 +142,7 @@ namespace A
             {
                 var QntGrpEsp = S.Instance.b().QuantidadePorGruposEspeciais();
                 List<PRODGRPESP> prodGrpEspList;
-                var conexaoGrpEsp = Database.A(false);
+                var conexaoGrpEsp = Database.GetConnection(false);
                 using (conexaoGrpEsp.Lock(aka.bje.aBN()))
                     prodGrpEspList = conexaoGrpEsp.Table<PRODGRPESP>().Where(a => a.LANCAMENTO != 0).ToList();
                 var lancamentoList = prodGrpEspList.Where(a => !QntGrpEsp.Keys.Contains(a.PRODGRPESP_ID)).ToList();
@@ -327,7 +327,7 @@ namespace A
                 // to every city.
                 if (feriados == null)
                 {
-                    var sqLiteConnectionWithLock = Database.A(false);
+                    var sqLiteConnectionWithLock = Database.GetConnection(false);
 
                     using (sqLiteConnectionWithLock.Lock(aka.bje.aBs()))
                         feriados = sqLiteConnectionWithLock.Table<FERIADO>().Where(a => a.DATA >= DateTime.Today).ToList();

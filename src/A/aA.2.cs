@@ -19,7 +19,7 @@ namespace a
             {
                 global::A.x.avy produtos = Produtos.a();
                 commerce.ViewModels.Produtos.ProdutosFiltro filtro = new commerce.ViewModels.Produtos.ProdutosFiltro(produtos.Estoque, produtos.Repres, produtos.Grupo, produtos.Subgrupo, produtos.GrupoEspecial, produtos.Kit, produtos.Genero, produtos.Linha, produtos.AgruparPorCodigoAlt, Pb, produtos.Favorito, produtos.PerfilCliente, produtos.CaixaAberta, produtos.Operacao, produtos.Marca, produtos.Preco, produtos.PrecoIntervalo, produtos.Colecao);
-                SQLiteAsyncConnection db = commerce.Util.Database.a(false);
+                SQLiteAsyncConnection db = commerce.Util.Database.GetAsyncConnection(false);
                 // Stock location is locked to the preset one only when per-item stock locations
                 // are off; with them on, the user may pick any location.
                 if (ID_ESTOQUELOC != Guid.Empty && S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem == false)
@@ -82,7 +82,7 @@ namespace a
         /// </summary>
         private static async Task<bool> ExistemBanners()
         {
-            SQLiteAsyncConnection db = commerce.Util.Database.a(false);
+            SQLiteAsyncConnection db = commerce.Util.Database.GetAsyncConnection(false);
             HashSet<Guid> marcasbloqueadas = new HashSet<Guid>();
             // Blocked brands are loaded only while a customer is open; with none open the set
             // stays empty.

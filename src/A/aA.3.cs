@@ -53,7 +53,7 @@ namespace a
                     {
                         // Looks up the kit item by kit and product. If no row exists, PC stays
                         // false, as the header set it.
-                        var kitprit = await commerce.Util.Database.a(false).FindAsync<KITPROMITM>(x => x.ID_KITPROM == KITPROM.KITPROM_ID && x.ID_PRODUTO == Produto.PRODUTO_ID);
+                        var kitprit = await commerce.Util.Database.GetAsyncConnection(false).FindAsync<KITPROMITM>(x => x.ID_KITPROM == KITPROM.KITPROM_ID && x.ID_PRODUTO == Produto.PRODUTO_ID);
                         if (kitprit != null) PC = kitprit.CONTROLAFLEX;
                     }
                 }
@@ -337,11 +337,11 @@ namespace a
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.NRLOTEOBG:
                         // Here Flex holds a Guid, not a decimal. When no REPRES row is found, an
                         // empty description goes into both placeholders.
-                        string descRepres = (await commerce.Util.Database.a(false).FindAsync<REPRES>((Guid)Flex))?.DESCRICAO ?? string.Empty;
+                        string descRepres = (await commerce.Util.Database.GetAsyncConnection(false).FindAsync<REPRES>((Guid)Flex))?.DESCRICAO ?? string.Empty;
                         await B().DisplayAlert(AppResources.Atencao, string.Format(AppResources.PedFabNaoPodeConjunto, descRepres, descRepres), AppResources.Ok);
                         break;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.NRNOTAOBG:
-                        string descGrupo = (await commerce.Util.Database.a(false).FindAsync<PRODGRUPO>((Guid)Flex))?.DESCRICAO ?? string.Empty;
+                        string descGrupo = (await commerce.Util.Database.GetAsyncConnection(false).FindAsync<PRODGRUPO>((Guid)Flex))?.DESCRICAO ?? string.Empty;
                         await B().DisplayAlert(AppResources.Atencao, string.Format(AppResources.PedFabNaoPodeConjunto, descGrupo, descGrupo), AppResources.Ok);
                         break;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.SERIEFLEX:

@@ -303,7 +303,7 @@ namespace a {
             if (Produto == null) return operacoes;
             var operacoesKit = new List<Guid>();
             if (ID_KITPROMO != Guid.Empty) {
-                var conexao = commerce.Util.Database.A(false);
+                var conexao = commerce.Util.Database.GetConnection(false);
                 if (ID_KITPROMO_tipo == 0 || ID_KITPROMO_tipo == 2) {
                     using (conexao.Lock(ParamEnum.COMERC_PED_KITPROMO_OLD)) {
                         var itens = conexao.Table<KITPROMITM>();

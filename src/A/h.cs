@@ -13,7 +13,7 @@ namespace A
         {
             lock (locker)
             {
-                var conn = Database.A(false);
+                var conn = Database.GetConnection(false);
                 using (conn.Lock(bje.Jd()))
                 {
                     return conn.Find<CONTROLINFO>(i => i.DESCRICAO == key)?.V_STRING ?? string.Empty;
@@ -25,7 +25,7 @@ namespace A
         {
             lock (locker)
             {
-                var conn = Database.A(false);
+                var conn = Database.GetConnection(false);
                 using (conn.Lock(bje.JE()))
                 {
                     return conn.Find<CONTROLINFO>(i => i.DESCRICAO == key)?.V_INTEGER ?? 0;
@@ -37,7 +37,7 @@ namespace A
         {
             lock (locker)
             {
-                var conn = Database.A(false);
+                var conn = Database.GetConnection(false);
                 using (conn.Lock(bje.Je()))
                 {
                     return conn.Find<CONTROLINFO>(i => i.DESCRICAO == key)?.V_decimal ?? decimal.Zero;
@@ -49,7 +49,7 @@ namespace A
         {
             lock (locker)
             {
-                var conn = Database.A(false);
+                var conn = Database.GetConnection(false);
                 using (conn.Lock(bje.JF()))
                 {
                     return conn.Find<CONTROLINFO>(i => i.DESCRICAO == key)?.V_DATETIME ?? DateTime.MinValue;
@@ -61,7 +61,7 @@ namespace A
         {
             lock (locker)
             {
-                var conn = Database.A(false);
+                var conn = Database.GetConnection(false);
                 using (conn.Lock(bje.Jf()))
                 {
                     var obj = conn.Find<CONTROLINFO>(i => i.DESCRICAO == key);
@@ -83,7 +83,7 @@ namespace A
         {
             lock (locker)
             {
-                var conn = Database.A(false);
+                var conn = Database.GetConnection(false);
                 using (conn.Lock(bje.Jf()))
                 {
                     var obj = conn.Find<CONTROLINFO>(i => i.DESCRICAO == key);
@@ -105,7 +105,7 @@ namespace A
         {
             lock (locker)
             {
-                var conn = Database.A(false);
+                var conn = Database.GetConnection(false);
                 using (conn.Lock(bje.Jf()))
                 {
                     var obj = conn.Find<CONTROLINFO>(i => i.DESCRICAO == key) ?? new CONTROLINFO {DESCRICAO = key};
@@ -119,7 +119,7 @@ namespace A
         {
             lock (locker)
             {
-                var conn = Database.A(false);
+                var conn = Database.GetConnection(false);
                 using (conn.Lock(bje.Jf()))
                 {
                     var obj = conn.Find<CONTROLINFO>(i => i.DESCRICAO == key);

@@ -260,26 +260,26 @@ namespace commerce.Controls
                     {
                         BuscaPage searchPage = null;
                         // With no ObjectType, the page searches ItemsSource. Otherwise it loads
-                        // the type commerce.Models.EntityFramework.<ObjectType> and gets no
+                        // the entity type commerce.DB.<ObjectType> and gets no
                         // preselection.
                         if (String.IsNullOrEmpty(ObjectType))
                             searchPage = new BuscaPage(
-                                items: ItemsSource,
-                                displayMember: DisplayMember,
-                                allowMultiSelection: AllowMultiSelection,
-                                selectedValue: SelectedValue as IList,
-                                title: Text,
-                                showNone: ShowNone,
-                                noneLabel: NoneLabel);
+                                list: ItemsSource,
+                                sLabel: DisplayMember,
+                                bMultiselect: AllowMultiSelection,
+                                selected: SelectedValue as IList,
+                                sTitle: Text,
+                                IncluirItemNenhum: ShowNone,
+                                nomeNenhum: NoneLabel);
                         else
                             searchPage = new BuscaPage(
-                                objType: Type.GetType("commerce.Models.EntityFramework." + ObjectType),
-                                displayMember: DisplayMember,
-                                allowMultiSelection: AllowMultiSelection,
-                                selectedValue: null,
-                                title: Text,
-                                showNone: ShowNone,
-                                noneLabel: NoneLabel);
+                                type: Type.GetType(Database.ModelPrefix + ObjectType),
+                                sLabel: DisplayMember,
+                                bMultiselect: AllowMultiSelection,
+                                selected: null,
+                                sTitle: Text,
+                                IncluirItemNenhum: ShowNone,
+                                nomeNenhum: NoneLabel);
                         
                         await ((App)Application.Current).PushModalAsync(new NavigationPage(searchPage));
                         // A null result means nothing changes and OnChanged is not raised. A

@@ -20,7 +20,7 @@ namespace commerce.Converter
 			if (value != null && (Guid) value != Guid.Empty)
 			{
 				List<PRODUTO_FOTO> query = null;
-				using (var connection = Database.A(false))
+				var connection = Database.GetConnection(false);
 				using (connection.Lock(aka.bje.NF()))
 				{
 					// Ordering by photo id makes the choice of "first" photo stable between calls.

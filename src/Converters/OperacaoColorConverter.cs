@@ -35,22 +35,22 @@ namespace commerce.Converters
                 {
                     // The stored value is used as ARGB as it stands, so a zero alpha byte makes
                     // the colour transparent.
-                    color = Color.FromUint((uint)(GradientSettings.Instance.getInt(aka.bje.Nf())));
+                    color = Color.FromUint((uint)(Terminal.TerminalParams.Instance.getInt(aka.bje.Nf())));
                 }
                 else
                 if (TipoOperacao == Operacao.Bonificacao)
                 {
-                    color = Color.FromUint((uint)(GradientSettings.Instance.getInt(aka.bje.NG())));
+                    color = Color.FromUint((uint)(Terminal.TerminalParams.Instance.getInt(aka.bje.NG())));
                 }
                 else
                 if (TipoOperacao == Operacao.Comodato)
                 {
-                    color = Color.FromUint((uint)(GradientSettings.Instance.getInt(aka.bje.Ng())));
+                    color = Color.FromUint((uint)(Terminal.TerminalParams.Instance.getInt(aka.bje.Ng())));
                 }
                 else
                 if (TipoOperacao == Operacao.Brinde)
                 {
-                    color = Color.FromUint((uint)(GradientSettings.Instance.getInt(aka.bje.NH())));
+                    color = Color.FromUint((uint)(Terminal.TerminalParams.Instance.getInt(aka.bje.NH())));
                 }
             }
             return color;

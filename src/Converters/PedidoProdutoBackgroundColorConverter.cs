@@ -24,10 +24,10 @@ namespace commerce.Converters
 			Views_Utils_PedidoProdutoBackgroundColorConverter_venda = Color.Transparent;
 			// OR-ing 0xff000000 forces full alpha, so a stored 0x00FF00 becomes opaque green
 			// 0xFF00FF00.
-			Views_Utils_PedidoProdutoBackgroundColorConverter_troca = Color.FromUint((uint)(0xff000000 | GradientSettings.Instance.getInt(aka.bje.Nf())));
-			Views_Utils_PedidoProdutoBackgroundColorConverter_bonificacao = Color.FromUint((uint)(0xff000000 | GradientSettings.Instance.getInt(aka.bje.NG())));
-			Views_Utils_PedidoProdutoBackgroundColorConverter_comodato = Color.FromUint((uint)(0xff000000 | GradientSettings.Instance.getInt(aka.bje.Ng())));
-			Views_Utils_PedidoProdutoBackgroundColorConverter_brinde = Color.FromUint((uint)(0xff000000 | GradientSettings.Instance.getInt(aka.bje.NH())));
+			Views_Utils_PedidoProdutoBackgroundColorConverter_troca = Color.FromUint((uint)(0xff000000 | Terminal.TerminalParams.Instance.getInt(aka.bje.Nf())));
+			Views_Utils_PedidoProdutoBackgroundColorConverter_bonificacao = Color.FromUint((uint)(0xff000000 | Terminal.TerminalParams.Instance.getInt(aka.bje.NG())));
+			Views_Utils_PedidoProdutoBackgroundColorConverter_comodato = Color.FromUint((uint)(0xff000000 | Terminal.TerminalParams.Instance.getInt(aka.bje.Ng())));
+			Views_Utils_PedidoProdutoBackgroundColorConverter_brinde = Color.FromUint((uint)(0xff000000 | Terminal.TerminalParams.Instance.getInt(aka.bje.NH())));
 		}
 
         public object Convert(object value, Type targetType, object parameter, CultureInfo culture)

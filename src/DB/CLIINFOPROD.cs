@@ -26,10 +26,10 @@ namespace commerce.DB
             {
                 // Looks in active products first, then inactive ones; each read opens up to two
                 // queries.
-                string r = ((SQLiteConnection)Util.Database.A(false)).Find<PRODUTO>(ID_PRODUTO)?.REFERENCIA;
+                string r = ((SQLiteConnection)Util.Database.GetConnection(false)).Find<PRODUTO>(ID_PRODUTO)?.REFERENCIA;
                 if (r == null)
                 {
-                    r = ((SQLiteConnection)Util.Database.A(false)).Find<PRODUTO_INAT>(ID_PRODUTO)?.REFERENCIA ?? AppResources.ND;
+                    r = ((SQLiteConnection)Util.Database.GetConnection(false)).Find<PRODUTO_INAT>(ID_PRODUTO)?.REFERENCIA ?? AppResources.ND;
                 }
                 return r;
             }
@@ -42,12 +42,12 @@ namespace commerce.DB
         {
             get
             {
-                string r = ((SQLiteConnection)Util.Database.A(false)).Find<PRODUTO>(ID_PRODUTO)?.NOME;
+                string r = ((SQLiteConnection)Util.Database.GetConnection(false)).Find<PRODUTO>(ID_PRODUTO)?.NOME;
                 if (r == null)
                 {
                     // Missing products show a not-found text here, whereas the other properties
                     // show ND.
-                    r = ((SQLiteConnection)Util.Database.A(false)).Find<PRODUTO_INAT>(ID_PRODUTO)?.NOME ?? AppResources.ProdutoNaoEncontrado;
+                    r = ((SQLiteConnection)Util.Database.GetConnection(false)).Find<PRODUTO_INAT>(ID_PRODUTO)?.NOME ?? AppResources.ProdutoNaoEncontrado;
                 }
                 return r;
             }
@@ -58,10 +58,10 @@ namespace commerce.DB
         {
             get
             {
-                string r = ((SQLiteConnection)Util.Database.A(false)).Find<PRODUTO>(ID_PRODUTO)?.CODIGO;
+                string r = ((SQLiteConnection)Util.Database.GetConnection(false)).Find<PRODUTO>(ID_PRODUTO)?.CODIGO;
                 if (r == null)
                 {
-                    r = ((SQLiteConnection)Util.Database.A(false)).Find<PRODUTO_INAT>(ID_PRODUTO)?.CODIGO ?? AppResources.ND;
+                    r = ((SQLiteConnection)Util.Database.GetConnection(false)).Find<PRODUTO_INAT>(ID_PRODUTO)?.CODIGO ?? AppResources.ND;
                 }
                 return r;
             }
@@ -72,10 +72,10 @@ namespace commerce.DB
         {
             get
             {
-                string r = ((SQLiteConnection)Util.Database.A(false)).Find<PRODUTO>(ID_PRODUTO)?.CODB;
+                string r = ((SQLiteConnection)Util.Database.GetConnection(false)).Find<PRODUTO>(ID_PRODUTO)?.CODB;
                 if (r == null)
                 {
-                    r = ((SQLiteConnection)Util.Database.A(false)).Find<PRODUTO_INAT>(ID_PRODUTO)?.CODB ?? AppResources.ND;
+                    r = ((SQLiteConnection)Util.Database.GetConnection(false)).Find<PRODUTO_INAT>(ID_PRODUTO)?.CODB ?? AppResources.ND;
                 }
                 return r;
             }

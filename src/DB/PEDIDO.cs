@@ -34,13 +34,13 @@ namespace commerce.DB
 
 
         /// <summary>
-        /// Ignored by SQLite-net, so no column exists; each read runs a lookup on Final.CONN by
+        /// Ignored by SQLite-net, so no column exists; each read looks up the client NOME by
         /// ID_CLIENTE and falls back to AppResources.ND when nothing comes back.
         /// </summary>
         [Ignore]
         public string CLIENTE_NOME
         {
-            get { return (string)commerce.Util.Database.GetPropertyValueFromId<CLIENTE>(Final.CONN, ID_CLIENTE, false) ?? AppResources.ND; }
+            get { return (string)commerce.Util.Database.GetPropertyValueFromId<CLIENTE>(NdUtils.PropNome, ID_CLIENTE, false) ?? AppResources.ND; }
         }
 
         public Guid ID_CLIENTEPND { get; set; }
@@ -78,7 +78,7 @@ namespace commerce.DB
         [Ignore]
         public string ID_TRANSP_DESC
         {
-            get { return (string)commerce.Util.Database.GetPropertyValueFromId<TRANSP>(Final.CONN, ID_TRANSP, false) ?? AppResources.ND; }
+            get { return (string)commerce.Util.Database.GetPropertyValueFromId<TRANSP>(NdUtils.PropNome, ID_TRANSP, false) ?? AppResources.ND; }
         }
 
         public Guid ID_FRETE { get; set; }
@@ -159,7 +159,7 @@ namespace commerce.DB
         [Ignore]
         public string ID_UF_ENT_DESC
         {
-            get { return (string)commerce.Util.Database.GetPropertyValueFromId<UF>(Final.CONN, ID_UF_ENT, false) ?? AppResources.ND; }
+            get { return (string)commerce.Util.Database.GetPropertyValueFromId<UF>(NdUtils.PropNome, ID_UF_ENT, false) ?? AppResources.ND; }
         }
 
 
@@ -221,7 +221,7 @@ namespace commerce.DB
         [Ignore]
         public string ID_VENDEDOR_DESC
         {
-            get { return (string)commerce.Util.Database.GetPropertyValueFromId<VENDEDOR>(Final.CONN, ID_VENDEDOR, false) ?? AppResources.ND; }
+            get { return (string)commerce.Util.Database.GetPropertyValueFromId<VENDEDOR>(NdUtils.PropNome, ID_VENDEDOR, false) ?? AppResources.ND; }
         }
 
         public Guid ID_ESTOQUELOC { get; set; }

@@ -16,7 +16,7 @@ namespace commerce.DB
         /// Composite index with ID_TAB first, so lookups by table alone or by table and product can
         /// use it; lookups by product alone cannot.
         /// </summary>
-        [Indexed("IDX_PRECO_IDTAB_IDPROD", Order = 1)]
+        [Indexed("IDX_PRECO_IDTAB_IDPROD", 1)]
         public Guid ID_TAB { get; set; }
         /// <summary>
         /// Not stored; each read runs a database lookup, so avoid it in tight loops or long lists.
@@ -30,7 +30,7 @@ namespace commerce.DB
                 return (string)Util.Database.GetPropertyValueFromId<TABPRECO>(TerminalParams.Instance.db(), ID_TAB, false) ?? Resources.AppResources.ND;
             }
         }
-        [Indexed("IDX_PRECO_IDTAB_IDPROD", Order = 2)]        
+        [Indexed("IDX_PRECO_IDTAB_IDPROD", 2)]        
         public Guid ID_PROD { get; set; }    
         public decimal VALOR { get; set; }
         public decimal SUBST { get; set; }

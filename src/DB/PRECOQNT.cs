@@ -16,9 +16,9 @@ namespace commerce.DB
         /// through the index without a join.
         /// </summary>
         public Guid ID_PRECO { get; set; }
-        [Indexed("IDX_PRECOQNT_IDTAB_IDPROD", Order = 1)]
+        [Indexed("IDX_PRECOQNT_IDTAB_IDPROD", 1)]
         public Guid ID_TAB { get; set; }
-        [Indexed("IDX_PRECOQNT_IDTAB_IDPROD", Order = 2)]
+        [Indexed("IDX_PRECOQNT_IDTAB_IDPROD", 2)]
         public Guid ID_PROD { get; set; }
         /// <summary>
         /// The minimum quantity from which this tier applies.

@@ -16,11 +16,11 @@ namespace commerce.DB
         /// Index order is stock location, then price table, then state; lookups must filter on a
         /// leading prefix of these three to use it.
         /// </summary>
-        [SQLite.Indexed("IX_PRODGRPDESC_ID_ESTOQUELOC_ID_TABPRECO_ID_UF", Order = 1)]
+        [SQLite.Indexed("IX_PRODGRPDESC_ID_ESTOQUELOC_ID_TABPRECO_ID_UF", 1)]
         public Guid ID_ESTOQUELOC { get; set; }
-        [SQLite.Indexed("IX_PRODGRPDESC_ID_ESTOQUELOC_ID_TABPRECO_ID_UF", Order = 2)]
+        [SQLite.Indexed("IX_PRODGRPDESC_ID_ESTOQUELOC_ID_TABPRECO_ID_UF", 2)]
         public Guid ID_TABPRECO { get; set; }
-        [SQLite.Indexed("IX_PRODGRPDESC_ID_ESTOQUELOC_ID_TABPRECO_ID_UF", Order = 3)]
+        [SQLite.Indexed("IX_PRODGRPDESC_ID_ESTOQUELOC_ID_TABPRECO_ID_UF", 3)]
         public Guid ID_UF { get; set; }
         public Guid ID_PRODORIGEM { get; set; }
         /// <summary>

@@ -25,10 +25,10 @@ namespace commerce.DB
         public bool SOMENTETABCLIENTE { get; set; }
 
         [Ignore]
-        public List<PROMO> PROMOS => Util.Database.A().Table<PROMO>().Where(x => x.ID_TAB == TABPRECO_ID).ToList();
+        public List<PROMO> PROMOS => Util.Database.GetConnection().Table<PROMO>().Where(x => x.ID_TAB == TABPRECO_ID).ToList();
 
         [Ignore]
-        public List<PRECO> PRECOS => Util.Database.A().Table<PRECO>().Where(x => x.ID_TAB == TABPRECO_ID).ToList();
+        public List<PRECO> PRECOS => Util.Database.GetConnection().Table<PRECO>().Where(x => x.ID_TAB == TABPRECO_ID).ToList();
     }
 
     /// <summary>

@@ -5133,5 +5133,1163 @@ namespace commerce.Resources {
                 return ResourceManager.GetString("zzzz", resourceCulture);
             }
         }
+        
+        public static string A_EMPRESA_PEDIU_ACESSO_AO_SEU_GPS {
+            get {
+                return ResourceManager.GetString("A_EMPRESA_PEDIU_ACESSO_AO_SEU_GPS", resourceCulture);
+            }
+        }
+        
+        public static string A_EMPRESA_PRECISA_DE_ACESSO_AO_SEU_GPS_PARA_OTIMIZAR_ALGUNS_PROCESSOS_DO_APP_ACENDE {
+            get {
+                return ResourceManager.GetString("A_EMPRESA_PRECISA_DE_ACESSO_AO_SEU_GPS_PARA_OTIMIZAR_ALGUNS_PROCESSOS_DO_APP_ACENDE", resourceCulture);
+            }
+        }
+        
+        public static string AberturaFormAprov {
+            get {
+                return ResourceManager.GetString("AberturaFormAprov", resourceCulture);
+            }
+        }
+        
+        public static string AbrirCamara {
+            get {
+                return ResourceManager.GetString("AbrirCamara", resourceCulture);
+            }
+        }
+        
+        public static string AbrirGaleria {
+            get {
+                return ResourceManager.GetString("AbrirGaleria", resourceCulture);
+            }
+        }
+        
+        public static string Acesso_a_localizacao_negado {
+            get {
+                return ResourceManager.GetString("Acesso_a_localizacao_negado", resourceCulture);
+            }
+        }
+        
+        public static string AgruparPorCodigoAlt {
+            get {
+                return ResourceManager.GetString("AgruparPorCodigoAlt", resourceCulture);
+            }
+        }
+        
+        public static string amensagem_leitura {
+            get {
+                return ResourceManager.GetString("amensagem_leitura", resourceCulture);
+            }
+        }
+        
+        public static string AprovReprov {
+            get {
+                return ResourceManager.GetString("AprovReprov", resourceCulture);
+            }
+        }
+        
+        public static string AssuntoNaoInformado {
+            get {
+                return ResourceManager.GetString("AssuntoNaoInformado", resourceCulture);
+            }
+        }
+        
+        public static string atualizacaoDepois {
+            get {
+                return ResourceManager.GetString("atualizacaoDepois", resourceCulture);
+            }
+        }
+        
+        public static string Bairro {
+            get {
+                return ResourceManager.GetString("bairro", resourceCulture);
+            }
+        }
+        
+        public static string Bateria {
+            get {
+                return ResourceManager.GetString("Bateria", resourceCulture);
+            }
+        }
+        
+        public static string Bloqueado {
+            get {
+                return ResourceManager.GetString("Bloqueado", resourceCulture);
+            }
+        }
+        
+        public static string Cancel {
+            get {
+                return ResourceManager.GetString("Cancel", resourceCulture);
+            }
+        }
+        
+        public static string CelularContato {
+            get {
+                return ResourceManager.GetString("CelularContato", resourceCulture);
+            }
+        }
+        
+        public static string Cidade {
+            get {
+                return ResourceManager.GetString("cidade", resourceCulture);
+            }
+        }
+        
+        public static string cliente {
+            get {
+                return ResourceManager.GetString("Cliente", resourceCulture);
+            }
+        }
+        
+        public static string ClienteList_vm {
+            get {
+                return ResourceManager.GetString("ClienteList_vm", resourceCulture);
+            }
+        }
+        
+        public static string CNPJ {
+            get {
+                return ResourceManager.GetString("cnpj", resourceCulture);
+            }
+        }
+        
+        public static string CNPJ_ {
+            get {
+                return ResourceManager.GetString("CNPJ_", resourceCulture);
+            }
+        }
+        
+        public static string ColumMetasMeta {
+            get {
+                return ResourceManager.GetString("ColumMetasMeta", resourceCulture);
+            }
+        }
+        
+        public static string COLUMN_Vendedor {
+            get {
+                return ResourceManager.GetString("COLUMN_Vendedor", resourceCulture);
+            }
+        }
+        
+        public static string ColumnDataFinalMeta {
+            get {
+                return ResourceManager.GetString("ColumnDataFinalMeta", resourceCulture);
+            }
+        }
+        
+        public static string ColumnDataInicialMeta {
+            get {
+                return ResourceManager.GetString("ColumnDataInicialMeta", resourceCulture);
+            }
+        }
+        
+        public static string ColumnMeta {
+            get {
+                return ResourceManager.GetString("ColumnMeta", resourceCulture);
+            }
+        }
+        
+        public static string ColumnMetaQntFracionadaProdutos {
+            get {
+                return ResourceManager.GetString("ColumnMetaQntFracionadaProdutos", resourceCulture);
+            }
+        }
+        
+        public static string ColumnMetasLimiteAtual {
+            get {
+                return ResourceManager.GetString("ColumnMetasLimiteAtual", resourceCulture);
+            }
+        }
+        
+        public static string ColumnMetasMetaAtual {
+            get {
+                return ResourceManager.GetString("ColumnMetasMetaAtual", resourceCulture);
+            }
+        }
+        
+        public static string ColumnMetasObjetivoAtual {
+            get {
+                return ResourceManager.GetString("ColumnMetasObjetivoAtual", resourceCulture);
+            }
+        }
+        
+        public static string ColumnMetaValFaturado {
+            get {
+                return ResourceManager.GetString("ColumnMetaValFaturado", resourceCulture);
+            }
+        }
+        
+        public static string ColumnValObjetivoFaturado {
+            get {
+                return ResourceManager.GetString("ColumnValObjetivoFaturado", resourceCulture);
+            }
+        }
+        
+        public static string ConceitoCliente {
+            get {
+                return ResourceManager.GetString("ConceitoCliente", resourceCulture);
+            }
+        }
+        
+        public static string CoresPreco {
+            get {
+                return ResourceManager.GetString("CoresPreco", resourceCulture);
+            }
+        }
+        
+        public static string CorpoMensagemNaoInformado {
+            get {
+                return ResourceManager.GetString("CorpoMensagemNaoInformado", resourceCulture);
+            }
+        }
+        
+        public static string CPFCNPJ {
+            get {
+                return ResourceManager.GetString("CPFCNPJ", resourceCulture);
+            }
+        }
+        
+        public static string CriarPedidoClientePendente {
+            get {
+                return ResourceManager.GetString("CriarPedidoClientePendente", resourceCulture);
+            }
+        }
+        
+        public static string CriarPedidoClientePendente2 {
+            get {
+                return ResourceManager.GetString("CriarPedidoClientePendente2", resourceCulture);
+            }
+        }
+        
+        public static string CriarPedidoClientePendente3 {
+            get {
+                return ResourceManager.GetString("CriarPedidoClientePendente3", resourceCulture);
+            }
+        }
+        
+        public static string cstT0 {
+            get {
+                return ResourceManager.GetString("cstT0", resourceCulture);
+            }
+        }
+        
+        public static string cstT1 {
+            get {
+                return ResourceManager.GetString("cstT1", resourceCulture);
+            }
+        }
+        
+        public static string cstT2 {
+            get {
+                return ResourceManager.GetString("cstT2", resourceCulture);
+            }
+        }
+        
+        public static string cstT3 {
+            get {
+                return ResourceManager.GetString("cstT3", resourceCulture);
+            }
+        }
+        
+        public static string cstT4 {
+            get {
+                return ResourceManager.GetString("cstT4", resourceCulture);
+            }
+        }
+        
+        public static string cstT4N {
+            get {
+                return ResourceManager.GetString("cstT4N", resourceCulture);
+            }
+        }
+        
+        public static string cstT5 {
+            get {
+                return ResourceManager.GetString("cstT5", resourceCulture);
+            }
+        }
+        
+        public static string cstT5N {
+            get {
+                return ResourceManager.GetString("cstT5N", resourceCulture);
+            }
+        }
+        
+        public static string cstT6 {
+            get {
+                return ResourceManager.GetString("cstT6", resourceCulture);
+            }
+        }
+        
+        public static string cstT7 {
+            get {
+                return ResourceManager.GetString("cstT7", resourceCulture);
+            }
+        }
+        
+        public static string cstTn {
+            get {
+                return ResourceManager.GetString("cstTn", resourceCulture);
+            }
+        }
+        
+        public static string DadosCelularHabilitado {
+            get {
+                return ResourceManager.GetString("DadosCelularHabilitado", resourceCulture);
+            }
+        }
+        
+        public static string DadosRoamingHabilitado {
+            get {
+                return ResourceManager.GetString("DadosRoamingHabilitado", resourceCulture);
+            }
+        }
+        
+        public static string dd_MMMM {
+            get {
+                return ResourceManager.GetString("dd_MMMM", resourceCulture);
+            }
+        }
+        
+        public static string Descarregando {
+            get {
+                return ResourceManager.GetString("Descarregando", resourceCulture);
+            }
+        }
+        
+        public static string Desta_forma_o_app_nao_podera_utilizar_algumas_funcionalidades {
+            get {
+                return ResourceManager.GetString("Desta_forma_o_app_nao_podera_utilizar_algumas_funcionalidades", resourceCulture);
+            }
+        }
+        
+        public static string DestinatariosNaoInformado {
+            get {
+                return ResourceManager.GetString("DestinatariosNaoInformado", resourceCulture);
+            }
+        }
+        
+        public static string Diagonal {
+            get {
+                return ResourceManager.GetString("Diagonal", resourceCulture);
+            }
+        }
+        
+        public static string EhAutoAtualizavel {
+            get {
+                return ResourceManager.GetString("EhAutoAtualizavel", resourceCulture);
+            }
+        }
+        
+        public static string EMAILCONT {
+            get {
+                return ResourceManager.GetString("EMAILCONT", resourceCulture);
+            }
+        }
+        
+        public static string EmailContato {
+            get {
+                return ResourceManager.GetString("EmailContato", resourceCulture);
+            }
+        }
+        
+        public static string EMAILNF {
+            get {
+                return ResourceManager.GetString("EMAILNF", resourceCulture);
+            }
+        }
+        
+        public static string EmailNF {
+            get {
+                return ResourceManager.GetString("EMAILNF", resourceCulture);
+            }
+        }
+        
+        public static string EmBranco {
+            get {
+                return ResourceManager.GetString("EmBranco", resourceCulture);
+            }
+        }
+        
+        public static string EmptyDef {
+            get {
+                return ResourceManager.GetString("EmptyDef", resourceCulture);
+            }
+        }
+        
+        public static string Endereco {
+            get {
+                return ResourceManager.GetString("endereco", resourceCulture);
+            }
+        }
+        
+        public static string EnvRelCrash {
+            get {
+                return ResourceManager.GetString("EnvRelCrash", resourceCulture);
+            }
+        }
+        
+        public static string ERROR_nao_e_permitido_descriminar_marca {
+            get {
+                return ResourceManager.GetString("ERROR_nao_e_permitido_descriminar_marca", resourceCulture);
+            }
+        }
+        
+        public static string ExcluidoNaTelaDePedidos {
+            get {
+                return ResourceManager.GetString("ExcluidoNaTelaDePedidos", resourceCulture);
+            }
+        }
+        
+        public static string FirmwareVer {
+            get {
+                return ResourceManager.GetString("FirmwareVer", resourceCulture);
+            }
+        }
+        
+        public static string Flex {
+            get {
+                return ResourceManager.GetString("flex", resourceCulture);
+            }
+        }
+        
+        public static string FotoFormat {
+            get {
+                return ResourceManager.GetString("FotoFormat", resourceCulture);
+            }
+        }
+        
+        public static string Fuso {
+            get {
+                return ResourceManager.GetString("Fuso", resourceCulture);
+            }
+        }
+        
+        public static string getProdOrc {
+            get {
+                return ResourceManager.GetString("getProdOrc", resourceCulture);
+            }
+        }
+        
+        public static string GrupodeCliente {
+            get {
+                return ResourceManager.GetString("GrupodeCliente", resourceCulture);
+            }
+        }
+        
+        public static string Id {
+            get {
+                return ResourceManager.GetString("Id", resourceCulture);
+            }
+        }
+        
+        public static string Idioma {
+            get {
+                return ResourceManager.GetString("Idioma", resourceCulture);
+            }
+        }
+        
+        public static string imgDestaqueSemFotoPoupanca {
+            get {
+                return ResourceManager.GetString("imgDestaqueSemFotoPoupanca", resourceCulture);
+            }
+        }
+        
+        public static string ImportacaoBloqueada {
+            get {
+                return ResourceManager.GetString("ImportacaoBloqueada", resourceCulture);
+            }
+        }
+        
+        public static string indefinidoTipoPed {
+            get {
+                return ResourceManager.GetString("indefinidoTipoPed", resourceCulture);
+            }
+        }
+        
+        public static string indentificado {
+            get {
+                return ResourceManager.GetString("indentificado", resourceCulture);
+            }
+        }
+        
+        public static string Infra_SQLite_ExecutaRotina {
+            get {
+                return ResourceManager.GetString("Infra_SQLite_ExecutaRotina", resourceCulture);
+            }
+        }
+        
+        public static string InscrEstadual {
+            get {
+                return ResourceManager.GetString("InscrEstadual", resourceCulture);
+            }
+        }
+        
+        public static string IntegracaoFalhaAoTentarRealizarOpagamento {
+            get {
+                return ResourceManager.GetString("IntegracaoFalhaAoTentarRealizarOpagamento", resourceCulture);
+            }
+        }
+        
+        public static string IntegracaoMoipClienteSemEmail {
+            get {
+                return ResourceManager.GetString("IntegracaoMoipClienteSemEmail", resourceCulture);
+            }
+        }
+        
+        public static string IntegracaoMoipSemPagamentoCanceladoPlasticoIncorreto {
+            get {
+                return ResourceManager.GetString("IntegracaoMoipSemPagamentoCanceladoPlasticoIncorreto", resourceCulture);
+            }
+        }
+        
+        public static string IntegracaoPayPalEmBreve {
+            get {
+                return ResourceManager.GetString("IntegracaoPayPalEmBreve", resourceCulture);
+            }
+        }
+        
+        public static string Invalido {
+            get {
+                return ResourceManager.GetString("Invalido", resourceCulture);
+            }
+        }
+        
+        public static string itemAcimaEstBaixo {
+            get {
+                return ResourceManager.GetString("itemAcimaEstBaixo", resourceCulture);
+            }
+        }
+        
+        public static string itemAcImEstDisp {
+            get {
+                return ResourceManager.GetString("itemAcImEstDisp", resourceCulture);
+            }
+        }
+        
+        public static string itemDescontAdc_Est {
+            get {
+                return ResourceManager.GetString("itemDescontAdc_Est", resourceCulture);
+            }
+        }
+        
+        public static string itemDescontAdd {
+            get {
+                return ResourceManager.GetString("itemDescontAdd", resourceCulture);
+            }
+        }
+        
+        public static string itemSemEstImDisp {
+            get {
+                return ResourceManager.GetString("itemSemEstImDisp", resourceCulture);
+            }
+        }
+        
+        public static string KitCompPorInteiroKit {
+            get {
+                return ResourceManager.GetString("KitCompPorInteiroKit", resourceCulture);
+            }
+        }
+        
+        public static string KitItmProdLoteDifDoMin {
+            get {
+                return ResourceManager.GetString("KitItmProdLoteDifDoMin", resourceCulture);
+            }
+        }
+        
+        public static string KitProdMinVenda {
+            get {
+                return ResourceManager.GetString("KitProdMinVenda", resourceCulture);
+            }
+        }
+        
+        public static string KitPromExJaTabConsig {
+            get {
+                return ResourceManager.GetString("KitPromExJaTabConsig", resourceCulture);
+            }
+        }
+        
+        public static string KitPromExQntKitCli {
+            get {
+                return ResourceManager.GetString("KitPromExQntKitCli", resourceCulture);
+            }
+        }
+        
+        public static string KitPromFatNF {
+            get {
+                return ResourceManager.GetString("KitPromFatNF", resourceCulture);
+            }
+        }
+        
+        public static string KitPromItmPrecisaSerAtendidoPrd {
+            get {
+                return ResourceManager.GetString("KitPromItmPrecisaSerAtendidoPrd", resourceCulture);
+            }
+        }
+        
+        public static string KitPromOvQtBenf {
+            get {
+                return ResourceManager.GetString("KitPromOvQtBenf", resourceCulture);
+            }
+        }
+        
+        public static string KitPromOvVlBenf {
+            get {
+                return ResourceManager.GetString("KitPromOvVlBenf", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdBenefNaoAtendido {
+            get {
+                return ResourceManager.GetString("KitPromProdBenefNaoAtendido", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdGrpEspExigeQntSkuMin {
+            get {
+                return ResourceManager.GetString("KitPromProdGrpEspExigeQntSkuMin", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdGrpEspExigeQntVlMin {
+            get {
+                return ResourceManager.GetString("KitPromProdGrpEspExigeQntVlMin", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdGrpEspNaoAtendido {
+            get {
+                return ResourceManager.GetString("KitPromProdGrpEspNaoAtendido", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdGrpExigeQntSkuMin {
+            get {
+                return ResourceManager.GetString("KitPromProdGrpExigeQntSkuMin", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdGrpExigeQntVlMin {
+            get {
+                return ResourceManager.GetString("KitPromProdGrpExigeQntVlMin", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdGrpNaoAtendido {
+            get {
+                return ResourceManager.GetString("KitPromProdGrpNaoAtendido", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdNaoAtendeKit {
+            get {
+                return ResourceManager.GetString("KitPromProdNaoAtendeKit", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdSubGrpExigeQntSkuMin {
+            get {
+                return ResourceManager.GetString("KitPromProdSubGrpExigeQntSkuMin", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdSubGrpExigeQntVlMin {
+            get {
+                return ResourceManager.GetString("KitPromProdSubGrpExigeQntVlMin", resourceCulture);
+            }
+        }
+        
+        public static string KitPromProdSubGrpNaoAtendido {
+            get {
+                return ResourceManager.GetString("KitPromProdSubGrpNaoAtendido", resourceCulture);
+            }
+        }
+        
+        public static string KitPromQtdMaisDeduzBenef {
+            get {
+                return ResourceManager.GetString("KitPromQtdMaisDeduzBenef", resourceCulture);
+            }
+        }
+        
+        public static string KitPromSemEstoque {
+            get {
+                return ResourceManager.GetString("KitPromSemEstoque", resourceCulture);
+            }
+        }
+        
+        public static string KitPromVLMaisDeduzBenef {
+            get {
+                return ResourceManager.GetString("KitPromVLMaisDeduzBenef", resourceCulture);
+            }
+        }
+        
+        public static string Mais_Cores {
+            get {
+                return ResourceManager.GetString("Mais_Cores", resourceCulture);
+            }
+        }
+        
+        public static string MemoriaDispo {
+            get {
+                return ResourceManager.GetString("MemoriaDispo", resourceCulture);
+            }
+        }
+        
+        public static string MemoriaRAM {
+            get {
+                return ResourceManager.GetString("MemoriaRAM", resourceCulture);
+            }
+        }
+        
+        public static string MemoriaTotal {
+            get {
+                return ResourceManager.GetString("MemoriaTotal", resourceCulture);
+            }
+        }
+        
+        public static string MesAnoFormat {
+            get {
+                return ResourceManager.GetString("MesAnoFormat", resourceCulture);
+            }
+        }
+        
+        public static string minimoos {
+            get {
+                return ResourceManager.GetString("minimoos", resourceCulture);
+            }
+        }
+        
+        public static string ModeloAparelho {
+            get {
+                return ResourceManager.GetString("ModeloAparelho", resourceCulture);
+            }
+        }
+        
+        public static string msgAlertSairSemSalvar {
+            get {
+                return ResourceManager.GetString("msgAlertSairSemSalvar", resourceCulture);
+            }
+        }
+        
+        public static string MtPedParcela {
+            get {
+                return ResourceManager.GetString("MtPedParcela", resourceCulture);
+            }
+        }
+        
+        public static string NaoHaEstoqueDoProd {
+            get {
+                return ResourceManager.GetString("NaoHaEstoqueDoProd", resourceCulture);
+            }
+        }
+        
+        public static string Nenhum {
+            get {
+                return ResourceManager.GetString("nenhum", resourceCulture);
+            }
+        }
+        
+        public static string Nome {
+            get {
+                return ResourceManager.GetString("nome", resourceCulture);
+            }
+        }
+        
+        public static string NomeContato {
+            get {
+                return ResourceManager.GetString("NomeContato", resourceCulture);
+            }
+        }
+        
+        public static string Normal {
+            get {
+                return ResourceManager.GetString("Normal", resourceCulture);
+            }
+        }
+        
+        public static string OBS {
+            get {
+                return ResourceManager.GetString("obs", resourceCulture);
+            }
+        }
+        
+        public static string OK {
+            get {
+                return ResourceManager.GetString("Ok", resourceCulture);
+            }
+        }
+        
+        public static string ok {
+            get {
+                return ResourceManager.GetString("Ok", resourceCulture);
+            }
+        }
+        
+        public static string Operadora {
+            get {
+                return ResourceManager.GetString("Operadora", resourceCulture);
+            }
+        }
+        
+        public static string orcamentoItem {
+            get {
+                return ResourceManager.GetString("orcamentoItem", resourceCulture);
+            }
+        }
+        
+        public static string outros {
+            get {
+                return ResourceManager.GetString("outros", resourceCulture);
+            }
+        }
+        
+        public static string PedCondPgtoExigGrupos {
+            get {
+                return ResourceManager.GetString("PedCondPgtoExigGrupos", resourceCulture);
+            }
+        }
+        
+        public static string PedCondPgtoExigGrupoSpace {
+            get {
+                return ResourceManager.GetString("PedCondPgtoExigGrupoSpace", resourceCulture);
+            }
+        }
+        
+        public static string PedCondPgtoExigSubgrupos {
+            get {
+                return ResourceManager.GetString("PedCondPgtoExigSubgrupos", resourceCulture);
+            }
+        }
+        
+        public static string PedCondPgtoSubExigGrup {
+            get {
+                return ResourceManager.GetString("PedCondPgtoSubExigGrup", resourceCulture);
+            }
+        }
+        
+        public static string pedidoItem {
+            get {
+                return ResourceManager.GetString("pedidoItem", resourceCulture);
+            }
+        }
+        
+        public static string pedidoItemAnt {
+            get {
+                return ResourceManager.GetString("pedidoItemAnt", resourceCulture);
+            }
+        }
+        
+        public static string pedidoItemPnd {
+            get {
+                return ResourceManager.GetString("pedidoItemPnd", resourceCulture);
+            }
+        }
+        
+        public static string pedidoNaoEncontrado {
+            get {
+                return ResourceManager.GetString("PedidoNaoEncontrado", resourceCulture);
+            }
+        }
+        
+        public static string Pedidos {
+            get {
+                return ResourceManager.GetString("pedidos", resourceCulture);
+            }
+        }
+        
+        public static string PlaformaSuporteTelefone {
+            get {
+                return ResourceManager.GetString("PlaformaSuporteTelefone", resourceCulture);
+            }
+        }
+        
+        public static string PodeEnviarSMS {
+            get {
+                return ResourceManager.GetString("PodeEnviarSMS", resourceCulture);
+            }
+        }
+        
+        public static string ProblemaRecuperarPedido {
+            get {
+                return ResourceManager.GetString("ProblemaRecuperarPedido", resourceCulture);
+            }
+        }
+        
+        public static string ProdutoSearchFilters {
+            get {
+                return ResourceManager.GetString("ProdutoSearchFilters", resourceCulture);
+            }
+        }
+        
+        public static string QueroAdicionar {
+            get {
+                return ResourceManager.GetString("QueroAdicionar", resourceCulture);
+            }
+        }
+        
+        public static string QuestionProductIcon {
+            get {
+                return ResourceManager.GetString("QuestionProductIcon", resourceCulture);
+            }
+        }
+        
+        public static string Ramodeatividade {
+            get {
+                return ResourceManager.GetString("Ramodeatividade", resourceCulture);
+            }
+        }
+        
+        public static string RazaoSocial {
+            get {
+                return ResourceManager.GetString("RazaoSocial", resourceCulture);
+            }
+        }
+        
+        public static string Regiao {
+            get {
+                return ResourceManager.GetString("Regiao", resourceCulture);
+            }
+        }
+        
+        public static string Resolucao {
+            get {
+                return ResourceManager.GetString("Resolucao", resourceCulture);
+            }
+        }
+        
+        public static string RG {
+            get {
+                return ResourceManager.GetString("RG", resourceCulture);
+            }
+        }
+        
+        public static string SelecioneDataPrevisibilidade {
+            get {
+                return ResourceManager.GetString("SelecioneDataPrevisibilidade", resourceCulture);
+            }
+        }
+        
+        public static string Semana1 {
+            get {
+                return ResourceManager.GetString("semana1", resourceCulture);
+            }
+        }
+        
+        public static string Semana2 {
+            get {
+                return ResourceManager.GetString("semana2", resourceCulture);
+            }
+        }
+        
+        public static string Semana3 {
+            get {
+                return ResourceManager.GetString("semana3", resourceCulture);
+            }
+        }
+        
+        public static string Semana4 {
+            get {
+                return ResourceManager.GetString("semana4", resourceCulture);
+            }
+        }
+        
+        public static string Semana5 {
+            get {
+                return ResourceManager.GetString("semana5", resourceCulture);
+            }
+        }
+        
+        public static string sempredisponivel {
+            get {
+                return ResourceManager.GetString("sempredisponivel", resourceCulture);
+            }
+        }
+        
+        public static string SIS_HORAFORMAT_CS {
+            get {
+                return ResourceManager.GetString("SIS_HORAFORMAT_CS", resourceCulture);
+            }
+        }
+        
+        public static string SistemaOperacional {
+            get {
+                return ResourceManager.GetString("SistemaOperacional", resourceCulture);
+            }
+        }
+        
+        public static string StatusRede {
+            get {
+                return ResourceManager.GetString("StatusRede", resourceCulture);
+            }
+        }
+        
+        public static string statusRegistro {
+            get {
+                return ResourceManager.GetString("statusRegistro", resourceCulture);
+            }
+        }
+        
+        public static string SubPedidoTabela {
+            get {
+                return ResourceManager.GetString("SubPedidoTabela", resourceCulture);
+            }
+        }
+        
+        public static string Suframa {
+            get {
+                return ResourceManager.GetString("Suframa", resourceCulture);
+            }
+        }
+        
+        public static string Telefone2 {
+            get {
+                return ResourceManager.GetString("Telefone2", resourceCulture);
+            }
+        }
+        
+        public static string TELEFONEInvalido {
+            get {
+                return ResourceManager.GetString("TELEFONEInvalido", resourceCulture);
+            }
+        }
+        
+        public static string ThumbExtension {
+            get {
+                return ResourceManager.GetString("ThumbExtension", resourceCulture);
+            }
+        }
+        
+        public static string time {
+            get {
+                return ResourceManager.GetString("time", resourceCulture);
+            }
+        }
+        
+        public static string TipoPerc {
+            get {
+                return ResourceManager.GetString("TipoPerc", resourceCulture);
+            }
+        }
+        
+        public static string TITLE_ErrorOnLoadingImage {
+            get {
+                return ResourceManager.GetString("TITLE_ErrorOnLoadingImage", resourceCulture);
+            }
+        }
+        
+        public static string TituloPrompt {
+            get {
+                return ResourceManager.GetString("TituloPrompt", resourceCulture);
+            }
+        }
+        
+        public static string tppedidostatus {
+            get {
+                return ResourceManager.GetString("tppedidostatus", resourceCulture);
+            }
+        }
+        
+        public static string TradeIcon {
+            get {
+                return ResourceManager.GetString("TradeIcon", resourceCulture);
+            }
+        }
+        
+        public static string TradeIcon2 {
+            get {
+                return ResourceManager.GetString("TradeIcon2", resourceCulture);
+            }
+        }
+        
+        public static string TrocarUsuario {
+            get {
+                return ResourceManager.GetString("TrocarUsuario", resourceCulture);
+            }
+        }
+        
+        public static string uriFotoProdSufixFormat {
+            get {
+                return ResourceManager.GetString("uriFotoProdSufixFormat", resourceCulture);
+            }
+        }
+        
+        public static string validacao {
+            get {
+                return ResourceManager.GetString("validacao", resourceCulture);
+            }
+        }
+        
+        public static string ValoresProdutoMask {
+            get {
+                return ResourceManager.GetString("ValoresProdutoMask", resourceCulture);
+            }
+        }
+        
+        public static string Variavel_FotosDepois {
+            get {
+                return ResourceManager.GetString("Variavel_FotosDepois", resourceCulture);
+            }
+        }
+        
+        public static string Variavel_MensagemFotos {
+            get {
+                return ResourceManager.GetString("Variavel_MensagemFotos", resourceCulture);
+            }
+        }
+        
+        public static string Variavel_MensagemFotosMarca {
+            get {
+                return ResourceManager.GetString("Variavel_MensagemFotosMarca", resourceCulture);
+            }
+        }
+        
+        public static string Variavel_MensagemFotosTitulo {
+            get {
+                return ResourceManager.GetString("Variavel_MensagemFotosTitulo", resourceCulture);
+            }
+        }
+        
+        public static string Variavel_NumFotosDepois {
+            get {
+                return ResourceManager.GetString("Variavel_NumFotosDepois", resourceCulture);
+            }
+        }
+        
+        public static string Variavel_PedirSubmenu {
+            get {
+                return ResourceManager.GetString("Variavel_PedirSubmenu", resourceCulture);
+            }
+        }
+        
+        public static string Vazio {
+            get {
+                return ResourceManager.GetString("Vazio", resourceCulture);
+            }
+        }
+        
+        public static string Versao {
+            get {
+                return ResourceManager.GetString("Versao", resourceCulture);
+            }
+        }
+        
+        public static string VersaoAtual {
+            get {
+                return ResourceManager.GetString("VersaoAtual", resourceCulture);
+            }
+        }
+        
+        public static string VersaoBundle {
+            get {
+                return ResourceManager.GetString("VersaoBundle", resourceCulture);
+            }
+        }
+        
+        public static string VersaoHardware {
+            get {
+                return ResourceManager.GetString("VersaoHardware", resourceCulture);
+            }
+        }
     }
 }

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 
 namespace commerce.Resources {
-	[XamlFilePath("Resources/Theme.xaml")]
 	public partial class Theme : ResourceDictionary {
 		
 		/// <summary>

@@ -4,7 +4,6 @@ using Xamarin.Forms.Xaml;
 namespace commerce.Resources
 {
     [XamlCompilation(XamlCompilationOptions.Compile)] 
-    [XamlFilePath("Resources/ThemeBlue.xaml")]
     public partial class ThemeBlue : ResourceDictionary 
     {
         /// <summary>

@@ -106,7 +106,7 @@ namespace commerce.Services
                     return;
                 }
 
-                var db = Util.Database.OpenLocalDataCore(false);
+                var db = Util.Database.GetConnection(false);
 
                 if (db == null)
                 {

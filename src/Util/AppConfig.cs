@@ -37,7 +37,7 @@ namespace commerce.Util
         public void Reload()
         {
             values.Clear();
-            var db = Database.Connection(false);
+            var db = Database.GetConnection(false);
             using (db.Lock("AppConfig.Reload")) {
                 foreach (var r in db.Query<DB.APPCONFIG>("SELECT DESCRICAO, VALOR FROM APPCONFIG" ).ToList())
                 {
@@ -164,7 +164,7 @@ namespace commerce.Util
         /// </summary>
         public void setParam(string opt, string value)
         {
-            var db = Database.Connection(false);
+            var db = Database.GetConnection(false);
             using (db.Lock("Par\u00e2metros Terminal"))
             {
                 var r = db.Find<DB.APPCONFIG>(s => s.DESCRICAO == opt);
@@ -194,7 +194,7 @@ namespace commerce.Util
 
         public void FactoryDefaults()
         {
-            var db = Database.Connection(false);
+            var db = Database.GetConnection(false);
             using (db.Lock("AppConfig.FactoryDefaults"))
             {
                 // Every stored setting is wiped before the defaults are written, so
@@ -237,7 +237,7 @@ namespace commerce.Terminal
         private Dictionary<string, string> values;
         private TerminalParams()
         {
-            var db = Util.Database.Connection(false);
+            var db = Database.GetConnection(false);
             using ((db).Lock("Par\u0103metros do terminal"))
             {
 
@@ -335,7 +335,7 @@ namespace commerce.Terminal
 
             opt = opt.Substring(5);
 
-            var db = Util.Database.Connection(false);
+            var db = Database.GetConnection(false);
             using ((db).Lock("Par\u00e2metros Terminal"))
             {
                 var r = db.Find<PARAM>(s => s.PARAM_DESC == opt);

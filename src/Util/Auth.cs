@@ -25,7 +25,7 @@ namespace commerce.Util
             if (TerminalParams.Instance.getBoolean(aka.bje.adP(), false)) {
                 // Only the newest session by DATAINI counts; older unclosed sessions are not
                 // looked at.
-                KM caixa = await Database.getAsyncConnection(false).Table<KM>().OrderByDescending(x => x.DATAINI).FirstOrDefaultAsync();
+                KM caixa = await Database.GetAsyncConnection(false).Table<KM>().OrderByDescending(x => x.DATAINI).FirstOrDefaultAsync();
 
                 // With no session recorded at all, work is allowed.
                 if (caixa != null)

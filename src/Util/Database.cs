@@ -25,6 +25,10 @@ namespace commerce.Util
     public static class Database
     {
         // Properties
+        /// <summary>
+        /// Namespace of the entity classes, put before a table name to find its type.
+        /// </summary>
+        public const string ModelPrefix = "commerce.DB.";
         private static string DbName;
         private static SQLiteConnectionWithLock SQLiteConnection = null;
 
@@ -131,7 +135,7 @@ namespace commerce.Util
                                 sqliteConnection.CreateTable<SYNCACTION>();
                             }
 
-                            Assembly assembly = typeof(App).GetTypeInfo().Assembly;
+                            Assembly assembly = typeof(Database).GetTypeInfo().Assembly;
                             int i = 0;
                             List<Type> types = new List<Type>(assembly.ExportedTypes);
                             // Every public type in the app assembly is counted for progress, but
@@ -194,9 +198,9 @@ namespace commerce.Util
                     using (sqliteConnection.Lock()) {
                         // The query scans PRODUTO_RELACIONADO. Any result other than "0000000" is
                         // only reported to analytics; startup carries on either way. An empty
-                        // table or a NULL result would throw on ToLower inside this task.
+                        // table gives a NULL result, which is not reported.
                         var teste = sqliteConnection.ExecuteScalar<string>("SELECT (SELECT (COUNT(PARENT_PRODUTO_ID || '_' || FILHO_PRODUTO_ID) + PARENT_PRODUTO_ID) FROM PRODUTO_RELACIONADO GROUP BY PARENT_PRODUTO_ID ORDER BY COUNT(PARENT_PRODUTO_ID || '_' || FILHO_PRODUTO_ID) DESC LIMIT 1) - (COUNT(PARENT_PRODUTO_ID || '_' || FILHO_PRODUTO_ID) + PARENT_PRODUTO_ID) AS ESTA FROM PRODUTO_RELACIONADO GROUP BY PARENT_PRODUTO_ID ORDER BY COUNT(PARENT_PRODUTO_ID || '_' || FILHO_PRODUTO_ID) LIMIT 1");
-                        if (teste.ToLower() != "0000000") {
+                        if (teste != null && teste.ToLower() != "0000000") {
                             Analytics.TrackEvent("Database_Corrupted", new Dictionary<string, string> {
                                 {  "Error", teste },
                                 {  "DATA", DateTime.UtcNow.Ticks.ToString() }
@@ -394,10 +398,10 @@ namespace commerce.Util
             if (x.ContainsKey("ValorInt")) {
                 // Json.NET reads JSON integers as long and ISO dates as DateTime, so these casts
                 // match the boxed types the serializer produces.
-                ControlInfo.SetControlInfo("ValorInt", (long)x["ValorInt"]);
+                A.h.SetControlInfo("ValorInt", (long)x["ValorInt"]);
             }
             if (x.ContainsKey("ValorDateTime")) {
-                ControlInfo.SetControlInfo("ValorDateTime", (DateTime)x["ValorDateTime"]);
+                A.h.SetControlInfo("ValorDateTime", (DateTime)x["ValorDateTime"]);
             }
         }
 #endregion
@@ -614,7 +618,7 @@ namespace commerce.Util
                             // with the final write.
                             if (lista.Count > 100) {
                                 try {
-                                    sqlConnection.InsertOrReplace(lista);
+                                    sqlConnection.InsertAllOrReplace(lista);
                                     lista.Clear();
                                 } catch (Exception ex) {
                                     Log.AppendLog(ex.ToString(), "Database.cs", "Startup", 760);
@@ -626,7 +630,7 @@ namespace commerce.Util
                 // The final partial batch and the commit share one try block, so a failed final
                 // write also skips the commit.
                 try {
-                    sqlConnection.InsertOrReplace(lista);
+                    sqlConnection.InsertAllOrReplace(lista);
                     sqlConnection.Commit();
                 } catch (Exception ex) {
                     Log.AppendLog(ex.ToString(), "Database.cs", "Startup", 773);
@@ -640,7 +644,7 @@ namespace commerce.Util
         {
             var sql = GetConnection();
             using (sql.Lock()) {
-                foreach (var t in typeof(App).GetTypeInfo().Assembly.ExportedTypes) {
+                foreach (var t in typeof(Database).GetTypeInfo().Assembly.ExportedTypes) {
                     if (t.Namespace == "commerce.DB" && typeof(SQLiteObject).GetTypeInfo().IsAssignableFrom(t.GetTypeInfo())) {
                         try {
                             sql.Execute($"UPDATE {t.Name} SET AFSUSPENSO_SENT = ?");
@@ -661,7 +665,7 @@ namespace commerce.Util
             var modificados = new Dictionary<string, object>();
             var sql = GetConnection();
             using (sql.Lock()) {
-                foreach (var t in typeof(App).GetTypeInfo().Assembly.ExportedTypes) {
+                foreach (var t in typeof(Database).GetTypeInfo().Assembly.ExportedTypes) {
                     if (t.Namespace == "commerce.DB" && typeof(SQLiteObject).GetTypeInfo().IsAssignableFrom(t.GetTypeInfo())) {
                         var linhas = GetModifiedRows(sql, t);
                         if (linhas != null) {
@@ -675,9 +679,9 @@ namespace commerce.Util
 
         static object GetModifiedRows(SQLiteConnectionWithLock sql, Type type)
         {
-            // ATTRIB not equal to 0 marks a row as changed locally. Rows imported from the server
+            // __ATTRIB__ not equal to 0 (Normal) marks a row as changed locally. Rows imported from the server
             // are written as Normal.
-            var objetos = sql.Query(sql.GetMapping(type), "SELECT * FROM " + type.Name + " WHERE ATTRIB <> 0");
+            var objetos = sql.Query(sql.GetMapping(type), "SELECT * FROM " + type.Name + " WHERE __ATTRIB__ <> 0");
             if (objetos.Count == 0) {
                 return null;
             }

@@ -26,7 +26,7 @@ namespace commerce.Util
         /// <returns></returns>
         public static decimal leEstoque(Guid produtoid)
         {
-            SQLiteConnectionWithLock conn = Database.GetConnWithLock(false);
+            SQLiteConnectionWithLock conn = Database.GetConnection(false);
             using (conn.Lock())
             {
                 // Only the first matching row counts; duplicate rows for the same product are

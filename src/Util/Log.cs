@@ -263,7 +263,7 @@ namespace commerce.Util
             {
                 logs = conn.Table<commerce.DB.LOG>().ToList();
             }
-            var conndb = Database.GetConnWithLock(false);
+            var conndb = Database.GetConnection(false);
             using (conndb.Lock())
             {
                 ret = conndb.InsertOrReplaceAll(logs);

@@ -40,7 +40,7 @@ namespace commerce.Util
         public void Reload()
         {
             options.Clear();
-            SQLiteConnectionWithLock conn = Database.GetConnWithLock(false);
+            SQLiteConnectionWithLock conn = Database.GetConnection(false);
             IList<USERCONFIG> allopt;
             using (conn.Lock())
             {
@@ -198,7 +198,7 @@ namespace commerce.Util
         /// <param name="opt"></param>
         public void setParam(string opt, string value)
         {
-            SQLiteConnectionWithLock conn = Database.GetConnWithLock(false);
+            SQLiteConnectionWithLock conn = Database.GetConnection(false);
             using (conn.Lock())
             {
                 // The lookup, the database write and the in-memory update all happen under one
@@ -242,7 +242,7 @@ namespace commerce.Util
                     new USERCONFIG(){DESCRICAO = Configurations.PERMITE_LIBERAR_PKT_FECHADO,VALOR=Label_Util.LBL_TRUE},
                     new USERCONFIG(){DESCRICAO = Configurations.BLOQUEAR_ALTERACAO_PRECO,VALOR=Label_Util.LBL_TRUE}
                     };
-            SQLiteConnectionWithLock conn = Database.GetConnWithLock(false);
+            SQLiteConnectionWithLock conn = Database.GetConnection(false);
             using (conn.Lock())
             {
                 // Wipes every user setting, not only the default keys, before the defaults are

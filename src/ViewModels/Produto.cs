@@ -280,7 +280,7 @@ namespace commerce.ViewModels
         
         public string ID_PRODCOR1_DESC => Property.Get(async () =>
         {
-            var db = Database.liteAsync(false);
+            var db = Database.GetAsyncConnection(false);
             var cor = await db.FindAsync<PRODCOR>(ID_PRODCOR1);
             return cor?.DESCRICAO;
         });
@@ -299,7 +299,7 @@ namespace commerce.ViewModels
         
         public string ID_PRODCOR2_DESC => Property.Get(async () =>
         {
-            var db = Database.liteAsync(false);
+            var db = Database.GetAsyncConnection(false);
             var cor = await db.FindAsync<PRODCOR>(ID_PRODCOR2);
             return cor?.DESCRICAO;
         });
@@ -926,7 +926,7 @@ namespace commerce.ViewModels
             Log.DebugWriteLine(string.Format(SQLCommand.FORMATTER_Produto_Tarefa, PRODUTO_ID.ToLong()), SQLCommand.FORMATTER_Produto);
 
             PRODUTO level;
-            var w = Database.lite(false);
+            var w = Database.GetConnection(false);
             using (w.Lock(SQLCommand.SELECT_BY_PRODUTO_ID))
             {
                 level = w.Find<PRODUTO>(produtoId);
@@ -1039,7 +1039,7 @@ namespace commerce.ViewModels
                 // forces the base price query during construction.
                 PRECO = new DeferredList<PRECO>(() =>
                 {
-                    var dbsqlite = Database.lite(false);
+                    var dbsqlite = Database.GetConnection(false);
                     using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                     {
                         return dbsqlite.Table<PRECO>().Where(i => i.ID_TAB == S.Instance.IDTabPreco && i.ID_PROD == PRODUTO_ID).ToList();
@@ -1048,7 +1048,7 @@ namespace commerce.ViewModels
 
                 PRECOQNT = new DeferredList<PRECOQNT>(() =>
                 {
-                    var dbsqlite = Database.lite(false);
+                    var dbsqlite = Database.GetConnection(false);
                     using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                     {
                         return dbsqlite.Table<PRECOQNT>().Where(i => i.ID_TAB == S.Instance.IDTabPreco && i.ID_PROD == PRODUTO_ID).OrderBy(i => i.QNTMIN).ToList();
@@ -1057,7 +1057,7 @@ namespace commerce.ViewModels
 
                 PRECOPROMO = new DeferredList<PROMO>(() =>
                 {
-                    var dbsqlite = Database.lite(false);
+                    var dbsqlite = Database.GetConnection(false);
                     using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                     {
                         // Today's date is passed twice, presumably as the start and end bounds of
@@ -1068,7 +1068,7 @@ namespace commerce.ViewModels
 
                 PRECOPROMOQNT = new DeferredList<PROMOQNT>(() =>
                 {
-                    var dbsqlite = Database.lite(false);
+                    var dbsqlite = Database.GetConnection(false);
                     using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                     {
                         return dbsqlite.Query<PROMOQNT>(SQLCommand.SQL_SELECT_PRECOTABELAPROMOQNT, DateTime.Today, DateTime.Today, S.Instance.IDTabPreco, PRODUTO_ID);
@@ -1084,7 +1084,7 @@ namespace commerce.ViewModels
 
                     PRECO = new DeferredList<PRECO>(() =>
                     {
-                        var dbsqlite = Database.lite(false);
+                        var dbsqlite = Database.GetConnection(false);
                         using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                         {
                             return dbsqlite.Table<PRECO>().Where(i => i.ID_TAB == tabPrecoClienteDefault && i.ID_PROD == PRODUTO_ID).ToList();
@@ -1093,7 +1093,7 @@ namespace commerce.ViewModels
 
                     PRECOQNT = new DeferredList<PRECOQNT>(() =>
                     {
-                        var dbsqlite = Database.lite(false);
+                        var dbsqlite = Database.GetConnection(false);
                         using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                         {
                             return dbsqlite.Table<PRECOQNT>().Where(i => i.ID_TAB == tabPrecoClienteDefault && i.ID_PROD == PRODUTO_ID).OrderBy(i => i.QNTMIN).ToList();
@@ -1102,7 +1102,7 @@ namespace commerce.ViewModels
 
                     PRECOPROMO = new DeferredList<PROMO>(() =>
                     {
-                        var dbsqlite = Database.lite(false);
+                        var dbsqlite = Database.GetConnection(false);
                         using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                         {
                             return dbsqlite.Query<PROMO>(SQLCommand.SQL_SELECT_PRECOTABELAPROMO, DateTime.Today, DateTime.Today, tabPrecoClienteDefault, PRODUTO_ID);
@@ -1111,7 +1111,7 @@ namespace commerce.ViewModels
 
                     PRECOPROMOQNT = new DeferredList<PROMOQNT>(() =>
                     {
-                        var dbsqlite = Database.lite(false);
+                        var dbsqlite = Database.GetConnection(false);
                         using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                         {
                             return dbsqlite.Query<PROMOQNT>(SQLCommand.SQL_SELECT_PRECOTABELAPROMOQNT, DateTime.Today, DateTime.Today, tabPrecoClienteDefault, PRODUTO_ID);
@@ -1125,7 +1125,7 @@ namespace commerce.ViewModels
                 // arbitrary but repeatable price rather than none.
                 PRECO = new DeferredList<PRECO>(() =>
                 {
-                    var dbsqlite = Database.lite(false);
+                    var dbsqlite = Database.GetConnection(false);
                     using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                     {
                         return dbsqlite.Table<PRECO>().Where(i => i.ID_PROD == PRODUTO_ID).OrderBy(i => i.PRECO_ID).Take(1).ToList();
@@ -1134,7 +1134,7 @@ namespace commerce.ViewModels
 
                 PRECOQNT = new DeferredList<PRECOQNT>(() =>
                 {
-                    var dbsqlite = Database.lite(false);
+                    var dbsqlite = Database.GetConnection(false);
                     using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                     {
                         return dbsqlite.Table<PRECOQNT>().Where(i => i.ID_PROD == PRODUTO_ID).OrderBy(i => i.PRECOQNT_ID).ThenBy(i => i.QNTMIN).Take(1).ToList();
@@ -1143,7 +1143,7 @@ namespace commerce.ViewModels
 
                 PRECOPROMO = new DeferredList<PROMO>(() =>
                 {
-                    var dbsqlite = Database.lite(false);
+                    var dbsqlite = Database.GetConnection(false);
                     using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                     {
                         return dbsqlite.Query<PROMO>(SQLCommand.SQL_SELECT_PRECOTABELAPROM0, DateTime.Today, DateTime.Today, PRODUTO_ID);
@@ -1152,7 +1152,7 @@ namespace commerce.ViewModels
 
                 PRECOPROMOQNT = new DeferredList<PROMOQNT>(() =>
                 {
-                    var dbsqlite = Database.lite(false);
+                    var dbsqlite = Database.GetConnection(false);
                     using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRECOTABELA))
                     {
                         return dbsqlite.Query<PROMOQNT>(SQLCommand.SQL_SELECT_PRECOTABELAPROMOQNT0, DateTime.Today, DateTime.Today, PRODUTO_ID);
@@ -1182,7 +1182,7 @@ namespace commerce.ViewModels
         {
             EMBALAGENS = new DeferredList<PRODEMB>(() =>
             {
-                var dbsqlite = Database.lite(false);
+                var dbsqlite = Database.GetConnection(false);
                 using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRODUTOEMBALAGEM))
                 {
                     return dbsqlite.Table<PRODEMB>().Where(i => i.ID_PRODUTO == PRODUTO_ID).OrderBy(i => i.QUANTIDADE).ToList();
@@ -1192,7 +1192,7 @@ namespace commerce.ViewModels
 
         private void produtoImagemDeCarga()
         {
-            var dbsqlite = Database.lite(false);
+            var dbsqlite = Database.GetConnection(false);
             using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRODUTOIMAGEM_WHERE))
             {
                 ProdutosImagens = dbsqlite
@@ -1279,7 +1279,7 @@ namespace commerce.ViewModels
 
             List<Tuple<Guid, string, string, string, int, Guid, Guid, Guid, int, int, string, Guid, Guid, string, string, Guid, Guid, Guid>> produtosGrades;
 
-            var dbsqlite = Database.lite(false);
+            var dbsqlite = Database.GetConnection(false);
             using (dbsqlite.Lock(SQLCommand.SQL_SELECT_PRODUTOSCORES))
             {
                 produtosGrades = dbsqlite
@@ -1433,7 +1433,7 @@ namespace commerce.ViewModels
 
             LocaisDeEstoques = new DeferredList<ESTOQUELOC>(() =>
             {
-                var dbsqlite = Database.lite(false);
+                var dbsqlite = Database.GetConnection(false);
                 using (dbsqlite.Lock(SQLCommand.SQL_SELECT_ESTOQUE))
                 {
                     decimal quantidadeEmPedidoEditado = default(decimal);
@@ -1495,7 +1495,7 @@ namespace commerce.ViewModels
 
             if (idKitPromo != Guid.Empty)
             { 
-                var dbsqlite = Database.lite(false);
+                var dbsqlite = Database.GetConnection(false);
                 using (dbsqlite.Lock(SQLCommand.SQL_SELECT_KITPROMOPRODUTO))
                 {
                     var kitPromoProduto = dbsqlite.Table<KITPROMITM>().Where(i => i.ID_PRODUTO == PRODUTO_ID && i.ID_KITPROM == idKitPromo && i.BENEFICIO && i.VALOR >= 0.01m).FirstOrDefault();
@@ -1742,7 +1742,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                var w = Database.lite(false);
+                var w = Database.GetConnection(false);
                 using (w.Lock(SQLCommand.SELECT_ClienteDesc_ID_CLIENTE_ID_TABPRECO_ID_PRODGRUPO))
                 {
                     return w.Table<CLIENTE_DESC>().Where(m =>
@@ -1755,7 +1755,7 @@ namespace commerce.ViewModels
 
         private Task<List<UltimasVendas>> GetUltimasVendas()
         {
-            return Database.liteAsync(false)
+            return Database.GetAsyncConnection(false)
                 .Table<PEDIDO_PRODUTO_ANT>()
                 .Where(m => m.ID_CLIENTE == S.Instance.Cliente.CLIENTE_ID && m.ID_PRODUTO == this.PRODUTO_ID)
                 .OrderByDescending(i => i.DATA)
@@ -1797,7 +1797,7 @@ namespace commerce.ViewModels
                 return Task.FromResult<CLIINFOPROD>(null);
             }
 
-            return Database.liteAsync(false)
+            return Database.GetAsyncConnection(false)
                 .Table<CLIINFOPROD>()
                 .Where(m => m.ID_CLIENTE == S.Instance.Cliente.CLIENTE_ID && m.ID_PRODUTO == this.PRODUTO_ID)
                 .FirstOrDefaultAsync();
@@ -1807,7 +1807,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                var dbsqlite = Database.lite(false);
+                var dbsqlite = Database.GetConnection(false);
                 using (dbsqlite.Lock(SQLCommand.SELECT_HoldingDescMarca_ID_HOLDING_ID_ESTOQUELOC_ID_TABPRECO_ID_MARCA))
                 {
                     var caseDescFornecedor = S.Instance.Cliente.ID_HOLDING;
@@ -1831,7 +1831,7 @@ namespace commerce.ViewModels
         {
             get
             {
-                var dbsqlite = Database.lite(false);
+                var dbsqlite = Database.GetConnection(false);
                 using (dbsqlite.Lock(SQLCommand.SELECT_HoldingDescProdGrupo_ID_HOLDING_ID_ESTOQUELOC_ID_TABPRECO_ID_PRODGRUPO))
                 {
                     var caseDescFornecedor = S.Instance.Cliente.ID_HOLDING;

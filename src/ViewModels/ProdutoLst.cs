@@ -269,7 +269,7 @@ namespace commerce.ViewModels
         {
             if (typeof(T) == typeof(PRODUTO))
             {
-                var db = Util.Database.A(false);
+                var db = Util.Database.GetConnection(false);
 
                 using (db.Lock("ProdutoLst"))
                 {

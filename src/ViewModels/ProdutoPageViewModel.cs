@@ -115,7 +115,7 @@ namespace commerce.ViewModels
             PRODUTO iPRODUTO = null;
 
             // Procura o produto pelo codigo informado
-            SQLiteConnectionWithLock conn = Database.GetIntanceSQLiteConnectionWithLock(false);
+            SQLiteConnectionWithLock conn = Database.GetConnection(false);
             // The shared connection is used only inside its lock, so queries from other callers
             // are not interleaved with this one.
             using (conn.Lock())
@@ -192,7 +192,7 @@ namespace commerce.ViewModels
             // When stock display is off, the list is not cleared and keeps its previous value.
             if (hasEstoque)
             {
-                SQLiteConnectionWithLock conn = Database.GetIntanceSQLiteConnectionWithLock(false);
+                SQLiteConnectionWithLock conn = Database.GetConnection(false);
                 using (conn.Lock("0"))
                 {
                     // Setting the property raises the change event right away. The connection is
@@ -214,7 +214,7 @@ namespace commerce.ViewModels
             mLPreco = mLPreco + (hasPrecoMenos1 ? "UNION ALL " + Constantes.PrecoMenos1From : string.Empty) + " WHERE PRODUTO_ID = ? ";
             mLPreco += Constantes.PrecoGroupBy;
 
-            SQLiteConnectionWithLock conn = Database.GetIntanceSQLiteConnectionWithLock(false);
+            SQLiteConnectionWithLock conn = Database.GetConnection(false);
             using (conn.Lock("1"))
             {
                 // Prices are turned into text with two decimals under the current culture. For
@@ -235,7 +235,7 @@ namespace commerce.ViewModels
             // product is kept.
             mm_Titulo = "";
 
-            SQLiteConnectionWithLock conn = Database.GetIntanceSQLiteConnectionWithLock(false);
+            SQLiteConnectionWithLock conn = Database.GetConnection(false);
             using (conn.Lock("2"))
             {
                 // Flags are read in the order 1, 4, 3, 2, 5, 6, and that sets the line order of

@@ -567,7 +567,7 @@ namespace aka
 		public static string ik() => eqy[912];
 		public static string il() => eqy[913];
 		public static string im() => eqy[914];
-		public static string in() => eqy[915];
+		public static string @in() => eqy[915];
 		public static string io() => eqy[916];
 		public static string iq() => eqy[917];
 		public static string jG() => eqy[918];

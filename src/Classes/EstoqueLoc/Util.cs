@@ -38,7 +38,7 @@ namespace commerce.Classes.EstoqueLoc
 
             if (M_ESTOQUELOCs == null)
             {
-                SQLiteConnectionWithLock conn = Database.Connection;
+                SQLiteConnectionWithLock conn = Database.GetConnection();
 
                 // The table is read under the connection lock so the query does not overlap other
                 // users of the shared connection.

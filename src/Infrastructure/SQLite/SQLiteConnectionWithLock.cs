@@ -23,7 +23,7 @@ namespace commerce.Infrastructure.SQLite
 
 	    public SQLiteConnectionWithLock(SQLiteConnectionString connectionString,
 	        SQLiteOpenFlags openFlags = SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create)
-	        : base(connectionString.DatabasePath, openFlags, connectionString.StoreDateTimeAsTicks, connectionString.Key)
+	        : base(new SQLiteConnectionString(connectionString.DatabasePath, openFlags, connectionString.StoreDateTimeAsTicks, connectionString.Key))
 	    {
 	    }
 
@@ -129,9 +129,9 @@ namespace commerce.Infrastructure.SQLite
 		public new int Update(object obj)
 		{
 			var so = obj as SQLiteObject;
-			// Only NONE becomes Modified; New and Removed keep their state, so a New object is
+			// Only Normal becomes Modified; New and Removed keep their state, so a New object is
 			// still treated as unsaved by InsertOrReplace.
-			if (so.__ATTRIB__ == SQLiteObject.enuAttrib.NONE)
+			if (so.__ATTRIB__ == SQLiteObject.enuAttrib.Normal)
 			{
 				so.__ATTRIB__ = SQLiteObject.enuAttrib.Modified;
 			}

@@ -86,7 +86,7 @@ namespace commerce.Models.Pedidos
             decimal vlrTot = 0;
             decimal beneficio = 0;
 
-            SQLiteAsyncConnection conn = Database.Conexao();
+            SQLiteAsyncConnection conn = Database.GetAsyncConnection();
 
             // Blocks on the async SQLite call, so this method runs synchronously on the caller's
             // thread.
@@ -702,7 +702,7 @@ namespace commerce.Models.Pedidos
         {
             var lst = new List<KITPROM>();
 
-            var conn = Database.Conexao();
+            var conn = Database.GetAsyncConnection();
 
             var kits = await conn.QueryAsync<KITPROM>(SQ.aax(), DateTime.Today, DateTime.Today);
 

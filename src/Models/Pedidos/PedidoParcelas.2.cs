@@ -62,7 +62,7 @@ namespace commerce.Models.Pedidos
             if (condicao_pagamento != null)
             {
                 List<Infrastructure.Tuple<Guid, short, short, short>> PGTO_PARCEL;
-                var conn = commerce.Util.Database.Connection;
+                var conn = commerce.Util.Database.GetConnection();
 
                 using (conn.Lock())
                 {

@@ -93,7 +93,7 @@ namespace commerce.Models.Pedidos
 
                 _cores = string.Empty;
 
-                var connection = Database.GetReadLockConnection();
+                var connection = Database.GetConnection();
 
                 if (_produto.ID_PRODCOR1 != Guid.Empty)
                 {
@@ -136,7 +136,7 @@ namespace commerce.Models.Pedidos
 
                 _cores2 = string.Empty;
 
-                var connection = Database.GetReadLockConnection();
+                var connection = Database.GetConnection();
 
                 if (_produto.ID_PRODCOR1 != Guid.Empty)
                 {
@@ -179,7 +179,7 @@ namespace commerce.Models.Pedidos
                 if (_grade != null)
                     return _grade;
 
-                var connection = Database.GetReadLockConnection();
+                var connection = Database.GetConnection();
 
                 using (connection.Lock())
                 {
@@ -242,7 +242,7 @@ namespace commerce.Models.Pedidos
                 if (_grade2 != null)
                     return _grade2;
 
-                var connection = Database.GetReadLockConnection();
+                var connection = Database.GetConnection();
 
                 using (connection.Lock())
                 {
@@ -525,7 +525,7 @@ namespace commerce.Models.Pedidos
                 if (ID_KITPROM != Guid.Empty
                     && TerminalParams.Instance.getBoolean(TerminalParams.HABILITAR_KIT_PROMOCIONAL))
                 {
-                    var connection = Database.GetReadLockConnection();
+                    var connection = Database.GetConnection();
 
                     using (connection.Lock())
                     {
@@ -637,7 +637,7 @@ namespace commerce.Models.Pedidos
         /// </summary>
         void SetProduto(Guid id)
         {
-            var connection = Database.GetReadLockConnection();
+            var connection = Database.GetConnection();
             using (connection.Lock())
                 _produto = connection.Find<PRODUTO>(f => f.PRODUTO_ID == id);
 
@@ -856,7 +856,7 @@ namespace commerce.Models.Pedidos
                 }
                 pop.QNTKIT = p.QNTKIT;
                 pop.KITVALIDADO = p.KITVALIDADO;
-                var connection = Database.GetReadLockConnection();
+                var connection = Database.GetConnection();
                 using (connection.Lock())
                 {
                     // Commission, flex and discount factors come from the current price table row,

@@ -435,7 +435,7 @@ namespace commerce.Models.Pedidos
                                                     Guid ID_PRODGRPDESC)
         {
             List<ValidaProdutoResult> ret = new List<ValidaProdutoResult>();
-            commerce.Infrastructure.SQLite.SQLiteConnectionWithLock cn = Util.Database.getLocalConnection(false);
+            commerce.Infrastructure.SQLite.SQLiteConnectionWithLock cn = Util.Database.GetConnection(false);
             bool bStart = false;
             bool bOk = false;
             // Sets the quantity on the view model first, with the kit id or Guid.Empty, so the
@@ -1192,7 +1192,7 @@ namespace commerce.Models.Pedidos
             {
                 List<PEDIDO_PRODUTO> PedidoProdutos = null;
                 KITPROM rKitProm = null;
-                commerce.Infrastructure.SQLite.SQLiteAsyncConnection cn = Database.getAsyncConnection(false);
+                commerce.Infrastructure.SQLite.SQLiteAsyncConnection cn = Database.GetAsyncConnection(false);
                 // Only PedidoAnt and PedidoPalm are handled. Any other type leaves the list null
                 // and returns null.
                 switch (Tipo)

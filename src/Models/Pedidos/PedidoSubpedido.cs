@@ -94,7 +94,7 @@ namespace commerce.Models.Pedidos
             // PedidoOpcoesDeFaturamento. For example, two products with different ID_PORTADOR
             // leave Portador unset.
             var ret = new PedidoOpcoesDeFaturamento(this.SUBPEDIDO);
-            var conn = Database.Open();
+            var conn = Database.GetConnection();
             using (conn.Lock())
             {
                 //ID_COND_PGTO
@@ -189,7 +189,7 @@ namespace commerce.Models.Pedidos
                 bck.PEDIDO_PRODUTO_ID = prod.PEDPRODBCK_ID;
                 backup.Add(bck);
             }
-            var conn = Database.Open(seq: false);
+            var conn = Database.GetConnection(false);
             using (conn.Lock())
             {
                 conn.UpdateAll(backup, true);
@@ -244,7 +244,7 @@ namespace commerce.Models.Pedidos
             // sellers, or an empty sub-order, gives null.
             if (PedidoProdutos().Select(prod => prod.ID_VENDEDOR).Distinct().Count() == 1)
             {
-                var conn = Database.Open();
+                var conn = Database.GetConnection();
                 using (conn.Lock())
                 {
                     var vendedor = conn.FindInCache<VENDEDOR>(PedidoProdutos().FirstOrDefault()?.ID_VENDEDOR ?? new Guid());
@@ -271,7 +271,7 @@ namespace commerce.Models.Pedidos
             // the result is null.
             if (PedidoProdutos().Select(prod => prod.ID_SUPERVISOR).Distinct().Count() == 1)
             {
-                var conn = Database.Open();
+                var conn = Database.GetConnection();
                 using (conn.Lock())
                 {
                     var supervidor = conn.FindInCache<SUPERVISOR>(PedidoProdutos().FirstOrDefault()?.ID_SUPERVISOR ?? new Guid());
@@ -493,7 +493,7 @@ namespace commerce.Models.Pedidos
                 return false;
             }
             
-            var conn = Database.Open();
+            var conn = Database.GetConnection();
 
             List<Guid> bonifsReqOutroSubgrupo;
             using (conn.Lock())
@@ -1201,7 +1201,7 @@ namespace commerce.Models.Pedidos
             estoqueLoc = PedidoProdutos().FirstOrDefault().ID_ESTOQUELOC;
             tabPreco = PedidoProdutos().FirstOrDefault().ID_TABPRECO;
 
-            var conn = Database.Open();
+            var conn = Database.GetConnection();
             using (conn.Lock())
             {
                 dscfor = conn.Table<PRODGRPDESC>().Where(h => (h.ID_UF == Guid.Empty || h.ID_UF == Sessao.Instance.Cliente.ID_UF) && (h.ID_TABPRECO == Guid.Empty || h.ID_TABPRECO == tabPreco) && (h.ID_ESTOQUELOC == Guid.Empty || h.ID_ESTOQUELOC == estoqueLoc)).ToList();

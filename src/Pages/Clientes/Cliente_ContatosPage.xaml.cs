@@ -81,7 +81,7 @@ namespace commerce.Pages.Clientes
 
             Task.Factory.StartNew(async () =>
             {
-                List<CONTATO> data = await Database.a(false).Table<CONTATO>().Where(nametext => nametext.ID_CLIENTE == CLIENTE_ID).OrderBy(websrt => websrt.NOME).ToListAsync();
+                List<CONTATO> data = await Database.GetAsyncConnection(false).Table<CONTATO>().Where(nametext => nametext.ID_CLIENTE == CLIENTE_ID).OrderBy(websrt => websrt.NOME).ToListAsync();
                 // The query runs off the main thread, so the list may only be assigned back on it.
                 Device.BeginInvokeOnMainThread(() =>
                 {

@@ -17,7 +17,7 @@ namespace commerce.Pages.Clientes
             // Default centre used when the client has no stored coordinates; the geocoder result
             // may replace it later.
             Position posicao = new Position(37, -122);
-            Infrastructure.SQLite.SQLiteConnectionWithLock connWithLock = Util.Database.A(readOnly: false);
+            Infrastructure.SQLite.SQLiteConnectionWithLock connWithLock = Util.Database.GetConnection(false);
             // Reads the client under the connection lock; Find returns null for an unknown id, and
             // the code that follows dereferences it without a check.
             using (var idisp = connWithLock.Lock(aka.bje.r()))

@@ -15,7 +15,7 @@ namespace commerce.Pages.Clientes
             // stays empty until it finishes.
             Task.Run(async () =>
             {
-                var cliente = await Util.Database.a(readOnly: false).FindAsync<DB.CLIENTE>(CLIENTE_ID);
+                var cliente = await Util.Database.GetAsyncConnection(false).FindAsync<DB.CLIENTE>(CLIENTE_ID);
                 Device.BeginInvokeOnMainThread(() =>
                 {
                     // An unknown id leaves the label text null.

@@ -117,7 +117,7 @@ namespace commerce.Pages.Pedidos
                     // city apply only to the customer's city. Only today and later are loaded, and
                     // .Date drops any time part so Contains matches picker dates.
                     var vazio = Textos.Vazio();
-                    var db = Util.Database.Connection(false);
+                    var db = Util.Database.GetConnection(false);
                     using (db.Lock())
                         DatasBloqueadas.AddRange(
                             (from f in db.Table<FERIADO>()
@@ -195,7 +195,7 @@ namespace commerce.Pages.Pedidos
 
             if (mbOptEntrega_EnderecoEntrega)
             {
-                var db = Util.Database.Connection(false);
+                var db = Util.Database.GetConnection(false);
                 using (db.Lock())
                 {
                     ENDEALTPickerCell.ItemsSource = db.Table<ENDEALT>().Where(e => e.ID_CLIENTE == Session.Instance.Cliente.CLIENTE_ID).OrderBy(e => e.NOME).ToList();
@@ -240,7 +240,7 @@ namespace commerce.Pages.Pedidos
             if (endeAlt != null)
             {
                 ENDEALTPickerCell.SelectedValue = endeAlt;
-                var db = Util.Database.Connection(false);
+                var db = Util.Database.GetConnection(false);
                 using (db.Lock())
                 {
                     // The alternate address keeps only the state id, so the UF row is looked up to
@@ -313,7 +313,7 @@ namespace commerce.Pages.Pedidos
                 // gives 3, so a new urgent order is refused.
                 int contPedidosteUrgHoje = TerminalParams.Instance.getInt(TerminalParams.PedUrgEmitidosHoje);
 
-                var db = Util.Database.Connection(false);
+                var db = Util.Database.GetConnection(false);
                 using (db.Lock())
                 {
                     contPedidosteUrgHoje += db.Table<PEDIDO>().Where(p => p.URGENTE == 1).Count();

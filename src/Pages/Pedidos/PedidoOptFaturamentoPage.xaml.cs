@@ -106,7 +106,7 @@ namespace commerce.Pages.Pedidos
 
 			var opcEntrega = Instance.OpcoesDeEntrega;
 
-			var db = Database.A(false);
+			var db = Database.GetConnection(false);
 
 			using (db.Lock(Monitors.PedidoOptFaturamentoPage_PedidoOptFaturamentoPage2))
 			{
@@ -655,7 +655,7 @@ namespace commerce.Pages.Pedidos
 		{
 			if (AcquireTapLock())
 			{
-			var db = Database.A(false);
+			var db = Database.GetConnection(false);
 
 			using (db.Lock(Monitors.PedidoOptFaturamentoPage_OK_OnClick))
 			{

@@ -45,7 +45,7 @@ namespace commerce.Pages.Pedidos
 
             aux = A.S.Instance.Cliente;
 
-            var conn = Database.A(false);
+            var conn = Database.GetConnection(false);
             using (conn.Lock())
             {
                 listMix = conn.Table<MIXBASICO>().Where(x => x.ID_RAMOATIVIDADE == aux.ID_RAMOATIVIDADE).ToList();

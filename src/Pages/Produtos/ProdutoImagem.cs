@@ -52,7 +52,7 @@ namespace commerce.Pages.Produtos
       // A non-empty Guid is looked up in the database; a string is used directly as the file name.
       if (ProdutoId is Guid && (Guid)ProdutoId != Guid.Empty)
       {
-        var db = Database.Persistence();
+        var db = Database.GetConnection();
 
         using (db.Lock())
         {

@@ -238,7 +238,7 @@ namespace commerce.Pages.Produtos
         /// </summary>
         public void TrocaProduto(Guid PRODUTO_ID)
         {
-            SQLiteConnectionWithLock pDB = Database.A(false);
+            SQLiteConnectionWithLock pDB = Database.GetConnection(false);
             using (pDB.Lock(bje.gR()))
             {
                 PRODUTO pPRODUTO = pDB.Find<PRODUTO>(PRODUTO_ID);

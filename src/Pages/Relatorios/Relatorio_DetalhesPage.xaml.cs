@@ -79,7 +79,7 @@ namespace commerce.Pages.Relatorios
 		public async Task<bool> montaRelatorio(RELAT Re)
 		{
 			R = Re;
-			var dbs = Database.A();
+			var dbs = Database.GetConnection();
 
 			Title = R.NOME;
 
@@ -1247,7 +1247,7 @@ namespace commerce.Pages.Relatorios
 		public async void selecionaCliente()
 		{
 			List<CLIENTE> clientes = null;
-			var dbs = Database.A();
+			var dbs = Database.GetConnection();
 			using (dbs.Lock())
 			{
 				clientes = new List<CLIENTE>(dbs.Table<CLIENTE>());
@@ -1270,7 +1270,7 @@ namespace commerce.Pages.Relatorios
 
 			IList lista = null;
 
-			var dbs = Database.A();
+			var dbs = Database.GetConnection();
 			using (dbs.Lock())
 			{
 				TableMapping map = dbs.GetMapping(tipoClasse);
@@ -1294,7 +1294,7 @@ namespace commerce.Pages.Relatorios
 		/// </summary>
 		public async void SITUACAO_OnTapped(object sender, EventArgs e)
 		{
-			var dbs = Database.A();
+			var dbs = Database.GetConnection();
 			List<TPPEDIDOSTATUS> tpPedidoStatus = null;
 			using (dbs.Lock())
 			{
@@ -1376,7 +1376,7 @@ namespace commerce.Pages.Relatorios
 		/// </summary>
 		public async void DATA_OnTapped(object sender, EventArgs e)
 		{
-			var dbs = Database.A();
+			var dbs = Database.GetConnection();
 
 			var selecionaData = new SelecionaDataPage();
 			await Navigation.PushModalAsync(new NavigationPage(selecionaData));

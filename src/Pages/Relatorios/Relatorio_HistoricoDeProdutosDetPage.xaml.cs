@@ -13,7 +13,7 @@ namespace commerce.Pages.Relatorios
         public Relatorio_HistoricoDeProdutosDetPage(Guid CLIINFOPROD_ID, Guid PRODUTO_ID)
 		{
 			InitializeComponent ();
-            var connection = Util.Database.Get(false);
+            var connection = Util.Database.GetConnection(false);
             using (connection.Lock("Relatorio_HistoricoDeProdutosDetPage"))
             {
                 CLIINFOPRODSection.BindingContext = connection.Table<DB.CLIINFOPROD>().Where(x => x.CLIINFOPROD_ID == CLIINFOPROD_ID).FirstOrDefault();

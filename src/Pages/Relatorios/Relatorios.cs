@@ -20,7 +20,7 @@ namespace commerce.Pages.Relatorios
         {
             // Reports stored locally are listed first. The server-enabled built-in reports are
             // added after them, and the whole list is sorted by name.
-            List<DB.RELAT> Relatorios = await Util.Database.AsyncConnection(false).Table<DB.RELAT>().ToListAsync() ?? new List<DB.RELAT>();
+            List<DB.RELAT> Relatorios = await Util.Database.GetAsyncConnection(false).Table<DB.RELAT>().ToListAsync() ?? new List<DB.RELAT>();
             Util.ConfigBooleanArray Relatorios_servidor = TerminalParams.Instance.getBooleanArray(cfgRelatoriosServidor);
 
             // The position in this array is the report type given to the built-in entries, so
@@ -73,7 +73,7 @@ namespace commerce.Pages.Relatorios
         public static Task<List<DB.RELAT>> RelatoriosPorCliente()
         {
             return Task.Factory.StartNew(() => {
-                Infrastructure.SQLite.SQLiteConnectionWithLock db = Util.Database.Connection(false);
+                Infrastructure.SQLite.SQLiteConnectionWithLock db = Util.Database.GetConnection(false);
                 // The synchronous connection is held under the cfgDBrelat lock while the type 4
                 // reports are read.
                 using (db.Lock(cfgDBrelat))
@@ -89,7 +89,7 @@ namespace commerce.Pages.Relatorios
         /// </summary>
         public static async Task<Task> GeraRelatorio_Tipo3(DB.RELAT R)
         {
-            List<DB.RELAT_ITM> rows = await Util.Database.AsyncConnection(false).Table<DB.RELAT_ITM>().Where(n => n.ID_RELAT == R.RELAT_ID).OrderBy(n => n.ID_FILT).ToListAsync();
+            List<DB.RELAT_ITM> rows = await Util.Database.GetAsyncConnection(false).Table<DB.RELAT_ITM>().Where(n => n.ID_RELAT == R.RELAT_ID).OrderBy(n => n.ID_FILT).ToListAsync();
 
             // Expects the static result to hold at least two dates (start at index 0, end at index
             // 1) set before this is called; any other type fails the cast, and fewer than two
@@ -184,7 +184,7 @@ namespace commerce.Pages.Relatorios
         /// </summary>
         public static async Task<Task> GeraRelatorio_Tipo5(DB.RELAT R, object item)
         {
-            List<DB.RELAT_ITM> rows = await Util.Database.AsyncConnection(false).Table<DB.RELAT_ITM>().Where(n => n.ID_RELAT == R.RELAT_ID).OrderBy(n => n.ID_FILT).ToListAsync();
+            List<DB.RELAT_ITM> rows = await Util.Database.GetAsyncConnection(false).Table<DB.RELAT_ITM>().Where(n => n.ID_RELAT == R.RELAT_ID).OrderBy(n => n.ID_FILT).ToListAsync();
 
             // TAB_FILT names a type in the same namespace as C_Administrador_De. Type.GetType
             // returns null if the name does not resolve, and the next line then throws.
@@ -263,7 +263,7 @@ namespace commerce.Pages.Relatorios
 
         public static async Task<Task> GeraRelatorio_Tipo6(DB.RELAT R)
         {
-            await Util.Database.AsyncConnection(false).Table<DB.RELAT_ITM>().Where(n => n.ID_RELAT == R.RELAT_ID).OrderBy(n => n.ID_FILT).ToListAsync();
+            await Util.Database.GetAsyncConnection(false).Table<DB.RELAT_ITM>().Where(n => n.ID_RELAT == R.RELAT_ID).OrderBy(n => n.ID_FILT).ToListAsync();
 
             Relatorio_DetalhesPage page = new Relatorio_DetalhesPage(null, null) { Title = R.NOME };
             return ((App)Application.Current).PushAsync(page);
@@ -278,7 +278,7 @@ namespace commerce.Pages.Relatorios
         /// </summary>
         public static void GeraChumbado_Tipo0(DB.RELAT R)
 		{
-            Guid vendedorId = ((long) Util.Database.Connection().Table<DB.CONFIGURACAO>().First().id_vendedor).ToGuid();
+            Guid vendedorId = ((long) Util.Database.GetConnection().Table<DB.CONFIGURACAO>().First().id_vendedor).ToGuid();
 
             DateTime mesAtual, mesAnterior, mesRetrasado;
             mesAtual = mesAnterior = DateTime.Today;
@@ -319,11 +319,11 @@ namespace commerce.Pages.Relatorios
             List<DB.PEDIDO_ANT> pedidos_ant;
             // The rows are read under a lock on the shared connection object, so other code that
             // locks on the same object does not use it at the same time.
-            lock (Util.Database.Connection())
-                pedidos_ant = Util.Database.Connection().Table<DB.PEDIDO_ANT>().Where(x => x.DATA >= mesRetrasado && (x.ID_VENDEDOR == Guid.Empty || x.ID_VENDEDOR == vendedorId || x.ID_SUPERVISOR == vendedorId)).ToList();
+            lock (Util.Database.GetConnection())
+                pedidos_ant = Util.Database.GetConnection().Table<DB.PEDIDO_ANT>().Where(x => x.DATA >= mesRetrasado && (x.ID_VENDEDOR == Guid.Empty || x.ID_VENDEDOR == vendedorId || x.ID_SUPERVISOR == vendedorId)).ToList();
             List<DB.PEDIDO> pedidos;
-            lock (Util.Database.Connection())
-                pedidos = Util.Database.Connection().Table<DB.PEDIDO>().Where(x => x.DATA >= mesRetrasado && (x.ID_VENDEDOR == Guid.Empty || x.ID_VENDEDOR == vendedorId || x.ID_SUPERVISOR == vendedorId)).ToList();
+            lock (Util.Database.GetConnection())
+                pedidos = Util.Database.GetConnection().Table<DB.PEDIDO>().Where(x => x.DATA >= mesRetrasado && (x.ID_VENDEDOR == Guid.Empty || x.ID_VENDEDOR == vendedorId || x.ID_SUPERVISOR == vendedorId)).ToList();
 
             Dictionary<Guid, int> atual = new Dictionary<Guid, int>();
             Dictionary<Guid, int> mesPassado = new Dictionary<Guid, int>();
@@ -411,14 +411,14 @@ namespace commerce.Pages.Relatorios
 
             int linha = 1;
 
-            lock (Util.Database.Connection())
+            lock (Util.Database.GetConnection())
                 while (enumAtual.MoveNext() && enumMesPassado.MoveNext() && enumMesRetrasado.MoveNext())
                 {
                     grid.RowDefinitions.Add(new RowDefinition { Height = 20 });
 
                     // Looks up the client by the key of the current month's enumerator. Get throws
                     // if no CLIENTE row has that id.
-                    var cli = Util.Database.Connection().Get<DB.CLIENTE>((object)enumAtual.Current.Key);
+                    var cli = Util.Database.GetConnection().Get<DB.CLIENTE>((object)enumAtual.Current.Key);
                     grid.Children.Add(new Label { Text = cli.RSOCIAL, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.White }, 0, linha);
                     // A count of 0 is shown as N/D rather than as zero.
                     grid.Children.Add(new Label { Text = enumAtual.Current.Value != 0 ? enumAtual.Current.Value.ToString() : "N/D", VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.White }, 1, linha);
@@ -462,7 +462,7 @@ namespace commerce.Pages.Relatorios
 		/// </summary>
 		public static void GeraChumbado_Tipo1(DB.RELAT R)
 		{
-            Guid vendedorId = ((long)Util.Database.Connection().Table<DB.CONFIGURACAO>().First().id_vendedor).ToGuid();
+            Guid vendedorId = ((long)Util.Database.GetConnection().Table<DB.CONFIGURACAO>().First().id_vendedor).ToGuid();
 
             DateTime mesAtual, mesAnterior, mesRetrasado;
             mesAtual = mesAnterior = DateTime.Today;
@@ -492,11 +492,11 @@ namespace commerce.Pages.Relatorios
                 
 
             List<DB.PEDIDO_ANT> pedidos_ant;
-            lock (Util.Database.Connection())
-                pedidos_ant = Util.Database.Connection().Table<DB.PEDIDO_ANT>().Where(x => x.DATA >= mesRetrasado && (x.ID_VENDEDOR == Guid.Empty || x.ID_VENDEDOR == vendedorId || x.ID_SUPERVISOR == vendedorId)).ToList();
+            lock (Util.Database.GetConnection())
+                pedidos_ant = Util.Database.GetConnection().Table<DB.PEDIDO_ANT>().Where(x => x.DATA >= mesRetrasado && (x.ID_VENDEDOR == Guid.Empty || x.ID_VENDEDOR == vendedorId || x.ID_SUPERVISOR == vendedorId)).ToList();
             List<DB.PEDIDO> pedidos;
-            lock (Util.Database.Connection())
-                pedidos = Util.Database.Connection().Table<DB.PEDIDO>().Where(x => x.DATA >= mesRetrasado && (x.ID_VENDEDOR == Guid.Empty || x.ID_VENDEDOR == vendedorId || x.ID_SUPERVISOR == vendedorId)).ToList();
+            lock (Util.Database.GetConnection())
+                pedidos = Util.Database.GetConnection().Table<DB.PEDIDO>().Where(x => x.DATA >= mesRetrasado && (x.ID_VENDEDOR == Guid.Empty || x.ID_VENDEDOR == vendedorId || x.ID_SUPERVISOR == vendedorId)).ToList();
 
             Dictionary<Guid, int> atual = new Dictionary<Guid, int>();
             Dictionary<Guid, int> mesPassado = new Dictionary<Guid, int>();
@@ -508,8 +508,8 @@ namespace commerce.Pages.Relatorios
             string query = "SELECT (SUM(pIt.valor))/pIt.qtd as max FROM pedido_ant p INNER JOIN pedido_itm_ant pIt ON p.id_pedido = pIt.id_pedido WHERE p.id_pedido = (SELECT p.id_pedido FROM pedido_ant p WHERE (p.data >= ? AND p.data <= getdate() AND (p.id_vendedor = '00000000-0000-0000-0000-000000000000' OR p.id_vendedor = ? OR p.id_supervisor = ?))) UNION SELECT (SUM(pIt.valor))/pIt.qtd as MAX FROM pedido p INNER JOIN pedido_itm pIt ON p.id_pedido = pIt.id_pedido WHERE p.id_pedido = (SELECT p.id_pedido FROM pedido p WHERE (p.data >= ? AND p.data <= getdate() AND (p.id_vendedor = '00000000-0000-0000-0000-000000000000' OR p.id_vendedor = ? OR p.id_supervisor = ?))) ORDER BY MAX DESC LIMIT 1 OFFSET(SELECT COUNT(p.id_pedido)/10 FROM pedido_ant p INNER JOIN pedido_itm_ant pIt ON p.id_pedido = pIt.id_pedido WHERE p.id_pedido = (SELECT p.id_pedido FROM pedido_ant p WHERE (p.data >= ? AND p.data <= getdate() AND (p.id_vendedor = '00000000-0000-0000-0000-000000000000' OR p.id_vendedor = ? OR p.id_supervisor = ?))) UNION SELECT(SUM(pIt.valor))/ pIt.qtd as MAX FROM pedido p INNER JOIN pedido_itm pIt ON p.id_pedido = pIt.id_pedido WHERE p.id_pedido = (SELECT p.id_pedido FROM pedido p WHERE (p.data >= ? AND p.data <= getdate() AND (p.id_vendedor = '00000000-0000-0000-0000-000000000000' OR p.id_vendedor = ? OR p.id_supervisor = ?))))";
 
             int max = 0;
-            lock (Util.Database.Connection())
-                max = Util.Database.Connection().Query<Item>(query, mesRetrasado, vendedorId, vendedorId, mesRetrasado, vendedorId, vendedorId).Count;
+            lock (Util.Database.GetConnection())
+                max = Util.Database.GetConnection().Query<Item>(query, mesRetrasado, vendedorId, vendedorId, mesRetrasado, vendedorId, vendedorId).Count;
 
             // Unlike the per-client report, a client is added here only to the months in which it
             // has orders. Each dictionary's Count is therefore the number of distinct clients with
@@ -557,8 +557,8 @@ namespace commerce.Pages.Relatorios
             // The total is kept as a double so that the ratios below divide as floating point.
             // When there are no clients, each ratio becomes NaN or infinity rather than throwing.
             double clientesTotais = 0;
-            lock (Util.Database.Connection())
-                clientesTotais = Util.Database.Connection().Table<DB.CLIENTE>().Count();
+            lock (Util.Database.GetConnection())
+                clientesTotais = Util.Database.GetConnection().Table<DB.CLIENTE>().Count();
 
             grid.RowDefinitions.Add(new RowDefinition { Height = 20 });
 

@@ -126,7 +126,7 @@ namespace commerce.Pages.Sistema
         {
             // SQLite returns the single row "ok" when no problems are found; otherwise the alert
             // shows the first reported problem.
-            var result = await Database.GetInstance().ExecuteScalarAsync<string>("PRAGMA integrity_check");
+            var result = await Database.GetAsyncConnection().ExecuteScalarAsync<string>("PRAGMA integrity_check");
             await DisplayAlert(AppResources.Atencao, result, AppResources.Ok);
         }
     }

@@ -42,7 +42,7 @@ namespace commerce.Pages.Sistema
 					// The database is read under its lock; the file checks below run outside it.
 					// Any exception leaves fotos at -1 or partial and lst possibly null, and the
 					// empty catch swallows it.
-					SQLiteConnectionWithLock db = Util.Database.Atual(false);
+					SQLiteConnectionWithLock db = Util.Database.GetConnection(false);
 
                     using (db.Lock())
 						lst = db.Table<PRODUTO_FOTO>().ToList();

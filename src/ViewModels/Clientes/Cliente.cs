@@ -47,7 +47,7 @@ namespace commerce.ViewModels.Clientes
             {
                 return Property.Get(async () =>
                 {
-                    return await Database.Get().FindAsync<DB.CLIENTE>(CLIENTE_ID);
+                    return await Database.GetAsyncConnection().FindAsync<DB.CLIENTE>(CLIENTE_ID);
                 }, this, nameof(database));
             }
         }
@@ -193,7 +193,7 @@ namespace commerce.ViewModels.Clientes
                     if (ID_UF == null)
                         return ND;
 
-                    var uf = await Database.Get().FindInCacheAsync<UF>(ID_UF);
+                    var uf = await Database.GetAsyncConnection().FindInCacheAsync<UF>(ID_UF);
 
                     return uf?.NOME ?? ND;
                 }, null, nameof(ID_UF_NOME));
@@ -258,7 +258,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_CATCLI == null) return ND;
 
-                    var catcli = await Database.Get().FindInCacheAsync<CATCLIENTE>(ID_CATCLI);
+                    var catcli = await Database.GetAsyncConnection().FindInCacheAsync<CATCLIENTE>(ID_CATCLI);
 
                     return catcli?.DESCRICAO ?? ND;
                 }, null, nameof(ID_CATCLI_DESCRICAO));
@@ -278,7 +278,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_RAMOATIVIDADE == null) return ND;
 
-                    var ramoAtividade = await Database.Get().FindInCacheAsync<RAMOATIVIDADE>(ID_RAMOATIVIDADE);
+                    var ramoAtividade = await Database.GetAsyncConnection().FindInCacheAsync<RAMOATIVIDADE>(ID_RAMOATIVIDADE);
 
                     return ramoAtividade?.DESCRICAO ?? ND;
                 }, null, nameof(ID_RAMOATIVIDADE_DESCRICAO));
@@ -298,7 +298,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_CLICONCEITO == null) return ND;
 
-                    var cliconceito = await Database.Get().FindInCacheAsync<CLICONCEITO>(ID_CLICONCEITO);
+                    var cliconceito = await Database.GetAsyncConnection().FindInCacheAsync<CLICONCEITO>(ID_CLICONCEITO);
 
                     return cliconceito?.DESCRICAO ?? ND;
                 }, null, nameof(ID_CLICONCEITO_DESCRICAO));
@@ -318,7 +318,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_HOLDING == null) return ND;
 
-                    var holding = await Database.Get().FindInCacheAsync<HOLDING>(ID_HOLDING);
+                    var holding = await Database.GetAsyncConnection().FindInCacheAsync<HOLDING>(ID_HOLDING);
 
                     return holding?.NOME ?? ND;
                 }, null, nameof(ID_HOLDING_DESCRICAO));
@@ -340,7 +340,7 @@ namespace commerce.ViewModels.Clientes
                     // no price table or it is not found.
                     if (ID_TABPRECO == null) return null;
 
-                    var tabpreco = await Database.Get().FindInCacheAsync<TABPRECO>(ID_TABPRECO);
+                    var tabpreco = await Database.GetAsyncConnection().FindInCacheAsync<TABPRECO>(ID_TABPRECO);
 
                     return tabpreco?.DESCRICAO;
                 }, null, nameof(ID_TABPRECO_DESCRICAO));
@@ -361,7 +361,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_PORTADOR == null) return ND;
 
-                    var portador = await Database.Get().FindInCacheAsync<PORTADOR>(ID_PORTADOR);
+                    var portador = await Database.GetAsyncConnection().FindInCacheAsync<PORTADOR>(ID_PORTADOR);
 
                     return portador?.DESCRICAO ?? ND;
                 }, null, nameof(ID_PORTADOR_DESCRICAO));
@@ -381,7 +381,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_COND_PGTO == null) return ND;
 
-                    var cond_pgto = await Database.Get().FindInCacheAsync<COND_PGTO>(ID_COND_PGTO);
+                    var cond_pgto = await Database.GetAsyncConnection().FindInCacheAsync<COND_PGTO>(ID_COND_PGTO);
 
                     return cond_pgto?.DESCRICAO ?? ND;
                 }, null, nameof(ID_COND_PGTO_DESCRICAO));
@@ -402,7 +402,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_TRANSP == null) return ND;
 
-                    var transp = await Database.Get().FindInCacheAsync<TRANSP>(ID_TRANSP);
+                    var transp = await Database.GetAsyncConnection().FindInCacheAsync<TRANSP>(ID_TRANSP);
 
                     return transp?.NOME ?? ND;
                 }, null, nameof(ID_TRANSP_NOME));
@@ -422,7 +422,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_DESCONTO == null) return ND;
 
-                    var desconto = await Database.Get().FindInCacheAsync<DESCONTO>(ID_DESCONTO);
+                    var desconto = await Database.GetAsyncConnection().FindInCacheAsync<DESCONTO>(ID_DESCONTO);
 
                     return desconto?.DESCRICAO ?? ND;
                 }, null, nameof(ID_DESCONTO_DESCRICAO));
@@ -458,7 +458,7 @@ namespace commerce.ViewModels.Clientes
 
                     // Database.Get(false) is used here and in Titulos, while the record and
                     // lookups use Database.Get().
-                    var database = Database.Get(false);
+                    var database = Database.GetAsyncConnection(false);
 
                     var colunas = await database.Table<CLICAMPO>().ToListAsync();
 
@@ -637,7 +637,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     var ret = new ClienteTitulos();
 
-                    var database = Database.Get(false);
+                    var database = Database.GetAsyncConnection(false);
 
                     // The status filter in the WHERE clause turns the LEFT JOIN on TITULOSTATUS
                     // into an inner match, so bills with no status row are left out. In the NOME
@@ -721,7 +721,7 @@ namespace commerce.ViewModels.Clientes
                 return Property.Get(async () =>
                 {
                     // Newest follow-ups come first.
-                    return await Database.Get().Table<ACOMP>().Where(w => w.ID_CLIENTE == this.CLIENTE_ID).OrderByDescending(o => o.DATA).ToListAsync();
+                    return await Database.GetAsyncConnection().Table<ACOMP>().Where(w => w.ID_CLIENTE == this.CLIENTE_ID).OrderByDescending(o => o.DATA).ToListAsync();
                 }, null, nameof(Acompanhamentos));
             }
         }

@@ -115,7 +115,7 @@ namespace commerce.ViewModels.Favoritos
                 bValido = false;
             }
 
-            var oTemPendente = await Database.Link.Table<FAVORITO>().Where(p => p.TITULO.Equals(_Titulo)).FirstOrDefaultAsync();
+            var oTemPendente = await Database.GetAsyncConnection().Table<FAVORITO>().Where(p => p.TITULO.Equals(_Titulo)).FirstOrDefaultAsync();
             // A row with the same title is allowed only when it is the record being edited.
             if (oTemPendente != null && (oTemPendente.FAVORITO_ID != _oFavorito.FAVORITO_ID))
             {
@@ -146,7 +146,7 @@ namespace commerce.ViewModels.Favoritos
             // products present in ItemsSource.
             if (!_IsNew)
             {
-                List<Guid> lProdutoId = (from p in await Database.Link.Table<FAVORITO_PRODUTO>().Where(p => p.ID_FAVORITO == _oFavorito.FAVORITO_ID).ToListAsync() select p.ID_PRODUTO).ToList();
+                List<Guid> lProdutoId = (from p in await Database.GetAsyncConnection().Table<FAVORITO_PRODUTO>().Where(p => p.ID_FAVORITO == _oFavorito.FAVORITO_ID).ToListAsync() select p.ID_PRODUTO).ToList();
                 foreach (Guid ID_PRODUTO in lProdutoId)
                     _AddFavoritoCommand(ID_PRODUTO);
 
@@ -185,7 +185,7 @@ namespace commerce.ViewModels.Favoritos
                     return;
                 }
 
-                SQLiteAsyncConnection oSQLiteAsyncConnection = Database.Link;
+                SQLiteAsyncConnection oSQLiteAsyncConnection = Database.GetAsyncConnection();
                 _oFavorito.TITULO = _Titulo;
                 _oFavorito.DATAREG = DateTime.Now.ToLocalTime();
                 await oSQLiteAsyncConnection.InsertOrReplaceAsync(_oFavorito);

@@ -200,7 +200,7 @@ namespace commerce.ViewModels.Mensagens
 			DATA = DateTime.Now;
 			FROM = commerce.Util.UserLogin.USER_LOGIN;
 
-			var db = commerce.Util.Database.A();
+			var db = commerce.Util.Database.GetConnection();
 			using (db.Lock(LOCKED.OUTBOX_INSERT))
 			{
 				// A message built with the parameterless constructor keeps the default Guid as Id,
@@ -246,7 +246,7 @@ namespace commerce.ViewModels.Mensagens
 		{
 			List<DB.MSGDEST> list;
 			List<DB.MSGDEST> SELECIONADOS;
-			var db = commerce.Util.Database.A();
+			var db = commerce.Util.Database.GetConnection();
 			using (db.Lock(LOCKED.MSGDEST_SELECT))
 			{
 				list = db.Table<DB.MSGDEST>().OrderBy(c => c.NOME).ToList();
@@ -284,7 +284,7 @@ namespace commerce.ViewModels.Mensagens
 			// Only received messages have a row to update. Outgoing ones just change in memory.
 			if (Tipo == MensagemTipo.Inbox)
 			{
-				var db = commerce.Util.Database.A();
+				var db = commerce.Util.Database.GetConnection();
 				using (db.Lock(LOCKED.INBOX_SELECT))
 				{
 					var inbox = db.Find<DB.INBOX>(Id);

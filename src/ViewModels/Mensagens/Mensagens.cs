@@ -135,7 +135,7 @@ namespace commerce.ViewModels.Mensagens
             // not blocked.
             if (!AcquireTapLock()) return;
             var _item = args;
-            var idb = Util.Database.DB(false);
+            var idb = Util.Database.GetConnection(false);
             using (idb.Lock(FontImageSource.IcProdEmp))
             {
                 SQLiteObject obj;
@@ -281,7 +281,7 @@ namespace commerce.ViewModels.Mensagens
 
         private ObservableCollection<Mensagem> ReloadINBOX()
         {
-            var idb = Util.Database.DB(false);
+            var idb = Util.Database.GetConnection(false);
             using (idb.Lock(FontImageSource.IcEstoque))
             {
                 // The filter and the columns are both lowercased, so matching ignores case. For
@@ -450,7 +450,7 @@ namespace commerce.ViewModels.Mensagens
 
         private ObservableCollection<Mensagem> ReloadOUTBOX()
         {
-            var idb = Util.Database.DB(false);
+            var idb = Util.Database.GetConnection(false);
             // This uses a different lock key than the INBOX reload.
             using (idb.Lock(FontImageSource.IcEstProd))
             {

@@ -49,7 +49,7 @@ namespace commerce.ViewModels.Mensagens
             // sorted, so the constructor returns before any items exist.
             Task.Factory.StartNew(async () => {
 
-            SQLiteAsyncConnection connFLASH = commerce.Util.Database.a();
+            SQLiteAsyncConnection connFLASH = commerce.Util.Database.GetAsyncConnection();
             if (oCanal != null)
                     listaFlash =  await connFLASH.Table<FLASH>().Where(f => f.ID_FLASHCANAL == oCanal.FLASHCANAL_ID).ToListAsync();
                 else

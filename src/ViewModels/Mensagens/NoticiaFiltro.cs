@@ -34,7 +34,7 @@ namespace commerce.ViewModels.Mensagens
             // page is shown.
             if (CANAL_ID != Guid.Empty)
             {
-                oCanal   = await commerce.Util.Database.a().Table<FLASHCANAL>().Where(x => x.FLASHCANAL_ID == CANAL_ID).FirstOrDefaultAsync();
+                oCanal   = await commerce.Util.Database.GetAsyncConnection().Table<FLASHCANAL>().Where(x => x.FLASHCANAL_ID == CANAL_ID).FirstOrDefaultAsync();
 
                 if (oCanal != null)
                     CancelText = oCanal.DESCRICAO;
@@ -73,7 +73,7 @@ namespace commerce.ViewModels.Mensagens
         {
             if (AcquireTapLock())
             {
-                List<FLASHCANAL>                listCanal  = await Util.Database.a().Table<FLASHCANAL>().ToListAsync();
+                List<FLASHCANAL>                listCanal  = await Util.Database.GetAsyncConnection().Table<FLASHCANAL>().ToListAsync();
                 object                          oRetorno   = null;
                 BuscaPage                       buscaPage  = new BuscaPage(listCanal, Books.aJ(), Books.G(), null);
                     buscaPage.Title                        = AppResources.selecione;

@@ -41,7 +41,7 @@ namespace commerce.ViewModels.Pedidos
             ShowToolbarOkCommand = true;
             ShowToolbarCancelCommand = true;
             var list = Subpedido.DescontosPorGrupoDeProdutos();
-            SQLiteConnectionWithLock universe = Database.A(false);
+            SQLiteConnectionWithLock universe = Database.GetConnection(false);
             List<PRODORIG> allgeolocalization;
             // Origins are loaded once with the lock held, then searched in memory for each group.
             using (universe.Lock())
@@ -79,7 +79,7 @@ namespace commerce.ViewModels.Pedidos
             var descontos = Subpedido.DescontosPorGrupoDeProdutos();
             var GrpDescGuid = descontos.Select(d => d.Value).ToList();
             List<PRODGRPDESC> PRODGRPDESC;
-            SQLiteConnectionWithLock universe = Database.A(false);
+            SQLiteConnectionWithLock universe = Database.GetConnection(false);
             using (universe.Lock())
                 PRODGRPDESC = universe.Table<PRODGRPDESC>().Where(d => GrpDescGuid.Contains(d.PRODGRPDESC_ID)).ToList();
             foreach (var Desc in ItemsSource)

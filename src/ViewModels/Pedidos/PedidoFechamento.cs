@@ -250,7 +250,7 @@ namespace commerce.ViewModels.Pedidos
                 if (!S.Instance.Config().OptPedido_SuperEnvPedVend)
                     return false;
 
-                SQLiteConnectionWithLock conn = commerce.Util.Database.ConnWithLock(false);
+                SQLiteConnectionWithLock conn = commerce.Util.Database.GetConnection(false);
                 using (conn.Lock(nameof(DB.VENDEDOR))) {
                     return conn.Table<VENDEDOR>().Count() > 0;
                 }
@@ -275,7 +275,7 @@ namespace commerce.ViewModels.Pedidos
                 if (!S.Instance.Config().OptCotacao_SupervisorAutCot)
                     return false;
 
-                SQLiteConnectionWithLock conn = commerce.Util.Database.ConnWithLock(false);
+                SQLiteConnectionWithLock conn = commerce.Util.Database.GetConnection(false);
                 using (conn.Lock(nameof(SUPERVISOR)))
                 {
                     return conn.Table<SUPERVISOR>().Count() > 0;

@@ -64,7 +64,7 @@ namespace commerce.ViewModels.Pedidos
 			Dictionary<Guid, decimal> dicQtdPorGrpEsp = subpedido.ItensProdutos().QuantidadePorGruposEspeciais();
 
 			// Grupos Especiais
-			SQLiteConnectionWithLock conn = Database.A(false);
+			SQLiteConnectionWithLock conn = Database.GetConnection(false);
 			// Each section holds the lock only while it reads its table and builds its rows. The
 			// lock is released before the next section's totals are computed.
 			using (conn.Lock(ApplicationConstants.SHORT_TIMEOUT))

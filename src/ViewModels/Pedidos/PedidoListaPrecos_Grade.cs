@@ -86,7 +86,7 @@ namespace commerce.ViewModels.Pedidos
 		{
 			DB.PRODGRADE Grade;
 
-			var connection = Database.CreateConnection_LibLookup(false);
+			var connection = Database.GetConnection(false);
 			using (connection.Lock())
 			{
 				Grade = connection.Find<DB.PRODGRADE>(uiIDProdGrade);

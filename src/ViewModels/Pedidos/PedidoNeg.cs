@@ -99,7 +99,7 @@ namespace commerce.ViewModels.Pedidos
         internal async void PopulaCollections(VISITA visita, bool editar = true, int tipoLocal = 2)
         {
             _visita = visita;
-            var connection = Database.a(false);
+            var connection = Database.GetAsyncConnection(false);
                 
             // An empty ID_PEDIDONEG means no negative record exists yet; in that case it is
             // created when the user taps OK.
@@ -144,7 +144,7 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         internal void AgendaVisita(ref Guid idVisita, int tipo)
         {
-            var connection = Database.a(false);
+            var connection = Database.GetAsyncConnection(false);
             if (tipo == 0)
             {
                 if (idVisita != Guid.Empty)
@@ -217,7 +217,7 @@ namespace commerce.ViewModels.Pedidos
                 }
                 else
                 {
-                    SQLiteAsyncConnection connection = Database.a(false);
+                    SQLiteAsyncConnection connection = Database.GetAsyncConnection(false);
                     if(MOTIVO != null && MOTIVO.VALIDALOCGPS){
                         CLIENTE cli = await connection.FindAsync<CLIENTE>(_visita.ID_CLIENTE);
                         // The distance check runs only when the client has both coordinates set; a

@@ -226,7 +226,7 @@ namespace commerce.ViewModels.Pedidos
                 //verifica se vai usar o estoqueLoc do cliente
                 if (TerminalParams.Instance.getBoolean(!Sessao.Instance.Orcamento ? "usarestocloccli" : "CLIENTE_NV_estoqueloc", false))
                 {
-                    var connection = Database.Get(false);
+                    var connection = Database.GetAsyncConnection(false);
 
                     DB.PEDIDO pedido = null;
 
@@ -396,7 +396,7 @@ namespace commerce.ViewModels.Pedidos
                     // quantity and prices are sums, not one product's values.
                     if (p.ID_KITPROM != Guid.Empty && isKitProm())
                     {
-                        var kitProm = await Database.Get(false).Table<KITPROM>().Where(d => d.KITPROM_ID == p.ID_KITPROM).FirstOrDefaultAsync();
+                        var kitProm = await Database.GetAsyncConnection(false).Table<KITPROM>().Where(d => d.KITPROM_ID == p.ID_KITPROM).FirstOrDefaultAsync();
 
                         if (kitProm != null)
                         {
@@ -524,7 +524,7 @@ namespace commerce.ViewModels.Pedidos
 
         protected async void TrocaTabelaDePrecos()
         {
-            var tabelas = await Util.Database.Get(false).Table<TABPRECO>().ToListAsync();
+            var tabelas = await Util.Database.GetAsyncConnection(false).Table<TABPRECO>().ToListAsync();
             var selected = await new BuscaPage(tabelas)
             {
                 Title = AppResources.selecione

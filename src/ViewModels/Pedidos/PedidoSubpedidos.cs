@@ -56,7 +56,7 @@ namespace commerce.ViewModels.Pedidos
                 //Optte por popular o array de dados no ato (lazy) em vez de fazer o usuário esperar um tempo por este array no construtor desta classe.
                 if (_subpedidos == null)
                 {
-                    var CONN = Database.A();
+                    var CONN = Database.GetConnection();
 
                     // Held for the whole build so cache lookups on the shared connection are not
                     // interleaved with other users of the same lock name.

@@ -29,7 +29,7 @@ namespace commerce.ViewModels.Produtos
         private
         async Task<PRODUTO> genProduto( )
         {
-            return await Database.a().FindAsync<PRODUTO>( PRODUTO_ID );
+            return await Database.GetAsyncConnection().FindAsync<PRODUTO>( PRODUTO_ID );
         }
 
         /// <summary>
@@ -178,7 +178,7 @@ namespace commerce.ViewModels.Produtos
         {
             if ( !config_campinfo ) return null;
 
-            var conn = Database.a();
+            var conn = Database.GetAsyncConnection();
 
             var campos = await conn.Table<PRODCAMPO>().ToListAsync();
 

@@ -93,7 +93,7 @@ namespace commerce.ViewModels.Produtos {
         internal void ApagarFavorito(object d) {
             FAVORITO favorito = d as FAVORITO;
             if (favorito != null) {
-                SQLiteConnectionWithLock connection = Database.A(false);
+                SQLiteConnectionWithLock connection = Database.GetConnection(false);
                 using (connection.Lock(aka.bje.aEC())) {
                     // A favorite's product links are deleted before the favorite itself, so no
                     // FAVORITO_PRODUTO row is left pointing at a removed FAVORITO_ID.
@@ -109,7 +109,7 @@ namespace commerce.ViewModels.Produtos {
         }
         
         internal void CarregarFavoritos() {
-            SQLiteConnectionWithLock connection = Database.A(false);
+            SQLiteConnectionWithLock connection = Database.GetConnection(false);
             using (connection.Lock(aka.bje.aEc())) {
                 // Clearing the selection first means the next tap on any row, even the same
                 // favorite, is a change that reopens it; the null value itself opens nothing.

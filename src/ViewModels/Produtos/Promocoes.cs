@@ -56,7 +56,7 @@ namespace commerce.ViewModels.Produtos
             var lista = new List<Promocao>();
             try
             {
-                var connection = Database.a(false);
+                var connection = Database.GetAsyncConnection(false);
 
                 var marcasbloqueadas = new HashSet<Guid>();
                 // The blocked-brand set stays empty unless S.Instance.Aberto is true, since

@@ -23,7 +23,7 @@ namespace commerce.ViewModels.Relatorios
 			// e.g. 30 gives today minus 30 days.
 			var minDate = DateTime.Today.AddDays(-TerminalParams.Instance.getInt(bje.ahD()));
 			var sql = bje.aKL();
-			var conexao = Database.A(false);
+			var conexao = Database.GetConnection(false);
 			// The query runs while the connection lock is held, so the whole result list is built
 			// before it is released.
 			using (conexao.Lock(bje.r()))

@@ -149,7 +149,7 @@ namespace commerce.ViewModels.Rotas
                 VISITA.ID_CLIENTE = CLIENTE.CLIENTE_ID;
                 // The request time is always taken at save, independent of the chosen visit date.
                 VISITA.DT_SOLICITACAO = System.DateTime.Now;
-                var db = Database.DB(false);
+                var db = Database.GetConnection(false);
                 using (db.Lock())
                 {
                     db.Insert(VISITA);

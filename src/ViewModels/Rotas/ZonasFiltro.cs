@@ -26,7 +26,7 @@ namespace commerce.ViewModels.Rotas
             {
                 if (SetProperty(ref _uf, value, () => Uf))
                 {
-                    var db = Database.GetInstance(false);
+                    var db = Database.GetConnection(false);
                     using (db.Lock(() => Uf))
                     {
                         if (value != null && value.UF_ID != Guid.Empty)
@@ -86,7 +86,7 @@ namespace commerce.ViewModels.Rotas
 
         public ZonasFiltro(Guid zona, Guid uf, Guid ramoativ, Guid conceito, Guid catcli, String cidade)
         {
-            var db = Database.GetInstance(false);
+            var db = Database.GetConnection(false);
             using (db.Lock(() => this))
             {
                 if (zona != Guid.Empty)

@@ -269,7 +269,7 @@ namespace commerce.ViewModels.Sistema {
 
                 // The query targets a table named after the type, and _propTextKey is used as the
                 // WHERE condition.
-                CustomSource = await Database.AbaDb(false).QueryAsync(_objectType,
+                CustomSource = await Database.GetAsyncConnection(false).QueryAsync(_objectType,
                     $"select * from {_objectType.Name} WHERE {_propTextKey}");
             }
             else

@@ -36,7 +36,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                     {
                         // Sorted by SITUACAO first and NOME second, so entries with the same
                         // status are grouped and alphabetical within the group.
-                        return await Database.a(false).Table<CLIENTE_PND>().OrderBy(p => p.SITUACAO).ThenBy(p => p.NOME).ToListAsync();
+                        return await Database.GetAsyncConnection(false).Table<CLIENTE_PND>().OrderBy(p => p.SITUACAO).ThenBy(p => p.NOME).ToListAsync();
                     }
                     catch (Exception ex)
                     {
@@ -85,7 +85,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
             {
                 if (await DisplayAlert(Resources.AppResources.msgAlertTitle, "Tem a certeza de que se pretende eliminar este registo?", Resources.AppResources.sim, Resources.AppResources.nao))
                 {
-                    CLIENTE_PND o = obj as CLIENTE_PND; var db = Database.a(false);
+                    CLIENTE_PND o = obj as CLIENTE_PND; var db = Database.GetAsyncConnection(false);
                     // Children go first: F_CLIENTE_PND rows keyed by this id, then C_CLIENTE_PND
                     // rows pointing at it as child, then the CLIENTE_PND row itself, so no linked
                     // row outlives its parent.

@@ -493,7 +493,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                                     this.ENDERECO = result.LOGRADOURO;
                                     // The state is matched by its abbreviation. An unknown
                                     // abbreviation gives null, which clears the state picker.
-                                    this.ID_UF = await Database.a(false).Table<UF>().Where(f => f.SIGLA == result.UF).FirstOrDefaultAsync();
+                                    this.ID_UF = await Database.GetAsyncConnection(false).Table<UF>().Where(f => f.SIGLA == result.UF).FirstOrDefaultAsync();
                                     // The setters do not raise change notifications, so each field
                                     // filled by the lookup must be announced here or the screen
                                     // keeps its old values.
@@ -572,7 +572,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                                             this.COMPLEMENTO = result.Complemento;
                                             this.BAIRRO = result.Bairro;
                                             this.CIDADE = result.Municipio;
-                                            this.ID_UF = await Database.a(false).Table<UF>().Where(f => f.SIGLA == result.Uf).FirstOrDefaultAsync();
+                                            this.ID_UF = await Database.GetAsyncConnection(false).Table<UF>().Where(f => f.SIGLA == result.Uf).FirstOrDefaultAsync();
 
                                             // Every field set from the lookup is announced, since
                                             // none of these setters notify.
@@ -610,7 +610,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 if (!CliPendente)
                 {
                     CadastroNovo = true;
-                    var conn = Database.A(false);
+                    var conn = Database.GetConnection(false);
                     // The connection lock is held for the whole load, so the client row and its
                     // related lookups are read without another thread using the same connection.
                     using (conn.Lock())
@@ -658,7 +658,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 }
                 else
                 {
-                    var conn = Database.A(false);
+                    var conn = Database.GetConnection(false);
                     using (conn.Lock())
                     {
                         // Loads the pending row by its own key. If it is missing, nothing is
@@ -751,7 +751,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
             var config = TerminalParams.Instance;
             var EnableCampos = config.getBooleanArray(TerminalParams.DDSESCEXOKYMOXEYGO);
             var ObrigCampos = config.getBooleanArray(TerminalParams.WSNHFYRIROYWWKPM);
-            var db = Database.A(false);
+            var db = Database.GetConnection(false);
 
             using (db.Lock())
             {
@@ -1002,7 +1002,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
 
             // InsertOrReplaceAsync replaces by primary key. Reloading and saving the same pending
             // record therefore keeps one row instead of adding another.
-            var db = Database.a(false);
+            var db = Database.GetAsyncConnection(false);
             await db.InsertOrReplaceAsync(cli);
 
             // The key is copied back from the saved object, so later saves through this view model

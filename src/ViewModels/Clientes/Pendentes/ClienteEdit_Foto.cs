@@ -169,7 +169,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
             ObservableCollection<CLIENTE_PND_FOTO> ret = null;
             try
             {
-                var db = Util.Database.Read();
+                var db = Util.Database.GetAsyncConnection();
                 if (ClientePndId != Guid.Empty)
                 {
                     var c = await db.FindAsync<CLIENTE_PND>(ClientePndId);
@@ -216,7 +216,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
 
             if (MarcasSelecionadas != null)
             {
-                var db = Util.Database.Read();
+                var db = Util.Database.GetAsyncConnection();
                 // The count is copied into a local so the query expression compares against a
                 // plain value.
                 var n = FOTOS.Count;
@@ -242,7 +242,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         /// </summary>
         internal async Task Save(Guid CLIENTEPND_ID)
         {
-            var db = Util.Database.Read();
+            var db = Util.Database.GetAsyncConnection();
             
             // apagar as fotos
             foreach (var aux in _DELETED)

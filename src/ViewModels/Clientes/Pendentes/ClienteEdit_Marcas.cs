@@ -72,7 +72,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         {
             List<Infrastructure.Tuple<Guid, String, bool, Guid>> ret = null;
 
-            var CONN = Database.Open();
+            var CONN = Database.GetAsyncConnection();
 
             try
             {
@@ -121,7 +121,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         //Via adicionada para esta viewmodel funcionar autonomamente sem a necessidade da view-model ClienteEdit manualmente aplicar a parte que lhe cabe em ter de salvar as marcas.
         internal async Task GravarMarcasAsync(Guid CLIENTEPND_ID)
         {
-            var CONN = Database.Open();
+            var CONN = Database.GetAsyncConnection();
 
             // Existing brand rows for the record are deleted first so unticked brands do not
             // survive the save.

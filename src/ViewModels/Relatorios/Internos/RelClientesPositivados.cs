@@ -13,7 +13,7 @@ namespace commerce.ViewModels.Relatorios.Internos
         {
             Title = commerce.Resources.AppResources.RelClientesPositivados;
 
-            var db = Util.Database.A();
+            var db = Util.Database.GetConnection();
 
             using (db.Lock())
             {

@@ -22,7 +22,7 @@ namespace commerce.ViewModels.Relatorios.Internos
 			Title = AppResources.RelSituacaoFinanceira;
 			var minDate = DateTime.Today.AddDays(-TerminalParams.Instance.getInt(bje.ahD()));
 			var sql = bje.aKm();
-			var conexao = Database.A(false);
+			var conexao = Database.GetConnection(false);
 			using (conexao.Lock(bje.r()))
 				this.ItemSource = conexao.Query<Infrastructure.Tuple<double, int, string, string, Guid>>(sql, global::A.g.Aberto, global::A.g.QuitadoParcialmente, minDate).ToList();
 

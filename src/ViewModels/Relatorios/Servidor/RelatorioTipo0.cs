@@ -20,7 +20,7 @@ namespace commerce.ViewModels.Relatorios.Servidor
 				relatorio.TAM_COLS,
 				relatorio.TIPO_COLS
 			);
-			var connection = Database.ObterConexaoComBanco ();
+			var connection = Database.GetConnection();
 			using (connection.Lock (bje.r ())) {
 				var itens =
 					from item in connection.Table<RELAT_ITM> ()

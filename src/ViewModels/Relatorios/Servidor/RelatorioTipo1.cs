@@ -20,7 +20,7 @@ namespace commerce.ViewModels.Relatorios.Servidor
 			ItemSource = new ObservableCollection<ChartDataPoint> ();
 			PrimaryAxisTitle = bje.G ();
 			SecondaryAxisTitle = bje.G ();
-			var connection = Database.ObterConexaoComBanco ();
+			var connection = Database.GetConnection();
 			using (connection.Lock (bje.r ())) {
 				var itens =
 					from item in connection.Table<RELAT_ITM> ()

@@ -47,7 +47,7 @@ namespace commerce.ViewModels.Relatorios.Servidor
 					';'
 				}) [1];
 			}
-			var connection = Database.ObterConexaoComBanco ();
+			var connection = Database.GetConnection();
 			using (connection.Lock (bje.r ())) {
 				var itens =
 					from item in connection.Table<RELAT_ITM> ()
