@@ -134,7 +134,7 @@ namespace commerce.Controls
             // Cycles through the three layouts: 0, 1, 2, then back to 0. The result is saved as
             // the default view, so the next MultiView opens in the same layout.
             changeCount = (changeCount + 1) % 3;
-            commerce.Util.UserConfig.Instance.setParam(Resources.Layout.ListaProduto.chave_DefaultView, changeCount.ToString());
+            commerce.Util.UserConfig.Instance.setParam(commerce.Resources.Layout.ListaProduto.chave_DefaultView, changeCount.ToString());
             this.PerformView();
         }
         #endregion [Properties]
@@ -143,7 +143,7 @@ namespace commerce.Controls
             this.ChangeViewCommand = new Command(this.ChangeView);
             // The saved layout index wins. If none is saved, the fourth flag of the options array
             // picks layout 1, otherwise layout 0.
-            this.changeCount = commerce.Util.UserConfig.Instance.getInt(Resources.Layout.ListaProduto.chave_DefaultView, TerminalParams.Instance.getBooleanArray(Resources.Layout.ListaProduto.opcoes_DefaultView)[3] ? 1 : 0);
+            this.changeCount = commerce.Util.UserConfig.Instance.getInt(commerce.Resources.Layout.ListaProduto.chave_DefaultView, TerminalParams.Instance.getBooleanArray(commerce.Resources.Layout.ListaProduto.opcoes_DefaultView)[3] ? 1 : 0);
         }
         private static void changed(BindableObject c, object o, object n)
         {
@@ -199,7 +199,7 @@ namespace commerce.Controls
                 case 0:
                     // The type name is Type_Base plus the view name. Type.GetType gives null when
                     // the name does not resolve, and the current child is then kept.
-                    ViewType = Type.GetType(Resources.Layout.ListaProduto.Type_Base + View1);
+                    ViewType = Type.GetType(commerce.Resources.Layout.ListaProduto.Type_Base + View1);
 
                     if (!string.IsNullOrEmpty(Icon1))
                     {
@@ -208,7 +208,7 @@ namespace commerce.Controls
 
                     break;
                 case 1:
-                    ViewType = Type.GetType(Resources.Layout.ListaProduto.Type_Base + View2);
+                    ViewType = Type.GetType(commerce.Resources.Layout.ListaProduto.Type_Base + View2);
 
                     if (!string.IsNullOrEmpty(Icon2))
                     {
@@ -217,7 +217,7 @@ namespace commerce.Controls
 
                     break;
                 case 2:
-                    ViewType = Type.GetType(Resources.Layout.ListaProduto.Type_Base + View3);
+                    ViewType = Type.GetType(commerce.Resources.Layout.ListaProduto.Type_Base + View3);
 
                     if (!string.IsNullOrEmpty(Icon3))
                     {
