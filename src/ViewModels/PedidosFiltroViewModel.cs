@@ -73,7 +73,7 @@ namespace commerce.ViewModels
 			{
 				// The stored status id is matched once the list loads, so the preselection happens
 				// here and not in the constructor.
-				var itemsource = await Database.GetConnection(false).Table<TPPEDIDOSTATUS>().ToListAsync();
+				var itemsource = await Database.GetAsyncConnection(false).Table<TPPEDIDOSTATUS>().ToListAsync();
 
 				if (_tppedidostatus_id != Guid.Empty)
 				{
@@ -101,7 +101,7 @@ namespace commerce.ViewModels
 			async () =>
 			{
 				// Same preselection as the status list, using the stored client id.
-				var itemsource = await Database.GetConnection(false).Table<CLIENTE>().ToListAsync();
+				var itemsource = await Database.GetAsyncConnection(false).Table<CLIENTE>().ToListAsync();
 
 				if (_cliente_id != Guid.Empty)
 				{
@@ -129,7 +129,7 @@ namespace commerce.ViewModels
 			async () =>
 			{
 				// Same preselection as the status list, using the stored holding id.
-				var itemsource = await Database.GetConnection(false).Table<HOLDING>().ToListAsync();
+				var itemsource = await Database.GetAsyncConnection(false).Table<HOLDING>().ToListAsync();
 
 				if (_holding_id != Guid.Empty)
 				{

@@ -193,7 +193,7 @@ namespace commerce.ViewModels
         {
             try
             {
-                var dbBanners = await Util.Database.GetConnection(false).Table<BANNER>().ToListAsync();
+                var dbBanners = await Util.Database.GetAsyncConnection(false).Table<BANNER>().ToListAsync();
 
                 // With no banners, carousel page 2 is dropped, leaving pages 1 and 3.
                 CarouselPageItens = dbBanners.Any() ? new int[] { 1, 2, 3 } : new int[] { 1, 3 };
@@ -249,7 +249,7 @@ namespace commerce.ViewModels
         public IEnumerable<PrincipalMensagem> Mensagens { get => Property.Get(GetMensagens); }
         private async Task<IEnumerable<PrincipalMensagem>> GetMensagens()
         {
-            var db = Util.Database.GetConnection(false);
+            var db = Util.Database.GetAsyncConnection(false);
             try
             {
                 // Shows at most the three newest messages that are not deleted and have ATRIB = 0.
@@ -280,7 +280,7 @@ namespace commerce.ViewModels
 
             // The lookup and the ATRIB reset run in one transaction. A failure inside is logged
             // and leaves oInbox as it was, which may be null.
-            await Util.Database.GetConnection(false).RunInTransactionAsync((c) =>
+            await Util.Database.GetAsyncConnection(false).RunInTransactionAsync((c) =>
             {
                 try
                 {
@@ -322,7 +322,7 @@ namespace commerce.ViewModels
         public List<commerce.Infrastructure.Tuple<decimal, string, Guid>> PedidosNTransmitidos { get => Property.Get(GetPedidosNTransmitidos); }
         private Task<List<commerce.Infrastructure.Tuple<decimal, string, Guid>>> GetPedidosNTransmitidos()
         {
-            var db = Util.Database.GetConnection(false);
+            var db = Util.Database.GetAsyncConnection(false);
             try
             {
                 // Only an exception thrown while the query is started is caught here. A failure
@@ -356,7 +356,7 @@ namespace commerce.ViewModels
 
         private async Task<List<commerce.Infrastructure.Tuple<DateTime, string, Guid>>> GetPedidosDiferenciados()
         {
-            var db = Util.Database.GetConnection(false);
+            var db = Util.Database.GetAsyncConnection(false);
             try
             {
                 // The seller's integer id is turned into a Guid with ToGuid before querying.
@@ -444,7 +444,7 @@ namespace commerce.ViewModels
             try
             {
                 
-                var db = Util.Database.GetConnection(false);
+                var db = Util.Database.GetAsyncConnection(false);
                 RELAT relat = await db.FindAsync<RELAT>(r => r.TIPO == (int)TipoRelatorioSQLite.GraficoPrincipal);
                 
                 if (relat != null)
@@ -494,7 +494,7 @@ namespace commerce.ViewModels
                 var abrirRelatorio = new Pages.Relatorios.RelatoriosPage();
                 try
                 {
-                    var db = Util.Database.GetConnection(false);
+                    var db = Util.Database.GetAsyncConnection(false);
                     var relat = await db.FindAsync<RELAT>(r => r.RELAT_ID == id);
                     await abrirRelatorio.AbrirRelatorio(relat);
                 }
@@ -521,7 +521,7 @@ namespace commerce.ViewModels
             {
                 try
                 {
-                    var db = Util.Database.GetConnection(false);
+                    var db = Util.Database.GetAsyncConnection(false);
                     // Counts orders pending approval: not B2B, no status yet, and supervised by
                     // the current seller.
                     var qtdePedenteAprovacao = await db.Table<ORCAMENT>().Where(p =>
@@ -583,7 +583,7 @@ namespace commerce.ViewModels
             {
                 try
                 {
-                    var db = Util.Database.GetConnection(false);
+                    var db = Util.Database.GetAsyncConnection(false);
 
                     var flashs = await db.Table<FLASH>().ToListAsync();
                     // One alert is added per FLASH row, but only when the user lacks news access
@@ -761,7 +761,7 @@ namespace commerce.ViewModels
             int qtdeTitulos = 0;
             try
             {
-                qtdeTitulos = await Util.Database.GetConnection(false).Table<TITULO>().Where(t =>
+                qtdeTitulos = await Util.Database.GetAsyncConnection(false).Table<TITULO>().Where(t =>
                     (t.ID_TITULOSTATUS == TituloStatus.Aberto || t.ID_TITULOSTATUS == TituloStatus.QuitadoParcialmente) &&
                     t.VENCIMENTO < dtTitTolerancia && t.VALOR > 0).CountAsync();
             }
@@ -847,7 +847,7 @@ namespace commerce.ViewModels
                         FLASH flash = null;
                         try
                         {
-                            flash = await Util.Database.GetConnection(false).Table<FLASH>().FirstOrDefaultAsync();
+                            flash = await Util.Database.GetAsyncConnection(false).Table<FLASH>().FirstOrDefaultAsync();
                         }
                         catch (Exception e)
                         {
@@ -859,7 +859,7 @@ namespace commerce.ViewModels
                             await DisplayAlert(commerce.Resources.AppResources.Atencao, flash.TEXTO, commerce.Resources.AppResources.Ok);
                             try
                             {
-                                await Util.Database.GetConnection(false).DeleteAsync(flash);
+                                await Util.Database.GetAsyncConnection(false).DeleteAsync(flash);
                             }
                             catch (Exception e)
                             {

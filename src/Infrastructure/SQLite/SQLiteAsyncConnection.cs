@@ -55,6 +55,15 @@ namespace commerce.Infrastructure.SQLite
 		public Task<int> InsertOrReplaceAsync(object obj) => RunAsync(c => c.InsertOrReplace(obj));
 
 		public Task<int> DeleteAsync(object obj) => RunAsync(c => c.Delete(obj));
+
+		public Task<int> InsertOrReplaceAllAsync(System.Collections.IEnumerable objects) => RunAsync(c => c.InsertOrReplaceAll(objects));
+
+		public Task<int> ExecuteNonQueryAsync(string query, params object[] args) => RunAsync(c => c.ExecuteNonQuery(query, args));
+
+		/// <summary>
+		/// The action runs inside one transaction, rolled back if it throws.
+		/// </summary>
+		public Task RunInTransactionAsync(Action<SQLiteConnectionWithLock> action) => RunAsync(c => { c.RunInTransaction(() => action(c)); return 0; });
 	}
 
 	/// <summary>

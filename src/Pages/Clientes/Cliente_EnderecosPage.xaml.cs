@@ -29,7 +29,7 @@ namespace commerce.Pages.Clientes
         {
             // The query runs off the UI thread; ItemsSource must be set back on the main thread.
             _ = Task.Factory.StartNew(async () => {
-                var data = await Util.Database.GetConnection(false).
+                var data = await Util.Database.GetAsyncConnection(false).
                     Table<ENDEALT>().
                     Where(a => a.ID_CLIENTE == CLIENTE_ID).
                     OrderBy(a => a.NOME).ToListAsync();

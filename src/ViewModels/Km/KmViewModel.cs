@@ -153,7 +153,7 @@ namespace commerce.ViewModels.Km
 			{
 				var autorized = false;
 
-				var con = Util.Database.GetConnection();
+				var con = Util.Database.GetAsyncConnection();
 
 				// A code is validated only after a rejected reading has shown the field; a
 				// rejected code leaves the screen open so the rep can retry.
@@ -314,7 +314,7 @@ namespace commerce.ViewModels.Km
 		#region Private Methods
 		private async Task Initialization()
 		{
-			var con = Util.Database.GetConnection();
+			var con = Util.Database.GetAsyncConnection();
 
 			_km_ =
 				await con

@@ -166,7 +166,7 @@ namespace commerce.ViewModels.Pedidos
             //Estoque
             decimal[] natur = new decimal[21];
 
-            var db = Util.Database.GetConnection(false);
+            var db = Util.Database.GetAsyncConnection(false);
             var lstKitprom = await db.Table<KITPROMITM>().Where(k => k.KITPROM_ID == _currentKit.KITPROM_ID).ToListAsync();
             string sErro = AppResources.Vazio;
 
@@ -301,7 +301,7 @@ namespace commerce.ViewModels.Pedidos
                 }
                 else
                 {
-                    var db = Util.Database.GetConnection(false);
+                    var db = Util.Database.GetAsyncConnection(false);
                     var lstKitprom = await db.Table<KITPROMITM>().Where(k => k.KITPROM_ID == _currentKit.KITPROM_ID).ToListAsync();
                     decimal somaKitprom = 0;
                     decimal somaTotKitprom = 0;

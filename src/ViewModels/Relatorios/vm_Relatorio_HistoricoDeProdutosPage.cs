@@ -94,7 +94,7 @@ namespace commerce.ViewModels.Relatorios
             // failure leaves the grid empty with no error shown.
             Task.Factory.StartNew(async () =>
             {
-                var database = Util.Database.GetConnection(false);
+                var database = Util.Database.GetAsyncConnection(false);
                 // Guid.Empty means no product was chosen, so every product row for the customer is
                 // loaded.
                 if (produtoId == Guid.Empty)

@@ -171,7 +171,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                     A.S.Instance.ClienterazaoSocial = Capa.RSOCIAL;
                     A.S.Instance.ClienteNome = Capa.NOME;
 
-                    A.S.Instance.ClientePnd = await Util.Database.GetConnection(false).FindAsync<DB.CLIENTE_PND>(Capa.CLIENTEPND_ID);
+                    A.S.Instance.ClientePnd = await Util.Database.GetAsyncConnection(false).FindAsync<DB.CLIENTE_PND>(Capa.CLIENTEPND_ID);
                 }
                 else
                 {

@@ -58,7 +58,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                     List<CLIPND_APROV> list = null;
                     try
                     {
-                        var db = Database.GetConnection();
+                        var db = Database.GetAsyncConnection();
 
                         if ( ClientePndId != Guid.Empty )
                         {
