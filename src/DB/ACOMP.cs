@@ -4,15 +4,17 @@ using SQLite;
 namespace commerce.DB
 {
     /// <summary>
-    /// Follow-up note written about a client.
+    /// One follow-up note on a client, listed newest first on the client's follow-up tab.
     /// </summary>
     public class ACOMP : SQLiteObject
     {
         [PrimaryKey]
         public Guid ACOMP_ID { get; set; }
-        [Indexed]
+
         public Guid ID_CLIENTE { get; set; }
+
         public DateTime DATA { get; set; }
+
         public string OBS { get; set; }
     }
 }

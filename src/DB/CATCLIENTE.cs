@@ -4,13 +4,14 @@ using SQLite;
 namespace commerce.DB
 {
     /// <summary>
-    /// Client category (CLIENTE.ID_CATCLI).
+    /// Client category (group) lookup; CLIENTE.ID_CATCLI and CLIENTE_PND.ID_CATCLI point here.
     /// </summary>
     public class CATCLIENTE : SQLiteObject
     {
         [PrimaryKey]
         public Guid CATCLI_ID { get; set; }
-        [MaxLength(50)]
+
+        [MaxLength(60)]
         public string DESCRICAO { get; set; }
     }
 }
