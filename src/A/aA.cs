@@ -327,7 +327,7 @@ namespace a {
             if (Produto == null) return operacoes;
             var operacoesKit = new List<Guid>();
             if (ID_KITPROMO != Guid.Empty) {
-                var conexao = commerce.Util.Database.A(false);
+                var conexao = commerce.Util.Database.GetConnection(false);
                 if (ID_KITPROMO_tipo == 0 || ID_KITPROMO_tipo == 2) {
                     using (conexao.Lock(ParamEnum.COMERC_PED_KITPROMO_OLD)) {
                         var itens = conexao.Table<KITPROMITM>();
@@ -468,7 +468,7 @@ namespace a
             {
                 global::A.ProdutosViewModel.ProdutoFiltro produtos = Produtos.a();
                 commerce.ViewModels.Produtos.ProdutosFiltro filtro = new commerce.ViewModels.Produtos.ProdutosFiltro(produtos.Estoque, produtos.Repres, produtos.Grupo, produtos.Subgrupo, produtos.GrupoEspecial, produtos.Kit, produtos.Genero, produtos.Linha, produtos.AgruparPorCodigoAlt, Pb, produtos.Favorito, produtos.PerfilCliente, produtos.CaixaAberta, produtos.Operacao, produtos.Marca, produtos.Preco, produtos.PrecoIntervalo, produtos.Colecao);
-                SQLiteAsyncConnection db = commerce.Util.Database.a(false);
+                SQLiteAsyncConnection db = commerce.Util.Database.GetAsyncConnection(false);
                 // Stock location is locked to the preset one only when per-item stock locations
                 // are off; with them on, the user may pick any location.
                 if (ID_ESTOQUELOC != Guid.Empty && global::A.S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem == false)
@@ -531,7 +531,7 @@ namespace a
         /// </summary>
         private static async Task<bool> ExistemBanners()
         {
-            SQLiteAsyncConnection db = commerce.Util.Database.a(false);
+            SQLiteAsyncConnection db = commerce.Util.Database.GetAsyncConnection(false);
             HashSet<Guid> marcasbloqueadas = new HashSet<Guid>();
             // Blocked brands are loaded only while a customer is open; with none open the set
             // stays empty.
@@ -577,7 +577,7 @@ namespace a
                     {
                         // Looks up the kit item by kit and product. If no row exists, PC stays
                         // false, as the header set it.
-                        var kitprit = await commerce.Util.Database.a(false).FindAsync<KITPROMITM>(x => x.ID_KITPROM == KITPROM.KITPROM_ID && x.ID_PRODUTO == Produto.PRODUTO_ID);
+                        var kitprit = await commerce.Util.Database.GetAsyncConnection(false).FindAsync<KITPROMITM>(x => x.ID_KITPROM == KITPROM.KITPROM_ID && x.ID_PRODUTO == Produto.PRODUTO_ID);
                         if (kitprit != null) PC = kitprit.CONTROLAFLEX;
                     }
                 }
@@ -861,11 +861,11 @@ namespace a
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.NRLOTEOBG:
                         // Here Flex holds a Guid, not a decimal. When no REPRES row is found, an
                         // empty description goes into both placeholders.
-                        string descRepres = (await commerce.Util.Database.a(false).FindAsync<REPRES>((Guid)Flex))?.DESCRICAO ?? string.Empty;
+                        string descRepres = (await commerce.Util.Database.GetAsyncConnection(false).FindAsync<REPRES>((Guid)Flex))?.DESCRICAO ?? string.Empty;
                         await B().DisplayAlert(AppResources.Atencao, string.Format(AppResources.PedFabNaoPodeConjunto, descRepres, descRepres), AppResources.Ok);
                         break;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.NRNOTAOBG:
-                        string descGrupo = (await commerce.Util.Database.a(false).FindAsync<PRODGRUPO>((Guid)Flex))?.DESCRICAO ?? string.Empty;
+                        string descGrupo = (await commerce.Util.Database.GetAsyncConnection(false).FindAsync<PRODGRUPO>((Guid)Flex))?.DESCRICAO ?? string.Empty;
                         await B().DisplayAlert(AppResources.Atencao, string.Format(AppResources.PedFabNaoPodeConjunto, descGrupo, descGrupo), AppResources.Ok);
                         break;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.SERIEFLEX:
