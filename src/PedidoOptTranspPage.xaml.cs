@@ -6,6 +6,7 @@ using commerce.Models.Pedidos;
 using commerce.Controls;
 using commerce.Resources;
 using A;
+using AppPreferences = commerce.Terminal.TerminalParams;
 
 namespace commerce
 {

@@ -9,7 +9,6 @@ using commerce.Models.Pedidos;
 using commerce;
 using A;
 
-using Product_PrecosTabelasModel = commerce.Models.Products.PrecosTabelasModel;
 
 namespace commerce
 {

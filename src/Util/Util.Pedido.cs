@@ -4,7 +4,7 @@ using commerce.DB;
 
 namespace commerce.Util
 {
-    internal static partial class Util
+    public static partial class Util
     {
         /// <summary>
         /// The date a number of business days after data: Saturdays and Sundays are skipped and,

@@ -9,10 +9,10 @@ using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using A;
+using AppPreferences = commerce.Terminal.TerminalParams;
 
 namespace commerce.Pages.Pedidos
 {
-	[XamlFilePath("Pages/Pedidos/PedidoProdutosPage.xaml")]
 	public partial class PedidoProdutosPage : BasePage
 	{
 		public PedidoProdutosPage ()

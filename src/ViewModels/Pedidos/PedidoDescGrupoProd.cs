@@ -17,7 +17,6 @@ using commerce.Util;
 
 using commerce.Infrastructure.SQLite;
 using commerce.Models.Pedidos;
-using paweenum = commerce.Infrastructure.Enums.PedidoAcaoWorkFlowEnum;
 using commerce.Infrastructure;
 using Nextdata.Extensions;
 
@@ -41,7 +40,7 @@ namespace commerce.ViewModels.Pedidos
             ShowToolbarOkCommand = true;
             ShowToolbarCancelCommand = true;
             var list = Subpedido.DescontosPorGrupoDeProdutos();
-            SQLiteConnectionWithLock universe = Database.A(false);
+            SQLiteConnectionWithLock universe = Database.GetConnection(false);
             List<PRODORIG> allgeolocalization;
             // Origins are loaded once with the lock held, then searched in memory for each group.
             using (universe.Lock())
@@ -79,7 +78,7 @@ namespace commerce.ViewModels.Pedidos
             var descontos = Subpedido.DescontosPorGrupoDeProdutos();
             var GrpDescGuid = descontos.Select(d => d.Value).ToList();
             List<PRODGRPDESC> PRODGRPDESC;
-            SQLiteConnectionWithLock universe = Database.A(false);
+            SQLiteConnectionWithLock universe = Database.GetConnection(false);
             using (universe.Lock())
                 PRODGRPDESC = universe.Table<PRODGRPDESC>().Where(d => GrpDescGuid.Contains(d.PRODGRPDESC_ID)).ToList();
             foreach (var Desc in ItemsSource)

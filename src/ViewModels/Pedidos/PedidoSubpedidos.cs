@@ -32,7 +32,7 @@ namespace commerce.ViewModels.Pedidos
         ICommand _GravaCommand;
 
         //Configurações sobre como renderizar a assinatura, e quais informações são necessárias renderizar.
-        internal Func<SignatureImageFormat, ImageConstructionSettings, Task<Stream>> acallb;
+        internal Func<SignatureImageFormat, ImageConstructionSettings, Task<Stream>> ObterImagemAssinaturaAsync;
 
         public bool AssinaturaIsVisible
         {
@@ -56,7 +56,7 @@ namespace commerce.ViewModels.Pedidos
                 //Optte por popular o array de dados no ato (lazy) em vez de fazer o usuário esperar um tempo por este array no construtor desta classe.
                 if (_subpedidos == null)
                 {
-                    var CONN = Database.A();
+                    var CONN = Database.GetConnection();
 
                     // Held for the whole build so cache lookups on the shared connection are not
                     // interleaved with other users of the same lock name.
@@ -127,7 +127,7 @@ namespace commerce.ViewModels.Pedidos
             // receives the signature callback so the signature can be rendered when saving.
             var vm = new PedidoFechamento(1)
             {
-                acallback_GetSignature = acallb
+                ObterImagemAssinaturaAsync = ObterImagemAssinaturaAsync
             };
 
             vm.GravaCommand.Execute(null);
