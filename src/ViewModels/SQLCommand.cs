@@ -9,7 +9,7 @@ namespace commerce.ViewModels
         internal const string EMPTY = "", SPACE = " ", SPACE_EM_DASH_SPACE = " — ", SPLIT_IN_SEPARATOR = "','";
         internal const string FORMAT_DECIMAL = "N2", FORMATTER_ESTOQUEAVK_UNIDADEMEDIDA = "{0} {1}", FORMATTER_Produto_ProdutoGrade3 = " {0}";
         internal const string FORMATTER_Produto_Embalagem = "{2} {0}: {1:N2}";
-        internal const string FORMATTER_Produto = nameof(Produto), FORMATTER_Produto_Tarefa = "Produto {0}: carregando", FORMATTER_Produto_Concluido = "Produto {0}: carregado";
+        internal const string FORMATTER_Produto = "Produto", FORMATTER_Produto_Tarefa = "Produto {0}: carregando", FORMATTER_Produto_Concluido = "Produto {0}: carregado";
         internal const string FILE_NOIMAGE = "sem_foto_produto.png";
 
         // Column names read by id, and setting keys.

@@ -34,6 +34,7 @@ namespace commerce.Tests
         public void Dispose() => File.Delete(Path);
     }
 
+    [Collection("Database")]
     public class DatabaseTests : IClassFixture<DatabaseFixture>
     {
         static SQLiteConnection Raw => Database.GetConnection();
