@@ -751,11 +751,12 @@ namespace commerce.Models.Pedidos
                 polab.DESCCLI = this.DESCCLI;
                 polab.PRECOFLEX = this.PRECOFLEX;
 
-                // Grade slot 0 of QNTGRADE is never copied; only slots 1 to 20 map to QTDGRD01
-                // through QTDGRD20, so the array must keep at least 21 entries.
+                // Grade slot 0 of QNTGRADE is never copied; only slots 1 to 20 map to QNT_1
+                // through QNT_20 (the columns were named QTDGRD01..20, which the row does not
+                // have), so the array must keep at least 21 entries.
                 for (int i = 1; i < 21; i++)
                 {
-                    var prop = polab.GetType().GetRuntimeProperty($"QTDGRD{i.ToString("D2")}");
+                    var prop = polab.GetType().GetRuntimeProperty($"QNT_{i}");
                     prop.SetValue(polab, this.QNTGRADE[i]);
                 }
                 polab.OBS = this.OBS;
@@ -845,11 +846,11 @@ namespace commerce.Models.Pedidos
 
                 pop.DESCCLI = p.DESCCLI;
                 pop.PRECOFLEX = p.PRECOFLEX;
-                // Same 1 to 20 mapping as ConvertTo, read back by reflection; each QTDGRDnn
+                // Same 1 to 20 mapping as ConvertTo, read back by reflection; each QNT_n
                 // property must exist and hold a decimal, or the cast and lookup throw.
                 for (int i = 1; i < 21; i++)
                 {
-                    var prop = typeof(PEDIDO_PRODUTO).GetRuntimeProperty($"QTDGRD{i.ToString("D2")}");
+                    var prop = typeof(PEDIDO_PRODUTO).GetRuntimeProperty($"QNT_{i}");
                     pop.QNTGRADE[i] = (decimal)prop.GetValue(p);
                 }
                 pop.QNTKIT = p.QNTKIT;
