@@ -3,6 +3,7 @@ using commerce.Controls.Xaml;
 using Xamarin.Forms;
 using commerce.Helpers;
 using commerce.Util;
+using commerce.Terminal;
 using Xamarin.Forms.Xaml;
 
 namespace commerce.Pages.Rotas
@@ -22,7 +23,7 @@ namespace commerce.Pages.Rotas
         /// </summary>
         public int ClientesExtrasListView_GetRowHeight()
         {
-            var configs = GlobalNavigator.Instance.getBooleanArray(GlobalParam.VARIOS_PARAM);
+            var configs = TerminalParams.Instance.getBooleanArray(GlobalParam.VARIOS_PARAM);
             // 20 covers the grid's Padding of 10 at top and bottom.
             int labelsHeight = 20;
             int altura = 0;

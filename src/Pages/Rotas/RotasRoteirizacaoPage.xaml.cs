@@ -9,10 +9,9 @@ using commerce.Models.Rotas;
 using commerce.Util;
 using commerce.Terminal;
 using commerce.ViewModels.Rotas;
-using SQLite;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Resources = commerce.Resources.AppResources;
+using AppResources = commerce.Resources.AppResources;
 
 namespace commerce.Pages.Rotas
 {
@@ -46,66 +45,7 @@ namespace commerce.Pages.Rotas
                 {
                     using (conn.Lock(nameof(GetDataSource)))
                     {
-                        // Each weekday gets a 2-bit slot in DIAS, starting at bit 0 for Sunday; 3
-                        // shifted by DayOfWeek*2 sets both bits of that slot. Example: Wednesday
-                        // is 3, so the mask is 3 << 6 = 192. A route matches when either bit of
-                        // the slot is set.
-                        var diasDaSemana = 3 << ((int)DataDaRota.DayOfWeek) * 2;
-
-                        foreach (ROTA rota in conn.Table<ROTA>().Where(r => (r.DIAS & diasDaSemana) != 0)
-                                                  .OrderBy(r => r.DATAINICIAL))
-                        {
-                            //Primeiro vai verificar se a rota precisa ser exibida na data selecionada pelo usuário
-                            if (rota.INTERVALO == 0)
-                            {
-                                // With INTERVALO 0 the route runs only on its start date. Routes
-                                // are read in DATAINICIAL order, so the first route that matches
-                                // wins and the loop stops there.
-                                if (rota.DATAINICIAL.Date == DataDaRota)
-                                {
-                                    rRota = rota;
-                                    break;
-                                }
-                                continue;
-                            }
-
-                            // With INTERVALO 1 the route runs every week, so the weekday mask has
-                            // already matched it.
-                            if (rota.INTERVALO == 1)
-                            {
-                                rRota = rota;
-                                break;
-                            }
-
-                            // This moves DATAINICIAL forward to the first date on or after it that
-                            // falls on the chosen weekday. It changes only the in-memory copy, and
-                            // from then on the date lines up with DataDaRota, so the day
-                            // difference is a whole number of weeks.
-                            while (rota.DATAINICIAL.DayOfWeek != DataDaRota.DayOfWeek)
-                            {
-                                rota.DATAINICIAL = rota.DATAINICIAL.AddDays(1);
-                            }
-                            //Após esse While, a Rota Selecionada estará com a mesma data da semana selecionada
-                            //sendo assim verificar pegar o intervalo e dividir pela quantidade de dias de Intervalo
-                            //exemplo: 7dias * Quantidade de Intervalos
-                            //Caso a Divisão for TRUE significa então que a Rota deve ser exibida 
-
-                            //Como a rota faz validação com o dia da semana, caso a data inicial for menor que a data inicial dela
-                            //a rota não será exibida.
-                            if (rota.DATAINICIAL <= DataDaRota)
-                            {
-                                // Example: with INTERVALO 2, a start date moved to Monday the 1st
-                                // and a chosen Monday the 15th give a difference of 14, and 14 %
-                                // 14 = 0, so the route is shown. Monday the 8th gives 7 and is
-                                // skipped.
-                                var dif = (DataDaRota - rota.DATAINICIAL).TotalDays;
-                                if (Convert.ToInt32(dif) % (7 * rota.INTERVALO) == 0)
-                                {
-                                    rRota = rota;
-                                    break;
-                                }
-                            }
-                        }
+                        rRota = RotaDoDia.Buscar(conn.Table<ROTA>(), DataDaRota);
                     }
                 }
 
@@ -117,7 +57,7 @@ namespace commerce.Pages.Rotas
                         // The positional parameters bind in order of the ? marks. Customers come
                         // from the route's ROTACLI rows, or from VISITA rows of today through
                         // tomorrow.
-                        var geral = conn.Query<CLIENTE>("SELECT * FROM CLIENTE where CLIENTE_ID in (select ID_CLIENTE from ROTACLI where ID_ROTA = ?) or CLIENTE_ID in (select ID_CLIENTE from VISITA where Data >= ? and Data <= ? and ID_ROTACLI = ?)", DateTime.Today, DateTime.Today.AddDays(1), Guid.Empty, rRota.ROTA_ID);
+                        var geral = conn.Query<CLIENTE>("SELECT * FROM CLIENTE where CLIENTE_ID in (select ID_CLIENTE from ROTACLI where ID_ROTA = ?) or CLIENTE_ID in (select ID_CLIENTE from VISITA where Data >= ? and Data <= ? and ID_ROTACLI = ?)", rRota.ROTA_ID, DateTime.Today, DateTime.Today.AddDays(1), Guid.Empty);
 
                         // These dates are DateTime.Today and not DataDaRota, so the logged visits
                         // listed are always today's, whatever date is chosen.
@@ -174,7 +114,7 @@ namespace commerce.Pages.Rotas
                     {
                         CLIENTESListView.ItemsSource = ROTADataSource;
                         ((TabbedPage)Parent).Title =
-                            $@"{Resources.Rota} {DataDaRota}";
+                            $@"{AppResources.Rota} {DataDaRota}";
                     });
                 }
 
@@ -209,8 +149,8 @@ namespace commerce.Pages.Rotas
             var config = new DatePromptConfig
             {
                 SelectedDate = DataDaRota,
-                OkText = Resources.Ok,
-                CancelText = Resources.Cancelar
+                OkText = AppResources.Ok,
+                CancelText = AppResources.Cancelar
             };
             DatePromptResult a = await UserDialogs.Instance.DatePromptAsync(config);
             if (a.Ok)
@@ -226,13 +166,12 @@ namespace commerce.Pages.Rotas
 
             var pageAction = new Rota_SelectActionPage(vm, VisitasRestantes);
 
-            await Navigation.PushAsync(pageAction);
-
             var result = await (pageAction.BindingContext as RotasSelectAction).Result();
 
             switch (result)
             {
                     case RotasSelectAction.AcaoSelecionada.Pedidoneg:
+                    case RotasSelectAction.AcaoSelecionada.Pedido:
                         VISITA rVisitaNeg = null;
                         SQLiteConnectionWithLock connNeg = Database.GetConnection(false);
                         using (connNeg.Lock(nameof(CLIENTESListView_HandleItemTapped)))
@@ -249,6 +188,7 @@ namespace commerce.Pages.Rotas
                                 ID_ROTACLI = vm.ROTACLI_ID.ROTACLI_ID,
                                 ZONA = 0
                             };
+                        rVisitaNeg.GeneratePrimaryKey();
                         if (Models.Sistema.App.Current.Coords != null)
                         {
                             rVisitaNeg.LATITUDE = Models.Sistema.App.Current.Coords.Latitude;
@@ -261,14 +201,22 @@ namespace commerce.Pages.Rotas
                             rVisitaNeg.DATA_ABERTURA = DateTime.Now;
                         }
 
-                        break;
-                    case RotasSelectAction.AcaoSelecionada.Pedido:
+                        if (result == RotasSelectAction.AcaoSelecionada.Pedidoneg)
+                            await new Zonas().PedidoNegFactory(rVisitaNeg, false, 1);
+                        else
+                        {
+                            A.S.Instance.Visita = rVisitaNeg;
+                            var retorno = await A.S.IniciarPedido(rVisitaNeg.ID_CLIENTE, false);
+                            if (!retorno.Success)
+                                await DisplayAlert(AppResources.Atencao, retorno.Message, AppResources.Ok);
+                        }
                         break;
                     case RotasSelectAction.AcaoSelecionada.VisitaAbrir:
                         break;
                     case RotasSelectAction.AcaoSelecionada.VisitaFechar:
                         break;
                     case RotasSelectAction.AcaoSelecionada.Detalhes:
+                        await Navigation.PushAsync(new commerce.Pages.Clientes.ClienteTabPage(vm.ID_CLIENTE.CLIENTE_ID));
                         break;
             }
 

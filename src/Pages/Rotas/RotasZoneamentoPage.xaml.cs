@@ -77,7 +77,7 @@ namespace commerce.Pages.Rotas
                     VisitaViewModel cliente_atual = vm.ItemsSourceClientes.FirstOrDefault(x => x.ID_CLIENTE.CLIENTE_ID == vm.ProximoCliente.CLIENTE_ID);
                     if (cliente_atual != null)
                     {
-                        ((ListView)sender).ScrollTo(cliente_atual, ScrollToPosition.MakeVisible, false);
+                        ((Xamarin.Forms.ListView)sender).ScrollTo(cliente_atual, ScrollToPosition.MakeVisible, false);
                     }
                 }
             }

@@ -2,6 +2,7 @@ namespace commerce.Pages.Rotas {
 	using System;
 	using System.Collections.Generic;
 	using commerce.Controls;
+	using commerce.DB;
 	using commerce.ViewModels.Rotas;
 	using Xamarin.Forms;
 	using System.Threading.Tasks;
@@ -23,12 +24,12 @@ namespace commerce.Pages.Rotas {
 			if(this.AcquireTapLock()) {
 				var filtroViewModel = FILTROTableView.BindingContext as ZonasFiltro;
 				var filtro = new Dictionary<string, object> {
-					{ nameof(Zona_.ZONA_ID), filtroViewModel?.Zona?.ZONA_ID ?? Guid.Empty },
-					{ nameof(Uf_.UF_ID), filtroViewModel?.Uf?.UF_ID ?? Guid.Empty },
-					{ nameof(RamoAtividade.RAMOATIVIDADE_ID), filtroViewModel?.RamoAtividade?.RAMOATIVIDADE_ID ?? Guid.Empty },
-					{ nameof(RamoAtividade.CLICONCEITO_ID), filtroViewModel?.Conceito?.CLICONCEITO_ID ?? Guid.Empty },
-					{ nameof(Catcliente_.CATCLI_ID), filtroViewModel?.Catcliente?.CATCLI_ID ?? Guid.Empty },
-					{ nameof(Uf_.CIDADE), filtroViewModel?.Cidade?.Item1 ?? string.Empty }
+					{ nameof(ZONA.ZONA_ID), filtroViewModel?.Zona?.ZONA_ID ?? Guid.Empty },
+					{ nameof(UF.UF_ID), filtroViewModel?.Uf?.UF_ID ?? Guid.Empty },
+					{ nameof(RAMOATIVIDADE.RAMOATIVIDADE_ID), filtroViewModel?.RamoAtividade?.RAMOATIVIDADE_ID ?? Guid.Empty },
+					{ nameof(CLICONCEITO.CLICONCEITO_ID), filtroViewModel?.Conceito?.CLICONCEITO_ID ?? Guid.Empty },
+					{ nameof(CATCLIENTE.CATCLI_ID), filtroViewModel?.Catcliente?.CATCLI_ID ?? Guid.Empty },
+					{ nameof(CLIENTE.CIDADE), filtroViewModel?.Cidade?.Item1 ?? string.Empty }
 				};
 				tcs.SetResult(filtro);
 				Navigation.PopModalAsync();

@@ -153,13 +153,13 @@ namespace commerce.ViewModels.Km
 			{
 				var autorized = false;
 
-				var con = Util.Database.GetConnection();
+				var con = Util.Database.GetAsyncConnection();
 
 				// A code is validated only after a rejected reading has shown the field; a
 				// rejected code leaves the screen open so the rep can retry.
 				if (IsVisibleCodAutorizacao && CodigoAutorizacao != 0)
 				{
-					autorized = await Authorization.ValidarChaveDeOperacao(CodigoAutorizacao);
+					autorized = await Auth.Autorizado(CodigoAutorizacao);
 
 					if (!autorized)
 					{
@@ -177,9 +177,7 @@ namespace commerce.ViewModels.Km
 						var KmLimitMax = TerminalParams.Instance.getInt(Constants.SETTING_KM_MAXIMO);
 						var KmLimitMin = TerminalParams.Instance.getInt(Constants.SETTING_KM_MINIMO);
 
-						// Only checked when the previous day was closed. Example: last KMFINAL
-						// 1000, minimum 50, maximum 300 accepts 950 to 1300 without a code.
-						if (_km_ != null && _km_.DATAFIM > new DateTime(1970, 1, 1) && ((decimal)KmInformado < (_km_.KMFINAL - KmLimitMin) || (decimal)KmInformado > (_km_.KMFINAL + KmLimitMax)))
+						if (KmLimites.InicioForaDoIntervalo(_km_, KmInformado, KmLimitMin, KmLimitMax))
 						{
 							IsVisibleCodAutorizacao = true;
 							await Page.DisplayAlert(AppResources.Atencao, AppResources.KmIniForaInterval, AppResources.Ok);
@@ -216,9 +214,7 @@ namespace commerce.ViewModels.Km
 						var datNow2 = datNow.AddMonths(1).AddDays(-1);
 						int diasUteis = Util.Util.diasUteisEntreDatas(datNow, datNow2, DayOfWeek.Saturday, true);
 						var Margem = 1 + TerminalParams.Instance.getDecimal(Constants.SETTING_KM_MARGEM_LIMITE) / 100;
-						// Monthly limit spread over working days, widened by the margin percent.
-						// Example: 2200 km over 22 days with a 10% margin allows 110 km per day.
-						var Limite = (KmMaximo / (decimal)diasUteis) * Margem;
+						var Limite = KmLimites.LimiteDiario(KmMaximo, diasUteis, Margem);
 
 						if (((decimal)KmInformado - _km_.KMINICIAL) > Limite)
 						{
@@ -306,7 +302,7 @@ namespace commerce.ViewModels.Km
 		public async Task<bool> Result()
 		{
 			isModal = true;
-			await Navigation.PushModalAsync(Pages.KmPage, this, true);
+			await Navigation.PushModalAsync(Common.PageName.KmPage, this, true);
 			return await taskCompletion.Task;
 		}
 		#endregion
@@ -314,7 +310,7 @@ namespace commerce.ViewModels.Km
 		#region Private Methods
 		private async Task Initialization()
 		{
-			var con = Util.Database.GetConnection();
+			var con = Util.Database.GetAsyncConnection();
 
 			_km_ =
 				await con
@@ -322,10 +318,8 @@ namespace commerce.ViewModels.Km
 				.OrderByDescending(km => km.DATAINI)
 				.FirstOrDefaultAsync();
 
-			// Start-of-day mode when no row exists or the latest row already has a final reading;
-			// otherwise the latest row is still open and this is the closing entry.
 			isKmIni =
-				_km_ == null || (_km_.DATAINI < DateTime.Now && _km_.KMFINAL > 0);
+				KmLimites.InicioDoDia(_km_);
 
 			IsVisibleKmIni = isKmIni;
 			IsVisibleKmFim = !isKmIni;

@@ -87,7 +87,7 @@ namespace commerce.ViewModels.Rotas
             
             // Counts visits already made today; with a limit of 10 and 7 done, VisitasRestantes is
             // 3, and it can go negative.
-            var te = await Database.GetConnection(false).ExecuteScalarAsync<int>(bje.ajj(), DateTime.Today);
+            var te = await Database.GetAsyncConnection(false).ExecuteScalarAsync<int>(bje.ajj(), DateTime.Today);
             VisitasRestantes = TerminalParams.Instance.getInt(bje.fb()) - te;
 
             // Ordering is offered for one status only while visits remain, and for the other

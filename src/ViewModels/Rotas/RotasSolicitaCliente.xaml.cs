@@ -149,6 +149,7 @@ namespace commerce.ViewModels.Rotas
                 VISITA.ID_CLIENTE = CLIENTE.CLIENTE_ID;
                 // The request time is always taken at save, independent of the chosen visit date.
                 VISITA.DT_SOLICITACAO = System.DateTime.Now;
+                VISITA.GeneratePrimaryKey();
                 var db = Database.DB(false);
                 using (db.Lock())
                 {
@@ -158,8 +159,7 @@ namespace commerce.ViewModels.Rotas
 
                 VisitaViewModel vvm = new VisitaViewModel();
                 vvm.ID_CLIENTE = CLIENTE;
-                // Read after the insert so it carries the key SQLite-net assigns on insert, if the
-                // key is auto-incremented.
+                // Carries the key generated before the insert.
                 vvm.ID_VISITA = VISITA.VISITA_ID;
                 vvm.STATUS = VISITA.ESTADO;
                 vvm.ORDEM = VISITA.ORDEM;

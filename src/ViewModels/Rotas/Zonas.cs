@@ -91,7 +91,7 @@ namespace commerce.ViewModels.Rotas
                 var ev = args as ItemTappedEventArgs;
                 VisitaViewModel v = (VisitaViewModel)ev.Item;
                 RotasSelectAction rsa = new RotasSelectAction();
-                rsa.SetVisita(v);
+                rsa.LoadCommands(v);
                 var result = await rsa.Result();
                 switch (result)
                 {
@@ -128,7 +128,7 @@ namespace commerce.ViewModels.Rotas
                 var ev = args as ItemTappedEventArgs;
                 VisitaViewModel v = (VisitaViewModel)ev.Item;
                 RotasSelectAction rsa = new RotasSelectAction();
-                rsa.SetVisita(v);
+                rsa.LoadCommands(v);
                 var result = await rsa.Result();
                 switch (result)
                 {
@@ -798,8 +798,8 @@ namespace commerce.ViewModels.Rotas
             var oVisita = ClienteExtra ? await CarregaVisitaExtra(v) : await CriaVisita(v);
             oVisita.LATLONGTIMEOUT = ZonaGPS_Timeout;
             // Must be set before IniciarPedido so the order flow can see the visit it belongs to.
-            Atendimento.Instance.Visita = oVisita;
-            var retorno = await Atendimento.IniciarPedido(oVisita.ID_CLIENTE, false);
+            A.S.Instance.Visita = oVisita;
+            var retorno = await A.S.IniciarPedido(oVisita.ID_CLIENTE, false);
             if (!retorno.Success)
             {
                 await Dialogos().DisplayAlert(K.ATENCAO, retorno.Message, Resources.AppResources.Ok);
@@ -897,6 +897,7 @@ namespace commerce.ViewModels.Rotas
                 ORDEM = 0,
                 ZONA = 1
             };
+            visita.GeneratePrimaryKey();
             if (commerce.Models.Sistema.App.Current.Coords != null)
             {
                 visita.LATITUDE = commerce.Models.Sistema.App.Current.Coords.Latitude;
@@ -911,6 +912,61 @@ namespace commerce.ViewModels.Rotas
 
             await commerce.Util.Database.GetAsyncConnection(false).InsertOrReplaceAsync(visita);
             return visita;
+        }
+
+        // Opens a visit to the client without an order, under the same checks as an order.
+        async Task ZonaIniciarVisita(VisitaViewModel v)
+        {
+            if (DataSync.Instance.IsRunning)
+            {
+                await Dialogos().DisplayAlert(K.ATENCAO, Resources.AppResources.ErroPedDuranteSinc, Resources.AppResources.Ok);
+                return;
+            }
+            if (!await verificaLimiteVisitasSemSincronismo())
+                return;
+            if (TerminalParams.Instance.getBoolean(K.GPS_ACTIVE, false) && !CoordenadasValidas())
+            {
+                await Dialogos().DisplayAlert(K.ATENCAO, K.tele_erro_coords, Resources.AppResources.Ok);
+                return;
+            }
+            var oVisita = v.ID_VISITA != Guid.Empty ? await CarregaVisitaExtra(v) : await CriaVisita(v);
+            oVisita.DATA_ABERTURA = DateTime.Now;
+            await commerce.Util.Database.GetAsyncConnection(false).InsertOrReplaceAsync(oVisita);
+            AtualizaListas();
+        }
+
+        // Drops the visit of today that was opened without an order or a refusal; one that has
+        // either is closed instead.
+        async Task ZonaCancelarVisita(VisitaViewModel v)
+        {
+            var connection = commerce.Util.Database.GetAsyncConnection(false);
+            var oVisita = v.ID_VISITA != Guid.Empty ? await connection.FindAsync<VISITA>(v.ID_VISITA)
+                : await connection.Table<VISITA>().Where(i => i.ID_CLIENTE == v.ID_CLIENTE.CLIENTE_ID && i.DATA >= DateTime.Today && i.ESTADO == VisitaStatus.Visitado).FirstOrDefaultAsync();
+            if (oVisita == null)
+                return;
+            if (oVisita.ID_PEDIDO == Guid.Empty && oVisita.ID_PEDIDONEG == Guid.Empty)
+                await connection.DeleteAsync(oVisita);
+            else
+            {
+                oVisita.DATA_FECHAMENTO = DateTime.Now;
+                await connection.UpdateAsync(oVisita);
+            }
+            AtualizaListas();
+        }
+
+        void AtualizaListas()
+        {
+            ItemsSourceClientes.Requery();
+            Property.Invalidate(nameof(ItemsSourceClientesExtras));
+        }
+
+        // Shows the client's receivables, then the refusal screen of the visit.
+        internal async Task AcessaFinanceiroCliente(VISITA visita, bool ClienteExtra, int tipoLocal)
+        {
+            var page = new Cliente_TitulosPage { BindingContext = new ViewModels.Clientes.Cliente { CLIENTE_ID = visita.ID_CLIENTE } };
+            await ((App)Xamarin.Forms.Application.Current).PushModalAsync(new NavigationPage(page));
+            await page.Result();
+            await PedidoNegFactory(visita, ClienteExtra, tipoLocal);
         }
 
         #endregion

@@ -11,11 +11,15 @@ namespace commerce.ViewModels.Rotas
     /// </summary>
     public class ZonasFiltro : Base
     {
+        // Cities come from the clients' own addresses (there is no city table), at most 100 by name.
+        const string sSqlGetCidades = "SELECT DISTINCT CIDADE AS Item1 FROM CLIENTE WHERE CIDADE <> '' ORDER BY CIDADE LIMIT 100";
+        const string sSqlGetCidadesByUF = "SELECT DISTINCT CIDADE AS Item1 FROM CLIENTE WHERE CIDADE <> '' AND ID_UF = ? ORDER BY CIDADE LIMIT 100";
+
         ZONA _zona;
         public ZONA Zona
         {
             get => _zona;
-            set => SetProperty(ref _zona, value, () => Zona);
+            set => SetProperty(ref _zona, value);
         }
 
         UF _uf;
@@ -24,15 +28,15 @@ namespace commerce.ViewModels.Rotas
             get => _uf;
             set
             {
-                if (SetProperty(ref _uf, value, () => Uf))
+                if (SetProperty(ref _uf, value))
                 {
                     var db = Database.GetInstance(false);
-                    using (db.Lock(() => Uf))
+                    using (db.Lock())
                     {
                         if (value != null && value.UF_ID != Guid.Empty)
-                            CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(Base.sSqlGetCidadesByUF, Uf.UF_ID);
+                            CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(sSqlGetCidadesByUF, Uf.UF_ID);
                         else
-                            CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(Base.sSqlGetCidades);
+                            CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(sSqlGetCidades);
 
                         // Re-selects the current city in the new list so it is kept only when it
                         // is also a city of the new state; otherwise Cidade becomes null. The
@@ -42,8 +46,8 @@ namespace commerce.ViewModels.Rotas
                         // CidadesItemsSource has a plain setter, so the list change is announced
                         // here by hand; this must come after Cidade is set so the view sees the
                         // new list.
-                        RaisePropertyChanged(() => CidadesItemsSource);
-                        RaisePropertyChanged(() => Cidade);
+                        OnPropertyChanged(() => CidadesItemsSource);
+                        OnPropertyChanged(() => Cidade);
                     }
                 }
             }
@@ -53,28 +57,28 @@ namespace commerce.ViewModels.Rotas
         public RAMOATIVIDADE RamoAtividade
         {
             get => _RamoAtividade;
-            set => SetProperty(ref _RamoAtividade, value, () => RamoAtividade);
+            set => SetProperty(ref _RamoAtividade, value);
         }
 
         CLICONCEITO _conceito;
         public CLICONCEITO Conceito
         {
             get => _conceito;
-            set => SetProperty(ref _conceito, value, () => Conceito);
+            set => SetProperty(ref _conceito, value);
         }
 
         CATCLIENTE _catcli;
         public CATCLIENTE Catcliente
         {
             get => _catcli;
-            set => SetProperty(ref _catcli, value, () => Catcliente);
+            set => SetProperty(ref _catcli, value);
         }
 
         commerce.Infrastructure.Tuple<String> _cidade;
         public commerce.Infrastructure.Tuple<String> Cidade
         {
             get { return _cidade; }
-            set => SetProperty(ref _cidade, value, () => Cidade);
+            set => SetProperty(ref _cidade, value);
         }
 
         List<commerce.Infrastructure.Tuple<String>> _cidadesItemsSource;
@@ -87,7 +91,7 @@ namespace commerce.ViewModels.Rotas
         public ZonasFiltro(Guid zona, Guid uf, Guid ramoativ, Guid conceito, Guid catcli, String cidade)
         {
             var db = Database.GetInstance(false);
-            using (db.Lock(() => this))
+            using (db.Lock())
             {
                 if (zona != Guid.Empty)
                     Zona = db.Find<ZONA>(zona);

@@ -8,7 +8,7 @@ namespace commerce.Pages.Rotas {
         public Rota_SelectActionPage(commerce.Models.Rotas.VisitaViewModel Visita, long muiVisitasRestantes = 0) {
             this.InitializeComponent();
             commerce.ViewModels.Rotas.RotasSelectAction xVm = new commerce.ViewModels.Rotas.RotasSelectAction();
-            xVm.LoadVisita(Visita);
+            xVm.LoadCommands(Visita);
             this.BindingContext = xVm;
         }
     }
