@@ -877,7 +877,7 @@ namespace commerce.ViewModels.Rotas
                 return false;
             }
 
-            var cvis = new commerce.ViewModels.Sistema.ChaveDeAcesso(TipoChave.LiberarVisitaSemSincornismo);
+            var cvis = new commerce.ViewModels.Sistema.ChaveDeAcesso(Common.Liberacao.LiberarVisitaSemSincornismo);
             await Navegacao().PushModalAsync(Paginas.ChaveDeAcesso, cvis, true);
             return await cvis.Result();
         }
