@@ -205,8 +205,8 @@ namespace commerce.Pages.Rotas
                             await new Zonas().PedidoNegFactory(rVisitaNeg, false, 1);
                         else
                         {
-                            A.S.Instance.Visita = rVisitaNeg;
-                            var retorno = await A.S.IniciarPedido(rVisitaNeg.ID_CLIENTE, false);
+                            Atendimento.Instance.Visita = rVisitaNeg;
+                            var retorno = await Atendimento.IniciarPedido(rVisitaNeg.ID_CLIENTE, false);
                             if (!retorno.Success)
                                 await DisplayAlert(AppResources.Atencao, retorno.Message, AppResources.Ok);
                         }

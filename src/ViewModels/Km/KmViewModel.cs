@@ -302,7 +302,7 @@ namespace commerce.ViewModels.Km
 		public async Task<bool> Result()
 		{
 			isModal = true;
-			await Navigation.PushModalAsync(Common.PageName.KmPage, this, true);
+			await Navigation.PushModalAsync(Pages.KmPage, this, true);
 			return await taskCompletion.Task;
 		}
 		#endregion

@@ -798,8 +798,8 @@ namespace commerce.ViewModels.Rotas
             var oVisita = ClienteExtra ? await CarregaVisitaExtra(v) : await CriaVisita(v);
             oVisita.LATLONGTIMEOUT = ZonaGPS_Timeout;
             // Must be set before IniciarPedido so the order flow can see the visit it belongs to.
-            A.S.Instance.Visita = oVisita;
-            var retorno = await A.S.IniciarPedido(oVisita.ID_CLIENTE, false);
+            Atendimento.Instance.Visita = oVisita;
+            var retorno = await Atendimento.IniciarPedido(oVisita.ID_CLIENTE, false);
             if (!retorno.Success)
             {
                 await Dialogos().DisplayAlert(K.ATENCAO, retorno.Message, Resources.AppResources.Ok);

@@ -11,10 +11,6 @@ namespace commerce.ViewModels.Rotas
     /// </summary>
     public class ZonasFiltro : Base
     {
-        // Cities come from the clients' own addresses (there is no city table), at most 100 by name.
-        const string sSqlGetCidades = "SELECT DISTINCT CIDADE AS Item1 FROM CLIENTE WHERE CIDADE <> '' ORDER BY CIDADE LIMIT 100";
-        const string sSqlGetCidadesByUF = "SELECT DISTINCT CIDADE AS Item1 FROM CLIENTE WHERE CIDADE <> '' AND ID_UF = ? ORDER BY CIDADE LIMIT 100";
-
         ZONA _zona;
         public ZONA Zona
         {
@@ -34,9 +30,9 @@ namespace commerce.ViewModels.Rotas
                     using (db.Lock())
                     {
                         if (value != null && value.UF_ID != Guid.Empty)
-                            CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(sSqlGetCidadesByUF, Uf.UF_ID);
+                            CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(Base.sSqlGetCidadesByUF, Uf.UF_ID);
                         else
-                            CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(sSqlGetCidades);
+                            CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(Base.sSqlGetCidades);
 
                         // Re-selects the current city in the new list so it is kept only when it
                         // is also a city of the new state; otherwise Cidade becomes null. The
