@@ -180,7 +180,7 @@ namespace commerce.ViewModels.Km
 						if (KmLimites.InicioForaDoIntervalo(_km_, KmInformado, KmLimitMin, KmLimitMax))
 						{
 							IsVisibleCodAutorizacao = true;
-							await Page.DisplayAlert(AppResources.Atencao, AppResources.KmIniForaInterval, AppResources.Ok);
+							await DisplayAlert(AppResources.Atencao, AppResources.KmIniForaInterval, AppResources.Ok);
 							ReleaseTapLock();
 							return;
 						}
@@ -202,7 +202,7 @@ namespace commerce.ViewModels.Km
 					{
 						if (_km_.KMINICIAL > (decimal)KmInformado)
 						{
-							await Page.DisplayAlert(AppResources.Atencao, AppResources.KmFimMenorQueIni, AppResources.Ok);
+							await DisplayAlert(AppResources.Atencao, AppResources.KmFimMenorQueIni, AppResources.Ok);
 							ReleaseTapLock();
 							return;
 						}
@@ -219,7 +219,7 @@ namespace commerce.ViewModels.Km
 						if (((decimal)KmInformado - _km_.KMINICIAL) > Limite)
 						{
 							IsVisibleCodAutorizacao = true;
-							await Page.DisplayAlert(AppResources.Atencao, AppResources.KmForaLimitAceito, AppResources.Ok);
+							await DisplayAlert(AppResources.Atencao, AppResources.KmForaLimitAceito, AppResources.Ok);
 							ReleaseTapLock();
 							return;
 						}
