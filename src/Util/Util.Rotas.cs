@@ -4,7 +4,7 @@ using commerce.DB;
 
 namespace commerce.Util
 {
-    internal static partial class Util
+    static partial class Util
     {
         /// <summary>
         /// Great-circle distance in kilometres between two points given in degrees (haversine,

@@ -150,7 +150,7 @@ namespace commerce.ViewModels.Rotas
                 // The request time is always taken at save, independent of the chosen visit date.
                 VISITA.DT_SOLICITACAO = System.DateTime.Now;
                 VISITA.GeneratePrimaryKey();
-                var db = Database.DB(false);
+                var db = Database.GetConnection(false);
                 using (db.Lock())
                 {
                     db.Insert(VISITA);

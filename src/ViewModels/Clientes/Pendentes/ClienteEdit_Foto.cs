@@ -169,7 +169,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
             ObservableCollection<CLIENTE_PND_FOTO> ret = null;
             try
             {
-                var db = Util.Database.Read();
+                var db = Util.Database.GetAsyncConnection();
                 if (ClientePndId != Guid.Empty)
                 {
                     var c = await db.FindAsync<CLIENTE_PND>(ClientePndId);
@@ -216,7 +216,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
 
             if (MarcasSelecionadas != null)
             {
-                var db = Util.Database.Read();
+                var db = Util.Database.GetAsyncConnection();
                 // The count is copied into a local so the query expression compares against a
                 // plain value.
                 var n = FOTOS.Count;
@@ -242,7 +242,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         /// </summary>
         internal async Task Save(Guid CLIENTEPND_ID)
         {
-            var db = Util.Database.Read();
+            var db = Util.Database.GetAsyncConnection();
             
             // apagar as fotos
             foreach (var aux in _DELETED)
@@ -273,8 +273,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
             if (CrossMedia.Current.IsCameraAvailable)
             {
 
-                var h = new AppHandler();
-                var granted = await h.Request(true);
+                var h = new Views.Permissoes();
+                var granted = await h.VerificaPermissaoCamera(true);
 
                 if (granted)
                 {
@@ -296,8 +296,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
             await CrossMedia.Current.Initialize();
             if (CrossMedia.Current.IsPickPhotoSupported)
             {
-                var h = new Controls.AppHandler();
-                var granted = await h.RequestStorage(true);
+                var h = new Views.Permissoes();
+                var granted = await h.VerificaPermissaoGaleria(true);
 
                 if (granted)
                 {
