@@ -7,6 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.ViewModels.Mensagens;
 using commerce.Terminal;
+using ListView = Xamarin.Forms.ListView;
+using ViewCell = Xamarin.Forms.ViewCell;
 
 namespace commerce
 {
@@ -31,18 +33,18 @@ namespace commerce
 
 			var cell = (ViewCell)sender;
 
-			bool mostrarCap = TerminalParams.Instance.getBoolean (S.MostrarCancelarPedido, false);
-			bool mostrarEp = TerminalParams.Instance.getBoolean (S.MostrarExcluirPedido, false);
+			bool mostrarCap = TerminalParams.Instance.getBoolean (commerce.Resources.S.MostrarCancelarPedido, false);
+			bool mostrarEp = TerminalParams.Instance.getBoolean (commerce.Resources.S.MostrarExcluirPedido, false);
 
 			if (!mostrarCap)
 			{
 				// Only the first tab's cells run this. When a recycled cell has no matching item,
 				// Remove(null) finds nothing and leaves the menu unchanged.
-				cell.ContextActions.Remove (cell.ContextActions.FirstOrDefault (item => (string)item.Icon == S.setcor));
+				cell.ContextActions.Remove (cell.ContextActions.FirstOrDefault (item => (string)item.Icon == commerce.Resources.S.setcor));
 			}
 			if (!mostrarEp)
 			{
-				cell.ContextActions.Remove(cell.ContextActions.FirstOrDefault(item => (string)item.Icon == S.OC));
+				cell.ContextActions.Remove(cell.ContextActions.FirstOrDefault(item => (string)item.Icon == commerce.Resources.S.OC));
 			}
 		}
 	
@@ -51,7 +53,7 @@ namespace commerce
 
 			var baseLabel = new Label
 			{
-				Text = S.M,
+				Text = commerce.Resources.S.M,
 				FontAttributes = FontAttributes.Bold
 			};
 

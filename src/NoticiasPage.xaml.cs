@@ -6,6 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.Xaml;
+using commerce.Resources;
+using ListView = Xamarin.Forms.ListView;
 
 using StackOrientation = Xamarin.Forms.StackOrientation;
 

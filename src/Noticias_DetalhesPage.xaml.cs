@@ -7,6 +7,7 @@ using Nextdata.Extensions;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ViewCell = Xamarin.Forms.ViewCell;
 
 namespace commerce
 {

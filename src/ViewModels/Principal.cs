@@ -253,7 +253,7 @@ namespace commerce.ViewModels
             try
             {
                 // Shows at most the three newest messages that are not deleted and have ATRIB = 0.
-                return await db.QueryAsync<PrincipalMensagem>("SELECT INBOX_ID AS ID, DATAHORA AS Data, ASSUNTO AS Assunto FROM INBOX WHERE EXCLUIDO = 0 AND ATRIB = 0 ORDER BY DATAHORA DESC LIMIT 3");
+                return await db.QueryAsync<PrincipalMensagem>("SELECT INBOX_ID AS ID, DATA AS Data, SUBJ AS Assunto FROM INBOX WHERE __ATTRIB__ <> ? AND ATRIB = 0 ORDER BY DATA DESC LIMIT 3", (int)SQLiteObject.enuAttrib.Removed);
             }
             catch (Exception e)
             {

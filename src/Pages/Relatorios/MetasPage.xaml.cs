@@ -7,7 +7,6 @@ namespace commerce.Pages.Relatorios
     /// <summary>
     /// Metas page
     /// </summary>
-    [XamlFilePath("Pages/Relatorios/MetasPage.xaml")]
     public partial class MetasPage : Controls.BasePage
     {
         /// <summary>

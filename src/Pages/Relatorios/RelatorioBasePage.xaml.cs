@@ -7,7 +7,6 @@ namespace commerce.Pages.Relatorios
     /// Relatorio base page
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
-    [XamlFilePath("Pages/Relatorios/RelatorioBasePage.xaml")]
     public partial class RelatorioBasePage : Controls.BasePage
     {
         /// <summary>
@@ -43,7 +42,7 @@ namespace commerce.Pages.Relatorios
 
                 // The path resolves against the page's binding context, which the StackLayout
                 // inherits.
-                progress.SetBinding(ProgressBar.ProgressProperty, "_1351");
+                progress.SetBinding(ProgressBar.ProgressProperty, nameof(ViewModels.Relatorios.BaseRelatorio.Timer2));
 
                 stack.Children.Add(progress);
                 stack.Children.Add(content);

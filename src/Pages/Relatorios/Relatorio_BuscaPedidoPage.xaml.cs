@@ -8,7 +8,6 @@ using Xamarin.Forms.Xaml;
 
 namespace commerce.Pages.Relatorios
 {
-    [XamlFilePath("Pages/Relatorios/Relatorio_BuscaPedidoPage.xaml")]
     public partial class Relatorio_BuscaPedidoPage : BasePage
     {
         /// <summary>

@@ -6,7 +6,6 @@ using Xamarin.Forms.Xaml;
 
 namespace commerce.Pages.Relatorios
 {
-    [XamlFilePath("Pages/Relatorios/Relatorio_DataGrid.xaml")]
     public partial class Relatorio_DataGrid : BasePage
     {
         /// <summary>

@@ -20,7 +20,7 @@ namespace commerce.Pages.Relatorios
                 var prod = connection.Table<DB.PRODUTO>().Where(x => x.PRODUTO_ID == PRODUTO_ID).FirstOrDefault();
                 PRODSection.BindingContext = prod;
                 // Falls back to the localized ND text when no product matches the id.
-                Title = prod?.NOME ?? Resources.AppResources.ND;
+                Title = prod?.NOME ?? commerce.Resources.AppResources.ND;
             }
 		}
 	}

@@ -1,6 +1,5 @@
 using System;
 using commerce.ViewModels.Relatorios;
-using SkiaSharp;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Predicate = System.Predicate<object>;
@@ -17,7 +16,7 @@ namespace commerce.Pages.Relatorios
       vmRelatorio = new vm_Relatorio_HistoricoDeProdutosPage();
       // The view model receives the grid, so the View may exist only after this call; it is
       // checked before the filter is set.
-      vmRelatorio.Inicializar(CLIENTE_ID, PRODUTO_ID, dgHistoricoProdutos);
+      vmRelatorio.CarregarTabelaInfoProd(CLIENTE_ID, PRODUTO_ID, dgHistoricoProdutos);
 
       if (dgHistoricoProdutos.View != null)
       { 

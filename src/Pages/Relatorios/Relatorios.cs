@@ -56,12 +56,12 @@ namespace commerce.Pages.Relatorios
         /// Opens a report by its TIPO. Types 2 and anything above 6 throw NotImplementedException.
         /// The aux value is used only by type 4, and item only by type 5.
         /// </summary>
-        public static Task GeraRelatorio(DB.RELAT relatorio, Guid aux, object item)
+        public static Task GeraRelatorio(DB.RELAT relatorio, Guid aux = default, object item = null)
         {
             switch(relatorio.TIPO)
             {
                 case 0: return DependencyService.Get<ViewModels.Services.INavigationService>().PushAsync(PageName.RelatorioDataGrid, new ViewModels.Relatorios.Servidor.RelatorioTipo0(relatorio));
-                case 1: return DependencyService.Get<ViewModels.Services.INavigationService>().PushAsync(PageName.RelatorioGraficoBarras, new RelatorioGraficoBarras(relatorio));
+                case 1: return DependencyService.Get<ViewModels.Services.INavigationService>().PushAsync(PageName.RelatorioGraficoBarras, new ViewModels.Relatorios.Servidor.RelatorioTipo1(relatorio));
                 case 3: return GeraRelatorio_Tipo3(relatorio);
                 case 4: return DependencyService.Get<ViewModels.Services.INavigationService>().PushAsync(PageName.RelatorioDataGrid, new ViewModels.Relatorios.Servidor.RelatorioTipo0(relatorio, aux));
                 case 5: return GeraRelatorio_Tipo5(relatorio, item);

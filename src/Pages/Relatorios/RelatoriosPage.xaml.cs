@@ -24,7 +24,7 @@ namespace commerce.Pages.Relatorios
 
         async void GetDataSource()
         {
-            var getDataSource = await Util.Relatorios.TodosRelatorios();
+            var getDataSource = await Relatorios.TodosRelatorios();
 
             // Assign on the main thread because ItemsSource is a UI property and the await may
             // resume elsewhere.
@@ -55,13 +55,13 @@ namespace commerce.Pages.Relatorios
                 switch (relat.TIPO)
                 {
                     case (int)TipoRelat.Simples:
-                        await Util.Relatorios.GeraRelatorio(relat);
+                        await Relatorios.GeraRelatorio(relat);
                         break;
                     case (int)TipoRelat.Data:
-                        await Util.Relatorios.GeraRelatorio(relat);
+                        await Relatorios.GeraRelatorio(relat);
                         break;
                     case (int)TipoRelat.Cliente_Data:
-                        await Util.Relatorios.GeraRelatorio(relat);
+                        await Relatorios.GeraRelatorio(relat);
                         break;
                     case (int)TipoRelat.Cliente:
                         var buscaData = new SelecionaDataPage();
@@ -73,7 +73,7 @@ namespace commerce.Pages.Relatorios
                         {
                             break;
                         }
-                        Util.Relatorios.result = Data;
+                        Relatorios.result = Data;
                         break;
                     case (int)TipoRelat.ClienteData:
                         var clientePesquisa = new ClientesPage(0);
@@ -85,10 +85,10 @@ namespace commerce.Pages.Relatorios
                         {
                             break;
                         }
-                        await Util.Relatorios.GeraRelatorio(relat, clienteSelecao.CLIENTE_ID);
+                        await Relatorios.GeraRelatorio(relat, clienteSelecao.CLIENTE_ID);
                         break;
                     case (int)TipoRelat.Selecao:
-                        await SelecionaFiltroAsync(Database.ModelPrefix + relat.TAB_FILT, relat.ID_FILT, relat.COL_FILT);
+                        await SelecionaFiltroAsync(relat.TAB_FILT, relat.ID_FILT, relat.COL_FILT);
 
                         // Set by SelecionaFiltroAsync to the choice from the picker that just
                         // closed, and null when nothing was chosen.
@@ -96,7 +96,7 @@ namespace commerce.Pages.Relatorios
                         {
                             break;
                         }
-                        await Util.Relatorios.GeraRelatorio(relat, Guid.Empty, item);
+                        await Relatorios.GeraRelatorio(relat, Guid.Empty, item);
                         break;
                     case (int)TipoRelat.Grafico:
                         var selecionaCliente = new ClientesPage(0);
@@ -178,7 +178,7 @@ namespace commerce.Pages.Relatorios
                 ListaSelecao = conn.Query(map, "SELECT * FROM " + classe).ToList();
             }
 
-            var buscaSelecao = new BuscaPage(ListaSelecao, descricao, false);
+            var buscaSelecao = new BuscaPage(ListaSelecao, descricao, false, null, commerce.Resources.AppResources.selecione);
             await Navigation.PushModalAsync(new NavigationPage(buscaSelecao));
             var Selecao = await buscaSelecao.Result();
             item = Selecao;

@@ -10,7 +10,7 @@ namespace commerce.ViewModels.Mensagens
 	using System.Linq.Expressions;
 	using Xamarin.Forms;
 
-	public class Mensagem : Base
+	public partial class Mensagem : Base
 	{
 		private MensagemTipo _Tipo;
 		public MensagemTipo Tipo
@@ -117,15 +117,15 @@ namespace commerce.ViewModels.Mensagens
 			Tipo = MensagemTipo.Inbox;
 			Id = msg.INBOX_ID;
 			Editar = false;
-			Lida = msg.ATRIB == 1;
+			Lida = !NaoLida(msg);
 			FROM = msg.FROM;
-			FROM_FONTATTR = Lida ? FontAttributes.Bold : FontAttributes.None;
+			FROM_FONTATTR = Lida ? FontAttributes.None : FontAttributes.Bold;
 			// Stored semicolons become the display separator. Enviar_Clicked writes STO back
 			// without reversing this.
 			STO = msg.STO.Replace(CHAR.SEMICOLON, INFORMATIONSEPARATOR2);
 			DATA = msg.DATA;
 			SUBJ = msg.SUBJ;
-			SUBJ_FONTCOLOR = Lida ? Color.Black : Color.Gray;
+			SUBJ_FONTCOLOR = Lida ? Color.Gray : Color.Black;
 			BODY = msg.BODY;
 			CancelarCommand = new Command(Cancelar_Clicked);
 		}
@@ -255,7 +255,7 @@ namespace commerce.ViewModels.Mensagens
 				SELECIONADOS = list.Where(d => TO != null && TO.Contains(d.MSGDEST_ID.ToLong())).ToList();
 			}
 
-			var busca = new ViewModels.Sistema.BuscaPage(list, false, string.Empty, SELECIONADOS)
+			var busca = new ViewModels.Sistema.BuscaPage(list, nameof(DB.MSGDEST.NOME), string.Empty, SELECIONADOS)
 			{
 				Title = Resources.AppResources.selecione,
 				IsMultiSelect = true,

@@ -82,19 +82,20 @@ namespace commerce.ViewModels.Mensagens
         {
             // The items are copied into a new collection. Assigning the copy back to ItemsSource
             // further down makes the ListView rebind and redraw the changed selection state.
-            ObservableCollection<Mensagem> data = new ObservableCollection<Mensagem>((obj.ItemsSource as ObservableCollection<Mensagem>));
-            if (data == null || data.Count == 0) { return; }
+            var itens = obj.ItemsSource as ObservableCollection<Mensagem>;
+            if (itens == null || itens.Count == 0) { return; }
+            ObservableCollection<Mensagem> data = new ObservableCollection<Mensagem>(itens);
             // The first item's Tipo decides which list's selection mode is toggled, so a list is
             // assumed to hold one Tipo only.
-            if (data[0].Tipo == Mensagem.MensagemTipo.INBOX)
+            if (data[0].Tipo == MensagemTipo.Inbox)
             {
                 SelectIsVisibleINBOX = !SelectIsVisibleINBOX;
-                IconINBOX = (SelectIsVisibleINBOX ? FontImageSource.IcBtnConfirmatransferencia : FontImageSource.IcHodometro);
+                IconINBOX = (SelectIsVisibleINBOX ? IconCancelar : IconChecklist);
             }
             else
             {
                 SelectIsVisibleOUTBOX = !SelectIsVisibleOUTBOX;
-                IconOUTBOX = (SelectIsVisibleOUTBOX ? FontImageSource.IcBtnConfirmatransferencia : FontImageSource.IcHodometro);
+                IconOUTBOX = (SelectIsVisibleOUTBOX ? IconCancelar : IconChecklist);
             }
 
             // Every toggle, on or off, clears all selections, so each selection mode starts empty.
@@ -112,7 +113,7 @@ namespace commerce.ViewModels.Mensagens
             IEnumerable<Mensagem> data = ((ObservableCollection<Mensagem>)obj.ItemsSource).Where(x => x.SELECIONADA);
             if (data.Count() == 0)
             {
-                UserDialogs.DisplayAlert(Resources.AppResources.Atencao, Resources.AppResources.NenhumaMensagemSelecionda, Resources.AppResources.Ok);
+                Acr.UserDialogs.UserDialogs.Instance.AlertAsync(Resources.AppResources.NenhumaMensagemSelecionda, Resources.AppResources.Atencao, Resources.AppResources.Ok);
                 return;
             }
 
@@ -139,7 +140,7 @@ namespace commerce.ViewModels.Mensagens
             using (idb.Lock(FontImageSource.IcProdEmp))
             {
                 SQLiteObject obj;
-                if (_item.Tipo == Mensagem.MensagemTipo.INBOX)
+                if (_item.Tipo == MensagemTipo.Inbox)
                 {
                     obj = idb.Find<DB.INBOX>(_item.Id);
                     dataINBOX.Remove(_item);
@@ -189,7 +190,7 @@ namespace commerce.ViewModels.Mensagens
         #endregion
 
         #region IconSelect
-        string _IconINBOX = FontImageSource.IcHodometro;
+        string _IconINBOX = IconChecklist;
         public string IconINBOX
         {
             get { return _IconINBOX; }
@@ -360,7 +361,7 @@ namespace commerce.ViewModels.Mensagens
         #endregion
 
         #region IconSelect
-        string _IconOUTBOX = FontImageSource.IcHodometro;
+        string _IconOUTBOX = IconChecklist;
         public string IconOUTBOX
         {
             get { return _IconOUTBOX; }

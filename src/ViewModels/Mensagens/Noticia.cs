@@ -5,7 +5,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using commerce.DB;
 using commerce.Infrastructure.SQLite;
-using commerce.Models.Mensagens.Noticia;
+using MiniNoticia = commerce.Models.Mensagens.Noticia.MiniNoticia;
 using commerce.Resources;
 using Xamarin.Forms;
 

@@ -6,9 +6,12 @@ using System.Threading.Tasks;
 using commerce.DB;
 using commerce.Resources;
 using commerce.ViewModels.Sistema;
+using Books = aka.bje;
 
 namespace commerce.ViewModels.Mensagens
 {
+    using BuscaPage = Sistema.BuscaPage;
+
     public class NoticiaFiltro : Base
     {
         FLASHCANAL                                      oCanal;

@@ -27,11 +27,16 @@ namespace commerce.ViewModels.Relatorios
 
 		internal TipoRelatorios Tipo { get; set; }
 
+		/// <summary>
+		/// The page that shows the report: each TipoRelatorios names its page.
+		/// </summary>
+		internal Common.PageName Page => (Common.PageName)Enum.Parse(typeof(Common.PageName), Tipo.ToString());
+
 		bool WaitingSelectedItem = true;
 		TaskCompletionSource<object> RelatorioResult = new TaskCompletionSource<object>();
 
 
-		public static async Task<BaseRelatorio> GetRelatorio(RELAT relat, Guid idFiltro)
+		public static async Task<BaseRelatorio> GetRelatorio(RELAT relat, Guid idFiltro = default)
 		{
 			BaseRelatorio Relatorio = null;
 
@@ -115,7 +120,7 @@ namespace commerce.ViewModels.Relatorios
 						}
 					case 1:
 						{
-							Relatorio = new Graficos.RelatorioTipoBarra(relat)
+							Relatorio = new RelatorioTipo1(relat)
 							{
 								Tipo = TipoRelatorios.RelatorioGraficoBarras,
 							};
@@ -139,7 +144,7 @@ namespace commerce.ViewModels.Relatorios
 						}
 					case 6:
 						{
-							Relatorio = new Graficos.RelatorioTipoMultiplasBarras(relat, idFiltro)
+							Relatorio = new RelatorioTipo2(relat, idFiltro)
 							{
 								Tipo = TipoRelatorios.RelatorioGraficoBarrasSeries,
 							};

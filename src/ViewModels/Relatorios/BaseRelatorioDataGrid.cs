@@ -10,6 +10,11 @@ namespace commerce.ViewModels.Relatorios
 {
 	public abstract class BaseRelatorioDataGrid : BaseRelatorio
 	{
+		/// <summary>
+		/// Joins the names of a column bound to a path of two members.
+		/// </summary>
+		protected const string Delimitador = ".";
+
 		ColumnSizer columnSizer;
 		public ColumnSizer ColumnSizer
 		{
@@ -77,7 +82,7 @@ namespace commerce.ViewModels.Relatorios
 				column = new GridTextColumn
 				{
 					HeaderText = ColumnNames2[i],
-					MappingName = "Data" + (i + 1),
+					MappingName = "Item" + (i + 1),
 					ColumnSizer = ColumnSizer.Star
 				};
 				Columns.Add(column);
@@ -105,9 +110,10 @@ namespace commerce.ViewModels.Relatorios
 				}
 			}
 
-			// Builds a ValueTuple with one generic argument per column; with no columns or more
-			// columns than the framework's ValueTuple arity, GetType returns null and this throws.
-			MappedTupleType = Type.GetType("System.ValueTuple`" + Columns.Count).MakeGenericType(MappedColumnType.ToArray());
+			// Builds an Infrastructure.Tuple with one generic argument per column, whose ItemN
+			// properties the grid reads; with no columns or an arity the Tuple lacks, GetType
+			// returns null and this throws.
+			MappedTupleType = Type.GetType("commerce.Infrastructure.Tuple`" + Columns.Count).MakeGenericType(MappedColumnType.ToArray());
 
 			Type MyListClassType = typeof(List<>).MakeGenericType(new Type[] { MappedTupleType });
 
@@ -126,15 +132,14 @@ namespace commerce.ViewModels.Relatorios
 			object MappedTuple;
 			PropertyInfo MappedProperty;
 
-			// The tuple is boxed, so the property writes below change this copy, which is the one
-			// returned.
+			// The tuple is an object, so the property writes below change the one returned.
 			MappedTuple = Activator.CreateInstance(MappedTupleType);
 
 			var MappedColumnValues = Value.Split(';');
 
 			for (int i = 0; i < Math.Min(MappedColumnValues.Length, Columns.Count); i++)
 			{
-				MappedProperty = MappedTupleType.GetRuntimeProperty("Data" + (i + 1));
+				MappedProperty = MappedTupleType.GetRuntimeProperty("Item" + (i + 1));
 
 				if (MappedColumnType[i] == typeof(Int64))
 				{

@@ -94,7 +94,7 @@ namespace commerce.ViewModels.Relatorios
             // failure leaves the grid empty with no error shown.
             Task.Factory.StartNew(async () =>
             {
-                var database = Util.Database.GetConnection(false);
+                var database = Util.Database.GetAsyncConnection(false);
                 // Guid.Empty means no product was chosen, so every product row for the customer is
                 // loaded.
                 if (produtoId == Guid.Empty)
@@ -129,7 +129,7 @@ namespace commerce.ViewModels.Relatorios
         {
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "COD_PRODUTO",
+                MappingName = "CODIGO_PRODUTO",
                 HeaderText = Resources.AppResources.historicoProdDet1_codigo
 
             });
@@ -138,7 +138,7 @@ namespace commerce.ViewModels.Relatorios
         {
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "REFERENCIA",
+                MappingName = "REFERENCIA_PRODUTO",
                 HeaderText = Resources.AppResources.historicoProdDet1_referencia,
                 Width = 150,
                 LineBreakMode = LineBreakMode.WordWrap
@@ -150,7 +150,7 @@ namespace commerce.ViewModels.Relatorios
         {
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "COD_BARRA",
+                MappingName = "CODB_PRODUTO",
                 HeaderText = Resources.AppResources.historicoProdDet1_codb
 
             });
@@ -171,7 +171,7 @@ namespace commerce.ViewModels.Relatorios
             // N2 shows the price with two decimal places using the current culture's separators.
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "ULTIMA_COMPRA_PRECO",
+                MappingName = "ULTPRECO",
                 HeaderText = Resources.AppResources.historicoProdDet1_ultpreco,
                 Format = "N2"
             });
@@ -180,7 +180,7 @@ namespace commerce.ViewModels.Relatorios
         {
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "ULTIMA_COMPRA_QTT",
+                MappingName = "ULTQUANT",
                 HeaderText = Resources.AppResources.historicoProdDet1_ultquant
             });
         }
@@ -190,7 +190,7 @@ namespace commerce.ViewModels.Relatorios
             // "d" is the short date pattern of the current culture.
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "ULTIMA_COMPRA_DATA",
+                MappingName = "ULTVENDA",
                 HeaderText = Resources.AppResources.historicoProdDet1_ultvenda,
                 Format = "d"
             });
@@ -203,7 +203,7 @@ namespace commerce.ViewModels.Relatorios
 
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "ANO_ANTERIOR",
+                MappingName = "ANO_ANT",
                 HeaderText = Resources.AppResources.historicoProdDet1_anoant
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
@@ -217,7 +217,7 @@ namespace commerce.ViewModels.Relatorios
 
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "SEMESTRE1_ANTERIOR",
+                MappingName = "SEMESTRE1_ANT",
                 HeaderText = Resources.AppResources.historicoProdDet1_semestre1ant
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
@@ -227,7 +227,7 @@ namespace commerce.ViewModels.Relatorios
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "SEMESTRE2_ANTERIOR",
+                MappingName = "SEMESTRE2_ANT",
                 HeaderText = Resources.AppResources.historicoProdDet1_semestre2ant
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
@@ -241,7 +241,7 @@ namespace commerce.ViewModels.Relatorios
 
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "TRIMESTRE1_ANTERIOR",
+                MappingName = "TRIMESTRE1_ANT",
                 HeaderText = Resources.AppResources.historicoProdDet1_trimestre1ant
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
@@ -251,7 +251,7 @@ namespace commerce.ViewModels.Relatorios
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "TRIMESTRE2_ANTERIOR",
+                MappingName = "TRIMESTRE2_ANT",
                 HeaderText = Resources.AppResources.historicoProdDet1_trimestre2ant
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
@@ -261,7 +261,7 @@ namespace commerce.ViewModels.Relatorios
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "TRIMESTRE3_ANTERIOR",
+                MappingName = "TRIMESTRE3_ANT",
                 HeaderText = Resources.AppResources.historicoProdDet1_trimestre3ant
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
@@ -271,7 +271,7 @@ namespace commerce.ViewModels.Relatorios
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "TRIMESTRE4_ANTERIOR",
+                MappingName = "TRIMESTRE4_ANT",
                 HeaderText = Resources.AppResources.historicoProdDet1_trimestre4ant
             });
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
@@ -284,7 +284,7 @@ namespace commerce.ViewModels.Relatorios
         {
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "MES_ANTERIOR",
+                MappingName = "MES_ANT",
                 HeaderText = Resources.AppResources.historicoProdDet1_mesant,
                 Width = 120,
                 LineBreakMode = LineBreakMode.WordWrap
@@ -301,7 +301,7 @@ namespace commerce.ViewModels.Relatorios
         {
             dgHistoricoProdutos.Columns.Add(new GridTextColumn()
             {
-                MappingName = "MEDIA_ANTERIOR",
+                MappingName = "MEDIA_ANT",
                 HeaderText = Resources.AppResources.historicoProdDet1_mediaant,
                 Width = 120,
                 LineBreakMode = LineBreakMode.WordWrap

@@ -47,7 +47,7 @@ namespace commerce.ViewModels.Relatorios.Dashboard
         {
             Navigation.PushAsync(
                 Constants.Pages.DashboardDetail,
-                new Pages.Dashboard.DashboardDetail(int.Parse(param as string)),
+                new DashboardDetail(int.Parse(param as string)),
                 true
             );
         }
@@ -65,7 +65,7 @@ namespace commerce.ViewModels.Relatorios.Dashboard
             // while one with Item4 on the 9th does not. Item4 is compared with its time part, but
             // Item5 is reduced to its date first.
             return (await Database
-                .GetConnection()
+                .GetAsyncConnection()
                 .QueryAsync<Infrastructure.Tuple<Guid, string, DateTime, DateTime, DateTime, decimal, decimal>>(Query.GetMetaFaturadoConsolidado, 5))
                 .ToList()
                 .Where(x => (x.Item3.Year == DateTime.Today.Year && x.Item3.Month == DateTime.Today.Month && x.Item4.Year == 1 && x.Item5.Year == 1)
@@ -110,7 +110,7 @@ namespace commerce.ViewModels.Relatorios.Dashboard
                         // The decimal target and achieved values are converted to double because
                         // the chart points are built with double values.
                         var result = (await Database
-                            .GetConnection()
+                            .GetAsyncConnection()
                             .QueryAsync<Infrastructure.Tuple<Guid, string, DateTime, DateTime, DateTime, decimal, decimal>>(Query.GetMetaFaturadoConsolidado, 1))
                             .ToList()
                             .Where(x => (x.Item3.Year == DateTime.Today.Year && x.Item3.Month == DateTime.Today.Month && x.Item4.Year == 1 && x.Item5.Year == 1)
@@ -158,7 +158,7 @@ namespace commerce.ViewModels.Relatorios.Dashboard
                     async () =>
                     {
                         var result = (await Database
-                            .GetConnection()
+                            .GetAsyncConnection()
                             .QueryAsync<Infrastructure.Tuple<Guid, string, DateTime, DateTime, DateTime, decimal, decimal>>(Query.GetMetaFaturadoConsolidado, 2))
                             .ToList()
                             .Where(x => (x.Item3.Year == DateTime.Today.Year && x.Item3.Month == DateTime.Today.Month && x.Item4.Year == 1 && x.Item5.Year == 1)
@@ -202,7 +202,7 @@ namespace commerce.ViewModels.Relatorios.Dashboard
                     async () =>
                     {
                         var result = (await Database
-                            .GetConnection()
+                            .GetAsyncConnection()
                             .QueryAsync<Infrastructure.Tuple<Guid, string, DateTime, DateTime, DateTime, decimal, decimal>>(Query.GetMetaFaturadoConsolidado, 3))
                             .ToList()
                             .Where(x => (x.Item3.Year == DateTime.Today.Year && x.Item3.Month == DateTime.Today.Month && x.Item4.Year == 1 && x.Item5.Year == 1)
@@ -246,7 +246,7 @@ namespace commerce.ViewModels.Relatorios.Dashboard
                     async () =>
                     {
                         var result = (await Database
-                            .GetConnection()
+                            .GetAsyncConnection()
                             .QueryAsync<Infrastructure.Tuple<Guid, string, DateTime, DateTime, DateTime, decimal, decimal>>(Query.GetMetaFaturadoConsolidado, 4))
                             .ToList()
                             .Where(x => (x.Item3.Year == DateTime.Today.Year && x.Item3.Month == DateTime.Today.Month && x.Item4.Year == 1 && x.Item5.Year == 1)
@@ -327,7 +327,7 @@ namespace commerce.ViewModels.Relatorios.Dashboard
                     async () =>
                     {
                         var result = (await Database
-                            .GetConnection()
+                            .GetAsyncConnection()
                             .QueryAsync<Infrastructure.Tuple<Guid, string, DateTime, DateTime, DateTime, decimal, decimal>>(Query.GetMetaFaturadoConsolidado, 6))
                             .ToList()
                             .Where(x => (x.Item3.Year == DateTime.Today.Year && x.Item3.Month == DateTime.Today.Month && x.Item4.Year == 1 && x.Item5.Year == 1)
@@ -371,7 +371,7 @@ namespace commerce.ViewModels.Relatorios.Dashboard
                     async () =>
                     {
                         var result = (await Database
-                            .GetConnection()
+                            .GetAsyncConnection()
                             .QueryAsync<Infrastructure.Tuple<Guid, string, DateTime, DateTime, DateTime, decimal, decimal>>(Query.GetMetaFaturadoConsolidado, 7))
                             .ToList()
                             .Where(x => (x.Item3.Year == DateTime.Today.Year && x.Item3.Month == DateTime.Today.Month && x.Item4.Year == 1 && x.Item5.Year == 1)

@@ -21,7 +21,7 @@ namespace commerce.ViewModels.Relatorios.Dashboard
         {
             this.Tipo = Tipo;
             // Find returns null when no entry matches Tipo, so an unknown Tipo throws here.
-            Title = (Metas.Metas.lb.Find(f => f.Item1 == Tipo).Item2);
+            Title = (Metas.Metas.TiposMeta.Find(f => f.Item1 == Tipo).Item2);
         }
 
         [Prop]
@@ -29,9 +29,9 @@ namespace commerce.ViewModels.Relatorios.Dashboard
         {
             get
             {
-                return Get(async () =>
+                return Property.Get(async () =>
                 {
-                    var items = await Util.Database.Default.QueryAsync<Infrastructure.Tuple<Guid, string, DateTime, DateTime, DateTime, decimal, decimal, decimal>>(TiposTitulo.Q_SELECT_HISTORICOS_DASHBOARD_DETAIL, Tipo);
+                    var items = await Util.Database.GetAsyncConnection().QueryAsync<Infrastructure.Tuple<Guid, string, DateTime, DateTime, DateTime, decimal, decimal, decimal>>(TiposTitulo.Q_SELECT_HISTORICOS_DASHBOARD_DETAIL, Tipo);
 
                     // Only rows whose Item4 and Item5 are both the default DateTime (year 1) are
                     // kept. Each group becomes (category, list of monthly values), months

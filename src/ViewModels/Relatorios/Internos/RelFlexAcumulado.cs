@@ -13,11 +13,11 @@ namespace commerce.ViewModels.Relatorios.Internos
             // distinct.
             var td = new Dictionary<string, decimal>();
 
-            var ven = Util.Session.Instance.getDecimal(Constantes.CLIENTE_SOCIO_VENDEDOR_PERC);
-            var sup = Util.Session.Instance.getDecimal(Constantes.CLIENTE_SOCIO_SUPERVISOR_PERC);
-            var adm = Util.Session.Instance.getDecimal(Constantes.CLIENTE_SOCIO_ADM_PERC);
-            var rep = Util.Session.Instance.getDecimal(Constantes.CLIENTE_SOCIO_REPRESENTANTE_PERC);
-            var par = Util.Session.Instance.getDecimal(Constantes.CLIENTE_SOCIO_PARTICULAR_PERC);
+            var ven = Terminal.TerminalParams.Instance.getDecimal(Constantes.CLIENTE_SOCIO_VENDEDOR_PERC);
+            var sup = Terminal.TerminalParams.Instance.getDecimal(Constantes.CLIENTE_SOCIO_SUPERVISOR_PERC);
+            var adm = Terminal.TerminalParams.Instance.getDecimal(Constantes.CLIENTE_SOCIO_ADM_PERC);
+            var rep = Terminal.TerminalParams.Instance.getDecimal(Constantes.CLIENTE_SOCIO_REPRESENTANTE_PERC);
+            var par = Terminal.TerminalParams.Instance.getDecimal(Constantes.CLIENTE_SOCIO_PARTICULAR_PERC);
 
             // The "all" row sums only the seller, supervisor and admin shares; representative and
             // private partner are listed but left out of it.

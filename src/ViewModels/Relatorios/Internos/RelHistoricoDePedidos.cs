@@ -289,7 +289,7 @@ namespace commerce.ViewModels.Relatorios.Internos
             // would match no rows.
             if ( Filtro.Cliente != Guid.Empty )
             {
-                where += $" AND {nameof ( CLIENTE.ID_CLIENTE )} == ?";
+                where += $" AND {nameof ( CLIENTE.CLIENTE_ID )} == ?";
                 datas.Add ( Filtro.Cliente );
             }
 
@@ -314,7 +314,7 @@ namespace commerce.ViewModels.Relatorios.Internos
 
             var Sql =
 $@"SELECT
-{nameof ( TipoPedido.P )}                              AS {nameof ( Tuple<int , Guid , DateTime , DateTime , string , decimal , Guid , string , string , string , string , string , string>.Item1 )} ,
+P                                                      AS {nameof ( Tuple<int , Guid , DateTime , DateTime , string , decimal , Guid , string , string , string , string , string , string>.Item1 )} ,
 {nameof ( PEDIDOVENDA.ID_PEDIDOVENDA )}                AS {nameof ( Tuple<int , Guid , DateTime , DateTime , string , decimal , Guid , string , string , string , string , string , string>.Item2 )} ,
 pv.{nameof ( PEDIDOVENDA.PDV_DTENTREGA )}              AS {nameof ( Tuple<int , Guid , DateTime , DateTime , string , decimal , Guid , string , string , string , string , string , string>.Item3 )} ,
 pv.{nameof ( PEDIDOVENDA.PDV_DTFATURAMENTO )}          AS {nameof ( Tuple<int , Guid , DateTime , DateTime , string , decimal , Guid , string , string , string , string , string , string>.Item4 )} ,
@@ -328,9 +328,9 @@ VENDEDOR.VEN_NOME                                      AS {nameof ( Tuple<int , 
 TPPEDIDOSTATUS.TPS_NOME                                AS {nameof ( Tuple<int , Guid , DateTime , DateTime , string , decimal , Guid , string , string , string , string , string , string>.Item12 )} ,
 pv.{nameof ( PEDIDOVENDA.PDV_MOTIVO )}                 AS {nameof ( Tuple<int , Guid , DateTime , DateTime , string , decimal , Guid , string , string , string , string , string , string>.Item13 )}
 from {nameof ( PEDIDOVENDA )} AS pv
-INNER JOIN {nameof ( CLIENTE )} on {nameof ( CLIENTE )}.{nameof ( CLIENTE.ID_CLIENTE )} = pv.{nameof ( PEDIDOVENDA.ID_CLIENTE )}
+INNER JOIN {nameof ( CLIENTE )} on {nameof ( CLIENTE )}.{nameof ( CLIENTE.CLIENTE_ID )} = pv.{nameof ( PEDIDOVENDA.ID_CLIENTE )}
 INNER JOIN ( SELECT 1 AS P , * FROM {nameof ( PEDIDOVENDA )} ) AS DATA_ITEM ON DATA_ITEM.ID_PEDIDOVENDA = pv.ID_PEDIDOVENDA
-LEFT OUTER JOIN {nameof ( VENDEDOR )} on {nameof ( VENDEDOR )}.{nameof ( VENDEDOR.ID_VENDEDOR )} = pv.{nameof ( PEDIDOVENDA.ID_VENDEDOR )}
+LEFT OUTER JOIN {nameof ( VENDEDOR )} on {nameof ( VENDEDOR )}.{nameof ( VENDEDOR.VENDEDOR_ID )} = pv.{nameof ( PEDIDOVENDA.ID_VENDEDOR )}
 INNER JOIN {nameof ( TPPEDIDOSTATUS )} on {nameof ( TPPEDIDOSTATUS )}.{nameof ( TPPEDIDOSTATUS.TPPEDIDOSTATUS_ID )} = pv.{nameof ( PEDIDOVENDA.ID_TPPEDIDOSTATUS )}
 WHERE {where}";
 

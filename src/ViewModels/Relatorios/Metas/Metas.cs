@@ -43,7 +43,7 @@ namespace commerce.ViewModels.Relatorios.Metas {
             // The query's column order must match these tuple items. Item3 is the target type id,
             // Item4 the month the target belongs to, Item5 and Item6 the optional start and end
             // dates, and Item7 to Item9 the three values.
-            var data = await Database.GetConnection(false).QueryAsync<Tuple<Guid, string, int, DateTime, DateTime, DateTime, decimal,
+            var data = await Database.GetAsyncConnection(false).QueryAsync<Tuple<Guid, string, int, DateTime, DateTime, DateTime, decimal,
                 decimal, decimal>>(Resources.SQL.Relatorio.Metas);
 
             var datas = data.ToList();

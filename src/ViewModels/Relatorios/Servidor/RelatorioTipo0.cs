@@ -30,7 +30,7 @@ namespace commerce.ViewModels.Relatorios.Servidor
 				foreach (var item in itens) {
 					// Each stored VALOR becomes one grid row, added in query order.
 					object objeto = CreateObjectFromValue (item.VALOR);
-					ItemSource.Add (objeto);
+					((System.Collections.IList)ItemSource).Add (objeto);
 				}
 			}
 		}

@@ -9,7 +9,7 @@ using commerce.Util;
 
 namespace commerce.ViewModels.Relatorios.Servidor
 {
-	internal class RelatorioTipo1 : BaseRelatorioChart
+	internal class RelatorioTipo1 : Graficos.ChartBaseViewModel
 	{
 		/// <summary>
 		/// There is no filter parameter, so this always reads every row of the report.

@@ -9,7 +9,7 @@ using commerce.Util;
 
 namespace commerce.ViewModels.Relatorios.Servidor
 {
-	internal class RelatorioTipo2 : BaseRelatorioChart
+	internal class RelatorioTipo2 : Graficos.ChartBaseViewModel
 	{
 		ObservableCollection<ChartDataPoint> itemSource2;
 		public ObservableCollection<ChartDataPoint> ItemSource2 {
