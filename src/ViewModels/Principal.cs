@@ -646,7 +646,7 @@ namespace commerce.ViewModels
 
         private async Task<IList<object>> GetItemsSourceMetaNumeroDeClientes()
         {
-            var data = await commerce.ViewModels.Relatorios.Dashboard.Dashboard.GetMetaNumeroDeClientes();
+            var data = await commerce.ViewModels.Relatorios.Dashboard.Dashboard.LoadMetaNumClientesConsolidadoAsync();
             // Raises the change so bindings pick up the value once it is loaded.
             OnPropertyChanged(nameof(ItemsSourceMetaNumeroDeClientes));
             return data;
