@@ -24,7 +24,7 @@ namespace commerce.ViewModels.Relatorios.Internos
 			var sql = bje.aKm();
 			var conexao = Database.A(false);
 			using (conexao.Lock(bje.r()))
-				this.ItemSource = conexao.Query<Infrastructure.Tuple<double, int, string, string, Guid>>(sql, global::A.g.Aberto, global::A.g.QuitadoParcialmente, minDate).ToList();
+				this.ItemSource = conexao.Query<Infrastructure.Tuple<double, int, string, string, Guid>>(sql, global::A.TituloStatus.Aberto, global::A.TituloStatus.QuitadoParcialmente, minDate).ToList();
 
 			this.Columns = new List<GridColumn>()
 			{
