@@ -106,7 +106,7 @@ namespace commerce.Pages.Pedidos
 
 			var opcEntrega = Instance.OpcoesDeEntrega;
 
-			var db = Database.A(false);
+			var db = Database.GetConnection(false);
 
 			using (db.Lock(Monitors.PedidoOptFaturamentoPage_PedidoOptFaturamentoPage2))
 			{
@@ -619,7 +619,7 @@ namespace commerce.Pages.Pedidos
                 }
                 else if (mostrarValorAlt && !mostrarDataAlt)
                 {
-                    var sec1 = new EntryCell
+                    var sec1 = new Controls.EntryCell
                     {
                         Label = string.Format("{0:d}", parc.Data),
                         Text = string.Format(AppResources.MtPedParcela, parc.Valor),
@@ -655,7 +655,7 @@ namespace commerce.Pages.Pedidos
 		{
 			if (AcquireTapLock())
 			{
-			var db = Database.A(false);
+			var db = Database.GetConnection(false);
 
 			using (db.Lock(Monitors.PedidoOptFaturamentoPage_OK_OnClick))
 			{

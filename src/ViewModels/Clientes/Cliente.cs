@@ -38,6 +38,11 @@ namespace commerce.ViewModels.Clientes
         }
 
         /// <summary>
+        /// Text shown for a missing value.
+        /// </summary>
+        private static string ND => AppResources.ND;
+
+        /// <summary>
         /// The record is fetched through Property.Get, which passes this instance, while the lookup
         /// properties pass null. Every plain field reads its value from this one property.
         /// </summary>
@@ -47,7 +52,7 @@ namespace commerce.ViewModels.Clientes
             {
                 return Property.Get(async () =>
                 {
-                    return await Database.Get().FindAsync<DB.CLIENTE>(CLIENTE_ID);
+                    return await Database.GetAsyncConnection().FindAsync<DB.CLIENTE>(CLIENTE_ID);
                 }, this, nameof(database));
             }
         }
@@ -193,7 +198,7 @@ namespace commerce.ViewModels.Clientes
                     if (ID_UF == null)
                         return ND;
 
-                    var uf = await Database.Get().FindInCacheAsync<UF>(ID_UF);
+                    var uf = await Database.GetAsyncConnection().FindInCacheAsync<UF>(ID_UF);
 
                     return uf?.NOME ?? ND;
                 }, null, nameof(ID_UF_NOME));
@@ -258,7 +263,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_CATCLI == null) return ND;
 
-                    var catcli = await Database.Get().FindInCacheAsync<CATCLIENTE>(ID_CATCLI);
+                    var catcli = await Database.GetAsyncConnection().FindInCacheAsync<CATCLIENTE>(ID_CATCLI);
 
                     return catcli?.DESCRICAO ?? ND;
                 }, null, nameof(ID_CATCLI_DESCRICAO));
@@ -278,7 +283,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_RAMOATIVIDADE == null) return ND;
 
-                    var ramoAtividade = await Database.Get().FindInCacheAsync<RAMOATIVIDADE>(ID_RAMOATIVIDADE);
+                    var ramoAtividade = await Database.GetAsyncConnection().FindInCacheAsync<RAMOATIVIDADE>(ID_RAMOATIVIDADE);
 
                     return ramoAtividade?.DESCRICAO ?? ND;
                 }, null, nameof(ID_RAMOATIVIDADE_DESCRICAO));
@@ -298,7 +303,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_CLICONCEITO == null) return ND;
 
-                    var cliconceito = await Database.Get().FindInCacheAsync<CLICONCEITO>(ID_CLICONCEITO);
+                    var cliconceito = await Database.GetAsyncConnection().FindInCacheAsync<CLICONCEITO>(ID_CLICONCEITO);
 
                     return cliconceito?.DESCRICAO ?? ND;
                 }, null, nameof(ID_CLICONCEITO_DESCRICAO));
@@ -318,7 +323,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_HOLDING == null) return ND;
 
-                    var holding = await Database.Get().FindInCacheAsync<HOLDING>(ID_HOLDING);
+                    var holding = await Database.GetAsyncConnection().FindInCacheAsync<HOLDING>(ID_HOLDING);
 
                     return holding?.NOME ?? ND;
                 }, null, nameof(ID_HOLDING_DESCRICAO));
@@ -340,7 +345,7 @@ namespace commerce.ViewModels.Clientes
                     // no price table or it is not found.
                     if (ID_TABPRECO == null) return null;
 
-                    var tabpreco = await Database.Get().FindInCacheAsync<TABPRECO>(ID_TABPRECO);
+                    var tabpreco = await Database.GetAsyncConnection().FindInCacheAsync<TABPRECO>(ID_TABPRECO);
 
                     return tabpreco?.DESCRICAO;
                 }, null, nameof(ID_TABPRECO_DESCRICAO));
@@ -361,7 +366,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_PORTADOR == null) return ND;
 
-                    var portador = await Database.Get().FindInCacheAsync<PORTADOR>(ID_PORTADOR);
+                    var portador = await Database.GetAsyncConnection().FindInCacheAsync<PORTADOR>(ID_PORTADOR);
 
                     return portador?.DESCRICAO ?? ND;
                 }, null, nameof(ID_PORTADOR_DESCRICAO));
@@ -381,7 +386,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_COND_PGTO == null) return ND;
 
-                    var cond_pgto = await Database.Get().FindInCacheAsync<COND_PGTO>(ID_COND_PGTO);
+                    var cond_pgto = await Database.GetAsyncConnection().FindInCacheAsync<COND_PGTO>(ID_COND_PGTO);
 
                     return cond_pgto?.DESCRICAO ?? ND;
                 }, null, nameof(ID_COND_PGTO_DESCRICAO));
@@ -402,7 +407,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_TRANSP == null) return ND;
 
-                    var transp = await Database.Get().FindInCacheAsync<TRANSP>(ID_TRANSP);
+                    var transp = await Database.GetAsyncConnection().FindInCacheAsync<TRANSP>(ID_TRANSP);
 
                     return transp?.NOME ?? ND;
                 }, null, nameof(ID_TRANSP_NOME));
@@ -422,7 +427,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     if (ID_DESCONTO == null) return ND;
 
-                    var desconto = await Database.Get().FindInCacheAsync<DESCONTO>(ID_DESCONTO);
+                    var desconto = await Database.GetAsyncConnection().FindInCacheAsync<DESCONTO>(ID_DESCONTO);
 
                     return desconto?.DESCRICAO ?? ND;
                 }, null, nameof(ID_DESCONTO_DESCRICAO));
@@ -458,7 +463,7 @@ namespace commerce.ViewModels.Clientes
 
                     // Database.Get(false) is used here and in Titulos, while the record and
                     // lookups use Database.Get().
-                    var database = Database.Get(false);
+                    var database = Database.GetAsyncConnection(false);
 
                     var colunas = await database.Table<CLICAMPO>().ToListAsync();
 
@@ -637,32 +642,29 @@ namespace commerce.ViewModels.Clientes
                 {
                     var ret = new ClienteTitulos();
 
-                    var database = Database.Get(false);
+                    var database = Database.GetAsyncConnection(false);
 
-                    // The status filter in the WHERE clause turns the LEFT JOIN on TITULOSTATUS
-                    // into an inner match, so bills with no status row are left out. In the NOME
-                    // column, if TPTIT is missing on the non-ledger branch, the bracketed type
-                    // becomes NULL.
+                    // Columns as TITULO and TITULOSTATUS hold them (the query named SERIE, PARCELA,
+                    // LEDGER, EXIBIR_MOVIMENTO and a TPTIT table that exist nowhere). A bill with no
+                    // status row keeps a null status text.
                     ret.Titulos = await database.QueryAsync<ClienteTitulo>(@"                             
                                         SELECT 
                                         TITULO.TITULO_ID as TITULO_ID,
                                         TITULO.VENCIMENTO as VENCIMENTO,
-                                        TITULO.SERIE as SERIE,
                                         TITULO.NUMERO as NUMERO,
-                                        TITULO.PARCELA as PARCELA,
                                         TITULO.VALOR as VALOR,
-                                        TITULOSTATUS.ID_TITULOSTATUS as ID_TITULOSTATUS,
-                                        CASE WHEN TITULOSTATUS.LEDGER = -1 THEN COALESCE(TPTIT.NOME, TITULO.TIPO) ELSE '[' || TPTIT.NOME || ']' || COALESCE('' || TITULO.DESCRICAO, '') END as NOME
+                                        TITULO.SALDO as SALDO, TITULO.ORDEM as ORDEM, TITULO.DT_QUIT as DT_QUIT, TITULO.OBS as OBS,
+                                        TITULO.ID_TITULOSTATUS as ID_TITULOSTATUS,
+                                        TITULOSTATUS.DESCRICAO as TITULOSTATUS
                                         FROM TITULO    
-                                        LEFT JOIN TITULOSTATUS ON TITULO.ID_TITULOSTATUS = TITULOSTATUS.ID_TITULOSTATUS
-                                        LEFT JOIN TPTIT ON TITULO.ID_TPTIT = TPTIT.ID_TPTIT
-                                        WHERE TITULO.ID_CLIENTE = ? AND TITULOSTATUS.EXIBIR_MOVIMENTO = 1
+                                        LEFT JOIN TITULOSTATUS ON TITULO.ID_TITULOSTATUS = TITULOSTATUS.TITULOSTATUS_ID
+                                        WHERE TITULO.ID_CLIENTE = ?
                                         ORDER BY TITULO.VENCIMENTO ASC
                                         ", CLIENTE_ID);
 
                     // If there is no row or the limit is null, the result comes back as the
                     // default decimal (0), so the available limit can go negative.
-                    var limiteCredito = await database.ExecuteScalarAsync<decimal>($@"SELECT LIMITECRED FROM cliente where cli_cliente_id = ? ", CLIENTE_ID);
+                    var limiteCredito = await database.ExecuteScalarAsync<decimal>($@"SELECT LIMCRED FROM CLIENTE WHERE CLIENTE_ID = ? ", CLIENTE_ID);
 
                     ret.UsaLimiteCredito =
                          TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_TITULO_VENC, false)
@@ -670,43 +672,7 @@ namespace commerce.ViewModels.Clientes
                       || TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_LIMITE_CREDITO, false)
                       || TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_LIMITE_CREDITO_MODULO, false);
 
-                    foreach (var titulo in ret.Titulos)
-                    {
-                        if (
-                            titulo.ID_TITULOSTATUS == g.Aberto ||
-                            titulo.ID_TITULOSTATUS == g.QuitadoParcialmente ||
-                            titulo.ID_TITULOSTATUS == g.AguardandoCompensacao)
-                        {
-                            if (titulo.VALOR > 0)
-                            {
-                                // A bill due before today counts as overdue. One due today counts
-                                // only as open, and an overdue bill is counted in both totals.
-                                if (titulo.VENCIMENTO < DateTime.Today)
-                                {
-                                    ret.TotalVencido += titulo.VALOR;
-                                }
-
-                                ret.TotalAberto += titulo.VALOR;
-                            }
-                        }
-                    }
-
-                    if (ret.TotalVencido > 0)
-                    {
-                        ret.TotalVencidoCor = Color.Red;
-                    }
-
-                    // The open total is taken off the limit only when one of these validation
-                    // settings is on. Example: a limit of 1000 and 300 open leaves 700 available;
-                    // with every setting off it stays at 1000.
-                    if (ret.UsaLimiteCredito)
-                    {
-                        ret.LimiteDeCreditoDisponivel = limiteCredito - ret.TotalAberto;
-                    }
-                    else
-                    {
-                        ret.LimiteDeCreditoDisponivel = limiteCredito;
-                    }
+                    ret.Totaliza(limiteCredito);
 
                     return ret;
                 }, null, nameof(Titulos));
@@ -721,7 +687,7 @@ namespace commerce.ViewModels.Clientes
                 return Property.Get(async () =>
                 {
                     // Newest follow-ups come first.
-                    return await Database.Get().Table<ACOMP>().Where(w => w.ID_CLIENTE == this.CLIENTE_ID).OrderByDescending(o => o.DATA).ToListAsync();
+                    return await Database.GetAsyncConnection().Table<ACOMP>().Where(w => w.ID_CLIENTE == this.CLIENTE_ID).OrderByDescending(o => o.DATA).ToListAsync();
                 }, null, nameof(Acompanhamentos));
             }
         }

@@ -250,7 +250,7 @@ namespace commerce.ViewModels.Pedidos
                 if (!S.Instance.Config().OptPedido_SuperEnvPedVend)
                     return false;
 
-                SQLiteConnectionWithLock conn = commerce.Util.Database.ConnWithLock(false);
+                SQLiteConnectionWithLock conn = commerce.Util.Database.GetConnection(false);
                 using (conn.Lock(nameof(DB.VENDEDOR))) {
                     return conn.Table<VENDEDOR>().Count() > 0;
                 }
@@ -275,7 +275,7 @@ namespace commerce.ViewModels.Pedidos
                 if (!S.Instance.Config().OptCotacao_SupervisorAutCot)
                     return false;
 
-                SQLiteConnectionWithLock conn = commerce.Util.Database.ConnWithLock(false);
+                SQLiteConnectionWithLock conn = commerce.Util.Database.GetConnection(false);
                 using (conn.Lock(nameof(SUPERVISOR)))
                 {
                     return conn.Table<SUPERVISOR>().Count() > 0;
@@ -351,9 +351,9 @@ namespace commerce.ViewModels.Pedidos
 
             // A licence that fails check 0 but passes check 10 only warns; failing both discards
             // the order in progress and returns to the main page.
-            if (!LiberacaoDoSistema.FuncaoLiberada(0))
+            if (!global::A.Validacoes.VerificaHorarioPermitido(0))
             {
-                if (LiberacaoDoSistema.FuncaoLiberada(10))
+                if (global::A.Validacoes.VerificaHorarioPermitido(10))
                 {
                     // A shared flag records that a licence or schedule warning has been shown, so
                     // only the first warning ever appears. Nothing here clears it.
@@ -369,14 +369,16 @@ namespace commerce.ViewModels.Pedidos
                 {
                     S.DisposeInstance();
                     await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    ReleaseTapLock();
+                    return;
                 }
             }
 
             // The allowed-hours check follows the same two-step pattern as the licence check above
             // and uses the same shown-once flag.
-            if (!await LiberacaoDoSistema.HorarioLiberadoAsync(0))
+            if (!await global::A.Validacoes.VerificaHorarioAlmoco(0))
             {
-                if (await LiberacaoDoSistema.HorarioLiberadoAsync(10))
+                if (await global::A.Validacoes.VerificaHorarioAlmoco(10))
                 {
                     if (!commerce.Util.AppConfig.Instance.getBoolean(AvisoLiberacaoExibidoKey))
                     {
@@ -388,6 +390,8 @@ namespace commerce.ViewModels.Pedidos
                 {
                     S.DisposeInstance();
                     await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    ReleaseTapLock();
+                    return;
                 }
             }
             #endregion
@@ -536,20 +540,22 @@ namespace commerce.ViewModels.Pedidos
                 #endregion
 
                 // The order is written first, then the working instance is released, and only
-                // after that do the post-save steps run.
+                // after that do the post-save steps run; what they need is read before.
+                bool orcamento = S.Instance.Orcamento;
+                var config = S.Instance.Config();
                 S.Instance.grava();
                 S.DisposeInstance();
                 PosGravacao.Executar();
 
                 string MensagemArmazenadoSucesso = $"{AppResources.Pedido}{AppResources.ArmazenadoSucesso}";
-                if (S.Instance.Orcamento)
-                    MensagemArmazenadoSucesso = $"{S.Instance.Config().OptOrcamento_NomeSingMai}{AppResources.ArmazenadoSucesso}";
+                if (orcamento)
+                    MensagemArmazenadoSucesso = $"{config.OptOrcamento_NomeSingMai}{AppResources.ArmazenadoSucesso}";
 
                 // The alert is not awaited, so navigation continues while it is on screen.
                 DisplayAlert(AppResources.Atencao, MensagemArmazenadoSucesso, AppResources.Ok).Forget(); //dont await it
 
                 //Na opção de "Sincronizar pedido armazenado", habilitadapor padrão em Configuração geral\Gerais\Configuração de Tabelas"             
-                if (S.Instance.Config().OptPedido_SincAposPedido)
+                if (config.OptPedido_SincAposPedido)
                 {
                     DataSync.Instance.Sync();
 

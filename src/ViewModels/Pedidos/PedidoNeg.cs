@@ -19,10 +19,12 @@ using A;
 using aka;
 using Nextdata.Extensions;
 using commerce.Terminal;
+using SQLiteAsyncConnection = SQLite.SQLiteAsyncConnection;
 
 
 namespace commerce.ViewModels.Pedidos
 {
+    using App = commerce.Models.Sistema.App;
     public class PedidoNeg : Base 
     {
         private VISITA _visita;
@@ -99,7 +101,7 @@ namespace commerce.ViewModels.Pedidos
         internal async void PopulaCollections(VISITA visita, bool editar = true, int tipoLocal = 2)
         {
             _visita = visita;
-            var connection = Database.a(false);
+            var connection = Database.GetAsyncConnection(false);
                 
             // An empty ID_PEDIDONEG means no negative record exists yet; in that case it is
             // created when the user taps OK.
@@ -144,7 +146,7 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         internal void AgendaVisita(ref Guid idVisita, int tipo)
         {
-            var connection = Database.a(false);
+            var connection = Database.GetAsyncConnection(false);
             if (tipo == 0)
             {
                 if (idVisita != Guid.Empty)
@@ -217,7 +219,7 @@ namespace commerce.ViewModels.Pedidos
                 }
                 else
                 {
-                    SQLiteAsyncConnection connection = Database.a(false);
+                    SQLiteAsyncConnection connection = Database.GetAsyncConnection(false);
                     if(MOTIVO != null && MOTIVO.VALIDALOCGPS){
                         CLIENTE cli = await connection.FindAsync<CLIENTE>(_visita.ID_CLIENTE);
                         // The distance check runs only when the client has both coordinates set; a
