@@ -8,6 +8,7 @@ using commerce.Infrastructure;
 using commerce.Infrastructure.Mvvm;
 using System.Threading.Tasks;
 using Syncfusion.SfDataGrid.XForms;
+using commerce.Common;
 
 namespace commerce
 {
@@ -359,7 +360,7 @@ namespace commerce
 			// In modal use grid selection is turned off, so the selected rows come only through
 			// the bound selection properties.
 			this.SelectionMode = Syncfusion.SfDataGrid.XForms.SelectionMode.None;
-			await base.Pages().PushModalAsync(G.ProdutoTabPrecosPage, this, true);
+			await base.a().PushModalAsync(PageName.ProdutoTabPrecosPage, this, true);
 		}
 		public System.Threading.Tasks.Task<global::System.Nullable<decimal>> Result()
 		{
@@ -377,7 +378,7 @@ namespace commerce
 			{
 				if (this.tcs.Task.Status != TaskStatus.RanToCompletion)
 				{
-					await base.Pages().PopModalAsync();
+					await base.a().PopModalAsync();
 					this.tcs.SetResult(valor);
 				}
 			}
@@ -425,13 +426,13 @@ namespace commerce
 			}
 		}
 
-		internal override bool? BackButtonPressed_Base(object sender, EventArgs e)
+		internal override bool? OnBackButtonPressed(object sender, EventArgs e)
 		{
 			if (this.isModal)
 			{
 				Concluir(null);
 			}
-			return base.BackButtonPressed_Base(sender, e);
+			return base.OnBackButtonPressed(sender, e);
 		}
 
 		private async Task<List<ProdutosPrecosViewModel.ProdutoPreco>> CarregarPrecos()

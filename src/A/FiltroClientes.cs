@@ -153,7 +153,7 @@ namespace A
             Cidade = null;
         }
 
-        internal override bool? backButtonPressed(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             // Returning true keeps the platform from popping the page itself; the cancel path
             // closes it and completes Result with null.

@@ -17,7 +17,7 @@ using Xamarin.Forms;
 using ZXing.Mobile;
 using ZXing.Net.Mobile.Forms;
 using static commerce.Resources.G;
-using static A.G;
+using G = commerce.Common.PageName;
 using static A.S;
 using commerce.Resources;
 using commerce.Terminal;

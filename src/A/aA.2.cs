@@ -8,6 +8,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using commerce.Common;
 
 namespace a
 {
@@ -54,7 +55,7 @@ namespace a
                     filtro.FAVORITOItemsSource = await db.Table<FAVORITO>().Where(w => w.FAVORITO_ID == ID_FAVORITO).ToListAsync();
                     filtro.FAVORITOIsEnable = false;
                 }
-                await base.a().PushModalAsync(G.ProdutosFiltroPage, filtro, true);
+                await base.a().PushModalAsync(PageName.ProdutosFiltroPage, filtro, true);
                 var Result = await filtro.Result();
                 // A null result means the dialog was dismissed, so the current filter and list are
                 // left as they are.

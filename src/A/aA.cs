@@ -14,6 +14,7 @@ using Nextdata.Extensions;
 using SQLite;
 using Xamarin.Forms;
 using commerce.Terminal;
+using commerce.Common;
 
 namespace a {
     internal partial class aA: commerce.ViewModels.Base {
@@ -227,7 +228,7 @@ namespace a {
                     // opens nothing.
                     if ((Guid) produtoId != Guid.Empty)
                         base.a()
-                            .PushAsync(global::A.G.Produto_FotoDetailPage, (Guid) produtoId, true);
+                            .PushAsync(PageName.Produto_FotoDetailPage, (Guid) produtoId, true);
                 }
 
                 ReleaseTapLock();

@@ -132,8 +132,8 @@ namespace commerce.Controls
                 Order = ToolbarItemOrder.Primary,
                 Priority = 99
             };
-            OkCommand.SetBinding(MenuItem.CommandProperty, nameof(Base.DoOkCommand));
-            OkCommand.SetBinding(ToolbarItem.IsVisibleProperty, nameof(Base.CanOk));
+            OkCommand.SetBinding(MenuItem.CommandProperty, nameof(Base.OkCommand));
+            OkCommand.SetBinding(ToolbarItem.IsVisibleProperty, nameof(Base.ShowToolbarOkCommand));
             ToolbarItems.Add(OkCommand);
 
             CancelCommand = new ToolbarItem
@@ -144,8 +144,8 @@ namespace commerce.Controls
                 Priority = 98,
                 IsLeftItem = true
             };
-            CancelCommand.SetBinding(MenuItem.CommandProperty, nameof(Base.DoCancelCommand));
-            CancelCommand.SetBinding(ToolbarItem.IsVisibleProperty, nameof(Base.CanCancel));
+            CancelCommand.SetBinding(MenuItem.CommandProperty, nameof(Base.CancelCommand));
+            CancelCommand.SetBinding(ToolbarItem.IsVisibleProperty, nameof(Base.ShowToolbarCancelCommand));
             ToolbarItems.Add(CancelCommand);
 
         }
@@ -244,7 +244,7 @@ namespace commerce.Controls
         {
             if(e.Page == this)
             {
-                (BindingContext as Base)?.OnPagePushed(sender, e);
+                (BindingContext as Base)?.OnPushed(sender, e);
             }
         }
 
@@ -254,7 +254,7 @@ namespace commerce.Controls
             // are forwarded.
             if (e.Page == this)
             {
-                (BindingContext as Base)?.OnPagePopped(sender, e);
+                (BindingContext as Base)?.OnPopped(sender, e);
 
                 // After this page is popped its handlers are detached so a dead page gets no
                 // further events.
@@ -282,7 +282,7 @@ namespace commerce.Controls
         {
             // With no Base view model the nullable result is null and the default back behaviour
             // applies.
-            return (bool?)(BindingContext as Base)?.OnBackPressed(this, new EventArgs()) ?? base.OnBackButtonPressed();
+            return (bool?)(BindingContext as Base)?.OnBackButtonPressed(this, new EventArgs()) ?? base.OnBackButtonPressed();
         }
 
         public struct TapLockedVars

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Windows.Input;
 using commerce.Helpers;
 using Xamarin.Forms;
+using commerce.Util;
 
 namespace commerce.Controls
 {

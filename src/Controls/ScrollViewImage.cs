@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using commerce.Util;
 
 namespace commerce.Controls
 {

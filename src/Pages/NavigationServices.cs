@@ -15,6 +15,7 @@ using System.Threading.Tasks;
 using aka;
 using Xamarin.Forms;
 using commerce.Terminal;
+using commerce.Common;
 
 namespace commerce.Pages
 {
@@ -34,93 +35,93 @@ namespace commerce.Pages
 		/// other value throws after the page is built. The animated parameter is never passed by
 		/// the public methods, so it stays true and the stored animated setting is not used here.
 		/// </summary>
-		Task RunAsync(int op, A.G pageName, object param = null, bool showTitle = true, bool animated = true)
+		Task RunAsync(int op, PageName pageName, object param = null, bool showTitle = true, bool animated = true)
 		{
 			Page p = null;
 
 			switch (pageName)
 			{
-				case A.G.StartupPage:							p = new StartupPage();										break;
+				case PageName.StartupPage:							p = new StartupPage();										break;
 
-				case A.G.PedidoKitFixoPage:						p = new Pedido_KitFixoPage();								break;
-				case A.G.PedidoKitProdutosPage:					p = new Pedido_KitProdutosPage();							break;
-				case A.G.PedidoKitDetalhesPage:					p = new Pedido_KitDetalhesPage();							break;
-				case A.G.PedidoConfirmaModifItensPage:			p = new PedidoConfirmaModifItensPage();						break;
-				case A.G.PedidoConfirmacaoCliente:				p = new PedidoConfirmacaoClientePage();						break;
-				case A.G.PedidoDescGrupoProdPage:				p = new PedidoDescGrupoProdPage();							break;
-				case A.G.PedidosPage:							p = new PedidosPage();										break;
-				case A.G.PedidosFiltroPage:						p = new PedidosFiltroPage();								break;
-				case A.G.PedidoNegPage:							p = new PedidoNegPage();									break;
-				case A.G.PedidoNegFotoDetPage:					p = new PedidoNegFotoDetPage();								break;
-				case A.G.PedidoFechamentoPage:					p = new PedidoFechamentoPage();								break;
-				case A.G.PedidoOptFaturamentoPage:				p = new PedidoOptFaturamentoPage();							break;
-				case A.G.PedidoSubpedidosPage:					p = new PedidoSubpedidosPage();								break;
-				case A.G.PedidoFechamentoTotaisPage:			p = new PedidoFechamentoTotaisPage();						break;
+				case PageName.PedidoKitFixoPage:						p = new Pedido_KitFixoPage();								break;
+				case PageName.PedidoKitProdutosPage:					p = new Pedido_KitProdutosPage();							break;
+				case PageName.PedidoKitDetalhesPage:					p = new Pedido_KitDetalhesPage();							break;
+				case PageName.PedidoConfirmaModifItensPage:			p = new PedidoConfirmaModifItensPage();						break;
+				case PageName.PedidoConfirmacaoCliente:				p = new PedidoConfirmacaoClientePage();						break;
+				case PageName.PedidoDescGrupoProdPage:				p = new PedidoDescGrupoProdPage();							break;
+				case PageName.PedidosPage:							p = new PedidosPage();										break;
+				case PageName.PedidosFiltroPage:						p = new PedidosFiltroPage();								break;
+				case PageName.PedidoNegPage:							p = new PedidoNegPage();									break;
+				case PageName.PedidoNegFotoDetPage:					p = new PedidoNegFotoDetPage();								break;
+				case PageName.PedidoFechamentoPage:					p = new PedidoFechamentoPage();								break;
+				case PageName.PedidoOptFaturamentoPage:				p = new PedidoOptFaturamentoPage();							break;
+				case PageName.PedidoSubpedidosPage:					p = new PedidoSubpedidosPage();								break;
+				case PageName.PedidoFechamentoTotaisPage:			p = new PedidoFechamentoTotaisPage();						break;
 				// The phone idiom gets the P variant. Tablet, desktop and other idioms get the T
 				// variant.
-				case A.G.PrincipalPage:							p = Device.Idiom == TargetIdiom.Phone ? (Page)new PrincipalPageP() : (Page)new PrincipalPageT();		break;
-				case A.G.ProdutosPage:							p = new ProdutosPage();										break;
-				case A.G.ProdutosFiltroPage:					p = new ProdutosFiltroPage();								break;
-				case A.G.ProdutosFiltroPage_Precos:				p = new ProdutosFiltroPage_Precos();						break;
-				case A.G.ClientesPage:							p = new ClientesPage(ClientesTabTrigger.ExibeClientes);		break;
-				case A.G.Pendentes_ClienteEditListPage:			p = new ClienteEditListPage();								break;
-				case A.G.Pendentes_ClienteEditPage:				p = new ClienteEditPage();									break;
-				case A.G.ClienteDetalhesPage:					p = new Cliente_DetalhesPage();								break;
-				case A.G.ClienteTitulosPage:					p = new Cliente_TitulosPage();								break;
-				case A.G.ClientesFiltroPage:					p = new Clientes_FiltroPage();								break;
-				case A.G.ClienteEdit_FotoDet:					p = new ClienteEdit_FotoDet();								break;
-				case A.G.RelatoriosPage:						p = new RelatoriosPage();									break;
-				case A.G.AnalisesPage:							p = new AnalisesPage();										break;
-				case A.G.OpcoesPage:							p = new OpcoesPage();										break;
-				case A.G.LoginPage:								p = new LoginPage();										break;
-				case A.G.NoticiasPage:							p = new NoticiasPage();										break;
-				case A.G.Noticias_FiltroPage:					p = new Noticias_FiltroPage();								break;
-				case A.G.MensagensPage:							p = new MensagensPage();									break;
-				case A.G.BuscaPage:								p = new BuscaPageEx();										break;
-				case A.G.MensagensDetPage:						p = new MensagensDetPage();									break;
-				case A.G.MensagensEditPage:						p = new MensagensEditPage();								break;
+				case PageName.PrincipalPage:							p = Device.Idiom == TargetIdiom.Phone ? (Page)new PrincipalPageP() : (Page)new PrincipalPageT();		break;
+				case PageName.ProdutosPage:							p = new ProdutosPage();										break;
+				case PageName.ProdutosFiltroPage:					p = new ProdutosFiltroPage();								break;
+				case PageName.ProdutosFiltroPage_Precos:				p = new ProdutosFiltroPage_Precos();						break;
+				case PageName.ClientesPage:							p = new ClientesPage(ClientesTabTrigger.ExibeClientes);		break;
+				case PageName.Pendentes_ClienteEditListPage:			p = new ClienteEditListPage();								break;
+				case PageName.Pendentes_ClienteEditPage:				p = new ClienteEditPage();									break;
+				case PageName.ClienteDetalhesPage:					p = new Cliente_DetalhesPage();								break;
+				case PageName.ClienteTitulosPage:					p = new Cliente_TitulosPage();								break;
+				case PageName.ClientesFiltroPage:					p = new Clientes_FiltroPage();								break;
+				case PageName.ClienteEdit_FotoDet:					p = new ClienteEdit_FotoDet();								break;
+				case PageName.RelatoriosPage:						p = new RelatoriosPage();									break;
+				case PageName.AnalisesPage:							p = new AnalisesPage();										break;
+				case PageName.OpcoesPage:							p = new OpcoesPage();										break;
+				case PageName.LoginPage:								p = new LoginPage();										break;
+				case PageName.NoticiasPage:							p = new NoticiasPage();										break;
+				case PageName.Noticias_FiltroPage:					p = new Noticias_FiltroPage();								break;
+				case PageName.MensagensPage:							p = new MensagensPage();									break;
+				case PageName.BuscaPage:								p = new BuscaPageEx();										break;
+				case PageName.MensagensDetPage:						p = new MensagensDetPage();									break;
+				case PageName.MensagensEditPage:						p = new MensagensEditPage();								break;
 				// OrcamentosPage reuses PedidosPage.
-				case A.G.OrcamentosPage:						p = new PedidosPage();										break;
-				case A.G.Orcamentos_AprovaPage:					p = new Orcamentos_AprovaPage();							break;
-				case A.G.PedidoListaPrecosPage:					p = Device.Idiom == TargetIdiom.Phone ? (Page)new PedidoListaPrecosPageP() : (Page)new PedidoListaPrecosPageT();		break;
-				case A.G.PedidoIncPreFiltro:					p = new PedidoIncPreFiltroPage();							break;
-				case A.G.PedidoListaPrecos_GradePage:			p = new PedidoListaPrecos_GradePage();						break;
-				case A.G.PedidoListaPrecosDetalhesPage:			p = new PedidoListaPrecosDetalhesPage();					break;
-				case A.G.PedidoTabPage:							p = new PedidoTabPage();									break;
-				case A.G.Pedidos_DetalhesPage:					p = new Pedidos_DetalhesPage();								break;
+				case PageName.OrcamentosPage:						p = new PedidosPage();										break;
+				case PageName.Orcamentos_AprovaPage:					p = new Orcamentos_AprovaPage();							break;
+				case PageName.PedidoListaPrecosPage:					p = Device.Idiom == TargetIdiom.Phone ? (Page)new PedidoListaPrecosPageP() : (Page)new PedidoListaPrecosPageT();		break;
+				case PageName.PedidoIncPreFiltro:					p = new PedidoIncPreFiltroPage();							break;
+				case PageName.PedidoListaPrecos_GradePage:			p = new PedidoListaPrecos_GradePage();						break;
+				case PageName.PedidoListaPrecosDetalhesPage:			p = new PedidoListaPrecosDetalhesPage();					break;
+				case PageName.PedidoTabPage:							p = new PedidoTabPage();									break;
+				case PageName.Pedidos_DetalhesPage:					p = new Pedidos_DetalhesPage();								break;
 				// param must be a boxed Guid here. null or another type throws on the unboxing
 				// cast.
-				case A.G.ProdutoTabPage:						p = new ProdutoTabPage((Guid)param);						break;
-				case A.G.Produto_FotoDetailPage:				p = new Produto_FotoDetailPage((Guid)param);				break;
-				case A.G.Promocoes:
+				case PageName.ProdutoTabPage:						p = new ProdutoTabPage((Guid)param);						break;
+				case PageName.Produto_FotoDetailPage:				p = new Produto_FotoDetailPage((Guid)param);				break;
+				case PageName.Promocoes:
 					p = new PromocoesPage();
 					// Builds a default Promocoes view model only when no param is given. A param
 					// that is Base is bound afterwards, and any other value leaves whatever the
 					// page set itself.
 					if (param == null) ((Page)p).BindingContext = new Promocoes();
 					break;
-				case A.G.ProdutoTabPrecosPage:					p = new ProdutoTabPrecosPage();								break;
-				case A.G.ProdutoEmbalagem:						p = new Produto_EmbalagemPage();							break;
-				case A.G.ProdutoFavorito:						p = new ProdutosFavoritos();								break;
-				case A.G.ProdutoListaFavorito:					p = new ProdutosListagemFavoritos();						break;
-				case A.G.RotaTabPage:							p = new RotaTabPage();										break;
-				case A.G.ZonaTabPage:							p = new ZonaTabPage();										break;
-				case A.G.KmPage:								p = new KmPage();											break;
-				case A.G.RotaSeleciontaPage:					p = new Rota_SelectActionPage();							break;
-				case A.G.RotasSolicitaCliente:					p = new Rota_SolicitaClientePage();							break;
-				case A.G.RelatorioDetalhesPage:					p = new Relatorio_DetalhesPage();							break;
-				case A.G.RelatorioDataGrid:						p = new Relatorio_DataGrid();								break;
-				case A.G.RelatorioGraficoBarras:				p = new Relatorio_GraficoBarras();							break;
-				case A.G.RelatorioGraficoBarrasSeries:			p = new Relatorio_GraficoBarrasSeries();					break;
-				case A.G.RelatorioBuscaPedidoPage:				p = new Relatorio_BuscaPedidoPage();						break;
-				case A.G.RelatorioBuscaPedidoFiltroPage:		p = new Relatorio_BuscaPedidoFiltroPage();					break;
-				case A.G.RelatorioClientesPositivados:			p = new Relatorio_ClientesPositivados();					break;
-				case A.G.DashboardDetail:						p = new DashboardDetailPage();								break;
-				case A.G.SincronismoPage:						p = new SincronismoPage();									break;
-				case A.G.SincronismoSituacaoRedePage:			p = new SincronismoSituacaoRedePage();						break;
-				case A.G.ChaveDeAcesso:							p = new ChaveDeAcessoPage();								break;
-				case A.G.BrowserPage:							p = new BrowserPage();										break;
-				case A.G.Legendas:								p = new Legendas();											break;
+				case PageName.ProdutoTabPrecosPage:					p = new ProdutoTabPrecosPage();								break;
+				case PageName.ProdutoEmbalagem:						p = new Produto_EmbalagemPage();							break;
+				case PageName.ProdutoFavorito:						p = new ProdutosFavoritos();								break;
+				case PageName.ProdutoListaFavorito:					p = new ProdutosListagemFavoritos();						break;
+				case PageName.RotaTabPage:							p = new RotaTabPage();										break;
+				case PageName.ZonaTabPage:							p = new ZonaTabPage();										break;
+				case PageName.KmPage:								p = new KmPage();											break;
+				case PageName.RotaSeleciontaPage:					p = new Rota_SelectActionPage();							break;
+				case PageName.RotasSolicitaCliente:					p = new Rota_SolicitaClientePage();							break;
+				case PageName.RelatorioDetalhesPage:					p = new Relatorio_DetalhesPage();							break;
+				case PageName.RelatorioDataGrid:						p = new Relatorio_DataGrid();								break;
+				case PageName.RelatorioGraficoBarras:				p = new Relatorio_GraficoBarras();							break;
+				case PageName.RelatorioGraficoBarrasSeries:			p = new Relatorio_GraficoBarrasSeries();					break;
+				case PageName.RelatorioBuscaPedidoPage:				p = new Relatorio_BuscaPedidoPage();						break;
+				case PageName.RelatorioBuscaPedidoFiltroPage:		p = new Relatorio_BuscaPedidoFiltroPage();					break;
+				case PageName.RelatorioClientesPositivados:			p = new Relatorio_ClientesPositivados();					break;
+				case PageName.DashboardDetail:						p = new DashboardDetailPage();								break;
+				case PageName.SincronismoPage:						p = new SincronismoPage();									break;
+				case PageName.SincronismoSituacaoRedePage:			p = new SincronismoSituacaoRedePage();						break;
+				case PageName.ChaveDeAcesso:							p = new ChaveDeAcessoPage();								break;
+				case PageName.BrowserPage:							p = new BrowserPage();										break;
+				case PageName.Legendas:								p = new Legendas();											break;
 
 				// An identifier without a case fails here, before any navigation takes place.
 				default:	throw new NotImplementedException(bje.Ra() + pageName);
@@ -180,9 +181,9 @@ namespace commerce.Pages
 			tsc_MainPage.SetResult(true);
 		}
 
-		public Task PushAsync(								A.G pageName, object param = null, bool showTitle = true) { return RunAsync(1, pageName, param, showTitle); }
-		public Task PushModalAsync(							A.G pageName, object param = null, bool showTitle = true) { return RunAsync(2, pageName, param, showTitle); }
-		public Task SetMainPageAsync(						A.G pageName, object param = null, bool showTitle = true) { return RunAsync(3, pageName, param, showTitle); }
+		public Task PushAsync(								PageName pageName, object param = null, bool showTitle = true) { return RunAsync(1, pageName, param, showTitle); }
+		public Task PushModalAsync(							PageName pageName, object param = null, bool showTitle = true) { return RunAsync(2, pageName, param, showTitle); }
+		public Task SetMainPageAsync(						PageName pageName, object param = null, bool showTitle = true) { return RunAsync(3, pageName, param, showTitle); }
 
 		/// <summary>
 		/// Pops act on the current main page's navigation, so after a modal push they affect the

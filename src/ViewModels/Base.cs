@@ -1,9 +1,12 @@
 using System;
+using System.Linq.Expressions;
+using System.Threading.Tasks;
 using System.Windows.Input;
 
 using Xamarin.Forms;
 using Acr.UserDialogs;
 
+using commerce.Common;
 using commerce.Infrastructure.Mvvm;
 using commerce.ViewModels.Services;
 
@@ -125,5 +128,57 @@ namespace commerce.ViewModels
 		internal virtual bool? ToogleMenu(object sender, EventArgs e) { return null; }
 		internal virtual void DesHabilitaMenu() { }
 		internal virtual void ContextOnResume() { }
+
+		#region Page hooks
+		/// <summary>
+		/// Raised by BasePage/BaseTabbedPage. A back hook returns true to keep the page, false to
+		/// leave it, and null for the default behaviour.
+		/// </summary>
+		internal virtual bool? OnBackButtonPressed(object sender, EventArgs e) => null;
+		internal virtual void OnAppearing() { }
+		internal virtual void OnDisappearing() { }
+		internal virtual void OnPushed(object sender, EventArgs e) { }
+		internal virtual void OnPopped(object sender, EventArgs e) { }
+		#endregion
+
+		#region Dialogs and navigation
+		internal Task DisplayAlert(string title, string message, string cancel) => messageServices.DisplayAlert(title, message, cancel);
+		internal Task<bool> DisplayAlert(string title, string message, string accept, string cancel) => messageServices.DisplayAlert(title, message, accept, cancel);
+		internal Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons) => messageServices.DisplayActionSheet(title, cancel, destruction, buttons);
+
+		internal Task PushAsync(PageName pageName, object param = null, bool showTitle = true) => navigationService.PushAsync(pageName, param, showTitle);
+		internal Task PushModalAsync(PageName pageName, object param = null, bool showTitle = true) => navigationService.PushModalAsync(pageName, param, showTitle);
+		internal Task SetMainPageAsync(PageName pageName, object param = null, bool showTitle = true) => navigationService.SetMainPageAsync(pageName, param, showTitle);
+		internal Task PopAsync() => navigationService.PopAsync();
+		internal Task PopModalAsync() => navigationService.PopModalAsync();
+		internal Task PopToRootAsync() => navigationService.PopToRootAsync();
+
+		// The same services under the names the view models use.
+		internal INavigationService Navigation => navigationService;
+		internal INavigationService a() => navigationService;
+		internal INavigationService Navegacao() => navigationService;
+		internal INavigationService GetNavigation() => navigationService;
+		internal INavigationService _Navigation() => navigationService;
+		internal INavigationService AppCenterNavigation => navigationService;
+		internal IMessageServices Dialogs => messageServices;
+		internal IMessageServices B() => messageServices;
+		internal IMessageServices Dialog() => messageServices;
+		internal IMessageServices Dialogos() => messageServices;
+		internal IMessageServices GetMessageServices() => messageServices;
+		internal IMessageServices GetPage() => messageServices;
+		internal IMessageServices GetCurrentPage() => messageServices;
+		internal IMessageServices RootPage() => messageServices;
+		internal IMessageServices _View() => messageServices;
+		internal IUserDialogs b() => dialogServices;
+		/// <summary>
+		/// The view model's own page side: dialogs and navigation together.
+		/// </summary>
+		internal Base PageCurrent() => this;
+		internal Base PageCliente => this;
+		internal Base CurrentPage => this;
+
+		protected void NotifyPropertyChanged(string propertyName) => OnPropertyChanged(propertyName);
+		protected void Notify<T>(Expression<Func<T>> property) => OnPropertyChanged(property);
+		#endregion
 	}
 }

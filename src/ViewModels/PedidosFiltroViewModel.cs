@@ -1,3 +1,4 @@
+using commerce.Common;
 namespace commerce.ViewModels
 {
 	using System;
@@ -342,7 +343,7 @@ namespace commerce.ViewModels
 			}
 		}
 
-		internal override bool? Backbutton_Execute(object sender, EventArgs e)
+		internal override bool? OnBackButtonPressed(object sender, EventArgs e)
 		{
 			// Returning true reports the back press as handled; the caller receives null, the same
 			// as a cancel.
@@ -371,7 +372,7 @@ namespace commerce.ViewModels
 		public async Task<Filtro> Result()
 		{
 			await GetNavigation().PushModalAsync(
-				PageKeys.PedidosFiltroPage,
+				PageName.PedidosFiltroPage,
 				this,
 				true
 			);

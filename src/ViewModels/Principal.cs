@@ -20,6 +20,7 @@ using System.Threading.Tasks;
 using System.Windows.Input;
 using Xamarin.Forms;
 using commerce.Terminal;
+using commerce.Common;
 
 namespace commerce.ViewModels
 {

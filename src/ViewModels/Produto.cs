@@ -18,6 +18,7 @@ using commerce.ViewModels.Produtos;
 using Nextdata.Extensions;
 using SQLite;
 using commerce.Terminal;
+using commerce.Common;
 
 namespace commerce.ViewModels
 {
@@ -857,7 +858,7 @@ namespace commerce.ViewModels
             // pending.
             if (AcquireTapLock())
             {
-                await "PRODUTO_EMBALAGEM".PushAsync(this, true);
+                await PushAsync(PageName.ProdutoEmbalagem, this, true);
                 ReleaseTapLock();
             }
         }

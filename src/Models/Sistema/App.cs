@@ -20,6 +20,7 @@ using System.Globalization;
 using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.Models.Sistema
 {
@@ -119,7 +120,7 @@ namespace commerce.Models.Sistema
             if (Current == null) throw new Exception("Nenhuma instância de App encontrada.");
 
             var navigation = DependencyService.Get<INavigationService>();
-            navigation.SetMainPageAsync(ViewModels.Pages.StartupPage, Current.page, false);
+            navigation.SetMainPageAsync(PageName.StartupPage, Current.page, false);
         }
 
         /// 
@@ -338,7 +339,7 @@ namespace commerce.Models.Sistema
             if(string.IsNullOrEmpty(UserConfig.Instance.getString(Constants.OPERADOR_ID)))
             {
                 // Não loga
-                await DependencyService.Get<INavigationService>().SetMainPageAsync(ViewModels.Pages.LoginPage, new ViewModels.Sistema.Login(), false);
+                await DependencyService.Get<INavigationService>().SetMainPageAsync(PageName.LoginPage, new ViewModels.Sistema.Login(), false);
                 return;
             }
 
@@ -358,7 +359,7 @@ namespace commerce.Models.Sistema
 
                 // mostra a página principal
                 var navigation = DependencyService.Get<INavigationService>();
-                await navigation.SetMainPageAsync(ViewModels.Pages.PrincipalPage, null, true);
+                await navigation.SetMainPageAsync(PageName.PrincipalPage, null, true);
 
                 // A short pause lets the main page settle before the sync page is pushed on top of
                 // it.
@@ -366,11 +367,11 @@ namespace commerce.Models.Sistema
                 // Abre a página de sincronismo
                 Device.BeginInvokeOnMainThread(async () =>
                 {
-                    await navigation.PushAsync(ViewModels.Pages.SincronismoPage, new Sincronismo(), true);
+                    await navigation.PushAsync(PageName.SincronismoPage, new Sincronismo(), true);
                 });
                 return;
             } 
-            await DependencyService.Get<INavigationService>().SetMainPageAsync(ViewModels.Pages.PrincipalPage, null, true);
+            await DependencyService.Get<INavigationService>().SetMainPageAsync(PageName.PrincipalPage, null, true);
         }
 
         private void DataSync_ProgressDataProcessed(object sender, DataSync.DataSyncProgressEventArgs e)

@@ -10,6 +10,7 @@ using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using commerce.Common;
 
 namespace commerce.Pages.Clientes
 {
@@ -39,7 +40,7 @@ namespace commerce.Pages.Clientes
                 {
                     var n = DependencyService.Get<INavigationService>();
 
-                    n.PushAsync(A.G.RelatorioDataGrid, new RelatorioTipo0(relat, _clienteId), true);
+                    n.PushAsync(PageName.RelatorioDataGrid, new RelatorioTipo0(relat, _clienteId), true);
                 }
                 else
                 {
@@ -51,7 +52,7 @@ namespace commerce.Pages.Clientes
                         case 2:
                             var vm = new RelHistoricoDePedidos(_clienteId);
                             var n = DependencyService.Get<INavigationService>();
-                            n.PushAsync(A.G.RelatorioBuscaPedidoPage, vm, true);
+                            n.PushAsync(PageName.RelatorioBuscaPedidoPage, vm, true);
                             break;
                         // Any TIPO other than 1 or 2 does nothing on tap.
                         default:

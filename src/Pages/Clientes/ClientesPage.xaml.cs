@@ -18,6 +18,7 @@ using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Text.RegularExpressions;
+using commerce.Common;
 
 namespace commerce.Pages.Clientes
 {
@@ -490,7 +491,7 @@ namespace commerce.Pages.Clientes
             MenuItem selected = (MenuItem)sender;
             var nav = DependencyService.Get<INavigationService>();
             var page = new ClienteEdit((Guid)selected.CommandParameter, false);
-            await nav.PushModalAsync(PAGES.Pendentes_ClienteEditPage, page, true);
+            await nav.PushModalAsync(PageName.Pendentes_ClienteEditPage, page, true);
 
         }
         public void OnDelete(object sender, System.EventArgs e)
@@ -566,7 +567,7 @@ namespace commerce.Pages.Clientes
 
             var m = DependencyService.Get<INavigationService>();
             ClientesFiltro page = new ClientesFiltro(estadoId, tipoClienteId, holdingId, ramoAtividadeId, zonaId, cnpj, corporativoId);
-            await m.PushModalAsync(PAGES.ClientesFiltroPage, page, true);
+            await m.PushModalAsync(PageName.ClientesFiltroPage, page, true);
             // The list reloads only after the filter page returns its result.
             advWhere = await page.Result();
             GetDataSource();
@@ -633,7 +634,7 @@ namespace commerce.Pages.Clientes
 		async void LegendasToolbarItem_OnClicked(object sender, System.EventArgs e)
 		{
 		    LegendaVM model = new LegendaVM(MontarLegenda(), true, false, false);
-		    await _navigation.PushModalAsync(PAGES.Legendas, model, true);
+		    await _navigation.PushModalAsync(PageName.Legendas, model, true);
         }
 
 		async void PendentesToolbarItem_OnClicked(object sender, System.EventArgs e)
@@ -643,7 +644,7 @@ namespace commerce.Pages.Clientes
 
             var nav = DependencyService.Get<INavigationService>();
 			var page = new ClienteEditList();
-            await nav.PushAsync(PAGES.Pendentes_ClienteEditListPage, page, true);
+            await nav.PushAsync(PageName.Pendentes_ClienteEditListPage, page, true);
 
             ReleaseTapLock();
 
@@ -694,7 +695,7 @@ namespace commerce.Pages.Clientes
 
             var nav = DependencyService.Get<INavigationService>();
 			var page = new ClienteEdit(Guid.Empty, true);
-			await nav.PushModalAsync(PAGES.Pendentes_ClienteEditPage, page, true);
+			await nav.PushModalAsync(PageName.Pendentes_ClienteEditPage, page, true);
 			await page.Result();
 
             ReleaseTapLock();

@@ -67,11 +67,11 @@ namespace commerce.Pages.Produtos
                 AbsoluteLayout.SetLayoutFlags(Menu, AbsoluteLayoutFlags.All);
                 // Each overlay starts visible only when the menu flag and the user setting both
                 // allow it. A missing setting counts as true.
-                StackLayoutFadeto(Preco, new EventArgs<bool>(Menu.mbMostrarPRECOS && Util.UserConfig.Instance.getBoolean(commerce.Constants.Config.MostrarPrecos, true)));
-                StackLayoutFadeto(Estoque, new EventArgs<bool>(Menu.mbMostrarESTOQUE && Util.UserConfig.Instance.getBoolean(commerce.Constants.Config.MostrarEstoque, true)));
-                StackLayoutFadeto(Cores, new EventArgs<bool>(Menu.mbMostrarCORES && Util.UserConfig.Instance.getBoolean(commerce.Constants.Config.MostrarCores, true)));
-                StackLayoutFadeto(Grade, new EventArgs<bool>(Menu.mbMostrarGRADE && Util.UserConfig.Instance.getBoolean(commerce.Constants.Config.MostrarGrades, true)));
-                StackLayoutFadeto(PSugerido, new EventArgs<bool>(Menu.mbMostrarPSUGERIDO && Util.UserConfig.Instance.getBoolean(commerce.Constants.Config.MostrarPrecoSugerido, true)));
+                StackLayoutFadeto(Preco, new EventArgs<bool>(Menu.mbMostrarPRECOS && Util.UserConfig.Instance.getBoolean(commerce.Util.Constants.Config.MostrarPrecos, true)));
+                StackLayoutFadeto(Estoque, new EventArgs<bool>(Menu.mbMostrarESTOQUE && Util.UserConfig.Instance.getBoolean(commerce.Util.Constants.Config.MostrarEstoque, true)));
+                StackLayoutFadeto(Cores, new EventArgs<bool>(Menu.mbMostrarCORES && Util.UserConfig.Instance.getBoolean(commerce.Util.Constants.Config.MostrarCores, true)));
+                StackLayoutFadeto(Grade, new EventArgs<bool>(Menu.mbMostrarGRADE && Util.UserConfig.Instance.getBoolean(commerce.Util.Constants.Config.MostrarGrades, true)));
+                StackLayoutFadeto(PSugerido, new EventArgs<bool>(Menu.mbMostrarPSUGERIDO && Util.UserConfig.Instance.getBoolean(commerce.Util.Constants.Config.MostrarPrecoSugerido, true)));
                 // The toolbar toggle and the menu appear if any flag is set, including GENERO,
                 // LINHA and MARCA, which have no overlay on this page.
                 if (Menu.mbMostrarCORES ||

@@ -7,7 +7,7 @@ using commerce.Infrastructure;
 
 using ViewModel = commerce.ViewModels.Produtos.ProdutosFavoritosViewModel;
 using ViewModelAux = commerce.ViewModels.Produtos.ProdutoFotoDetailViewModel;
-using Dependencies = commerce.ViewModels.Services.PageKeys;
+using Dependencies = commerce.Common.PageName;
 
 namespace commerce.Pages.Produtos
 {

@@ -10,6 +10,7 @@ using commerce.ViewModels;
 using commerce.ViewModels.Services;
 using Syncfusion.Data;
 using Plugin.ExternalMaps;
+using commerce.Common;
 
 
 namespace commerce.Pages.Produtos
@@ -51,7 +52,7 @@ namespace commerce.Pages.Produtos
                 var produtoLst = MultiView.SelectedItem as ProdutoLst;
                 if (produtoLst != null)
                 {
-                    await DependencyService.Get<INavigationService>().PushAsync(PageNames.ProdutoTabPage, produtoLst.PRODUTO_ID, true);
+                    await DependencyService.Get<INavigationService>().PushAsync(PageName.ProdutoTabPage, produtoLst.PRODUTO_ID, true);
                 }
                 // Released only after PushAsync finishes; if the push throws, the lock stays held.
                 ReleaseTapLock();

@@ -9,6 +9,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using static commerce.Util.Consts;
 using commerce.Terminal;
+using commerce.Common;
 
 namespace commerce.Pages.Relatorios
 {

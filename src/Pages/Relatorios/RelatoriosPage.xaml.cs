@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.Pages.Relatorios
 {
@@ -105,7 +106,7 @@ namespace commerce.Pages.Relatorios
                         if (Cliente == null)
                             break;
                         var Relat = await BaseRelatorio.GetRelatorio(relat, Cliente.CLIENTE_ID);
-                        await Relat.Navigation.PushAsync(Page.RelatorioGraficoBarrasSeries, Relat, true);
+                        await Relat.Navigation.PushAsync(PageName.RelatorioGraficoBarrasSeries, Relat, true);
                         break;
                 }
                 // Returning here keeps typed reports out of the generic path below.

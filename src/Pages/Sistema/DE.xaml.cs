@@ -11,6 +11,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.Resources;
 using commerce.Util.Log;
+using commerce.Common;
 
 namespace commerce.Pages.Sistema
 {
@@ -96,7 +97,7 @@ namespace commerce.Pages.Sistema
 
         public void Logs_tapped(object sender, EventArgs e)
         {
-            DependencyService.Get<INavigationService>().PushAsync(PageType.RelatorioDataGrid, new RelLog(), true);
+            DependencyService.Get<INavigationService>().PushAsync(PageName.RelatorioDataGrid, new RelLog(), true);
         }
 
         /// <summary>

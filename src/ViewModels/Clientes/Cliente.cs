@@ -556,7 +556,7 @@ namespace commerce.ViewModels.Clientes
         /// In confirmation mode the hardware back button counts as a cancel. Returning true marks
         /// the back action as handled here.
         /// </summary>
-        internal override bool? CustomBackButtonAction(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             if (IsConfirmacaoPage)
             {
@@ -565,7 +565,7 @@ namespace commerce.ViewModels.Clientes
                 return true;
             }
 
-            return base.CustomBackButtonAction(sender, e);
+            return base.OnBackButtonPressed(sender, e);
         }
 
         public void NotifyTaskStarting() { }

@@ -4,6 +4,7 @@ using commerce.Terminal;
 using System;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Km
 {
@@ -279,7 +280,7 @@ namespace commerce.ViewModels.Km
 		/// <summary>
 		/// Returning true consumes the back press in modal mode; null leaves the default handling.
 		/// </summary>
-		internal override bool? onBackButton(object sender, EventArgs e)
+		internal override bool? OnBackButtonPressed(object sender, EventArgs e)
 		{
 			if (isModal)
 			{
@@ -306,7 +307,7 @@ namespace commerce.ViewModels.Km
 		public async Task<bool> Result()
 		{
 			isModal = true;
-			await Navigation.PushModalAsync(Pages.KmPage, this, true);
+			await Navigation.PushModalAsync(PageName.KmPage, this, true);
 			return await taskCompletion.Task;
 		}
 		#endregion

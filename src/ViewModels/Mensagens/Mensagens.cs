@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using commerce.Util;
 using commerce.Terminal;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Mensagens
 {
@@ -65,14 +66,14 @@ namespace commerce.ViewModels.Mensagens
             {
                 if (args.Editar)
                 {
-                    await Navigation.PushModalAsync(Infrastructure.Router.MensagensEditPage, args, true);
+                    await Navigation.PushModalAsync(PageName.MensagensEditPage, args, true);
                 }
                 else
                 {
                     // The message is marked as read before its detail page opens.
                     args.MarcarComoLida();
 
-                    await Navigation.PushModalAsync(Infrastructure.Router.MensagensDetPage, args, true);
+                    await Navigation.PushModalAsync(PageName.MensagensDetPage, args, true);
                 }
             }
         }
@@ -435,7 +436,7 @@ namespace commerce.ViewModels.Mensagens
         public Command NewCommand { get; set; }
         private async void NewMsg()
         {
-            await Navigation.PushModalAsync(Infrastructure.Router.MensagensEditPage, new Mensagem(), true);
+            await Navigation.PushModalAsync(PageName.MensagensEditPage, new Mensagem(), true);
         }
 
         private async void ReloadingOUTBOX(bool ShowLoading = true)

@@ -8,6 +8,7 @@ using commerce.Infrastructure.SQLite;
 using commerce.Models.Mensagens.Noticia;
 using commerce.Resources;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Mensagens
 {
@@ -109,7 +110,7 @@ namespace commerce.ViewModels.Mensagens
             if (AcquireTapLock()){
                 // Guid.Empty tells the picker that no channel is selected yet.
                 var filtroPage = new NoticiaFiltro(oFlashcanal == null ? Guid.Empty : oFlashcanal.FLASHCANAL_ID);
-                await     this.a().PushModalAsync(Views.Mensagens.Page.Noticias_FiltroPage, filtroPage, true);
+                await     this.a().PushModalAsync(PageName.Noticias_FiltroPage, filtroPage, true);
 
                 object oRetorno = await filtroPage.Result();
                 // A string result means the picker was cancelled, so the current channel is kept;

@@ -62,7 +62,7 @@ namespace commerce.ViewModels.Mensagens
                 ReleaseTapLock();
             }
         }
-        internal override bool? a(object obj, EventArgs e)
+        internal override bool? OnBackButtonPressed(object obj, EventArgs e)
         {
             // Closing the page by this path behaves as cancel, and returning true marks it as
             // handled.

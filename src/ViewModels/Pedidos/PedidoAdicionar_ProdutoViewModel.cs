@@ -7,6 +7,7 @@ using commerce.DB;
 using commerce.Util;
 using commerce.Resources;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -18,7 +19,7 @@ namespace commerce.ViewModels.Pedidos
             // after the awaited navigation or alert.
             if (AcquireTapLock()) {
                 if (args is Guid) {
-                    await a().PushAsync(global::A.G.ProdutoTabPage, args, true);
+                    await a().PushAsync(PageName.ProdutoTabPage, args, true);
                 } else {
                     await B().DisplayAlert(AppResources.Atencao, AppResources.VoceDeveSelProd, AppResources.Ok);
                 }
@@ -70,7 +71,7 @@ namespace commerce.ViewModels.Pedidos
             if (Pf)
                 a(false);
             else {
-                await a().PushAsync(global::A.G.PedidoListaPrecosPage, this, true);
+                await a().PushAsync(PageName.PedidoListaPrecosPage, this, true);
             }
             Log.DebugWriteLine(aka.bje.aJB(), aka.bje.aDe());
         }
@@ -82,7 +83,7 @@ namespace commerce.ViewModels.Pedidos
                     // Only slots 1 to 20 go to the grade page and come back from it; slot 0 is
                     // neither sent nor overwritten.
                     viewModel.gravaQuantidades(Z()[1], Z()[2], Z()[3], Z()[4], Z()[5], Z()[6], Z()[7], Z()[8], Z()[9], Z()[10], Z()[11], Z()[12], Z()[13], Z()[14], Z()[15], Z()[16], Z()[17], Z()[18], Z()[19], Z()[20]);
-                    await DependencyService.Get<INavigationService>().PushModalAsync(global::A.G.PedidoListaPrecos_GradePage, viewModel, true);
+                    await DependencyService.Get<INavigationService>().PushModalAsync(PageName.PedidoListaPrecos_GradePage, viewModel, true);
                     if (await viewModel.Result())
                     {
                         viewModel.leQuantidades(out Z()[1], out Z()[2], out Z()[3], out Z()[4], out Z()[5], out Z()[6], out Z()[7], out Z()[8], out Z()[9], out Z()[10], out Z()[11], out Z()[12], out Z()[13], out Z()[14], out Z()[15], out Z()[16], out Z()[17], out Z()[18], out Z()[19], out Z()[20]);
@@ -120,7 +121,7 @@ namespace commerce.ViewModels.Pedidos
                 if (bMostrarLisgatem) {
                     await a().PopAsync();
                 } else {
-                    await a().PushAsync(global::A.G.PedidoListaPrecosDetalhesPage, this, true);
+                    await a().PushAsync(PageName.PedidoListaPrecosDetalhesPage, this, true);
                 }
                 PS = false;
             }

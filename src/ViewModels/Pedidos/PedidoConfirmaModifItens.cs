@@ -86,14 +86,14 @@ namespace commerce.ViewModels.Pedidos
             }
         }
     
-        internal override bool? a(object d, EventArgs e)
+        internal override bool? OnBackButtonPressed(object d, EventArgs e)
         {
             // SetResult runs only when the lock is acquired. The task is not checked first, so it
             // throws if it has already completed. The base handler decides what the back press
             // does.
             if (AcquireTapLock())
                 result.SetResult(false);
-            return base.a(d, e);
+            return base.OnBackButtonPressed(d, e);
         }
     
         public Task<bool> Result()

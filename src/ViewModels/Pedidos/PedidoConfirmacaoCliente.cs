@@ -71,7 +71,7 @@ namespace commerce.ViewModels.Pedidos
             Finish(false);
         }
     
-        internal override bool? a(object d, EventArgs e)
+        internal override bool? OnBackButtonPressed(object d, EventArgs e)
         {
             // Returning true here means the back press is consumed and Finish pops the modal.
             if (!AcquireTapLock())

@@ -21,6 +21,7 @@ using Nextdata.Extensions.Tasks;
 using SignaturePad.Forms;
 using SkiaSharp;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -91,7 +92,7 @@ namespace commerce.ViewModels.Pedidos
                 SubPedido = this.SubPedido
             };
             
-            await this.PushModalAsync(commerce.App.PedidoOptFaturamentoPage, PedidoOptFaturamento);
+            await this.PushModalAsync(PageName.PedidoOptFaturamentoPage, PedidoOptFaturamento);
 
             ReleaseTapLock();
         }
@@ -213,7 +214,7 @@ namespace commerce.ViewModels.Pedidos
         private async void DescontoGrp(object o)
         {
             if (!AcquireTapLock()) return;
-            await this.PushModalAsync(commerce.App.PedidoDescGrupoProdPage, new PedidoDescGrupoProd(SubPedido.ID()), true);
+            await this.PushModalAsync(PageName.PedidoDescGrupoProdPage, new PedidoDescGrupoProd(SubPedido.ID()), true);
             ReleaseTapLock();
         }
 
@@ -315,7 +316,7 @@ namespace commerce.ViewModels.Pedidos
         {
             if (!AcquireTapLock()) return;
 
-            await this.PushAsync(commerce.App.PedidoFechamentoTotaisPage, new PedidoFechamentoTotais(SubPedido));
+            await this.PushAsync(PageName.PedidoFechamentoTotaisPage, new PedidoFechamentoTotais(SubPedido));
 
             ReleaseTapLock();
         }
@@ -368,7 +369,7 @@ namespace commerce.ViewModels.Pedidos
                 else
                 {
                     S.DisposeInstance();
-                    await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    await this.SetMainPageAsync(PageName.PrincipalPage, null);
                 }
             }
 
@@ -387,7 +388,7 @@ namespace commerce.ViewModels.Pedidos
                 else
                 {
                     S.DisposeInstance();
-                    await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    await this.SetMainPageAsync(PageName.PrincipalPage, null);
                 }
             }
             #endregion
@@ -553,15 +554,15 @@ namespace commerce.ViewModels.Pedidos
                 {
                     DataSync.Instance.Sync();
 
-                    await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    await this.SetMainPageAsync(PageName.PrincipalPage, null);
                     // The short pause lets the new main page settle before the sync page is pushed
                     // onto it.
                     await Task.Delay(50);
-                    await this.PushAsync(commerce.App.SincronismoPage, new Sincronismo());
+                    await this.PushAsync(PageName.SincronismoPage, new Sincronismo());
                 }
                 else
                 {
-                    await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    await this.SetMainPageAsync(PageName.PrincipalPage, null);
                 }
             }
 
@@ -572,7 +573,7 @@ namespace commerce.ViewModels.Pedidos
         /// Totals are recalculated each time the screen reappears, so edits made on the option
         /// pages show up.
         /// </summary>
-        internal override void OnAppearing(object sender, EventArgs e)
+        internal override void OnAppearing()
         {
             SubPedido.CalculaTotal();
         }

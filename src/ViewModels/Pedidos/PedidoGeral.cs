@@ -24,6 +24,7 @@ using Nextdata.Extensions;
 using Xamarin.Forms;
 
 using static SQLiteObject;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -429,7 +430,7 @@ namespace commerce.ViewModels.Pedidos
 
                 // PedidoDetalhe returns null when the header record is missing, and that null is
                 // what gets passed to the page.
-                await this.PageCurrent().PushAsync(PageType.Orcamentos_AprovaPage, this.PedidoDetalhe);
+                await this.PageCurrent().PushAsync(PageName.Orcamentos_AprovaPage, this.PedidoDetalhe);
             }
 
             this.ReleaseTapLock();

@@ -12,6 +12,7 @@ using commerce.Models.Pedidos;
 using commerce.Infrastructure.SQLite;
 using System.Windows.Input;
 using System.Linq.Expressions;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -130,7 +131,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 if (AcquireTapLock())
                 {
-                    await Navigation.PushAsync(AppPages.PedidoKitDetalhesPage, this, true);
+                    await Navigation.PushAsync(PageName.PedidoKitDetalhesPage, this, true);
                     ReleaseTapLock();
                 }
 
@@ -380,7 +381,7 @@ namespace commerce.ViewModels.Pedidos
 
         #region CompletionSource
 
-        internal override bool? BackButtonPressed(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             
             if (AcquireTapLock())
@@ -389,7 +390,7 @@ namespace commerce.ViewModels.Pedidos
                 _tcs.SetResult(false);
             }
 
-            return base.BackButtonPressed(sender, e);
+            return base.OnBackButtonPressed(sender, e);
         }
 
         /// <summary>

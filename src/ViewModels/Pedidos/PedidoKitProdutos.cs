@@ -9,6 +9,7 @@ using commerce.Models.Pedidos;
 using commerce.Pages.Pedidos.Kits;
 using commerce.Resources;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -64,7 +65,7 @@ namespace commerce.ViewModels.Pedidos
                 }
                 else
                 {
-                    // The backup is cleared before the pop so that PaginaEventHandlers, which runs
+                    // The backup is cleared before the pop so that OnPopped, which runs
                     // on navigation, does not restore the old items over the confirmed kit.
                     S.Instance.BancoDados().GravaValidaKitPromocional(this.currKit.KITPROM_ID);
 
@@ -86,9 +87,9 @@ namespace commerce.ViewModels.Pedidos
             return this._taskCompletion.Task;
         }
 
-        internal override void TestaRetornoEventHandlers()
+        internal override void OnAppearing()
         {
-            base.TestaRetornoEventHandlers();
+            base.OnAppearing();
 
             this.SearchRemote();
         }
@@ -98,7 +99,7 @@ namespace commerce.ViewModels.Pedidos
         /// the kit page is left unconfirmed, the user may answer no to return to it, and the
         /// restore is skipped.
         /// </summary>
-        internal override async void PaginaEventHandlers(object sender, EventArgs e)
+        internal override async void OnPopped(object sender, EventArgs e)
         {
             var navigationEventArgs = e as NavigationEventArgs;
 
@@ -113,7 +114,7 @@ namespace commerce.ViewModels.Pedidos
                     {
                         // The same view model is pushed again, so the current items and the backup
                         // are kept for the reopened page.
-                        await this.Navigation.PushAsync(RotasPaginas.PedidoKitProdutosPage, this, true);
+                        await this.Navigation.PushAsync(PageName.PedidoKitProdutosPage, this, true);
                         return;
                     }
                 }
@@ -253,7 +254,7 @@ namespace commerce.ViewModels.Pedidos
 
                 args.AddParamsPedidoKit(this.currKit, 1);
 
-                await this.Navigation.PushAsync(RotasPaginas.PedidoListaPrecosPage, args, true);
+                await this.Navigation.PushAsync(PageName.PedidoListaPrecosPage, args, true);
             }
         }
 
@@ -279,7 +280,7 @@ namespace commerce.ViewModels.Pedidos
 
                 args.AddParamsPedidoKit(this.currKit, 2);
 
-                await this.Navigation.PushAsync(RotasPaginas.PedidoListaPrecosPage, args, true);
+                await this.Navigation.PushAsync(PageName.PedidoListaPrecosPage, args, true);
             }
         }
 
@@ -294,7 +295,7 @@ namespace commerce.ViewModels.Pedidos
         {
             if (this.AcquireTapLock())
             {
-                await this.Navigation.PushAsync(RotasPaginas.PedidoKitDetalhesPage, this, true);
+                await this.Navigation.PushAsync(PageName.PedidoKitDetalhesPage, this, true);
 
                 this.ReleaseTapLock();
             }

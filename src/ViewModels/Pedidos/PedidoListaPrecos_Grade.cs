@@ -147,14 +147,14 @@ namespace commerce.ViewModels.Pedidos
 		/// Hardware back/close path: the task is completed only when the tap lock is obtained, so a
 		/// second trigger does not try to set the result again.
 		/// </summary>
-		internal override bool? a(object sender, EventArgs e)
+		internal override bool? OnBackButtonPressed(object sender, EventArgs e)
 		{
 			if (AcquireTapLock()) {
 				// Reject the Task
 				tcs.SetResult(false);
 			}
 
-			return base.a(sender, e);
+			return base.OnBackButtonPressed(sender, e);
 		}
 
 

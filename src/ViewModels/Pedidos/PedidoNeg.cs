@@ -19,6 +19,7 @@ using A;
 using aka;
 using Nextdata.Extensions;
 using commerce.Terminal;
+using commerce.Common;
 
 
 namespace commerce.ViewModels.Pedidos
@@ -192,7 +193,7 @@ namespace commerce.ViewModels.Pedidos
         /// <summary>
         /// Routes this handler to the same path as Cancel, so callers awaiting Result() get false.
         /// </summary>
-        internal override bool? a(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             Toolbar_CancelCommand(null);
             return true;
@@ -369,7 +370,7 @@ namespace commerce.ViewModels.Pedidos
         {
             if (AcquireTapLock())
             {
-                await a().PushModalAsync(global::A.G.PedidoNegFotoDetPage, new PedidoNegFotoDet(((arg as ItemTappedEventArgs).Item as VISITA_FOTO).IMG), true);
+                await a().PushModalAsync(PageName.PedidoNegFotoDetPage, new PedidoNegFotoDet(((arg as ItemTappedEventArgs).Item as VISITA_FOTO).IMG), true);
                 ReleaseTapLock();
             }
         }

@@ -18,7 +18,7 @@ namespace commerce.ViewModels.Pedidos
             private set { image = value; }
         }
 
-        internal override bool? a(object sender, EventArgs args)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs args)
         {
             // Routes the back action through the same cancel path, so a tap guard applies and the
             // screen is popped at most once.

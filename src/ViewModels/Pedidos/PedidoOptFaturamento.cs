@@ -476,7 +476,7 @@ namespace commerce.ViewModels.Pedidos
                 GetNavigation().PopModalAsync();
             }
         }
-        internal override bool? _OnBackbuttonPressed(Object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(Object sender, EventArgs e)
         {
             // Back acts as cancel, and returning true marks the press as handled.
             Toolbar_CancelCommand(e);

@@ -18,6 +18,7 @@ using commerce.ViewModels.Services;
 using commerce.ViewModels.Sistema;
 using Xamarin.Forms;
 using static commerce.Resources.Valores;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -177,14 +178,14 @@ namespace commerce.ViewModels.Pedidos
                 if (kitProm.TIPO == 4)
                 {
                     var kitFixoPage = new PedidoKitFixo(kitProm);
-                    await App().PushAsync(Constantes.PedidoKitFixoPage, kitFixoPage);
+                    await PushAsync(PageName.PedidoKitFixoPage, kitFixoPage);
 
                     await kitFixoPage.Result();
                 }
                 else
                 {
                     var kitProdutosPage = new PedidoKitProdutos(kitProm);
-                    await App().PushAsync(Constantes.PedidoKitProdutosPage, kitProdutosPage);
+                    await PushAsync(PageName.PedidoKitProdutosPage, kitProdutosPage);
 
                     await kitProdutosPage.Result();
                 }
@@ -199,7 +200,7 @@ namespace commerce.ViewModels.Pedidos
         {
             var page = new Relatorios.Internos.RelHistoricoDePedidos(Sessao.Instance.Cliente.CLIENTE_ID);
 
-            App().PushAsync(Constantes.RelatorioBuscaPedidoPage, page, true);
+            PushAsync(PageName.RelatorioBuscaPedidoPage, page, true);
         }
 
         private void AbreListaPrecos()
@@ -214,12 +215,12 @@ namespace commerce.ViewModels.Pedidos
         {
             PedidosViewModel model = new PedidosViewModel(null);
             model.EscolhePedidoImportar();
-            await App().PushModalAsync(Constantes.PedidosPage, model);
+            await PushModalAsync(PageName.PedidosPage, model);
 
             var ped = await model.Result();
             if (ped != null)
             {
-                // IsBusy stays true for the whole import so OnShowing does not rebuild the list
+                // IsBusy stays true for the whole import so OnAppearing does not rebuild the list
                 // while pages return over this one. Every exit path must set it back to false.
                 Sessao.Instance.IsBusy = true;
 
@@ -272,7 +273,7 @@ namespace commerce.ViewModels.Pedidos
                         else
                         {
                             // Cancelling the stock-location picker ends the import. IsBusy is
-                            // reset first, or OnShowing would keep skipping refreshes.
+                            // reset first, or OnAppearing would keep skipping refreshes.
                             Sessao.Instance.IsBusy = false;
                             return;
                         }
@@ -299,7 +300,7 @@ namespace commerce.ViewModels.Pedidos
                         var page = new PedidoConfirmaModifItens(false);
                         page.ItemsSource = itensExcluidosKits;
 
-                        await nav.PushModalAsync(Constantes.PedidoConfirmaModifItensPage, page);
+                        await nav.PushModalAsync(PageName.PedidoConfirmaModifItensPage, page);
 
                         await page.Result();
                     }
@@ -346,7 +347,7 @@ namespace commerce.ViewModels.Pedidos
                 true, false, false
             );
 
-            await App().PushModalAsync(Constantes.Legendas, leg);
+            await PushModalAsync(PageName.Legendas, leg);
         }
 
         /// <summary>
@@ -365,7 +366,7 @@ namespace commerce.ViewModels.Pedidos
 
         async void VoltaParaPrincipal()
         {
-            await App().SetMainPageAsync(Constantes.PrincipalPage, null);
+            await SetMainPageAsync(PageName.PrincipalPage, null);
         }
 
         private async void whenAddTapped()
@@ -403,14 +404,14 @@ namespace commerce.ViewModels.Pedidos
                             if (kitProm.TIPO == 4)
                             {
                                 var kitFixoPage = new PedidoKitFixo(kitProm);
-                                await App().PushAsync(Constantes.PedidoKitFixoPage, kitFixoPage);
+                                await PushAsync(PageName.PedidoKitFixoPage, kitFixoPage);
 
                                 await kitFixoPage.Result();
                             }
                             else
                             {
                                 var kitProdutosPage = new PedidoKitProdutos(kitProm);
-                                await App().PushAsync(Constantes.PedidoKitProdutosPage, kitProdutosPage);
+                                await PushAsync(PageName.PedidoKitProdutosPage, kitProdutosPage);
 
                                 await kitProdutosPage.Result();
                             }
@@ -496,7 +497,7 @@ namespace commerce.ViewModels.Pedidos
                         if (TerminalParams.Instance.getBoolean("acessofinvendedor", false))
                             await new Rotas.Zonas().AcessaFinanceiroCliente(tmpVisita, true, 0);
                         else
-                            await App().SetMainPageAsync(Constantes.PedidoNegPage, new PedidoNeg(tmpVisita, true, 0));
+                            await SetMainPageAsync(PageName.PedidoNegPage, new PedidoNeg(tmpVisita, true, 0));
                     }
                 }
                 else
@@ -514,9 +515,9 @@ namespace commerce.ViewModels.Pedidos
                 // With a single subpedido the closing page opens directly for subpedido 1.
                 // Otherwise the user first picks one from the subpedido list.
                 if (Sessao.Instance.Subpedidos().Quantidade() == 1)
-                    await DependencyService.Get<INavigationService>().PushAsync(Constantes.PedidoFechamentoPage, new PedidoFechamento(1));
+                    await DependencyService.Get<INavigationService>().PushAsync(PageName.PedidoFechamentoPage, new PedidoFechamento(1));
                 else
-                    await DependencyService.Get<INavigationService>().PushAsync(Constantes.PedidoSubpedidosPage);
+                    await DependencyService.Get<INavigationService>().PushAsync(PageName.PedidoSubpedidosPage);
             }
 
             ReleaseTapLock();
@@ -615,7 +616,7 @@ namespace commerce.ViewModels.Pedidos
                 if (!Horario.Liberado(10))
                 {
                     Sessao.DisposeInstance();
-                    await App().SetMainPageAsync(Constantes.PrincipalPage, null);
+                    await SetMainPageAsync(PageName.PrincipalPage, null);
 
                     return true;
                 }
@@ -646,7 +647,7 @@ namespace commerce.ViewModels.Pedidos
             }
 
             Sessao.DisposeInstance();
-            await App().SetMainPageAsync(Constantes.PrincipalPage, null);
+            await SetMainPageAsync(PageName.PrincipalPage, null);
 
             return true;
         }
@@ -665,7 +666,7 @@ namespace commerce.ViewModels.Pedidos
         /// Back navigation is always handled here and sent to the leave confirmation, so the order
         /// is never left without asking.
         /// </summary>
-        internal override bool? OnSetCanGoBack(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             whenCancelTapped();
             return true;
@@ -675,7 +676,7 @@ namespace commerce.ViewModels.Pedidos
         /// While an import is running the list is not rebuilt, because it would show items the
         /// import has only partly added.
         /// </summary>
-        internal override void OnShowing()
+        internal override void OnAppearing()
         {
             if (!Sessao.Instance.IsBusy)
                 AtualizaBindings();

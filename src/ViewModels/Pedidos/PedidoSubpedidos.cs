@@ -23,6 +23,7 @@ using commerce.DB;
 using A;
 
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -139,7 +140,7 @@ namespace commerce.ViewModels.Pedidos
                 return;
 
             // The sub-order is opened read-only in this flow: its own save button is hidden.
-            await a().PushAsync(G.PedidoFechamentoPage, new PedidoFechamento(subpedidoId)
+            await a().PushAsync(PageName.PedidoFechamentoPage, new PedidoFechamento(subpedidoId)
             {
                 GravarIsVisible = false
             }, true);

@@ -19,6 +19,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using commerce.Terminal;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -275,7 +276,7 @@ namespace commerce.ViewModels.Pedidos
                 PedidoGeral p = arg as PedidoGeral;
                 p.Title = LabelPedido;
                 p.mbModalPage = mbModalPage;
-                await base.PushModalAsync(View.PedidoTabPage, p);
+                await base.PushModalAsync(PageName.PedidoTabPage, p);
                 ReleaseTapLock();
             }
         }
@@ -394,7 +395,7 @@ namespace commerce.ViewModels.Pedidos
                 }
 
                 LegendaVM vm = new LegendaVM(legendas, false, true, false);
-                await PushModalAsync(View.Legendas, vm);
+                await PushModalAsync(PageName.Legendas, vm);
                 ReleaseTapLock();
             }
         }
@@ -413,7 +414,7 @@ namespace commerce.ViewModels.Pedidos
                     IsLoading = true;
                     ObservableCollection<PedidoGeral> result = null;
 
-                    Guid repId = TerminalParams.Instance.getLong(Models.Action.Consts.Comon.USER_ID).ToGuid();
+                    Guid repId = TerminalParams.Instance.getLong(Consts.Comon.USER_ID).ToGuid();
                     IEnumerable<PedidoGeral> mvCollection = null;
 
                     if (miTipoPedido.HasValue && miTipoPedido.Value == TipoPedido.OrcamentoB2B)
@@ -671,7 +672,7 @@ namespace commerce.ViewModels.Pedidos
                     if (item != null)
                     {
                         item.Title = this.LabelPedido;
-                        await PushAsync(View.PedidoTabPage, item);
+                        await PushAsync(PageName.PedidoTabPage, item);
                         ReleaseTapLock();
                     }
                 }

@@ -1,3 +1,4 @@
+using commerce.Common;
 namespace commerce.ViewModels.Produtos {
     using global::Acr.UserDialogs;
     using global::commerce.DB;
@@ -69,7 +70,7 @@ namespace commerce.ViewModels.Produtos {
             if (this.AcquireTapLock()) {
                 // A new favorite opens the same screen with an empty filter object, while an
                 // existing one gets filters built from it.
-                await base.a().PushAsync(global::A.G.ProdutoFavorito, new global::A.X(), true);
+                await base.a().PushAsync(PageName.ProdutoFavorito, new global::A.X(), true);
                 this.ReleaseTapLock();
             }
         }
@@ -81,7 +82,7 @@ namespace commerce.ViewModels.Produtos {
                 if (this.SelectedFavorito != null) {
                     global::A.X filtros = new global::A.X();
                     filtros.AplicaFiltro(this.SelectedFavorito);
-                    await base.a().PushAsync(global::A.G.ProdutoFavorito, filtros, true);
+                    await base.a().PushAsync(PageName.ProdutoFavorito, filtros, true);
                 }
                 this.ReleaseTapLock();
             }

@@ -12,6 +12,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using commerce.Terminal;
+using commerce.Common;
 
 namespace commerce.ViewModels.Produtos
 {
@@ -1092,7 +1093,7 @@ namespace commerce.ViewModels.Produtos
             page.PrecoIntervalo.Item1 = this.PRECOINTERVALO.Item1;
             page.PrecoIntervalo.Item2 = this.PRECOINTERVALO.Item2;
             await this.a()
-                .PushModalAsync(global::A.G.ProdutosFiltroPage_Precos, page, true);
+                .PushModalAsync(PageName.ProdutosFiltroPage_Precos, page, true);
 
             var _PrecoIntevalor = await page.Result();
             // A null result means the picker was dismissed and the range is kept.
@@ -1173,14 +1174,14 @@ namespace commerce.ViewModels.Produtos
         /// is acquired, so a second completion after OK or Cancel is avoided; the base handler
         /// still runs either way.
         /// </summary>
-        internal override bool? a(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             if (this.AcquireTapLock())
             {
                 TaskCompletionSourceObject.SetResult(null);
             }
 
-            return base.a(sender, e);
+            return base.OnBackButtonPressed(sender, e);
         }
 
         public Task<Dictionary<string, object>> Result()

@@ -118,7 +118,7 @@ namespace commerce.ViewModels.Produtos
 			if (this.AcquireTapLock())
 			{
 				tcs.SetResult(null);
-				this.Pages().PopModalAsync();
+				this.a().PopModalAsync();
 			}
 		}
 		protected override void Toolbar_OkCommand(object args)
@@ -126,7 +126,7 @@ namespace commerce.ViewModels.Produtos
 			if (this.AcquireTapLock())
 			{
 				tcs.SetResult(PrecoIntervalo);
-				this.Pages().PopModalAsync();
+				this.a().PopModalAsync();
 			}
 		}
 
@@ -134,12 +134,12 @@ namespace commerce.ViewModels.Produtos
 		/// Completes the task with null before the base handling, so an awaiting caller is not left
 		/// waiting on the back button.
 		/// </summary>
-		override internal bool? BackButtonPressed_Base(object sender, EventArgs e)
+		override internal bool? OnBackButtonPressed(object sender, EventArgs e)
 		{
 			if (this.AcquireTapLock())
 				tcs.SetResult(null);
 
-			return base.BackButtonPressed_Base(sender, e);
+			return base.OnBackButtonPressed(sender, e);
 		}
 		#endregion
 	}

@@ -10,6 +10,7 @@ using commerce.Infrastructure.SQLite;
 using commerce.Util;
 using Nextdata.Extensions.Linq;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Produtos
 {
@@ -45,7 +46,7 @@ namespace commerce.ViewModels.Produtos
             modal = true;
             // A fresh source per call, so each opening yields its own result.
             resultado = new TaskCompletionSource<object>();
-            base.a().PushModalAsync(global::A.G.Promocoes, this, true);
+            base.a().PushModalAsync(PageName.Promocoes, this, true);
             return resultado.Task;
         }
 
@@ -94,7 +95,7 @@ namespace commerce.ViewModels.Produtos
             setResult(null);
         }
 
-        internal override bool? a(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             // Closing this way also completes the pending result with null.
             setResult(null);

@@ -199,7 +199,7 @@ namespace commerce.ViewModels.Relatorios
 			}
 		}
 
-		internal override bool? Toolbar_BackCommand(object sender, EventArgs e)
+		internal override bool? OnBackButtonPressed(object sender, EventArgs e)
 		{
 			if (showTaskResult)
 			{

@@ -10,6 +10,7 @@ using commerce.Util;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
 using commerce.Terminal;
+using commerce.Infrastructure;
 
 namespace commerce.ViewModels.Relatorios
 {

@@ -10,6 +10,7 @@ using System.Threading.Tasks;
 using commerce.Infrastructure.Mvvm;
 using commerce.ViewModels;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Rotas
 {
@@ -187,7 +188,7 @@ namespace commerce.ViewModels.Rotas
             }
         }
 
-        internal override bool? ModalBackButtonPressed(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             // When handled, returns true so the base back-button handling is skipped.
             if (AcquireTapLock() && cancellable)
@@ -196,7 +197,7 @@ namespace commerce.ViewModels.Rotas
                 return true; //Means handled
             }
 
-            return base.ModalBackButtonPressed(sender, e);
+            return base.OnBackButtonPressed(sender, e);
         }
 
         async void EndActionTask(AcaoSelecionada result)
@@ -217,7 +218,7 @@ namespace commerce.ViewModels.Rotas
             // Cancel and back are ignored until the page has been pushed by this method.
             cancellable = true;
             ShowToolbarCancelCommand = true;
-            await GetNavigation().PushModalAsync(AppPages.RotaSeleciontaPage, this, true);
+            await GetNavigation().PushModalAsync(PageName.RotaSeleciontaPage, this, true);
             // The warning only informs; the page stays open and an action may still be chosen.
             if (VisitasRestantes <= 0)
             {

@@ -26,6 +26,7 @@ using commerce.Pages.Clientes;
 using commerce.Pages.Pedidos;
 using commerce.ViewModels.Pedidos;
 using commerce.Resources;
+using commerce.Common;
 
 namespace commerce.ViewModels.Rotas
 {
@@ -186,7 +187,7 @@ namespace commerce.ViewModels.Rotas
                 legenda_add(lega, TerminalParams.Instance.getInt(K.COR_VISITAS_PENDENTE_SELECIONADO), K.TITULO_VISITAS_PENDENTE_SELECIONADO);
 
             var legendas = new commerce.ViewModels.Sistema.LegendaVM(lega, true, false, false);
-            Navegacao().PushModalAsync(Paginas.Legendas, legendas, true);
+            Navegacao().PushModalAsync(PageName.Legendas, legendas, true);
         }
 
         void legenda_add(List<commerce.ViewModels.Sistema.LegendaVM.Legenda> lega, Int32 color, string text)
@@ -387,7 +388,7 @@ namespace commerce.ViewModels.Rotas
                 if (ItemSourceClientesParams != null && ItemSourceClientesParams.ContainsKey(K.ID_GRPREDE))
                     grpRede = (Guid)ItemSourceClientesParams[K.ID_GRPREDE];
                 var clie = new ClientesFiltro(cidade, med, ramo, rca, segmento, uf, grpRede);
-                await Navegacao().PushModalAsync(Paginas.ClientesFiltroPage, clie, true);
+                await Navegacao().PushModalAsync(PageName.ClientesFiltroPage, clie, true);
                 var cli = await clie.Result();
                 // The filter screen's result replaces all previous parameters. A null result
                 // clears every filter.
@@ -456,7 +457,7 @@ namespace commerce.ViewModels.Rotas
                 // The new extra visit is dated today with order 0 and status Pendente. The list
                 // reloads only when a visit comes back.
                 var clie = new RotasSolicitaCliente(ClienteExtraCriaVisita(DateTime.Today, 0, VisitaStatus.Pendente));
-                await Navegacao().PushModalAsync(Paginas.RotasSolicitaCliente, clie, true);
+                await Navegacao().PushModalAsync(PageName.RotasSolicitaCliente, clie, true);
                 var visitaExtra = await clie.Result();
                 if (visitaExtra != null)
                 {
@@ -828,14 +829,14 @@ namespace commerce.ViewModels.Rotas
             // restored afterwards. Any other value shows it modally. The 50 ms delay lets that
             // page swap settle before further navigation.
             if (tipoLocal == 0)
-                await Navegacao().SetMainPageAsync(Paginas.PedidoNegPage, _v2, true);
+                await Navegacao().SetMainPageAsync(PageName.PedidoNegPage, _v2, true);
             else
-                await Navegacao().PushModalAsync(Paginas.PedidoNegPage, _v2, true);
+                await Navegacao().PushModalAsync(PageName.PedidoNegPage, _v2, true);
             bool _CloseVisit = await _v2.Result();
 
             if (tipoLocal == 0)
             {
-                await Navegacao().SetMainPageAsync(Paginas.PrincipalPage, null, true);
+                await Navegacao().SetMainPageAsync(PageName.PrincipalPage, null, true);
                 await Task.Delay(50);
             }
             if (_CloseVisit)
@@ -845,7 +846,7 @@ namespace commerce.ViewModels.Rotas
                 // it.
                 if (TerminalParams.Instance.getBoolean(K.VISITA_FINALIZADA_ENVIAPEDIDOS, false))
                 {
-                    await Navegacao().PushAsync(Paginas.SincronismoPage, new Sincronismo(), true);
+                    await Navegacao().PushAsync(PageName.SincronismoPage, new Sincronismo(), true);
                     DataSync.Instance.Sync();
                 }
             }
@@ -872,13 +873,13 @@ namespace commerce.ViewModels.Rotas
             if (await Dialogos().DisplayAlert(Resources.AppResources.Atencao, Resources.AppResources.NumMaxVisitasSemSinc, Resources.AppResources.Sincronizar, Resources.AppResources.codigo))
             {
                 await Navegacao().PopToRootAsync();
-                await Navegacao().PushAsync(Paginas.SincronismoPage, new Sincronismo(), true);
+                await Navegacao().PushAsync(PageName.SincronismoPage, new Sincronismo(), true);
                 DataSync.Instance.Sync();
                 return false;
             }
 
             var cvis = new commerce.ViewModels.Sistema.ChaveDeAcesso(TipoChave.LiberarVisitaSemSincornismo);
-            await Navegacao().PushModalAsync(Paginas.ChaveDeAcesso, cvis, true);
+            await Navegacao().PushModalAsync(PageName.ChaveDeAcesso, cvis, true);
             return await cvis.Result();
         }
 

@@ -78,7 +78,7 @@ namespace commerce.ViewModels.Sistema
             }
         }
 
-        internal override bool? IsAlert(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             return true;
         }

@@ -1,3 +1,4 @@
+using commerce.Common;
 namespace commerce.ViewModels.Sistema {
     using System;
     using System.Collections;
@@ -198,7 +199,7 @@ namespace commerce.ViewModels.Sistema {
         /// <summary>
         /// Back acts as cancel, and returning true consumes the back press.
         /// </summary>
-        internal override bool? OnAndroidBackPressed(object sender,
+        internal override bool? OnBackButtonPressed(object sender,
             EventArgs args)
         {
             Toolbar_CancelCommand(null);
@@ -254,7 +255,7 @@ namespace commerce.ViewModels.Sistema {
         public Task<object> Result()
         {
             TabelaValuesInit();
-            AppCenterNavigation.PushModalAsync(Navigation.BuscaPage, this,
+            AppCenterNavigation.PushModalAsync(PageName.BuscaPage, this,
                 true);
             return _taskCompletionSource.Task;
         }

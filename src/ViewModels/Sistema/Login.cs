@@ -19,6 +19,7 @@ using commerce.Services.Platform.Device;
 using commerce.Resources;
 using commerce.Infrastructure.IoC;
 using System.Threading.Tasks;
+using commerce.Common;
 
 namespace commerce.ViewModels.Sistema
 {
@@ -103,11 +104,11 @@ namespace commerce.ViewModels.Sistema
                                 // when the sync page opens.
                                 DataSync.Instance.Sync();
 
-                                await _Navigation().SetMainPageAsync(PageKey.PrincipalPage);
+                                await _Navigation().SetMainPageAsync(PageName.PrincipalPage);
                                 // The two-second wait lets the main page settle before the sync
                                 // page is pushed onto it.
                                 await Task.Delay(TimeSpan.FromSeconds(2));
-                                await _Navigation().PushAsync(PageKey.SincronismoPage, new Sincronismo());
+                                await _Navigation().PushAsync(PageName.SincronismoPage, new Sincronismo());
                             }
                             else
                             {

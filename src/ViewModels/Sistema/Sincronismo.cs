@@ -8,6 +8,7 @@ using commerce.Resources;
 using commerce.Services;
 using Xamarin.Forms;
 using commerce.Terminal;
+using commerce.Common;
 
 namespace commerce.ViewModels.Sistema {
 
@@ -155,7 +156,7 @@ namespace commerce.ViewModels.Sistema {
         {
             // Opens the network-status page with a new view model each time, so its connectivity
             // checks run fresh.
-            a().PushAsync(global::A.G.SincronismoSituacaoRedePage, new SincronismoSituacaoRede(), true);
+            a().PushAsync(PageName.SincronismoSituacaoRedePage, new SincronismoSituacaoRede(), true);
         }
 
         #endregion
@@ -163,7 +164,7 @@ namespace commerce.ViewModels.Sistema {
         /// <summary>
         /// Teardown hook: drops the event subscriptions made in the constructor.
         /// </summary>
-        internal override void A(object sender, EventArgs e)
+        internal override void OnPopped(object sender, EventArgs e)
         {
             DataSync.Instance.ProgressUpdated -= OnDataSyncProgressUpdated;
             FileSync.FileDownloaded -= OnFileDownloaded;

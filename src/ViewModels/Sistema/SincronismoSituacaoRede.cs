@@ -32,7 +32,7 @@ namespace commerce.ViewModels.Sistema {
             CrossConnectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
         }
 
-        internal override void A(object sender, System.EventArgs e)
+        internal override void OnPopped(object sender, System.EventArgs e)
         {
             CrossConnectivity.Current.ConnectivityChanged -= OnConnectivityChanged;
         }

@@ -122,7 +122,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         /// Routes the back button through the cancel flow so unsaved edits get the same
         /// confirmation. Returning true reports the event as handled.
         /// </summary>
-        internal override bool? Toolbar_Voltar(object o,EventArgs e)
+        internal override bool? OnBackButtonPressed(object o,EventArgs e)
         {
             Toolbar_CancelCommand(null);
             return true;

@@ -8,6 +8,7 @@ using Xamarin.Forms;
 
 using Xamarin.Forms.Maps;
 using commerce.Util;
+using commerce.Common;
 
 namespace commerce.ViewModels.Clientes.Pendentes
 {
@@ -65,13 +66,13 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 // it is.
                 if (tappedItem.__ATTRIB__ == SQLiteObject.enuAttrib.New)
                 {
-                    await this.Navigation.PushModalAsync(typeof(Pages.Pendentes.ClienteEditPage), vm);
+                    await this.Navigation.PushModalAsync(PageName.Pendentes_ClienteEditPage, vm);
 
                     if (await vm.Result())
                         Property.Invalidate(aka.bje.Zw());
                 } else
                 {
-                    await this.Navigation.PushAsync(typeof(Pages.Pendentes.ClienteEditPage), vm);
+                    await this.Navigation.PushAsync(PageName.Pendentes_ClienteEditPage, vm);
                 }
 
                 ReleaseTapLock();
@@ -108,7 +109,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 // one.
                 var vm = new ClienteEdit(Guid.Empty, true);
 
-                await this.Navigation.PushModalAsync(typeof(Pages.Pendentes.ClienteEditPage), vm);
+                await this.Navigation.PushModalAsync(PageName.Pendentes_ClienteEditPage, vm);
 
                 if (await vm.Result())
                     Property.Invalidate(aka.bje.Zw());

@@ -43,7 +43,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         /// <summary>
         /// Tapping anywhere on the photo closes it through the same path as the cancel button.
         /// </summary>
-        internal override bool? a(object tapped, EventArgs ev)
+        internal override bool? OnBackButtonPressed(object tapped, EventArgs ev)
         {
             Toolbar_CancelCommand(null);
             return true;

@@ -11,6 +11,7 @@ using commerce.Util;
 using commerce.ViewModels;
 using commerce.Infrastructure.SQLite;
 using commerce.Models;
+using commerce.Common;
 
 namespace commerce.ViewModels.Relatorios.Dashboard
 {
@@ -46,7 +47,7 @@ namespace commerce.ViewModels.Relatorios.Dashboard
         private void MoreAsync(object param)
         {
             Navigation.PushAsync(
-                Constants.Pages.DashboardDetail,
+                PageName.DashboardDetail,
                 new Pages.Dashboard.DashboardDetail(int.Parse(param as string)),
                 true
             );

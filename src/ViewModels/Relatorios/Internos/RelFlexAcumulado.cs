@@ -1,5 +1,6 @@
 using commerce.DB;
 using System.Collections.Generic;
+using commerce.Infrastructure;
 
 namespace commerce.ViewModels.Relatorios.Internos
 {

@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Windows.Input;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Relatorios.Internos
 {
@@ -239,7 +240,7 @@ namespace commerce.ViewModels.Relatorios.Internos
                 if ( Filtro.DataFatFim == DateTime.MaxValue )
                     Filtro.DataFatFim = DateTime.Today.AddDays ( -( DateTime.Today.Day - 1 ) ).AddMonths ( 1 );
             }
-            Navigation.PushAsync ( Pages.RelatorioBuscaPedidoFiltroPage , Filtro , true );
+            Navigation.PushAsync ( PageName.RelatorioBuscaPedidoFiltroPage , Filtro , true );
         }
 
         /// <summary>
@@ -251,7 +252,7 @@ namespace commerce.ViewModels.Relatorios.Internos
             var Linha = DataRow as Tuple<int , Guid , DateTime , DateTime , string , decimal , Guid , string , string , string , string , string , string>;
             if ( Linha is object )
             {
-                Navigation.PushAsync ( Pages.PedidoTabPage , new PedidoGeral
+                Navigation.PushAsync ( PageName.PedidoTabPage , new PedidoGeral
                 {
                     TIPO_PEDIDO = ( TipoPedido ) Linha.Item1 ,
                     ID_PEDIDO = Linha.Item2 ,

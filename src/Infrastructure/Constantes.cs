@@ -1,0 +1,46 @@
+namespace commerce.Infrastructure
+{
+	/// <summary>
+	/// Names shared by the product page, the reports and the file sync. Setting keys are stored
+	/// under their own names.
+	/// </summary>
+	public static partial class Constantes
+	{
+		public const string SettingsDefaultUser = nameof(SettingsDefaultUser);
+		public const string SettingsDefaultPassword = nameof(SettingsDefaultPassword);
+		public const string SettingsDefaultCompanyId = nameof(SettingsDefaultCompanyId);
+
+		// Partner shares of the accumulated flex: session keys, then the row labels.
+		public const string CLIENTE_SOCIO_VENDEDOR_PERC = nameof(CLIENTE_SOCIO_VENDEDOR_PERC);
+		public const string CLIENTE_SOCIO_SUPERVISOR_PERC = nameof(CLIENTE_SOCIO_SUPERVISOR_PERC);
+		public const string CLIENTE_SOCIO_ADM_PERC = nameof(CLIENTE_SOCIO_ADM_PERC);
+		public const string CLIENTE_SOCIO_REPRESENTANTE_PERC = nameof(CLIENTE_SOCIO_REPRESENTANTE_PERC);
+		public const string CLIENTE_SOCIO_PARTICULAR_PERC = nameof(CLIENTE_SOCIO_PARTICULAR_PERC);
+		public const string CLIENTE_SOCIO_TODOS = "Todos";
+		public const string CLIENTE_SOCIO_VENDEDOR = "Vendedor";
+		public const string CLIENTE_SOCIO_REPRESENTANTE = "Representante";
+		public const string CLIENTE_SOCIO_SUPERVISOR = "Supervisor";
+		public const string CLIENTE_SOCIO_PARTICULAR = "Particular";
+		public const string CLIENTE_SOCIO_ADM = "Administração";
+
+		/// <summary>
+		/// Key and value of a dictionary entry shown as a grid row.
+		/// </summary>
+		public const string COL_CHAVE = "Key";
+		public const string COL_VALOR = "Value";
+		public const string DF2 = "N2";
+
+		// Product title lines.
+		public const string strBreakLine = "\n";
+		public const string Grade = "Grade: ";
+		/// <summary>
+		/// Appended without a break line of its own, so it starts one.
+		/// </summary>
+		public const string strOrigem = "\nOrigem: ";
+
+		public static class Pref_Contantes
+		{
+			public const string HISTORICO_PROD_DET1_ARRAY = nameof(HISTORICO_PROD_DET1_ARRAY);
+		}
+	}
+}
