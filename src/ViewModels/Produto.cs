@@ -18,7 +18,6 @@ using commerce.ViewModels.Produtos;
 using Nextdata.Extensions;
 using SQLite;
 using commerce.Terminal;
-using commerce.Common;
 
 namespace commerce.ViewModels
 {
@@ -858,7 +857,7 @@ namespace commerce.ViewModels
             // pending.
             if (AcquireTapLock())
             {
-                await PushAsync(PageName.ProdutoEmbalagem, this, true);
+                await PushAsync(commerce.Common.PageName.ProdutoEmbalagem, this, true);
                 ReleaseTapLock();
             }
         }
