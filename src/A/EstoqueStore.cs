@@ -17,7 +17,7 @@ namespace A
   /// Per-location product stock cache, adjusted by quantities reserved in the open order. Lists
   /// reload lazily whenever EstoqueLocal changes.
   /// </summary>
-  class EstoqueStore : commerce.Models.Base
+  class EstoqueStore : commerce.ViewModels.Base
   {
     private DeferredList<ESTOQUE> estoques;
     private DeferredList<ESTOQUEGRADE> estoquesGrade;

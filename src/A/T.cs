@@ -1,4 +1,5 @@
 using commerce.Terminal;
+using Base = commerce.ViewModels.Base;
 namespace A
 {
     using commerce.DB;

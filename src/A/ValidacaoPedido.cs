@@ -17,7 +17,7 @@ using commerce.Terminal;
 
 namespace A
 {
-    internal class ValidacaoPedido : commerce.Models.Base
+    internal class ValidacaoPedido : commerce.ViewModels.Base
     {
         private string mensagem;
         private List<FERIADO> feriados;

@@ -10,6 +10,7 @@ using Xamarin.Forms ;
 using A;
 using System.Linq;
 using commerce.Terminal;
+using Base = commerce.ViewModels.Base;
 
 namespace commerce.Util
 {

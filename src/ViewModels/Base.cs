@@ -177,6 +177,10 @@ namespace commerce.ViewModels
 		internal Base PageCliente => this;
 		internal Base CurrentPage => this;
 
+		// Cities of the clients, as (CIDADE); the ByUF one takes the state id.
+		internal const string sSqlGetCidades = "SELECT DISTINCT CIDADE AS Item1 FROM CLIENTE ORDER BY CIDADE";
+		internal const string sSqlGetCidadesByUF = "SELECT DISTINCT CIDADE AS Item1 FROM CLIENTE WHERE ID_UF = ? ORDER BY CIDADE";
+
 		protected void NotifyPropertyChanged(string propertyName) => OnPropertyChanged(propertyName);
 		protected void Notify<T>(Expression<Func<T>> property) => OnPropertyChanged(property);
 		#endregion

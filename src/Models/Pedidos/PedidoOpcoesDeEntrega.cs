@@ -4,6 +4,7 @@ using commerce.DB;
 using commerce.Resources;
 using commerce.Sincronizer;
 using commerce.Terminal;
+using Base = commerce.ViewModels.Base;
 
 namespace commerce.Models.Pedidos
 {

@@ -5,6 +5,7 @@ using commerce.Resources;
 using commerce.Infrastructure;
 using commerce.Sincronizer;
 using commerce.Terminal;
+using Base = commerce.ViewModels.Base;
 
 namespace commerce.Models.Pedidos
 {

@@ -2,6 +2,7 @@ using Nextdata.Extensions;
 using commerce.DB;
 using commerce.Resources;
 using commerce.Sincronizer;
+using Base = commerce.ViewModels.Base;
 
 namespace commerce.Models.Pedidos
 {

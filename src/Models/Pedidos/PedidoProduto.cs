@@ -12,6 +12,7 @@ using static commerce.Controllers.ExceptionControl;
 using commerce.DB;
 using commerce.Models.Sistema.Pagamentos;
 using A;
+using Base = commerce.ViewModels.Base;
 
 namespace commerce.Models.Pedidos
 {

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Base = commerce.ViewModels.Base;
 
 namespace commerce.Models.Pedidos
 {

@@ -11,6 +11,7 @@ using commerce.Services;
 using commerce.Infrastructure;
 using commerce.Extensions;
 using commerce.Util;
+using Base = commerce.ViewModels.Base;
 
 namespace commerce.Models.Pedidos
 {

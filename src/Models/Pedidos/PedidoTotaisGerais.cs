@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using commerce.Services;
+using Base = commerce.ViewModels.Base;
 
 namespace commerce.Models.Pedidos
 {
