@@ -7,6 +7,9 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xunit;
 
+// Xamarin.Forms keeps one current application and one main loop, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace commerce.Tests
 {
     public class SharedJoinsTests
