@@ -14,7 +14,6 @@ using commerce.Common;
 
 namespace commerce.Pages.Clientes
 {
-	[XamlFilePath("Pages/Clientes/Cliente_Relatorios.xaml")]
 	public partial class Cliente_Relatorios : ContentPage
 	{
 		public List<RELAT> DataSource;
