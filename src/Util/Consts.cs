@@ -16,11 +16,6 @@ namespace commerce.Util
 		/// </summary>
 		public static readonly Type C_Administrador_De = typeof(DB.RELAT);
 
-		public static class Comon
-		{
-			public const string USER_ID = nameof(USER_ID);
-		}
-
 		public static class Data
 		{
 			public static class PedidoGeral

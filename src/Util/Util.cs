@@ -1,7 +1,10 @@
+using System.Globalization;
 using System.Linq;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Plugin.Connectivity;
+using commerce.Terminal;
+using Nextdata.Extensions;
 
 namespace commerce.Util
 {
@@ -49,5 +52,15 @@ namespace commerce.Util
         /// Area code and number: 10 or 11 digits, punctuation ignored.
         /// </summary>
         public static bool validaTelefone(string telefone) => SomenteNumeros(telefone).Length is 10 or 11;
+
+        /// <summary>
+        /// A stock quantity cut (not rounded) to the configured number of decimals, shown with
+        /// exactly that many.
+        /// </summary>
+        public static string EstoqueToString(decimal value, CultureInfo culture)
+        {
+            int digits = TerminalParams.Instance.getInt(Configurations.QUANTITY_DECIMAL);
+            return value.TruncateDigits(digits).ToString("N" + digits, culture ?? CultureInfo.CurrentCulture);
+        }
     }
 }

@@ -154,7 +154,7 @@ namespace commerce.ViewModels.Km
 			{
 				var autorized = false;
 
-				var con = Util.Database.GetConnection();
+				var con = Util.Database.GetAsyncConnection();
 
 				// A code is validated only after a rejected reading has shown the field; a
 				// rejected code leaves the screen open so the rep can retry.
@@ -315,7 +315,7 @@ namespace commerce.ViewModels.Km
 		#region Private Methods
 		private async Task Initialization()
 		{
-			var con = Util.Database.GetConnection();
+			var con = Util.Database.GetAsyncConnection();
 
 			_km_ =
 				await con

@@ -6,12 +6,13 @@ using commerce.Models.Pedidos;
 using commerce.DB;
 using commerce.Util;
 using commerce.Resources;
+using commerce.ViewModels.Pedidos;
 using Xamarin.Forms;
 using commerce.Common;
 
-namespace commerce.ViewModels.Pedidos
+namespace a
 {
-    partial class PedidoAdicionar_ProdutoViewModel : ViewModels.Base
+    partial class aA : commerce.ViewModels.Base
     {
         public async void Adicionar(object args)
         {

@@ -157,7 +157,7 @@ namespace commerce.ViewModels.Pedidos
         async void BackupSistema()
         {
             using (UserDialogs.Instance.Loading(AppResources.AguardeElipsis))
-                await Backup.Executar();
+                await global::A.e.A();
         }
 
         internal async Task AccessKitPromUser(Guid? idKitProm = null)
@@ -227,7 +227,7 @@ namespace commerce.ViewModels.Pedidos
                 //verifica se vai usar o estoqueLoc do cliente
                 if (TerminalParams.Instance.getBoolean(!Sessao.Instance.Orcamento ? "usarestocloccli" : "CLIENTE_NV_estoqueloc", false))
                 {
-                    var connection = Database.Get(false);
+                    var connection = Database.GetAsyncConnection(false);
 
                     DB.PEDIDO pedido = null;
 
@@ -397,7 +397,7 @@ namespace commerce.ViewModels.Pedidos
                     // quantity and prices are sums, not one product's values.
                     if (p.ID_KITPROM != Guid.Empty && isKitProm())
                     {
-                        var kitProm = await Database.Get(false).Table<KITPROM>().Where(d => d.KITPROM_ID == p.ID_KITPROM).FirstOrDefaultAsync();
+                        var kitProm = await Database.GetAsyncConnection(false).Table<KITPROM>().Where(d => d.KITPROM_ID == p.ID_KITPROM).FirstOrDefaultAsync();
 
                         if (kitProm != null)
                         {
@@ -423,7 +423,7 @@ namespace commerce.ViewModels.Pedidos
 
                     }
                     else
-                        new EditarItemDoPedidoProdutos(true, false).EditarItemDoPedido(p);
+                        new global::a.aA(true, false).Selecionar(p);
                 }
             }
             ReleaseTapLock();
@@ -525,7 +525,7 @@ namespace commerce.ViewModels.Pedidos
 
         protected async void TrocaTabelaDePrecos()
         {
-            var tabelas = await Util.Database.Get(false).Table<TABPRECO>().ToListAsync();
+            var tabelas = await Util.Database.GetAsyncConnection(false).Table<TABPRECO>().ToListAsync();
             var selected = await new BuscaPage(tabelas)
             {
                 Title = AppResources.selecione
@@ -609,11 +609,11 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         async Task<bool> VerificaBloqueio()
         {
-            if (!Horario.Liberado(0))
+            if (!global::A.Validacoes.VerificaHorarioPermitido(0))
             {
                 // Outside the window checked with 0 but still inside the one checked with 10, the
                 // user is warned instead of blocked.
-                if (!Horario.Liberado(10))
+                if (!global::A.Validacoes.VerificaHorarioPermitido(10))
                 {
                     Sessao.DisposeInstance();
                     await SetMainPageAsync(PageName.PrincipalPage, null);
@@ -632,10 +632,10 @@ namespace commerce.ViewModels.Pedidos
 
             // Once the working-hours check passes, the lunch check decides. If the lunch check
             // fails with both 0 and 10, the code falls through to the block below.
-            if (await Horario.AlmocoLiberado(0))
+            if (await global::A.Validacoes.VerificaHorarioAlmoco(0))
                 return false;
 
-            if (await Horario.AlmocoLiberado(10))
+            if (await global::A.Validacoes.VerificaHorarioAlmoco(10))
             {
                 if (!AppConfig.Instance.getBoolean("aviso_bloqueio"))
                 {
