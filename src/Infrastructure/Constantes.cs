@@ -30,6 +30,16 @@ namespace commerce.Infrastructure
 		public const string COL_VALOR = "Value";
 		public const string DF2 = "N2";
 
+		// Product price list, one (table, price) per price table: PrecoFrom [UNION ALL PrecoMenos1From]
+		// " WHERE PRODUTO_ID = ? " PrecoGroupBy. The caller's WHERE reaches only the last select, so
+		// the closing part filters the whole list again with the same parameter (?1).
+		public const string PrecoFrom = "SELECT Item1, MIN(Item2) AS Item2 FROM (SELECT T.DESCRICAO AS Item1, P.VALOR AS Item2, P.ID_PROD AS PRODUTO_ID FROM PRECO P JOIN TABPRECO T ON T.TABPRECO_ID = P.ID_TAB ";
+		/// <summary>
+		/// The second source: the quantity-break prices.
+		/// </summary>
+		public const string PrecoMenos1From = "SELECT T.DESCRICAO, Q.VALOR, Q.ID_PROD AS PRODUTO_ID FROM PRECOQNT Q JOIN TABPRECO T ON T.TABPRECO_ID = Q.ID_TAB";
+		public const string PrecoGroupBy = ") WHERE PRODUTO_ID = ?1 GROUP BY Item1 ORDER BY Item1";
+
 		// Product title lines.
 		public const string strBreakLine = "\n";
 		public const string Grade = "Grade: ";

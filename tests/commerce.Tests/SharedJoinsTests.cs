@@ -5,6 +5,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using commerce.Controls;
 using commerce.DB;
+using commerce.Infrastructure;
 using commerce.Infrastructure.Db.Queries;
 using commerce.Pages;
 using commerce.Services.Platform.Device;
@@ -114,6 +115,28 @@ namespace commerce.Tests
                 c.Insert(new CLIENTE { CLIENTE_ID = 3.ToGuid(), CIDADE = "Campinas", ID_UF = 35.ToGuid() });
                 Assert.Equal(new[] { "Curitiba" }, c.Query<Infrastructure.Tuple<string>>(Base.sSqlGetCidadesByUF, 41.ToGuid()).Select(x => x.Item1));
                 Assert.Equal(new[] { "Campinas", "Curitiba" }, c.Query<Infrastructure.Tuple<string>>(Base.sSqlGetCidades).Select(x => x.Item1));
+            }
+        }
+
+        [Fact]
+        public void The_price_list_holds_one_price_per_table_of_that_product_from_either_source()
+        {
+            using (var c = new SQLiteConnection(":memory:"))
+            {
+                c.CreateTable<PRECO>();
+                c.CreateTable<PRECOQNT>();
+                c.CreateTable<TABPRECO>();
+                Guid produto = 7.ToGuid();
+                c.Insert(new TABPRECO { TABPRECO_ID = 1.ToGuid(), DESCRICAO = "Atacado" });
+                c.Insert(new TABPRECO { TABPRECO_ID = 2.ToGuid(), DESCRICAO = "Varejo" });
+                c.Insert(new PRECO { PRECO_ID = 1.ToGuid(), ID_TAB = 1.ToGuid(), ID_PROD = produto, VALOR = 10 });
+                c.Insert(new PRECO { PRECO_ID = 2.ToGuid(), ID_TAB = 1.ToGuid(), ID_PROD = produto, VALOR = 12 });
+                c.Insert(new PRECO { PRECO_ID = 3.ToGuid(), ID_TAB = 2.ToGuid(), ID_PROD = 8.ToGuid(), VALOR = 99 });
+                c.Insert(new PRECOQNT { PRECOQNT_ID = 4.ToGuid(), ID_TAB = 2.ToGuid(), ID_PROD = produto, VALOR = 9 });
+                string sql(bool second) => Constantes.PrecoFrom + (second ? "UNION ALL " + Constantes.PrecoMenos1From : "") + " WHERE PRODUTO_ID = ? " + Constantes.PrecoGroupBy;
+
+                Assert.Equal(new[] { "Atacado:10" }, c.Query<Infrastructure.Tuple<string, double>>(sql(false), produto).Select(p => p.Item1 + ":" + p.Item2));
+                Assert.Equal(new[] { "Atacado:10", "Varejo:9" }, c.Query<Infrastructure.Tuple<string, double>>(sql(true), produto).Select(p => p.Item1 + ":" + p.Item2));
             }
         }
 
