@@ -27,7 +27,7 @@ namespace commerce.Controls
 			var currentPlatform = Resolver.Resolve<IDevice>();
 			// Pinch is added on every platform except Android below SDK 20. Pan and double tap are
 			// always added.
-			if (currentPlatform.Platform != Platform.Android || (currentPlatform.Platform == Platform.Android && currentPlatform.Sdk >= 20))
+			if (currentPlatform.Platform != Device.Android || (currentPlatform.Platform == Device.Android && currentPlatform.Sdk >= 20))
 			{
 				var pinchGesture = new PinchGestureRecognizer();
 				pinchGesture.PinchUpdated += OnPinchUpdated;
