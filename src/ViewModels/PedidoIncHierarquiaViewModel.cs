@@ -9,6 +9,7 @@ using commerce.Util;
 using commerce.ViewModels.Services;
 using commerce.Views;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels
 {
@@ -500,12 +501,12 @@ namespace commerce.ViewModels
                     viewModel.SetKitPromo(kitpromoname, vm.mTipoKitPromo);
                 }
 
-                await navigationService.PushAsync(Pages.PedidoListaPrecosPage, viewModel, true);
+                await navigationService.PushAsync(PageName.PedidoListaPrecosPage, viewModel, true);
             }
             else
             {
                 // Otherwise show the chooser page bound to the first step that needs user input.
-                await navigationService.PushAsync(Pages.PedidoIncPreFiltro, vm, true);
+                await navigationService.PushAsync(PageName.PedidoIncPreFiltro, vm, true);
             }
         }
     }

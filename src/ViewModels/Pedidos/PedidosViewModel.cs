@@ -19,6 +19,7 @@ using System.Reflection;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using commerce.Terminal;
+using commerce.Common;
 using SQLiteAsyncConnection = SQLite.SQLiteAsyncConnection;
 using ConfiguracaoConsts = commerce.Terminal.TerminalParams;
 
@@ -277,7 +278,7 @@ namespace commerce.ViewModels.Pedidos
                 PedidoGeral p = arg as PedidoGeral;
                 p.Title = LabelPedido;
                 p.mbModalPage = mbModalPage;
-                await base.PushModalAsync(View.PedidoTabPage, p);
+                await base.PushModalAsync(PageName.PedidoTabPage, p);
                 ReleaseTapLock();
             }
         }
@@ -396,7 +397,7 @@ namespace commerce.ViewModels.Pedidos
                 }
 
                 LegendaVM vm = new LegendaVM(legendas, false, true, false);
-                await PushModalAsync(View.Legendas, vm);
+                await PushModalAsync(PageName.Legendas, vm);
                 ReleaseTapLock();
             }
         }
@@ -673,7 +674,7 @@ namespace commerce.ViewModels.Pedidos
                     if (item != null)
                     {
                         item.Title = this.LabelPedido;
-                        await PushAsync(View.PedidoTabPage, item);
+                        await PushAsync(PageName.PedidoTabPage, item);
                         ReleaseTapLock();
                     }
                 }

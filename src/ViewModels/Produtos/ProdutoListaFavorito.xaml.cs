@@ -1,3 +1,4 @@
+using commerce.Common;
 namespace commerce.ViewModels.Produtos {
     using global::Acr.UserDialogs;
     using global::commerce.DB;
@@ -70,7 +71,7 @@ namespace commerce.ViewModels.Produtos {
             if (this.AcquireTapLock()) {
                 // A new favorite opens the same screen with an empty filter object, while an
                 // existing one gets filters built from it.
-                await base.a().PushAsync(global::A.G.ProdutoFavorito, new global::commerce.ViewModels.Favoritos.FavoritoEdicao(), true);
+                await base.a().PushAsync(PageName.ProdutoFavorito, new global::commerce.ViewModels.Favoritos.FavoritoEdicao(), true);
                 this.ReleaseTapLock();
             }
         }
@@ -82,7 +83,7 @@ namespace commerce.ViewModels.Produtos {
                 if (this.SelectedFavorito != null) {
                     global::commerce.ViewModels.Favoritos.FavoritoEdicao filtros = new global::commerce.ViewModels.Favoritos.FavoritoEdicao();
                     filtros.AplicaFiltro(this.SelectedFavorito);
-                    await base.a().PushAsync(global::A.G.ProdutoFavorito, filtros, true);
+                    await base.a().PushAsync(PageName.ProdutoFavorito, filtros, true);
                 }
                 this.ReleaseTapLock();
             }
