@@ -7,7 +7,7 @@ using commerce.Infrastructure;
 
 using ViewModel = commerce.ViewModels.Favoritos.FavoritoEdicao;
 using ViewModelAux = commerce.ViewModels.ProdutoPageViewModel;
-using Dependencies = commerce.ViewModels.Services.PageKeys;
+using Dependencies = commerce.Common.PageName;
 
 namespace commerce.Pages.Produtos
 {

@@ -11,6 +11,7 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.Pages.Relatorios
 {
@@ -24,7 +25,7 @@ namespace commerce.Pages.Relatorios
 
         async void GetDataSource()
         {
-            var getDataSource = await Util.Relatorios.TodosRelatorios();
+            var getDataSource = await Relatorios.TodosRelatorios();
 
             // Assign on the main thread because ItemsSource is a UI property and the await may
             // resume elsewhere.
@@ -55,13 +56,13 @@ namespace commerce.Pages.Relatorios
                 switch (relat.TIPO)
                 {
                     case (int)TipoRelat.Simples:
-                        await Util.Relatorios.GeraRelatorio(relat);
+                        await Relatorios.GeraRelatorio(relat);
                         break;
                     case (int)TipoRelat.Data:
-                        await Util.Relatorios.GeraRelatorio(relat);
+                        await Relatorios.GeraRelatorio(relat);
                         break;
                     case (int)TipoRelat.Cliente_Data:
-                        await Util.Relatorios.GeraRelatorio(relat);
+                        await Relatorios.GeraRelatorio(relat);
                         break;
                     case (int)TipoRelat.Cliente:
                         var buscaData = new SelecionaDataPage();
@@ -73,7 +74,7 @@ namespace commerce.Pages.Relatorios
                         {
                             break;
                         }
-                        Util.Relatorios.result = Data;
+                        Relatorios.result = Data;
                         break;
                     case (int)TipoRelat.ClienteData:
                         var clientePesquisa = new ClientesPage(0);
@@ -85,10 +86,10 @@ namespace commerce.Pages.Relatorios
                         {
                             break;
                         }
-                        await Util.Relatorios.GeraRelatorio(relat, clienteSelecao.CLIENTE_ID);
+                        await Relatorios.GeraRelatorio(relat, clienteSelecao.CLIENTE_ID);
                         break;
                     case (int)TipoRelat.Selecao:
-                        await SelecionaFiltroAsync(Database.ModelPrefix + relat.TAB_FILT, relat.ID_FILT, relat.COL_FILT);
+                        await SelecionaFiltroAsync(relat.TAB_FILT, relat.ID_FILT, relat.COL_FILT);
 
                         // Set by SelecionaFiltroAsync to the choice from the picker that just
                         // closed, and null when nothing was chosen.
@@ -96,7 +97,7 @@ namespace commerce.Pages.Relatorios
                         {
                             break;
                         }
-                        await Util.Relatorios.GeraRelatorio(relat, Guid.Empty, item);
+                        await Relatorios.GeraRelatorio(relat, Guid.Empty, item);
                         break;
                     case (int)TipoRelat.Grafico:
                         var selecionaCliente = new ClientesPage(0);
@@ -105,7 +106,7 @@ namespace commerce.Pages.Relatorios
                         if (Cliente == null)
                             break;
                         var Relat = await BaseRelatorio.GetRelatorio(relat, Cliente.CLIENTE_ID);
-                        await Relat.Navigation.PushAsync(Page.RelatorioGraficoBarrasSeries, Relat, true);
+                        await Relat.Navigation.PushAsync(PageName.RelatorioGraficoBarrasSeries, Relat, true);
                         break;
                 }
                 // Returning here keeps typed reports out of the generic path below.
@@ -178,7 +179,7 @@ namespace commerce.Pages.Relatorios
                 ListaSelecao = conn.Query(map, "SELECT * FROM " + classe).ToList();
             }
 
-            var buscaSelecao = new BuscaPage(ListaSelecao, descricao, false);
+            var buscaSelecao = new BuscaPage(ListaSelecao, descricao, false, null, commerce.Resources.AppResources.selecione);
             await Navigation.PushModalAsync(new NavigationPage(buscaSelecao));
             var Selecao = await buscaSelecao.Result();
             item = Selecao;

@@ -6,9 +6,12 @@ using System.Threading.Tasks;
 using commerce.DB;
 using commerce.Resources;
 using commerce.ViewModels.Sistema;
+using Books = aka.bje;
 
 namespace commerce.ViewModels.Mensagens
 {
+    using BuscaPage = Sistema.BuscaPage;
+
     public class NoticiaFiltro : Base
     {
         FLASHCANAL                                      oCanal;
@@ -62,7 +65,7 @@ namespace commerce.ViewModels.Mensagens
                 ReleaseTapLock();
             }
         }
-        internal override bool? a(object obj, EventArgs e)
+        internal override bool? OnBackButtonPressed(object obj, EventArgs e)
         {
             // Closing the page by this path behaves as cancel, and returning true marks it as
             // handled.
