@@ -7,6 +7,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.ViewModels.Mensagens;
 using commerce.Terminal;
+using ListView = Xamarin.Forms.ListView;
+using ViewCell = Xamarin.Forms.ViewCell;
 
 namespace commerce
 {

@@ -14,6 +14,7 @@ using Nextdata.Extensions;
 using SQLite;
 using Xamarin.Forms;
 using commerce.Terminal;
+using commerce.Common;
 using A;
 using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
@@ -251,7 +252,7 @@ namespace a {
                     // opens nothing.
                     if ((Guid) produtoId != Guid.Empty)
                         base.a()
-                            .PushAsync(global::A.G.Produto_FotoDetailPage, (Guid) produtoId, true);
+                            .PushAsync(PageName.Produto_FotoDetailPage, (Guid) produtoId, true);
                 }
 
                 ReleaseTapLock();
@@ -503,7 +504,7 @@ namespace a
                     filtro.FAVORITOItemsSource = await db.Table<FAVORITO>().Where(w => w.FAVORITO_ID == ID_FAVORITO).ToListAsync();
                     filtro.FAVORITOIsEnable = false;
                 }
-                await base.a().PushModalAsync(G.ProdutosFiltroPage, filtro, true);
+                await base.a().PushModalAsync(PageName.ProdutosFiltroPage, filtro, true);
                 var Result = await filtro.Result();
                 // A null result means the dialog was dismissed, so the current filter and list are
                 // left as they are.

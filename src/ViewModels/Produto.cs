@@ -892,7 +892,7 @@ namespace commerce.ViewModels
                 if (obj is ProdutoFoto foto)
                 {
                     ProdutoImagem = foto.ProdutoImagem;
-                    OnPropertyChanged(() => ProdutosImagens);
+                    Notify(() => ProdutosImagens);
                     // Forces a young-generation collection after switching photos, to release the
                     // previous image sooner.
                     GC.Collect(1);
@@ -1203,7 +1203,7 @@ namespace commerce.ViewModels
                     .ToList();
             }
 
-            OnPropertyChanged(() => FOTOS); 
+            Notify(() => FOTOS); 
 
             // The placeholder is set first, so a missing or unreadable first photo still leaves an
             // image. Errors are logged, not thrown.
@@ -1224,7 +1224,7 @@ namespace commerce.ViewModels
                 }
             }
 
-            OnPropertyChanged(() => ProdutosImagens);
+            Notify(() => ProdutosImagens);
         }
 
         private void gradesCoresDeCarga(PRODUTO level)
@@ -1402,7 +1402,7 @@ namespace commerce.ViewModels
                     });
                 }
             }
-            OnPropertyChanged(() => ProdutosCores);
+            Notify(() => ProdutosCores);
         }
 
         private void estoqueProdutoDeCarga(PRODUTO level)

@@ -22,6 +22,7 @@ using SignaturePad.Forms;
 using SkiaSharp;
 using Xamarin.Forms;
 using A;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -92,7 +93,7 @@ namespace commerce.ViewModels.Pedidos
                 SubPedido = this.SubPedido
             };
             
-            await this.PushModalAsync(commerce.App.PedidoOptFaturamentoPage, PedidoOptFaturamento);
+            await this.PushModalAsync(PageName.PedidoOptFaturamentoPage, PedidoOptFaturamento);
 
             ReleaseTapLock();
         }
@@ -214,7 +215,7 @@ namespace commerce.ViewModels.Pedidos
         private async void DescontoGrp(object o)
         {
             if (!AcquireTapLock()) return;
-            await this.PushModalAsync(commerce.App.PedidoDescGrupoProdPage, new PedidoDescGrupoProd(SubPedido.ID()), true);
+            await this.PushModalAsync(PageName.PedidoDescGrupoProdPage, new PedidoDescGrupoProd(SubPedido.ID()), true);
             ReleaseTapLock();
         }
 
@@ -316,7 +317,7 @@ namespace commerce.ViewModels.Pedidos
         {
             if (!AcquireTapLock()) return;
 
-            await this.PushAsync(commerce.App.PedidoFechamentoTotaisPage, new PedidoFechamentoTotais(SubPedido));
+            await this.PushAsync(PageName.PedidoFechamentoTotaisPage, new PedidoFechamentoTotais(SubPedido));
 
             ReleaseTapLock();
         }
@@ -369,7 +370,7 @@ namespace commerce.ViewModels.Pedidos
                 else
                 {
                     S.DisposeInstance();
-                    await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    await this.SetMainPageAsync(PageName.PrincipalPage, null);
                     ReleaseTapLock();
                     return;
                 }
@@ -390,7 +391,7 @@ namespace commerce.ViewModels.Pedidos
                 else
                 {
                     S.DisposeInstance();
-                    await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    await this.SetMainPageAsync(PageName.PrincipalPage, null);
                     ReleaseTapLock();
                     return;
                 }
@@ -560,15 +561,15 @@ namespace commerce.ViewModels.Pedidos
                 {
                     DataSync.Instance.Sync();
 
-                    await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    await this.SetMainPageAsync(PageName.PrincipalPage, null);
                     // The short pause lets the new main page settle before the sync page is pushed
                     // onto it.
                     await Task.Delay(50);
-                    await this.PushAsync(commerce.App.SincronismoPage, new Sincronismo());
+                    await this.PushAsync(PageName.SincronismoPage, new Sincronismo());
                 }
                 else
                 {
-                    await this.SetMainPageAsync(commerce.App.PrincipalPage, null);
+                    await this.SetMainPageAsync(PageName.PrincipalPage, null);
                 }
             }
 
@@ -579,7 +580,7 @@ namespace commerce.ViewModels.Pedidos
         /// Totals are recalculated each time the screen reappears, so edits made on the option
         /// pages show up.
         /// </summary>
-        internal override void OnAppearing(object sender, EventArgs e)
+        internal override void OnAppearing()
         {
             SubPedido.CalculaTotal();
         }

@@ -13,6 +13,7 @@ using commerce.Infrastructure.SQLite;
 using System.Windows.Input;
 using System.Linq.Expressions;
 using A;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -131,7 +132,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 if (AcquireTapLock())
                 {
-                    await Navigation.PushAsync(AppPages.PedidoKitDetalhesPage, this, true);
+                    await Navigation.PushAsync(PageName.PedidoKitDetalhesPage, this, true);
                     ReleaseTapLock();
                 }
 
@@ -381,7 +382,7 @@ namespace commerce.ViewModels.Pedidos
 
         #region CompletionSource
 
-        internal override bool? BackButtonPressed(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             
             if (AcquireTapLock())
@@ -390,7 +391,7 @@ namespace commerce.ViewModels.Pedidos
                 _tcs.SetResult(false);
             }
 
-            return base.BackButtonPressed(sender, e);
+            return base.OnBackButtonPressed(sender, e);
         }
 
         /// <summary>

@@ -10,6 +10,7 @@ using commerce.Pages.Pedidos.Kits;
 using commerce.Resources;
 using Xamarin.Forms;
 using A;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -65,7 +66,7 @@ namespace commerce.ViewModels.Pedidos
                 }
                 else
                 {
-                    // The backup is cleared before the pop so that PaginaEventHandlers, which runs
+                    // The backup is cleared before the pop so that OnPopped, which runs
                     // on navigation, does not restore the old items over the confirmed kit.
                     S.Instance.BancoDados().GravaValidaKitPromocional(this.currKit.KITPROM_ID);
 
@@ -87,9 +88,9 @@ namespace commerce.ViewModels.Pedidos
             return this._taskCompletion.Task;
         }
 
-        internal override void TestaRetornoEventHandlers()
+        internal override void OnAppearing()
         {
-            base.TestaRetornoEventHandlers();
+            base.OnAppearing();
 
             this.SearchRemote();
         }
@@ -99,7 +100,7 @@ namespace commerce.ViewModels.Pedidos
         /// the kit page is left unconfirmed, the user may answer no to return to it, and the
         /// restore is skipped.
         /// </summary>
-        internal override async void PaginaEventHandlers(object sender, EventArgs e)
+        internal override async void OnPopped(object sender, EventArgs e)
         {
             var navigationEventArgs = e as NavigationEventArgs;
 
@@ -114,7 +115,7 @@ namespace commerce.ViewModels.Pedidos
                     {
                         // The same view model is pushed again, so the current items and the backup
                         // are kept for the reopened page.
-                        await this.Navigation.PushAsync(RotasPaginas.PedidoKitProdutosPage, this, true);
+                        await this.Navigation.PushAsync(PageName.PedidoKitProdutosPage, this, true);
                         return;
                     }
                 }
@@ -254,7 +255,7 @@ namespace commerce.ViewModels.Pedidos
 
                 args.SetKitPromo(this.currKit, 1);
 
-                await this.Navigation.PushAsync(RotasPaginas.PedidoListaPrecosPage, args, true);
+                await this.Navigation.PushAsync(PageName.PedidoListaPrecosPage, args, true);
             }
         }
 
@@ -280,7 +281,7 @@ namespace commerce.ViewModels.Pedidos
 
                 args.SetKitPromo(this.currKit, 2);
 
-                await this.Navigation.PushAsync(RotasPaginas.PedidoListaPrecosPage, args, true);
+                await this.Navigation.PushAsync(PageName.PedidoListaPrecosPage, args, true);
             }
         }
 
@@ -295,7 +296,7 @@ namespace commerce.ViewModels.Pedidos
         {
             if (this.AcquireTapLock())
             {
-                await this.Navigation.PushAsync(RotasPaginas.PedidoKitDetalhesPage, this, true);
+                await this.Navigation.PushAsync(PageName.PedidoKitDetalhesPage, this, true);
 
                 this.ReleaseTapLock();
             }

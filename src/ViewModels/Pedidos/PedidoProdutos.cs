@@ -19,6 +19,7 @@ using commerce.ViewModels.Sistema;
 using Xamarin.Forms;
 using static commerce.Resources.Valores;
 using A;
+using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -178,14 +179,14 @@ namespace commerce.ViewModels.Pedidos
                 if (kitProm.TIPO == 4)
                 {
                     var kitFixoPage = new PedidoKitFixo(kitProm);
-                    await App().PushAsync(Constantes.PedidoKitFixoPage, kitFixoPage);
+                    await PushAsync(PageName.PedidoKitFixoPage, kitFixoPage);
 
                     await kitFixoPage.Result();
                 }
                 else
                 {
                     var kitProdutosPage = new PedidoKitProdutos(kitProm);
-                    await App().PushAsync(Constantes.PedidoKitProdutosPage, kitProdutosPage);
+                    await PushAsync(PageName.PedidoKitProdutosPage, kitProdutosPage);
 
                     await kitProdutosPage.Result();
                 }
@@ -200,7 +201,7 @@ namespace commerce.ViewModels.Pedidos
         {
             var page = new Relatorios.Internos.RelHistoricoDePedidos(S.Instance.Cliente.CLIENTE_ID);
 
-            App().PushAsync(Constantes.RelatorioBuscaPedidoPage, page, true);
+            PushAsync(PageName.RelatorioBuscaPedidoPage, page, true);
         }
 
         private void AbreListaPrecos()
@@ -215,12 +216,12 @@ namespace commerce.ViewModels.Pedidos
         {
             PedidosViewModel model = new PedidosViewModel(null);
             model.EscolhePedidoImportar();
-            await App().PushModalAsync(Constantes.PedidosPage, model);
+            await PushModalAsync(PageName.PedidosPage, model);
 
             var ped = await model.Result();
             if (ped != null)
             {
-                // IsBusy stays true for the whole import so OnShowing does not rebuild the list
+                // IsBusy stays true for the whole import so OnAppearing does not rebuild the list
                 // while pages return over this one. Every exit path must set it back to false.
                 S.Instance.IsBusy = true;
 
@@ -273,7 +274,7 @@ namespace commerce.ViewModels.Pedidos
                         else
                         {
                             // Cancelling the stock-location picker ends the import. IsBusy is
-                            // reset first, or OnShowing would keep skipping refreshes.
+                            // reset first, or OnAppearing would keep skipping refreshes.
                             S.Instance.IsBusy = false;
                             return;
                         }
@@ -300,7 +301,7 @@ namespace commerce.ViewModels.Pedidos
                         var page = new PedidoConfirmaModifItens(false);
                         page.ItemsSource = itensExcluidosKits;
 
-                        await nav.PushModalAsync(Constantes.PedidoConfirmaModifItensPage, page);
+                        await nav.PushModalAsync(PageName.PedidoConfirmaModifItensPage, page);
 
                         await page.Result();
                     }
@@ -347,7 +348,7 @@ namespace commerce.ViewModels.Pedidos
                 true, false, false
             );
 
-            await App().PushModalAsync(Constantes.Legendas, leg);
+            await PushModalAsync(PageName.Legendas, leg);
         }
 
         /// <summary>
@@ -366,7 +367,7 @@ namespace commerce.ViewModels.Pedidos
 
         async void VoltaParaPrincipal()
         {
-            await App().SetMainPageAsync(Constantes.PrincipalPage, null);
+            await SetMainPageAsync(PageName.PrincipalPage, null);
         }
 
         private async void whenAddTapped()
@@ -404,14 +405,14 @@ namespace commerce.ViewModels.Pedidos
                             if (kitProm.TIPO == 4)
                             {
                                 var kitFixoPage = new PedidoKitFixo(kitProm);
-                                await App().PushAsync(Constantes.PedidoKitFixoPage, kitFixoPage);
+                                await PushAsync(PageName.PedidoKitFixoPage, kitFixoPage);
 
                                 await kitFixoPage.Result();
                             }
                             else
                             {
                                 var kitProdutosPage = new PedidoKitProdutos(kitProm);
-                                await App().PushAsync(Constantes.PedidoKitProdutosPage, kitProdutosPage);
+                                await PushAsync(PageName.PedidoKitProdutosPage, kitProdutosPage);
 
                                 await kitProdutosPage.Result();
                             }
@@ -497,7 +498,7 @@ namespace commerce.ViewModels.Pedidos
                         if (TerminalParams.Instance.getBoolean("acessofinvendedor", false))
                             await new Rotas.Zonas().AcessaFinanceiroCliente(tmpVisita, true, 0);
                         else
-                            await App().SetMainPageAsync(Constantes.PedidoNegPage, new PedidoNeg(tmpVisita, true, 0));
+                            await SetMainPageAsync(PageName.PedidoNegPage, new PedidoNeg(tmpVisita, true, 0));
                     }
                 }
                 else
@@ -515,9 +516,9 @@ namespace commerce.ViewModels.Pedidos
                 // With a single subpedido the closing page opens directly for subpedido 1.
                 // Otherwise the user first picks one from the subpedido list.
                 if (S.Instance.Subpedidos().Quantidade() == 1)
-                    await DependencyService.Get<INavigationService>().PushAsync(Constantes.PedidoFechamentoPage, new PedidoFechamento(1));
+                    await DependencyService.Get<INavigationService>().PushAsync(PageName.PedidoFechamentoPage, new PedidoFechamento(1));
                 else
-                    await DependencyService.Get<INavigationService>().PushAsync(Constantes.PedidoSubpedidosPage);
+                    await DependencyService.Get<INavigationService>().PushAsync(PageName.PedidoSubpedidosPage);
             }
 
             ReleaseTapLock();
@@ -616,7 +617,7 @@ namespace commerce.ViewModels.Pedidos
                 if (!global::A.Validacoes.VerificaHorarioPermitido(10))
                 {
                     S.DisposeInstance();
-                    await App().SetMainPageAsync(Constantes.PrincipalPage, null);
+                    await SetMainPageAsync(PageName.PrincipalPage, null);
 
                     return true;
                 }
@@ -647,7 +648,7 @@ namespace commerce.ViewModels.Pedidos
             }
 
             S.DisposeInstance();
-            await App().SetMainPageAsync(Constantes.PrincipalPage, null);
+            await SetMainPageAsync(PageName.PrincipalPage, null);
 
             return true;
         }
@@ -666,7 +667,7 @@ namespace commerce.ViewModels.Pedidos
         /// Back navigation is always handled here and sent to the leave confirmation, so the order
         /// is never left without asking.
         /// </summary>
-        internal override bool? OnSetCanGoBack(object sender, EventArgs e)
+        internal override bool? OnBackButtonPressed(object sender, EventArgs e)
         {
             whenCancelTapped();
             return true;
@@ -676,7 +677,7 @@ namespace commerce.ViewModels.Pedidos
         /// While an import is running the list is not rebuilt, because it would show items the
         /// import has only partly added.
         /// </summary>
-        internal override void OnShowing()
+        internal override void OnAppearing()
         {
             if (!S.Instance.IsBusy)
                 AtualizaBindings();

@@ -15,6 +15,7 @@ using Plugin.Media;
 using Plugin.Media.Abstractions;
 using Xamarin.Forms;
 using commerce.Terminal;
+using commerce.Common;
 
 #endregion
 
@@ -159,7 +160,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
         {
             if (AcquireTapLock())
             {
-                await GetNavigation().PushModalAsync(Pages.ClienteEdit_FotoDet, new ClienteEdit_FotoDet(((args as ItemTappedEventArgs).Item as CLIENTE_PND_FOTO).IMG), true);
+                await GetNavigation().PushModalAsync(PageName.ClienteEdit_FotoDet, new ClienteEdit_FotoDet(((args as ItemTappedEventArgs).Item as CLIENTE_PND_FOTO).IMG), true);
                 ReleaseTapLock();
             }
         }
