@@ -40,7 +40,7 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         internal PedidoFechamento(int SubPedidoID = 1)
         {
-            SubPedido = S.Instance.Pedido(SubPedidoID);
+            SubPedido = S.Instance.H()[SubPedidoID];
 
             FaturamentoCommand = new Command(Faturamento);
             EntregaCommand = new Command(Entrega);
@@ -128,7 +128,7 @@ namespace commerce.ViewModels.Pedidos
 
                 // The billing button also shows when any subpedido, not only this one, uses a
                 // billing date.
-                foreach (PedidoSubpedido sub in S.Instance.Pedido())
+                foreach (PedidoSubpedido sub in S.Instance.H())
                 {
                     isVisible |= sub.OpcoesDeFaturamento().Faturamento.UsarDataFaturamento;
                 }
@@ -299,7 +299,7 @@ namespace commerce.ViewModels.Pedidos
         /// <summary>
         /// A signature is offered only when the order has exactly one subpedido.
         /// </summary>
-        public bool AssinaturaIsVisible => S.Instance.Config().OptPedido_UsaAssinatura && S.Instance.Pedido().Count() == 1;
+        public bool AssinaturaIsVisible => S.Instance.Config().OptPedido_UsaAssinatura && S.Instance.H().Count() == 1;
 
         /// <summary>
         /// This flag is read from position 1 of the closing-menu options array.
@@ -441,7 +441,7 @@ namespace commerce.ViewModels.Pedidos
                 // The card is declared outside the loop so that, when several subpedidos use Moip,
                 // the card entered for one is passed to the next card page.
                 CartaoCredito cartaoCredito = null;
-                foreach (PedidoSubpedido sp in S.Instance.Pedido())
+                foreach (PedidoSubpedido sp in S.Instance.H())
                 {
                     // A null condition counts as needing no gateway. Subpedidos are processed in
                     // order, and the first failure or cancellation stops the whole save.

@@ -133,7 +133,7 @@ namespace commerce.ViewModels.Pedidos
                     if (item.KITVALIDADO)
                     {
                         string sErr;
-                        S.Instance.Pedido().AdicionaProduto(item, out sErr);
+                        S.Instance.Pedido.AdicionaProduto(item, out sErr);
                     }
                 }
             }
@@ -328,7 +328,7 @@ namespace commerce.ViewModels.Pedidos
 
                 // The item is removed from the order first and then from the visible list.
                 // StatusColor is invalidated so that the validation runs again.
-                S.Instance.Pedido().Remove(produto.ID_PRODUTO, produto.ID_PEDPRODOPERACAO, produto.ID_KITPROM, produto.ID_ESTOQUELOC);
+                S.Instance.Pedido.Remove(produto.ID_PRODUTO, produto.ID_PEDPRODOPERACAO, produto.ID_KITPROM, produto.ID_ESTOQUELOC);
 
                 this.ItemsSource.Remove(produto);
 
@@ -387,11 +387,11 @@ namespace commerce.ViewModels.Pedidos
         {
             // ToList copies the matches first, because removing items while enumerating the order
             // directly would change the sequence being iterated.
-            foreach (var item in S.Instance.Pedido().Where(w => this.Product_RemoveFilter(w)).ToList())
+            foreach (var item in S.Instance.Pedido.Where(w => this.Product_RemoveFilter(w)).ToList())
             {
                 PedidoProduto produto = item as PedidoProduto;
 
-                S.Instance.Pedido().Remove(produto.ID_PRODUTO, produto.ID_PEDPRODOPERACAO, produto.ID_KITPROM, produto.ID_ESTOQUELOC);
+                S.Instance.Pedido.Remove(produto.ID_PRODUTO, produto.ID_PEDPRODOPERACAO, produto.ID_KITPROM, produto.ID_ESTOQUELOC);
             }
         }
 

@@ -163,7 +163,7 @@ namespace commerce.ViewModels.Pedidos
 
         internal async Task AccessKitPromUser(Guid? idKitProm = null)
         {
-            var kitsProm = await S.Instance.Kits().Lista();
+            var kitsProm = await S.Instance.Kits().Kits();
             // With an id the kit is looked up directly and no picker is shown. An id that is not
             // in the list gives null, and then nothing happens.
             var kitProm = (idKitProm != null) ? kitsProm.FirstOrDefault(d => d.KITPROM_ID == idKitProm) : (await new BuscaPage(kitsProm)
@@ -280,7 +280,7 @@ namespace commerce.ViewModels.Pedidos
                         }
                     }
 
-                    S.Instance.Estoque().Seleciona(selEstoqueLoc);
+                    S.Instance.Estoque.EstoqueLocal = selEstoqueLoc;
                 }
 
                 List<Infrastructure.Tuple<string, string, string, string>> itensExcluidosKits;
@@ -288,7 +288,7 @@ namespace commerce.ViewModels.Pedidos
                 // The using block closes the progress dialog as soon as Importa finishes, before
                 // any confirmation page opens.
                 using (var progressDialog = UserDialogs.Instance.Progress(AppResources.AguardeElipsis))
-                    itensExcluidosKits = await S.Instance.Produtos().Importa(ped.TIPO_PEDIDO, ped.ID_PEDIDO, i => progressDialog.PercentComplete = i);
+                    itensExcluidosKits = await S.Instance.Produtos.BuscaItensDoSGP(ped.TIPO_PEDIDO, ped.ID_PEDIDO, i => progressDialog.PercentComplete = i);
 
                 // A null result and an empty list both skip the confirmation page. Only a
                 // non-empty list of changed kit items is shown to the user.
@@ -469,7 +469,7 @@ namespace commerce.ViewModels.Pedidos
                     if (p.ID_KITPROM != Guid.Empty && isKitProm())
                         S.Instance.Kits().RemoveKit(p.ID_KITPROM);
                     else
-                        S.Instance.Produtos().Remove(p.ID_PRODUTO, p.ID_PEDPRODOPERACAO, p.ID_KITPROM, p.ID_ESTOQUELOC);
+                        S.Instance.Produtos.Remove(p.ID_PRODUTO, p.ID_PEDPRODOPERACAO, p.ID_KITPROM, p.ID_ESTOQUELOC);
 
                     AtualizaBindings();
                 }
@@ -484,7 +484,7 @@ namespace commerce.ViewModels.Pedidos
 
             // An empty order is not closed. Depending on the setting, it either offers to record a
             // no-sale for the client or only shows a warning.
-            if (S.Instance.Produtos().Count == 0)
+            if (S.Instance.Produtos.Count == 0)
             {
                 if (TerminalParams.Instance.getBoolean("fic_vend.multpergpedvaz", false))
                 {
@@ -577,7 +577,7 @@ namespace commerce.ViewModels.Pedidos
 
             // When kits are enabled, each kit row is replaced by a summary row. For example, kit
             // items with quantities 2 and 3 priced 10 and 5 show quantity 5 and price 15.
-            var t = new ObservableCollection<PedidoProduto>(S.Instance.Produtos().ProdutosDoPedido(isKitProm()).Select(p =>
+            var t = new ObservableCollection<PedidoProduto>(S.Instance.Produtos.ProdutosDoPedido(isKitProm()).Select(p =>
             {
                 if (p.ID_KITPROM != Guid.Empty && TerminalParams.Instance.getBoolean("utilizakitprom_ped", false))
                 {
