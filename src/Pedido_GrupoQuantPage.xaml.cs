@@ -37,7 +37,7 @@ namespace commerce
                 grupos = db.Table<PRODGRUPO>().ToList<PRODGRUPO>();
             }
 
-            var grupoQuant = S.Instance.Produtos.QuantidadePorGrupos();
+            var grupoQuant = S.Instance.Itens().QuantidadePorGrupos();
 
             Grid tableItens = new Grid()
             {

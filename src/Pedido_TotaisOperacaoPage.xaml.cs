@@ -28,16 +28,16 @@ namespace commerce
                 // Sub-order numbers are shown only when there are several. A single sub-order gets
                 // the generic title.
                 if (subPedidoCount > 1)
-                    table = new TableSection(String.Format(AppResources.SubPedidoTabela, subpedido.Numero));
+                    table = new TableSection(String.Format(AppResources.SubPedidoTabela, subpedido.SUBPEDIDO));
                 else
                     table = new TableSection(AppResources.Pedidos);
 
                 // "N2" shows two decimals with group separators for the current culture.
-                TextCell totalVenda = new TextCell() { Text = AppResources.VendaNormal, Detail = subpedido.Pedido.TotalPorOperacao(Operacao.Venda, false).ToString("N2") };
-                TextCell totalTroca = new TextCell() { Text = AppResources.Troca, Detail = subpedido.Pedido.TotalPorOperacao(Operacao.Troca, false).ToString("N2") };
-                TextCell totalBonificacao = new TextCell() { Text = AppResources.Bonificacao, Detail = subpedido.Pedido.TotalPorOperacao(Operacao.Bonificacao, false).ToString("N2") };
-                TextCell totalComodato = new TextCell() { Text = AppResources.Comodato, Detail = subpedido.Pedido.TotalPorOperacao(Operacao.Comodato, false).ToString("N2") };
-                TextCell totalBrinde = new TextCell() { Text = AppResources.Brinde, Detail = subpedido.Pedido.TotalPorOperacao(Operacao.Brinde, false).ToString("N2") };
+                TextCell totalVenda = new TextCell() { Text = AppResources.VendaNormal, Detail = subpedido.Negociacao().TotalPorOperacao(Operacao.Venda, false).ToString("N2") };
+                TextCell totalTroca = new TextCell() { Text = AppResources.Troca, Detail = subpedido.Negociacao().TotalPorOperacao(Operacao.Troca, false).ToString("N2") };
+                TextCell totalBonificacao = new TextCell() { Text = AppResources.Bonificacao, Detail = subpedido.Negociacao().TotalPorOperacao(Operacao.Bonificacao, false).ToString("N2") };
+                TextCell totalComodato = new TextCell() { Text = AppResources.Comodato, Detail = subpedido.Negociacao().TotalPorOperacao(Operacao.Comodato, false).ToString("N2") };
+                TextCell totalBrinde = new TextCell() { Text = AppResources.Brinde, Detail = subpedido.Negociacao().TotalPorOperacao(Operacao.Brinde, false).ToString("N2") };
 
                 // Cells appear in the order they are added: sale, exchange, bonus, loan, gift.
                 table.Add(totalVenda);

@@ -42,7 +42,7 @@ namespace A
                 // decimal separator is always a dot, e.g. 1234.5 stays "1234.50" rather than
                 // "1234,50".
                 string httpParam =
-                    $"reference={subpedido.Documento}&senderName=Comprador Teste {S.Instance.S_EMPRESA_CODIGO}&senderAreaCode=11&senderPhone=99990000&senderEmail=comprador{subpedido.Documento}@sandbox.pagseguro.com.br&shippingAddressCountry=BRA&shippingAddressState=PR&shippingAddressCity={DateTime.Now.ToString(Consts.ISO_DATE_TIME)}&shippingAddressPostalCode=80000000&shippingAddressDistrict=Centro&shippingAddressStreet=Rua Exemplo&shippingAddressNumber=100&shippingAddressComplement=SALA 1&shippingType=1&shippingCost=1000&itemQuantity1=1&itemDescription1=TESTE-PROD-0001&itemAmount1={subpedido.GetSubtotal().TotalFinal.ToString(akangjeogf.igikdgkffbcgga.appcollclgojkjitcggb(), CultureInfo.InvariantCulture)}&typeRequest=payment&isCheckout=true";
+                    $"reference={subpedido.Documento}&senderName=Comprador Teste {S.Instance.S_EMPRESA_CODIGO}&senderAreaCode=11&senderPhone=99990000&senderEmail=comprador{subpedido.Documento}@sandbox.pagseguro.com.br&shippingAddressCountry=BRA&shippingAddressState=PR&shippingAddressCity={DateTime.Now.ToString(Consts.ISO_DATE_TIME)}&shippingAddressPostalCode=80000000&shippingAddressDistrict=Centro&shippingAddressStreet=Rua Exemplo&shippingAddressNumber=100&shippingAddressComplement=SALA 1&shippingType=1&shippingCost=1000&itemQuantity1=1&itemDescription1=TESTE-PROD-0001&itemAmount1={subpedido.Negociacao().TotalFinal.ToString(akangjeogf.igikdgkffbcgga.appcollclgojkjitcggb(), CultureInfo.InvariantCulture)}&typeRequest=payment&isCheckout=true";
 
                 using (var httpClient = new HttpClient { BaseAddress = new Uri(BD) })
                 {
@@ -90,7 +90,8 @@ namespace A
                     // A separator is added only when Observacao already has text, and the
                     // null-conditional treats null as empty, so the first entry has no leading
                     // separator.
-                    subpedido.Observacao += (subpedido.Observacao?.Length > 0 ? akangjeogf.igikdgkffbcgga.appcollclgojkjitegga() : akangjeogf.igikdgkffbcgga.appcollclgojkjitdccf()) + string.Format(Bd, BE, token);
+                    var observacao = subpedido.ObservacoesDoSubpedido();
+                    subpedido.AtualizaObservacoes(observacao + (observacao?.Length > 0 ? akangjeogf.igikdgkffbcgga.appcollclgojkjitegga() : akangjeogf.igikdgkffbcgga.appcollclgojkjitdccf()) + string.Format(Bd, BE, token));
 
                     Log.AppendLog(akangjeogf.igikdgkffbcgga.appcollclgojkjitfbfe(), akangjeogf.igikdgkffbcgga.appcollclgojkjitfbff()
                         , akangjeogf.igikdgkffbcgga.appcollclgojkjitegac(), 143);

@@ -405,6 +405,9 @@ namespace commerce.Terminal
         public const string CODESP_TNOTAEBRVD = nameof(CODESP_TNOTAEBRVD);
         public const string badge = nameof(badge);
         public const string S_EMPRESA_CODIGO = nameof(S_EMPRESA_CODIGO);
+        public const string ttl_orcamento = nameof(ttl_orcamento), lbl_orcamento = nameof(lbl_orcamento);
+        // The Moip gateway: its address, the access token (token:key) and the public key that encrypts the card.
+        public const string MoipUrl = nameof(MoipUrl), MoipToken = nameof(MoipToken), MoipPublicKey = nameof(MoipPublicKey);
         public const string verba = nameof(verba);
         public const string summit = nameof(summit);
         public const string etam = nameof(etam);

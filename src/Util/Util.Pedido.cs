@@ -1,5 +1,8 @@
 using System;
 using System.Linq;
+using System.Net.Http;
+using System.Threading.Tasks;
+using System.Xml.Linq;
 using commerce.DB;
 
 namespace commerce.Util
@@ -25,6 +28,41 @@ namespace commerce.Util
                     dias--;
             }
             return dia;
+        }
+
+        /// <summary>
+        /// Request (SOAP 1.1) of the order e-mail web service: sends the order to toEmail;
+        /// envelope2 also sends a copy to the seller.
+        /// </summary>
+        internal static string envelope1(string tenant, string user, Guid idPedido, string toEmail) => EnvelopeEmailPedido(tenant, user, idPedido, toEmail, false);
+        internal static string envelope2(string tenant, string user, Guid idPedido, string toEmail) => EnvelopeEmailPedido(tenant, user, idPedido, toEmail, true);
+
+        private static string EnvelopeEmailPedido(string tenant, string user, Guid idPedido, string toEmail, bool copiaVendedor)
+        {
+            XNamespace soap = "http://schemas.xmlsoap.org/soap/envelope/";
+            return new XElement(soap + "Envelope", new XAttribute(XNamespace.Xmlns + "soap", soap),
+                new XElement(soap + "Body", new XElement("EnviarEmailPedido",
+                    new XElement("tenant", tenant), new XElement("usuario", user), new XElement("pedido", idPedido),
+                    new XElement("email", toEmail), new XElement("copiaVendedor", copiaVendedor)))).ToString(SaveOptions.DisableFormatting);
+        }
+
+        /// <summary>
+        /// Posts the envelope to the web service and gives its reply, or null when it cannot be
+        /// reached or answers with an error.
+        /// </summary>
+        internal static async Task<string> chamaWebService(string url, string envelope)
+        {
+            try
+            {
+                using (var http = new HttpClient())
+                using (var resposta = await http.PostAsync(url, new StringContent(envelope, System.Text.Encoding.UTF8, "text/xml")))
+                    return resposta.IsSuccessStatusCode ? await resposta.Content.ReadAsStringAsync() : null;
+            }
+            catch (Exception ex)
+            {
+                Log.AppendError(ex);
+                return null;
+            }
         }
     }
 }

@@ -68,6 +68,12 @@ namespace commerce.Models.Pedidos
         internal Classes.EstoqueLoc.Util e() => EstoqueControllerDoSubPedido();
 
         /// <summary>
+        /// The sub-order's reference at the payment gateways: order number and sub-order number,
+        /// e.g. 1234-2.
+        /// </summary>
+        internal string Documento => $"{S.Instance.IDPedido.ToLong()}-{SUBPEDIDO}";
+
+        /// <summary>
         /// Objeto auxiliar utilizado para criar a tela de produtos.
         /// </summary>
         /// <returns>O objeto auxiliar <see cref="PedidoProdutoFiltros"/> para aplicar os filtros e acessar os dados ligados à tela Produtos.</returns>

@@ -353,7 +353,7 @@ namespace commerce.Pages.Pedidos
 					if (mbParcelas)
 					{
 						PARCELASSection = new TableSection(AppResources.Parcelamento);
-						Parcelas.AddRange(Subpedido.B());
+						Parcelas.AddRange(Instance.ParcelasPedido().Where(p => p.Subpedido == Subpedido.SUBPEDIDO));
 						DesenhaParcelas();
 					}
 					else
@@ -549,9 +549,9 @@ namespace commerce.Pages.Pedidos
 				var sp = Instance.H().FirstOrDefault();
 				if (sp != null)
 				{
-					sp.C().A(optFaturamento.Condicao, optFaturamento.Portador, A.S.Instance.OpcoesDeTransporte.Frete, out decimal _, out _, out _, out _, out _, out _, out _, out _, out _, out vlrBruto);
+					sp.C().CalculaTotais(optFaturamento.Condicao, optFaturamento.Portador, A.S.Instance.OpcoesDeTransporte.Frete, out decimal _, out _, out _, out _, out _, out _, out _, out _, out _, out vlrBruto);
 
-					Parcelas = sp.B().a(optFaturamento.Condicao, vlrBruto, true);
+					Parcelas = new PedidoParcelas(sp.SUBPEDIDO).GetParcelas(optFaturamento.Condicao, vlrBruto, true);
 				}
 				DesenhaParcelas();
 			}
@@ -576,9 +576,9 @@ namespace commerce.Pages.Pedidos
 					{
 						// vlrBruto is computed with the previous Condicao, while installments are
 						// split using the new cp. Condicao is only stored afterwards.
-						sp.C().A(optFaturamento.Condicao, optFaturamento.Portador, A.S.Instance.OpcoesDeTransporte.Frete, out decimal _, out _, out _, out _, out _, out _, out _, out _, out _, out vlrBruto);
+						sp.C().CalculaTotais(optFaturamento.Condicao, optFaturamento.Portador, A.S.Instance.OpcoesDeTransporte.Frete, out decimal _, out _, out _, out _, out _, out _, out _, out _, out _, out vlrBruto);
 
-						Parcelas = sp.B().a(cp, vlrBruto, true);
+						Parcelas = new PedidoParcelas(sp.SUBPEDIDO).GetParcelas(cp, vlrBruto, true);
 					}
 
 					// The billing date follows the first installment, or today when there are
@@ -729,7 +729,7 @@ namespace commerce.Pages.Pedidos
 				}
 				else
 				{
-					Subpedido.C().A(optFaturamento.Condicao, optFaturamento.Portador, A.S.Instance.OpcoesDeTransporte.Frete, out decimal _, out _, out _, out _, out _, out _, out _, out _, out _, out decimal vlrBruto);
+					Subpedido.C().CalculaTotais(optFaturamento.Condicao, optFaturamento.Portador, A.S.Instance.OpcoesDeTransporte.Frete, out decimal _, out _, out _, out _, out _, out _, out _, out _, out _, out decimal vlrBruto);
 
 					// Without the installment list, the value per installment is gross total
 					// divided by NPARC. Example: 300 over 3 is 100.
@@ -814,7 +814,7 @@ namespace commerce.Pages.Pedidos
 
 				// Everything chosen is handed to the subpedido in a single call at the end, while
 				// the database lock is still held.
-				Subpedido.A(optFaturamento);
+				Subpedido.Atualiza(optFaturamento);
 				}
 				}
 		}

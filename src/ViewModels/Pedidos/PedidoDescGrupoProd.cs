@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using commerce.DB;
 using System;
 using System.Data;
-using SQLite;
 using Newtonsoft.Json;
 using commerce.Models;
 

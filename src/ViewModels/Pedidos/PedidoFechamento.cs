@@ -61,7 +61,7 @@ namespace commerce.ViewModels.Pedidos
 
             SubPedido.PropertyChanged += this.PropertyChanged;
             SubPedido.OpcoesDeFaturamento().PropertyChanged += this.PropertyChanged;
-            SubPedido.Totais().PropertyChanged += this.PropertyChanged;
+            SubPedido.Negociacao().PropertyChanged += this.PropertyChanged;
         }
 
         /// <summary>
@@ -71,11 +71,11 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         private void PropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
         {
-            this.PropertyHasChanged(e.PropertyName);
+            this.NotifyPropertyChanged(e.PropertyName);
             if (e.PropertyName == nameof(S.Instance.OpcoesDeFaturamento))
             {
-                PropertyHasChanged(nameof(GravarIsVisible));
-                PropertyHasChanged(nameof(OkIsVisible));
+                NotifyPropertyChanged(nameof(GravarIsVisible));
+                NotifyPropertyChanged(nameof(OkIsVisible));
             }            
         }
 
@@ -130,7 +130,7 @@ namespace commerce.ViewModels.Pedidos
                 // billing date.
                 foreach (PedidoSubpedido sub in S.Instance.H())
                 {
-                    isVisible |= sub.OpcoesDeFaturamento().Faturamento.UsarDataFaturamento;
+                    isVisible |= sub.EstoqueControllerDoSubPedido().Faturamento.UsarDataFaturamento;
                 }
 
                 return isVisible;
@@ -215,19 +215,19 @@ namespace commerce.ViewModels.Pedidos
         private async void DescontoGrp(object o)
         {
             if (!AcquireTapLock()) return;
-            await this.PushModalAsync(PageName.PedidoDescGrupoProdPage, new PedidoDescGrupoProd(SubPedido.ID()), true);
+            await this.PushModalAsync(PageName.PedidoDescGrupoProdPage, new PedidoDescGrupoProd(SubPedido.SUBPEDIDO), true);
             ReleaseTapLock();
         }
 
         public string OrdemDeCompra
         {
-            get => SubPedido.OrdemDeCompra();
+            get => SubPedido.OrdemDeCompraDoSubpedido();
             set
             {
                 // Values longer than 12 characters are dropped. The change is still raised, so the
                 // bound field falls back to the stored value.
                 if (value.Length <= 12)//qtd max de caracteres que iremos armazenar no banco de dados pedido.ORDEMCOMPRA
-                    SubPedido.OrdemDeCompra(value);
+                    SubPedido.AtualizaOrdemDeCompra(value);
 
                 OnPropertyChanged(nameof(OrdemDeCompra));
             }
@@ -236,10 +236,10 @@ namespace commerce.ViewModels.Pedidos
 
         public VENDEDOR Vendedor
         {
-            get => SubPedido.Vendedor();
+            get => SubPedido.VendedorComumDoSubpedido();
             set
             {
-                SubPedido.Vendedor(value);
+                SubPedido.AtualizaVendedor(value);
                 OnPropertyChanged(nameof(Vendedor));
             }
         }
@@ -261,10 +261,10 @@ namespace commerce.ViewModels.Pedidos
 
         public SUPERVISOR Supervisor
         {
-            get => SubPedido.Supervisor();
+            get => SubPedido.SupervisorComumDoSubpedido();
             set
             {
-                SubPedido.Supervisor(value);
+                SubPedido.AtualizaSupervisor(value);
                 OnPropertyChanged(nameof(Supervisor));
             }
         }
@@ -287,10 +287,10 @@ namespace commerce.ViewModels.Pedidos
 
         public string Observacoes
         {
-            get => SubPedido.Observacoes();
+            get => SubPedido.ObservacoesDoSubpedido();
             set
             {
-                SubPedido.Observacoes(value);
+                SubPedido.AtualizaObservacoes(value);
                 OnPropertyChanged(nameof(Observacoes));
             }
         }
@@ -306,9 +306,9 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         public bool TotalShowDisclousure => S.Instance.Config().OptPedido_MostrarMenusFech[1];
 
-        public decimal TotalFinal => SubPedido.Totais().TotalFinal;
+        public decimal TotalFinal => SubPedido.Negociacao().TotalFinal;
 
-        public decimal Total_IPI => SubPedido.Totais().Total_IPI;
+        public decimal Total_IPI => SubPedido.Negociacao().Total_IPI;
 
         public bool TotalIPIIsVisible => S.Instance.Config().OptFinanceiro_CalcImpostos;
 
@@ -408,7 +408,7 @@ namespace commerce.ViewModels.Pedidos
                 string Error;
                 // A false result means the order has a blocking problem, and Error holds the text
                 // to show. The tap lock is released so the user can fix it and tap again.
-                if (!SubPedido.AnyErrorToGrava(out Error))
+                if (!SubPedido.ValidaRegrasDeDescontoDoSubpedido(out Error))
                 {
                     await DisplayAlert(commerce.Resources.AppResources.Atencao, Error, commerce.Resources.AppResources.Ok);
                     ReleaseTapLock();
@@ -451,7 +451,7 @@ namespace commerce.ViewModels.Pedidos
                         switch ((Gateway)sp.OpcoesDeFaturamento().Condicao.GATEWAYPAGAMENTO)
                         {
                             case Gateway.PagSeguro:
-                                gatewayConectado = await PagSeguroPedido.CriePedido(sp);
+                                gatewayConectado = await global::A.E.A(sp);
                                 break;
                             // PayPal is not processed yet. Choosing it always aborts the save with
                             // a notice.
@@ -582,7 +582,7 @@ namespace commerce.ViewModels.Pedidos
         /// </summary>
         internal override void OnAppearing()
         {
-            SubPedido.CalculaTotal();
+            S.Instance.CalculaTotal();
         }
 
         private async void AvisoOperacaoBloqueada()

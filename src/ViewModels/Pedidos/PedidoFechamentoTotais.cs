@@ -31,8 +31,8 @@ namespace commerce.ViewModels.Pedidos
 
 			// Rows follow the dictionary's enumeration order, not a fixed operation order. Keys
 			// that match none of the five known operations are skipped without a row.
-			Dictionary<Guid, decimal> dicPrcPorOp = subpedido.Valores().TotalPorOperacao();
-			Dictionary<Guid, decimal> dicQtdPorOp = subpedido.ItensProdutos().QuantidadePorOperacao();
+			Dictionary<Guid, decimal> dicPrcPorOp = subpedido.Negociacao().TotalPorOperacao();
+			Dictionary<Guid, decimal> dicQtdPorOp = subpedido.Pesquisa().QuantidadePorOperacao();
 
 			foreach (KeyValuePair<Guid, decimal> kv in dicPrcPorOp)
 			{
@@ -61,8 +61,8 @@ namespace commerce.ViewModels.Pedidos
 				}
 			}
 
-			Dictionary<Guid, decimal> dicPrcPorGrpEsp = subpedido.Valores().TotalPorProdGrupoEsp();
-			Dictionary<Guid, decimal> dicQtdPorGrpEsp = subpedido.ItensProdutos().QuantidadePorGruposEspeciais();
+			Dictionary<Guid, decimal> dicPrcPorGrpEsp = subpedido.Negociacao().TotalPorProdGrupoEsp();
+			Dictionary<Guid, decimal> dicQtdPorGrpEsp = subpedido.Pesquisa().QuantidadePorGruposEspeciais();
 
 			// Grupos Especiais
 			SQLiteConnectionWithLock conn = Database.GetConnection(false);
@@ -96,8 +96,8 @@ namespace commerce.ViewModels.Pedidos
 				}
 			}
 
-			Dictionary<Guid, decimal> dicPrcPorGrp = subpedido.Valores().TotalPorProdGrupo();
-			Dictionary<Guid, decimal> dicQtdPorGrp = subpedido.ItensProdutos().QuantidadePorGrupos();
+			Dictionary<Guid, decimal> dicPrcPorGrp = subpedido.Negociacao().TotalPorProdGrupo();
+			Dictionary<Guid, decimal> dicQtdPorGrp = subpedido.Pesquisa().QuantidadePorGrupos();
 
 			// Grupos
 			using (conn.Lock(ApplicationConstants.SHORT_TIMEOUT))

@@ -44,10 +44,10 @@ namespace commerce.ViewModels.Pedidos
 
         public bool QntMinIsVisible { get { return Property.Get(() => _currentKit.QTD_MIN > 0 ) ; } }
 
-        public string QntMin { get { return String.Format("quant.mínima =  {0}", S.Instance.DB.ProdutosDoKit(_currentKit.KITPROM_ID).Sum(r => r.QUANTIDADE), _currentKit.QTD_MIN ); } }
+        public string QntMin { get { return String.Format("quant.mínima =  {0}", S.Instance.Kits().ProdutosDoKit(_currentKit.KITPROM_ID).Sum(r => r.QUANTIDADE), _currentKit.QTD_MIN ); } }
 
         public bool ValorMinIsVisible { get { return Property.Get(() => _currentKit.VL_MIN > 0 ); } }
-        public string ValorMin { get { return String.Format("Valor Mínimo =  {0}", S.Instance.DB.ProdutosDoKit(_currentKit.KITPROM_ID).Sum(r => r.PRECOVEN), _currentKit.VL_MIN); } }
+        public string ValorMin { get { return String.Format("Valor Mínimo =  {0}", S.Instance.Kits().ProdutosDoKit(_currentKit.KITPROM_ID).Sum(r => r.PRECOVEN), _currentKit.VL_MIN); } }
 
 
         public decimal QuantMin
@@ -144,7 +144,7 @@ namespace commerce.ViewModels.Pedidos
 
             // The initial kit count comes from the first item's QNTKIT. It stays at 1 when there
             // are no items or the value is not positive.
-            decimal qnt = S.Instance.DB.ProdutosDoKit(_currentKit.KITPROM_ID).FirstOrDefault()?.QNTKIT ?? 0;
+            decimal qnt = S.Instance.Kits().ProdutosDoKit(_currentKit.KITPROM_ID).FirstOrDefault()?.QNTKIT ?? 0;
 
             if (qnt > 0)
                 Quantidade = qnt;
@@ -196,7 +196,7 @@ namespace commerce.ViewModels.Pedidos
                 if (!produto.ESTNCONFERIR)
                 {
                     if (kitpromitm.ID_ESTOQUELOC != Guid.Empty)
-                        S.Instance.DB.DefineEstoqueLoc(kitpromitm.ID_ESTOQUELOC);
+                        S.Instance.Estoque.EstoqueLocal = kitpromitm.ID_ESTOQUELOC;
 
                     decimal estoque = S.Instance.DB.leEstoque(produto.PRODUTO_ID, kitpromitm.ID_ESTOQUELOC);
                     // When stock is short, the available stock is taken if the kit allows partial
@@ -253,7 +253,7 @@ namespace commerce.ViewModels.Pedidos
                     _currentKit.KITPROM_ID, produto.ID_GRUPO, produto.CONTROLAFLEX, Guid.Empty,
                     produto.CONTROLAFLEXTROCA, produto.CONTROLAFLEXBONIF, produto.CONTROLAFLEXCOMODATO, produto.CONTROLAFLEXBRINDE,
                     Guid.Empty, natur, Quantidade, _currentKit.CONTROLAFLEX || kitpromitm.CONTROLAFLEX,
-                    produto.ID_PRODORIGEM, S.Instance.DB.LeEstoqueLoc(), produto.ID_MARCA, precoOriginal,
+                    produto.ID_PRODORIGEM, S.Instance.Estoque.EstoqueLocal, produto.ID_MARCA, precoOriginal,
                     prod.PrecoFlex, prod.DescontosPorCliente, prod.LiberaKitFechado, prod.PrecoCusto, prod.PrecoReposicao, out mensagem))
                 {
                     erro = true;

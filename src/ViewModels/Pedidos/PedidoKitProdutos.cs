@@ -410,4 +410,21 @@ namespace commerce.ViewModels.Pedidos
         }
     }
 
+    /// <summary>
+    /// Opens the price list on a promotional kit's requisites (1) or benefits (2); the phone or
+    /// tablet layout of that list is chosen by the navigation.
+    /// </summary>
+    internal static class ListaPrecosDuasJanelas
+    {
+        internal static async System.Threading.Tasks.Task AbrirKit(bool isEdit, System.Guid kitId, int tipo)
+        {
+            DB.KITPROM kit;
+            var db = Util.Database.GetConnection(false);
+            using (db.Lock(nameof(AbrirKit)))
+                kit = db.Find<DB.KITPROM>(kitId);
+            var vm = new global::a.aA(isEdit, false);
+            vm.SetKitPromo(kit, tipo);
+            await Xamarin.Forms.DependencyService.Get<Services.INavigationService>().PushAsync(Common.PageName.PedidoListaPrecosPage, vm, true);
+        }
+    }
 }

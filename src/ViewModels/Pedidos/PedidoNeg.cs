@@ -20,7 +20,6 @@ using aka;
 using Nextdata.Extensions;
 using commerce.Terminal;
 using commerce.Common;
-using SQLiteAsyncConnection = SQLite.SQLiteAsyncConnection;
 
 
 namespace commerce.ViewModels.Pedidos
@@ -226,7 +225,7 @@ namespace commerce.ViewModels.Pedidos
                         // The distance check runs only when the client has both coordinates set; a
                         // client at zero latitude or longitude skips it and the save goes ahead.
                         if(!cli.LATITUDE.IsZero() && !cli.LONGITUDE.IsZero()){
-                            double distancia = Util.Util.A(cli.LATITUDE, cli.LONGITUDE, App.Current.Coords.Latitude, App.Current.Coords.Longitude);
+                            double distancia = Util.Util.Distancia(cli.LATITUDE, cli.LONGITUDE, App.Current.Coords.Latitude, App.Current.Coords.Longitude);
                             // With no per-client tolerance, the global setting is divided by 1000
                             // before the comparison, so a setting of 500 gives a limit of 0.5 in
                             // the units returned by Util.A.
@@ -363,7 +362,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 FOTOS.Remove(arg as VISITA_FOTO);
                 _fotosApagadas.Add(arg as VISITA_FOTO);
-                ((BindableBase)this).A(bje.WC());
+                NotifyPropertyChanged(bje.WC());
                 ReleaseTapLock();
             }
         }
@@ -458,7 +457,7 @@ namespace commerce.ViewModels.Pedidos
         async Task<MediaFile> CapturaFoto(DateTime dt)
         {
             await CrossMedia.Current.Initialize();
-            if (CrossMedia.Current.IsCameraAvailable && (await new global::A.w().a(true)))
+            if (CrossMedia.Current.IsCameraAvailable && (await new commerce.Views.Permissoes().VerificaPermissaoCamera(true)))
             {
                 return await CrossMedia.Current.TakePhotoAsync(new StoreCameraMediaOptions()
                 {
@@ -474,7 +473,7 @@ namespace commerce.ViewModels.Pedidos
         async Task<MediaFile> SelecionaFoto()
         {
             await CrossMedia.Current.Initialize();
-            if (CrossMedia.Current.IsPickPhotoSupported && (await new global::A.w().B(true))) {
+            if (CrossMedia.Current.IsPickPhotoSupported && (await new commerce.Views.Permissoes().VerificaPermissaoGaleria(true))) {
                 return await CrossMedia.Current.PickPhotoAsync(new Plugin.Media.Abstractions.PickMediaOptions
                 {
                     PhotoSize = Plugin.Media.Abstractions.PhotoSize.Medium

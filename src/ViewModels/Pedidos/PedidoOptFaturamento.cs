@@ -51,7 +51,7 @@ namespace commerce.ViewModels.Pedidos
             set
             {
                 _SubPedido = value;
-                OptFaturamento = value.GetOptFaturamento();
+                OptFaturamento = value.OpcoesDeFaturamento();
             }
         }
         internal PedidoOptFaturamento()
@@ -155,7 +155,7 @@ namespace commerce.ViewModels.Pedidos
 
                         List<COND_PGTO> listaOrig;
                         if (bool_REPRES_DEFINE_CONDPGTO)
-                            listaOrig = db.Table<COND_PGTO>().Where(a => a.ID_REPRES == SubPedido.GetIdRepres()).OrderBy(a => a.DESCRICAO).ToList();
+                            listaOrig = db.Table<COND_PGTO>().Where(a => a.ID_REPRES == SubPedido.RepresentanteDoSubPedido()).OrderBy(a => a.DESCRICAO).ToList();
                         else
                             listaOrig = db.Table<COND_PGTO>().OrderBy(a => a.DESCRICAO).ToList();
 
@@ -180,7 +180,7 @@ namespace commerce.ViewModels.Pedidos
 
                         var lista = new List<COND_PGTO>();
 
-                        decimal pedTotal = SubPedido.GetTotalObj().TotalBruto;
+                        decimal pedTotal = SubPedido.Negociacao().TotalBruto;
 
                         foreach (var cond in listaOrig) {
                             // Cheap per-term exclusions come first: quote-only terms on orders,
@@ -199,7 +199,7 @@ namespace commerce.ViewModels.Pedidos
                             // A quote rule tied to a product group that is in the order and marked
                             // disabled removes the term outright, before any rule can enable it.
                             if (cpgtoOrc != null) {
-                                var cpg_orc = cpgtoOrc.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.ID_PRODGRUPO != Guid.Empty && SubPedido.GetProdutos().QuantidadeDoGrupo(a.ID_PRODGRUPO) > 0);
+                                var cpg_orc = cpgtoOrc.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.EstoqueLocDoSubpedido()) && a.ID_PRODGRUPO != Guid.Empty && SubPedido.Pesquisa().QuantidadeDoGrupo(a.ID_PRODGRUPO) > 0);
                                 if (cpg_orc != null && !cpg_orc.HABILITADA)
                                     continue;
                             }
@@ -213,45 +213,45 @@ namespace commerce.ViewModels.Pedidos
                             if (!habProgra && cpgtoOrc != null) {
                                 // Quote rules grant the term when their product group is absent
                                 // from the order, meaning its quantity is below 0.01.
-                                habProgra = cpgtoOrc.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && a.ID_PRODGRUPO != Guid.Empty && SubPedido.GetProdutos().QuantidadeDoGrupo(a.ID_PRODGRUPO) < 0.01M) != null;
+                                habProgra = cpgtoOrc.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.EstoqueLocDoSubpedido()) && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && a.ID_PRODGRUPO != Guid.Empty && SubPedido.Pesquisa().QuantidadeDoGrupo(a.ID_PRODGRUPO) < 0.01M) != null;
                             }
                             // Rep, special-group, group and subgroup rules grant a term when the
                             // order holds at least QUANT of the matching items. An empty location
                             // or price table on a rule matches any.
                             if (!habProgra && lstRepresCPgto && bool_subped_FiltroPorTabpreco)
-                                habProgra = cpgtoRepres.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDaRepres(a.ID_REPRES)) != null;
+                                habProgra = cpgtoRepres.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.EstoqueLocDoSubpedido()) && a.QUANT <= SubPedido.Pesquisa().QuantidadeDaRepres(a.ID_REPRES)) != null;
                             if (!habProgra && cpgtoGrupoesp.Count > 0)
-                                habProgra = cpgtoGrupoesp.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDoGrupoEspecial(a.ID_PRODGRPESP)) != null;
+                                habProgra = cpgtoGrupoesp.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.EstoqueLocDoSubpedido()) && a.QUANT <= SubPedido.Pesquisa().QuantidadeDoGrupoEspecial(a.ID_PRODGRPESP)) != null;
                             // Only group and subgroup rules can exempt a term from the order cap
                             // applied further down.
                             bool ignoraOrdem = false;
                             if (!habProgra && cpgtoGrupo.Count > 0) {
                                 // Unlike the rep and special-group rules, an empty stock location
                                 // on the sub-order also matches here.
-                                var obj = cpgtoGrupo.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || SubPedido.GetLocalEstoqueID() == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDoGrupo(a.ID_PRODGRUPO));
+                                var obj = cpgtoGrupo.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || SubPedido.EstoqueLocDoSubpedido() == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.EstoqueLocDoSubpedido()) && a.QUANT <= SubPedido.Pesquisa().QuantidadeDoGrupo(a.ID_PRODGRUPO));
                                 if ((habProgra = obj != null))
                                     ignoraOrdem = obj.IGNORAORDEM;
                             }
                             if (!habProgra && cpgtoSubgrupo.Count > 0) {
-                                var obj = cpgtoSubgrupo.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || SubPedido.GetLocalEstoqueID() == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.QUANT <= SubPedido.GetProdutos().QuantidadeDoSubgrupo(a.ID_PRODSUBGRUPO));
+                                var obj = cpgtoSubgrupo.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_TABPRECO == Guid.Empty || a.ID_TABPRECO == S.Instance.IDTabPreco) && (a.ID_ESTOQUELOC == Guid.Empty || SubPedido.EstoqueLocDoSubpedido() == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.EstoqueLocDoSubpedido()) && a.QUANT <= SubPedido.Pesquisa().QuantidadeDoSubgrupo(a.ID_PRODSUBGRUPO));
                                 if ((habProgra = obj != null))
                                     ignoraOrdem = obj.IGNORAORDEM;
                             }
                             // Client rules grant the term when any of their product group is in
                             // the order.
                             if (!habProgra)
-                                habProgra = cpgtoCliente.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && a.ID_PRODGRUPO != Guid.Empty && SubPedido.GetProdutos().QuantidadeDoGrupo(a.ID_PRODGRUPO) > 0) != null;
+                                habProgra = cpgtoCliente.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && a.ID_PRODGRUPO != Guid.Empty && SubPedido.Pesquisa().QuantidadeDoGrupo(a.ID_PRODGRUPO) > 0) != null;
                             // A state rule overrides everything above in both directions, so it
                             // can enable or disable the term. The later block and cap steps still
                             // apply after it.
                             if (cpgtoUF.Count > 0) {
-                                var obj = cpgtoUF.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()));
+                                var obj = cpgtoUF.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.EstoqueLocDoSubpedido()));
                                 if (obj != null)
                                     habProgra = obj.HABILITADA;
                             }
                             // Blocked when the order's total for a product group exceeds the
                             // rule's VLRMBLQ.
-                            if (habProgra && cpgtoGrBloqueio.Any() && cpgtoGrBloqueio.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.GetLocalEstoqueID()) && a.ID_PRODGRUPO != Guid.Empty && a.VLRMBLQ < SubPedido.GetTotalObj().TotalPorProdGrupo(a.ID_PRODGRUPO)) != null)
+                            if (habProgra && cpgtoGrBloqueio.Any() && cpgtoGrBloqueio.Find(a => a.ID_COND_PGTO == cond.COND_PGTO_ID && (a.ID_ESTOQUELOC == Guid.Empty || a.ID_ESTOQUELOC == SubPedido.EstoqueLocDoSubpedido()) && a.ID_PRODGRUPO != Guid.Empty && a.VLRMBLQ < SubPedido.Negociacao().TotalPorProdGrupo(a.ID_PRODGRUPO)) != null)
                                 habProgra = false;
 
                             // The cap runs after the grants so that it also trims terms granted by
@@ -298,20 +298,20 @@ namespace commerce.ViewModels.Pedidos
         {
             get {
                 // Faturamento pode ter um dos três tipos: Fix Data, escolher data ou escolher ANOMES/semana
-                var useDataFat = ((!S.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_PEDNOW14faturamentoUsarDataFat, false) || SubPedido.GetPedido().Faturamento.UsarDataFaturamento))
-                || (S.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_ORCNOW14faturamentoUsarDataFat, false) || SubPedido.GetPedido().Faturamento.UsarDataFaturamento)));
+                var useDataFat = ((!S.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_PEDNOW14faturamentoUsarDataFat, false) || SubPedido.EstoqueControllerDoSubPedido().Faturamento.UsarDataFaturamento))
+                || (S.Instance.Orcamento && (TerminalParams.Instance.getBoolean(_ORCNOW14faturamentoUsarDataFat, false) || SubPedido.EstoqueControllerDoSubPedido().Faturamento.UsarDataFaturamento)));
 
                 if (useDataFat)
                     return ((!S.Instance.Orcamento && TerminalParams.Instance.getBoolean(_PEDNOW14diadoFatIntervalo, false)) || (S.Instance.Orcamento && TerminalParams.Instance.getBoolean(_ORCNOW14diadoFatIntervalo, false))) ? 1 : 2;
                 
                 // The weekly mode applies when any week bit is set. It becomes year/month when an
                 // ordered product's group has programmed billing (FATPROG_USAR).
-                if (SubPedido?.GetPedido()?.Faturamento?.UsarSemanaFaturamento != 0u) {
+                if (SubPedido?.EstoqueControllerDoSubPedido()?.Faturamento?.UsarSemanaFaturamento != 0u) {
                     var db = Database.GetConnection(false);
                     using (db.Lock(_KeyDataFatIsVisible)) {
                         // Verifica se tem algum produto no pedido que seja de PROD_GRUPO e que esse grupo tenha regras de Mes/Semana para faturamento:
                         foreach (var pGrout in db.Table<PRODGRUPO>()) {
-                            if (SubPedido.GetProdutos().QuantidadeDoGrupo(pGrout.PRODGRUPO_ID) > 0 && pGrout.FATPROG_USAR != 0)
+                            if (SubPedido.Pesquisa().QuantidadeDoGrupo(pGrout.PRODGRUPO_ID) > 0 && pGrout.FATPROG_USAR != 0)
                                 return 4;
                         }
                     }
@@ -343,7 +343,7 @@ namespace commerce.ViewModels.Pedidos
                     // Bit mask of the allowed weeks. Groups in the order without programmed
                     // billing narrow it by AND, so the result keeps only the weeks every such
                     // group allows.
-                    uint validSemanas = SubPedido.GetPedido().Faturamento.UsarSemanaFaturamento;
+                    uint validSemanas = SubPedido.EstoqueControllerDoSubPedido().Faturamento.UsarSemanaFaturamento;
 
                     var db = Database.GetConnection(false);
                     Int32 qtdeMonthsPermitidos = -1;
@@ -351,13 +351,13 @@ namespace commerce.ViewModels.Pedidos
                     {
                         foreach (var grupo in db.Table<PRODGRUPO>())
                         {
-                            if (SubPedido.GetProdutos().QuantidadeDoGrupo(grupo.PRODGRUPO_ID)>0) {
+                            if (SubPedido.Pesquisa().QuantidadeDoGrupo(grupo.PRODGRUPO_ID)>0) {
                                 if (grupo.FATPROG_USAR == 0)
                                     validSemanas &= grupo.USARSEMANAFAT;
                                 // Takes the smallest FATPROG_NMESES among ordered groups whose
                                 // minimum value is met by the smallest order in the session.
                                 // Example: groups allowing 6 and 3 months give 3.
-                                if (S.Instance.PedidosDaSessao().Min(a => a.GetTotalObj().TotalBruto) >= grupo.FATPROG_VLMIN && (qtdeMonthsPermitidos == -1 || qtdeMonthsPermitidos > grupo.FATPROG_NMESES))
+                                if (S.Instance.PedidosDaSessao().Min(a => a.Negociacao().TotalBruto) >= grupo.FATPROG_VLMIN && (qtdeMonthsPermitidos == -1 || qtdeMonthsPermitidos > grupo.FATPROG_NMESES))
                                     qtdeMonthsPermitidos = grupo.FATPROG_NMESES;
                             }
                         }
@@ -437,8 +437,8 @@ namespace commerce.ViewModels.Pedidos
                     {
                         foreach (var grupo in db.Table<PRODGRUPO>())
                         {
-                            if (SubPedido.GetProdutos().QuantidadeDoGrupo(grupo.PRODGRUPO_ID)>0) {
-                                if (S.Instance.PedidosDaSessao().Min(a => a.GetTotalObj().TotalBruto) >= grupo.FATPROG_VLMIN && (qtdeMonthsPermitidos == -1 || qtdeMonthsPermitidos > grupo.FATPROG_NMESES))
+                            if (SubPedido.Pesquisa().QuantidadeDoGrupo(grupo.PRODGRUPO_ID)>0) {
+                                if (S.Instance.PedidosDaSessao().Min(a => a.Negociacao().TotalBruto) >= grupo.FATPROG_VLMIN && (qtdeMonthsPermitidos == -1 || qtdeMonthsPermitidos > grupo.FATPROG_NMESES))
                                     qtdeMonthsPermitidos = grupo.FATPROG_NMESES;
                             }
                         }
@@ -498,9 +498,9 @@ namespace commerce.ViewModels.Pedidos
                         await GetMessageServices().DisplayAlert(AppResources.Atencao, AppResources.DataFatForaIntPerm, AppResources.Ok);
                         ReleaseTapLock();
                         return;
-                    } else if (SubPedido.GetPedido().Faturamento.UsarDataFaturamento 
-                            && (OptFaturamento.Data < SubPedido.GetPedido().Faturamento.DataInicio
-                                || OptFaturamento.Data > SubPedido.GetPedido().Faturamento.DataFim)) {
+                    } else if (SubPedido.EstoqueControllerDoSubPedido().Faturamento.UsarDataFaturamento 
+                            && (OptFaturamento.Data < SubPedido.EstoqueControllerDoSubPedido().Faturamento.DataInicio
+                                || OptFaturamento.Data > SubPedido.EstoqueControllerDoSubPedido().Faturamento.DataFim)) {
                         await GetMessageServices().DisplayAlert(AppResources.Atencao, AppResources.DataFatForaIntPerm, AppResources.Ok);
                         ReleaseTapLock();
                         return;
@@ -544,7 +544,7 @@ namespace commerce.ViewModels.Pedidos
                     }
                 } else {
                     // valor total da parcela
-                    SubPedido.GetTotalObj().CalculaTotais(OptFaturamento.Condicao, OptFaturamento.Portador, S.Instance.OpcoesDeTransporte.Frete, out decimal strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out Decimal Total);
+                    SubPedido.Negociacao().CalculaTotais(OptFaturamento.Condicao, OptFaturamento.Portador, S.Instance.OpcoesDeTransporte.Frete, out decimal strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out Decimal Total);
 
                     if (((Total / OptFaturamento.Condicao.NPARC).TruncateDigits(2) < PardMinValue))
                     {
@@ -558,7 +558,7 @@ namespace commerce.ViewModels.Pedidos
                 if (CondPgtoIsVisible) {
                     // Only a warning: saving continues even when the term's minimum order value is
                     // not reached.
-                    if (OptFaturamento.Condicao != null && OptFaturamento.Condicao.VALORMIN > SubPedido.GetTotalObj().TotalBruto) {
+                    if (OptFaturamento.Condicao != null && OptFaturamento.Condicao.VALORMIN > SubPedido.Negociacao().TotalBruto) {
                         await GetMessageServices().DisplayAlert(AppResources.Atencao, string.Format(AppResources.PedValorMinParaNaoAting, OptFaturamento.Condicao.VALORMIN.ToString(_FormatoValor), AppResources.condPagto.ToLower()), AppResources.Ok);
                     }
                     
@@ -597,7 +597,7 @@ namespace commerce.ViewModels.Pedidos
                 }
 
                 // Saving happens before _cs completes, so awaiting callers see the stored options.
-                SubPedido.SaveOptFaturamento(OptFaturamento);
+                SubPedido.Atualiza(OptFaturamento);
 
                 _cs.SetResult(true);
                 await GetNavigation().PopModalAsync();

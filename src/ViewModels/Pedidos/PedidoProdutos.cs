@@ -20,6 +20,7 @@ using Xamarin.Forms;
 using static commerce.Resources.Valores;
 using A;
 using commerce.Common;
+using Nextdata.Extensions;
 
 namespace commerce.ViewModels.Pedidos
 {
@@ -149,7 +150,7 @@ namespace commerce.ViewModels.Pedidos
 
                 sheet.SetCancel(AppResources.Cancelar);
 
-                UserDialog().ActionSheet(sheet);
+                dialogServices.ActionSheet(sheet);
             }
 
             ReleaseTapLock();
@@ -166,7 +167,7 @@ namespace commerce.ViewModels.Pedidos
             var kitsProm = await S.Instance.Kits().Kits();
             // With an id the kit is looked up directly and no picker is shown. An id that is not
             // in the list gives null, and then nothing happens.
-            var kitProm = (idKitProm != null) ? kitsProm.FirstOrDefault(d => d.KITPROM_ID == idKitProm) : (await new BuscaPage(kitsProm)
+            var kitProm = (idKitProm != null) ? kitsProm.FirstOrDefault(d => d.KITPROM_ID == idKitProm) : (await new Sistema.BuscaPage(kitsProm, nameof(KITPROM.DESCRICAO))
             {
                 Title = AppResources.kitPromo
             }.Result()) as KITPROM;
@@ -264,7 +265,7 @@ namespace commerce.ViewModels.Pedidos
                     {
                         var estoqueLocs = (await connection.Table<ESTOQUELOC>().OrderBy(i => i.ORDEM).ThenBy(i => i.DESCRICAO).ToListAsync());
 
-                        var selected = await new BuscaPage(estoqueLocs)
+                        var selected = await new Sistema.BuscaPage(estoqueLocs, nameof(ESTOQUELOC.DESCRICAO))
                         {
                             Title = AppResources.estoqueloc
                         }.Result();
@@ -360,7 +361,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 if (res.Result)
                 {
-                    Sessao.DisposeInstance();
+                    S.DisposeInstance();
                     Device.BeginInvokeOnMainThread(VoltaParaPrincipal);
                 }
             });
@@ -527,7 +528,7 @@ namespace commerce.ViewModels.Pedidos
         protected async void TrocaTabelaDePrecos()
         {
             var tabelas = await Util.Database.GetAsyncConnection(false).Table<TABPRECO>().ToListAsync();
-            var selected = await new BuscaPage(tabelas)
+            var selected = await new Sistema.BuscaPage(tabelas, nameof(TABPRECO.DESCRICAO))
             {
                 Title = AppResources.selecione
             }.Result();

@@ -44,7 +44,7 @@ namespace commerce.ViewModels.Pedidos
 
         internal PedidoSubpedidos()
         {
-            Title = S.Instance.Orcamento ? TerminalParams.Instance.getString(nameof(R.ttl_orcamento)) : AppResources.pedidos;
+            Title = S.Instance.Orcamento ? TerminalParams.Instance.getString(TerminalParams.ttl_orcamento) : AppResources.pedidos;
 
             GravaCommand = new Command(GravaCommand_Execute);
         }
@@ -65,7 +65,7 @@ namespace commerce.ViewModels.Pedidos
                     {
                         var ret = new List<Infrastructure.Tuple<Int32, String, decimal, Color>>();
 
-                        var title_pedido = S.Instance.Orcamento ? TerminalParams.Instance.getString(nameof(R.lbl_orcamento)) : AppResources.Pedido;
+                        var title_pedido = S.Instance.Orcamento ? TerminalParams.Instance.getString(TerminalParams.lbl_orcamento) : AppResources.Pedido;
 
                         // Sub-orders are listed in ascending index order.
                         foreach (commerce.Models.Pedidos.PedidoSubpedido sp in S.Instance.H().OrderBy(om => om.A()))
@@ -160,7 +160,7 @@ namespace commerce.ViewModels.Pedidos
             // rebuild from the database.
             _subpedidos = null;
 
-            A(nameof(Subpedidos));
+            NotifyPropertyChanged(nameof(Subpedidos));
         }
 
     }

@@ -20,7 +20,6 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using commerce.Terminal;
 using commerce.Common;
-using SQLiteAsyncConnection = SQLite.SQLiteAsyncConnection;
 using ConfiguracaoConsts = commerce.Terminal.TerminalParams;
 
 namespace commerce.ViewModels.Pedidos
@@ -437,7 +436,7 @@ namespace commerce.ViewModels.Pedidos
                     else
                     {
                         SQLiteAsyncConnection database = commerce.Util.Database.GetAsyncConnection(false);
-                        string sql;
+                        string sql, deviceId = null;
                         if (!miTipoPedido.HasValue)
                         {
                             string strBase = Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__Base;
@@ -461,27 +460,25 @@ namespace commerce.ViewModels.Pedidos
                         }
                         else
                         {
-                            // For a fixed type, the type number is formatted straight into the SQL
-                            // text, and the supervisor fragment is always appended. The device
+                            // For a fixed type the supervisor fragment is always appended. The device
                             // filter is added only when viewing other representatives' orders is
                             // disabled and a device id is configured.
-                            sql = (string.Format(Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__TipoPedido, (int)miTipoPedido.Value) + Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__SupervisorComSubordinados);
+                            sql = Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__TipoPedido + Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__SupervisorComSubordinados;
                             if (!TerminalParams.Instance.getBoolean(ConfiguracaoConsts.Rep_VisualizarPedidosOutros, false))
                             {
                                 if (!string.IsNullOrEmpty(UserConfig.Instance.getString(ConfiguracaoConsts.Device_Id)))
                                 {
                                     IDevice device = Resolver.Resolve<IDevice>();
-                                    sql += string.Format(Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__TipoPedidoPedidoEOrcamentoParaDevice, device.Id);
+                                    sql += Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__TipoPedidoPedidoEOrcamentoParaDevice;
+                                    deviceId = device.Id;
                                 }
                             }
                         }
 
                         sql += Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__end;
 
-                        // repId is passed twice because the assembled SQL is expected to hold two
-                        // positional parameters for the representative. Changing the query
-                        // fragments must keep that count.
-                        List<PedidoGeral> liPedidoGeral = await database.QueryAsync<PedidoGeral>(sql, repId, repId);
+                        // Values go as parameters: ?1 the representative, ?2 the order type, ?3 the device.
+                        List<PedidoGeral> liPedidoGeral = await database.QueryAsync<PedidoGeral>(sql, repId, (int?)miTipoPedido, deviceId);
 
                         mvCollection = liPedidoGeral;
                     }
@@ -544,7 +541,7 @@ namespace commerce.ViewModels.Pedidos
                     if ((!miTipoPedido.HasValue) || (miTipoPedido.HasValue && miTipoPedido.Value != TipoPedido.OrcamentoB2B))
                         IsPullToRefresh = false;
                     return result;
-                }, null, Consts.Data.PedidoGeral.PEDIDO_GERAL);
+                }, listener: null, Consts.Data.PedidoGeral.PEDIDO_GERAL);
             }
         }
 
@@ -572,13 +569,13 @@ namespace commerce.ViewModels.Pedidos
                 if (!miTipoPedido.HasValue)
                 {
                     sql += Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__Completo;
-                    sql += string.Format(Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__PorId, ID);
+                    sql += Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__PorId;
                 }
                 else if (miTipoPedido.Value == TipoPedido.Orcamento)
                 {
-                    sql = string.Format(Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__TipoPedidoOrcamento, (int)miTipoPedido.Value) + Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__SupervisorOrcamento + string.Format(Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__OrcamentoPorId, ID);
+                    sql = Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__TipoPedidoOrcamento + Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__SupervisorOrcamento + Consts.Sql.CompactPedidoGeralQueryBuilder.CompactPedidoGeral__OrcamentoPorId;
                 }
-                return conn.Query<PedidoGeral>(sql).FirstOrDefault();
+                return conn.Query<PedidoGeral>(sql, TerminalParams.Instance.getLong(TerminalParams.ID_USUARIO).ToGuid(), (int?)miTipoPedido, ID).FirstOrDefault();
             }
         }
 
