@@ -49,7 +49,7 @@ namespace commerce.Controls
             foreach (var item in ItemsSource)
             {
                 var content = ItemTemplate?.CreateContent();
-                var view = content as View ?? (content as ViewCell)?.View ?? new Label { Text = item?.ToString() };
+                var view = content as View ?? (content as Xamarin.Forms.ViewCell)?.View ?? new Label { Text = item?.ToString() };
                 view.BindingContext = item;
                 var tap = new TapGestureRecognizer();
                 tap.Tapped += (s, e) =>

@@ -46,6 +46,13 @@ namespace commerce.Util
         public const string nomeOrcamentoEditar = nameof(nomeOrcamentoEditar);
         public const string vTPPEDIDOSTATUS_BLOQ = nameof(vTPPEDIDOSTATUS_BLOQ);
         public const string pedidoFotoProdutoFolder = nameof(pedidoFotoProdutoFolder);
+        // Folder of the product photos and the extension of their files.
+        public const string FOTOPROD_DIR = nameof(FOTOPROD_DIR);
+        public const string ImageExtension = nameof(ImageExtension);
+        /// <summary>
+        /// Default label of the quotes button of the main menu; empty when the company set none.
+        /// </summary>
+        public string Default_pvm_botao_red_orcamentos => getString(nameof(Default_pvm_botao_red_orcamentos));
         // Reasons sent with a B2B quote status change; {0} is the moment of the change.
         public const string orcamentoB2BMotivoCancelamento = "Cancelado pelo vendedor em {0}";
         public const string orcamentoB2BMotivoAprovacao = "Aprovado pelo vendedor em {0}";
@@ -556,6 +563,13 @@ namespace commerce.Util
     {
 
         private string values;
+
+        /// <summary>
+        /// Setting with the flags of the product photo menu (brand, gender, line, collection,
+        /// stock, prices), at the positions of ORDEM_SIS.
+        /// </summary>
+        public const string ARRAY_SISTEMA = nameof(ARRAY_SISTEMA);
+        public enum ORDEM_SIS { mostraMarca, mostraGenero, mostraLinha, mostraColecao, mostraEstoques, mostraPrecos }
 
         public ConfigBooleanArray(string values)
         {

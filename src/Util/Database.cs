@@ -271,6 +271,19 @@ namespace commerce.Util
             return new SQLiteAsyncConnection(() => SQLiteConnection);
         }
 
+        /// <summary>
+        /// Closes the shared connection (under its lock, so no statement is cut short) and opens a
+        /// new one on the same file, so what comes next reads the file as the import left it.
+        /// </summary>
+        public static void CloseConnections()
+        {
+            if (SQLiteConnection == null)
+                return;
+            using (SQLiteConnection.Lock())
+                SQLiteConnection.Dispose();
+            SQLiteConnection = new SQLiteConnectionWithLock(new SQLiteConnectionString(DbName, true), SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
+        }
+
         static object ConnLock = new object();
 
         /// <summary>

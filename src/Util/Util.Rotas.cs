@@ -17,6 +17,8 @@ namespace commerce.Util
             return 2 * 6371 * Math.Asin(Math.Min(1, Math.Sqrt(a)));
         }
 
+        internal static double A(double lat1, double lon1, double lat2, double lon2) => Distancia(lat1, lon1, lat2, lon2);
+
         /// <summary>
         /// True when the zones registered on this device are all released from the limit of
         /// visits without sync (ZONA.LIBCTRLNUMVIS); false with no zone registered.
@@ -42,6 +44,26 @@ namespace commerce.Util
                 if (dia.DayOfWeek != DayOfWeek.Sunday && dia.DayOfWeek < fimDeSemana && !datasFeriados.Contains(dia))
                     dias++;
             return dias;
+        }
+
+        /// <summary>
+        /// The date dias working days after inicio: Saturdays and Sundays are skipped and, when
+        /// feriados is set, the holidays of every city (FERIADO without CIDADE) and of cidade.
+        /// Example: 1 working day after Friday 2024-07-05 is Monday 2024-07-08.
+        /// </summary>
+        internal static DateTime AdicionaDiasUteis(int dias, DateTime inicio, string cidade, bool feriados)
+        {
+            var datasFeriados = feriados
+                ? Database.GetConnection().Query<FERIADO>("SELECT * FROM FERIADO WHERE DATA > ? AND (CIDADE IS NULL OR CIDADE = '' OR CIDADE = ?)", inicio.Date, cidade ?? "").Select(f => f.DATA.Date).ToHashSet()
+                : new System.Collections.Generic.HashSet<DateTime>();
+            var dia = inicio.Date;
+            while (dias > 0)
+            {
+                dia = dia.AddDays(1);
+                if (dia.DayOfWeek != DayOfWeek.Saturday && dia.DayOfWeek != DayOfWeek.Sunday && !datasFeriados.Contains(dia))
+                    dias--;
+            }
+            return dia;
         }
     }
 }

@@ -62,5 +62,11 @@ namespace commerce.Util
             int digits = TerminalParams.Instance.getInt(Configurations.QUANTITY_DECIMAL);
             return value.TruncateDigits(digits).ToString("N" + digits, culture ?? CultureInfo.CurrentCulture);
         }
+
+        /// <summary>
+        /// Number format of a stock quantity (for bindings and grid columns): "N" and the
+        /// configured number of decimals, e.g. "N3".
+        /// </summary>
+        public static string EstoqueFormat() => "N" + TerminalParams.Instance.getInt(Configurations.QUANTITY_DECIMAL);
     }
 }
