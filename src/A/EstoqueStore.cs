@@ -17,7 +17,7 @@ namespace A
   /// Per-location product stock cache, adjusted by quantities reserved in the open order. Lists
   /// reload lazily whenever EstoqueLocal changes.
   /// </summary>
-  class EstoqueStore : commerce.ViewModels.Base
+  class EstoqueStore : commerce.Models.Base
   {
     private DeferredList<ESTOQUE> estoques;
     private DeferredList<ESTOQUEGRADE> estoquesGrade;
@@ -158,6 +158,13 @@ namespace A
         }
       }
     }
+
+    /// <summary>
+    /// The current stock location, as the order screens read and set it.
+    /// </summary>
+    internal Guid A() => EstoqueLocal;
+
+    internal void A(Guid estoqueLocal) => EstoqueLocal = estoqueLocal;
 
     public string Format
     {

@@ -1,6 +1,5 @@
 using System;
 using System.Collections.Generic;
-using Base = commerce.ViewModels.Base;
 
 namespace commerce.Models.Pedidos
 {

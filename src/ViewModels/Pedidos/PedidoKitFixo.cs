@@ -12,6 +12,7 @@ using commerce.Models.Pedidos;
 using commerce.Infrastructure.SQLite;
 using System.Windows.Input;
 using System.Linq.Expressions;
+using A;
 using commerce.Common;
 
 namespace commerce.ViewModels.Pedidos
