@@ -49,9 +49,6 @@ namespace commerce.Util
         public const string nomeOrcamentoEditar = nameof(nomeOrcamentoEditar);
         public const string vTPPEDIDOSTATUS_BLOQ = nameof(vTPPEDIDOSTATUS_BLOQ);
         public const string pedidoFotoProdutoFolder = nameof(pedidoFotoProdutoFolder);
-        // Folder of the product photos and the extension of their files.
-        public const string FOTOPROD_DIR = nameof(FOTOPROD_DIR);
-        public const string ImageExtension = nameof(ImageExtension);
         /// <summary>
         /// Default label of the quotes button of the main menu; empty when the company set none.
         /// </summary>

@@ -45,25 +45,5 @@ namespace commerce.Util
                     dias++;
             return dias;
         }
-
-        /// <summary>
-        /// The date dias working days after inicio: Saturdays and Sundays are skipped and, when
-        /// feriados is set, the holidays of every city (FERIADO without CIDADE) and of cidade.
-        /// Example: 1 working day after Friday 2024-07-05 is Monday 2024-07-08.
-        /// </summary>
-        internal static DateTime AdicionaDiasUteis(int dias, DateTime inicio, string cidade, bool feriados)
-        {
-            var datasFeriados = feriados
-                ? Database.GetConnection().Query<FERIADO>("SELECT * FROM FERIADO WHERE DATA > ? AND (CIDADE IS NULL OR CIDADE = '' OR CIDADE = ?)", inicio.Date, cidade ?? "").Select(f => f.DATA.Date).ToHashSet()
-                : new System.Collections.Generic.HashSet<DateTime>();
-            var dia = inicio.Date;
-            while (dias > 0)
-            {
-                dia = dia.AddDays(1);
-                if (dia.DayOfWeek != DayOfWeek.Saturday && dia.DayOfWeek != DayOfWeek.Sunday && !datasFeriados.Contains(dia))
-                    dias--;
-            }
-            return dia;
-        }
     }
 }

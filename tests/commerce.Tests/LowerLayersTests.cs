@@ -82,21 +82,6 @@ namespace commerce.Tests
         }
 
         [Fact]
-        public void Working_days_skip_weekends_and_holidays_of_every_city_and_of_the_client_city()
-        {
-            var sexta = new DateTime(2031, 7, 4);
-            Assert.Equal(DayOfWeek.Friday, sexta.DayOfWeek);
-            var conn = Database.GetConnection();
-            conn.Insert(new FERIADO { DATA = sexta.AddDays(3), CIDADE = "" });
-            conn.Insert(new FERIADO { DATA = sexta.AddDays(4), CIDADE = "Recife" });
-
-            Assert.Equal(sexta.AddDays(3), commerce.Util.Util.AdicionaDiasUteis(1, sexta, "Recife", false));
-            Assert.Equal(sexta.AddDays(5), commerce.Util.Util.AdicionaDiasUteis(1, sexta, "Recife", true));
-            Assert.Equal(sexta.AddDays(4), commerce.Util.Util.AdicionaDiasUteis(1, sexta, "Natal", true));
-            Assert.Equal(sexta.AddDays(10), commerce.Util.Util.AdicionaDiasUteis(5, sexta, "Natal", true));
-        }
-
-        [Fact]
         public void An_operation_key_is_refused_and_a_used_one_is_reported_as_used()
         {
             Assert.Equal(1, commerce.Util.Util.validaChaveDeOperacao(4711, 2).Result);
