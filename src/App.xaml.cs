@@ -117,4 +117,21 @@ namespace commerce
             commerce.Util.Log.AppendLog(text, "App.xaml.cs", "OnPushNotificationReceived", 43);
         }
     }
+
+    static class ApplicationExtensions
+    {
+        /// <summary>
+        /// Every theme change adds a merged dictionary; only the last one is in use, the older
+        /// ones are dropped (on the main thread, where resources change).
+        /// </summary>
+        internal static void ClearResources(this Xamarin.Forms.Application app)
+        {
+            Device.BeginInvokeOnMainThread(() =>
+            {
+                var dictionaries = app?.Resources?.MergedDictionaries;
+                while (dictionaries != null && dictionaries.Count > 1)
+                    dictionaries.Remove(System.Linq.Enumerable.First(dictionaries));
+            });
+        }
+    }
 }

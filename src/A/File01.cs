@@ -165,6 +165,9 @@ namespace A
 
         internal static Version VersaoObrigatoria = new Version(aka.bje.cE());
 
+        // The minimum version the company asks for, set when the main menu reads it (VersaoServidor).
+        internal static Version VersaoMinima;
+
         internal static bool VerificaVersaoFirmware()
         {
             Version versao, firmware;

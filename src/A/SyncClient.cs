@@ -167,7 +167,7 @@ namespace A
             dictionary.Add(aka.bje.Qq(), clientId);
             // The control rows are read under the database lock so that the integer and the date
             // come from one consistent snapshot.
-            SQLiteConnectionWithLock db = Database.GetConnection(false);
+            var db = Database.GetConnection(false);
             using (db.Lock(aka.bje.QR()))
             {
                 CONTROLINFO controlinfo = ((SQLiteConnection)db).Find<CONTROLINFO>(aka.bje.bw());

@@ -95,7 +95,7 @@ namespace commerce.Services
 
             Task.Run(async () =>
             {
-                FileSync.Instance.Forget();
+                FileSync.Instance.Cancel();
 
                 UpdateProgress(0, Dicionario.SINCRONIZANDO, Dicionario.DADOS_ENVIADOS);
 
@@ -104,14 +104,14 @@ namespace commerce.Services
                 // idle timer before returning.
                 display.DisableScreenIdleTimer();
 
-                using (var client = new Client())
+                using (var client = new global::A.SyncClient())
                 {
                     // test conexao com o servidor
                     try
                     {
                         // A missing server date is treated like a connection failure. Both raise
                         // the server alert counter, clear the sync flag and stop.
-                        var serverDate = await client.TestServerAsync(_cancel.Token);
+                        var serverDate = await client.GetServerTimeAsync(_cancel.Token);
 
                         if (!serverDate.HasValue)
                         {
@@ -173,7 +173,7 @@ namespace commerce.Services
 
                         // The company CNPJ, username and password are read from user settings on
                         // every run and passed with each stock upload.
-                        result = await client.uploadEstoque(cnpj, login, senha, 1L, _cancel.Token);
+                        result = await client.AuthenticateAsync(login, senha, cnpj, 1L, _cancel.Token);
 
                         Log.AppendLog(String.Format(Dicionario.STATUS_ESTOQUE_OPERACAO, result), Constante.CONFIG_LOG_PADRAO, Constante.LOG_DATASYNC, 177);
 
@@ -228,7 +228,7 @@ namespace commerce.Services
                     try {
                         // Products are updated only after the stock upload succeeded. Any failure
                         // from here on stops the run before the package is downloaded.
-                        var resultProducts = await client.updateProductsAsync(device, _cancel.Token);
+                        var resultProducts = await client.SendHardwareInfoAsync(device, _cancel.Token);
 
                         if (!resultProducts)
                         {
@@ -279,7 +279,7 @@ namespace commerce.Services
                     MemoryStream buffer = null;
                     try {
                         // If the download throws, the run stops here and no import is attempted.
-                        buffer = await client.downloadPayload(_cancel.Token);
+                        buffer = await client.PrepareUploadDataAsync(_cancel.Token);
                     } catch (Exception ex) {
                         var key = AppConfig.Instance.getInt(Constante.CONFIG_ALERTA_SERVIDOR) + 1;
                         AppConfig.Instance[Constante.CONFIG_ALERTA_SERVIDOR] = key.ToString();
@@ -314,7 +314,7 @@ namespace commerce.Services
                     {
                         // Connections are closed only after a successful import. On failure they
                         // are left as they are and the run stops.
-                        var resultImport = await client.importToDatabase(buffer, _cancel.Token);
+                        var resultImport = await client.UploadDataAsync(buffer, _cancel.Token);
 
                         if (resultImport)
                         {
@@ -376,7 +376,7 @@ namespace commerce.Services
                         // No cancellation token is passed, so Cancel cannot interrupt the
                         // confirmation once it has started; only the checks before and after
                         // apply.
-                        var resultConfirm = await client.ConfirmDownloadAsync();
+                        var resultConfirm = await client.ConfirmUploadAsync(CancellationToken.None);
 
                         if (!resultConfirm)
                         {
@@ -432,7 +432,7 @@ namespace commerce.Services
                         var stopwatch = new Stopwatch();
                         stopwatch.Start();
 
-                        var resultReports = await client.reportOverviewAsync(_cancel.Token);
+                        var resultReports = await client.WaitUntilReadyAsync(_cancel.Token);
 
                         Log.AppendLog(String.Format(Dicionario.STATUS_RELATORIOS_OPERACAO, resultReports), Constante.CONFIG_LOG_PADRAO, Constante.LOG_DATASYNC, 366);
 
@@ -496,7 +496,7 @@ namespace commerce.Services
 
                     try
                     {
-                        var resultGps = await client.gpsPointAsync(_cancel.Token);
+                        var resultGps = await client.DownloadDataAsync(_cancel.Token);
 
                         if (!resultGps)
                         {
@@ -553,7 +553,7 @@ namespace commerce.Services
                     {
                         // Pending payment sequences are sent after location points. A failure here
                         // stops the run before the profile image step and data processing.
-                        var resultPayments = await client.SendPaymentSequenceAsync(_cancel.Token);
+                        var resultPayments = await client.ConfirmDownloadAsync(_cancel.Token);
 
                         if (!resultPayments)
                         {
@@ -602,7 +602,7 @@ namespace commerce.Services
 
                     try
                     {
-                        var resultProfile = await client.ProfileImageAsync(_cancel.Token);
+                        var resultProfile = await client.PingAsync(_cancel.Token);
 
                         if (!resultProfile)
                         {
@@ -657,7 +657,7 @@ namespace commerce.Services
                     try
                     {
                         // envia evento para o smartpos de alteração de funções do sistema (module smart)
-                        await client.status_app(_cancel.Token);
+                        await client.CheckAuthenticationAsync();
 
                     } catch
                     {
@@ -736,6 +736,11 @@ namespace commerce.Services
         /// The flag is set before the task starts, so callers see processing as active as soon as
         /// this returns. ProcessPendingDataAsync clears it on both of its return paths.
         /// </summary>
+        /// <summary>
+        /// At startup: imports the package an earlier sync downloaded but did not process.
+        /// </summary>
+        public Task Initialize() => ProcessDataAsync();
+
         internal Task<bool> ProcessDataAsync()
         {
             IsProcessingData = true;

@@ -296,7 +296,7 @@ namespace commerce.Services
                       // Allows one sign-in per Unauthorized response; after a second Unauthorized
                       // in a row the worker stops with Finished(false).
                       bool retry = false;
-                      using (Services.Selsabex.Selsabex selsabex = new Services.Selsabex.Selsabex())
+                      using (var selsabex = new global::A.SyncClient())
                       {
                           while (true)
                           {
@@ -353,7 +353,7 @@ namespace commerce.Services
                                           // Signs in again with the stored default user, password
                                           // and company id, then the same file is retried because
                                           // it is still at the front of the queue.
-                                          var login = await selsabex.LoginAsync(user, pwrd, entidade, 2, token);
+                                          var login = await selsabex.AuthenticateAsync(user, pwrd, entidade, 2, token);
 
                                           if (!login)
                                           {

@@ -82,6 +82,11 @@ namespace commerce.Util
     
         }
 
+        /// <summary>
+        /// The quotes button label when none is configured: empty.
+        /// </summary>
+        public string Default_pvm_botao_red_orcamentos => string.Empty;
+
         public string this[string opt]
         {
             set
@@ -480,6 +485,25 @@ namespace commerce.Terminal
         public const string COND_PGTO_SEM_VLR_MIN = nameof(COND_PGTO_SEM_VLR_MIN);
         public const string AUTPED_DTINI_PEDIDO = nameof(AUTPED_DTINI_PEDIDO);
         public const string AUTPED_DTINI_ORC = nameof(AUTPED_DTINI_ORC);
+        // Main menu: access and visibility flags, alerts, labels, tutorial link; the seller and installation ids.
+        public const string Resource_acesso_rota = nameof(Resource_acesso_rota);
+        public const string Resource_acesso_rota_visualiza = nameof(Resource_acesso_rota_visualiza);
+        public const string Resource_acesso_mensagem = nameof(Resource_acesso_mensagem);
+        public const string Resource_acesso_mensagem_noticia = nameof(Resource_acesso_mensagem_noticia);
+        public const string Resource_visibilidade_botoes = nameof(Resource_visibilidade_botoes);
+        public const string Resource_visibilidade_km = nameof(Resource_visibilidade_km);
+        public const string Resource_alertas_principal = nameof(Resource_alertas_principal);
+        public const string pvm_botao_red_orcamentos = nameof(pvm_botao_red_orcamentos);
+        public const string pvm_usar_avisos = nameof(pvm_usar_avisos);
+        public const string _pvm_alertar_orcamentos = nameof(_pvm_alertar_orcamentos);
+        public const string _pvm_texto_botao_orcamentos = nameof(_pvm_texto_botao_orcamentos);
+        public const string pvm_alerta_novidade = nameof(pvm_alerta_novidade);
+        public const string _pvm_tipo_exibicao_percentual_meta = nameof(_pvm_tipo_exibicao_percentual_meta);
+        public const string pvm_dias_tolerancia_titulo = nameof(pvm_dias_tolerancia_titulo);
+        public const string bottao_tutorial_url = nameof(bottao_tutorial_url);
+        public const string bottao_tutorial_auth_token = nameof(bottao_tutorial_auth_token);
+        public const string VENDEDOR_ID_ACESSO_VENDAS = nameof(VENDEDOR_ID_ACESSO_VENDAS);
+        public const string ID_INSTALACAO = nameof(ID_INSTALACAO);
 
         /// <summary>
         /// Long date with short time, the standard "f" pattern of the current culture.

@@ -271,6 +271,18 @@ namespace commerce.Util
             return new SQLiteAsyncConnection(() => SQLiteConnection);
         }
 
+        /// <summary>
+        /// Closes the shared connection under its lock and opens a fresh one on the same file.
+        /// </summary>
+        internal static void CloseConnections()
+        {
+            if (SQLiteConnection == null)
+                return;
+            using (SQLiteConnection.Lock())
+                SQLiteConnection.Close();
+            SQLiteConnection = new SQLiteConnectionWithLock(new SQLiteConnectionString(DbName, true), SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
+        }
+
         static object ConnLock = new object();
 
         /// <summary>

@@ -7,6 +7,10 @@ using commerce.Services.LatestVersion;
 using commerce.Services.Messages;
 using commerce.Util;
 using commerce.ViewModels.Pedidos;
+using static commerce.Terminal.TerminalParams;
+using Validacoes = A.Validacoes;
+using ControlInfo = A.h;
+using TituloStatus = A.TituloStatus;
 using Nextdata.Extensions;
 using Plugin.TextToSpeech;
 using Syncfusion.SfChart.XForms;
@@ -23,7 +27,7 @@ using commerce.Terminal;
 
 namespace commerce.ViewModels
 {
-    public class Principal : Base
+    public partial class Principal : Base
     {
         #region static
         /// <summary>
@@ -637,10 +641,10 @@ namespace commerce.ViewModels
         /// used instead, so exactly one of the two is visible when percentage mode is on.
         /// </summary>
         public bool MetaNumeroDeClientesIsVisible => TerminalParams.Instance.getInt(_pvm_tipo_exibicao_percentual_meta) == (int)TipoExibicaoPercentualMeta.Percentual
-                    && (Device.RuntimePlatform == Device.iOS || (Device.RuntimePlatform == Device.Android && Resolver.Resolve<Services.Platform.Device.IDevice>().Sdk >= 19));
+                    && (Device.RuntimePlatform == Device.iOS || (Device.RuntimePlatform == Device.Android && Resolver.Resolve<commerce.Services.Platform.Device.IDevice>().Sdk >= 19));
 
         public bool MetaNumeroDeClientesAlternativoIsVisible => TerminalParams.Instance.getInt(_pvm_tipo_exibicao_percentual_meta) == (int)TipoExibicaoPercentualMeta.Percentual
-                    && Device.RuntimePlatform == Device.Android && Resolver.Resolve<Services.Platform.Device.IDevice>().Sdk < 19;
+                    && Device.RuntimePlatform == Device.Android && Resolver.Resolve<commerce.Services.Platform.Device.IDevice>().Sdk < 19;
 
         public IList<object> ItemsSourceMetaNumeroDeClientes { get => Property.Get(GetItemsSourceMetaNumeroDeClientes); }
 
@@ -671,8 +675,8 @@ namespace commerce.ViewModels
             // The view model subscribes to static events here, so those events keep it alive and
             // it reacts to every reload.
             TerminalParams.ReloadedEvent += App_ReloadedEvent;
-            Services.FileSync.FileDownloaded += FileSyncFileDownloaded;
-            Services.FileSync.Finished += App_ReloadedEvent;
+            commerce.Services.FileSync.FileDownloaded += FileSyncFileDownloaded;
+            commerce.Services.FileSync.Finished += App_ReloadedEvent;
             NotificacaoPedidos.OnPedidosChanged += OnPedidosRecebidos;
             commerce.ViewModels.Mensagens.Mensagens.OnMensagensChanged += OnNovaMsgRecebida;
 
@@ -938,7 +942,7 @@ namespace commerce.ViewModels
         /// <summary>
         /// Only banner downloads trigger a full reload. Other downloaded files are ignored.
         /// </summary>
-        private void FileSyncFileDownloaded(object sender, Services.FileSync.FileSyncProgressEventArgs e)
+        private void FileSyncFileDownloaded(object sender, commerce.Services.FileSync.FileSyncProgressEventArgs e)
         {
             if (e.File != null)
             {
@@ -1084,7 +1088,7 @@ namespace commerce.ViewModels
             {
                 // Routes are refused while a data sync is running, before any validation or
                 // timestamp update.
-                if (Services.DataSync.Instance.IsRunning)
+                if (commerce.Services.DataSync.Instance.IsRunning)
                 {
                     await DisplayAlert("Atenção", commerce.Resources.AppResources.ErroPedDuranteSinc, commerce.Resources.AppResources.Ok);
                     ReleaseTapLock();
@@ -1198,7 +1202,7 @@ namespace commerce.ViewModels
             {
                 // The System menu is protected by an access key instead of ValidaPermissao. The
                 // lock is held until the key dialog and any navigation are done.
-                commerce.ViewModels.Sistema.ChaveDeAcesso dialog = new commerce.ViewModels.Sistema.ChaveDeAcesso(HabilitarAcesso.AcessoAoMenuSistema);
+                commerce.ViewModels.Sistema.ChaveDeAcesso dialog = new commerce.ViewModels.Sistema.ChaveDeAcesso(commerce.Common.Liberacao.AcessoAoMenuSistema);
 
                 await PushModalAsync(PageName.ChaveDeAcesso, dialog);
 
@@ -1266,7 +1270,7 @@ namespace commerce.ViewModels
                     { Constants.BrowserUrlKey, UserConfig.Instance.getString(Constants.BrowserReplaceBaseUrlToken) },
                     { Constants.BrowserAuthenticationTokenKey, TerminalParams.Instance.getString(bottao_tutorial_auth_token) }
                 };
-                await PushAsync(PageName.BrowserPage, new Browser(url, dictionary) { Title = commerce.Resources.AppResources.Tutoriais }, true);
+                await PushAsync(PageName.BrowserPage, new commerce.ViewModels.Sistema.Navegador(url, dictionary) { Title = commerce.Resources.AppResources.Tutoriais }, true);
                 ReleaseTapLock();
             }
         }
@@ -1321,7 +1325,7 @@ namespace commerce.ViewModels
                         commerce.Resources.AppResources.sim, commerce.Resources.AppResources.nao);
 
                     if (decision)
-                        await Resolver.Resolve<Services.Platform.Device.IDevice>().OpenStoreAsync();
+                        await Resolver.Resolve<commerce.Services.Platform.Device.IDevice>().OpenStoreAsync();
                 }
                 return true;
             }
@@ -1337,7 +1341,7 @@ namespace commerce.ViewModels
                     commerce.Resources.AppResources.sim, commerce.Resources.AppResources.nao);
 
                 if (decision)
-                    await Resolver.Resolve<Services.Platform.Device.IDevice>().OpenStoreAsync();
+                    await Resolver.Resolve<commerce.Services.Platform.Device.IDevice>().OpenStoreAsync();
 
                 alertaNewVersionAnunciado = true;
             }
@@ -1429,7 +1433,7 @@ namespace commerce.ViewModels
             // Mileage gets two chances. The entry is checked, then the KmViewModel dialog is
             // offered, then the entry is checked again, then the dialog is offered once more. A
             // false result from either dialog blocks navigation.
-            valid = await ControleKm.KmInformado();
+            valid = await Auth.verificaAberturaCaixa();
             if (valid)
                 return false;
 
@@ -1437,7 +1441,7 @@ namespace commerce.ViewModels
             if (!valid)
                 return true;
 
-            valid = await ControleKm.KmInformado();
+            valid = await Auth.verificaAberturaCaixa();
             if (valid)
                 return false;
 

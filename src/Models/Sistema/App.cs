@@ -130,6 +130,26 @@ namespace commerce.Models.Sistema
             Task.Run(StartupAsync);
         }
 
+        /// <summary>
+        /// Shows the startup page; OnStart then runs the startup work behind it.
+        /// </summary>
+        internal static void Initialize() => ShowStartupPage();
+
+        /// <summary>
+        /// The app goes to the background: location updates stop.
+        /// </summary>
+        internal void Sleep() => StopLocation();
+
+        /// <summary>
+        /// Back from the background: location updates follow the settings again, once the
+        /// database is up.
+        /// </summary>
+        internal void Resume()
+        {
+            if (IsStarted)
+                UpdateLocationService();
+        }
+
         /// 
         /// Seta o tema.
         /// 

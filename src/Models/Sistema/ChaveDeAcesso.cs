@@ -1,6 +1,7 @@
 using System;
 using System.Threading.Tasks;
 using A;
+using commerce.Common;
 using aka;
 using commerce.Resources;
 using commerce.Util;
@@ -12,11 +13,11 @@ namespace commerce.Models.Sistema
     {
         private static int delay = 1;
 
-        private readonly H chaverAcesso;
+        private readonly Liberacao chaverAcesso;
 
         private int value;
 
-        internal ChaveDeAcesso(H chaverAcesso)
+        internal ChaveDeAcesso(Liberacao chaverAcesso)
         {
             this.chaverAcesso = chaverAcesso;
             A();
@@ -33,9 +34,9 @@ namespace commerce.Models.Sistema
             {
                 switch (chaverAcesso)
                 {
-                    case H.AcessoAoMenuSistema:
+                    case Liberacao.AcessoAoMenuSistema:
                         return String.Format(AppResources.InformeChaveDeAcesso, 4321 - value);
-                    case H.LiberarVisitaSemSincornismo:
+                    case Liberacao.LiberarVisitaSemSincornismo:
                         return AppResources.DigiteCodigoLiberacao;
                 }
                 return bje.eb();
@@ -47,14 +48,14 @@ namespace commerce.Models.Sistema
             bool input;
             switch (chaverAcesso)
             {
-                case H.AcessoAoMenuSistema:
+                case Liberacao.AcessoAoMenuSistema:
 
                     int intCode;
                     Int32.TryParse(code, out intCode);
                     input = intCode == value;
 
                     break;
-                case H.LiberarVisitaSemSincornismo:
+                case Liberacao.LiberarVisitaSemSincornismo:
 
                     if (string.IsNullOrEmpty(code) || !int.TryParse(code, out var codeInt))
                     {

@@ -10,11 +10,9 @@ using commerce.ViewModels.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.Resources;
-using commerce.Util.Log;
 
 namespace commerce.Pages.Sistema
 {
-    [XamlFilePath("Pages/Sistema/ConfigPage.xaml")]
     public partial class ConfigPage : ContentPage
     {
         string Tema;
@@ -49,7 +47,7 @@ namespace commerce.Pages.Sistema
         {
             using (UserDialogs.Instance.Loading(AppResources.AguardeElipsis))
             {
-                await SimpleLog.backupLog();
+                await global::A.e.A();
             }
         }
 
@@ -71,7 +69,7 @@ namespace commerce.Pages.Sistema
                         var p = UserConfig.Instance.getString("SENHAUSU");
                         var host = UserConfig.Instance.getString("HOST");
                         DataSync.Instance.Cancel();
-                        FileSync.Instance.SyncStop();
+                        FileSync.Instance.Cancel();
                         // The drop waits until the data sync reports it has stopped, checking once
                         // a second, so the database is not removed under a running sync. If the
                         // sync never stops, this loop never ends.

@@ -39,5 +39,8 @@ namespace commerce.Pages.Sistema
 			// disabled.
 			PassEntry.Completed += (s, e) => LoginButton.Command.Execute(null);
 		}
+
+		static class Messages { internal const string Version = "Versão"; }
+		static class General { internal const string PkgVersion = nameof(ViewModels.Sistema.Login.Version); }
   }
 }

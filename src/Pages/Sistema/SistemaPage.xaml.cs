@@ -219,7 +219,7 @@ namespace commerce.Pages.Sistema
             // The first configured server is read as "host" or "host:port"; without a port 80 is
             // used, e.g. "srv:8080" gives host "srv" and port 8080. An empty server list or a
             // non-numeric port throws here, before any check starts.
-            var hpart = Configuracao.Atual.AvailableServers[0].Split(new[] { ':' });
+            var hpart = global::A.SyncClient.AvailableServers[0].Split(new[] { ':' });
 
             CrossConnectivity.Current.IsRemoteReachable(hpart[0], hpart.Length > 1 ? Convert.ToInt32(hpart[1]) : 80, 5000).ContinueWith(
                 (b) =>

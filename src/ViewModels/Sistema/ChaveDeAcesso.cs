@@ -21,7 +21,7 @@ namespace commerce.ViewModels.Sistema
         /// </summary>
         TaskCompletionSource<bool> taskCompleted = new TaskCompletionSource<bool>();
 
-        internal ChaveDeAcesso(Componente _cmp)
+        internal ChaveDeAcesso(commerce.Common.Liberacao _cmp)
         {
             Title = AppResources.ChaveDeAcesso;
             KeyPressCommand = new Command((obj) =>
@@ -62,7 +62,7 @@ namespace commerce.ViewModels.Sistema
         {
             get
             {
-                return _Model.Execute();
+                return _Model.Description;
             }
         }
 
@@ -90,13 +90,13 @@ namespace commerce.ViewModels.Sistema
                 bool invalida;
                 using (var progresso = UserDialogs.Instance.Loading(AppResources.AguardeElipsis))
                 {
-                    invalida = !await _Model.Salvar(Codigo);
+                    invalida = !await _Model.A(Codigo);
                 }
                 if (invalida)
                 {
                     // On a rejected key the model is refreshed and the code cleared before the
                     // alert, so Mensagem and Codigo are re-read with new values.
-                    _Model.Atualizar();
+                    _Model.A();
                     Codigo = aka.bje.G();
                     OnPropertyChanged(nameof(Codigo));
                     OnPropertyChanged(nameof(Mensagem));

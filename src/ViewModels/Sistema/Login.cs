@@ -96,7 +96,7 @@ namespace commerce.ViewModels.Sistema
 
                                 // The theme is applied and the user id set only after every
                                 // setting is stored, so later reads see the new values.
-                                App.Current.AplicarTema(_DeviceInfo.Theme);
+                                commerce.Models.Sistema.App.Current.SetTheme(_DeviceInfo.Theme);
                                 AppCenter.SetUserId(UserConfig.Instance.getString(aka.bje.qe()));
 
                                 // Sync is started before navigating, so it is already under way

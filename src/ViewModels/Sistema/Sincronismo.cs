@@ -73,7 +73,7 @@ namespace commerce.ViewModels.Sistema {
             // takes the lock also releases it.
             if (AcquireTapLock())
             {
-                Services.DataSync.Instance.Sync();
+                DataSync.Instance.Sync();
                 ReleaseTapLock();
             }
         }
@@ -145,7 +145,7 @@ namespace commerce.ViewModels.Sistema {
         {
             if (AcquireTapLock())
             {
-                Services.FileSync.Instance.A();
+                FileSync.Instance.Cancel();
                 ReleaseTapLock();
             }
         }
@@ -220,19 +220,19 @@ namespace commerce.ViewModels.Sistema {
 
         #region Event handler
 
-        private void OnFileDownloaded(object sender, Services.FileSync.FileSyncProgressEventArgs e)
+        private void OnFileDownloaded(object sender, FileSync.FileSyncProgressEventArgs e)
         {
             // While a photo download is being cancelled, progress updates are ignored, so the bar
             // keeps its last value instead of jumping.
-            if (!Services.FileSync.Instance.IsCancel)
+            if (!FileSync.Instance.IsCancel)
             {
                 FileSyncProgress = e.Progress;
             }
 
-            IsFileSyncRunning = Services.FileSync.Instance.IsRunning;
+            IsFileSyncRunning = FileSync.Instance.IsRunning;
         }
 
-        private void OnDataSyncProgressUpdated(object sender, Services.DataSync.DataSyncProgressEventArgs e)
+        private void OnDataSyncProgressUpdated(object sender, DataSync.DataSyncProgressEventArgs e)
         {
             // The service reports 0 to 100, while the bound progress value is a fraction: 45
             // becomes 0.45.

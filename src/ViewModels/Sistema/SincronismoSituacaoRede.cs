@@ -71,7 +71,7 @@ namespace commerce.ViewModels.Sistema {
                 // Only the first configured server is tested. Its entry is "host" or "host:port";
                 // when the port is missing or empty, 80 is used, so "srv:8080" gives port 8080 and
                 // "srv" gives 80.
-                var servers = global::A.c.AvailableServers[0].Split(':');
+                var servers = global::A.SyncClient.AvailableServers[0].Split(':');
 
                 // Convert.ToInt16 throws for a non-numeric port or for one above 32767.
                 if (await CrossConnectivity.Current.IsRemoteReachable(servers[0], servers.Length < 2 || string.IsNullOrEmpty(servers[1]) ? 80 : System.Convert.ToInt16(servers[1]), 5000))
@@ -89,7 +89,7 @@ namespace commerce.ViewModels.Sistema {
         {
             get => Property.Get<Tuple<string, Color>>(async () =>
             {
-                var servers = global::A.c.AvailableServers[0].Split(':');
+                var servers = global::A.SyncClient.AvailableServers[0].Split(':');
                 // The connection type is shown only when the server can be reached; otherwise this
                 // line also reports "not available".
                 if (await CrossConnectivity.Current.IsRemoteReachable(servers[0], servers.Length < 2 || string.IsNullOrEmpty(servers[1]) ? 80 : System.Convert.ToInt16(servers[1]), 5000))

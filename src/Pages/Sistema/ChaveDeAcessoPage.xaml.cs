@@ -5,7 +5,6 @@ using Xamarin.Forms;
 
 namespace commerce.Pages.Sistema
 {
-    [Xamarin.Forms.Xaml.XamlFilePath("Pages/Sistema/ChaveDeAcessoPage.xaml")]
     public partial class ChaveDeAcessoPage : BasePage
     {
         public ChaveDeAcessoPage()

@@ -30,7 +30,7 @@ namespace A
                 // are copied.
                 DataSync.Instance.Cancel();
 
-                FileSync.Instance.A();
+                FileSync.Instance.Cancel();
 
                 var realDbName = akangjeogf.igikdgkffbcgga.appcollclgojkjitcgedccekadfai();
 
