@@ -103,7 +103,7 @@ namespace commerce.Pages
                 return behavior;
             }
 
-            SetBinding(Page.TitleProperty, AppStrings.TitlePath());
+            this.SetBinding(Page.TitleProperty, AppStrings.TitlePath());
 
             PrincipalGrid = new Grid();
             PrincipalGrid.RowDefinitions.Add(new RowDefinition { Height = DefinitionLength() });

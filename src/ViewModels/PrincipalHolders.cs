@@ -54,8 +54,8 @@ namespace commerce.ViewModels
 	{
 		internal static void Executar()
 		{
-			if (!Services.FileSync.Instance.IsRunning)
-				Services.FileSync.Instance.DownloadAllFilesAsync().Forget();
+			if (!commerce.Services.FileSync.Instance.IsRunning)
+				commerce.Services.FileSync.Instance.DownloadAllFilesAsync().Forget();
 		}
 	}
 
