@@ -19,6 +19,7 @@ using Newtonsoft.Json;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using System.Text.RegularExpressions;
+using commerce.Common;
 
 namespace commerce.Pages.Clientes
 {
@@ -492,7 +493,7 @@ namespace commerce.Pages.Clientes
             MenuItem selected = (MenuItem)sender;
             var nav = DependencyService.Get<INavigationService>();
             var page = new ClienteEdit((Guid)selected.CommandParameter, false);
-            await nav.PushModalAsync(PAGES.Pendentes_ClienteEditPage, page, true);
+            await nav.PushModalAsync(PageName.Pendentes_ClienteEditPage, page, true);
 
         }
         public void OnDelete(object sender, System.EventArgs e)
@@ -568,7 +569,7 @@ namespace commerce.Pages.Clientes
 
             var m = DependencyService.Get<INavigationService>();
             var page = new A.FiltroClientes(zonaId, estadoId, ramoAtividadeId, corporativoId, tipoClienteId, cnpj, holdingId);
-            await m.PushModalAsync(PAGES.ClientesFiltroPage, page, true);
+            await m.PushModalAsync(PageName.ClientesFiltroPage, page, true);
             // The list reloads only after the filter page returns its result.
             advWhere = await page.Result();
             GetDataSource();
@@ -635,7 +636,7 @@ namespace commerce.Pages.Clientes
 		async void LegendasToolbarItem_OnClicked(object sender, System.EventArgs e)
 		{
 		    LegendaVM model = new LegendaVM(MontarLegenda(), true, false, false);
-		    await _navigation.PushModalAsync(PAGES.Legendas, model, true);
+		    await _navigation.PushModalAsync(PageName.Legendas, model, true);
         }
 
 		async void PendentesToolbarItem_OnClicked(object sender, System.EventArgs e)
@@ -645,7 +646,7 @@ namespace commerce.Pages.Clientes
 
             var nav = DependencyService.Get<INavigationService>();
 			var page = new ClienteEditList();
-            await nav.PushAsync(PAGES.Pendentes_ClienteEditListPage, page, true);
+            await nav.PushAsync(PageName.Pendentes_ClienteEditListPage, page, true);
 
             ReleaseTapLock();
 
@@ -696,7 +697,7 @@ namespace commerce.Pages.Clientes
 
             var nav = DependencyService.Get<INavigationService>();
 			var page = new ClienteEdit(Guid.Empty, true);
-			await nav.PushModalAsync(PAGES.Pendentes_ClienteEditPage, page, true);
+			await nav.PushModalAsync(PageName.Pendentes_ClienteEditPage, page, true);
 			await page.Result();
 
             ReleaseTapLock();

@@ -10,6 +10,7 @@ using commerce.ViewModels.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.Resources;
+using commerce.Common;
 
 namespace commerce.Pages.Sistema
 {
@@ -94,7 +95,7 @@ namespace commerce.Pages.Sistema
 
         public void Logs_tapped(object sender, EventArgs e)
         {
-            DependencyService.Get<INavigationService>().PushAsync(PageType.RelatorioDataGrid, new RelLog(), true);
+            DependencyService.Get<INavigationService>().PushAsync(PageName.RelatorioDataGrid, new RelLog(), true);
         }
 
         /// <summary>

@@ -7,6 +7,7 @@ using System.Threading.Tasks;
 using commerce.Util;
 using commerce.Terminal;
 using Xamarin.Forms;
+using commerce.Common;
 
 namespace commerce.ViewModels.Mensagens
 {
@@ -65,14 +66,14 @@ namespace commerce.ViewModels.Mensagens
             {
                 if (args.Editar)
                 {
-                    await Navigation.PushModalAsync(Infrastructure.Router.MensagensEditPage, args, true);
+                    await Navigation.PushModalAsync(PageName.MensagensEditPage, args, true);
                 }
                 else
                 {
                     // The message is marked as read before its detail page opens.
                     args.MarcarComoLida();
 
-                    await Navigation.PushModalAsync(Infrastructure.Router.MensagensDetPage, args, true);
+                    await Navigation.PushModalAsync(PageName.MensagensDetPage, args, true);
                 }
             }
         }
@@ -82,19 +83,20 @@ namespace commerce.ViewModels.Mensagens
         {
             // The items are copied into a new collection. Assigning the copy back to ItemsSource
             // further down makes the ListView rebind and redraw the changed selection state.
-            ObservableCollection<Mensagem> data = new ObservableCollection<Mensagem>((obj.ItemsSource as ObservableCollection<Mensagem>));
-            if (data == null || data.Count == 0) { return; }
+            var itens = obj.ItemsSource as ObservableCollection<Mensagem>;
+            if (itens == null || itens.Count == 0) { return; }
+            ObservableCollection<Mensagem> data = new ObservableCollection<Mensagem>(itens);
             // The first item's Tipo decides which list's selection mode is toggled, so a list is
             // assumed to hold one Tipo only.
-            if (data[0].Tipo == Mensagem.MensagemTipo.INBOX)
+            if (data[0].Tipo == MensagemTipo.Inbox)
             {
                 SelectIsVisibleINBOX = !SelectIsVisibleINBOX;
-                IconINBOX = (SelectIsVisibleINBOX ? FontImageSource.IcBtnConfirmatransferencia : FontImageSource.IcHodometro);
+                IconINBOX = (SelectIsVisibleINBOX ? IconCancelar : IconChecklist);
             }
             else
             {
                 SelectIsVisibleOUTBOX = !SelectIsVisibleOUTBOX;
-                IconOUTBOX = (SelectIsVisibleOUTBOX ? FontImageSource.IcBtnConfirmatransferencia : FontImageSource.IcHodometro);
+                IconOUTBOX = (SelectIsVisibleOUTBOX ? IconCancelar : IconChecklist);
             }
 
             // Every toggle, on or off, clears all selections, so each selection mode starts empty.
@@ -112,7 +114,7 @@ namespace commerce.ViewModels.Mensagens
             IEnumerable<Mensagem> data = ((ObservableCollection<Mensagem>)obj.ItemsSource).Where(x => x.SELECIONADA);
             if (data.Count() == 0)
             {
-                UserDialogs.DisplayAlert(Resources.AppResources.Atencao, Resources.AppResources.NenhumaMensagemSelecionda, Resources.AppResources.Ok);
+                Acr.UserDialogs.UserDialogs.Instance.AlertAsync(Resources.AppResources.NenhumaMensagemSelecionda, Resources.AppResources.Atencao, Resources.AppResources.Ok);
                 return;
             }
 
@@ -139,7 +141,7 @@ namespace commerce.ViewModels.Mensagens
             using (idb.Lock(FontImageSource.IcProdEmp))
             {
                 SQLiteObject obj;
-                if (_item.Tipo == Mensagem.MensagemTipo.INBOX)
+                if (_item.Tipo == MensagemTipo.Inbox)
                 {
                     obj = idb.Find<DB.INBOX>(_item.Id);
                     dataINBOX.Remove(_item);
@@ -189,7 +191,7 @@ namespace commerce.ViewModels.Mensagens
         #endregion
 
         #region IconSelect
-        string _IconINBOX = FontImageSource.IcHodometro;
+        string _IconINBOX = IconChecklist;
         public string IconINBOX
         {
             get { return _IconINBOX; }
@@ -360,7 +362,7 @@ namespace commerce.ViewModels.Mensagens
         #endregion
 
         #region IconSelect
-        string _IconOUTBOX = FontImageSource.IcHodometro;
+        string _IconOUTBOX = IconChecklist;
         public string IconOUTBOX
         {
             get { return _IconOUTBOX; }
@@ -435,7 +437,7 @@ namespace commerce.ViewModels.Mensagens
         public Command NewCommand { get; set; }
         private async void NewMsg()
         {
-            await Navigation.PushModalAsync(Infrastructure.Router.MensagensEditPage, new Mensagem(), true);
+            await Navigation.PushModalAsync(PageName.MensagensEditPage, new Mensagem(), true);
         }
 
         private async void ReloadingOUTBOX(bool ShowLoading = true)
