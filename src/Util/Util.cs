@@ -12,7 +12,7 @@ namespace commerce.Util
     /// Checks of the client registration form (documents, e-mail, phone) and the connection test
     /// run before the CEP and CNPJ look-ups.
     /// </summary>
-    public static partial class Util
+    internal static partial class Util
     {
         public static string SomenteNumeros(string texto) => new string((texto ?? string.Empty).Where(char.IsDigit).ToArray());
 
