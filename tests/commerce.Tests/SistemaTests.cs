@@ -1,0 +1,105 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Text.RegularExpressions;
+using System.Windows.Input;
+using commerce.Common;
+using commerce.Controls.Behaviors;
+using commerce.DB;
+using commerce.Util;
+using BuscaVM = commerce.ViewModels.Sistema.BuscaPage;
+using Nextdata.Extensions;
+using Xamarin.Forms;
+using Xunit;
+
+namespace commerce.Tests
+{
+	public class SistemaTests : IClassFixture<DatabaseFixture>
+	{
+		public SistemaTests(DatabaseFixture db) => Database.Init(db.Path);
+
+		[Fact]
+		public async void The_system_menu_opens_with_the_answer_to_its_challenge_and_not_with_another_code()
+		{
+			var chave = new Models.Sistema.ChaveDeAcesso(Liberacao.AcessoAoMenuSistema);
+			var desafio = int.Parse(Regex.Match(chave.Description, @"\d+").Value);
+
+			Assert.True(await chave.A((4321 - desafio).ToString()));
+			Assert.False(await chave.A((4322 - desafio).ToString()));
+		}
+
+		[Fact]
+		public async void An_operation_key_releases_nothing_while_its_rule_is_unknown()
+		{
+			Assert.NotEqual(0, await Util.Util.validaChaveDeOperacao(1234, 4));
+
+			Util.Util.utilizaChaveDeOperacao(1234);
+			Assert.False(await Util.Util.verificaLiberacaoDiaria(4));
+		}
+
+		[Fact]
+		public void Closing_the_connections_opens_a_fresh_one_on_the_same_data()
+		{
+			var antes = Database.GetConnection();
+			antes.Insert(new BANNER { BANNER_ID = 930.ToGuid(), ORDEM = 3 });
+
+			Database.CloseConnections();
+
+			var depois = Database.GetConnection();
+			Assert.NotSame(antes, depois);
+			Assert.Equal(3, depois.Find<BANNER>(930.ToGuid()).ORDEM);
+		}
+
+		[Fact]
+		public async void Startup_loading_reads_the_settings_again()
+		{
+			Assert.Equal("", AppConfig.Instance.getString("StartupLoad"));
+			Database.GetConnection().Execute("INSERT INTO APPCONFIG (APPCONFIG_ID, DESCRICAO, VALOR) VALUES (?, ?, ?)", 940.ToGuid(), "StartupLoad", "lido");
+			Assert.Equal("", AppConfig.Instance.getString("StartupLoad"));
+
+			await Services.Load.Run();
+
+			Assert.Equal("lido", AppConfig.Instance.getString("StartupLoad"));
+		}
+
+		[Fact]
+		public void A_tapped_row_reaches_the_bound_command_with_its_item()
+		{
+			Forms.Init();
+			var recebidos = new List<object>();
+			var lista = new ListView { ItemsSource = new[] { "a", "b" } };
+			lista.Behaviors.Add(new EventToCommandBehavior { EventName = nameof(ListView.ItemTapped), Command = new Command(recebidos.Add) });
+			var entrada = new Entry();
+			entrada.Behaviors.Add(new EventToCommandBehavior { EventName = nameof(Entry.Completed), Command = new Command(recebidos.Add), CommandParameter = "fixo" });
+
+			lista.NotifyRowTapped(0, 1);
+			entrada.SendCompleted();
+
+			Assert.Equal(new object[] { "b", "fixo" }, recebidos);
+		}
+
+		[Fact]
+		public void The_search_picker_ranks_starts_before_details_and_finds_inside_from_three_letters()
+		{
+			var busca = (BuscaVM)RuntimeHelpers.GetUninitializedObject(typeof(BuscaVM));
+			var itens = new List<BuscaVM.Item>
+			{
+				new BuscaVM.Item(false, 1, "Cabo", "x"),
+				new BuscaVM.Item(false, 2, "Abacate", "y"),
+				new BuscaVM.Item(false, 3, "Zeta", "Abrasivo"),
+			};
+			typeof(BuscaVM).GetField("_itemSearchSource", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(busca, itens);
+
+			busca.Search = "ab";
+			Assert.Equal(new object[] { 2, 3 }, busca.ItemSource.Select(i => i.Value));
+
+			busca.Search = "abo";
+			Assert.Equal(new object[] { 1 }, busca.ItemSource.Select(i => i.Value));
+
+			busca.Search = "";
+			Assert.Same(itens, busca.ItemSource);
+		}
+	}
+}
