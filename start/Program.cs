@@ -99,7 +99,7 @@ namespace start
 				e = e.InnerException;
 			Step("stopped", e.GetType().FullName + ": " + e.Message);
 			foreach (var frame in (e.StackTrace ?? "").Split('\n').Select(l => l.Trim()).Where(l => l.Length > 0).Take(6))
-				Step("  ", frame);
+				Console.WriteLine("    " + frame);
 		}
 
 		static void Step(string what, string detail) => Console.WriteLine(what + ": " + detail);
