@@ -33,18 +33,18 @@ namespace commerce
 
 			var cell = (ViewCell)sender;
 
-			bool mostrarCap = TerminalParams.Instance.getBoolean (commerce.Resources.S.MostrarCancelarPedido, false);
-			bool mostrarEp = TerminalParams.Instance.getBoolean (commerce.Resources.S.MostrarExcluirPedido, false);
+			bool mostrarCap = TerminalParams.Instance.getBoolean (S.MostrarCancelarPedido, false);
+			bool mostrarEp = TerminalParams.Instance.getBoolean (S.MostrarExcluirPedido, false);
 
 			if (!mostrarCap)
 			{
 				// Only the first tab's cells run this. When a recycled cell has no matching item,
 				// Remove(null) finds nothing and leaves the menu unchanged.
-				cell.ContextActions.Remove (cell.ContextActions.FirstOrDefault (item => (string)item.Icon == commerce.Resources.S.setcor));
+				cell.ContextActions.Remove (cell.ContextActions.FirstOrDefault (item => (string)item.Icon == S.setcor));
 			}
 			if (!mostrarEp)
 			{
-				cell.ContextActions.Remove(cell.ContextActions.FirstOrDefault(item => (string)item.Icon == commerce.Resources.S.OC));
+				cell.ContextActions.Remove(cell.ContextActions.FirstOrDefault(item => (string)item.Icon == S.OC));
 			}
 		}
 	
@@ -53,7 +53,7 @@ namespace commerce
 
 			var baseLabel = new Label
 			{
-				Text = commerce.Resources.S.M,
+				Text = S.M,
 				FontAttributes = FontAttributes.Bold
 			};
 

@@ -5,6 +5,7 @@ using Xamarin.Forms.Xaml;
 using commerce.Models.Pedidos;
 using commerce.Controls;
 using commerce.Resources;
+using A;
 using AppPreferences = commerce.Terminal.TerminalParams;
 
 namespace commerce
@@ -24,7 +25,7 @@ namespace commerce
 			InitializeComponent ();
 
             // Opções de entrega
-            if (!AppSession.Instance.Orcamento)
+            if (!S.Instance.Orcamento)
             {
                 mbOptEntrega_Frete = Preferences.getBoolean(aka.bje.W(), false);
                 mbOptEntrega_Transp = Preferences.getBoolean(aka.bje.w(), false);
@@ -37,7 +38,7 @@ namespace commerce
 
             // The pickers are bound to this session object, so each choice is written straight
             // into it as the user picks.
-            pedido = AppSession.Instance.OpcoesDeTransporte;
+            pedido = S.Instance.OpcoesDeTransporte;
             rootOptionsView.BindingContext = pedido;
 
             // Removing the section as well as its cells keeps an empty titled section off the
@@ -75,7 +76,7 @@ namespace commerce
                 return;
             }
                 
-            AppSession.Instance.OpcoesDeTransporte = pedido;
+            S.Instance.OpcoesDeTransporte = pedido;
             escolhido.SetResult(true);
 
             Navigation.PopModalAsync();

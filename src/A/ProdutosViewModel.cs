@@ -3,7 +3,6 @@ using commerce.Extensions;
 using commerce.Infrastructure;
 using commerce.Infrastructure.Mvvm;
 using commerce.Infrastructure.SQLite;
-using commerce.Models;
 using commerce.Models.Pedidos;
 using commerce.Util;
 using commerce.ViewModels;

@@ -1,5 +1,4 @@
 using commerce.Terminal;
-using Base = commerce.ViewModels.Base;
 namespace A
 {
     using commerce.DB;

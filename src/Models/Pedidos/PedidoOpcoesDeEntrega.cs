@@ -4,7 +4,6 @@ using commerce.DB;
 using commerce.Resources;
 using commerce.Sincronizer;
 using commerce.Terminal;
-using Base = commerce.ViewModels.Base;
 
 namespace commerce.Models.Pedidos
 {

@@ -2,7 +2,6 @@ using Nextdata.Extensions;
 using commerce.DB;
 using commerce.Resources;
 using commerce.Sincronizer;
-using Base = commerce.ViewModels.Base;
 
 namespace commerce.Models.Pedidos
 {

@@ -1,4 +1,5 @@
 using commerce.Terminal;
+using A;
 using SysConfigKeys = commerce.Terminal.TerminalParams;
 namespace commerce.ViewModels.Pedidos
 {

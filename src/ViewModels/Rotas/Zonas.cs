@@ -92,7 +92,7 @@ namespace commerce.ViewModels.Rotas
                 var ev = args as ItemTappedEventArgs;
                 VisitaViewModel v = (VisitaViewModel)ev.Item;
                 RotasSelectAction rsa = new RotasSelectAction();
-                rsa.SetVisita(v);
+                rsa.LoadCommands(v);
                 var result = await rsa.Result();
                 switch (result)
                 {
@@ -129,7 +129,7 @@ namespace commerce.ViewModels.Rotas
                 var ev = args as ItemTappedEventArgs;
                 VisitaViewModel v = (VisitaViewModel)ev.Item;
                 RotasSelectAction rsa = new RotasSelectAction();
-                rsa.SetVisita(v);
+                rsa.LoadCommands(v);
                 var result = await rsa.Result();
                 switch (result)
                 {
@@ -878,7 +878,7 @@ namespace commerce.ViewModels.Rotas
                 return false;
             }
 
-            var cvis = new commerce.ViewModels.Sistema.ChaveDeAcesso(TipoChave.LiberarVisitaSemSincornismo);
+            var cvis = new commerce.ViewModels.Sistema.ChaveDeAcesso(Common.Liberacao.LiberarVisitaSemSincornismo);
             await Navegacao().PushModalAsync(PageName.ChaveDeAcesso, cvis, true);
             return await cvis.Result();
         }
@@ -898,6 +898,7 @@ namespace commerce.ViewModels.Rotas
                 ORDEM = 0,
                 ZONA = 1
             };
+            visita.GeneratePrimaryKey();
             if (commerce.Models.Sistema.App.Current.Coords != null)
             {
                 visita.LATITUDE = commerce.Models.Sistema.App.Current.Coords.Latitude;
@@ -912,6 +913,61 @@ namespace commerce.ViewModels.Rotas
 
             await commerce.Util.Database.GetAsyncConnection(false).InsertOrReplaceAsync(visita);
             return visita;
+        }
+
+        // Opens a visit to the client without an order, under the same checks as an order.
+        async Task ZonaIniciarVisita(VisitaViewModel v)
+        {
+            if (DataSync.Instance.IsRunning)
+            {
+                await Dialogos().DisplayAlert(K.ATENCAO, Resources.AppResources.ErroPedDuranteSinc, Resources.AppResources.Ok);
+                return;
+            }
+            if (!await verificaLimiteVisitasSemSincronismo())
+                return;
+            if (TerminalParams.Instance.getBoolean(K.GPS_ACTIVE, false) && !CoordenadasValidas())
+            {
+                await Dialogos().DisplayAlert(K.ATENCAO, K.tele_erro_coords, Resources.AppResources.Ok);
+                return;
+            }
+            var oVisita = v.ID_VISITA != Guid.Empty ? await CarregaVisitaExtra(v) : await CriaVisita(v);
+            oVisita.DATA_ABERTURA = DateTime.Now;
+            await commerce.Util.Database.GetAsyncConnection(false).InsertOrReplaceAsync(oVisita);
+            AtualizaListas();
+        }
+
+        // Drops the visit of today that was opened without an order or a refusal; one that has
+        // either is closed instead.
+        async Task ZonaCancelarVisita(VisitaViewModel v)
+        {
+            var connection = commerce.Util.Database.GetAsyncConnection(false);
+            var oVisita = v.ID_VISITA != Guid.Empty ? await connection.FindAsync<VISITA>(v.ID_VISITA)
+                : await connection.Table<VISITA>().Where(i => i.ID_CLIENTE == v.ID_CLIENTE.CLIENTE_ID && i.DATA >= DateTime.Today && i.ESTADO == VisitaStatus.Visitado).FirstOrDefaultAsync();
+            if (oVisita == null)
+                return;
+            if (oVisita.ID_PEDIDO == Guid.Empty && oVisita.ID_PEDIDONEG == Guid.Empty)
+                await connection.DeleteAsync(oVisita);
+            else
+            {
+                oVisita.DATA_FECHAMENTO = DateTime.Now;
+                await connection.UpdateAsync(oVisita);
+            }
+            AtualizaListas();
+        }
+
+        void AtualizaListas()
+        {
+            ItemsSourceClientes.Requery();
+            Property.Invalidate(nameof(ItemsSourceClientesExtras));
+        }
+
+        // Shows the client's receivables, then the refusal screen of the visit.
+        internal async Task AcessaFinanceiroCliente(VISITA visita, bool ClienteExtra, int tipoLocal)
+        {
+            var page = new Cliente_TitulosPage { BindingContext = new ViewModels.Clientes.Cliente { CLIENTE_ID = visita.ID_CLIENTE } };
+            await ((App)Xamarin.Forms.Application.Current).PushModalAsync(new NavigationPage(page));
+            await page.Result();
+            await PedidoNegFactory(visita, ClienteExtra, tipoLocal);
         }
 
         #endregion

@@ -15,7 +15,7 @@ namespace commerce.ViewModels.Rotas
         public ZONA Zona
         {
             get => _zona;
-            set => SetProperty(ref _zona, value, () => Zona);
+            set => SetProperty(ref _zona, value);
         }
 
         UF _uf;
@@ -24,10 +24,10 @@ namespace commerce.ViewModels.Rotas
             get => _uf;
             set
             {
-                if (SetProperty(ref _uf, value, () => Uf))
+                if (SetProperty(ref _uf, value))
                 {
                     var db = Database.GetConnection(false);
-                    using (db.Lock(() => Uf))
+                    using (db.Lock())
                     {
                         if (value != null && value.UF_ID != Guid.Empty)
                             CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(Base.sSqlGetCidadesByUF, Uf.UF_ID);
@@ -42,8 +42,8 @@ namespace commerce.ViewModels.Rotas
                         // CidadesItemsSource has a plain setter, so the list change is announced
                         // here by hand; this must come after Cidade is set so the view sees the
                         // new list.
-                        RaisePropertyChanged(() => CidadesItemsSource);
-                        RaisePropertyChanged(() => Cidade);
+                        OnPropertyChanged(() => CidadesItemsSource);
+                        OnPropertyChanged(() => Cidade);
                     }
                 }
             }
@@ -53,28 +53,28 @@ namespace commerce.ViewModels.Rotas
         public RAMOATIVIDADE RamoAtividade
         {
             get => _RamoAtividade;
-            set => SetProperty(ref _RamoAtividade, value, () => RamoAtividade);
+            set => SetProperty(ref _RamoAtividade, value);
         }
 
         CLICONCEITO _conceito;
         public CLICONCEITO Conceito
         {
             get => _conceito;
-            set => SetProperty(ref _conceito, value, () => Conceito);
+            set => SetProperty(ref _conceito, value);
         }
 
         CATCLIENTE _catcli;
         public CATCLIENTE Catcliente
         {
             get => _catcli;
-            set => SetProperty(ref _catcli, value, () => Catcliente);
+            set => SetProperty(ref _catcli, value);
         }
 
         commerce.Infrastructure.Tuple<String> _cidade;
         public commerce.Infrastructure.Tuple<String> Cidade
         {
             get { return _cidade; }
-            set => SetProperty(ref _cidade, value, () => Cidade);
+            set => SetProperty(ref _cidade, value);
         }
 
         List<commerce.Infrastructure.Tuple<String>> _cidadesItemsSource;
@@ -87,7 +87,7 @@ namespace commerce.ViewModels.Rotas
         public ZonasFiltro(Guid zona, Guid uf, Guid ramoativ, Guid conceito, Guid catcli, String cidade)
         {
             var db = Database.GetConnection(false);
-            using (db.Lock(() => this))
+            using (db.Lock())
             {
                 if (zona != Guid.Empty)
                     Zona = db.Find<ZONA>(zona);
