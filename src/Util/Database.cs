@@ -272,15 +272,14 @@ namespace commerce.Util
         }
 
         /// <summary>
-        /// Closes the shared connection (under its lock, so no statement is cut short) and opens a
-        /// new one on the same file, so what comes next reads the file as the import left it.
+        /// Closes the shared connection under its lock and opens a fresh one on the same file.
         /// </summary>
-        public static void CloseConnections()
+        internal static void CloseConnections()
         {
             if (SQLiteConnection == null)
                 return;
             using (SQLiteConnection.Lock())
-                SQLiteConnection.Dispose();
+                SQLiteConnection.Close();
             SQLiteConnection = new SQLiteConnectionWithLock(new SQLiteConnectionString(DbName, true), SQLiteOpenFlags.ReadWrite | SQLiteOpenFlags.Create);
         }
 

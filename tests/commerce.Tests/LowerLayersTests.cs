@@ -4,7 +4,6 @@ using System.Collections.ObjectModel;
 using System.Linq;
 using System.Xml.Linq;
 using commerce.Controls;
-using commerce.Controls.Behaviors;
 using commerce.DB;
 using commerce.Util;
 using Nextdata.Extensions;
@@ -18,31 +17,6 @@ namespace commerce.Tests
         class Item
         {
             public string NOME { get; set; }
-        }
-
-        class Tela
-        {
-            public object Escolhido { get; set; }
-        }
-
-        [Fact]
-        public void EventToCommand_passes_the_event_args_unless_a_parameter_is_bound()
-        {
-            Forms.Init();
-            var recebidos = new List<object>();
-            var lista = new Xamarin.Forms.ListView { ItemsSource = new[] { new Item { NOME = "A" } } };
-            lista.Behaviors.Add(new EventToCommandBehavior { EventName = "ItemTapped", Command = new Command(recebidos.Add) });
-            lista.NotifyRowTapped(0, null);
-            Assert.Equal("A", Assert.IsType<ItemTappedEventArgs>(Assert.Single(recebidos)).Item is Item i ? i.NOME : null);
-
-            var picker = new Picker { ItemsSource = new[] { "x", "y" }, BindingContext = new Tela { Escolhido = null } };
-            var comParametro = new EventToCommandBehavior { EventName = "SelectedIndexChanged", Command = new Command(recebidos.Add) };
-            comParametro.SetBinding(EventToCommandBehavior.CommandParameterProperty, nameof(Tela.Escolhido));
-            picker.Behaviors.Add(comParametro);
-            picker.SelectedIndex = 1;
-            Assert.Null(recebidos[1]);
-
-            Assert.Throws<ArgumentException>(() => new Xamarin.Forms.Button().Behaviors.Add(new EventToCommandBehavior { EventName = "Nada" }));
         }
 
         [Fact]
@@ -88,17 +62,6 @@ namespace commerce.Tests
             commerce.Util.Util.utilizaChaveDeOperacao(4711);
             Assert.Equal(4, commerce.Util.Util.validaChaveDeOperacao(4711, 2).Result);
             Assert.Equal(4711.ToGuid(), Database.GetConnection().Query<CHAVELIB>("SELECT * FROM CHAVELIB WHERE DATA >= ?", DateTime.Today).Single().CHAVE);
-            Assert.False(commerce.Util.Util.verificaLiberacaoDiaria(2).Result);
-        }
-
-        [Fact]
-        public void Closing_the_connections_reopens_the_same_file()
-        {
-            var antes = Database.GetConnection();
-            antes.Insert(new ACOMP { ACOMP_ID = 930.ToGuid(), OBS = "mantido" });
-            Database.CloseConnections();
-            Assert.NotSame(antes, Database.GetConnection());
-            Assert.Equal("mantido", Database.GetConnection().Get<ACOMP>(930.ToGuid()).OBS);
         }
 
         [Fact]

@@ -8,13 +8,14 @@ namespace commerce.Controls.Behaviors
     /// <summary>
     /// Runs Command when the attached view raises the event named by EventName. The command gets
     /// CommandParameter when one is set, otherwise the event's arguments (for example the
-    /// ItemTappedEventArgs of a ListView).
+    /// ItemTappedEventArgs of a ListView), passed through Converter when one is set.
     /// </summary>
     public class EventToCommandBehavior : BehaviorBase<View>
     {
         public static readonly BindableProperty EventNameProperty = BindableProperty.Create(nameof(EventName), typeof(string), typeof(EventToCommandBehavior), null, propertyChanged: OnEventNameChanged);
         public static readonly BindableProperty CommandProperty = BindableProperty.Create(nameof(Command), typeof(ICommand), typeof(EventToCommandBehavior));
         public static readonly BindableProperty CommandParameterProperty = BindableProperty.Create(nameof(CommandParameter), typeof(object), typeof(EventToCommandBehavior));
+        public static readonly BindableProperty ConverterProperty = BindableProperty.Create(nameof(Converter), typeof(IValueConverter), typeof(EventToCommandBehavior));
 
         Delegate handler;
         EventInfo eventInfo;
@@ -22,6 +23,7 @@ namespace commerce.Controls.Behaviors
         public string EventName { get => (string)GetValue(EventNameProperty); set => SetValue(EventNameProperty, value); }
         public ICommand Command { get => (ICommand)GetValue(CommandProperty); set => SetValue(CommandProperty, value); }
         public object CommandParameter { get => GetValue(CommandParameterProperty); set => SetValue(CommandParameterProperty, value); }
+        public IValueConverter Converter { get => (IValueConverter)GetValue(ConverterProperty); set => SetValue(ConverterProperty, value); }
 
         protected override void OnAttachedTo(View bindable)
         {
@@ -64,7 +66,8 @@ namespace commerce.Controls.Behaviors
 
         void OnEvent(object sender, object eventArgs)
         {
-            var parameter = IsSet(CommandParameterProperty) ? CommandParameter : eventArgs;
+            var parameter = IsSet(CommandParameterProperty) ? CommandParameter
+                : Converter != null ? Converter.Convert(eventArgs, typeof(object), null, null) : eventArgs;
             if (Command != null && Command.CanExecute(parameter))
                 Command.Execute(parameter);
         }
