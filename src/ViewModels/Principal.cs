@@ -7,6 +7,10 @@ using commerce.Services.LatestVersion;
 using commerce.Services.Messages;
 using commerce.Util;
 using commerce.ViewModels.Pedidos;
+using static commerce.Terminal.TerminalParams;
+using Validacoes = A.Validacoes;
+using ControlInfo = A.h;
+using TituloStatus = A.TituloStatus;
 using Nextdata.Extensions;
 using Plugin.TextToSpeech;
 using Syncfusion.SfChart.XForms;
@@ -24,7 +28,7 @@ using commerce.Common;
 
 namespace commerce.ViewModels
 {
-    public class Principal : Base
+    public partial class Principal : Base
     {
         #region static
         /// <summary>
@@ -638,10 +642,10 @@ namespace commerce.ViewModels
         /// used instead, so exactly one of the two is visible when percentage mode is on.
         /// </summary>
         public bool MetaNumeroDeClientesIsVisible => TerminalParams.Instance.getInt(_pvm_tipo_exibicao_percentual_meta) == (int)TipoExibicaoPercentualMeta.Percentual
-                    && (Device.RuntimePlatform == Device.iOS || (Device.RuntimePlatform == Device.Android && Resolver.Resolve<Services.Platform.Device.IDevice>().Sdk >= 19));
+                    && (Device.RuntimePlatform == Device.iOS || (Device.RuntimePlatform == Device.Android && Resolver.Resolve<commerce.Services.Platform.Device.IDevice>().Sdk >= 19));
 
         public bool MetaNumeroDeClientesAlternativoIsVisible => TerminalParams.Instance.getInt(_pvm_tipo_exibicao_percentual_meta) == (int)TipoExibicaoPercentualMeta.Percentual
-                    && Device.RuntimePlatform == Device.Android && Resolver.Resolve<Services.Platform.Device.IDevice>().Sdk < 19;
+                    && Device.RuntimePlatform == Device.Android && Resolver.Resolve<commerce.Services.Platform.Device.IDevice>().Sdk < 19;
 
         public IList<object> ItemsSourceMetaNumeroDeClientes { get => Property.Get(GetItemsSourceMetaNumeroDeClientes); }
 
@@ -672,8 +676,8 @@ namespace commerce.ViewModels
             // The view model subscribes to static events here, so those events keep it alive and
             // it reacts to every reload.
             TerminalParams.ReloadedEvent += App_ReloadedEvent;
-            Services.FileSync.FileDownloaded += FileSyncFileDownloaded;
-            Services.FileSync.Finished += App_ReloadedEvent;
+            commerce.Services.FileSync.FileDownloaded += FileSyncFileDownloaded;
+            commerce.Services.FileSync.Finished += App_ReloadedEvent;
             NotificacaoPedidos.OnPedidosChanged += OnPedidosRecebidos;
             commerce.ViewModels.Mensagens.Mensagens.OnMensagensChanged += OnNovaMsgRecebida;
 
@@ -939,7 +943,7 @@ namespace commerce.ViewModels
         /// <summary>
         /// Only banner downloads trigger a full reload. Other downloaded files are ignored.
         /// </summary>
-        private void FileSyncFileDownloaded(object sender, Services.FileSync.FileSyncProgressEventArgs e)
+        private void FileSyncFileDownloaded(object sender, commerce.Services.FileSync.FileSyncProgressEventArgs e)
         {
             if (e.File != null)
             {
@@ -1085,7 +1089,7 @@ namespace commerce.ViewModels
             {
                 // Routes are refused while a data sync is running, before any validation or
                 // timestamp update.
-                if (Services.DataSync.Instance.IsRunning)
+                if (commerce.Services.DataSync.Instance.IsRunning)
                 {
                     await DisplayAlert("Atenção", commerce.Resources.AppResources.ErroPedDuranteSinc, commerce.Resources.AppResources.Ok);
                     ReleaseTapLock();
@@ -1199,7 +1203,7 @@ namespace commerce.ViewModels
             {
                 // The System menu is protected by an access key instead of ValidaPermissao. The
                 // lock is held until the key dialog and any navigation are done.
-                commerce.ViewModels.Sistema.ChaveDeAcesso dialog = new commerce.ViewModels.Sistema.ChaveDeAcesso(HabilitarAcesso.AcessoAoMenuSistema);
+                commerce.ViewModels.Sistema.ChaveDeAcesso dialog = new commerce.ViewModels.Sistema.ChaveDeAcesso(commerce.Common.Liberacao.AcessoAoMenuSistema);
 
                 await PushModalAsync(PageName.ChaveDeAcesso, dialog);
 
@@ -1267,7 +1271,7 @@ namespace commerce.ViewModels
                     { Constants.BrowserUrlKey, UserConfig.Instance.getString(Constants.BrowserReplaceBaseUrlToken) },
                     { Constants.BrowserAuthenticationTokenKey, TerminalParams.Instance.getString(bottao_tutorial_auth_token) }
                 };
-                await PushAsync(PageName.BrowserPage, new Browser(url, dictionary) { Title = commerce.Resources.AppResources.Tutoriais }, true);
+                await PushAsync(PageName.BrowserPage, new commerce.ViewModels.Sistema.Navegador(url, dictionary) { Title = commerce.Resources.AppResources.Tutoriais }, true);
                 ReleaseTapLock();
             }
         }
@@ -1322,7 +1326,7 @@ namespace commerce.ViewModels
                         commerce.Resources.AppResources.sim, commerce.Resources.AppResources.nao);
 
                     if (decision)
-                        await Resolver.Resolve<Services.Platform.Device.IDevice>().OpenStoreAsync();
+                        await Resolver.Resolve<commerce.Services.Platform.Device.IDevice>().OpenStoreAsync();
                 }
                 return true;
             }
@@ -1338,7 +1342,7 @@ namespace commerce.ViewModels
                     commerce.Resources.AppResources.sim, commerce.Resources.AppResources.nao);
 
                 if (decision)
-                    await Resolver.Resolve<Services.Platform.Device.IDevice>().OpenStoreAsync();
+                    await Resolver.Resolve<commerce.Services.Platform.Device.IDevice>().OpenStoreAsync();
 
                 alertaNewVersionAnunciado = true;
             }
@@ -1430,7 +1434,7 @@ namespace commerce.ViewModels
             // Mileage gets two chances. The entry is checked, then the KmViewModel dialog is
             // offered, then the entry is checked again, then the dialog is offered once more. A
             // false result from either dialog blocks navigation.
-            valid = await ControleKm.KmInformado();
+            valid = await Auth.verificaAberturaCaixa();
             if (valid)
                 return false;
 
@@ -1438,7 +1442,7 @@ namespace commerce.ViewModels
             if (!valid)
                 return true;
 
-            valid = await ControleKm.KmInformado();
+            valid = await Auth.verificaAberturaCaixa();
             if (valid)
                 return false;
 

@@ -225,7 +225,7 @@ namespace commerce.ViewModels.Pedidos
                         // The distance check runs only when the client has both coordinates set; a
                         // client at zero latitude or longitude skips it and the save goes ahead.
                         if(!cli.LATITUDE.IsZero() && !cli.LONGITUDE.IsZero()){
-                            double distancia = Util.Util.Distancia(cli.LATITUDE, cli.LONGITUDE, App.Current.Coords.Latitude, App.Current.Coords.Longitude);
+                            double distancia = Util.Util.A(cli.LATITUDE, cli.LONGITUDE, App.Current.Coords.Latitude, App.Current.Coords.Longitude);
                             // With no per-client tolerance, the global setting is divided by 1000
                             // before the comparison, so a setting of 500 gives a limit of 0.5 in
                             // the units returned by Util.A.
@@ -362,7 +362,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 FOTOS.Remove(arg as VISITA_FOTO);
                 _fotosApagadas.Add(arg as VISITA_FOTO);
-                NotifyPropertyChanged(bje.WC());
+                ((BindableBase)this).A(bje.WC());
                 ReleaseTapLock();
             }
         }

@@ -160,7 +160,7 @@ namespace commerce.ViewModels.Pedidos
             // rebuild from the database.
             _subpedidos = null;
 
-            NotifyPropertyChanged(nameof(Subpedidos));
+            A(nameof(Subpedidos));
         }
 
     }
