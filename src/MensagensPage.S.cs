@@ -6,7 +6,7 @@ namespace commerce
 		/// Keys and icons of the messages page: the settings that show the cancel and delete actions,
 		/// their icons, and the sample text measured for the row height.
 		/// </summary>
-		static class S
+		internal static class S
 		{
 			public const string MostrarCancelarPedido = nameof(MostrarCancelarPedido);
 			public const string MostrarExcluirPedido = nameof(MostrarExcluirPedido);

@@ -19,7 +19,7 @@ namespace commerce.Pages.Clientes
 		        {
 			        // FirstOrDefaultAsync yields null when no row matches, leaving every Detail
 			        // cell empty.
-			        var _oENDEALT = await Database.GetConnection (false).Table<ENDEALT>().Where(_ => _.ENDEALT_ID == ENDEALT_ID).FirstOrDefaultAsync();
+			        var _oENDEALT = await Database.GetAsyncConnection(false).Table<ENDEALT>().Where(_ => _.ENDEALT_ID == ENDEALT_ID).FirstOrDefaultAsync();
 
 	                // SQLite-net completes the query off the UI thread; BindingContext drives the
 	                // bound cells, so it must be set on the main thread.

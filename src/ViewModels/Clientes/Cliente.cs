@@ -201,7 +201,7 @@ namespace commerce.ViewModels.Clientes
                     var uf = await Database.GetAsyncConnection().FindInCacheAsync<UF>(ID_UF);
 
                     return uf?.NOME ?? ND;
-                }, null, nameof(ID_UF_NOME));
+                }, (ITaskListener)null, nameof(ID_UF_NOME));
             }
         }
 
@@ -266,7 +266,7 @@ namespace commerce.ViewModels.Clientes
                     var catcli = await Database.GetAsyncConnection().FindInCacheAsync<CATCLIENTE>(ID_CATCLI);
 
                     return catcli?.DESCRICAO ?? ND;
-                }, null, nameof(ID_CATCLI_DESCRICAO));
+                }, (ITaskListener)null, nameof(ID_CATCLI_DESCRICAO));
             }
         }
 
@@ -286,7 +286,7 @@ namespace commerce.ViewModels.Clientes
                     var ramoAtividade = await Database.GetAsyncConnection().FindInCacheAsync<RAMOATIVIDADE>(ID_RAMOATIVIDADE);
 
                     return ramoAtividade?.DESCRICAO ?? ND;
-                }, null, nameof(ID_RAMOATIVIDADE_DESCRICAO));
+                }, (ITaskListener)null, nameof(ID_RAMOATIVIDADE_DESCRICAO));
             }
         }
 
@@ -306,7 +306,7 @@ namespace commerce.ViewModels.Clientes
                     var cliconceito = await Database.GetAsyncConnection().FindInCacheAsync<CLICONCEITO>(ID_CLICONCEITO);
 
                     return cliconceito?.DESCRICAO ?? ND;
-                }, null, nameof(ID_CLICONCEITO_DESCRICAO));
+                }, (ITaskListener)null, nameof(ID_CLICONCEITO_DESCRICAO));
             }
         }
 
@@ -326,7 +326,7 @@ namespace commerce.ViewModels.Clientes
                     var holding = await Database.GetAsyncConnection().FindInCacheAsync<HOLDING>(ID_HOLDING);
 
                     return holding?.NOME ?? ND;
-                }, null, nameof(ID_HOLDING_DESCRICAO));
+                }, (ITaskListener)null, nameof(ID_HOLDING_DESCRICAO));
             }
         }
 
@@ -348,7 +348,7 @@ namespace commerce.ViewModels.Clientes
                     var tabpreco = await Database.GetAsyncConnection().FindInCacheAsync<TABPRECO>(ID_TABPRECO);
 
                     return tabpreco?.DESCRICAO;
-                }, null, nameof(ID_TABPRECO_DESCRICAO));
+                }, (ITaskListener)null, nameof(ID_TABPRECO_DESCRICAO));
             }
         }
 
@@ -369,7 +369,7 @@ namespace commerce.ViewModels.Clientes
                     var portador = await Database.GetAsyncConnection().FindInCacheAsync<PORTADOR>(ID_PORTADOR);
 
                     return portador?.DESCRICAO ?? ND;
-                }, null, nameof(ID_PORTADOR_DESCRICAO));
+                }, (ITaskListener)null, nameof(ID_PORTADOR_DESCRICAO));
             }
         }
 
@@ -389,7 +389,7 @@ namespace commerce.ViewModels.Clientes
                     var cond_pgto = await Database.GetAsyncConnection().FindInCacheAsync<COND_PGTO>(ID_COND_PGTO);
 
                     return cond_pgto?.DESCRICAO ?? ND;
-                }, null, nameof(ID_COND_PGTO_DESCRICAO));
+                }, (ITaskListener)null, nameof(ID_COND_PGTO_DESCRICAO));
             }
         }
 
@@ -410,7 +410,7 @@ namespace commerce.ViewModels.Clientes
                     var transp = await Database.GetAsyncConnection().FindInCacheAsync<TRANSP>(ID_TRANSP);
 
                     return transp?.NOME ?? ND;
-                }, null, nameof(ID_TRANSP_NOME));
+                }, (ITaskListener)null, nameof(ID_TRANSP_NOME));
             }
         }
 
@@ -430,7 +430,7 @@ namespace commerce.ViewModels.Clientes
                     var desconto = await Database.GetAsyncConnection().FindInCacheAsync<DESCONTO>(ID_DESCONTO);
 
                     return desconto?.DESCRICAO ?? ND;
-                }, null, nameof(ID_DESCONTO_DESCRICAO));
+                }, (ITaskListener)null, nameof(ID_DESCONTO_DESCRICAO));
             }
         }
 
@@ -507,7 +507,7 @@ namespace commerce.ViewModels.Clientes
                     }
 
                     return valoresString;
-                }, null, nameof(InfoAdicionais));
+                }, (ITaskListener)null, nameof(InfoAdicionais));
             }
         }
 
@@ -675,7 +675,7 @@ namespace commerce.ViewModels.Clientes
                     ret.Totaliza(limiteCredito);
 
                     return ret;
-                }, null, nameof(Titulos));
+                }, (ITaskListener)null, nameof(Titulos));
             }
 
         }
@@ -688,7 +688,7 @@ namespace commerce.ViewModels.Clientes
                 {
                     // Newest follow-ups come first.
                     return await Database.GetAsyncConnection().Table<ACOMP>().Where(w => w.ID_CLIENTE == this.CLIENTE_ID).OrderByDescending(o => o.DATA).ToListAsync();
-                }, null, nameof(Acompanhamentos));
+                }, (ITaskListener)null, nameof(Acompanhamentos));
             }
         }
 

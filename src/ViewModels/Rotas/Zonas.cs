@@ -277,9 +277,9 @@ namespace commerce.ViewModels.Rotas
                     // unset.
                     if (param.Value is Guid id && id != Guid.Empty)
                     {
-                        // These four keys become a direct column comparison named after the key.
+                        // These keys become a direct column comparison named after the key.
                         // That is why only known keys are accepted here.
-                        if (param.Key == K.ID_MEDICAO || param.Key == K.ID_RAMO || param.Key == K.ID_PERFILCLIENTE || param.Key == K.ID_SEGMENTO)
+                        if (param.Key == K.ID_MEDICAO || param.Key == K.ID_RAMO || param.Key == K.ID_PERFILCLIENTE || param.Key == K.ID_SEGMENTO || param.Key == K.UF)
                         {
                             whereclause.Add(K.CLIENTE_CAMPO + param.Key + K.IGUAL_PARAM);
                             queryparams.Add(id);
@@ -296,9 +296,9 @@ namespace commerce.ViewModels.Rotas
                         }
                     }
                     string texto = param.Value as string;
-                    if (!string.IsNullOrEmpty(texto) && param.Key == K.UF)
+                    if (!string.IsNullOrEmpty(texto) && param.Key == K.CIDADE)
                     {
-                        whereclause.Add(K.CLIENTE_CAMPO + param.Key + K.IGUAL_PARAM_TEXTO);
+                        whereclause.Add(K.CLIENTE_CAMPO + param.Key + K.IGUAL_PARAM);
                         queryparams.Add(texto);
                     }
                 }
@@ -370,9 +370,10 @@ namespace commerce.ViewModels.Rotas
             if (AcquireTapLock())
             {
                 Guid cidade = Guid.Empty, med = Guid.Empty, ramo = Guid.Empty, rca = Guid.Empty, segmento = Guid.Empty, grpRede = Guid.Empty;
-                string uf = string.Empty;
-                // The K.ID_REDE value goes into the variable named cidade and is passed as the
-                // first constructor argument.
+                Guid uf = Guid.Empty;
+                string nomeCidade = string.Empty;
+                // The K.ID_REDE value (the holding) goes into the variable named cidade and is
+                // passed as the holding argument; the city name comes under K.CIDADE.
                 if (ItemSourceClientesParams != null && ItemSourceClientesParams.ContainsKey(K.ID_REDE))
                     cidade = (Guid)ItemSourceClientesParams[K.ID_REDE];
                 if (ItemSourceClientesParams != null && ItemSourceClientesParams.ContainsKey(K.ID_MEDICAO))
@@ -384,10 +385,12 @@ namespace commerce.ViewModels.Rotas
                 if (ItemSourceClientesParams != null && ItemSourceClientesParams.ContainsKey(K.ID_SEGMENTO))
                     segmento = (Guid)ItemSourceClientesParams[K.ID_SEGMENTO];
                 if (ItemSourceClientesParams != null && ItemSourceClientesParams.ContainsKey(K.UF))
-                    uf = (string)ItemSourceClientesParams[K.UF];
+                    uf = (Guid)ItemSourceClientesParams[K.UF];
+                if (ItemSourceClientesParams != null && ItemSourceClientesParams.ContainsKey(K.CIDADE))
+                    nomeCidade = (string)ItemSourceClientesParams[K.CIDADE];
                 if (ItemSourceClientesParams != null && ItemSourceClientesParams.ContainsKey(K.ID_GRPREDE))
                     grpRede = (Guid)ItemSourceClientesParams[K.ID_GRPREDE];
-                var clie = new ClientesFiltro(cidade, med, ramo, rca, segmento, uf, grpRede);
+                var clie = new A.FiltroClientes(med, uf, ramo, rca, segmento, nomeCidade, cidade);
                 await Navegacao().PushModalAsync(PageName.ClientesFiltroPage, clie, true);
                 var cli = await clie.Result();
                 // The filter screen's result replaces all previous parameters. A null result

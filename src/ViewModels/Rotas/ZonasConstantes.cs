@@ -56,12 +56,12 @@ namespace commerce.ViewModels.Rotas
         public const string ID_RAMO = nameof(CLIENTE.ID_RAMOATIVIDADE);
         public const string ID_PERFILCLIENTE = nameof(CLIENTE.ID_CLICONCEITO);
         public const string ID_SEGMENTO = nameof(CLIENTE.ID_CATCLI);
-        public const string ID_REDE = nameof(ID_REDE);
+        public const string ID_REDE = nameof(CLIENTE.ID_HOLDING);
         public const string ID_GRPREDE = nameof(ID_GRPREDE);
         public const string UF = nameof(CLIENTE.ID_UF);
+        public const string CIDADE = nameof(CLIENTE.CIDADE);
         public const string CLIENTE_CAMPO = "CLIENTE.";
         public const string IGUAL_PARAM = " = ?";
-        public const string IGUAL_PARAM_TEXTO = " IN (SELECT UF_ID FROM UF WHERE SIGLA = ?)";
         public const string OPEN_PARENTHESIS = "(";
         public const string CLOSE_PARENTHESIS = ")";
         public const string OR = " OR ";
