@@ -1,5 +1,7 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
+using System.Runtime.CompilerServices;
 using commerce.ViewModels.Clientes;
 using Xamarin.Forms;
 using Xunit;
@@ -83,5 +85,27 @@ namespace commerce.Tests
         [InlineData("11 98888-7777", true)]
         [InlineData("3333-4444", false)]
         public void Phone_needs_area_code_and_number(string telefone, bool valido) => Assert.Equal(valido, V.validaTelefone(telefone));
+    }
+
+    public class FiltroClientesTests : IClassFixture<DatabaseFixture>
+    {
+        [Fact]
+        public void The_city_picker_lists_the_listed_cities_of_the_chosen_state_by_name_and_keeps_the_city_only_while_listed()
+        {
+            Guid sp = Guid.NewGuid(), rj = Guid.NewGuid();
+            var c = commerce.Util.Database.GetConnection();
+            foreach (var (nome, uf, listada) in new[] { ("Santos", sp, "S"), ("Campinas", sp, "S"), ("Osasco", sp, "N"), ("Niterói", rj, "S") })
+                c.Insert(new DB.CIDADES { CIDADE = nome, COD_IBGE = nome.Length.ToString(), UF_ID = uf, F_E_E = listada });
+            var filtro = (A.FiltroClientes)RuntimeHelpers.GetUninitializedObject(typeof(A.FiltroClientes));
+
+            filtro.Cidade = new Infrastructure.Tuple<string>("Campinas");
+            filtro.Uf = new DB.UF { UF_ID = sp };
+            Assert.Equal(new[] { "Campinas", "Santos" }, filtro.CidadesItemsSource.Select(t => t.Item1));
+            Assert.Equal("Campinas", filtro.Cidade.Item1);
+
+            filtro.Uf = new DB.UF { UF_ID = rj };
+            Assert.Equal("Niterói", Assert.Single(filtro.CidadesItemsSource).Item1);
+            Assert.Null(filtro.Cidade);
+        }
     }
 }
