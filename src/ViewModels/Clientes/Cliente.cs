@@ -485,16 +485,16 @@ namespace commerce.ViewModels.Clientes
                         {
                             switch (campo.ID_TPCAMPO.ToLong())
                             {
-                                case (long)A.TPCAMPO.TEXT:
+                                case (long)global::A.TPCAMPO.TEXT:
                                     valorString = valor.VAL_TEXTO ?? AppResources.ND;
                                     break;
-                                case (long)A.TPCAMPO.DATETIME:
+                                case (long)global::A.TPCAMPO.DATETIME:
                                     valorString = valor.VAL_DATA.ToString(TerminalParams.DATE_FORMAT_LONG_DATE_SHORT_TIME);
                                     break;
-                                case (long)A.TPCAMPO.INTEGER:
+                                case (long)global::A.TPCAMPO.INTEGER:
                                     valorString = valor.VAL_INTEGER.ToString();
                                     break;
-                                case (long)A.TPCAMPO.DECIMAL:
+                                case (long)global::A.TPCAMPO.DECIMAL:
                                     valorString = valor.VAL_DECIMAL.ToString();
                                     break;
                                 default:

@@ -165,12 +165,12 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 // A.S.Instance; otherwise an alert is shown. The lock is released on both paths.
                 if(result is commerce.DB.CLIENTE client)
                 {
-                    var clientePnd = await A.S.GetCliente(client.CLIENTE_ID);
-                    A.S.Instance.ClienteCNPJ = Capa.CNPJ;
-                    A.S.Instance.ClienterazaoSocial = Capa.RSOCIAL;
-                    A.S.Instance.ClienteNome = Capa.NOME;
+                    var clientePnd = await global::A.S.GetCliente(client.CLIENTE_ID);
+                    global::A.S.Instance.ClienteCNPJ = Capa.CNPJ;
+                    global::A.S.Instance.ClienterazaoSocial = Capa.RSOCIAL;
+                    global::A.S.Instance.ClienteNome = Capa.NOME;
 
-                    A.S.Instance.ClientePnd = await Util.Database.GetAsyncConnection(false).FindAsync<DB.CLIENTE_PND>(Capa.CLIENTEPND_ID);
+                    global::A.S.Instance.ClientePnd = await Util.Database.GetAsyncConnection(false).FindAsync<DB.CLIENTE_PND>(Capa.CLIENTEPND_ID);
                 }
                 else
                 {
