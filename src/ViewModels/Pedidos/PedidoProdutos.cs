@@ -720,3 +720,22 @@ namespace commerce.ViewModels.Pedidos
 
     }
 }
+
+namespace commerce.Resources
+{
+    /// <summary>
+    /// Setting names read by the order items screen (each stored under its own name), and the
+    /// property it refreshes after a rebuild.
+    /// </summary>
+    internal static class Valores
+    {
+        public const string vlOrc = nameof(vlOrc);
+        public const string convCom = nameof(convCom);
+        public const string conferenciaQtd = nameof(conferenciaQtd);
+        public const string c_ExcederQtdEstoque_Normal = nameof(c_ExcederQtdEstoque_Normal);
+        public const string RowColorOutOfPoliticalRule = nameof(RowColorOutOfPoliticalRule);
+        public const string ExceedQtdEstoqueDevice_Normal = nameof(ExceedQtdEstoqueDevice_Normal);
+        public const string RowColorOutOfPoliticalRuleAndExceedQtdEstoque = nameof(RowColorOutOfPoliticalRuleAndExceedQtdEstoque);
+        public const string discrPed = nameof(ViewModels.Pedidos.PedidoProdutos.ClienteTitulo);
+    }
+}

@@ -14,16 +14,6 @@ namespace commerce.ViewModels.Pedidos
         public const string StatusCompleto = nameof(StatusCompleto);
     }
 
-    internal static class PedidoGeralConsts
-    {
-        public const string PARAM_PEDIDO = "pedido";
-        public const string MSG_PEDIDO_NULO = "Pedido nulo";
-        /// <summary>
-        /// Order-number property of PedidoGeral that breaks ties in the list order.
-        /// </summary>
-        public const string CAMPO_NUMERO_PEDIDO = nameof(PedidoGeral.CODIGO);
-    }
-
     internal static class AppConstant
     {
         /// <summary>
@@ -62,25 +52,6 @@ namespace commerce.ViewModels.Pedidos
             internal const string msgKitPromAte = " até ";
             internal const string mskDataReduzida = "dd/MM/yy";
         }
-    }
-}
-
-namespace commerce.Resources
-{
-    /// <summary>
-    /// Setting names read by the order items screen (each stored under its own name), and the
-    /// property it refreshes after a rebuild.
-    /// </summary>
-    internal static class Valores
-    {
-        public const string vlOrc = nameof(vlOrc);
-        public const string convCom = nameof(convCom);
-        public const string conferenciaQtd = nameof(conferenciaQtd);
-        public const string c_ExcederQtdEstoque_Normal = nameof(c_ExcederQtdEstoque_Normal);
-        public const string RowColorOutOfPoliticalRule = nameof(RowColorOutOfPoliticalRule);
-        public const string ExceedQtdEstoqueDevice_Normal = nameof(ExceedQtdEstoqueDevice_Normal);
-        public const string RowColorOutOfPoliticalRuleAndExceedQtdEstoque = nameof(RowColorOutOfPoliticalRuleAndExceedQtdEstoque);
-        public const string discrPed = nameof(ViewModels.Pedidos.PedidoProdutos.ClienteTitulo);
     }
 }
 

@@ -732,4 +732,14 @@ namespace commerce.ViewModels.Pedidos
 
         private object GetPedidoGeralPropertyValue(PedidoGeral x) => CampoPedidoOrdenacao.GetValue(x, null);
     }
+
+    internal static class PedidoGeralConsts
+    {
+        public const string PARAM_PEDIDO = "pedido";
+        public const string MSG_PEDIDO_NULO = "Pedido nulo";
+        /// <summary>
+        /// Order-number property of PedidoGeral that breaks ties in the list order.
+        /// </summary>
+        public const string CAMPO_NUMERO_PEDIDO = nameof(PedidoGeral.CODIGO);
+    }
 }
