@@ -80,3 +80,20 @@ namespace commerce.Pages.Pedidos
         internal static string Vazio() => string.Empty;
     }
 }
+
+namespace commerce.Controls.Xaml
+{
+    /// <summary>
+    /// Values the order items page sets from XAML: the client line's font, the empty button text
+    /// of phones, and the width of each action button column (icon only on phones, icon and text
+    /// on tablets).
+    /// </summary>
+    public static class Constants
+    {
+        public const string Empty = "";
+        public const Xamarin.Forms.FontAttributes FontAttributes_Bold = Xamarin.Forms.FontAttributes.Bold;
+        public static double FontSize_Subtitle => Xamarin.Forms.Device.GetNamedSize(Xamarin.Forms.NamedSize.Subtitle, typeof(Xamarin.Forms.Label));
+        public static readonly Xamarin.Forms.GridLength width_icon_phone = new Xamarin.Forms.GridLength(60);
+        public static readonly Xamarin.Forms.GridLength width_icon_tablet = new Xamarin.Forms.GridLength(150);
+    }
+}
