@@ -91,7 +91,7 @@ namespace a {
         /// </summary>
         private void R() {
             if (Pc[1] == '1') {
-                LFLEX = global::A.S.Instance.H().Sum((PedidoSubpedido subpedido) => subpedido.A());
+                LFLEX = global::A.S.Instance.H().Sum((PedidoSubpedido subpedido) => subpedido.Negociacao().Total_Flex);
             }
 
             if (!(Pc[7] == '1' && Pc[3] == '1')) return;
@@ -132,7 +132,7 @@ namespace a {
                 T();
                 R();
                 u();
-                if (Pf) a(false);
+                if (Pf) PaginaPrecosDetalhes(false);
             }
             PG = false;
         }
@@ -149,7 +149,7 @@ namespace a {
             // so a discount from the last product doesn't carry over.
             if (H())
                 DESCONTO = DESC10 = DESC9 = DESC8 = DESC7 = DESC6 = DESC5 = DESC4 = DESC3 = DESC2 = 0;
-            Produto.A(QUANTIDADE, ID_KITPROMO);
+            Produto.LoadEstatisticas(QUANTIDADE, ID_KITPROMO);
             Py = s();
             A(nameof(TextPrecoUnit));
         }
@@ -159,15 +159,15 @@ namespace a {
         /// </summary>
         private void S() {
             if (!Pg) {
-                if (TerminalParams.Instance.getBoolean(ParamEnum.PED_PROD_ESTOQUEZERAR, false)) QUANTIDADE = 0;
-                if (TerminalParams.Instance.getBoolean(ParamEnum.PED_QNTSALTAR, false)) {
+                if (TerminalParams.Instance.getBoolean(TerminalParams.PED_PROD_ESTOQUEZERAR, false)) QUANTIDADE = 0;
+                if (TerminalParams.Instance.getBoolean(TerminalParams.PED_QNTSALTAR, false)) {
                     // With closed packaging, the step and the default are the package size, so
                     // quantities move in whole packages.
                     if (Produto.EMBFECHADA) {
                         STEPMULTQUANTIDADE = Produto.EMBALAGEM;
                         QUANTIDADEDEFAULT = STEPMULTQUANTIDADE;
                     } else {
-                        STEPMULTQUANTIDADE = TerminalParams.Instance.getDecimal(ParamEnum.PED_QNTSALTARQTDE);
+                        STEPMULTQUANTIDADE = TerminalParams.Instance.getDecimal(TerminalParams.PED_QNTSALTARQTDE);
                     }
                 }
 
@@ -223,6 +223,10 @@ namespace a {
                 switch (imagem) {
                     case ImageSource imageSource:
                         Produto.ProdutoImagem = imageSource;
+                        A(nameof(Produto));
+                        break;
+                    case commerce.ViewModels.Produtos.ProdutoFoto foto:
+                        Produto.ProdutoImagem = foto.ProdutoImagem;
                         A(nameof(Produto));
                         break;
                     default:
@@ -330,31 +334,31 @@ namespace a {
             if (ID_KITPROMO != Guid.Empty) {
                 var conexao = commerce.Util.Database.GetConnection(false);
                 if (ID_KITPROMO_tipo == 0 || ID_KITPROMO_tipo == 2) {
-                    using (conexao.Lock(ParamEnum.COMERC_PED_KITPROMO_OLD)) {
+                    using (conexao.Lock(TerminalParams.COMERC_PED_KITPROMO_OLD)) {
                         var itens = conexao.Table<KITPROMITM>();
                         var operacoesItens = itens
                             .Where(item
                                    => item.ID_KITPROM == ID_KITPROMO && item.ID_PRODUTO == Produto.PRODUTO_ID && item.BENEFICIO)
-                            .Select(item => item.OPERACAO).ToList();
+                            .Select(item => item.ID_PEDPRODOPERACAO).ToList();
 
                         var grupos = conexao.Table<KITPROMITMGRP>();
                         var operacoesGrupos = grupos
                             .Where(grupo
                                    => grupo.ID_KITPROM == ID_KITPROMO && grupo.ID_PRODGRUPO == Produto.ID_PRODGRUPO &&
-                                      grupo.BENEFICIO).Select(grupo => grupo.OPERACAO).ToList();
+                                      grupo.BENEFICIO).Select(grupo => grupo.ID_PEDPRODOPERACAO).ToList();
 
                         var subgrupos = conexao.Table<KITPROMITMSGRP>();
                         var operacoesSubgrupos = subgrupos
                             .Where(subgrupo
                                    => subgrupo.ID_KITPROM == ID_KITPROMO &&
                                       subgrupo.ID_PRODSUBGRUPO == Produto.ID_PRODSUBGRP && subgrupo.BENEFICIO)
-                            .Select(subgrupo => subgrupo.OPERACAO).ToList();
+                            .Select(subgrupo => subgrupo.ID_PEDPRODOPERACAO).ToList();
 
                         var gruposEspeciais = conexao.Table<KITPROMITMGRPESP>();
                         var operacoesGruposEspeciais = gruposEspeciais
                             .Where(grupoEspecial
                                    => grupoEspecial.ID_KITPROM == ID_KITPROMO && grupoEspecial.ID_PRODGRUPOESP == Produto.ID_PRODGRPESP &&
-                                      grupoEspecial.BENEFICIO).Select(grupoEspecial => grupoEspecial.OPERACAO).ToList();
+                                      grupoEspecial.BENEFICIO).Select(grupoEspecial => grupoEspecial.ID_PEDPRODOPERACAO).ToList();
 
                         operacoesKit.AddRange(operacoesItens.Union(operacoesGrupos).Union(operacoesSubgrupos).Union(operacoesGruposEspeciais).Distinct());
                     }
@@ -363,8 +367,8 @@ namespace a {
 
                 // A kit row whose operation is Guid.Empty counts as Venda.
                 if (operacoesKit.Contains(Operacao.Venda) || operacoesKit.Contains(Guid.Empty)) operacoes.Add(Operacao.Venda);
-                if (a() && operacoesKit.Contains(Operacao.Troca)) operacoes.Add(Operacao.Troca);
-                if (B() && operacoesKit.Contains(Operacao.Bonificacao)) operacoes.Add(Operacao.Bonificacao);
+                if (UsarTroca() && operacoesKit.Contains(Operacao.Troca)) operacoes.Add(Operacao.Troca);
+                if (UsarBonif() && operacoesKit.Contains(Operacao.Bonificacao)) operacoes.Add(Operacao.Bonificacao);
                 if (b() && operacoesKit.Contains(Operacao.Comodato)) operacoes.Add(Operacao.Comodato);
                 if (d() && operacoesKit.Contains(Operacao.Brinde)) operacoes.Add(Operacao.Brinde);
             } else {
@@ -377,8 +381,8 @@ namespace a {
                 }
 
                 if (!Produto.BloqueadoVenda) operacoes.Add(Operacao.Venda);
-                if (a() && !Produto.BloqueadoTroca) operacoes.Add(Operacao.Troca);
-                if (B() && !Produto.BloqueadoBonificacao) operacoes.Add(Operacao.Bonificacao);
+                if (UsarTroca() && !Produto.BloqueadoTroca) operacoes.Add(Operacao.Troca);
+                if (UsarBonif() && !Produto.BloqueadoBonificacao) operacoes.Add(Operacao.Bonificacao);
                 if (b() && !Produto.BloqueadoComodato) operacoes.Add(Operacao.Comodato);
                 if (C() && !Produto.BloqueadoBrinde) operacoes.Add(Operacao.Brinde);
             }
@@ -393,7 +397,7 @@ namespace a {
             if (Produto != null && U().Count >= 2)
                 Pp = true;
             else
-                Pp = !TerminalParams.Instance.getBoolean(ParamEnum.PED_PROD_OPCAO_BENEF_ESCONDER, false);
+                Pp = !TerminalParams.Instance.getBoolean(TerminalParams.PED_PROD_OPCAO_BENEF_ESCONDER, false);
             A(nameof(OPERACAOIsVisible));
         }
         public ICommand GradeQuantCommand {
@@ -424,23 +428,23 @@ namespace a {
                 var config = new ActionSheetConfig { Title = AppResources.SelecioneAcao, UseBottomSheet = false};
 
                 if (U().Contains(Operacao.Venda)) {
-                    config.Add(AppResources.Venda, aB, null);
+                    config.Add(AppResources.Venda, SelecionarVenda, null);
                 }
 
                 if (U().Contains(Operacao.Troca)) {
-                    config.Add(AppResources.Troca, ab, null);
+                    config.Add(AppResources.Troca, SelecionarTroca, null);
                 }
 
                 if (U().Contains(Operacao.Bonificacao)) {
-                    config.Add(AppResources.Bonificacao, aC, null);
+                    config.Add(AppResources.Bonificacao, SelecionarBonificacao, null);
                 }
 
                 if (U().Contains(Operacao.Comodato)) {
-                    config.Add(AppResources.Comodato, ac, null);
+                    config.Add(AppResources.Comodato, SelecionarComodato, null);
                 }
 
                 if (U().Contains(Operacao.Brinde)) {
-                    config.Add(AppResources.Brinde, aD, null);
+                    config.Add(AppResources.Brinde, SelecionarBrinde, null);
                 }
 
                 config.SetCancel(AppResources.Cancelar);
@@ -467,7 +471,7 @@ namespace a
         {
             if (AcquireTapLock())
             {
-                global::A.ProdutosViewModel.ProdutoFiltro produtos = Produtos.a();
+                global::A.ProdutosViewModel.ProdutoFiltro produtos = Produtos.Filtro;
                 commerce.ViewModels.Produtos.ProdutosFiltro filtro = new commerce.ViewModels.Produtos.ProdutosFiltro(produtos.Estoque, produtos.Repres, produtos.Grupo, produtos.Subgrupo, produtos.GrupoEspecial, produtos.Kit, produtos.Genero, produtos.Linha, produtos.AgruparPorCodigoAlt, Pb, produtos.Favorito, produtos.PerfilCliente, produtos.CaixaAberta, produtos.Operacao, produtos.Marca, produtos.Preco, produtos.PrecoIntervalo, produtos.Colecao);
                 SQLiteAsyncConnection db = commerce.Util.Database.GetAsyncConnection(false);
                 // Stock location is locked to the preset one only when per-item stock locations
@@ -510,16 +514,16 @@ namespace a
                 // left as they are.
                 if (Result != null)
                 {
-                    Produtos.a().Dictionary = Result;
+                    Produtos.Filtro.Dictionary = Result;
                     // With per-item stock locations on, the chosen stock location is handed on
                     // before the list is refreshed.
-                    if (Produtos.a().Estoque != Guid.Empty && global::A.S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem == true)
+                    if (Produtos.Filtro.Estoque != Guid.Empty && global::A.S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem == true)
                     {
-                        global::A.S.Instance.D().A(Produtos.a().Estoque);
+                        global::A.S.Instance.D().A(Produtos.Filtro.Estoque);
                     }
-                    W();
-                    Property.Invalidate(nameof(Property.Hz));
-                    A(nameof(Hz));
+                    ClearForm();
+                    Property.Invalidate(nameof(FiltrosEmUso));
+                    A(nameof(FiltrosEmUso));
                 }
                 // The tap lock is released on cancel too. An exception in the awaited calls above
                 // would skip this and leave it held.
@@ -538,7 +542,7 @@ namespace a
             // stays empty.
             if (global::A.S.Instance.Aberto)
             {
-                List<commerce.Infrastructure.Tuple<Guid>> cells = await db.QueryAsync<commerce.Infrastructure.Tuple<Guid>>(commerce.SQL.GetQueryCertificadoAtivo(), global::A.S.Instance.Cliente.CLIENTE_ID);
+                List<commerce.Infrastructure.Tuple<Guid>> cells = await db.QueryAsync<commerce.Infrastructure.Tuple<Guid>>(aka.bje.aIG(), global::A.S.Instance.Cliente.CLIENTE_ID);
                 marcasbloqueadas = cells.Select(cell => cell.Item1).ToList().ToHashSet<Guid>();
             }
             // A kit banner is kept if it has no brand, no customer is open, or its brand is not
@@ -590,7 +594,7 @@ namespace a
 
                 // The first validation always passes Guid.Empty as the subscription id, so it
                 // checks the product without any group subscription.
-                var gResValidaProd = global::A.S.Instance.g().A(Produto, (int)pF, QUANTIDADE, PRECOUNIT, PRECOVEN, Guid.Empty, PRECOUNIT - Produto.PrecoTab, DESC1, DESC2, DESC3, DESC4, DESC5, DESC6, DESC7, DESC8, DESC9, DESC10, OPERACAO, 0, 0, string.Empty, 0, string.Empty, PRECOUNITST, PRECOVENST, KITPROM, Guid.Empty);
+                var gResValidaProd = global::A.S.Instance.g().validaProduto(Produto, (int)pF, QUANTIDADE, PRECOUNIT, PRECOVEN, Guid.Empty, PRECOUNIT - Produto.PrecoTab, DESC1, DESC2, DESC3, DESC4, DESC5, DESC6, DESC7, DESC8, DESC9, DESC10, OPERACAO, 0, 0, string.Empty, 0, string.Empty, PRECOUNITST, PRECOVENST, KITPROM, Guid.Empty);
 
                 // Only the first result row is read. Retorno selects the branch below. ParamRet1
                 // and ParamRet2 carry branch-specific values, such as a limit, a minimum value or
@@ -607,7 +611,7 @@ namespace a
                     gIDASSINATURA = global::A.S.Instance.d().A(Produto.ID_PRODGRUPO);
                     if (gIDASSINATURA != Guid.Empty)
                     {
-                        gResValidaProd = global::A.S.Instance.g().A(Produto, (int)pF, QUANTIDADE, PRECOUNIT, PRECOVEN, Guid.Empty, PRECOUNIT - Produto.PrecoTab, DESC1, DESC2, DESC3, DESC4, DESC5, DESC6, DESC7, DESC8, DESC9, DESC10, OPERACAO, 0, 0, string.Empty, 0, string.Empty, PRECOUNITST, PRECOVENST, KITPROM, gIDASSINATURA);
+                        gResValidaProd = global::A.S.Instance.g().validaProduto(Produto, (int)pF, QUANTIDADE, PRECOUNIT, PRECOVEN, Guid.Empty, PRECOUNIT - Produto.PrecoTab, DESC1, DESC2, DESC3, DESC4, DESC5, DESC6, DESC7, DESC8, DESC9, DESC10, OPERACAO, 0, 0, string.Empty, 0, string.Empty, PRECOUNITST, PRECOVENST, KITPROM, gIDASSINATURA);
 
                         ret = (int)gResValidaProd.FirstOrDefault().Retorno;
                         Flex = gResValidaProd.FirstOrDefault().ParamRet1;
@@ -617,8 +621,14 @@ namespace a
 
                 // Every case except NRLOTEOBG and NRNOTAOBG returns before the add step. Those two
                 // use break, so after their alert the method falls through and adds the product
-                // anyway. A result with no matching case, including success, also falls through to
-                // the add.
+                // anyway. Success falls through to the add; a code the switch does not name is
+                // refused first with the validator's own message.
+                if (ret != (int)RetornoValidaProduto.ERR_OK && !Enum.IsDefined(typeof(commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno), ret))
+                {
+                    await B().DisplayAlert(AppResources.Atencao, PedidoErros.getMensagemErro((RetornoValidaProduto)ret), AppResources.Ok);
+                    return;
+                }
+
                 switch (ret)
                 {
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.ERROR:
@@ -929,10 +939,10 @@ namespace a
                 // The visible list row is matched by either the alternate code or the normal key,
                 // depending on the grouping setting. The matched row takes the new colour so the
                 // list reflects the added item.
-                if (Produtos.a().AgruparPorCodigoAlt)
-                    PQ = ((IEnumerable<ProdutoLst>)Produtos.ItemsSource).FirstOrDefault(A);
+                if (Produtos.Filtro.AgruparPorCodigoAlt)
+                    PQ = ((IEnumerable<ProdutoLst>)Produtos.ItemsSource).FirstOrDefault(MesmoCodigoAlt);
                 else
-                    PQ = ((IEnumerable<ProdutoLst>)Produtos.ItemsSource).FirstOrDefault(a);
+                    PQ = ((IEnumerable<ProdutoLst>)Produtos.ItemsSource).FirstOrDefault(MesmoProdutoId);
 
                 if (PQ != null) PQ.COR = Produto.BackgroundColor;
 
@@ -974,7 +984,11 @@ namespace a
                 }
                 else if (Pf)
                 {
-                    a(true);
+                    PaginaPrecosDetalhes(true);
+                }
+                else if (isEdit)
+                {
+                    await PopAsync();
                 }
 
                 // A generation-1 collection is forced every time the item count reaches a multiple
@@ -982,6 +996,198 @@ namespace a
                 if (global::A.S.Instance.g().Count % 20 == 0)
                     GC.Collect(1);
             }
+        }
+    }
+}
+
+namespace a
+{
+    /// <summary>
+    /// The price list's state, settings and commands that the pieces above read, and its
+    /// construction by the order screens (new order, kit requisites or benefits, editing a line).
+    /// </summary>
+    internal partial class aA : commerce.ViewModels.Base
+    {
+        // Settings keys of the operation colours: the keys A.S.CorProdutoOperacao reads.
+        static class Dictionary
+        {
+            internal const string RPC_F_COR_TROCA = "BKCOLORTROCA", RPC_F_COR_BONIFICACAO = "BKCOLORBONIFICACAO", RPC_F_COR_COMODATO = "BKCOLORCOMODATO", RPC_F_COR_BRINDE = "BKCOLORBRINDE";
+        }
+
+        static class Conexoes
+        {
+            internal static System.Globalization.CultureInfo getCulture() => commerce.Infrastructure.IoC.Resolver.Resolve<commerce.Services.Platform.Localization.ICultureInfo>().GetCurrentCultureInfo();
+        }
+
+        private readonly bool isEdit, isTransferencia;
+        private ICommand PN, Pn, PO, Pq, PR, Pr;
+        private Xamarin.Forms.Command pe;
+        private bool Pf, Pg, PG, Po, PP, Pp, PS, Ps, PT, Pt, Pv, Pb, pb, PC;
+        private string Pc = string.Empty, PV, pA, pK;
+        private int PH, pd;
+        private Guid PQ, PA, Pa, PB, pC, pc, pD;
+        private decimal PU, Pu, PW, Pw, PX, Px, PY, Py, PZ, Pz, pa, pB, pf, pG, pg, pH, ph, pI, pi, pJ, pj;
+        private decimal[] pE = new decimal[0], qntGrade = new decimal[21];
+        private PassoValidaProduto pF;
+
+        /// <summary>
+        /// isEdit: an order line is being changed (after it is saved the list is left);
+        /// isTransferencia is kept for the callers that open a transfer.
+        /// </summary>
+        public aA(bool isEdit, bool isTransferencia)
+        {
+            this.isEdit = isEdit;
+            this.isTransferencia = isTransferencia;
+            Produtos = new global::A.ProdutosViewModel();
+            // Two windows: the list alone, the product and its sale fields on a page of their own.
+            Pf = global::A.S.Instance.C().OptPedido_IncDuasJanelas;
+            // The value flags of the product detail (PRODUTO_CONFIG_VALORES); flags not set read as off.
+            Pc = TerminalParams.Instance.getString(TerminalParams.PRODUTO_CONFIG_VALORES).PadRight(20, '0');
+            PH = TerminalParams.Instance.getInt(Configurations.QUANTITY_DECIMAL);
+            Po = Pc[4] == '1';
+            Pu = decimal.One;
+            PQ = Operacao.Venda;
+            CamposAddFocused = false;
+            ProdutoDetalhesCommand = new Xamarin.Forms.Command(B);
+            TapImageLittleCommand = new Xamarin.Forms.Command(C);
+            TapImagemCommand = new Xamarin.Forms.Command((Action<object>)c);
+            GradeQuantCommand = new Xamarin.Forms.Command(VerGrade);
+            OPERACAOCommand = new Xamarin.Forms.Command(V);
+            TabPrecoUnitCommand = new Xamarin.Forms.Command(PaginaPrecos);
+            ADDCommand = new Xamarin.Forms.Command(_ADDCommand);
+            IncluirCommand = new Xamarin.Forms.Command(Estoque);
+            DetalhesCommand = new Xamarin.Forms.Command(Adicionar);
+            DETALHESToolbarCommand = new Xamarin.Forms.Command(() => PaginaPrecosDetalhes(false));
+            FiltroCommand = new Xamarin.Forms.Command(AbrirFiltro);
+            LimparFiltrosCommand = new Xamarin.Forms.Command(LimparFiltros);
+            BackCommand = new Xamarin.Forms.Command(async () => await PopAsync());
+        }
+
+        public global::A.ProdutosViewModel Produtos { get; }
+        public commerce.ViewModels.Produto Produto { get; set; }
+        public KITPROM KITPROM { get; private set; }
+        public Guid ID_KITPROMO => KITPROM?.KITPROM_ID ?? Guid.Empty;
+        /// <summary>0: the whole kit, 1: its requisites, 2: its benefits.</summary>
+        public int ID_KITPROMO_tipo { get; private set; }
+        public Guid ID_ESTOQUELOC => global::A.S.Instance.D().A();
+        public Guid ID_PRODGRUPOESP { get; set; }
+        public Guid ID_FAVORITO { get; set; }
+        public bool IsTransferencia => isTransferencia;
+
+        public ICommand IncluirCommand { get; }
+        /// <summary>The product's own pages (data, stock, prices, photos) for the product id given.</summary>
+        public ICommand DetalhesCommand { get; }
+        /// <summary>The product and its sale fields on their own page (phone).</summary>
+        public ICommand DETALHESToolbarCommand { get; }
+        public ICommand FiltroCommand { get; }
+        public ICommand LimparFiltrosCommand { get; }
+        public ICommand BackCommand { get; }
+
+        /// <summary>The search text of the list; a change reloads it.</summary>
+        public string Filter
+        {
+            get => Produtos.Filter;
+            set
+            {
+                Produtos.Filter = value;
+                A(nameof(Filter));
+                Property.Invalidate(nameof(FiltrosEmUso));
+                A(nameof(FiltrosEmUso));
+            }
+        }
+
+        public string FiltrosEmUso => Property.Get<string>(DescricaoFiltros, null, nameof(FiltrosEmUso));
+
+        private static string Formata(decimal valor) => valor.ToString(TerminalParams.Instance.GetAppNumericFormat());
+        public decimal Subtotal => PRECOVEN;
+        public string TextPrecoUnit => Formata(PRECOUNIT);
+        public string TextSubtotal => Formata(PRECOVEN);
+        public string TextTotal => Formata(PRECOVENST);
+        public string TextBonus => Formata(LFLEX);
+        public string TextTabela => Formata(Produto?.PrecoTab ?? 0);
+        public string TextEstoque => Produto?.ESTOQUE_FORMATADO;
+        public string TextPC => pA;
+
+        /// <summary>
+        /// Opens the list on a promotional kit: its products, requisites or benefits (tipo 0, 1, 2).
+        /// </summary>
+        public void SetKitPromo(KITPROM kit, int tipo)
+        {
+            KITPROM = kit;
+            ID_KITPROMO_tipo = tipo;
+            Produtos.Filtro.Kit = ID_KITPROMO;
+            Produtos.Filtro.KitTipoItm = tipo;
+            Search();
+        }
+
+        /// <summary>
+        /// Opens the list on the rep, group and subgroup chosen before it (empty: no filter),
+        /// optionally only the products of the client's purchase history.
+        /// </summary>
+        public void Load(Guid repres, Guid grupo, Guid subgrupo, bool historico)
+        {
+            PA = repres;
+            Pa = grupo;
+            PB = subgrupo;
+            Pb = historico;
+            Produtos.Filtro.Repres = repres;
+            if (grupo != Guid.Empty)
+                Produtos.Filtro.Grupo = new List<Guid> { grupo };
+            if (subgrupo != Guid.Empty)
+                Produtos.Filtro.Subgrupo = new List<Guid> { subgrupo };
+            Produtos.Filtro.Historico = historico;
+            Search();
+        }
+
+        private void Search() => Produtos.Filtro.Dictionary = Produtos.Filtro.Dictionary;
+
+        private void LimparFiltros()
+        {
+            Produtos._LimparFiltrosCommand();
+            A(nameof(Filter));
+            Property.Invalidate(nameof(FiltrosEmUso));
+            A(nameof(FiltrosEmUso));
+        }
+
+        private void A(string propertyName) => OnPropertyChanged(propertyName);
+        private decimal[] Z() => qntGrade;
+        private void A(decimal[] quantidades) => qntGrade = quantidades;
+
+        // Operations the order allows besides a sale.
+        private bool UsarTroca() => global::A.S.Instance.C().OptPedido_UsarTroca;
+        private bool UsarBonif() => global::A.S.Instance.C().OptPedido_UsarBonif;
+        private new bool b() => global::A.S.Instance.C().OptPedido_UsarComodato;
+        private bool C() => global::A.S.Instance.C().OptPedido_UsarBrinde;
+        private bool d() => C();
+        private bool DescontoMaximo() => global::A.S.Instance.C().OptEditarPreco_PermiteDesconto;
+        // The validator's limit messages show the limits.
+        private bool E() => TerminalParams.Instance.getBoolean(TerminalParams.PED_MOSTRAR_LIMITES, false);
+        // Stock messages show the stock unless the product hides it.
+        private bool F() => !Produto.Estoque_NaoMostrar;
+        // Stock refused: the quantity entered is cleared.
+        private bool O() => TerminalParams.Instance.getBoolean(TerminalParams.PED_PROD_ESTOQUEZERAR, false);
+        // Discounts stay for the next product (g) or start at zero for each product (H).
+        private bool g() => TerminalParams.Instance.getBoolean(TerminalParams.PED_MANTER_DESCONTO, false);
+        private bool H() => !g();
+        // The search text is cleared after a product is added.
+        private bool h() => TerminalParams.Instance.getBoolean(TerminalParams.PED_LIMPAR_BUSCA, false);
+        // The unit price can be picked from the product's price tables.
+        private bool N() => TerminalParams.Instance.getBoolean(TerminalParams.PED_USAR_TABPRECO_UNIT, false);
+
+        /// <summary>After an item is added: its stock and its row colour are shown again.</summary>
+        private void f()
+        {
+            Produto.ESTOQUE_FORMATADO = string.Format(SQLCommand.FORMATTER_ESTOQUEAVK_UNIDADEMEDIDA, global::A.S.Instance.D().leEstoqueStr(Produto.PRODUTO_ID), Produto.UNIDADEMEDIDA);
+            A(nameof(TextEstoque));
+        }
+
+        private void G() => A(nameof(Produto));
+
+        /// <summary>The quantity was set from the grade: the price by quantity and the totals follow it.</summary>
+        private void t()
+        {
+            A(nameof(QUANTIDADE));
+            TO_QUANTIDADE();
         }
     }
 }

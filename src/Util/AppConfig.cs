@@ -503,6 +503,19 @@ namespace commerce.Terminal
         public const string COND_PGTO_SEM_VLR_MIN = nameof(COND_PGTO_SEM_VLR_MIN);
         public const string AUTPED_DTINI_PEDIDO = nameof(AUTPED_DTINI_PEDIDO);
         public const string AUTPED_DTINI_ORC = nameof(AUTPED_DTINI_ORC);
+        public const string PED_PROD_ESTOQUEZERAR = nameof(PED_PROD_ESTOQUEZERAR);
+        public const string PED_QNTSALTAR = nameof(PED_QNTSALTAR);
+        public const string PED_QNTSALTARQTDE = nameof(PED_QNTSALTARQTDE);
+        public const string PED_PROD_OPCAO_BENEF_ESCONDER = nameof(PED_PROD_OPCAO_BENEF_ESCONDER);
+        public const string COMERC_PED_KITPROMO_OLD = nameof(COMERC_PED_KITPROMO_OLD);
+        public const string PED_CAMPOSADD_SEMPREVISIVEIS = nameof(PED_CAMPOSADD_SEMPREVISIVEIS);
+        public const string PED_ESCONDER_FILTRO_KIT = nameof(PED_ESCONDER_FILTRO_KIT);
+        public const string PED_MANTER_DESCONTO = nameof(PED_MANTER_DESCONTO);
+        public const string PED_LIMPAR_BUSCA = nameof(PED_LIMPAR_BUSCA);
+        public const string PED_USAR_TABPRECO_UNIT = nameof(PED_USAR_TABPRECO_UNIT);
+        public const string PED_MOSTRAR_LIMITES = nameof(PED_MOSTRAR_LIMITES);
+        public const string PRODUTO_CONFIG_VALORES = nameof(PRODUTO_CONFIG_VALORES);
+        public const string PRODUTO_DETALHAR = nameof(PRODUTO_DETALHAR);
 
         /// <summary>
         /// Long date with short time, the standard "f" pattern of the current culture.

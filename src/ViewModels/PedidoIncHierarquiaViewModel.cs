@@ -21,6 +21,25 @@ namespace commerce.ViewModels
     /// </summary>
     internal class PedidoIncHierarquiaViewModel : Base
     {
+        // Texts and SQL of the steps. The kit queries list the reps, groups or subgroups of the
+        // products a kit names one by one, by group, by subgroup and by special group (one kit id
+        // each), limited to its requisites (type 1) or benefits (other types) unless the type is 0.
+        static class Strings
+        {
+            internal const string appKey = nameof(PedidoIncHierarquiaViewModel), kitPromoLockKey = nameof(KITPROM);
+            internal const string incluir_buscar_produto = "", repres_historico = "{0} ({1:d})";
+            internal static readonly string historico = " - " + AppResources.historico + " - ";
+            internal const string kitPromo_repres_sql = "SELECT DISTINCT ID_REPRES AS Item1 FROM PRODUTO WHERE (";
+            internal const string kitPromo_grupo_sql = "SELECT DISTINCT ID_GRUPO AS Item1 FROM PRODUTO WHERE ID_REPRES = ? AND (";
+            internal const string kitPromo_subgrupo_sql = "SELECT DISTINCT ID_SUBG AS Item1 FROM PRODUTO WHERE ID_REPRES = ? AND ID_GRUPO = ? AND (";
+            internal const string kitPromo_where1 = "PRODUTO_ID IN (SELECT ID_PRODUTO FROM KITPROMITM WHERE ID_KITPROM = ?{0})";
+            internal const string kitPromo_where2 = " OR ID_GRUPO IN (SELECT ID_PRODGRUPO FROM KITPROMITMGRP WHERE ID_KITPROM = ?{0})";
+            internal const string kitPromo_where3 = " OR ID_SUBG IN (SELECT ID_PRODSUBGRUPO FROM KITPROMITMSGRP WHERE ID_KITPROM = ?{0})";
+            internal const string kitPromo_where4 = " OR ID_PRODGRPESP IN (SELECT ID_PRODGRUPOESP FROM KITPROMITMGRPESP WHERE ID_KITPROM = ?{0}))";
+            internal const string kitPromo_tipo1 = " AND {0} = 1", kitPromo_tipo2 = kitPromo_tipo1, kitPromo_tipo3 = kitPromo_tipo1, kitPromo_tipo4 = kitPromo_tipo1;
+            internal const string kitPromo_estoque1 = nameof(KITPROMITM.REQUISITO), kitPromo_estoque2 = nameof(KITPROMITM.BENEFICIO);
+        }
+
         public enum Etapas { Repres, Grupo, Subgrupo, Produtos };
 
         private Etapas mEtapa;

@@ -405,6 +405,31 @@ namespace commerce.Models.Pedidos
         }
 
         /// <summary>
+        /// The results the price list's add step (a.aA.z) switches on. The ones it handles in its
+        /// own way are the validator's codes under the names it gives them; its other cases name
+        /// results this validator does not give, and any code without a name here is shown with
+        /// its PedidoErros message.
+        /// </summary>
+        public enum ValidaProdutoResultRetorno
+        {
+            ERROR = RetornoValidaProduto.ERR_INDEFINIDO,
+            EXISTENTE = RetornoValidaProduto.ALT_INCLUSAODEITENSCOMQUANTIDADEZERO,
+            QTDZERO = RetornoValidaProduto.ERR_INCLUSAODEITENSCOMQUANTIDADEZERO,
+            TABELAZERO = RetornoValidaProduto.ERR_TABPRECOINEXISTENTE,
+            ESTOQUEINDISPONIVEL = RetornoValidaProduto.ERR_CONFEREESTOQUE,
+            PRENCONFESTOQUE = RetornoValidaProduto.ALT_CONFEREESTOQUE,
+            ESTOQUEINDISPONIVELEMB = RetornoValidaProduto.ERR_EMBALAGEMFECHADA,
+            PRENCONF = RetornoValidaProduto.ALT_VALORFINALZERO,
+            VALORNETOQTD = RetornoValidaProduto.ERR_DESCONTOMAIORQUEPERMITIDO,
+            SUBSTITUIDUPLICA = RetornoValidaProduto.ALT_PRODUTOJAINCLUSO,
+            EXCECAO = 100, ACIMALIMITEDESC, PERCENTUAL, COEFICIENTE, ESTOQUEINDISPONIVELLIMITE, ESTOQUEINDISPONIVELEMBLIMITE,
+            ESTOQUEINDISPONIVELLIMITE2, ESTOQUEINDISPONIVELEMBLIMITE2, GRUPFLEXOBRIG, GRUPREPOBRIG, NOVOFLEX, ABAIXOMINIMO,
+            ACIMAMAXIMO, MULTIPLO, VALORMINIMO, VALORNETO, VALORNETOQTDZERO, CFP, GRUPMARCAOBRIG, AGRUPFAMILIAOBRIG, QTDGZLIMIT,
+            GRUPPROFOBRIG, DTENTGZLIMIT, KITQUANTIDADE, NRLOTEOBG, NRNOTAOBG, SERIEFLEX, GRUPLOCALOBRIG, PRGZOBG, CUUMVENDELIMIT,
+            CUUMBONELIMIT
+        }
+
+        /// <summary>
         /// Runs the validation checks for one product and returns every failure found, not just the
         /// first. ValidacoesAIgnorar works as a cursor: a check runs only while the cursor is below
         /// its step number, and the cursor then moves past that step. A caller that passes 5 skips

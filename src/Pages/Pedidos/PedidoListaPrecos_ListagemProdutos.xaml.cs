@@ -14,5 +14,11 @@ namespace commerce.Pages.Pedidos
             // _mView is null before it.
             mView = _mView;
         }
+
+        /// <summary>A tapped product opens in the price list's detail and sale fields.</summary>
+        private void MView_ItemTapped(object sender, commerce.Infrastructure.EventArgs<object> e)
+        {
+            (BindingContext as global::a.aA)?.ProdutoDetalhesCommand.Execute(e.Value);
+        }
     }
 }

@@ -3,6 +3,7 @@ using commerce.Helpers;
 using commerce.Pages.Produtos;
 using commerce.Resources;
 using commerce.Util;
+using commerce.Terminal;
 using Syncfusion.SfDataGrid.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
@@ -13,6 +14,26 @@ namespace commerce.Pages.Pedidos
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class PedidoListaPrecos_ProdutoDetalhe : ScrollView
     {
+        // Captions, colours and formats of the rows built below, and their binding paths into the
+        // price list (a.aA) and its Produto. The product view model carries no category, weight,
+        // cash price or stock before orders: those rows name members it does not have and stay empty.
+        static class Strings
+        {
+            internal const string pedPRODUTO_DETALHAR = TerminalParams.PRODUTO_DETALHAR, pedPRODUTO_CONFIG_VALORES = TerminalParams.PRODUTO_CONFIG_VALORES;
+            internal const string pedCOR_LINHA = "#FFFFFF", pedCOR_LINHA_ALTERNATIVA = "#EEEEEE", pedESPACO = " ", pedHEIGHT_REQUEST = nameof(HeightRequest), pedBTN_PADRAO = "BotaoPadrao";
+            internal const string pedFORMATO_INICIO = "{0:", pedFORMATO_FIM = "}", pedVALOR = "N2", pedPESO_FORMATO = "G";
+            internal const string pedCAMPO_DESCRICAO = "{0}:", pedCAMPO__CODIGO = "Código:", pedCAMPO__CATEGORIA = "Categoria:", pedCAMPO__QUANTIDADE_MAXIMA = "Quantidade máxima:",
+                pedCAMPO__ESTOQUE = "Estoque:", pedCAMPO__ESTOQUE_SEM_PEDIDOS = "Estoque sem pedidos:", pedCAMPO__PRECO_TABELADO = "Preço tabelado:", pedCAMPO__PRECO_AVISTA = "Preço à vista:",
+                pedCAMPO__QUANTIDADE_MINIMA = "Quantidade mínima:", pedCAMPO__PESO = "Peso:", pedSELECIONE_EMBALAGEM = "Selecione a embalagem", pedSELECIONAR_EMBALAGEM = "Selecionar embalagem";
+            internal const string pedNOME_CURTO = "Produto.NOME", pedCODIGO = "Produto.CODIGO", pedCODIGO2 = "Produto.CODIGOALT", pedCODIGO_BARRA = "Produto.CODB", pedNOME = "Produto.NOME_COMPLETO",
+                pedREFERENCIA = "Produto.REFERENCIA", pedCATEGORIA = "Produto.CATEGORIA", pedESTOQUE = "Produto.ESTOQUE_FORMATADO", pedCOR1 = "Produto.ID_PRODCOR1_DESC", pedCOR2 = "Produto.ID_PRODCOR2_DESC",
+                pedGenero = "Produto.Genero", pedMarca = "Produto.NOME_MARCA", pedGrupo = "Produto.NOME_GRUPO", pedSubGrupo = "Produto.NOME_SUBGRUPO", pedLinha = "Produto.NOME_LINHA", pedGrade = "Produto.GRADEDESCRICAO",
+                pedPRECO_FRACIONADO = "PRECOUNITFRACIONADO", pedQUANTIDADE_MAXIMA = "Produto.PrecoQntMax", pedESTOQUE_SEM_PEDIDOS = "Produto.ESTOQUE_SEM_PEDIDOS", pedVALOR_TABELA = "Produto.PrecoTab",
+                pedPRECO_AVISTA = "Produto.PRECO_AVISTA", pedQUANTIDADE_MINIMA = "STEPMULTQUANTIDADE", pedPESO = "Produto.PESO", pedPRODUTO_EMBALAGENS = "Produto.PRODEMB",
+                pedCMD_SELECIONAR_EMBALAGEM = "Produto.COMMANDEMBALAGEM", pedIS_VISIBLE_SELECIONAR_EMBALAGEM = "Produto.COMMANDEMBALAGEMIsVisible", pedTOTAL_SUGERIDO_PEDIDO = "LTOTALPED",
+                pedULTIMAS_COMPRAS = "Produto.ULTIMASVENDAS", pedCAMPO_DATA = "DATA", pedCAMPO_QUANTIDADE = "QUANTIDADE", pedCAMPO_VALOR = "PRECOUNIT", pedCMD_ESTATISTICAS = "Produto.EstatisticasCommand";
+        }
+
         /// <summary>
         /// Detail panel for one product in the price list. The XAML part holds photos, price,
         /// stock, grade and colour pickers; the code adds a second grid of data rows chosen by the
@@ -50,7 +71,7 @@ namespace commerce.Pages.Pedidos
             var contador = 0;
             // The settings array is indexed up to 18 here and up to 17 in the second array, so
             // both must be at least that long or the indexing throws.
-            var configBoolean = Config.Instance.getBooleanArray(Strings.pedPRODUTO_DETALHAR);
+            var configBoolean = TerminalParams.Instance.getBooleanArray(Strings.pedPRODUTO_DETALHAR);
 
             //ADICIONA NOME CURTO
             if (configBoolean[9])
@@ -181,7 +202,7 @@ namespace commerce.Pages.Pedidos
 
             // Second settings array, this one for the value fields; its rows continue the same
             // contador sequence after the detail fields.
-            var configBool = Config.Instance.getBooleanArray(Strings.pedPRODUTO_CONFIG_VALORES);
+            var configBool = TerminalParams.Instance.getBooleanArray(Strings.pedPRODUTO_CONFIG_VALORES);
 
             //ADICIONA PRECO FRACIONADO
             if (configBool[2])

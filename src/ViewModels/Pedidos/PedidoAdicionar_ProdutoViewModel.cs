@@ -70,7 +70,7 @@ namespace a
             R();
             CamposAddFocused = true;
             if (Pf)
-                a(false);
+                PaginaPrecosDetalhes(false);
             else {
                 await a().PushAsync(PageName.PedidoListaPrecosPage, this, true);
             }
@@ -152,7 +152,7 @@ namespace a
             // Only products priced by quantity get a new unit price from their table; all others
             // keep the current PRECOUNIT before T() recalculates.
             if (Produto.UsaPrecoQnt) {
-                Produto.A(QUANTIDADE, ID_KITPROMO);
+                Produto.LoadEstatisticas(QUANTIDADE, ID_KITPROMO);
                 PRECOUNIT = Produto.PrecoTab;
             }
             T();

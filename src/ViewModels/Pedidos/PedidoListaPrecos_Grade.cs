@@ -139,7 +139,7 @@ namespace commerce.ViewModels.Pedidos
 		public void _CancelarCommand()
 		{
 			// pop modal
-			App.Instance.MainPage.Navigation.PopModalAsync();
+			Application.Current.MainPage.Navigation.PopModalAsync();
 
 			// Reject the Task
 			tcs.SetResult(false);
@@ -187,7 +187,7 @@ namespace commerce.ViewModels.Pedidos
                     String szMultiplo = Constant.Z;
                     szMultiplo = muiMultiplo.ToString(msFormatDec);
 
-                    await App.Instance.MainPage.DisplayAlert(AppResources.Atencao, string.Format(AppResources.RES_STLPEDIDOS6,szMultiplo, msUnidadeMedida), AppResources.Ok);
+                    await Application.Current.MainPage.DisplayAlert(AppResources.Atencao, string.Format(AppResources.RES_STLPEDIDOS6,szMultiplo, msUnidadeMedida), AppResources.Ok);
 
 					return;
 				}
@@ -213,7 +213,7 @@ namespace commerce.ViewModels.Pedidos
                             // read here.
                             if (QNT > mvEstoque[i])
                             {
-                                await App.Instance.MainPage.DisplayAlert(AppResources.Atencao, AppResources.RES_STLPEDIDOS4, AppResources.Ok);
+                                await Application.Current.MainPage.DisplayAlert(AppResources.Atencao, AppResources.RES_STLPEDIDOS4, AppResources.Ok);
                                 return;
                             }
 
@@ -225,7 +225,7 @@ namespace commerce.ViewModels.Pedidos
 
 
             // pop modal
-            await App.Instance.MainPage.Navigation.PopModalAsync();
+            await Application.Current.MainPage.Navigation.PopModalAsync();
 
 			// Ok
 			tcs.SetResult(true);

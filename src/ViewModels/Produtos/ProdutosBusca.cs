@@ -8,10 +8,13 @@ using System.Collections.Generic;
 using System.Linq;
 using Xamarin.Forms;
 using A;
+using commerce;
+using commerce.ViewModels;
+using commerce.Terminal;
 
-namespace commerce.ViewModels.Produtos
+namespace a
 {
-    internal partial class ProdutosBusca : ViewModels.Base
+    internal partial class aA
     {
         #region Members, Constructors
 
@@ -30,17 +33,17 @@ namespace commerce.ViewModels.Produtos
             PRECOTAB = Decimal.Zero;
             PRECOUNIT = Decimal.Zero;
             PRECOVEN = Decimal.Zero;
-            NotifyPropertyChanged(a.uZ);
-            NotifyPropertyChanged(a.vv);
-            NotifyPropertyChanged(a.wv);
-            NotifyPropertyChanged(a.aDz);
+            NotifyPropertyChanged(nameof(Produto));
+            NotifyPropertyChanged(nameof(DESC1));
+            NotifyPropertyChanged(nameof(LPUNIT));
+            NotifyPropertyChanged(nameof(PRECOUNITFRACIONADO));
         }
 
         #endregion
 
         #region Properties
 
-        public bool USARTABPRECOUNIT => this.useTabPrecoUnit();
+        public bool USARTABPRECOUNIT => N();
 
         public bool CamposAddFocused
         {
@@ -50,15 +53,15 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                // The stored flag is forced to true on tablets, or when the a.jI preference is
+                // The stored flag is forced to true on tablets, or when the PED_CAMPOSADD_SEMPREVISIVEIS setting is
                 // set, so assigning false has no effect there. Dependent visibility properties are
                 // notified only when the stored value actually changes.
-                if (SetProperty(ref Ps, value || Device.Idiom == TargetIdiom.Tablet || Preferencias.Instance.getBoolean(a.jI, false), a.Hl))
+                if (SetProperty(ref Ps, value || Device.Idiom == TargetIdiom.Tablet || TerminalParams.Instance.getBoolean(TerminalParams.PED_CAMPOSADD_SEMPREVISIVEIS, false)))
                 {
-                    NotifyPropertyChanged(a.uc);
-                    NotifyPropertyChanged(a.cT);
-                    NotifyPropertyChanged(a.HK);
-                    NotifyPropertyChanged(a.uk);
+                    NotifyPropertyChanged(nameof(VISIBLEQNT));
+                    NotifyPropertyChanged(nameof(VISIBLEQNTCOMMAND));
+                    NotifyPropertyChanged(nameof(DESCONTOIsVisible));
+                    NotifyPropertyChanged(nameof(EstoqueLocalIsVisible));
                 }
             }
         }
@@ -75,7 +78,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref PT, value, a.cT);
+                SetProperty(ref PT, value);
             }
         }
 
@@ -87,11 +90,11 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref Pt, value, a.uc);
+                SetProperty(ref Pt, value);
             }
         }
 
-        public bool VISIBLEESTOQUELOC => S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem;
+        public bool VISIBLEESTOQUELOC => global::A.S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem;
 
         public bool DESCONTOIsVisible => DescontoMaximo() && CamposAddFocused;
 
@@ -103,7 +106,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                if (SetProperty(ref PU, value, a.uW))
+                if (SetProperty(ref PU, value))
                 {
                     // With no product selected, the discount is stored and notified, but no prices
                     // or totals are derived.
@@ -118,13 +121,13 @@ namespace commerce.ViewModels.Produtos
                         }
                         else
                         {
-                            Py = GetPrecoTab();
+                            Py = s();
                             // A non-zero discount recomputes the ST unit price from the table ST
                             // price, truncated (not rounded) to 2 places. Example: DESCONTO 12.5
                             // and PrecoTabST 10.00 give 0.875 * 10.00 = 8.75.
                             pB = ((Decimal.One - (DESCONTO / 100)) * Produto.PrecoTabST).TruncateDigits(2);
                         }
-                        CalcularTotaisDoItem();
+                        T();
                     }
                 }
             }
@@ -138,7 +141,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref Pu, value, a.uX);
+                SetProperty(ref Pu, value);
             }
         }
         public string LULTVEND
@@ -149,7 +152,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref PV, value, a.vl);
+                SetProperty(ref PV, value);
             }
         }
         public bool MOSTRAFILTRO => !Pf;
@@ -162,7 +165,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref Pv, value, a.vo);
+                SetProperty(ref Pv, value);
             }
         }
 
@@ -177,12 +180,12 @@ namespace commerce.ViewModels.Produtos
                 // The value is truncated to PH decimal places before comparison, so input that
                 // differs only beyond that precision raises no change and does not call
                 // AtualizarQuantidade.
-                if (SetProperty(ref PW, value.TruncateDigits(PH), a.ug))
+                if (SetProperty(ref PW, value.TruncateDigits(PH)))
                 {
-                    // SetProperty has already been given a.ug, so the same property change is
+                    // SetProperty has already raised QUANTIDADE, so the same property change is
                     // raised a second time here.
-                    NotifyPropertyChanged(a.ug);
-                    AtualizarQuantidade();
+                    NotifyPropertyChanged(nameof(QUANTIDADE));
+                    TO_QUANTIDADE();
                 }
             }
         }
@@ -195,7 +198,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref Pw, value, a.uu);
+                SetProperty(ref Pw, value);
             }
         }
 
@@ -207,7 +210,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref PX, value, a.uq);
+                SetProperty(ref PX, value);
             }
         }
 
@@ -219,7 +222,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref Px, value, a.ux);
+                SetProperty(ref Px, value);
             }
         }
 
@@ -231,7 +234,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref PY, value, a.vp);
+                SetProperty(ref PY, value);
             }
         }
 
@@ -243,7 +246,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                if (SetProperty(ref Py, value, a.uY) && Produto != null)
+                if (SetProperty(ref Py, value) && Produto != null)
                 {
                     // This writes the backing field PU directly rather than DESCONTO, so the
                     // DESCONTO setter does not run again and overwrite the unit price just
@@ -256,7 +259,7 @@ namespace commerce.ViewModels.Produtos
                     // price follows it. When the derived discount is zero, the ST price becomes
                     // zero rather than the table ST price, unlike in the DESCONTO setter.
                     pB = DESCONTO != Decimal.Zero ? ((Decimal.One - (DESCONTO / 100)) * Produto.PrecoTabST).TruncateDigits(2) : Decimal.Zero;
-                    CalcularTotaisDoItem();
+                    T();
                 }
             }
         }
@@ -269,7 +272,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref PZ, value, a.wr);
+                SetProperty(ref PZ, value);
             }
         }
 
@@ -282,7 +285,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref Pz, value, a.vb);
+                SetProperty(ref Pz, value);
             }
         }
 
@@ -294,7 +297,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pA, value, a.wS);
+                SetProperty(ref pA, value);
             }
         }
 
@@ -312,7 +315,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pa, value, a.vE);
+                SetProperty(ref pa, value);
             }
         }
 
@@ -326,7 +329,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pB, value, a.vA);
+                SetProperty(ref pB, value);
             }
         }
 
@@ -423,7 +426,7 @@ namespace commerce.ViewModels.Produtos
             // The tap lock keeps repeated taps from starting several navigations at once.
             if (AcquireTapLock())
             {
-                await NAV.PopToRootAsync();
+                await PopToRootAsync();
             }
         }
 
@@ -441,7 +444,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pf, value, a.aGF);
+                SetProperty(ref pf, value);
             }
         }
 
@@ -453,7 +456,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pG, value, a.aGf);
+                SetProperty(ref pG, value);
             }
         }
 
@@ -465,7 +468,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pg, value, a.aGG);
+                SetProperty(ref pg, value);
             }
         }
 
@@ -477,7 +480,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pH, value, a.aGg);
+                SetProperty(ref pH, value);
             }
         }
 
@@ -489,7 +492,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref ph, value, a.aGH);
+                SetProperty(ref ph, value);
             }
         }
 
@@ -501,7 +504,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pI, value, a.aGh);
+                SetProperty(ref pI, value);
             }
         }
 
@@ -513,7 +516,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pi, value, a.aGI);
+                SetProperty(ref pi, value);
             }
         }
 
@@ -525,7 +528,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pJ, value, a.aGi);
+                SetProperty(ref pJ, value);
             }
         }
 
@@ -537,7 +540,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pj, value, a.aGJ);
+                SetProperty(ref pj, value);
             }
         }
 
@@ -549,7 +552,7 @@ namespace commerce.ViewModels.Produtos
             }
             set
             {
-                SetProperty(ref pK, value, a.be);
+                SetProperty(ref pK, value);
             }
         }
 
@@ -564,7 +567,7 @@ namespace commerce.ViewModels.Produtos
         /// </summary>
         private string DescricaoFiltros()
         {
-            Dictionary<string, object> filtros = Produtos.Current().Dictionary;
+            Dictionary<string, object> filtros = Produtos.Filtro.Dictionary;
             List<string> descricoes = new List<string>(filtros.Count);
             foreach (KeyValuePair<string, object> filtro in filtros)
             {
@@ -578,14 +581,14 @@ namespace commerce.ViewModels.Produtos
                     continue;
 
                 string key = filtro.Key;
-                if (key == a.ow)
+                if (key == commerce.Resources.G.filtroEstoque)
                 {
                     // The stock location filter is listed only when locations are not chosen per
                     // item.
-                    if (!S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem)
+                    if (!global::A.S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem)
                         descricoes.Add(AppResources.LocalDeEstoque);
                 }
-                else if (key == a.aEE)
+                else if (key == commerce.Resources.G.filtroRepresentada)
                 {
                     // Filters that match a value already fixed on this screen, such as a
                     // representative, group, subgroup, special group or favorite, are omitted from
@@ -593,62 +596,62 @@ namespace commerce.ViewModels.Produtos
                     if (PA == Guid.Empty)
                         descricoes.Add(AppResources.repres);
                 }
-                else if (key == a.aEe)
+                else if (key == commerce.Resources.G.filtroMarca)
                 {
                     descricoes.Add(AppResources.marca);
                 }
-                else if (key == a.aEF)
+                else if (key == commerce.Resources.G.grupo_id)
                 {
                     if (Pa == Guid.Empty)
                         descricoes.Add(AppResources.grupo);
                 }
-                else if (key == a.aEf)
+                else if (key == commerce.Resources.G.subgrupo_id)
                 {
                     if (PB == Guid.Empty)
                         descricoes.Add(AppResources.subgrupo);
                 }
-                else if (key == a.tx)
+                else if (key == commerce.Resources.G.filtroKit)
                 {
-                    // Kit filters are hidden from the summary while the a.aBb preference is set.
-                    if (!Preferencias.Instance.getBoolean(a.aBb, false))
+                    // Kit filters are hidden from the summary while PED_ESCONDER_FILTRO_KIT is set.
+                    if (!TerminalParams.Instance.getBoolean(TerminalParams.PED_ESCONDER_FILTRO_KIT, false))
                         descricoes.Add(AppResources.kit);
                 }
-                else if (key == a.aEG)
+                else if (key == commerce.Resources.G.filtroKitTipoItm)
                 {
-                    if (!Preferencias.Instance.getBoolean(a.aBb, false))
+                    if (!TerminalParams.Instance.getBoolean(TerminalParams.PED_ESCONDER_FILTRO_KIT, false))
                         descricoes.Add(AppResources.kitPromo);
                 }
-                else if (key == a.aEg)
+                else if (key == commerce.Resources.G.grupoespecial_id)
                 {
                     if (ID_PRODGRUPOESP == Guid.Empty)
                         descricoes.Add(AppResources.grupoesp);
                 }
-                else if (key == a.Uf)
+                else if (key == commerce.Resources.G.filtroCaixaAberta)
                 {
                     descricoes.Add(AppResources.CaixaAberta);
                 }
-                else if (key == a.aEH)
+                else if (key == commerce.Resources.G.filtroGenero)
                 {
                     descricoes.Add(AppResources.genero);
                 }
-                else if (key == a.aEh)
+                else if (key == commerce.Resources.G.filtroLinha)
                 {
                     descricoes.Add(AppResources.linha);
                 }
-                else if (key == a.UA)
+                else if (key == commerce.Resources.G.ag_codalt)
                 {
                     if (ID_FAVORITO == Guid.Empty)
                         descricoes.Add(AppResources.Favorito);
                 }
-                else if (key == a.aEi)
+                else if (key == commerce.Resources.G.filtroPerfilCliente)
                 {
                     descricoes.Add(AppResources.PerfilCliente);
                 }
-                else if (key == a.Uh)
+                else if (key == commerce.Resources.G.filtroOperacao)
                 {
                     descricoes.Add(AppResources.Operacao);
                 }
-                else if (key == a.aEK)
+                else if (key == commerce.Resources.G.id_Preco)
                 {
                     descricoes.Add(AppResources.PrecoIntervalo);
                 }
@@ -658,11 +661,11 @@ namespace commerce.ViewModels.Produtos
             if (!String.IsNullOrEmpty(Filter))
                 descricoes.Add(AppResources.buscar);
 
-            // Returns a.G when no filter is active.
+            // Returns an empty text when no filter is active.
             if (descricoes.Count != 0)
-                return String.Join(a.FE, descricoes);
+                return String.Join(", ", descricoes);
 
-            return a.G;
+            return string.Empty;
         }
         #endregion
 
@@ -670,27 +673,27 @@ namespace commerce.ViewModels.Produtos
 
         private void SelecionarVenda()
         {
-            SetCommand(commerce.Models.Pedidos.Operacao.Venda);
+            D(commerce.Models.Pedidos.Operacao.Venda);
         }
 
         private void SelecionarTroca()
         {
-            SetCommand(commerce.Models.Pedidos.Operacao.Troca);
+            D(commerce.Models.Pedidos.Operacao.Troca);
         }
 
         private void SelecionarBonificacao()
         {
-            SetCommand(commerce.Models.Pedidos.Operacao.Bonificacao);
+            D(commerce.Models.Pedidos.Operacao.Bonificacao);
         }
 
         private void SelecionarComodato()
         {
-            SetCommand(commerce.Models.Pedidos.Operacao.Comodato);
+            D(commerce.Models.Pedidos.Operacao.Comodato);
         }
 
         private void SelecionarBrinde()
         {
-            SetCommand(commerce.Models.Pedidos.Operacao.Brinde);
+            D(commerce.Models.Pedidos.Operacao.Brinde);
         }
 
         #endregion
