@@ -916,5 +916,37 @@ namespace aka
 		public static string zx() => eqy[1258];
 		public static string zy() => eqy[1259];
 		public static string zz() => eqy[1260];
+		public static string HK() => eqy[1264];
+		public static string Hl() => eqy[1265];
+		public static string aDz() => eqy[1266];
+		public static string aEG() => eqy[1267];
+		public static string aGF() => eqy[1268];
+		public static string aGG() => eqy[1269];
+		public static string aGH() => eqy[1270];
+		public static string aGI() => eqy[1271];
+		public static string aGJ() => eqy[1272];
+		public static string aGf() => eqy[1273];
+		public static string aGg() => eqy[1274];
+		public static string aGh() => eqy[1275];
+		public static string aGi() => eqy[1276];
+		public static string uW() => eqy[1277];
+		public static string uX() => eqy[1278];
+		public static string uY() => eqy[1279];
+		public static string uZ() => eqy[1280];
+		public static string uc() => eqy[1281];
+		public static string ug() => eqy[1282];
+		public static string uk() => eqy[1283];
+		public static string uq() => eqy[1284];
+		public static string uu() => eqy[1285];
+		public static string ux() => eqy[1286];
+		public static string vA() => eqy[1287];
+		public static string vE() => eqy[1288];
+		public static string vb() => eqy[1289];
+		public static string vl() => eqy[1290];
+		public static string vo() => eqy[1291];
+		public static string vp() => eqy[1292];
+		public static string vv() => eqy[1293];
+		public static string wS() => eqy[1294];
+		public static string wv() => eqy[1295];
 	}
 }

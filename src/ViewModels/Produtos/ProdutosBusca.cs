@@ -33,10 +33,10 @@ namespace a
             PRECOTAB = Decimal.Zero;
             PRECOUNIT = Decimal.Zero;
             PRECOVEN = Decimal.Zero;
-            NotifyPropertyChanged(nameof(Produto));
-            NotifyPropertyChanged(nameof(DESC1));
-            NotifyPropertyChanged(nameof(LPUNIT));
-            NotifyPropertyChanged(nameof(PRECOUNITFRACIONADO));
+            NotifyPropertyChanged(aka.bje.uZ());
+            NotifyPropertyChanged(aka.bje.vv());
+            NotifyPropertyChanged(aka.bje.wv());
+            NotifyPropertyChanged(aka.bje.aDz());
         }
 
         #endregion
@@ -53,15 +53,15 @@ namespace a
             }
             set
             {
-                // The stored flag is forced to true on tablets, or when the PED_CAMPOSADD_SEMPREVISIVEIS setting is
+                // The stored flag is forced to true on tablets, or when the a.jI preference is
                 // set, so assigning false has no effect there. Dependent visibility properties are
                 // notified only when the stored value actually changes.
-                if (SetProperty(ref Ps, value || Device.Idiom == TargetIdiom.Tablet || TerminalParams.Instance.getBoolean(TerminalParams.PED_CAMPOSADD_SEMPREVISIVEIS, false)))
+                if (SetProperty(ref Ps, value || Device.Idiom == TargetIdiom.Tablet || TerminalParams.Instance.getBoolean(aka.bje.jI(), false), aka.bje.Hl()))
                 {
-                    NotifyPropertyChanged(nameof(VISIBLEQNT));
-                    NotifyPropertyChanged(nameof(VISIBLEQNTCOMMAND));
-                    NotifyPropertyChanged(nameof(DESCONTOIsVisible));
-                    NotifyPropertyChanged(nameof(EstoqueLocalIsVisible));
+                    NotifyPropertyChanged(aka.bje.uc());
+                    NotifyPropertyChanged(aka.bje.cT());
+                    NotifyPropertyChanged(aka.bje.HK());
+                    NotifyPropertyChanged(aka.bje.uk());
                 }
             }
         }
@@ -78,7 +78,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref PT, value);
+                SetProperty(ref PT, value, aka.bje.cT());
             }
         }
 
@@ -90,7 +90,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref Pt, value);
+                SetProperty(ref Pt, value, aka.bje.uc());
             }
         }
 
@@ -106,7 +106,7 @@ namespace a
             }
             set
             {
-                if (SetProperty(ref PU, value))
+                if (SetProperty(ref PU, value, aka.bje.uW()))
                 {
                     // With no product selected, the discount is stored and notified, but no prices
                     // or totals are derived.
@@ -141,7 +141,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref Pu, value);
+                SetProperty(ref Pu, value, aka.bje.uX());
             }
         }
         public string LULTVEND
@@ -152,7 +152,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref PV, value);
+                SetProperty(ref PV, value, aka.bje.vl());
             }
         }
         public bool MOSTRAFILTRO => !Pf;
@@ -165,7 +165,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref Pv, value);
+                SetProperty(ref Pv, value, aka.bje.vo());
             }
         }
 
@@ -180,11 +180,11 @@ namespace a
                 // The value is truncated to PH decimal places before comparison, so input that
                 // differs only beyond that precision raises no change and does not call
                 // AtualizarQuantidade.
-                if (SetProperty(ref PW, value.TruncateDigits(PH)))
+                if (SetProperty(ref PW, value.TruncateDigits(PH), aka.bje.ug()))
                 {
-                    // SetProperty has already raised QUANTIDADE, so the same property change is
+                    // SetProperty has already been given a.ug, so the same property change is
                     // raised a second time here.
-                    NotifyPropertyChanged(nameof(QUANTIDADE));
+                    NotifyPropertyChanged(aka.bje.ug());
                     TO_QUANTIDADE();
                 }
             }
@@ -198,7 +198,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref Pw, value);
+                SetProperty(ref Pw, value, aka.bje.uu());
             }
         }
 
@@ -210,7 +210,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref PX, value);
+                SetProperty(ref PX, value, aka.bje.uq());
             }
         }
 
@@ -222,7 +222,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref Px, value);
+                SetProperty(ref Px, value, aka.bje.ux());
             }
         }
 
@@ -234,7 +234,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref PY, value);
+                SetProperty(ref PY, value, aka.bje.vp());
             }
         }
 
@@ -246,7 +246,7 @@ namespace a
             }
             set
             {
-                if (SetProperty(ref Py, value) && Produto != null)
+                if (SetProperty(ref Py, value, aka.bje.uY()) && Produto != null)
                 {
                     // This writes the backing field PU directly rather than DESCONTO, so the
                     // DESCONTO setter does not run again and overwrite the unit price just
@@ -272,7 +272,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref PZ, value);
+                SetProperty(ref PZ, value, aka.bje.wr());
             }
         }
 
@@ -285,7 +285,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref Pz, value);
+                SetProperty(ref Pz, value, aka.bje.vb());
             }
         }
 
@@ -297,7 +297,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pA, value);
+                SetProperty(ref pA, value, aka.bje.wS());
             }
         }
 
@@ -315,7 +315,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pa, value);
+                SetProperty(ref pa, value, aka.bje.vE());
             }
         }
 
@@ -329,7 +329,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pB, value);
+                SetProperty(ref pB, value, aka.bje.vA());
             }
         }
 
@@ -444,7 +444,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pf, value);
+                SetProperty(ref pf, value, aka.bje.aGF());
             }
         }
 
@@ -456,7 +456,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pG, value);
+                SetProperty(ref pG, value, aka.bje.aGf());
             }
         }
 
@@ -468,7 +468,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pg, value);
+                SetProperty(ref pg, value, aka.bje.aGG());
             }
         }
 
@@ -480,7 +480,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pH, value);
+                SetProperty(ref pH, value, aka.bje.aGg());
             }
         }
 
@@ -492,7 +492,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref ph, value);
+                SetProperty(ref ph, value, aka.bje.aGH());
             }
         }
 
@@ -504,7 +504,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pI, value);
+                SetProperty(ref pI, value, aka.bje.aGh());
             }
         }
 
@@ -516,7 +516,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pi, value);
+                SetProperty(ref pi, value, aka.bje.aGI());
             }
         }
 
@@ -528,7 +528,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pJ, value);
+                SetProperty(ref pJ, value, aka.bje.aGi());
             }
         }
 
@@ -540,7 +540,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pj, value);
+                SetProperty(ref pj, value, aka.bje.aGJ());
             }
         }
 
@@ -552,7 +552,7 @@ namespace a
             }
             set
             {
-                SetProperty(ref pK, value);
+                SetProperty(ref pK, value, aka.bje.be());
             }
         }
 
@@ -581,14 +581,14 @@ namespace a
                     continue;
 
                 string key = filtro.Key;
-                if (key == commerce.Resources.G.filtroEstoque)
+                if (key == aka.bje.ow())
                 {
                     // The stock location filter is listed only when locations are not chosen per
                     // item.
                     if (!global::A.S.Instance.C().OptEstoque_UsarLocaisEstoquePorItem)
                         descricoes.Add(AppResources.LocalDeEstoque);
                 }
-                else if (key == commerce.Resources.G.filtroRepresentada)
+                else if (key == aka.bje.aEE())
                 {
                     // Filters that match a value already fixed on this screen, such as a
                     // representative, group, subgroup, special group or favorite, are omitted from
@@ -596,62 +596,62 @@ namespace a
                     if (PA == Guid.Empty)
                         descricoes.Add(AppResources.repres);
                 }
-                else if (key == commerce.Resources.G.filtroMarca)
+                else if (key == aka.bje.aEe())
                 {
                     descricoes.Add(AppResources.marca);
                 }
-                else if (key == commerce.Resources.G.grupo_id)
+                else if (key == aka.bje.aEF())
                 {
                     if (Pa == Guid.Empty)
                         descricoes.Add(AppResources.grupo);
                 }
-                else if (key == commerce.Resources.G.subgrupo_id)
+                else if (key == aka.bje.aEf())
                 {
                     if (PB == Guid.Empty)
                         descricoes.Add(AppResources.subgrupo);
                 }
-                else if (key == commerce.Resources.G.filtroKit)
+                else if (key == aka.bje.tx())
                 {
-                    // Kit filters are hidden from the summary while PED_ESCONDER_FILTRO_KIT is set.
-                    if (!TerminalParams.Instance.getBoolean(TerminalParams.PED_ESCONDER_FILTRO_KIT, false))
+                    // Kit filters are hidden from the summary while the a.aBb preference is set.
+                    if (!TerminalParams.Instance.getBoolean(aka.bje.aBb(), false))
                         descricoes.Add(AppResources.kit);
                 }
-                else if (key == commerce.Resources.G.filtroKitTipoItm)
+                else if (key == aka.bje.aEG())
                 {
-                    if (!TerminalParams.Instance.getBoolean(TerminalParams.PED_ESCONDER_FILTRO_KIT, false))
+                    if (!TerminalParams.Instance.getBoolean(aka.bje.aBb(), false))
                         descricoes.Add(AppResources.kitPromo);
                 }
-                else if (key == commerce.Resources.G.grupoespecial_id)
+                else if (key == aka.bje.aEg())
                 {
                     if (ID_PRODGRUPOESP == Guid.Empty)
                         descricoes.Add(AppResources.grupoesp);
                 }
-                else if (key == commerce.Resources.G.filtroCaixaAberta)
+                else if (key == aka.bje.Uf())
                 {
                     descricoes.Add(AppResources.CaixaAberta);
                 }
-                else if (key == commerce.Resources.G.filtroGenero)
+                else if (key == aka.bje.aEH())
                 {
                     descricoes.Add(AppResources.genero);
                 }
-                else if (key == commerce.Resources.G.filtroLinha)
+                else if (key == aka.bje.aEh())
                 {
                     descricoes.Add(AppResources.linha);
                 }
-                else if (key == commerce.Resources.G.ag_codalt)
+                else if (key == aka.bje.UA())
                 {
                     if (ID_FAVORITO == Guid.Empty)
                         descricoes.Add(AppResources.Favorito);
                 }
-                else if (key == commerce.Resources.G.filtroPerfilCliente)
+                else if (key == aka.bje.aEi())
                 {
                     descricoes.Add(AppResources.PerfilCliente);
                 }
-                else if (key == commerce.Resources.G.filtroOperacao)
+                else if (key == aka.bje.Uh())
                 {
                     descricoes.Add(AppResources.Operacao);
                 }
-                else if (key == commerce.Resources.G.id_Preco)
+                else if (key == aka.bje.aEK())
                 {
                     descricoes.Add(AppResources.PrecoIntervalo);
                 }
@@ -661,11 +661,11 @@ namespace a
             if (!String.IsNullOrEmpty(Filter))
                 descricoes.Add(AppResources.buscar);
 
-            // Returns an empty text when no filter is active.
+            // Returns a.G when no filter is active.
             if (descricoes.Count != 0)
-                return String.Join(", ", descricoes);
+                return String.Join(aka.bje.FE(), descricoes);
 
-            return string.Empty;
+            return aka.bje.G();
         }
         #endregion
 
