@@ -17,6 +17,8 @@ namespace commerce.Util
             return 2 * 6371 * Math.Asin(Math.Min(1, Math.Sqrt(a)));
         }
 
+        internal static double A(double lat1, double lon1, double lat2, double lon2) => Distancia(lat1, lon1, lat2, lon2);
+
         /// <summary>
         /// True when the zones registered on this device are all released from the limit of
         /// visits without sync (ZONA.LIBCTRLNUMVIS); false with no zone registered.
