@@ -1031,8 +1031,8 @@ namespace a
         private PassoValidaProduto pF;
 
         /// <summary>
-        /// isEdit: an order line is being changed (after it is saved the list is left);
-        /// isTransferencia is kept for the callers that open a transfer.
+        /// isEdit: an order line is being changed (after it is saved the list is left).
+        /// isTransferencia is kept; no caller opens a transfer yet and nothing here reads it.
         /// </summary>
         public aA(bool isEdit, bool isTransferencia)
         {
@@ -1072,7 +1072,6 @@ namespace a
         public Guid ID_ESTOQUELOC => global::A.S.Instance.D().A();
         public Guid ID_PRODGRUPOESP { get; set; }
         public Guid ID_FAVORITO { get; set; }
-        public bool IsTransferencia => isTransferencia;
 
         public ICommand IncluirCommand { get; }
         /// <summary>The product's own pages (data, stock, prices, photos) for the product id given.</summary>
