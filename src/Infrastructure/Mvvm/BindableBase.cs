@@ -98,8 +98,5 @@ namespace commerce.Infrastructure.Mvvm
             // A null or empty name signals that all properties changed.
             changed?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
-
-        /// <summary>Raises PropertyChanged for propertyName (short name of OnPropertyChanged).</summary>
-        protected internal void A(string propertyName) => OnPropertyChanged(propertyName);
     }
 }
