@@ -120,26 +120,26 @@ namespace commerce
             public decimal QNT_18 { get; set; }
             public decimal QNT_19 { get; set; }
             public decimal QNT_20 { get; set; }
-            public decimal DESC_1 { get; set; }
-            public decimal DESC_2 { get; set; }
-            public decimal DESC_3 { get; set; }
-            public decimal DESC_4 { get; set; }
-            public decimal DESC_5 { get; set; }
-            public decimal DESC_6 { get; set; }
-            public decimal DESC_7 { get; set; }
-            public decimal DESC_8 { get; set; }
-            public decimal DESC_9 { get; set; }
-            public decimal DESC_10 { get; set; }
-            public decimal DESC_11 { get; set; }
-            public decimal DESC_12 { get; set; }
-            public decimal DESC_13 { get; set; }
-            public decimal DESC_14 { get; set; }
-            public decimal DESC_15 { get; set; }
-            public decimal DESC_16 { get; set; }
-            public decimal DESC_17 { get; set; }
-            public decimal DESC_18 { get; set; }
-            public decimal DESC_19 { get; set; }
-            public decimal DESC_20 { get; set; }
+            public string DESC_1 { get; set; }
+            public string DESC_2 { get; set; }
+            public string DESC_3 { get; set; }
+            public string DESC_4 { get; set; }
+            public string DESC_5 { get; set; }
+            public string DESC_6 { get; set; }
+            public string DESC_7 { get; set; }
+            public string DESC_8 { get; set; }
+            public string DESC_9 { get; set; }
+            public string DESC_10 { get; set; }
+            public string DESC_11 { get; set; }
+            public string DESC_12 { get; set; }
+            public string DESC_13 { get; set; }
+            public string DESC_14 { get; set; }
+            public string DESC_15 { get; set; }
+            public string DESC_16 { get; set; }
+            public string DESC_17 { get; set; }
+            public string DESC_18 { get; set; }
+            public string DESC_19 { get; set; }
+            public string DESC_20 { get; set; }
         }
 
         /// <summary>
@@ -151,5 +151,20 @@ namespace commerce
             public string Descricao { get; set; }
             public decimal Quantidade { get; set; }
         }
+    }
+
+    /// <summary>
+    /// SQL of the stock page: one row per stock location of the product (parameter), with the
+    /// grade quantities of that location and the labels of the product's grade.
+    /// </summary>
+    static class QUERY
+    {
+        internal static readonly string QUERY_PRODUTO_ESTOQUE_VIEWMODEL_PRODUTO =
+            "SELECT E.ID_PRODUTO, E.ID_ESTOQUELOC, L.DESCRICAO AS ESTOQUELOC_DESC, E.QUANT AS QUANTIDADE"
+            + string.Concat(Enumerable.Range(1, 20).Select(i => $", G.QNT_{i}, D.DESC_{i}"))
+            + " FROM ESTOQUE E INNER JOIN ESTOQUELOC L ON L.ESTOQUELOC_ID = E.ID_ESTOQUELOC"
+            + " LEFT JOIN ESTOQUEGRADE G ON G.ID_PRODUTO = E.ID_PRODUTO AND G.ID_ESTOQUELOC = E.ID_ESTOQUELOC"
+            + " LEFT JOIN PRODUTO P ON P.PRODUTO_ID = E.ID_PRODUTO LEFT JOIN PRODGRADE D ON D.PRODGRADE_ID = P.ID_PRODGRADE"
+            + " WHERE E.ID_PRODUTO = ? AND E.__ATTRIB__ <> 3 ORDER BY L.ORDEM";
     }
 }

@@ -20,6 +20,7 @@ using G = commerce.Common.PageName;
 using static A.S;
 using commerce.Resources;
 using commerce.Terminal;
+using commerce;
 
 namespace A
 {

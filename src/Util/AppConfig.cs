@@ -577,6 +577,10 @@ namespace commerce.Util
     /// </summary>
     public class ConfigBooleanArray
     {
+        // Key of the product screens' flags (as ProdutoPageViewModel reads it) and the positions
+        // the photo menu reads (the same as Produtos_FotoPage_MenuControl).
+        public const string ARRAY_SISTEMA = "booleanArr";
+        public enum ORDEM_SIS { mostraEstoques = 7, mostraPrecos = 8, mostraMarca = 10, mostraGenero, mostraLinha, mostraColecao }
 
         private string values;
 

@@ -136,7 +136,7 @@ namespace commerce.Pages.Produtos
       {
         // The result includes the current product itself, since it shares the same CODIGOALT.
         var list = await db.QueryAsync<PRODUTO>("SELECT * FROM PRODUTO WHERE CODIGOALT = ?", new Object[] { prod.CODIGOALT });
-        var dlg = new commerce.ViewModels.Sistema.BuscaPage(list, BuscaPageFormModo.SELECT, BuscaPageListModo.VW11)
+        var dlg = new commerce.ViewModels.Sistema.BuscaPage(list, nameof(PRODUTO.PRODCOR1_DESC), nameof(PRODUTO.NOME))
         {
           Title = commerce.Resources.AppResources.Mais_Cores
         };
@@ -203,7 +203,7 @@ namespace commerce.Pages.Produtos
             items.Add(new Tuple<Guid, string>(i.PRODUTO_ID, commerce.Resources.AppResources.ND));
         }
         // Entries are sorted by their display text using the current culture's string comparison.
-        var dlg = new commerce.ViewModels.Sistema.BuscaPage(items.OrderBy(i => i.Item2).ToList(), BuscaPageFormModo.SELECT)
+        var dlg = new commerce.ViewModels.Sistema.BuscaPage(items.OrderBy(i => i.Item2).ToList(), nameof(Tuple<Guid, string>.Item2))
         {
           Title = commerce.Resources.AppResources.Mais_Cores
         };

@@ -5,6 +5,7 @@ using commerce.Util;
 using commerce.Terminal;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
+using ListView = Xamarin.Forms.ListView;
 
 namespace commerce.Pages.Produtos
 {
@@ -89,5 +90,17 @@ namespace commerce.Pages.Produtos
 			// plus some margin even when few or no fields are switched on.
 			RowHeight = result < defaultrowheight ? defaultrowheight : result;
         }
+	}
+
+	/// <summary>
+	/// Keys of the list, and its hidden strings: se(text) reads the cache slot of an encoded
+	/// literal. The cache is never filled (hidden strings stay hidden), so it fails at run time as
+	/// aka.bje does.
+	/// </summary>
+	static class K
+	{
+		internal static class Configs { internal const string produtos_registros_campos = nameof(produtos_registros_campos); }
+		static System.Collections.Generic.Dictionary<string, string> eqy;
+		internal static string se(string s) => eqy[s];
 	}
 }

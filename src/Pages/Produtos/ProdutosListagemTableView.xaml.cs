@@ -3,6 +3,7 @@ using Xamarin.Forms.Xaml;
 using commerce.Helpers;
 using commerce.Models;
 using commerce.Util;
+using Configuracoes = commerce.Terminal.TerminalParams;
 
 namespace commerce.Pages.Produtos
 {

@@ -1191,4 +1191,14 @@ namespace commerce.ViewModels.Produtos
 
         #endregion
     }
+
+    /// <summary>
+    /// Positions of the filter fields in the product field flags, in the order the filter reads them.
+    /// </summary>
+    enum eParametersPageFiltroPos { MostrarRepres, MostrarMarca, MostrarSGrp, MostrarGrpEsp, MostrarGenero, MostrarLinha, MostrarColecao }
+
+    /// <summary>
+    /// Load modes of the client list opened as a picker: the plain client list (not the drafts).
+    /// </summary>
+    static class LOADEXT { internal const int SELECTnFILTERnWORKNoLIMIT = Pages.Clientes.ClientesPageType.Clientes; }
 }
