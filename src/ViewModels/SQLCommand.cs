@@ -35,8 +35,8 @@ namespace commerce.ViewModels
         // stock location: Item1 id, Item2 first photo, Item3/Item4 colour names, Item5 1 when it has
         // a colour, Item6/Item7 colour ids, Item8 grade id, Item9/Item10 first and last grade
         // occurrence, Item11/Item12 grade item name and id, Item13 grade id, Item14 the grade item's
-        // quantities and Item15 the grade's labels ('§'-joined), Item16 stock location, Item17
-        // group, Item18 subgroup.
+        // quantities and Item15 the grade's labels ('§'-joined, a missing label empty), Item16
+        // stock location, Item17 group, Item18 subgroup.
         internal const string SQL_PRODUTOSGRADES_01 = "SELECT PRODUTO.PRODUTO_ID AS Item1, ",
             SQL_PRODUTOSGRADES_02 = "(SELECT ARQUIVO FROM PRODUTO_FOTO WHERE PRODUTO_FOTO.ID_PRODUTO = PRODUTO.PRODUTO_ID ORDER BY ORDEM LIMIT 1) AS Item2, ",
             SQL_PRODUTOSGRADES_03 = "COR1.DESCRICAO AS Item3, COR2.DESCRICAO AS Item4, ",
@@ -49,11 +49,11 @@ namespace commerce.ViewModels
             SQL_PRODUTOSGRADES_10 = "PRODGRADE_ITM.QNT_9 || '§' || PRODGRADE_ITM.QNT_10 || '§' || PRODGRADE_ITM.QNT_11 || '§' || PRODGRADE_ITM.QNT_12 || '§' || ",
             SQL_PRODUTOSGRADES_11 = "PRODGRADE_ITM.QNT_13 || '§' || PRODGRADE_ITM.QNT_14 || '§' || PRODGRADE_ITM.QNT_15 || '§' || PRODGRADE_ITM.QNT_16 || '§' || ",
             SQL_PRODUTOSGRADES_12 = "PRODGRADE_ITM.QNT_17 || '§' || PRODGRADE_ITM.QNT_18 || '§' || PRODGRADE_ITM.QNT_19 || '§' || PRODGRADE_ITM.QNT_20 AS Item14, ",
-            SQL_PRODUTOSGRADES_13 = "PRODGRADE.DESC_1 || '§' || PRODGRADE.DESC_2 || '§' || PRODGRADE.DESC_3 || '§' || PRODGRADE.DESC_4 || '§' || ",
-            SQL_PRODUTOSGRADES_14 = "PRODGRADE.DESC_5 || '§' || PRODGRADE.DESC_6 || '§' || PRODGRADE.DESC_7 || '§' || PRODGRADE.DESC_8 || '§' || ",
-            SQL_PRODUTOSGRADES_15 = "PRODGRADE.DESC_9 || '§' || PRODGRADE.DESC_10 || '§' || PRODGRADE.DESC_11 || '§' || PRODGRADE.DESC_12 || '§' || ",
-            SQL_PRODUTOSGRADES_16 = "PRODGRADE.DESC_13 || '§' || PRODGRADE.DESC_14 || '§' || PRODGRADE.DESC_15 || '§' || PRODGRADE.DESC_16 || '§' || ",
-            SQL_PRODUTOSGRADES_17 = "PRODGRADE.DESC_17 || '§' || PRODGRADE.DESC_18 || '§' || PRODGRADE.DESC_19 || '§' || PRODGRADE.DESC_20 AS Item15, ",
+            SQL_PRODUTOSGRADES_13 = "IFNULL(PRODGRADE.DESC_1, '') || '§' || IFNULL(PRODGRADE.DESC_2, '') || '§' || IFNULL(PRODGRADE.DESC_3, '') || '§' || IFNULL(PRODGRADE.DESC_4, '') || '§' || ",
+            SQL_PRODUTOSGRADES_14 = "IFNULL(PRODGRADE.DESC_5, '') || '§' || IFNULL(PRODGRADE.DESC_6, '') || '§' || IFNULL(PRODGRADE.DESC_7, '') || '§' || IFNULL(PRODGRADE.DESC_8, '') || '§' || ",
+            SQL_PRODUTOSGRADES_15 = "IFNULL(PRODGRADE.DESC_9, '') || '§' || IFNULL(PRODGRADE.DESC_10, '') || '§' || IFNULL(PRODGRADE.DESC_11, '') || '§' || IFNULL(PRODGRADE.DESC_12, '') || '§' || ",
+            SQL_PRODUTOSGRADES_16 = "IFNULL(PRODGRADE.DESC_13, '') || '§' || IFNULL(PRODGRADE.DESC_14, '') || '§' || IFNULL(PRODGRADE.DESC_15, '') || '§' || IFNULL(PRODGRADE.DESC_16, '') || '§' || ",
+            SQL_PRODUTOSGRADES_17 = "IFNULL(PRODGRADE.DESC_17, '') || '§' || IFNULL(PRODGRADE.DESC_18, '') || '§' || IFNULL(PRODGRADE.DESC_19, '') || '§' || IFNULL(PRODGRADE.DESC_20, '') AS Item15, ",
             SQL_PRODUTOSGRADES_18 = "ESTOQUE.ID_ESTOQUELOC AS Item16, ",
             SQL_PRODUTOSGRADES_19 = "PRODUTO.ID_GRUPO AS Item17, ",
             SQL_PRODUTOSGRADES_20 = "PRODUTO.ID_SUBG AS Item18 ",
