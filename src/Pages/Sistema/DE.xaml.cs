@@ -10,12 +10,10 @@ using commerce.ViewModels.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using commerce.Resources;
-using commerce.Util.Log;
 using commerce.Common;
 
 namespace commerce.Pages.Sistema
 {
-    [XamlFilePath("Pages/Sistema/ConfigPage.xaml")]
     public partial class ConfigPage : ContentPage
     {
         string Tema;
@@ -50,7 +48,7 @@ namespace commerce.Pages.Sistema
         {
             using (UserDialogs.Instance.Loading(AppResources.AguardeElipsis))
             {
-                await SimpleLog.backupLog();
+                await global::A.e.A();
             }
         }
 
@@ -72,7 +70,7 @@ namespace commerce.Pages.Sistema
                         var p = UserConfig.Instance.getString("SENHAUSU");
                         var host = UserConfig.Instance.getString("HOST");
                         DataSync.Instance.Cancel();
-                        FileSync.Instance.SyncStop();
+                        FileSync.Instance.Cancel();
                         // The drop waits until the data sync reports it has stopped, checking once
                         // a second, so the database is not removed under a running sync. If the
                         // sync never stops, this loop never ends.
