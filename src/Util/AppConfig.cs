@@ -608,13 +608,6 @@ namespace commerce.Util
 
         private string values;
 
-        /// <summary>
-        /// Setting with the flags of the product photo menu (brand, gender, line, collection,
-        /// stock, prices), at the positions of ORDEM_SIS.
-        /// </summary>
-        public const string ARRAY_SISTEMA = nameof(ARRAY_SISTEMA);
-        public enum ORDEM_SIS { mostraMarca, mostraGenero, mostraLinha, mostraColecao, mostraEstoques, mostraPrecos }
-
         public ConfigBooleanArray(string values)
         {
             this.values = values;
