@@ -615,15 +615,12 @@ namespace commerce.Util
     /// </summary>
     public class ConfigBooleanArray
     {
+        // Key of the product screens' flags (as ProdutoPageViewModel reads it) and the positions
+        // the photo menu reads (the same as Produtos_FotoPage_MenuControl).
+        public const string ARRAY_SISTEMA = "booleanArr";
+        public enum ORDEM_SIS { mostraEstoques = 7, mostraPrecos = 8, mostraMarca = 10, mostraGenero, mostraLinha, mostraColecao }
 
         private string values;
-
-        /// <summary>
-        /// Setting with the flags of the product photo menu (brand, gender, line, collection,
-        /// stock, prices), at the positions of ORDEM_SIS.
-        /// </summary>
-        public const string ARRAY_SISTEMA = nameof(ARRAY_SISTEMA);
-        public enum ORDEM_SIS { mostraMarca, mostraGenero, mostraLinha, mostraColecao, mostraEstoques, mostraPrecos }
 
         public ConfigBooleanArray(string values)
         {
