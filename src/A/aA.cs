@@ -1148,6 +1148,7 @@ namespace a
             A(nameof(FiltrosEmUso));
         }
 
+        private void A(string propertyName) => OnPropertyChanged(propertyName);
         private decimal[] Z() => qntGrade;
         private void A(decimal[] quantidades) => qntGrade = quantidades;
 
