@@ -27,7 +27,7 @@ namespace commerce
                 return null;
             }
 
-            return ImageSource.FromResource(Source, null);
+            return ImageSource.FromResource(Source, (System.Reflection.Assembly)null);
         }
     }
 }
