@@ -530,6 +530,20 @@ namespace commerce.Terminal
         public const string bottao_tutorial_auth_token = nameof(bottao_tutorial_auth_token);
         public const string VENDEDOR_ID_ACESSO_VENDAS = nameof(VENDEDOR_ID_ACESSO_VENDAS);
         public const string ID_INSTALACAO = nameof(ID_INSTALACAO);
+        // Price list (a.aA) and its product detail.
+        public const string PED_PROD_ESTOQUEZERAR = nameof(PED_PROD_ESTOQUEZERAR);
+        public const string PED_QNTSALTAR = nameof(PED_QNTSALTAR);
+        public const string PED_QNTSALTARQTDE = nameof(PED_QNTSALTARQTDE);
+        public const string PED_PROD_OPCAO_BENEF_ESCONDER = nameof(PED_PROD_OPCAO_BENEF_ESCONDER);
+        public const string COMERC_PED_KITPROMO_OLD = nameof(COMERC_PED_KITPROMO_OLD);
+        public const string PED_CAMPOSADD_SEMPREVISIVEIS = nameof(PED_CAMPOSADD_SEMPREVISIVEIS);
+        public const string PED_ESCONDER_FILTRO_KIT = nameof(PED_ESCONDER_FILTRO_KIT);
+        public const string PED_MANTER_DESCONTO = nameof(PED_MANTER_DESCONTO);
+        public const string PED_LIMPAR_BUSCA = nameof(PED_LIMPAR_BUSCA);
+        public const string PED_USAR_TABPRECO_UNIT = nameof(PED_USAR_TABPRECO_UNIT);
+        public const string PED_MOSTRAR_LIMITES = nameof(PED_MOSTRAR_LIMITES);
+        public const string PRODUTO_CONFIG_VALORES = nameof(PRODUTO_CONFIG_VALORES);
+        public const string PRODUTO_DETALHAR = nameof(PRODUTO_DETALHAR);
 
         /// <summary>
         /// Long date with short time, the standard "f" pattern of the current culture.
@@ -604,15 +618,12 @@ namespace commerce.Util
     /// </summary>
     public class ConfigBooleanArray
     {
+        // Key of the product screens' flags (as ProdutoPageViewModel reads it) and the positions
+        // the photo menu reads (the same as Produtos_FotoPage_MenuControl).
+        public const string ARRAY_SISTEMA = "booleanArr";
+        public enum ORDEM_SIS { mostraEstoques = 7, mostraPrecos = 8, mostraMarca = 10, mostraGenero, mostraLinha, mostraColecao }
 
         private string values;
-
-        /// <summary>
-        /// Setting with the flags of the product photo menu (brand, gender, line, collection,
-        /// stock, prices), at the positions of ORDEM_SIS.
-        /// </summary>
-        public const string ARRAY_SISTEMA = nameof(ARRAY_SISTEMA);
-        public enum ORDEM_SIS { mostraMarca, mostraGenero, mostraLinha, mostraColecao, mostraEstoques, mostraPrecos }
 
         public ConfigBooleanArray(string values)
         {

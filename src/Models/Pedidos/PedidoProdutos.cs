@@ -49,7 +49,7 @@ namespace commerce.Models.Pedidos
         public void Add(PedidoProduto item)
         {
             // The flag is raised before the list changes, so it is set even if the add fails.
-            global::A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
+            A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
             ((IList<PedidoProduto>)data).Add(item);
             // The backup row is written only once per item. Its id is stored on the item so that
             // Remove can delete the same row later. An item that already has a backup id, such as
@@ -67,7 +67,7 @@ namespace commerce.Models.Pedidos
         /// </summary>
         internal void AddNoBck(List<PedidoProduto> itens)
         {
-            global::A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
+            A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
             foreach (PedidoProduto itemBck in itens) {
                 ((IList<PedidoProduto>)data).Add(itemBck);
             }
@@ -75,7 +75,7 @@ namespace commerce.Models.Pedidos
 
         public void Clear()
         {
-            global::A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
+            A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
             ((IList<PedidoProduto>)data).Clear();
             // Clears every backup item along with the list. Calling code must not expect the
             // backup to survive Clear.
@@ -104,7 +104,7 @@ namespace commerce.Models.Pedidos
 
         public void Insert(int index, PedidoProduto item)
         {
-            global::A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
+            A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
             ((IList<PedidoProduto>)data).Insert(index, item);
         }
 
@@ -114,7 +114,7 @@ namespace commerce.Models.Pedidos
         /// </summary>
         public void Remove(Guid ProdutoID, Guid PedProdOperacaoID, Guid KitPromId, Guid EstoquelocId)
         {
-            global::A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
+            A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
             PedidoProduto ped = ((IList<PedidoProduto>)data).Where(f => f.ID_PRODUTO == ProdutoID && f.ID_PEDPRODOPERACAO == PedProdOperacaoID && f.ID_KITPROM == KitPromId && f.ID_ESTOQUELOC == EstoquelocId).FirstOrDefault();
             if (ped != null)
             {
@@ -124,7 +124,7 @@ namespace commerce.Models.Pedidos
 
         public bool Remove(PedidoProduto item)
         {
-            global::A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
+            A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
             // Read before removal, because the sub-order of the removed item is looked up
             // afterwards.
             int subPedidoId = item.SUBPEDIDO;
@@ -133,14 +133,14 @@ namespace commerce.Models.Pedidos
             // When the payment condition is chosen separately from the price table, removing an
             // item resets the order's condition and moves billing to the current month. The month
             // is stored as year * 100 + month, so July gives a value ending in 07.
-            if((global::A.S.Instance.parEmpresa().OptFinanceiro_CondPgto) && (!global::A.S.Instance.parEmpresa().OptFinanceiro_TabPrecoDaCondPgto)) {
-                global::A.S.Instance.OpcoesDeFaturamento.Condicao = null;
-                global::A.S.Instance.OpcoesDeFaturamento.AnoMes = (DateTime.Today.Year * 100) + DateTime.Today.Month;
+            if((A.S.Instance.parEmpresa().OptFinanceiro_CondPgto) && (!A.S.Instance.parEmpresa().OptFinanceiro_TabPrecoDaCondPgto)) {
+                A.S.Instance.OpcoesDeFaturamento.Condicao = null;
+                A.S.Instance.OpcoesDeFaturamento.AnoMes = (DateTime.Today.Year * 100) + DateTime.Today.Month;
 
-                PedidoSubpedido subped = global::A.S.Instance.subPedidos()[subPedidoId];
+                PedidoSubpedido subped = A.S.Instance.subPedidos()[subPedidoId];
                 // A fixed condition is kept. Otherwise the sub-order gets a modified clone, so its
                 // options are replaced rather than changed in place.
-                if ((subped?.OpcoesDeFaturamento() != null) && !global::A.S.Instance.condPgtoFixa()) {
+                if ((subped?.OpcoesDeFaturamento() != null) && !A.S.Instance.condPgtoFixa()) {
                     var opcoesDeFaturamentoSubped = subped?.OpcoesDeFaturamento().Clone();
 
                     opcoesDeFaturamentoSubped.Condicao = null;
@@ -159,7 +159,7 @@ namespace commerce.Models.Pedidos
 
         public void RemoveAt(int index)
         {
-            global::A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
+            A.S.Instance.subPedidos().DeveRecalcularSubpedidos = true;
             // Goes through Remove(item), so the backup row and payment reset happen here as well.
             // An index out of range throws before anything changes.
             var itemBck = ((IList<PedidoProduto>)data)[index];
@@ -228,49 +228,49 @@ namespace commerce.Models.Pedidos
             // of the checks decides which message is returned when several apply.
             if ((ID_KITPROM == Guid.Empty) || !LIBERAKITFECHADO)
             {
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupBonusByClient(ID_PRODGRUPO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByClient(ID_PRODGRUPO))
                 {
                     s = aka.bje.aBg();
                     return false;
                 }
 
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClient(ID_PRODGRUPO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClient(ID_PRODGRUPO))
                 {
                     s = aka.bje.aBH();
                     return false;
                 }
 
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientSubGrupos(ID_PRODSUBGRUPO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientSubGrupos(ID_PRODSUBGRUPO))
                 {
                     s = aka.bje.aBh();
                     return false;
                 }
 
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientProdutos(ID_PRODUTO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientProdutos(ID_PRODUTO))
                 {
                     s = aka.bje.aBI();
                     return false;
                 }
 
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClient(ID_PRODGRUPO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClient(ID_PRODGRUPO))
                 {
                     s = aka.bje.aBi();
                     return false;
                 }
 
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientSubGrupos(ID_PRODSUBGRUPO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientSubGrupos(ID_PRODSUBGRUPO))
                 {
                     s = aka.bje.aBJ();
                     return false;
                 }
 
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientProdutos(ID_PRODUTO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientProdutos(ID_PRODUTO))
                 {
                     s = aka.bje.aBj();
                     return false;
                 }
 
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupBonusByProvenanceProducts(ID_PRODUTO))
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByProvenanceProducts(ID_PRODUTO))
                 {
                     s = aka.bje.aBK();
                     return false;
@@ -278,18 +278,18 @@ namespace commerce.Models.Pedidos
             }
 
             // The brand and stock location block applies to every item, kits included.
-            if (global::A.S.Instance.produtosBloqueados().IsBlockedBrandStock(ID_MARCA, ID_ESTOQUELOC))
+            if (A.S.Instance.produtosBloqueados().IsBlockedBrandStock(ID_MARCA, ID_ESTOQUELOC))
             {
                 s = aka.bje.aBk();
                 return false;
             }
 
-            if (!(global::A.S.Instance.parEmpresa().OptPedido_PermMultGrpEsp))
+            if (!(A.S.Instance.parEmpresa().OptPedido_PermMultGrpEsp))
             {
                 // Same special group rule as step 11 of validaProduto: one group per order unless
                 // the option allows more. Products without a group may pass when permitted.
-                if (!(global::A.S.Instance.parEmpresa().OptPedido_PermPrdSemGrpEsp && (ID_PRODGRPESPP == Guid.Empty)))
-                    if ((from p in global::A.S.Instance.pedido() where ((p.ID_PRODGRPESP != Guid.Empty) && (p.ID_PRODGRPESP != ID_PRODGRPESPP)) select p).Count() > 0)
+                if (!(A.S.Instance.parEmpresa().OptPedido_PermPrdSemGrpEsp && (ID_PRODGRPESPP == Guid.Empty)))
+                    if ((from p in A.S.Instance.pedido() where ((p.ID_PRODGRPESP != Guid.Empty) && (p.ID_PRODGRPESP != ID_PRODGRPESPP)) select p).Count() > 0)
                     {
                         s = aka.bje.aBL();
                         return false;
@@ -300,9 +300,9 @@ namespace commerce.Models.Pedidos
             s = aka.bje.aBl();
             // When the representative is not chosen on screen, the order takes the representative
             // of the item being added.
-            if (!global::A.S.Instance.parEmpresa().OptRepres_MostraSelecao && ID_REPRES != Guid.Empty)
+            if (!A.S.Instance.parEmpresa().OptRepres_MostraSelecao && ID_REPRES != Guid.Empty)
             {
-                global::A.S.Instance.IDRepres = ID_REPRES;
+                A.S.Instance.IDRepres = ID_REPRES;
             }
 
             PedidoProduto itemBck = new PedidoProduto();
@@ -373,16 +373,16 @@ namespace commerce.Models.Pedidos
             itemBck.ID_REPRES = ID_REPRES;
             // Order-level values are copied onto each item when it is added. Changing them later
             // does not update items already in the list. Missing objects are stored as Guid.Empty.
-            itemBck.ID_COND_PGTO = global::A.S.Instance.OpcoesDeFaturamento.Condicao?.COND_PGTO_ID ?? default(Guid);
-            itemBck.FATPROG_ANOMES = global::A.S.Instance.OpcoesDeFaturamento.AnoMes;
-            itemBck.DATAFAT = global::A.S.Instance.OpcoesDeFaturamento.Data;
-            itemBck.ID_PORTADOR = global::A.S.Instance.OpcoesDeFaturamento.Portador?.PORTADOR_ID ?? default(Guid);
-            itemBck.DATASEMANAFAT = global::A.S.Instance.OpcoesDeFaturamento.Semana;
-            itemBck.ID_VENDEDOR = global::A.S.Instance.Vendedor?.VENDEDOR_ID ?? default(Guid);
-            itemBck.ID_SUPERVISOR = global::A.S.Instance.Supervisor?.SUPERVISOR_ID ?? default(Guid);
-            itemBck.ID_CLIENTE = global::A.S.Instance.Cliente?.CLIENTE_ID ?? default(Guid);
-            itemBck.PEDIDO_OBS = global::A.S.Instance.Observacoes;
-            itemBck.ORDEMC = global::A.S.Instance.OrdemDeCompra;
+            itemBck.ID_COND_PGTO = A.S.Instance.OpcoesDeFaturamento.Condicao?.COND_PGTO_ID ?? default(Guid);
+            itemBck.FATPROG_ANOMES = A.S.Instance.OpcoesDeFaturamento.AnoMes;
+            itemBck.DATAFAT = A.S.Instance.OpcoesDeFaturamento.Data;
+            itemBck.ID_PORTADOR = A.S.Instance.OpcoesDeFaturamento.Portador?.PORTADOR_ID ?? default(Guid);
+            itemBck.DATASEMANAFAT = A.S.Instance.OpcoesDeFaturamento.Semana;
+            itemBck.ID_VENDEDOR = A.S.Instance.Vendedor?.VENDEDOR_ID ?? default(Guid);
+            itemBck.ID_SUPERVISOR = A.S.Instance.Supervisor?.SUPERVISOR_ID ?? default(Guid);
+            itemBck.ID_CLIENTE = A.S.Instance.Cliente?.CLIENTE_ID ?? default(Guid);
+            itemBck.PEDIDO_OBS = A.S.Instance.Observacoes;
+            itemBck.ORDEMC = A.S.Instance.OrdemDeCompra;
             // Add writes the backup row, because the new item has no backup id yet.
             Add(itemBck);
             s = aka.bje.Dd();
@@ -402,6 +402,31 @@ namespace commerce.Models.Pedidos
             public object ParamRet1 { get; set; }
             public object ParamRet2 { get; set; }
             public object ParamRet3 { get; set; }
+        }
+
+        /// <summary>
+        /// The results the price list's add step (a.aA.z) switches on. The ones it handles in its
+        /// own way are the validator's codes under the names it gives them; its other cases name
+        /// results this validator does not give, and any code without a name here is shown with
+        /// its PedidoErros message.
+        /// </summary>
+        public enum ValidaProdutoResultRetorno
+        {
+            ERROR = RetornoValidaProduto.ERR_INDEFINIDO,
+            EXISTENTE = RetornoValidaProduto.ALT_INCLUSAODEITENSCOMQUANTIDADEZERO,
+            QTDZERO = RetornoValidaProduto.ERR_INCLUSAODEITENSCOMQUANTIDADEZERO,
+            TABELAZERO = RetornoValidaProduto.ERR_TABPRECOINEXISTENTE,
+            ESTOQUEINDISPONIVEL = RetornoValidaProduto.ERR_CONFEREESTOQUE,
+            PRENCONFESTOQUE = RetornoValidaProduto.ALT_CONFEREESTOQUE,
+            ESTOQUEINDISPONIVELEMB = RetornoValidaProduto.ERR_EMBALAGEMFECHADA,
+            PRENCONF = RetornoValidaProduto.ALT_VALORFINALZERO,
+            VALORNETOQTD = RetornoValidaProduto.ERR_DESCONTOMAIORQUEPERMITIDO,
+            SUBSTITUIDUPLICA = RetornoValidaProduto.ALT_PRODUTOJAINCLUSO,
+            EXCECAO = 100, ACIMALIMITEDESC, PERCENTUAL, COEFICIENTE, ESTOQUEINDISPONIVELLIMITE, ESTOQUEINDISPONIVELEMBLIMITE,
+            ESTOQUEINDISPONIVELLIMITE2, ESTOQUEINDISPONIVELEMBLIMITE2, GRUPFLEXOBRIG, GRUPREPOBRIG, NOVOFLEX, ABAIXOMINIMO,
+            ACIMAMAXIMO, MULTIPLO, VALORMINIMO, VALORNETO, VALORNETOQTDZERO, CFP, GRUPMARCAOBRIG, AGRUPFAMILIAOBRIG, QTDGZLIMIT,
+            GRUPPROFOBRIG, DTENTGZLIMIT, KITQUANTIDADE, NRLOTEOBG, NRNOTAOBG, SERIEFLEX, GRUPLOCALOBRIG, PRGZOBG, CUUMVENDELIMIT,
+            CUUMBONELIMIT
         }
 
         /// <summary>
@@ -444,49 +469,49 @@ namespace commerce.Models.Pedidos
             // Steps 1 to 7 use the same block rules as AdicionaProduto. Here they only report and
             // never stop the later checks.
             if (ValidacoesAIgnorar < 1) {
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClient(Produto.ID_PRODGRUPO)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClient(Produto.ID_PRODGRUPO)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODGRUPORAMOATIV));
                 }
                 ValidacoesAIgnorar = 1;
             }
 
             if (ValidacoesAIgnorar < 2) {
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientSubGrupos(Produto.ID_PRODSUBGRP)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientSubGrupos(Produto.ID_PRODSUBGRP)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODSUBGRUPORAMOATIV));
                 }
                 ValidacoesAIgnorar = 2;
             }
 
             if (ValidacoesAIgnorar < 3) {
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientProdutos(Produto.PRODUTO_ID)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByActivityBranchByClientProdutos(Produto.PRODUTO_ID)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODUTORAMOATIV));
                 }
                 ValidacoesAIgnorar = 3;
             }
 
             if (ValidacoesAIgnorar < 4) {
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClient(Produto.ID_PRODGRUPO)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClient(Produto.ID_PRODGRUPO)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODGRUPOCONCEITO));
                 }
                 ValidacoesAIgnorar = 4;
             }
 
             if (ValidacoesAIgnorar < 5) {
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientSubGrupos(Produto.ID_PRODSUBGRP)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientSubGrupos(Produto.ID_PRODSUBGRP)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODSUBGRUPOCONCEITO));
                 }
                 ValidacoesAIgnorar = 5;
             }
 
             if (ValidacoesAIgnorar < 6) {
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientProdutos(Produto.PRODUTO_ID)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupConceptBonusByClientProdutos(Produto.PRODUTO_ID)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODUTOCONCEITO));
                 }
                 ValidacoesAIgnorar = 6;
             }
 
             if (ValidacoesAIgnorar < 7) {
-                if (global::A.S.Instance.produtosBloqueados().IsProductGroupBonusByProvenanceProducts(Produto.PRODUTO_ID)) {
+                if (A.S.Instance.produtosBloqueados().IsProductGroupBonusByProvenanceProducts(Produto.PRODUTO_ID)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOPRODUTOCLIENTE));
                 }
                 ValidacoesAIgnorar = 7;
@@ -495,18 +520,18 @@ namespace commerce.Models.Pedidos
             Guid ReprProdBloqProdFabrica;
             // The factory checks only run while the block option is on. Neither moves the cursor
             // to 8, so they run again whenever the cursor is still below 8 or 9.
-            if ((global::A.S.Instance.produtosBloqueados().HasRepresBlocks) && (ValidacoesAIgnorar < 8)) {
+            if ((A.S.Instance.produtosBloqueados().HasRepresBlocks) && (ValidacoesAIgnorar < 8)) {
 
-                if (global::A.S.Instance.produtosBloqueados().GetBlockedRepres(global::A.S.Instance.estoque().EstoqueLocal, Produto.ID_REPRES, out ReprProdBloqProdFabrica)) {
+                if (A.S.Instance.produtosBloqueados().GetBlockedRepres(A.S.Instance.estoque().EstoqueLocal, Produto.ID_REPRES, out ReprProdBloqProdFabrica)) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOFABRICACOMFABRICA, Produto.ID_REPRES, ReprProdBloqProdFabrica));
                 }
             }
             Guid ReprBloqProdFabrica;
             // This check adds no result. When it matches, it moves the cursor to 9, which also
             // skips the factory check above on any later pass with the same value.
-            if ((global::A.S.Instance.produtosBloqueados().HasGroupsBlocks) && (ValidacoesAIgnorar < 9)) {
+            if ((A.S.Instance.produtosBloqueados().HasGroupsBlocks) && (ValidacoesAIgnorar < 9)) {
 
-                if (global::A.S.Instance.produtosBloqueados().GetBlockedGroup(global::A.S.Instance.estoque().EstoqueLocal, Produto.ID_PRODGRUPO, out ReprBloqProdFabrica)) {
+                if (A.S.Instance.produtosBloqueados().GetBlockedGroup(A.S.Instance.estoque().EstoqueLocal, Produto.ID_PRODGRUPO, out ReprBloqProdFabrica)) {
                     ValidacoesAIgnorar = 9;
                 }
             }
@@ -514,22 +539,22 @@ namespace commerce.Models.Pedidos
             // Different representatives in one order are only rejected when the order is not split
             // by representative, the order already has items, and both ids are set. An empty id on
             // either side never triggers this.
-            if ((!global::A.S.Instance.parEmpresa().OptPedido_SepararPorRepres) && (ValidacoesAIgnorar < 10)) {
+            if ((!A.S.Instance.parEmpresa().OptPedido_SepararPorRepres) && (ValidacoesAIgnorar < 10)) {
 
-                if ((!global::A.S.Instance.parEmpresa().OptMultiRepres_IncDif) && (global::A.S.Instance.pedido().Count > 0)
-                && Produto.ID_REPRES != Guid.Empty && global::A.S.Instance.IDRepres != Guid.Empty && global::A.S.Instance.IDRepres != Produto.ID_REPRES) {
+                if ((!A.S.Instance.parEmpresa().OptMultiRepres_IncDif) && (A.S.Instance.pedido().Count > 0)
+                && Produto.ID_REPRES != Guid.Empty && A.S.Instance.IDRepres != Guid.Empty && A.S.Instance.IDRepres != Produto.ID_REPRES) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOMULTIPLASFABRICAS));
                 }
                 ValidacoesAIgnorar = 10;
             }
 
             if (ValidacoesAIgnorar < 11) {
-                if (!(global::A.S.Instance.parEmpresa().OptPedido_PermMultGrpEsp)) {
-                    if (!(global::A.S.Instance.parEmpresa().OptPedido_PermPrdSemGrpEsp && (Produto.ID_PRODGRPESP == Guid.Empty))) {
+                if (!(A.S.Instance.parEmpresa().OptPedido_PermMultGrpEsp)) {
+                    if (!(A.S.Instance.parEmpresa().OptPedido_PermPrdSemGrpEsp && (Produto.ID_PRODGRPESP == Guid.Empty))) {
                         // With the multi-group option off, one special group per order is allowed.
                         // Items without a group are ignored here, and a product without a group
                         // passes when OptPedido_PermPrdSemGrpEsp is on.
-                        if ((from p in global::A.S.Instance.pedido() where ((p.ID_PRODGRPESP != Guid.Empty) && (p.ID_PRODGRPESP != Produto.ID_PRODGRPESP)) select p).Count() > 0) {
+                        if ((from p in A.S.Instance.pedido() where ((p.ID_PRODGRPESP != Guid.Empty) && (p.ID_PRODGRPESP != Produto.ID_PRODGRPESP)) select p).Count() > 0) {
                             ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_BLOQUEIOMULTIPLOSGRUPOSESPECIAIS));
                         }
                     }
@@ -547,7 +572,7 @@ namespace commerce.Models.Pedidos
             if (ValidacoesAIgnorar < 14) {
                 // Compares the current item count, before this product is added. With
                 // OptMaxItemPed = 30, the 31st product fails because Count is already 30.
-                if (global::A.S.Instance.pedido().Count >= global::A.S.Instance.parEmpresa().OptMaxItemPed) {
+                if (A.S.Instance.pedido().Count >= A.S.Instance.parEmpresa().OptMaxItemPed) {
                     ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_NUMEROMAXIMODEPRODUTOSPORPEDIDO));
                 }
                 ValidacoesAIgnorar = 14;
@@ -557,7 +582,7 @@ namespace commerce.Models.Pedidos
                 // Anything at or below 0.0001 counts as zero. The company option only decides
                 // whether this is an alert (ALT_) or an error (ERR_).
                 if (QUANTIDADE <= new decimal(.0001)) {
-                    if (global::A.S.Instance.parEmpresa().OptPedido_QuantZero) {
+                    if (A.S.Instance.parEmpresa().OptPedido_QuantZero) {
                         ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ALT_INCLUSAODEITENSCOMQUANTIDADEZERO));
                     } else {
                         ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_INCLUSAODEITENSCOMQUANTIDADEZERO));
@@ -586,12 +611,12 @@ namespace commerce.Models.Pedidos
                 // alert option nor the check option is on, a shortage adds nothing. The alert
                 // option wins when both are on.
                 if (!Produto.Estoque_NaoConferir) {
-                    decimal EstoqueLocalAtual = global::A.S.Instance.estoque().leEstoque(Produto.PRODUTO_ID, global::A.S.Instance.estoque().EstoqueLocal);
+                    decimal EstoqueLocalAtual = A.S.Instance.estoque().leEstoque(Produto.PRODUTO_ID, A.S.Instance.estoque().EstoqueLocal);
                     {
                         if (QUANTIDADE > EstoqueLocalAtual) {
-                            if (global::A.S.Instance.parEmpresa().OptEstoque_AlertarEstoque) {
+                            if (A.S.Instance.parEmpresa().OptEstoque_AlertarEstoque) {
                                 ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ALT_CONFEREESTOQUE));
-                            } else if (global::A.S.Instance.parEmpresa().OptEstoque_ConferirEstoque) {
+                            } else if (A.S.Instance.parEmpresa().OptEstoque_ConferirEstoque) {
                                 ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_CONFEREESTOQUE));
                             }
                         }
@@ -607,10 +632,10 @@ namespace commerce.Models.Pedidos
                 // Sales always honour closed packaging. The other operations honour it only when
                 // their own company option is on.
                 if ((ID_PEDPRODOPERACAO == Operacao.Venda) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Troca) && global::A.S.Instance.parEmpresa().OptTroca_UsarEmbFechada) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && global::A.S.Instance.parEmpresa().OptBonif_UsarEmbFechada) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Comodato) && global::A.S.Instance.parEmpresa().OptComodato_UsarEmbFechada) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Brinde) && global::A.S.Instance.parEmpresa().OptBrinde_UsarEmbFechada)) {
+                    ((ID_PEDPRODOPERACAO == Operacao.Troca) && A.S.Instance.parEmpresa().OptTroca_UsarEmbFechada) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && A.S.Instance.parEmpresa().OptBonif_UsarEmbFechada) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Comodato) && A.S.Instance.parEmpresa().OptComodato_UsarEmbFechada) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Brinde) && A.S.Instance.parEmpresa().OptBrinde_UsarEmbFechada)) {
                     PROD_EMBFECHADA = ((Produto.EMBFECHADA || (EMBFECHVENDA == 1)));
                 }
 
@@ -636,7 +661,7 @@ namespace commerce.Models.Pedidos
                 // Only sales are checked for a near-zero final value, meaning anything below 0.01.
                 // Exchanges, bonuses, loans and gifts may total zero.
                 if ((ID_PEDPRODOPERACAO == Operacao.Venda) && (PRECOVEN < new decimal(.01))) {
-                    if (global::A.S.Instance.parEmpresa().OptPedido_PermSubtotalZero) {
+                    if (A.S.Instance.parEmpresa().OptPedido_PermSubtotalZero) {
                         ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ALT_VALORFINALZERO));
                     } else {
                         ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_VALORFINALZERO));
@@ -649,11 +674,11 @@ namespace commerce.Models.Pedidos
                 // The 0.00009 margin stops decimal noise from counting as a price increase. With
                 // PrecoTab 10.00, a PRECOUNIT of 10.00009 is still accepted.
                 if (PRECOUNIT > (Produto.PrecoTab + new decimal(.00009))) {
-                    if (((ID_PEDPRODOPERACAO == Operacao.Venda) && !global::A.S.Instance.parEmpresa().OptEditarPreco_PermiteAcrescimo) ||
-                        ((ID_PEDPRODOPERACAO == Operacao.Troca) && !global::A.S.Instance.parEmpresa().OptTroca_PermiteAcrescimo) ||
-                        ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && !global::A.S.Instance.parEmpresa().OptBonif_PermiteAcrescimo) ||
-                        ((ID_PEDPRODOPERACAO == Operacao.Comodato) && !global::A.S.Instance.parEmpresa().OptComodato_PermiteAcrescimo) ||
-                        ((ID_PEDPRODOPERACAO == Operacao.Brinde) && !global::A.S.Instance.parEmpresa().OptBrinde_PermiteAcrescimo)) {
+                    if (((ID_PEDPRODOPERACAO == Operacao.Venda) && !A.S.Instance.parEmpresa().OptEditarPreco_PermiteAcrescimo) ||
+                        ((ID_PEDPRODOPERACAO == Operacao.Troca) && !A.S.Instance.parEmpresa().OptTroca_PermiteAcrescimo) ||
+                        ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && !A.S.Instance.parEmpresa().OptBonif_PermiteAcrescimo) ||
+                        ((ID_PEDPRODOPERACAO == Operacao.Comodato) && !A.S.Instance.parEmpresa().OptComodato_PermiteAcrescimo) ||
+                        ((ID_PEDPRODOPERACAO == Operacao.Brinde) && !A.S.Instance.parEmpresa().OptBrinde_PermiteAcrescimo)) {
                         ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_PERMITEACRESCIMO));
                     }
                 }
@@ -662,11 +687,11 @@ namespace commerce.Models.Pedidos
 
             if (ValidacoesAIgnorar < 22) {
                 if (PRECOUNIT < Produto.PrecoTab) {
-                    if (((ID_PEDPRODOPERACAO == Operacao.Venda) && !global::A.S.Instance.parEmpresa().OptEditarPreco_PermiteDesconto) ||
-                        ((ID_PEDPRODOPERACAO == Operacao.Troca) && !global::A.S.Instance.parEmpresa().OptTroca_PermiteDesconto) ||
-                        ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && !global::A.S.Instance.parEmpresa().OptBonif_PermiteDesconto) ||
-                        ((ID_PEDPRODOPERACAO == Operacao.Comodato) && !global::A.S.Instance.parEmpresa().OptComodato_PermiteDesconto) ||
-                        ((ID_PEDPRODOPERACAO == Operacao.Brinde) && !global::A.S.Instance.parEmpresa().OptBrinde_PermiteDesconto)) {
+                    if (((ID_PEDPRODOPERACAO == Operacao.Venda) && !A.S.Instance.parEmpresa().OptEditarPreco_PermiteDesconto) ||
+                        ((ID_PEDPRODOPERACAO == Operacao.Troca) && !A.S.Instance.parEmpresa().OptTroca_PermiteDesconto) ||
+                        ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && !A.S.Instance.parEmpresa().OptBonif_PermiteDesconto) ||
+                        ((ID_PEDPRODOPERACAO == Operacao.Comodato) && !A.S.Instance.parEmpresa().OptComodato_PermiteDesconto) ||
+                        ((ID_PEDPRODOPERACAO == Operacao.Brinde) && !A.S.Instance.parEmpresa().OptBrinde_PermiteDesconto)) {
                         ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_PERMITEDESCONTO));
                     }
                 }
@@ -683,17 +708,17 @@ namespace commerce.Models.Pedidos
             bool PROD_BLOQUEIOPARABONIFICACAO;
             bool PROD_BLOQUEIOPARACOMODATO;
             bool PROD_BLOQUEIOPARABRINDE;
-            PROD_BLOQUEIOPARATROCA = (global::A.S.Instance.parEmpresa().OptEditarPreco_PermiteTroca || global::A.S.Instance.parEmpresa().OptPedido_UsarTroca) ? Produto.BloqueadoTroca : true;
-            PROD_BLOQUEIOPARABONIFICACAO = (global::A.S.Instance.parEmpresa().OptEditarPreco_PermiteBonif || global::A.S.Instance.parEmpresa().OptPedido_UsarBonif) ? Produto.BloqueadoBonificacao : true;
-            PROD_BLOQUEIOPARACOMODATO = (global::A.S.Instance.parEmpresa().OptEditarPreco_PermiteComodato || global::A.S.Instance.parEmpresa().OptPedido_UsarComodato) ? Produto.BloqueadoComodato : true;
-            PROD_BLOQUEIOPARABRINDE = (global::A.S.Instance.parEmpresa().OptEditarPreco_PermiteBrinde || global::A.S.Instance.parEmpresa().OptPedido_UsarBrinde) ? Produto.BloqueadoBrinde : true;
+            PROD_BLOQUEIOPARATROCA = (A.S.Instance.parEmpresa().OptEditarPreco_PermiteTroca || A.S.Instance.parEmpresa().OptPedido_UsarTroca) ? Produto.BloqueadoTroca : true;
+            PROD_BLOQUEIOPARABONIFICACAO = (A.S.Instance.parEmpresa().OptEditarPreco_PermiteBonif || A.S.Instance.parEmpresa().OptPedido_UsarBonif) ? Produto.BloqueadoBonificacao : true;
+            PROD_BLOQUEIOPARACOMODATO = (A.S.Instance.parEmpresa().OptEditarPreco_PermiteComodato || A.S.Instance.parEmpresa().OptPedido_UsarComodato) ? Produto.BloqueadoComodato : true;
+            PROD_BLOQUEIOPARABRINDE = (A.S.Instance.parEmpresa().OptEditarPreco_PermiteBrinde || A.S.Instance.parEmpresa().OptPedido_UsarBrinde) ? Produto.BloqueadoBrinde : true;
 
             // -1 means no kit limit was found. The discount and increase limits further down fall
             // back to the product's own limits in that case.
             decimal kitProm_DescMax = -1;
             decimal kitProm_AcresMax = -1;
 
-            if (global::A.S.Instance.parEmpresa().OptEdtPreco_KitProm) {
+            if (A.S.Instance.parEmpresa().OptEdtPreco_KitProm) {
                 if (KITPROM != null) {
                     List<KITPROMITM> _lstKITPROMITM;
                     List<KITPROMITMGRP> _lstKITPROMITMGRP;
@@ -945,18 +970,18 @@ namespace commerce.Models.Pedidos
                     // Outside sales, kit items have their own permission options for prices above
                     // or below the table price. Sales are not covered by these two checks.
                     if (PRECOUNIT > (Produto.PrecoTab + new decimal(.00009))) {
-                        if (((ID_PEDPRODOPERACAO == Operacao.Troca) && !global::A.S.Instance.parEmpresa().OptTroca_PermiteAcrescimoKitProm) ||
-                            ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && !global::A.S.Instance.parEmpresa().OptBonif_PermiteAcrescimoKitProm) ||
-                            ((ID_PEDPRODOPERACAO == Operacao.Comodato) && !global::A.S.Instance.parEmpresa().OptComodato_PermiteAcrescimoKitProm) ||
-                            ((ID_PEDPRODOPERACAO == Operacao.Brinde) && !global::A.S.Instance.parEmpresa().OptBrinde_PermiteAcrescimoKitProm)) {
+                        if (((ID_PEDPRODOPERACAO == Operacao.Troca) && !A.S.Instance.parEmpresa().OptTroca_PermiteAcrescimoKitProm) ||
+                            ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && !A.S.Instance.parEmpresa().OptBonif_PermiteAcrescimoKitProm) ||
+                            ((ID_PEDPRODOPERACAO == Operacao.Comodato) && !A.S.Instance.parEmpresa().OptComodato_PermiteAcrescimoKitProm) ||
+                            ((ID_PEDPRODOPERACAO == Operacao.Brinde) && !A.S.Instance.parEmpresa().OptBrinde_PermiteAcrescimoKitProm)) {
                             ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_KITPROMOCIONAL_PERMITEACRESCIMO));
                         }
                     }
                     if (PRECOUNIT < Produto.PrecoTab) {
-                        if (((ID_PEDPRODOPERACAO == Operacao.Troca) && !global::A.S.Instance.parEmpresa().OptTroca_PermiteDescontoKitProm) ||
-                            ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && !global::A.S.Instance.parEmpresa().OptBonif_PermiteDescontoKitProm) ||
-                            ((ID_PEDPRODOPERACAO == Operacao.Comodato) && !global::A.S.Instance.parEmpresa().OptComodato_PermiteDescontoKitProm) ||
-                            ((ID_PEDPRODOPERACAO == Operacao.Brinde) && !global::A.S.Instance.parEmpresa().OptBrinde_PermiteDescontoKitProm)) {
+                        if (((ID_PEDPRODOPERACAO == Operacao.Troca) && !A.S.Instance.parEmpresa().OptTroca_PermiteDescontoKitProm) ||
+                            ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && !A.S.Instance.parEmpresa().OptBonif_PermiteDescontoKitProm) ||
+                            ((ID_PEDPRODOPERACAO == Operacao.Comodato) && !A.S.Instance.parEmpresa().OptComodato_PermiteDescontoKitProm) ||
+                            ((ID_PEDPRODOPERACAO == Operacao.Brinde) && !A.S.Instance.parEmpresa().OptBrinde_PermiteDescontoKitProm)) {
                             ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_KITPROMOCIONAL_PERMITEDESCONTO));
                         }
                     }
@@ -969,10 +994,10 @@ namespace commerce.Models.Pedidos
             }
 
             if (ValidacoesAIgnorar < 25) {
-                if (global::A.S.Instance.parEmpresa().OptPedido_UsarBonif || global::A.S.Instance.parEmpresa().OptPedido_UsarTroca || global::A.S.Instance.parEmpresa().OptPedido_UsarComodato || global::A.S.Instance.parEmpresa().OptPedido_UsarBrinde) {
+                if (A.S.Instance.parEmpresa().OptPedido_UsarBonif || A.S.Instance.parEmpresa().OptPedido_UsarTroca || A.S.Instance.parEmpresa().OptPedido_UsarComodato || A.S.Instance.parEmpresa().OptPedido_UsarBrinde) {
                     // When any non-sale operation is enabled, every item must use the operation
                     // chosen for the order.
-                    if (ID_PEDPRODOPERACAO != global::A.S.Instance.PedProdOperacaoID)
+                    if (ID_PEDPRODOPERACAO != A.S.Instance.PedProdOperacaoID)
                         ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_OPERACAODIFERENTEPEDIDO));
                 }
 
@@ -1003,22 +1028,22 @@ namespace commerce.Models.Pedidos
             decimal DescMaxCli;
             // The client limit applies only when the operation's option is on. Otherwise 100 means
             // any discount passes.
-            if (((ID_PEDPRODOPERACAO == Operacao.Venda) && global::A.S.Instance.parEmpresa().OptEdtPreco_LimCliente) ||
-                ((ID_PEDPRODOPERACAO == Operacao.Troca) && global::A.S.Instance.parEmpresa().OptTroca_LimiteCliente) ||
-                ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && global::A.S.Instance.parEmpresa().OptBonif_LimiteCliente) ||
-                ((ID_PEDPRODOPERACAO == Operacao.Comodato) && global::A.S.Instance.parEmpresa().OptComodato_LimiteCliente) ||
-                ((ID_PEDPRODOPERACAO == Operacao.Brinde) && global::A.S.Instance.parEmpresa().OptBrinde_LimiteCliente)) {
-                DescMaxCli = global::A.S.Instance.Cliente.LIMDESC;
+            if (((ID_PEDPRODOPERACAO == Operacao.Venda) && A.S.Instance.parEmpresa().OptEdtPreco_LimCliente) ||
+                ((ID_PEDPRODOPERACAO == Operacao.Troca) && A.S.Instance.parEmpresa().OptTroca_LimiteCliente) ||
+                ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && A.S.Instance.parEmpresa().OptBonif_LimiteCliente) ||
+                ((ID_PEDPRODOPERACAO == Operacao.Comodato) && A.S.Instance.parEmpresa().OptComodato_LimiteCliente) ||
+                ((ID_PEDPRODOPERACAO == Operacao.Brinde) && A.S.Instance.parEmpresa().OptBrinde_LimiteCliente)) {
+                DescMaxCli = A.S.Instance.Cliente.LIMDESC;
             } else {
                 DescMaxCli = 100;
             }
 
             decimal DescMaxProd;
-            if (((ID_PEDPRODOPERACAO == Operacao.Venda) && global::A.S.Instance.parEmpresa().OptEdtPreco_LimProduto) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Troca) && global::A.S.Instance.parEmpresa().OptTroca_LimiteProduto) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && global::A.S.Instance.parEmpresa().OptBonif_LimiteProduto) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Comodato) && global::A.S.Instance.parEmpresa().OptComodato_LimiteCliente) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Brinde) && global::A.S.Instance.parEmpresa().OptBrinde_LimiteCliente)) {
+            if (((ID_PEDPRODOPERACAO == Operacao.Venda) && A.S.Instance.parEmpresa().OptEdtPreco_LimProduto) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Troca) && A.S.Instance.parEmpresa().OptTroca_LimiteProduto) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && A.S.Instance.parEmpresa().OptBonif_LimiteProduto) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Comodato) && A.S.Instance.parEmpresa().OptComodato_LimiteCliente) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Brinde) && A.S.Instance.parEmpresa().OptBrinde_LimiteCliente)) {
                 // A kit limit found above takes precedence over the product's own limit.
                 if (kitProm_DescMax != -1) {
                     DescMaxProd = kitProm_DescMax;
@@ -1030,11 +1055,11 @@ namespace commerce.Models.Pedidos
             }
 
             decimal AcresMaxProd;
-            if (((ID_PEDPRODOPERACAO == Operacao.Venda) && global::A.S.Instance.parEmpresa().OptEdtPreco_LimAcresProd) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Troca) && global::A.S.Instance.parEmpresa().OptTroca_LimiteAcresProduto) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && global::A.S.Instance.parEmpresa().OptBonif_LimiteAcresProduto) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Comodato) && global::A.S.Instance.parEmpresa().OptComodato_LimiteAcresProduto) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Brinde) && global::A.S.Instance.parEmpresa().OptBrinde_LimiteAcresProduto)) {
+            if (((ID_PEDPRODOPERACAO == Operacao.Venda) && A.S.Instance.parEmpresa().OptEdtPreco_LimAcresProd) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Troca) && A.S.Instance.parEmpresa().OptTroca_LimiteAcresProduto) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && A.S.Instance.parEmpresa().OptBonif_LimiteAcresProduto) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Comodato) && A.S.Instance.parEmpresa().OptComodato_LimiteAcresProduto) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Brinde) && A.S.Instance.parEmpresa().OptBrinde_LimiteAcresProduto)) {
                 // Increase limits are stored negated so they can be compared with PERCDESC, which
                 // is negative for increases. decimal.MinValue turns the check off.
                 if (kitProm_AcresMax != -1) {
@@ -1055,8 +1080,8 @@ namespace commerce.Models.Pedidos
 
             // A differentiated group discount adds its DESCMAX on top, but only when the caller
             // passed an ID_PRODGRPDESC.
-            if (!(ID_PRODGRPDESC == Guid.Empty) && (global::A.S.Instance.kitProm().GrpProdRow.ContainsKey(Produto.ID_PRODGRUPO)))
-                PrecoMinimo += global::A.S.Instance.kitProm().GrpProdRow[Produto.ID_PRODGRUPO].DESCMAX;
+            if (!(ID_PRODGRPDESC == Guid.Empty) && (A.S.Instance.kitProm().GrpProdRow.ContainsKey(Produto.ID_PRODGRUPO)))
+                PrecoMinimo += A.S.Instance.kitProm().GrpProdRow[Produto.ID_PRODGRUPO].DESCMAX;
 
             decimal PERCDESC;
             PERCDESC = 0;
@@ -1086,8 +1111,8 @@ namespace commerce.Models.Pedidos
             if (ValidacoesAIgnorar < 28) {
                 // Duplicate detection uses ProdutoIncluso's operation rules, not an exact match.
                 // Products that skip the stock check also skip this step.
-                if (!(Produto.Estoque_NaoConferir) && global::A.S.Instance.pedido().ProdutoIncluso(Produto.PRODUTO_ID, ID_PEDPRODOPERACAO, KITPROM?.KITPROM_ID ?? Guid.Empty, Produto.EstoqueLoc?.ESTOQUELOC_ID ?? Guid.Empty)) {
-                    if (global::A.S.Instance.parEmpresa().OptPedido_RepetProd) {
+                if (!(Produto.Estoque_NaoConferir) && A.S.Instance.pedido().ProdutoIncluso(Produto.PRODUTO_ID, ID_PEDPRODOPERACAO, KITPROM?.KITPROM_ID ?? Guid.Empty, Produto.EstoqueLoc?.ESTOQUELOC_ID ?? Guid.Empty)) {
+                    if (A.S.Instance.parEmpresa().OptPedido_RepetProd) {
                         ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ALT_PRODUTOJAINCLUSO));
                     } else {
                         ret.Add(new ValidaProdutoResult(RetornoValidaProduto.ERR_PRODUTOJAINCLUSO));
@@ -1128,11 +1153,11 @@ namespace commerce.Models.Pedidos
                 {
                     bool bCarrega = (uiIDOperacao == Guid.Empty);
 
-                    if (!(global::A.S.Instance.parEmpresa().OptTroca_RepetProd) && (uiIDOperacao == Operacao.Troca)) {
+                    if (!(A.S.Instance.parEmpresa().OptTroca_RepetProd) && (uiIDOperacao == Operacao.Troca)) {
                         bCarrega = true;
                     }
 
-                    if (!(global::A.S.Instance.parEmpresa().OptBonif_RepetProd) && (uiIDOperacao == Operacao.Bonificacao)) {
+                    if (!(A.S.Instance.parEmpresa().OptBonif_RepetProd) && (uiIDOperacao == Operacao.Bonificacao)) {
                         bCarrega = true;
                     }
 
@@ -1210,7 +1235,7 @@ namespace commerce.Models.Pedidos
                 List<commerce.Infrastructure.Tuple<string, string, string, string>> lst = new List<commerce.Infrastructure.Tuple<string, string, string, string>>();
                 // Price lists must be assigned before building view models, because
                 // ViewModels.Produto reads its prices from them.
-                await global::A.S.Instance.atribuiListaPrecos();
+                await A.S.Instance.atribuiListaPrecos();
                 List<KITPROM> KitProm = await cn.Table<KITPROM>().ToListAsync();
                 List<KITPROMITM> KitPromItem = await cn.Table<KITPROMITM>().ToListAsync();
                 List<KITPROMITMGRP> KitPromItemGrp = await cn.Table<KITPROMITMGRP>().ToListAsync();
@@ -1328,7 +1353,7 @@ namespace commerce.Models.Pedidos
                                 decimal PrecoTabST = (1 - ((PERC_DESC1 / 100))) * p.PrecoTabST;
                                 decimal PrecoVenST = PrecoTabST * QUANTIDADE;
 
-                                var ret = global::A.S.Instance.pedido().validaProduto(
+                                var ret = A.S.Instance.pedido().validaProduto(
                                 p,
                                 iValida,
                                 QUANTIDADE,
@@ -1372,7 +1397,7 @@ namespace commerce.Models.Pedidos
                                     PRECOUNIT = p.PrecoTab;
                                     PRECOVEN = PRECOUNIT * QUANTIDADE;
 
-                                    var ret2 = global::A.S.Instance.pedido().validaProduto(
+                                    var ret2 = A.S.Instance.pedido().validaProduto(
                                        p,
                                        iValida,
                                        QUANTIDADE,
@@ -1420,9 +1445,9 @@ namespace commerce.Models.Pedidos
                                         // Only the initial value for the out parameter.
                                         // AdicionaProduto always overwrites it.
                                         string s = aka.bje.G();
-                                        if (!(global::A.S.Instance.pedido().AdicionaProduto(
+                                        if (!(A.S.Instance.pedido().AdicionaProduto(
                                             item.ID_PRODUTO,
-                                            global::A.S.Instance.IDTabPreco,
+                                            A.S.Instance.IDTabPreco,
                                             QUANTIDADE,
                                             p.PrecoTab,
                                             PRECOUNIT,
@@ -1467,7 +1492,7 @@ namespace commerce.Models.Pedidos
                                             item.QNTKIT,
                                             ControlaFlex,
                                             p.ID_PRODORIGEM,
-                                            global::A.S.Instance.estoque().EstoqueLocal,
+                                            A.S.Instance.estoque().EstoqueLocal,
                                             p.ID_MARCA,
                                             p.PrecoTabOriginal,
                                             p.PrecoFlex,

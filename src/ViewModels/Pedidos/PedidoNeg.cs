@@ -362,7 +362,7 @@ namespace commerce.ViewModels.Pedidos
             {
                 FOTOS.Remove(arg as VISITA_FOTO);
                 _fotosApagadas.Add(arg as VISITA_FOTO);
-                ((BindableBase)this).A(bje.WC());
+                NotifyPropertyChanged(bje.WC());
                 ReleaseTapLock();
             }
         }

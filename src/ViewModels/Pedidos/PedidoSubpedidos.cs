@@ -29,6 +29,9 @@ namespace commerce.ViewModels.Pedidos
 {
     public class PedidoSubpedidos : Base
     {
+        /// <summary>Raises PropertyChanged for propertyName.</summary>
+        void A(string propertyName) => OnPropertyChanged(propertyName);
+
         private List<Infrastructure.Tuple<Int32, String, decimal, Xamarin.Forms.Color>> _subpedidos = null;
         ICommand _GravaCommand;
 
@@ -160,7 +163,7 @@ namespace commerce.ViewModels.Pedidos
             // rebuild from the database.
             _subpedidos = null;
 
-            A(nameof(Subpedidos));
+            NotifyPropertyChanged(nameof(Subpedidos));
         }
 
     }

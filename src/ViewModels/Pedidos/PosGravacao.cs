@@ -20,8 +20,9 @@ namespace commerce.ViewModels.Pedidos
             var conn = Util.Database.GetConnection();
             using (conn.Lock())
             {
-                PEDIDO pedido = conn.Table<PEDIDO>().Where(p => p.ID_VISITA == visita.VISITA_ID).FirstOrDefault()
-                    ?? conn.Table<ORCAMENT>().Where(p => p.ID_VISITA == visita.VISITA_ID).FirstOrDefault();
+                const string sql = "SELECT * FROM {0} WHERE ID_VISITA = ? AND __ATTRIB__ <> ?";
+                PEDIDO pedido = conn.Query<PEDIDO>(string.Format(sql, nameof(PEDIDO)), visita.VISITA_ID, SQLiteObject.enuAttrib.Removed).FirstOrDefault()
+                    ?? conn.Query<ORCAMENT>(string.Format(sql, nameof(ORCAMENT)), visita.VISITA_ID, SQLiteObject.enuAttrib.Removed).FirstOrDefault();
                 if (pedido == null)
                     return;
                 visita.ID_PEDIDO = pedido.PEDIDO_ID;
