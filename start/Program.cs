@@ -1,7 +1,5 @@
 // The start: does the phone platform's part (Forms.Init, the app's platform services and resolver, the database
 // and log files) and starts commerce.App, then prints where the app got to and what stopped it.
-// commerce.App is taken from the app assembly by name, so the start builds while parts of the app are still out
-// of the build, and says so when App is one of them.
 using System;
 using System.IO;
 using System.Linq;
@@ -48,21 +46,15 @@ namespace start
 			commerce.Util.Database.Init(Path.Combine(folder, "commerce.db3"));
 			commerce.Util.Log.Init(Path.Combine(folder, "log.db3"));
 
-			var appType = app.GetType("commerce.App");
-			if (appType == null)
-			{
-				Step("stopped", "commerce.App is not in the build: src/commerce.csproj keeps App.xaml.cs out (see the README)");
-				return 1;
-			}
 			try
 			{
 				Forms.Run(async () =>
 				{
 					Step("app", "new commerce.App()");
-					var application = (Application)Activator.CreateInstance(appType);
+					var application = new commerce.App();
 					Step("app", "start (OnStart)");
 					application.SendStart();
-					await WaitStartup(app);
+					await WaitStartup();
 					Step("app", "main page: " + Describe(application.MainPage));
 				}, TimeSpan.FromMinutes(2));
 			}
@@ -77,11 +69,9 @@ namespace start
 		/// <summary>
 		/// The startup work runs in the background; it is over when Models.Sistema.App says so.
 		/// </summary>
-		static async Task WaitStartup(Assembly app)
+		static async Task WaitStartup()
 		{
-			var started = app.GetType("commerce.Models.Sistema.App")?.GetProperty("IsStarted");
-			var current = app.GetType("commerce.Models.Sistema.App")?.GetProperty("Current");
-			for (var i = 0; i < 600 && started != null && !(bool)started.GetValue(current.GetValue(null)); i++)
+			for (var i = 0; i < 600 && !commerce.Models.Sistema.App.Current.IsStarted; i++)
 				await Task.Delay(100);
 			foreach (var log in commerce.Util.Log.GetLogs().Take(5))
 				Step("log", log.TEXTO);
