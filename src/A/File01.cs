@@ -292,21 +292,6 @@ namespace A
         {
             return await new commerce.Views.Permissoes().VerificaPermissaoGaleria(MostraMensagens);
         }
-
-        // The names Principal calls these checks by.
-        internal static bool MemoriaSuficiente() => VerificaEspacoLivre();
-        internal static bool VersaoSistemaOperacionalValida() => VerificaVersaoFirmware();
-        internal static bool VersaoAparelhoValida() => VerificaVersaoObrigatoria();
-        internal static bool UsandoUltimaVersao() => VerificaVersaoMinima();
-        internal static Task<bool> PermissaoGps(bool MostraMensagens) => VerificaReceptores(MostraMensagens);
-        internal static Task<bool> PermissaoCamera(bool MostraMensagens) => ValidaReceptor(MostraMensagens);
-        internal static Task<bool> PermissaoGaleria(bool MostraMensagens) => ValidaReceptorSecundario(MostraMensagens);
-        internal static bool FusoHorarioValido(bool MostraMensagens) => VerificaFusoHorario(MostraMensagens);
-        internal static Task<bool> SistemaLiberadoFeriado() => VerificaFeriado();
-        internal static bool DataPermitida() => VerificaPeriodoSincronizacao();
-        internal static bool DentroHorarioTrabalho(int tolerancia) => VerificaHorarioPermitido(tolerancia);
-        internal static bool DataHoraValida() => VerificaProximaSincronizacao();
-        internal static Task<bool> ForaHorarioAlmoco(int tolerancia) => VerificaHorarioAlmoco(tolerancia);
     }
 
     /// <summary>

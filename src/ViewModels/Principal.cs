@@ -1283,14 +1283,14 @@ namespace commerce.ViewModels
         /// </summary>
         internal async Task<bool> ValidaPermissao(TipoPagina value, bool MostraAlertas = true)
         {
-            var valid = Validacoes.MemoriaSuficiente();
+            var valid = Validacoes.VerificaEspacoLivre();
             if (!valid)
             {
                 if (MostraAlertas)
                     await DisplayAlert(commerce.Resources.AppResources.Atencao, commerce.Resources.AppResources.MemoriaInsuficiente, commerce.Resources.AppResources.Ok);
                 return true;
             }
-            valid = Validacoes.VersaoSistemaOperacionalValida();
+            valid = Validacoes.VerificaVersaoFirmware();
             if (!valid)
             {
                 if (MostraAlertas)
@@ -1316,7 +1316,7 @@ namespace commerce.ViewModels
                 }
                 return true;
             }
-            valid = Validacoes.VersaoAparelhoValida();
+            valid = Validacoes.VerificaVersaoObrigatoria();
             if (!valid)
             {
                 if (MostraAlertas)
@@ -1336,7 +1336,7 @@ namespace commerce.ViewModels
             // App_ReloadedEvent.
             if (MostraAlertas && 
                 !alertaNewVersionAnunciado && 
-                !Validacoes.UsandoUltimaVersao())
+                !Validacoes.VerificaVersaoMinima())
             {
                 bool decision = await DisplayAlert(commerce.Resources.AppResources.Atencao, commerce.Resources.AppResources.VersaoAparelhoMenorQueStore,
                     commerce.Resources.AppResources.sim, commerce.Resources.AppResources.nao);
@@ -1350,7 +1350,7 @@ namespace commerce.ViewModels
 
             // The permission checks receive MostraAlertas as well, so they can decide for
             // themselves whether to prompt.
-            valid = await Validacoes.PermissaoGps(MostraAlertas);
+            valid = await Validacoes.VerificaReceptores(MostraAlertas);
             if (!valid)
             {
                 if (MostraAlertas)
@@ -1359,7 +1359,7 @@ namespace commerce.ViewModels
                 return true;
             }
 
-            valid = await Validacoes.PermissaoCamera(MostraAlertas);
+            valid = await Validacoes.ValidaReceptor(MostraAlertas);
             if (!valid)
             {
                 if (MostraAlertas)
@@ -1368,7 +1368,7 @@ namespace commerce.ViewModels
                 return true;
             }
 
-            valid = await Validacoes.PermissaoGaleria(MostraAlertas);
+            valid = await Validacoes.ValidaReceptorSecundario(MostraAlertas);
             if (!valid)
             {
                 if (MostraAlertas)
@@ -1377,7 +1377,7 @@ namespace commerce.ViewModels
                 return true;
             }
 
-            valid = Validacoes.FusoHorarioValido(MostraAlertas);
+            valid = Validacoes.VerificaFusoHorario(MostraAlertas);
             if (!valid)
             {
                 if (MostraAlertas)
@@ -1385,7 +1385,7 @@ namespace commerce.ViewModels
                 return true;
             }
 
-            valid = await Validacoes.SistemaLiberadoFeriado();
+            valid = await Validacoes.VerificaFeriado();
             if (!valid)
             {
                 if (MostraAlertas)
@@ -1393,7 +1393,7 @@ namespace commerce.ViewModels
                 return true;
             }
 
-            valid = Validacoes.DataPermitida();
+            valid = Validacoes.VerificaPeriodoSincronizacao();
             if (!valid)
             {
                 if (MostraAlertas)
@@ -1402,7 +1402,7 @@ namespace commerce.ViewModels
             }
 
             // The 0 passed here and to ForaHorarioAlmoco is forwarded unchanged.
-            valid = Validacoes.DentroHorarioTrabalho(0);
+            valid = Validacoes.VerificaHorarioPermitido(0);
             if (!valid)
             {
                 if (MostraAlertas)
@@ -1410,7 +1410,7 @@ namespace commerce.ViewModels
                 return true;
             }
 
-            valid = Validacoes.DataHoraValida();
+            valid = Validacoes.VerificaProximaSincronizacao();
             if (!valid)
             {
                 if (MostraAlertas)
@@ -1418,7 +1418,7 @@ namespace commerce.ViewModels
                 return true;
             }
 
-            valid = await Validacoes.ForaHorarioAlmoco(0);
+            valid = await Validacoes.VerificaHorarioAlmoco(0);
             if (!valid)
             {
                 if (MostraAlertas)
