@@ -7,9 +7,11 @@ namespace commerce.Extentions
     using System.Text;
     using System.Threading.Tasks;
     using Infrastructure;
+    using IoC = Infrastructure.IoC;
     using Newtonsoft.Json;
     using Services.Platform.Device;
-    using Services.Messages;
+    using DeviceAuthKey = Services.Messages.DeviceAuthKey;
+    using DeviceInfo = Services.Messages.DeviceInfo;
     using Util;
 
     using static commerce.Resources.LocalizedStrings;

@@ -103,5 +103,35 @@ namespace commerce.Tests
 			busca.Search = "";
 			Assert.Same(itens, busca.ItemSource);
 		}
+
+		[Fact]
+		public async void The_version_check_reads_the_servers_version_and_falls_back_to_the_apps()
+		{
+			var listener = new System.Net.HttpListener();
+			var porta = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+			porta.Start();
+			var endereco = $"http://localhost:{((System.Net.IPEndPoint)porta.LocalEndpoint).Port}/";
+			porta.Stop();
+			listener.Prefixes.Add(endereco);
+			listener.Start();
+			UserConfig.Instance.setParam("VersionUrlAddress", endereco);
+			UserConfig.Instance.setParam("GetVersionUrl", "versao");
+			async System.Threading.Tasks.Task Responde(int status, string corpo)
+			{
+				var ctx = await listener.GetContextAsync();
+				ctx.Response.StatusCode = status;
+				var bytes = System.Text.Encoding.UTF8.GetBytes(corpo);
+				ctx.Response.OutputStream.Write(bytes, 0, bytes.Length);
+				ctx.Response.Close();
+			}
+
+			var servidor = Responde(200, "2.3.1");
+			Assert.Equal(new Version(2, 3, 1), await Extentions.VersionChecker.Check());
+			await servidor;
+			servidor = Responde(500, "");
+			Assert.Equal(typeof(App).Assembly.GetName().Version, await Extentions.VersionChecker.Check());
+			await servidor;
+			listener.Stop();
+		}
 	}
 }
