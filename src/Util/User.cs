@@ -4,9 +4,12 @@ using System.Linq;
 using System.Threading.Tasks;
 using commerce.DB;
 using commerce.Models;
+using commerce.Services.Helpers;
+using commerce.Services.Service;
 using commerce.ViewModels.Services;
 using commerce.Resources;
 using Acr.UserDialogs;
+using commerce.Models.Nextdata.Body;
 using Xamarin.Forms;
 
 namespace commerce.Util
@@ -34,14 +37,14 @@ namespace commerce.Util
         /// </summary>
         async internal static Task removeAcesso(string NROMATRICULA)
         {
-            Usuario usuario = await Database.GetAsyncConnection(false).
+            Usuario usuario = await Database.getAsyncConnection(false).
                    Table<Usuario>().Where(x => x.NROMATRICULA == NROMATRICULA).FirstOrDefaultAsync();
 
             if(usuario != null)
             { 
             usuario.DATAEXPIRACAO = DateTime.Now.AddDays(-5);
             // The write uses the connection opened with true, the read the one opened with false.
-            await Database.GetAsyncConnection(true).UpdateAsync(usuario);
+            await Database.getAsyncConnection(true).UpdateAsync(usuario);
             }
         }
      
@@ -54,7 +57,7 @@ namespace commerce.Util
           
             var Ss = DependencyService.Get<IMessageServices>();
             int? usuarioLogado = App.Id;
-            Usuario usuario = await Database.GetAsyncConnection(false).Table<Usuario>().Where(x => x.id == usuarioLogado).FirstOrDefaultAsync();
+            Usuario usuario = await Database.getAsyncConnection(false).Table<Usuario>().Where(x => x.id == usuarioLogado).FirstOrDefaultAsync();
 
 
             // A missing user is treated the same as an expired one.
@@ -95,7 +98,7 @@ namespace commerce.Util
         /// </summary>
         public static Usuario Get(int? UserId)
         {
-            using (var connection = Database.GetConnection(false).Lock("User.Get"))
+            using (var connection = Database.getConnection(false).Lock("User.Get"))
             {
                 var Usuario = connection.Table<Usuario>().FirstOrDefault(x => x.id == UserId);
                 return Usuario;
@@ -103,7 +106,7 @@ namespace commerce.Util
         }
         public static Usuario DevolveUsuario(int? UsuariologadoId)
         {
-            using (var connection = Database.GetConnection(false).Lock("User.DevolveUsuario"))
+            using (var connection = Database.getConnection(false).Lock("User.DevolveUsuario"))
             {
                 var usuarioLogado = connection.Table<Usuario>().FirstOrDefault(x => x.id == UsuariologadoId);
                 return usuarioLogado;

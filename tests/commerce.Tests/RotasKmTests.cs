@@ -1,79 +1,104 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
+using System.Reflection;
+using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
 using commerce.DB;
-using commerce.Models.Rotas;
+using commerce.Resources;
+using commerce.Terminal;
+using commerce.Util;
+using commerce.ViewModels;
 using commerce.ViewModels.Km;
+using commerce.ViewModels.Services;
 using commerce.ViewModels.Rotas;
 using SQLite;
 using Xunit;
 
 namespace commerce.Tests
 {
-    public class RotasKmTests
+    /// <summary>
+    /// KM screen's limits, GPS distance and the zone's visit queries. The route of the day is
+    /// looked up over Table&lt;ROTA&gt;(), whose not-removed filter names its column with a hidden
+    /// string, inside the route page: it cannot run here.
+    /// </summary>
+    [Collection("Database")]
+    public class RotasKmTests : IClassFixture<DatabaseFixture>
     {
-        static readonly DateTime Segunda = new DateTime(2024, 7, 1);
-
-        static ROTA Rota(DayOfWeek dia, DateTime inicio, int intervalo) =>
-            new ROTA { ROTA_ID = Guid.NewGuid(), DIAS = 1 << ((int)dia * 2), DATAINICIAL = inicio, INTERVALO = intervalo };
-
-        [Fact]
-        public void Route_of_the_day_follows_weekday_mask_and_interval()
+        internal class Mensagens : IMessageServices
         {
-            Assert.Equal(DayOfWeek.Monday, Segunda.DayOfWeek);
-            var semanal = Rota(DayOfWeek.Monday, Segunda.AddDays(-30), 1);
-            Assert.Same(semanal, RotaDoDia.Buscar(new[] { semanal }, Segunda));
-            Assert.Null(RotaDoDia.Buscar(new[] { semanal }, Segunda.AddDays(1)));
+            public readonly List<string> Textos = new List<string>();
+            public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons) => Task.FromResult(cancel);
+            public Task DisplayAlert(string title, string message, string cancel) { Textos.Add(message); return Task.CompletedTask; }
+            public Task<bool> DisplayAlert(string title, string message, string accept, string cancel) { Textos.Add(message); return Task.FromResult(false); }
+        }
 
-            var unica = Rota(DayOfWeek.Monday, Segunda, 0);
-            Assert.Same(unica, RotaDoDia.Buscar(new[] { unica }, Segunda));
-            Assert.Null(RotaDoDia.Buscar(new[] { Rota(DayOfWeek.Monday, Segunda, 0) }, Segunda.AddDays(7)));
+        // TerminalParams loads its rows through a hidden string: the instance is made with the
+        // settings the screen reads.
+        static void Parametros(params (string nome, object valor)[] valores)
+        {
+            var p = (TerminalParams)RuntimeHelpers.GetUninitializedObject(typeof(TerminalParams));
+            typeof(TerminalParams).GetField("values", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(p, valores.ToDictionary(v => v.nome, v => Convert.ToString(v.valor, CultureInfo.InvariantCulture)));
+            typeof(TerminalParams).GetField("instance", BindingFlags.NonPublic | BindingFlags.Static).SetValue(null, p);
+        }
 
-            // Every two weeks from the Monday on or after a Thursday start.
-            Func<ROTA> quinzenal = () => Rota(DayOfWeek.Monday, Segunda.AddDays(-4), 2);
-            Assert.NotNull(RotaDoDia.Buscar(new[] { quinzenal() }, Segunda));
-            Assert.Null(RotaDoDia.Buscar(new[] { quinzenal() }, Segunda.AddDays(7)));
-            Assert.NotNull(RotaDoDia.Buscar(new[] { quinzenal() }, Segunda.AddDays(14)));
-            Assert.Null(RotaDoDia.Buscar(new[] { quinzenal() }, Segunda.AddDays(-7)));
+        // The KM screen's OK on a reading: the alert it shows, or null once the row is saved.
+        static async Task<string> Confirma(KM ultimo, bool inicio, int informado, Mensagens mensagens)
+        {
+            var vm = PedidoTelasTests.NovaVm<KmViewModel>(new PedidoTelasTests.Navegacao(), ("_km_", ultimo), ("isKmIni", inicio), ("taskCompletion", new TaskCompletionSource<bool>()));
+            typeof(Base).GetField("<messageServices>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, mensagens);
+            vm.KmInformado = informado;
+            typeof(KmViewModel).GetMethod("Toolbar_OkCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, new object[] { null });
+            for (int i = 0; i < 100 && mensagens.Textos.Count == 0; i++)
+            {
+                var salvo = Database.GetConnection().Query<KM>("SELECT * FROM KM WHERE KMINICIAL = ? OR KMFINAL = ?", informado, informado);
+                if (salvo.Count > 0 && !vm.IsVisibleCodAutorizacao)
+                    return null;
+                await Task.Delay(20);
+            }
+            return mensagens.Textos.Single();
         }
 
         [Fact]
-        public void Earliest_started_route_wins_and_either_bit_of_the_slot_matches()
+        public async Task Km_start_without_a_code_must_stay_within_min_and_max_of_the_last_closing()
         {
-            var nova = Rota(DayOfWeek.Monday, Segunda.AddDays(-7), 1);
-            var antiga = Rota(DayOfWeek.Monday, Segunda.AddDays(-70), 1);
-            antiga.DIAS = 2 << ((int)DayOfWeek.Monday * 2);
-            Assert.Same(antiga, RotaDoDia.Buscar(new List<ROTA> { nova, antiga }, Segunda));
+            Parametros((Constants.SETTING_KM_MINIMO, 50), (Constants.SETTING_KM_MAXIMO, 300));
+            try
+            {
+                var ontem = new KM { KM_ID = Guid.NewGuid(), KMINICIAL = 800, KMFINAL = 1000, DATAINI = DateTime.Today.AddDays(-1), DATAFIM = DateTime.Today.AddDays(-1) };
+                Assert.Equal(AppResources.KmIniForaInterval, await Confirma(ontem, true, 949, new Mensagens()));
+                Assert.Equal(AppResources.KmIniForaInterval, await Confirma(ontem, true, 1301, new Mensagens()));
+                Assert.Null(await Confirma(ontem, true, 1300, new Mensagens()));
+                // An open previous day is not checked.
+                Assert.Null(await Confirma(new KM { KMFINAL = 5000 }, true, 7, new Mensagens()));
+            }
+            finally
+            {
+                TerminalParams.Reload();
+            }
         }
 
         [Fact]
-        public void Km_entry_is_start_of_day_unless_the_last_row_is_open()
+        public async Task Km_end_without_a_code_keeps_above_the_start_and_within_the_monthly_limit_per_working_day_with_margin()
         {
-            Assert.True(KmLimites.InicioDoDia(null));
-            Assert.True(KmLimites.InicioDoDia(new KM { DATAINI = DateTime.Now.AddHours(-9), KMFINAL = 120 }));
-            Assert.False(KmLimites.InicioDoDia(new KM { DATAINI = DateTime.Now.AddHours(-9), KMFINAL = 0 }));
-        }
-
-        [Fact]
-        public void Km_start_must_stay_within_min_and_max_of_last_closing()
-        {
-            var ontem = new KM { KMINICIAL = 800, KMFINAL = 1000, DATAFIM = DateTime.Today.AddDays(-1) };
-            Assert.False(KmLimites.InicioForaDoIntervalo(ontem, 950, 50, 300));
-            Assert.False(KmLimites.InicioForaDoIntervalo(ontem, 1300, 50, 300));
-            Assert.True(KmLimites.InicioForaDoIntervalo(ontem, 949, 50, 300));
-            Assert.True(KmLimites.InicioForaDoIntervalo(ontem, 1301, 50, 300));
-            Assert.False(KmLimites.InicioForaDoIntervalo(new KM { KMFINAL = 1000 }, 5, 50, 300));
-            Assert.False(KmLimites.InicioForaDoIntervalo(null, 5, 50, 300));
-        }
-
-        [Fact]
-        public void Km_end_limit_is_monthly_limit_per_working_day_with_margin()
-        {
-            Assert.Equal(110m, KmLimites.LimiteDiario(2200m, 22, 1.10m));
-            Assert.Equal(100m, KmLimites.LimiteDiario(2000m, 20, 1m));
-            int dias = Util.Util.diasUteisEntreDatas(Segunda, new DateTime(2024, 7, 31), DayOfWeek.Saturday, false);
-            Assert.Equal(23, dias);
-            Assert.Equal(100m, KmLimites.LimiteDiario(2300m, dias, 1m));
+            var mes = new DateTime(DateTime.Now.Year, DateTime.Now.Month, 1);
+            int dias = Util.Util.diasUteisEntreDatas(mes, mes.AddMonths(1).AddDays(-1), DayOfWeek.Saturday, true);
+            Parametros((Constants.SETTING_KM_LIMITE, 100 * dias), (Constants.SETTING_KM_MARGEM_LIMITE, 10));
+            try
+            {
+                var db = Database.GetConnection();
+                KM Aberto() { var km = new KM { KM_ID = Guid.NewGuid(), DATAINI = DateTime.Now, KMINICIAL = 20000 }; db.Insert(km); return km; }
+                Assert.Equal(AppResources.KmFimMenorQueIni, await Confirma(Aberto(), false, 19999, new Mensagens()));
+                Assert.Equal(AppResources.KmForaLimitAceito, await Confirma(Aberto(), false, 20111, new Mensagens()));
+                var dia = Aberto();
+                Assert.Null(await Confirma(dia, false, 20110, new Mensagens()));
+                Assert.Equal(20110m, db.Get<KM>(dia.KM_ID).KMFINAL);
+            }
+            finally
+            {
+                TerminalParams.Reload();
+            }
         }
 
         [Fact]

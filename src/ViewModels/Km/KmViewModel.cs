@@ -178,7 +178,9 @@ namespace commerce.ViewModels.Km
 						var KmLimitMax = TerminalParams.Instance.getInt(Constants.SETTING_KM_MAXIMO);
 						var KmLimitMin = TerminalParams.Instance.getInt(Constants.SETTING_KM_MINIMO);
 
-						if (KmLimites.InicioForaDoIntervalo(_km_, KmInformado, KmLimitMin, KmLimitMax))
+						// Only checked when the previous day was closed. Example: last KMFINAL
+						// 1000, minimum 50, maximum 300 accepts 950 to 1300 without a code.
+						if (_km_ != null && _km_.DATAFIM > new DateTime(1970, 1, 1) && ((decimal)KmInformado < (_km_.KMFINAL - KmLimitMin) || (decimal)KmInformado > (_km_.KMFINAL + KmLimitMax)))
 						{
 							IsVisibleCodAutorizacao = true;
 							await DisplayAlert(AppResources.Atencao, AppResources.KmIniForaInterval, AppResources.Ok);
@@ -215,7 +217,9 @@ namespace commerce.ViewModels.Km
 						var datNow2 = datNow.AddMonths(1).AddDays(-1);
 						int diasUteis = Util.Util.diasUteisEntreDatas(datNow, datNow2, DayOfWeek.Saturday, true);
 						var Margem = 1 + TerminalParams.Instance.getDecimal(Constants.SETTING_KM_MARGEM_LIMITE) / 100;
-						var Limite = KmLimites.LimiteDiario(KmMaximo, diasUteis, Margem);
+						// Monthly limit spread over working days, widened by the margin percent.
+						// Example: 2200 km over 22 days with a 10% margin allows 110 km per day.
+						var Limite = (KmMaximo / (decimal)diasUteis) * Margem;
 
 						if (((decimal)KmInformado - _km_.KMINICIAL) > Limite)
 						{
@@ -319,8 +323,10 @@ namespace commerce.ViewModels.Km
 				.OrderByDescending(km => km.DATAINI)
 				.FirstOrDefaultAsync();
 
+			// Start-of-day mode when no row exists or the latest row already has a final reading;
+			// otherwise the latest row is still open and this is the closing entry.
 			isKmIni =
-				KmLimites.InicioDoDia(_km_);
+				_km_ == null || (_km_.DATAINI < DateTime.Now && _km_.KMFINAL > 0);
 
 			IsVisibleKmIni = isKmIni;
 			IsVisibleKmFim = !isKmIni;

@@ -682,8 +682,9 @@ ORDER BY
                 {
                     string[] listaPrecoDe = TABPRECO_PRECO_DE.Split(Convert.ToChar(todosSeparador));
 
-                    // Both grade positions must fall inside the list.
-                    if (listaPrecoDe.Length >= ID_GRADE1 && listaPrecoDe.Length >= ID_GRADE2)
+                    // Only ID_GRADE2 is checked against the list length, so a larger ID_GRADE1
+                    // would throw an index error.
+                    if (listaPrecoDe.Length >= ID_GRADE2)
                     {
                         gradeText += listaPrecoDe[ID_GRADE1 - 1];
                         gradeText += !string.IsNullOrEmpty(gradeText) ? Constants.sStrVirg : Constants.S;

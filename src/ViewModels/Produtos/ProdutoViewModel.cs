@@ -3,15 +3,20 @@ using System.Collections.Generic;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using commerce.DB;
+using commerce.DB.Manager;
 using commerce.Infrastructure.Mvvm;
 using Xamarin.Forms;
 using commerce.Util;
 using commerce.Helpers;
+using commerce.Models.Api;
 using commerce.Resources;
 using Plugin.ExternalMaps;
+using Syncfusion.DataSource;
 using Syncfusion.SfDataGrid.XForms;
 using commerce.Models.Pedidos;
-using A;
+using commerce.Models.Produtos;
+using commerce.Views.Pedidos;
+using commerce.Views.Produtos;
 
 namespace commerce.ViewModels.Produtos
 {
@@ -84,103 +89,103 @@ namespace commerce.ViewModels.Produtos
         public ICommand OPERACAOCommand { get; set; }
         public ICommand TabPrecoUnitCommand { get; set; }
 
-        private bool ExibeCodigo => S.Instance.Orcamento
+        private bool ExibeCodigo => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeCodigo, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeCodigo, false);
 
-        private bool ExibeReferencia => S.Instance.Orcamento
+        private bool ExibeReferencia => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeReferencia, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeReferencia, false);
 
-        private bool ExibeEmbalagem => S.Instance.Orcamento
+        private bool ExibeEmbalagem => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeEmbalagem, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeEmbalagem, false);
 
-        private bool ExibeUnidade => S.Instance.Orcamento
+        private bool ExibeUnidade => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeUnidade, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeUnidade, false);
 
-        private bool ExibeEstoque => S.Instance.Orcamento
+        private bool ExibeEstoque => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeEstoque, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeEstoque, false);
 
-        private bool ExibePreco => S.Instance.Orcamento
+        private bool ExibePreco => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibePreco, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibePreco, false);
 
-        private bool ExibePrecoSugerido => S.Instance.Orcamento
+        private bool ExibePrecoSugerido => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibePrecoSugerido, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibePrecoSugerido, false);
 
-        private bool ExibeMarca => S.Instance.Orcamento
+        private bool ExibeMarca => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeMarca, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeMarca, false);
 
-        private bool ExibeGrupo => S.Instance.Orcamento
+        private bool ExibeGrupo => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeGrupo, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeGrupo, false);
 
-        private bool ExibeSubgrupo => S.Instance.Orcamento
+        private bool ExibeSubgrupo => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeSubgrupo, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeSubgrupo, false);
 
-        private bool ExibePeso => S.Instance.Orcamento
+        private bool ExibePeso => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibePeso, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibePeso, false);
 
-        private bool ExibeCodigoBarras => S.Instance.Orcamento
+        private bool ExibeCodigoBarras => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeCodigoBarras, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeCodigoBarras, false);
 
-        private bool ExibeDesconto => S.Instance.Orcamento
+        private bool ExibeDesconto => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeDesconto, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeDesconto, false);
 
-        private bool ExibeIpi => S.Instance.Orcamento
+        private bool ExibeIpi => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeIpi, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeIpi, false);
 
-        private bool ExibeSt => S.Instance.Orcamento
+        private bool ExibeSt => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeSt, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeSt, false);
 
-        private bool FiltraLinhaResumida => S.Instance.Orcamento
+        private bool FiltraLinhaResumida => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_FiltraLinhaResumida, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_FiltraLinhaResumida, false);
 
-        private bool DetalhesItensPedidoPadrao => S.Instance.Orcamento
+        private bool DetalhesItensPedidoPadrao => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_DetalhesItensPadrao, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_DetalhesItensPadrao, false);
 
-        private bool GeraKitPromocional => S.Instance.Orcamento
+        private bool GeraKitPromocional => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_GeraKitPromocional, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_GeraKitPromocional, false);
 
-        private bool ExibeGrade => S.Instance.Orcamento
+        private bool ExibeGrade => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeGrade, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeGrade, false);
 
-        private bool ExibeCodigoGrade => S.Instance.Orcamento
+        private bool ExibeCodigoGrade => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeCodigo, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeCodigo, false);
 
-        private bool ExibeReferenciaGrade => S.Instance.Orcamento
+        private bool ExibeReferenciaGrade => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeReferencia, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeReferencia, false);
 
-        private bool ExibeEstoqueGrade => S.Instance.Orcamento
+        private bool ExibeEstoqueGrade => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeEstoque, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeEstoque, false);
 
-        private bool ExibeCodigoLista => S.Instance.Orcamento
+        private bool ExibeCodigoLista => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeCodigo, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeCodigo, false);
 
-        private bool ExibeEmbalagemGrade => S.Instance.Orcamento
+        private bool ExibeEmbalagemGrade => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_ExibeEmbalagem, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_ExibeEmbalagem, false);
 
-        private bool IsAVendedor => S.Instance.Orcamento
+        private bool IsAVendedor => Data.Instance.Orcamento
             ? global::Util.UserConfig.Instance.getBoolean(UserConfig.Orcamento_RepresVendedor, false)
             : global::Util.UserConfig.Instance.getBoolean(UserConfig.Pedido_RepresVendedor, false);
 
@@ -206,7 +211,7 @@ namespace commerce.ViewModels.Produtos
         /// have at least 31 entries.
         /// </summary>
         private bool _sequential = global::Util.UserConfig.Instance.getBooleanArray(UserConfig.PedidoDetalheConfig)[30];
-        private Guid _pedProdOperacaoId = S.Instance.PedProdOperacaoID;
+        private Guid _pedProdOperacaoId = Data.Instance.PedProdOperacaoID;
         /// <summary>
         /// Tablets always get the expanded layout. On phones it follows the same blob-list setting
         /// as cfg_UsarListaBlob.
@@ -219,7 +224,7 @@ namespace commerce.ViewModels.Produtos
         /// This is a snapshot of the subtotal when the screen opens. Later changes to the order
         /// totals do not update it.
         /// </summary>
-        private decimal _subtotalInicial = S.Instance.Totais.Subtotal;
+        private decimal _subtotalInicial = Data.Instance.Totais.Subtotal;
 
         /// <summary>
         /// The order matters here. CalculaLayoutProduto must fill _layoutProduto before
@@ -313,7 +318,7 @@ namespace commerce.ViewModels.Produtos
             // A rep configured as the seller is always filtered by their own rep id. This
             // overrides the value that was chosen.
             if (IsAVendedor)
-                _repres = S.Instance.IDRepres;
+                _repres = Data.Instance.IDRepres;
 
             var dicMap = Produtos.DicMap();
             dicMap.Repres = _repres;
@@ -367,7 +372,7 @@ namespace commerce.ViewModels.Produtos
         /// Checkout is only offered when the company allows two-window item entry and no
         /// promotional kit is being filled.
         /// </summary>
-        public bool CheckoutIsVisible => S.Instance.IDConfig_EmpresaSistema.OptPedido_IncDuasJanelas && ID_KITPROMO == Guid.Empty;
+        public bool CheckoutIsVisible => Data.Instance.IDConfig_EmpresaSistema.OptPedido_IncDuasJanelas && ID_KITPROMO == Guid.Empty;
 
         public ICommand CheckoutCommand { get; private set; }
         /// <summary>
@@ -384,7 +389,7 @@ namespace commerce.ViewModels.Produtos
             {
                 ItemsControlProduto.ConcluirAlteracao();
             }
-            else if (S.Instance.Orcamento)
+            else if (Data.Instance.Orcamento)
             {
                 await CheckoutOrcamentoAsync();
             }
@@ -405,10 +410,10 @@ namespace commerce.ViewModels.Produtos
 
             // A fixed stock location is applied only when the user has one and the company does
             // not choose locations per item.
-            if (S.Instance.ConfigUsuario.IDLocalEstoque != Guid.Empty && !S.Instance.IDConfig_EmpresaSistema.OptEstoque_UsarLocaisEstoquePorItem)
+            if (Data.Instance.ConfigUsuario.IDLocalEstoque != Guid.Empty && !Data.Instance.IDConfig_EmpresaSistema.OptEstoque_UsarLocaisEstoquePorItem)
             {
-                ID_ESTOQUELOC = S.Instance.ConfigUsuario.IDLocalEstoque;
-                dicMap.Estoque = S.Instance.ConfigUsuario.IDLocalEstoque;
+                ID_ESTOQUELOC = Data.Instance.ConfigUsuario.IDLocalEstoque;
+                dicMap.Estoque = Data.Instance.ConfigUsuario.IDLocalEstoque;
             }
 
             // A user-level grouping setting, if one was ever saved, takes precedence over the
@@ -426,8 +431,8 @@ namespace commerce.ViewModels.Produtos
             dicMap.Kit = ID_KITPROMO;
             dicMap.Favorito = ID_FAVORITO;
 
-            if (S.Instance.Aberto)
-                dicMap.Preco = S.Instance.IDTabPreco;
+            if (Data.Instance.Aberto)
+                dicMap.Preco = Data.Instance.IDTabPreco;
 
             Produtos.DicMap().Dictionary = dicMap.Dictionary;
         }
@@ -442,7 +447,7 @@ namespace commerce.ViewModels.Produtos
             _layoutProduto = global::Util.UserConfig.Instance.getString(UserConfig.ConfigRotina_ProdutoLayout);
 
             if (IsAVendedor)
-                _repres = S.Instance.IDRepres;
+                _repres = Data.Instance.IDRepres;
 
             InicializaValores(new decimal[21]);
         }
@@ -487,9 +492,9 @@ namespace commerce.ViewModels.Produtos
             if (KitPromo == null && !IsOperacaoEnable)
             {
                 var dic = new Dictionary<string, object>();
-                DicExtension.Add(dic, DocMap.Favorito, S.Instance.Favorito);
+                DicExtension.Add(dic, DocMap.Favorito, Data.Instance.Favorito);
 
-                if (S.Instance.Orcamento)
+                if (Data.Instance.Orcamento)
                 {
                     DicExtension.Add(dic, DocMap.Caixa_Aberta, global::Util.UserConfig.Instance.getBoolean(UserConfig.COM_LayoutMobile_OrcamentoProdutoFiltrarCaixaFechada, false));
                 }
@@ -498,7 +503,7 @@ namespace commerce.ViewModels.Produtos
                 // are limited to that customer.
                 if (MRepresentanteClienteMap.SQL_EXISTS(true))
                 {
-                    S.Instance.PessoaCodAlt = PEDIDO.PESSOA.CODALT;
+                    Data.Instance.PessoaCodAlt = PEDIDO.PESSOA.CODALT;
 
                     DicExtension.Add(dic, DocMap.CLIENTE_ID, PEDIDO.PESSOA.PESSOA_ID);
                 }
@@ -511,7 +516,7 @@ namespace commerce.ViewModels.Produtos
                     // A custom price table is only applied when one was chosen. With a kit, the
                     // order's own table is used instead.
                     if (_tabela != Guid.Empty)
-                        PreloadDados.SetCustomPreco(KitPromo != null ? PEDIDO.TABPRECO_ID : _tabela, S.Instance.Orcamento);
+                        PreloadDados.SetCustomPreco(KitPromo != null ? PEDIDO.TABPRECO_ID : _tabela, Data.Instance.Orcamento);
 
                     Filter = string.Empty;
 
@@ -524,7 +529,7 @@ namespace commerce.ViewModels.Produtos
 
                 dic.Add(DocMap.Historico, _historico);
 
-                dic.Add(DocMap.Estoque, S.Instance.IDLocalEstoque);
+                dic.Add(DocMap.Estoque, Data.Instance.IDLocalEstoque);
 
                 // The stock-valid flag is the inverse of the setting: products with zero stock are
                 // shown only when the filter setting is on.
@@ -534,14 +539,14 @@ namespace commerce.ViewModels.Produtos
 
 				// A rep exception applies only to quotes that have a customer, and only when the
 				// seller on the document is not the logged-in rep.
-				DicExtension.Add(dic, DocMap.Repres_Excecao, S.Instance.Orcamento && S.Instance.ORCAMENTO.CLIENTE_ID != Guid.Empty && PEDIDO.REPRES_ID_VENDEDOR != S.Instance.IDRepres);
+				DicExtension.Add(dic, DocMap.Repres_Excecao, Data.Instance.Orcamento && Data.Instance.ORCAMENTO.CLIENTE_ID != Guid.Empty && PEDIDO.REPRES_ID_VENDEDOR != Data.Instance.IDRepres);
 
                 dic.Add(DocMap.Repres, _repres);
                 dic.Add(DocMap.GrupoProd, _grupo);
                 dic.Add(DocMap.SubGrupoProd, _subgrupo);
                 dic.Add(DocMap.Kit, ID_KITPROMO);
                 DicExtension.Add(dic, DocMap.KitTipo_Tipo_Itm, ID_KITPROMO_tipo);
-                dic.Add(DocMap.CLIENTE_ID, S.Instance.Orcamento ? S.Instance.ORCAMENTO.CLIENTE_ID: S.Instance.PEDIDO.CLIENTE_ID);
+                dic.Add(DocMap.CLIENTE_ID, Data.Instance.Orcamento ? Data.Instance.ORCAMENTO.CLIENTE_ID: Data.Instance.PEDIDO.CLIENTE_ID);
                 dic.Add(DocMap.MixBasico, ID_MIXBASICO);
                 dic.Add(DocMap.Favorito, ID_FAVORITO);
 
@@ -613,7 +618,7 @@ namespace commerce.ViewModels.Produtos
                     case DocMap.Estoque:
                         // A stock location is cleared only when locations are chosen per item. A
                         // fixed user location stays.
-                        if (!S.Instance.IDConfig_EmpresaSistema.OptEstoque_UsarLocaisEstoquePorItem)
+                        if (!Data.Instance.IDConfig_EmpresaSistema.OptEstoque_UsarLocaisEstoquePorItem)
                             continue;
                         outItems.Estoque = Guid.Empty;
                         break;

@@ -7,7 +7,6 @@ using commerce.Resources;
 using commerce.ViewModels.Relatorios.Internos;
 using commerce.Util;
 using Syncfusion.SfDataGrid.XForms;
-using commerce.Terminal;
 
 namespace commerce.ViewModels.Relatorios
 {
@@ -21,9 +20,9 @@ namespace commerce.ViewModels.Relatorios
 			this.Title = AppResources.HistoricoDePedidos;
 			// The setting holds a number of days; the period starts that many days before today,
 			// e.g. 30 gives today minus 30 days.
-			var minDate = DateTime.Today.AddDays(-TerminalParams.Instance.getInt(bje.ahD()));
+			var minDate = DateTime.Today.AddDays(-global::A.A.Instance.getInt(bje.ahD()));
 			var sql = bje.aKL();
-			var conexao = Database.GetConnection(false);
+			var conexao = Database.A(false);
 			// The query runs while the connection lock is held, so the whole result list is built
 			// before it is released.
 			using (conexao.Lock(bje.r()))
