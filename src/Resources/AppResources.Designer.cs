@@ -5194,12 +5194,6 @@ namespace commerce.Resources {
             }
         }
         
-        public static string atualizacaoDepois {
-            get {
-                return ResourceManager.GetString("atualizacaoDepois", resourceCulture);
-            }
-        }
-        
         public static string Bairro {
             get {
                 return ResourceManager.GetString("bairro", resourceCulture);
@@ -5218,12 +5212,6 @@ namespace commerce.Resources {
             }
         }
         
-        public static string Cancel {
-            get {
-                return ResourceManager.GetString("Cancel", resourceCulture);
-            }
-        }
-        
         public static string CelularContato {
             get {
                 return ResourceManager.GetString("CelularContato", resourceCulture);
@@ -5239,12 +5227,6 @@ namespace commerce.Resources {
         public static string cliente {
             get {
                 return ResourceManager.GetString("Cliente", resourceCulture);
-            }
-        }
-        
-        public static string ClienteList_vm {
-            get {
-                return ResourceManager.GetString("ClienteList_vm", resourceCulture);
             }
         }
         
@@ -5608,12 +5590,6 @@ namespace commerce.Resources {
             }
         }
         
-        public static string indentificado {
-            get {
-                return ResourceManager.GetString("indentificado", resourceCulture);
-            }
-        }
-        
         public static string Infra_SQLite_ExecutaRotina {
             get {
                 return ResourceManager.GetString("Infra_SQLite_ExecutaRotina", resourceCulture);
@@ -5932,12 +5908,6 @@ namespace commerce.Resources {
             }
         }
         
-        public static string orcamentoItem {
-            get {
-                return ResourceManager.GetString("orcamentoItem", resourceCulture);
-            }
-        }
-        
         public static string outros {
             get {
                 return ResourceManager.GetString("outros", resourceCulture);
@@ -5968,24 +5938,6 @@ namespace commerce.Resources {
             }
         }
         
-        public static string pedidoItem {
-            get {
-                return ResourceManager.GetString("pedidoItem", resourceCulture);
-            }
-        }
-        
-        public static string pedidoItemAnt {
-            get {
-                return ResourceManager.GetString("pedidoItemAnt", resourceCulture);
-            }
-        }
-        
-        public static string pedidoItemPnd {
-            get {
-                return ResourceManager.GetString("pedidoItemPnd", resourceCulture);
-            }
-        }
-        
         public static string pedidoNaoEncontrado {
             get {
                 return ResourceManager.GetString("PedidoNaoEncontrado", resourceCulture);
@@ -6013,12 +5965,6 @@ namespace commerce.Resources {
         public static string ProblemaRecuperarPedido {
             get {
                 return ResourceManager.GetString("ProblemaRecuperarPedido", resourceCulture);
-            }
-        }
-        
-        public static string ProdutoSearchFilters {
-            get {
-                return ResourceManager.GetString("ProdutoSearchFilters", resourceCulture);
             }
         }
         
@@ -6199,12 +6145,6 @@ namespace commerce.Resources {
         public static string TradeIcon2 {
             get {
                 return ResourceManager.GetString("TradeIcon2", resourceCulture);
-            }
-        }
-        
-        public static string TrocarUsuario {
-            get {
-                return ResourceManager.GetString("TrocarUsuario", resourceCulture);
             }
         }
         

@@ -536,8 +536,6 @@ namespace commerce.Terminal
         public const string PED_QNTSALTARQTDE = nameof(PED_QNTSALTARQTDE);
         public const string PED_PROD_OPCAO_BENEF_ESCONDER = nameof(PED_PROD_OPCAO_BENEF_ESCONDER);
         public const string COMERC_PED_KITPROMO_OLD = nameof(COMERC_PED_KITPROMO_OLD);
-        public const string PED_CAMPOSADD_SEMPREVISIVEIS = nameof(PED_CAMPOSADD_SEMPREVISIVEIS);
-        public const string PED_ESCONDER_FILTRO_KIT = nameof(PED_ESCONDER_FILTRO_KIT);
         public const string PED_MANTER_DESCONTO = nameof(PED_MANTER_DESCONTO);
         public const string PED_LIMPAR_BUSCA = nameof(PED_LIMPAR_BUSCA);
         public const string PED_USAR_TABPRECO_UNIT = nameof(PED_USAR_TABPRECO_UNIT);

@@ -62,16 +62,6 @@ namespace Acr.UserDialogs
             return Task.CompletedTask;
         }
 
-        public Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null)
-        {
-            okText = okText ?? "OK";
-            Write(title, message);
-            Console.Out.WriteLine($"[{okText} / {cancelText ?? "Cancel"}]");
-            var a = ReadAnswer();
-            return Task.FromResult(a != null && (a.Equals(okText, StringComparison.CurrentCultureIgnoreCase)
-                || Array.IndexOf(new[] { "1", "y", "yes", "s", "sim" }, a.ToLowerInvariant()) >= 0));
-        }
-
         public Task<DatePromptResult> DatePromptAsync(DatePromptConfig config)
         {
             var date = config.SelectedDate ?? DateTime.Today;

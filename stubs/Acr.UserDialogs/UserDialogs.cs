@@ -17,7 +17,6 @@ namespace Acr.UserDialogs
         IProgressDialog Progress(string title = null);
         void Alert(string message, string title = null, string okText = null);
         Task AlertAsync(string message, string title = null, string okText = null);
-        Task<bool> ConfirmAsync(string message, string title = null, string okText = null, string cancelText = null);
         Task<DatePromptResult> DatePromptAsync(DatePromptConfig config);
         Task<DatePromptResult> DatePromptAsync(string title = null, DateTime? selectedDate = null);
         void ActionSheet(ActionSheetConfig config);

@@ -32,27 +32,24 @@ namespace Syncfusion.Data
     public class RecordsView : IEnumerable
     {
         readonly List<object> records = new List<object>();
+        readonly IEnumerable source;
 
         public RecordsView(IEnumerable source)
         {
-            SourceCollection = source ?? throw new ArgumentNullException(nameof(source));
+            this.source = source ?? throw new ArgumentNullException(nameof(source));
             if (source is INotifyCollectionChanged changing)
                 changing.CollectionChanged += (s, e) => RefreshFilter();
             RefreshFilter();
         }
 
-        public IEnumerable SourceCollection { get; }
-
         public Predicate<object> Filter { get; set; }
-
-        public IReadOnlyList<object> Records => records;
 
         /// <summary>Evaluates Filter again over every item of the source.</summary>
         public void RefreshFilter()
         {
             var filter = Filter;
             records.Clear();
-            foreach (var item in SourceCollection)
+            foreach (var item in source)
                 if (filter == null || filter(item))
                     records.Add(item);
         }

@@ -1,5 +1,5 @@
-// Stand-in for Xamarin.Forms.Maps. There is no map renderer here: the map keeps its pins and the
-// region it was moved to, and draws nothing.
+// Stand-in for Xamarin.Forms.Maps. There is no map renderer here: the map keeps its pins and draws
+// nothing.
 using System;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -21,8 +21,7 @@ namespace Xamarin.Forms.Maps
 
     public struct Distance
     {
-        public Distance(double meters) { Meters = meters; }
-        public double Meters { get; }
+        public Distance(double meters) { }
         public static Distance FromMiles(double miles) => new Distance(miles * 1609.344);
         public static Distance FromKilometers(double kilometers) => new Distance(kilometers * 1000);
     }
@@ -55,9 +54,8 @@ namespace Xamarin.Forms.Maps
         public MapType MapType { get => (MapType)GetValue(MapTypeProperty); set => SetValue(MapTypeProperty, value); }
         public bool IsShowingUser { get => (bool)GetValue(IsShowingUserProperty); set => SetValue(IsShowingUserProperty, value); }
         public IList<Pin> Pins { get; } = new ObservableCollection<Pin>();
-        public MapSpan VisibleRegion { get; private set; }
 
-        public void MoveToRegion(MapSpan region) => VisibleRegion = region ?? throw new ArgumentNullException(nameof(region));
+        public void MoveToRegion(MapSpan region) { }
     }
 
     public class Geocoder

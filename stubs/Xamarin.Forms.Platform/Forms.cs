@@ -23,7 +23,7 @@ namespace Xamarin.Forms
         static Thread mainThread;
         static int operations;
 
-        public static bool IsInitialized { get; private set; }
+        static bool initialized;
         public static string StorageFolder { get; private set; }
         internal static Assembly[] Assemblies = new Assembly[0];
 
@@ -34,7 +34,7 @@ namespace Xamarin.Forms
         {
             lock (initLock)
             {
-                if (IsInitialized)
+                if (initialized)
                     return;
                 StorageFolder = Path.TrimEndingDirectorySeparator(Path.GetFullPath(storageFolder ?? Environment.GetEnvironmentVariable("XF_STORAGE_DIR")
                     ?? Path.Combine(Path.GetTempPath(), "xfplatform-storage")));
@@ -46,7 +46,7 @@ namespace Xamarin.Forms
                 Device.SetFlowDirection(FlowDirection.LeftToRight);
                 DependencyService.Register<ISystemResourcesProvider, PhoneSystemResources>();
                 DependencyService.Register<IDeserializer, PhonePropertiesStore>();
-                IsInitialized = true;
+                initialized = true;
             }
         }
 

@@ -13,11 +13,8 @@ namespace ZXing.Net.Mobile.Forms
 
         public ZXingScannerPage(MobileBarcodeScanningOptions options = null)
         {
-            Options = options ?? new MobileBarcodeScanningOptions();
             Content = new StackLayout { Children = { top, new BoxView { VerticalOptions = LayoutOptions.FillAndExpand }, bottom } };
         }
-
-        public MobileBarcodeScanningOptions Options { get; }
 
 #pragma warning disable CS0067 // raised only by a camera frame, and there is no camera
         public event Action<Result> OnScanResult;
