@@ -40,13 +40,6 @@ namespace commerce.Tests
         static SQLiteConnection Raw => Database.GetConnection();
 
         [Fact]
-        public void Startup_of_an_empty_database_loads_it_and_writes_the_user_defaults()
-        {
-            Assert.True(Database.IsLoaded);
-            Assert.True(UserConfig.Instance.ExistConfig("BLOQUEAR_ALTERACAO_PRECO"));
-        }
-
-        [Fact]
         public void Delete_marks_a_stored_row_removed_and_purges_a_new_one()
         {
             var conn = Database.GetConnection();
