@@ -482,7 +482,6 @@ namespace aka
 		public static string aJa() => eqy[827];
 		public static string aJc() => eqy[828];
 		public static string aJd() => eqy[829];
-		public static string aKL() => eqy[830];
 		public static string aKM() => eqy[831];
 		public static string aKl() => eqy[832];
 		public static string aKm() => eqy[833];

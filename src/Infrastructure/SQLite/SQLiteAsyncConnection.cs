@@ -38,8 +38,6 @@ namespace commerce.Infrastructure.SQLite
 
 		public Task<T> FindInCacheAsync<T>(object pk) where T : class, new() => RunAsync(c => c.FindInCache<T>(pk));
 
-		public Task<T> GetAsync<T>(object pk) where T : class, new() => RunAsync(c => c.Get<T>(pk));
-
 		public Task<List<T>> QueryAsync<T>(string query, params object[] args) where T : class, new() => RunAsync(c => c.Query<T>(query, args));
 
 		public Task<List<object>> QueryAsync(Type type, string query, params object[] args) => RunAsync(c => c.Query(c.GetMapping(type), query, args));
@@ -90,20 +88,10 @@ namespace commerce.Infrastructure.SQLite
 
 		public AsyncTableQuery<T> ThenBy<U>(Expression<Func<T, U>> key) => With(q => q.ThenBy(key));
 
-		public AsyncTableQuery<T> ThenByDescending<U>(Expression<Func<T, U>> key) => With(q => q.ThenByDescending(key));
-
-		public AsyncTableQuery<T> Skip(int n) => With(q => q.Skip(n));
-
-		public AsyncTableQuery<T> Take(int n) => With(q => q.Take(n));
-
 		public Task<List<T>> ToListAsync() => conn.RunAsync(c => build(c).ToList());
 
 		public Task<int> CountAsync() => conn.RunAsync(c => build(c).Count());
 
 		public Task<T> FirstOrDefaultAsync() => conn.RunAsync(c => build(c).FirstOrDefault());
-
-		public Task<T> FirstOrDefaultAsync(Expression<Func<T, bool>> predicate) => conn.RunAsync(c => build(c).Where(predicate).FirstOrDefault());
-
-		public Task<T> FirstAsync() => conn.RunAsync(c => build(c).First());
 	}
 }
