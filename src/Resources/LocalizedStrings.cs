@@ -10,11 +10,11 @@ namespace commerce.Resources
     /// </summary>
     internal static class LocalizedStrings
     {
-        // Settings keys; the theme the server sends is the one the app starts with.
-        internal const string Root_Username = nameof(Root_Username), Root_Password = nameof(Root_Password), Options_Code = nameof(Options_Code);
-        internal const string LocalUsername = nameof(LocalUsername), LocalPassword = nameof(LocalPassword);
-        internal const string ServerAddress = nameof(ServerAddress), ServerPort = nameof(ServerPort), ServicePath = nameof(ServicePath), ServerDatabase = nameof(ServerDatabase);
-        internal const string ThemeApp = Constants.THEME, InfoUser = nameof(InfoUser);
+        // Settings keys: the names Login stores the same settings under; the theme the server sends is the one the app starts with.
+        internal static string Root_Username => aka.bje.qe(); internal static string Root_Password => aka.bje.qF(); internal static string Options_Code => aka.bje.qf();
+        internal static string LocalUsername => aka.bje.ED(); internal static string LocalPassword => aka.bje.Ed();
+        internal static string ServerAddress => aka.bje.EE(); internal static string ServerPort => aka.bje.Ee(); internal static string ServicePath => aka.bje.EF(); internal static string ServerDatabase => aka.bje.Ef();
+        internal static string ThemeApp => Constants.THEME; internal static string InfoUser => aka.bje.oA();
 
         internal static string RootUrl => UserConfig.Instance.getString(nameof(RootUrl));
         internal static string PostDeviceAuthUrl => UserConfig.Instance.getString(nameof(PostDeviceAuthUrl));

@@ -17,9 +17,10 @@ namespace commerce.Util
 		public const string SER_SERVICO = nameof(SER_SERVICO);
 		public const string SER_SERVICO_BAIXA = nameof(SER_SERVICO_BAIXA);
 		public const string LOG_CONTINUAR_PEDIDO = nameof(LOG_CONTINUAR_PEDIDO);
-		public const string ORGANIZATION_ID = nameof(ORGANIZATION_ID);
-		public const string OPERADOR_ID = nameof(OPERADOR_ID);
-		public const string THEME = nameof(THEME);
+		// The login and the theme: under the names Login stores them.
+		public static string ORGANIZATION_ID => aka.bje.qe();
+		public static string OPERADOR_ID => aka.bje.qe();
+		public static string THEME => aka.bje.EG();
 		public const string TIPO_VENDEDOR = nameof(TIPO_VENDEDOR);
 		public const string ANEXOS = nameof(ANEXOS);
 		public const string Diretorio_de_Dados = nameof(Diretorio_de_Dados);
