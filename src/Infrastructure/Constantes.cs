@@ -6,9 +6,10 @@ namespace commerce.Infrastructure
 	/// </summary>
 	public static partial class Constantes
 	{
-		public const string SettingsDefaultUser = nameof(SettingsDefaultUser);
-		public const string SettingsDefaultPassword = nameof(SettingsDefaultPassword);
-		public const string SettingsDefaultCompanyId = nameof(SettingsDefaultCompanyId);
+		// The file sync's sign-in: the user, password and company Login stores.
+		public static string SettingsDefaultUser => aka.bje.ED();
+		public static string SettingsDefaultPassword => aka.bje.Ed();
+		public static string SettingsDefaultCompanyId => aka.bje.Ef();
 
 		// Partner shares of the accumulated flex: session keys, then the row labels.
 		public const string CLIENTE_SOCIO_VENDEDOR_PERC = nameof(CLIENTE_SOCIO_VENDEDOR_PERC);

@@ -733,14 +733,14 @@ namespace commerce.Services
         }
 
         /// <summary>
-        /// The flag is set before the task starts, so callers see processing as active as soon as
-        /// this returns. ProcessPendingDataAsync clears it on both of its return paths.
-        /// </summary>
-        /// <summary>
         /// At startup: imports the package an earlier sync downloaded but did not process.
         /// </summary>
         public Task Initialize() => ProcessDataAsync();
 
+        /// <summary>
+        /// The flag is set before the task starts, so callers see processing as active as soon as
+        /// this returns. ProcessPendingDataAsync clears it on both of its return paths.
+        /// </summary>
         internal Task<bool> ProcessDataAsync()
         {
             IsProcessingData = true;

@@ -4,16 +4,17 @@ using commerce.Util;
 namespace commerce.Services
 {
 	/// <summary>
-	/// Names the data sync uses: setting keys are stored under their own names; the package folder
-	/// and file are the ones SyncClient writes the download to.
+	/// Names the data sync uses: setting keys are stored under their own names, the sign-in's under
+	/// Login's; the package folder and file are the ones SyncClient writes the download to.
 	/// </summary>
 	static class Constante
 	{
 		public const string CONFIG_ALERTA_SERVIDOR = nameof(CONFIG_ALERTA_SERVIDOR);
 		public const string CONFIG_ID_SYNC = nameof(CONFIG_ID_SYNC);
-		public const string CONFIG_COMPANY_CNPJ = nameof(CONFIG_COMPANY_CNPJ);
-		public const string CONFIG_COMPANY_USERNAME = nameof(CONFIG_COMPANY_USERNAME);
-		public const string CONFIG_COMPANY_PASSWORD = nameof(CONFIG_COMPANY_PASSWORD);
+		// The company, user and password Login stores (SyncClient signs in again with the same ones).
+		public static string CONFIG_COMPANY_CNPJ => aka.bje.Ef();
+		public static string CONFIG_COMPANY_USERNAME => aka.bje.ED();
+		public static string CONFIG_COMPANY_PASSWORD => aka.bje.Ed();
 		public const string CONFIG_LOG_PADRAO = "LogCommerce";
 		public const string LOG_DATASYNC = "DataSync";
 		public const string EVENTO_FALHA_RELATORIOS = "FalhaRelatorios";
@@ -34,9 +35,10 @@ namespace commerce.Services
 		public const string VAZIO = "";
 		public const string FALHA_OPERACAO = "falha na operação";
 		public const string FALHA_OPERACAO_SERVIDOR = "Falha na operação com o servidor";
-		public const string CANCELANDO_OPERACAO = "Cancelando a operação";
+		// The two ends the sync page waits for, under the names it compares them with.
+		public static string CANCELANDO_OPERACAO => aka.bje.aCM();
 		public const string SINCRONIZANDO = "Sincronizando";
-		public const string SINCRONIZADO = "Sincronizado";
+		public static string SINCRONIZADO => aka.bje.pz();
 		public const string DADOS_ENVIADOS = "Dados enviados";
 		public const string DATA_SERVIDOR = "Data do servidor: {0}";
 		public const string STATUS_ESTOQUE_OPERACAO = "Estoque: {0}";

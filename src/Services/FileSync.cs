@@ -228,14 +228,6 @@ namespace commerce.Services
         /// Inserts at the front, so the newest request is downloaded first; items already queued
         /// (by Equals) are not added or counted twice.
         /// </summary>
-        /// <summary>
-        /// Queues one file of the given kind, as DownloadAllFiles queues the product photos.
-        /// </summary>
-        internal void BaixarArquivo(EnumFileForDownload tipo, string arquivo)
-        {
-            Download(new List<Infrastructure.DownloadFile> { new Infrastructure.DownloadFile("Path", "Produto", arquivo, string.Empty) });
-        }
-
         internal void Download(List<Infrastructure.DownloadFile> List)
         {
             if (List != null)

@@ -103,7 +103,7 @@ namespace commerce.ViewModels
 
         private void DownloadBDImage()
         {
-            FileSync.Instance.BaixarArquivo(FileSync.EnumFileForDownload.Product, this.IMAGEM_PRINCIPAL);
+            FileSync.Instance.DownloadProdutoImage(FileSync.EnumFileForDownload.Product, this.IMAGEM_PRINCIPAL);
             // The handler is added after the fetch is requested and is removed only when a
             // matching file arrives, so each missing image adds one more subscription to the
             // static event until then.

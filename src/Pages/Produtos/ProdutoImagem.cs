@@ -85,7 +85,7 @@ namespace commerce.Pages.Produtos
 
             // The file is absent locally, so a download is requested and the image waits for the
             // completion event.
-            FileSync.Instance.BaixarArquivo(FileSync.EnumFileForDownload.Product, FileName);
+            FileSync.Instance.DownloadProdutoImage(FileSync.EnumFileForDownload.Product, FileName);
             FileSync.FileDownloaded += FileSync_FileDownloaded;
           }
         }

@@ -68,7 +68,7 @@ namespace commerce.ViewModels.Produtos
         /// </summary>
         void RequestProductImage()
         {
-            FileSync.Instance.BaixarArquivo(FileSync.EnumFileForDownload.Product, ProdutoImagemFileName);
+            FileSync.Instance.DownloadProdutoImage(FileSync.EnumFileForDownload.Product, ProdutoImagemFileName);
             FileSync.FileDownloaded += OnFileDownloaded;
         }
 

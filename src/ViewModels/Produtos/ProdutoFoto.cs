@@ -104,7 +104,7 @@ namespace commerce.ViewModels.Produtos
 
         void BaixarImagem()
         {
-            FileSync.Instance.BaixarArquivo(FileSync.EnumFileForDownload.Product, ProdutoImagemFileName);
+            FileSync.Instance.DownloadProdutoImage(FileSync.EnumFileForDownload.Product, ProdutoImagemFileName);
             // The handler is added on every request, so one event can reach several copies of it.
             // Each copy removes itself only when a matching file arrives or fails.
             FileDownloaded += ProdutoFoto_FileDownloaded;
