@@ -154,8 +154,8 @@ namespace commerce.Controls
         {
             base.OnPropertyChanged(propertyName);
 
-            // Syncing starts only when a property named ToolbarChanged is raised; until then
-            // neither tabs nor toolbar items reach the base collections.
+            // Syncing starts when a property named ToolbarChanged is raised, which the page does
+            // once its view model is set (as BasePage sets up its toolbar from the view model).
             if (propertyName == nameof(ToolbarChanged))
             {
                 // Removing before adding prevents duplicate subscriptions if the notification is
@@ -219,6 +219,8 @@ namespace commerce.Controls
         protected override void OnBindingContextChanged()
         {
             base.OnBindingContextChanged();
+            // After the base has handed the view model to the toolbar items shown so far.
+            OnPropertyChanged(nameof(ToolbarChanged));
         }
 
         protected override void OnParentSet()

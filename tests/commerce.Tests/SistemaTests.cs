@@ -83,6 +83,29 @@ namespace commerce.Tests
 		}
 
 		[Fact]
+		public void A_tabbed_page_shows_its_visible_tabs_and_the_toolbar_items_its_view_model_asks_for()
+		{
+			Forms.Init();
+			var vm = (ViewModels.Sistema.Alerta)RuntimeHelpers.GetUninitializedObject(typeof(ViewModels.Sistema.Alerta));
+			var pagina = new Controls.BaseTabbedPage { BindingContext = vm };
+			var aba = new ContentPage();
+			var oculta = new ContentPage { IsVisible = false };
+			pagina.Children.Add(aba);
+			pagina.Children.Add(oculta);
+			var abas = ((TabbedPage)pagina).Children;
+			var barra = ((Page)pagina).ToolbarItems;
+
+			Assert.Equal(new[] { aba }, abas);
+			Assert.Empty(barra);
+
+			oculta.IsVisible = true;
+			vm.ShowToolbarOkCommand = true;
+			vm.ShowToolbarCancelCommand = true;
+			Assert.Equal(new[] { aba, oculta }, abas);
+			Assert.Equal(2, barra.Count);
+		}
+
+		[Fact]
 		public void The_search_picker_ranks_starts_before_details_and_finds_inside_from_three_letters()
 		{
 			var busca = (BuscaVM)RuntimeHelpers.GetUninitializedObject(typeof(BuscaVM));
