@@ -30,7 +30,7 @@ namespace commerce.Pages
         /// </summary>
         protected override void OnAppearing()
         {
-			(BindingContext as Principal)?.AnunciarAlertas();
+			(BindingContext as Principal)?.Loaded();
 		}
 
         /// <summary>
@@ -100,6 +100,8 @@ namespace commerce.Pages
                 var behavior = new EventToCommandBehavior();
                 behavior.SetValue(EventToCommandBehavior.EventNameProperty, AppStrings.SelectionEventName());
                 behavior.SetBinding(EventToCommandBehavior.CommandProperty, commandPath);
+                // The command gets the tapped row, as the other grids hand on theirs.
+                behavior.Converter = new Converters.GridTappedEventArgsToRowDataConverter();
                 return behavior;
             }
 
@@ -152,7 +154,7 @@ namespace commerce.Pages
             menuButtons.Add(MenuButton(Translate(AppStrings.MenuItem10Text()), AppStrings.MenuItem10CommandPath(),
                 Translate(AppStrings.MenuItem10Text()), AppStrings.MenuItem10Icon(), AppStrings.MenuItem10VisiblePath()));
             menuButtons.Add(MenuButton(Translate(AppStrings.MenuItem11Text()), AppStrings.MenuItem11CommandPath(),
-                Translate(AppStrings.MenuItem3Text()), AppStrings.MenuItem11Icon(), AppStrings.MenuItem11VisiblePath()));
+                Translate(AppStrings.MenuItem11Text()), AppStrings.MenuItem11Icon(), AppStrings.MenuItem11VisiblePath()));
             menuButtons.Add(MenuButton(Translate(AppStrings.MenuItem12Text()), AppStrings.MenuItem12CommandPath(),
                 Translate(AppStrings.MenuItem12Text()), AppStrings.MenuItem12Icon(), AppStrings.MenuItem12VisiblePath()));
             menuButtons.Add(MenuButton(Translate(AppStrings.MenuItem13Text()), AppStrings.MenuItem13CommandPath(),

@@ -863,6 +863,9 @@ namespace commerce.Services
             // A collection is forced after the package file is closed and deleted.
             GC.Collect();
 
+            // The orders the package brought reach the main menu's order lists.
+            ViewModels.NotificacaoPedidos.Notificar();
+
             UpdateProgress(100, Dicionario.SINCRONIZADO, Dicionario.SINCRONIZADO);
 
             // The cache reloads only while the database is loaded, so an early stop above leaves

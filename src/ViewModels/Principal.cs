@@ -780,6 +780,17 @@ namespace commerce.ViewModels
         }
 
         /// <summary>
+        /// Each time the main menu appears: the dashboard's lists are read again (the banners come
+        /// only with a sync or download, which reloads them), then the next pending announcement.
+        /// </summary>
+        internal void Loaded()
+        {
+            foreach (var lista in new[] { nameof(AlertasItemSource), nameof(Mensagens), nameof(PedidosNTransmitidos), nameof(FaturamentoMensal), nameof(ItemsSourceMetaNumeroDeClientes), nameof(PedidosDiferenciados) })
+                Property.Invalidate(lista);
+            AnunciarAlertas();
+        }
+
+        /// <summary>
         /// Shows at most one announcement per call. Each branch that displays an alert returns, and
         /// its flag is set first, so the next call moves on to the next kind. Nothing is announced
         /// when the notice board (pvm_usar_avisos) is in use.

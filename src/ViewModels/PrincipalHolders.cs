@@ -32,11 +32,12 @@ namespace commerce.ViewModels
 	}
 
 	/// <summary>
-	/// Raised when orders arrive or change outside the order screens.
+	/// Raised when orders arrive or change outside the order screens (the sync's import).
 	/// </summary>
 	static class NotificacaoPedidos
 	{
 		internal static event EventHandler OnPedidosChanged;
+		internal static void Notificar() => OnPedidosChanged?.Invoke(null, EventArgs.Empty);
 	}
 
 	/// <summary>
