@@ -12,6 +12,8 @@ using ViewCell = Xamarin.Forms.ViewCell;
 
 namespace commerce
 {
+	using S = commerce.Resources.S;
+
 	[XamlCompilation (XamlCompilationOptions.Compile)]
 	public partial class MensagensPage : BaseTabbedPage
 	{

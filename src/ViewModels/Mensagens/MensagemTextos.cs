@@ -58,8 +58,8 @@ namespace commerce.Util
 	static class UserLogin
 	{
 		/// <summary>
-		/// The user's login, a terminal setting stored under its own name.
+		/// The user's login, as Login stores it in the user settings.
 		/// </summary>
-		public static string USER_LOGIN => Terminal.TerminalParams.Instance.getString(nameof(USER_LOGIN));
+		public static string USER_LOGIN => UserConfig.Instance.getString(aka.bje.qe());
 	}
 }

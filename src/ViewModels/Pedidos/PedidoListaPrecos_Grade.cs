@@ -6,6 +6,7 @@ namespace commerce.ViewModels.Pedidos
     using commerce.Infrastructure.Mvvm;
     using commerce.Infrastructure.SQLite;
     using commerce.Resources;
+    using S = A.S;
     using commerce.Util;
 	using System;
 	using System.Collections.ObjectModel;
