@@ -1113,7 +1113,7 @@ namespace commerce.ViewModels
                 else
                 {
                     //Navega para página Rotas 
-                    await PushAsync(PageName.RotaTabPage);
+                    await PushAsync(PageName.RotaTabPage, new commerce.ViewModels.Rotas.Zonas());
                 }
 
                 if (!string.IsNullOrEmpty(param as string) && UserConfig.Instance.getBoolean(Constants.SPF_ACEITANDO_TERMOS_TTS, false))

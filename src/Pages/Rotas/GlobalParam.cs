@@ -7,4 +7,12 @@ namespace commerce.Util
     {
         public const string VARIOS_PARAM = nameof(VARIOS_PARAM);
     }
+
+    /// <summary>
+    /// Setting that holds the visible fields of the zone list, the one its row height reads.
+    /// </summary>
+    static class Config
+    {
+        public const string CamposVisiveis = Terminal.TerminalParams.CamposVisiveis;
+    }
 }

@@ -10,7 +10,7 @@ namespace commerce.Pages.Rotas
         public ZonaTabPage()
         {
             // Builds the zoning and extra-customers tabs and the toolbar Add item bound to
-            // AdicionarCommand.
+            // AddVisitaExtraCommand.
             InitializeComponent();
         }
         
