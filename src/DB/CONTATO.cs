@@ -13,6 +13,10 @@ namespace commerce.DB
 
         public Guid ID_CLIENTE { get; set; }
 
+        public Guid CLIENTE_ID { get; set; }
+
+        public Guid ID_VENDEDOR { get; set; }
+
         [MaxLength(60)]
         public string NOME { get; set; }
 

@@ -218,6 +218,10 @@ namespace commerce.DB
 
         public Guid ID_PREPOSTO { get; set; }
 
+        public int ID_CONDICAO_COMERCIAL { get; set; }
+
+        public Guid ID_TIPO_PEDIDO { get; set; }
+
         [Ignore]
         public string ID_VENDEDOR_DESC
         {

@@ -1,7 +1,7 @@
 namespace commerce.Infrastructure
 {
 	/// <summary>
-	/// Report rows of nine to thirteen items; sqlite-net fills them by the ItemN column names and
+	/// Report rows of nine to seventeen items; sqlite-net fills them by the ItemN column names and
 	/// the report grids read them by the same names.
 	/// </summary>
 	public class Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9>
@@ -47,9 +47,34 @@ namespace commerce.Infrastructure
 		public T11 Item11 { get; set; }
 	}
 
+	public class Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12> : Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11>
+	{
+		public T12 Item12 { get; set; }
+	}
+
 	public class Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13> : Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11>
 	{
 		public T12 Item12 { get; set; }
 		public T13 Item13 { get; set; }
+	}
+
+	public class Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14> : Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13>
+	{
+		public T14 Item14 { get; set; }
+	}
+
+	public class Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15> : Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14>
+	{
+		public T15 Item15 { get; set; }
+	}
+
+	public class Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15, T16> : Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15>
+	{
+		public T16 Item16 { get; set; }
+	}
+
+	public class Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15, T16, T17> : Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13, T14, T15, T16>
+	{
+		public T17 Item17 { get; set; }
 	}
 }

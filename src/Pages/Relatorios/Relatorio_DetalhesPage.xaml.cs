@@ -122,8 +122,8 @@ namespace commerce.Pages.Relatorios
 						tmpPedAntCount = dbs.Table<PEDIDO_ANT>().Where(x => (x.DATA >= d3) && ((x.ID_VENDEDOR == Guid.Empty) || (x.ID_VENDEDOR == VENDEDOR_ID) || (x.ID_SUPERVISOR == VENDEDOR_ID))).ToList();
 						tmpPedCount = dbs.Table<PEDIDO>().Where(x => (x.DATA >= d3) && ((x.ID_VENDEDOR == Guid.Empty) || (x.ID_VENDEDOR == VENDEDOR_ID) || (x.ID_SUPERVISOR == VENDEDOR_ID))).ToList();
 
-						string query = "SELECT ID_CLIENTE FROM PEDIDO WHERE ID_VENDEDOR = ? UNION SELECT ID_CLIENTE FROM PEDIDO_ANT WHERE ID_VENDEDOR = ?";
-						count = dbs.Query<Item>(query, VENDEDOR_ID, VENDEDOR_ID).Count;
+						string query = "SELECT CLIENTE_ID FROM CONTATO WHERE ID_VENDEDOR =? GROUP BY CLIENTE_ID";
+						count = dbs.Query<Item>(query, VENDEDOR_ID).Count;
 					}
 
 					Dictionary<Guid, int> cliAtual = new Dictionary<Guid, int>();
@@ -1010,7 +1010,7 @@ namespace commerce.Pages.Relatorios
 					// strftime('%m') gives a two-digit month, so the parameter is padded to match.
 					// For example, March is passed as "03". The inner join keeps only contacts
 					// whose client exists, and rows come out ordered by DT_NASC.
-					string sql = "SELECT CONTATO.* FROM CONTATO INNER JOIN CLIENTE ON CLIENTE.CLIENTE_ID = CONTATO.ID_CLIENTE WHERE (strftime('%m', DT_NASC)=? ) ORDER BY DT_NASC";
+					string sql = "SELECT CONTATO.* FROM CONTATO INNER JOIN CLIENTE ON CLIENTE.CLIENTE_ID = CONTATO.CLIENTE_ID WHERE (strftime('%m', DT_NASC)=? ) ORDER BY DT_NASC";
 					List<CONTATO> clientesAniv = dbs.Query<CONTATO>(sql, mesAtual.ToString("00"));
 					// cont is separate from i, so a contact whose client lookup fails leaves no
 					// gap in the grid rows.

@@ -75,6 +75,7 @@ namespace commerce.Pages.Relatorios
                             break;
                         }
                         Relatorios.result = Data;
+                        await Relatorios.GeraRelatorio(relat);
                         break;
                     case (int)TipoRelat.ClienteData:
                         var clientePesquisa = new ClientesPage(0);

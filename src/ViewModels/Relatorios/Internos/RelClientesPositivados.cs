@@ -22,12 +22,13 @@ namespace commerce.ViewModels.Relatorios.Internos
                 // January 1st and takes in this month and the two before it.
                 var dtIni = new DateTime(DateTime.Today.Year, DateTime.Today.Month, 1).AddMonths(-2);
 
-                var vendedor = Terminal.TerminalParams.Instance.getLong(Util.SessionVariables.USUARIO_ID).ToGuid();
+                var vendedor = ((long)db.Table<CONFIGURACAO>().First().id_vendedor).ToGuid();
 
-                // The seller id is bound to ID_VENDEDOR only.
-                var allped = db.Query<PEDIDO>(@"SELECT DATA, ID_CLIENTE FROM PEDIDO WHERE DATA >= ? AND ID_VENDEDOR = ?;", dtIni, vendedor);
+                // The seller id is bound twice, once for ID_VENDEDOR and once for the NOCASE
+                // comparison on ID_TIPO_PEDIDO.
+                var allped = db.Query<PEDIDO>(@"SELECT DATA, ID_CLIENTE, ID_CONDICAO_COMERCIAL FROM PEDIDO WHERE DATA >= ? AND ID_VENDEDOR = ? AND ID_CONDICAO_COMERCIAL <> 102 AND ID_TIPO_PEDIDO <> ? COLLATE NOCASE;", dtIni, vendedor, vendedor);
                 // Orders from PEDIDO_ANT are appended so a client's count covers both tables.
-                allped.AddRange(db.Query<PEDIDO_ANT>(@"SELECT DATA, ID_CLIENTE FROM PEDIDO_ANT WHERE DATA >= ? AND ID_VENDEDOR = ?;", dtIni, vendedor));
+                allped.AddRange(db.Query<PEDIDO_ANT>(@"SELECT DATA, ID_CLIENTE, ID_CONDICAO_COMERCIAL FROM PEDIDO_ANT WHERE DATA >= ? AND ID_VENDEDOR = ? AND ID_CONDICAO_COMERCIAL <> 102 AND ID_TIPO_PEDIDO <> ? COLLATE NOCASE;", dtIni, vendedor, vendedor));
 
                 // Counts compare only the month number, not the year; the window from dtIni holds
                 // three consecutive months, so their numbers never collide. A client missing from

@@ -52,14 +52,3 @@ namespace commerce.ViewModels.Relatorios.Internos
 			PDV_NUMERO = nameof(PDV_NUMERO), PDV_TOTAL = nameof(PDV_TOTAL), PDV_MOTIVO = nameof(PDV_MOTIVO);
 	}
 }
-
-namespace commerce.Util
-{
-	static class SessionVariables
-	{
-		/// <summary>
-		/// The logged-in user's id, a terminal setting stored under its own name.
-		/// </summary>
-		public const string USUARIO_ID = nameof(USUARIO_ID);
-	}
-}
