@@ -24,7 +24,14 @@ namespace A
         private static S instance;
         internal static S Instance => instance ?? (instance = new S());
 
-        internal static void DisposeInstance() => instance = null;
+        /// <summary>
+        /// Drops the order, and its backup with it, so that an order left is not offered again.
+        /// </summary>
+        internal static void DisposeInstance()
+        {
+            instance = null;
+            PedidoBck.Limpa();
+        }
 
         /// <summary>
         /// Opens a new order, or a quote, for the client: the client's price table (unless one is
@@ -50,13 +57,16 @@ namespace A
         }
 
         /// <summary>
-        /// Reopens the order kept in the backup (see PedidoBck.HasBackup), with its items and
-        /// installments; returns null when there is none or its client no longer exists.
+        /// Reopens the order kept in the backup (see PedidoBck.HasBackup), with the header's
+        /// options, its items and installments; returns null when there is none or its client no
+        /// longer exists. An order already saved under its number is being edited (EmEdicao): it
+        /// replaces the saved copy when saved.
         /// </summary>
         internal static S Retoma()
         {
             var cab = PedidoBck.Cabecalho();
-            var cliente = cab == null ? null : Database.GetConnection().Find<CLIENTE>(cab.ID_CLIENTE);
+            var conn = Database.GetConnection();
+            var cliente = cab == null ? null : conn.Find<CLIENTE>(cab.ID_CLIENTE);
             if (cliente == null)
                 return null;
             var s = instance = new S { Cliente = cliente, Orcamento = cab.PEDIDOORIGEM == PedidoOrigem.Orcamento, Aberto = true };
@@ -64,6 +74,27 @@ namespace A
             s.IDTabPreco = cab.ID_TABPRECO;
             s.IDRepres = cab.ID_REPRES;
             s.Inicio = cab.HORAINIDIGITACAO;
+            using (conn.Lock())
+            {
+                s.OpcoesDeFaturamento.Condicao = conn.Find<COND_PGTO>(cab.ID_COND_PGTO);
+                s.OpcoesDeFaturamento.Portador = conn.Find<PORTADOR>(cab.ID_PORTADOR);
+                s.OpcoesDeFaturamento.Semana = cab.DATASEMANAFAT;
+                s.OpcoesDeFaturamento.AnoMes = cab.FATPROG_ANOMES;
+                s.OpcoesDeFaturamento.PedIncompleto = cab.PEDINCOMPLETO == 1;
+                s.OpcoesDeTransporte.Transportadora = conn.Find<TRANSP>(cab.ID_TRANSP);
+                s.OpcoesDeTransporte.Frete = conn.Find<FRETE>(cab.ID_FRETE);
+                s.OpcoesDeEntrega = new PedidoOpcoesDeEntrega { Data = cab.DATA_ENT, Hora = cab.HORA_ENT.TimeOfDay, Urgente = cab.URGENTE == 1, Endereco = cab.ENDERECO_ENT, Cidade = cab.CIDADE_ENT,
+                    UF = conn.Find<UF>(cab.ID_UF_ENT), Bairro = cab.BAIRRO_ENT, CEP = cab.CEP_ENT, Telefone = cab.TELEFONE_ENT, EMail = cab.EMAIL_ENT, FAX = cab.FAX_ENT, EnderecoAlternativo = conn.Find<ENDEALT>(cab.ID_ENDEALT) };
+                s.Visita = conn.Find<VISITA>(cab.ID_VISITA);
+                s.Vendedor = conn.Find<VENDEDOR>(cab.ID_VENDEDOR);
+                s.Supervisor = conn.Find<SUPERVISOR>(cab.ID_SUPERVISOR);
+                s.Desconto = conn.Find<DESCONTO>(cab.ID_DESCONTO);
+                s.EmEdicao = (s.Orcamento ? conn.Find<ORCAMENT>(s.IDPedido) : conn.Find<PEDIDO>(s.IDPedido)) != null;
+            }
+            s.DescontoValor = cab.DESCONTO;
+            s.OrdemDeCompra = cab.ORDEMC;
+            s.Observacoes = cab.OBS;
+            s.PedProdOperacaoID = cab.ID_PEDPRODOPERACAO;
             s.Produtos.AddNoBck(PedidoBck.Itens().Select(r => { PedidoProduto p = r; p.PEDPRODBCK_ID = r.PEDIDO_PRODUTO_ID; return p; }).ToList());
             foreach (var p in PedidoBck.Parcelas())
                 s.Parcelas.Insert(s.Parcelas.Count, p);
@@ -226,13 +257,16 @@ namespace A
 
         /// <summary>
         /// Applies the payment condition and carrier factors to every item's sale price, then
-        /// tells the totals' listeners to read them again.
+        /// tells the totals' listeners to read them again; the backup's header takes the options
+        /// chosen so far.
         /// </summary>
         internal void CalculaTotal()
         {
             foreach (var subpedido in subpedidos)
                 subpedido.Negociacao().AplicaFatoresAosPrecos(OpcoesDeFaturamento.Condicao, OpcoesDeFaturamento.Portador, OpcoesDeTransporte.Frete);
             OnPropertyChanged(nameof(Totais));
+            if (Aberto)
+                PedidoBck.GravaCabecalho(Cabecalho(new PEDIDO_BCK()));
         }
 
         /// <summary>
@@ -275,9 +309,10 @@ namespace A
         }
 
         /// <summary>
-        /// Opens the price list to add items; edicao tells the list it edits items of the order.
+        /// Opens the price list to add items, through the representative, group and subgroup
+        /// steps; historico (the menu's automatic order) lists what the client bought before.
         /// </summary>
-        internal Task abreListaPrecos(bool edicao) => DependencyService.Get<INavigationService>().PushAsync(PageName.PedidoListaPrecosPage, edicao, true);
+        internal Task abreListaPrecos(bool historico) => commerce.ViewModels.PedidoIncHierarquiaViewModel.PedidoHierarquiaCommandExecute(historico);
 
         /// <summary>
         /// The order header from the session: client, price table, options and dates.
@@ -326,10 +361,11 @@ namespace A
         }
 
         /// <summary>
-        /// Saves the order, or the quote, in one transaction: the header with the totals (PEDIDO
-        /// or ORCAMENT), its items (PEDIDO_PRODUTO / ORCAMENT_PRODUTO), installments
-        /// (PEDIDO_PARCELA / ORCAMENT_PARCELA) and answers (PEDRESPOSTA / ORCRESPOSTA); then the
-        /// backup is cleared.
+        /// Saves the order, or the quote, in one transaction: the header with the totals and the
+        /// gateway payment of its items (PEDIDO or ORCAMENT), its items (PEDIDO_PRODUTO /
+        /// ORCAMENT_PRODUTO), installments (PEDIDO_PARCELA / ORCAMENT_PARCELA) and answers
+        /// (PEDRESPOSTA / ORCRESPOSTA), in place of the saved copy of an order being edited; then
+        /// the backup is cleared.
         /// </summary>
         internal void grava()
         {
@@ -345,6 +381,13 @@ namespace A
             cab.FLEXNEG = Totais.Total_FlexNeg;
             cab.ASSINATURA = Assinatura;
             cab.TEMPODIGITACAO = cab.DATA - Inicio;
+            var pago = Produtos.FirstOrDefault(p => p.PAGAMENTOGATEWAY != commerce.Models.Sistema.Pagamentos.Gateway.None);
+            if (pago != null)
+            {
+                cab.PAGAMENTO_GATEWAY = (int)pago.PAGAMENTOGATEWAY;
+                cab.PAGAMENTO_TOKEN = pago.PAGAMENTOTOKEN;
+                cab.PAGAMENTO_TOKENDATA = pago.PAGAMENTOTOKENDATA;
+            }
 
             var linhas = new List<object> { cab };
             foreach (var p in Produtos)
@@ -371,7 +414,12 @@ namespace A
 
             var conn = Database.GetConnection();
             using (conn.Lock())
-                conn.RunInTransaction(() => linhas.ForEach(l => conn.Insert(l)));
+                conn.RunInTransaction(() =>
+                {
+                    if (EmEdicao)
+                        commerce.ViewModels.Pedidos.SendToServer.Apaga(IDPedido, Orcamento);
+                    linhas.ForEach(l => conn.Insert(l));
+                });
             PedidoBck.Limpa();
         }
 
@@ -397,27 +445,16 @@ namespace A
             .GroupBy(t => t.Item1).ToDictionary(t => t.Key, t => t.First().Item2));
 
         /// <summary>
-        /// Opens an order, or a quote, for the client with this id. When the credit limit blocks
-        /// orders and the client has no credit left (limit minus open titles), says so and opens
-        /// nothing.
+        /// Opens an order, or a quote, for the client with this id (in the visit given); false
+        /// when there is no such client. The credit limit is checked against the order's total
+        /// when it is saved (ValidacaoPedido).
         /// </summary>
-        internal static async Task<bool> VerificarLimiteCredito(Guid clienteId, bool orcamento)
+        internal static Task<bool> VerificarLimiteCredito(Guid clienteId, bool orcamento, VISITA visita = null)
         {
-            var conn = Database.GetConnection();
-            var cliente = conn.Find<CLIENTE>(clienteId);
-            if (cliente == null)
-                return false;
-            if (Instance.C().OptFinanceiro_BloqLimCred)
-            {
-                var disponivel = cliente.LIMCRED - conn.ExecuteScalar<decimal>("SELECT TOTAL(VALOR) FROM TITULO WHERE ID_CLIENTE = ? AND VALOR > 0 AND ID_TITULOSTATUS IN (?, ?, ?)", clienteId, TituloStatus.Aberto, TituloStatus.QuitadoParcialmente, TituloStatus.AguardandoCompensacao);
-                if (disponivel <= 0)
-                {
-                    await DependencyService.Get<IMessageServices>().DisplayAlert(commerce.Resources.AppResources.Atencao, string.Format(commerce.Resources.AppResources.ValorPedExLimCredPro, 0M, disponivel), commerce.Resources.AppResources.Ok);
-                    return false;
-                }
-            }
-            Abre(cliente, orcamento);
-            return true;
+            var cliente = Database.GetConnection().Find<CLIENTE>(clienteId);
+            if (cliente != null)
+                Abre(cliente, orcamento, visita: visita);
+            return Task.FromResult(cliente != null);
         }
 
         /// <summary>

@@ -4,16 +4,17 @@ using System.Linq;
 using A;
 using commerce.DB;
 using commerce.Models.Pedidos;
+using commerce.ViewModels.Pedidos;
 using Nextdata.Extensions;
 using Xunit;
 
 namespace commerce.Tests
 {
     /// <summary>
-    /// The open-order session (A.S) on a database the test fills: opening an order for a client,
-    /// its items, sub-orders, quantities and totals per operation, installments and the client
-    /// look-ups. Totals with taxes and factors, validation and grava read settings under hidden
-    /// names, so they are not run here.
+    /// The open order on a database the test fills: an order opened for a client and closed on the
+    /// closing screen, resumed from its backup, its sub-orders, quantities and totals per
+    /// operation, installments and the client look-ups. Totals with taxes and factors, validation
+    /// and grava read settings under hidden names, so they are not run here.
     /// </summary>
     [Collection("Database")]
     public class PedidoSessaoTests : IClassFixture<DatabaseFixture>
@@ -40,34 +41,60 @@ namespace commerce.Tests
             new PedidoProduto { SUBPEDIDO = subpedido, ID_PEDPRODOPERACAO = operacao, ID_REPRES = repres.ToGuid(), ID_PRODGRUPO = grupo.ToGuid(), QUANTIDADE = quantidade, PRECOVEN = valor };
 
         [Fact]
-        public void An_order_opened_for_a_client_takes_its_options_and_is_kept_in_the_backup()
+        public void An_order_takes_the_clients_options_and_the_closing_screens_choices_reach_its_items_and_header()
         {
+            var vendedor = new VENDEDOR { VENDEDOR_ID = 80.ToGuid(), NOME = "Ana" };
+            var supervisor = new SUPERVISOR { SUPERVISOR_ID = 81.ToGuid(), NOME = "Rui" };
+            Raw.InsertOrReplace(vendedor);
+            Raw.InsertOrReplace(supervisor);
+            Raw.InsertOrReplace(new COND_PGTO { COND_PGTO_ID = 42.ToGuid(), DESCRICAO = "A vista", NPARC = 1 });
             var s = S.Abre(Cliente(1), false);
+            Assert.Equal((30.ToGuid(), "30/60/90", 60.ToGuid()), (s.IDTabPreco, s.OpcoesDeFaturamento.Condicao.DESCRICAO, s.OpcoesDeTransporte.Transportadora.TRANSP_ID));
+            s.Produtos.Add(Item(1, Operacao.Venda, 7, 70, 2, 20));
+            s.Produtos.Add(Item(1, Operacao.Bonificacao, 7, 71, 1, 5));
 
-            Assert.Same(s, S.Instance);
-            Assert.True(s.Aberto);
-            Assert.False(s.Orcamento);
-            Assert.Equal(30.ToGuid(), s.IDTabPreco);
-            Assert.Equal("30/60/90", s.OpcoesDeFaturamento.Condicao.DESCRICAO);
-            Assert.Equal(50.ToGuid(), s.OpcoesDeFaturamento.Portador.PORTADOR_ID);
-            Assert.Equal(60.ToGuid(), s.OpcoesDeTransporte.Transportadora.TRANSP_ID);
-            Assert.Null(s.OpcoesDeTransporte.Frete);
-            Assert.Equal(new[] { 90.ToGuid() }, s.ClienteZonas.Select(z => z.ZONA_ID));
-            var cabecalho = PedidoBck.Cabecalho();
-            Assert.Equal(s.IDPedido, cabecalho.PEDIDO_ID);
-            Assert.Equal(1.ToGuid(), cabecalho.ID_CLIENTE);
-            Assert.Equal(PedidoOrigem.Pedido, cabecalho.PEDIDOORIGEM);
+            var fechamento = PedidoTelasTests.NovaVm<PedidoFechamento>(new PedidoTelasTests.Navegacao(), ("SubPedido", s.H()[1]));
+            fechamento.OrdemDeCompra = "OC-77";
+            fechamento.OrdemDeCompra = "OC-7777777777";
+            fechamento.Vendedor = vendedor;
+            fechamento.Supervisor = supervisor;
+            var faturamento = s.H()[1].OpcoesDeFaturamento();
+            faturamento.Condicao = Raw.Find<COND_PGTO>(42.ToGuid());
+            s.H()[1].Atualiza(faturamento);
 
-            var pedido = s.IDPedido;
-            s.ConvertePedidoParaOrcamento().Wait();
-            s.TrocaTabelaDePrecos(31.ToGuid()).Wait();
-            Assert.True(s.Orcamento);
-            Assert.NotEqual(pedido, s.IDPedido);
-            Assert.Equal(PedidoOrigem.Orcamento, PedidoBck.Cabecalho().PEDIDOORIGEM);
-            Assert.Equal(31.ToGuid(), PedidoBck.Cabecalho().ID_TABPRECO);
+            Assert.All(s.Produtos, p => Assert.Equal(("OC-77", 80.ToGuid(), 81.ToGuid(), 42.ToGuid()), (p.ORDEMC, p.ID_VENDEDOR, p.ID_SUPERVISOR, p.ID_COND_PGTO)));
+            Assert.Equal(("OC-77", "Ana", "Rui"), (fechamento.OrdemDeCompra, fechamento.Vendedor.NOME, fechamento.Supervisor.NOME));
+            Assert.Equal(("OC-77", "Ana", "Rui", "A vista"), (s.OrdemDeCompra, s.Vendedor.NOME, s.Supervisor.NOME, s.OpcoesDeFaturamento.Condicao.DESCRICAO));
+        }
+
+        [Fact]
+        public void An_order_resumed_from_the_backup_keeps_its_number_and_options_and_one_left_is_not_offered_again()
+        {
+            Raw.InsertOrReplace(new FRETE { FRETE_ID = 70.ToGuid() });
+            Raw.InsertOrReplace(new VISITA { VISITA_ID = 71.ToGuid(), ID_CLIENTE = 6.ToGuid() });
+            Raw.InsertOrReplace(new DESCONTO { DESCONTO_ID = 72.ToGuid(), FATOR = 5 });
+            Cliente(6);
+            var entrega = DateTime.Today.AddDays(3);
+            PedidoBck.GravaCabecalho(new PEDIDO_BCK { PEDIDO_ID = 73.ToGuid(), ID_CLIENTE = 6.ToGuid(), PEDIDOORIGEM = PedidoOrigem.Pedido, ID_COND_PGTO = 40.ToGuid(), ID_TRANSP = 60.ToGuid(),
+                ID_FRETE = 70.ToGuid(), DATA_ENT = entrega, URGENTE = 1, ID_VISITA = 71.ToGuid(), ID_DESCONTO = 72.ToGuid(), DESCONTO = 4, ORDEMC = "OC-1" });
+
+            var s = S.Retoma();
+            Assert.Equal((73.ToGuid(), false), (s.IDPedido, s.EmEdicao));
+            Assert.Equal(("30/60/90", 60.ToGuid(), 70.ToGuid()), (s.OpcoesDeFaturamento.Condicao.DESCRICAO, s.OpcoesDeTransporte.Transportadora.TRANSP_ID, s.OpcoesDeTransporte.Frete.FRETE_ID));
+            Assert.Equal((entrega, true, 71.ToGuid(), 72.ToGuid(), 4m, "OC-1"), (s.OpcoesDeEntrega.Data, s.OpcoesDeEntrega.Urgente, s.Visita.VISITA_ID, s.Desconto.DESCONTO_ID, s.DescontoValor, s.OrdemDeCompra));
+
+            // Saved already under its number (reopened for editing): it will replace that copy.
+            Raw.InsertOrReplace(new PEDIDO { PEDIDO_ID = 73.ToGuid(), ID_CLIENTE = 6.ToGuid() });
+            Assert.True(S.Retoma().EmEdicao);
+
+            S.Instance.ConvertePedidoParaOrcamento().Wait();
+            S.Instance.TrocaTabelaDePrecos(31.ToGuid()).Wait();
+            Assert.Equal((PedidoOrigem.Orcamento, 31.ToGuid()), (PedidoBck.Cabecalho().PEDIDOORIGEM, PedidoBck.Cabecalho().ID_TABPRECO));
+            Assert.NotEqual(73.ToGuid(), S.Instance.IDPedido);
 
             S.DisposeInstance();
             Assert.False(S.Instance.Aberto);
+            Assert.False(PedidoBck.HasBackup());
         }
 
         [Fact]

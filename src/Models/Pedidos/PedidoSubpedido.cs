@@ -186,7 +186,9 @@ namespace commerce.Models.Pedidos
 	    {
             // Writes the same billing options to every product. This keeps the per-field agreement
             // that OpcoesDeFaturamento relies on when it reads the options back. A null Condicao
-            // or Portador is stored as Guid.Empty.
+            // or Portador is stored as Guid.Empty. The session takes them too, as the order's
+            // header and totals read them there.
+            opcoesDeFaturamento.CopyProperties(S.Instance.OpcoesDeFaturamento);
             foreach (PedidoProduto prod in PedidoProdutos())
             {
                 prod.ID_COND_PGTO = opcoesDeFaturamento.Condicao?.COND_PGTO_ID ?? Guid.Empty;
@@ -285,6 +287,8 @@ namespace commerce.Models.Pedidos
         
         internal void AtualizaVendedor(VENDEDOR vendedor)
         {
+            // Kept in the session as well, for the order's header, as the purchase order is.
+            S.Instance.Vendedor = vendedor;
             foreach (var prod in PedidoProdutos())
             {
                 // A null seller clears the field to Guid.Empty on every product.
@@ -312,6 +316,7 @@ namespace commerce.Models.Pedidos
 
         internal void AtualizaSupervisor(SUPERVISOR supervisor)
         {
+            S.Instance.Supervisor = supervisor;
             foreach (var prod in PedidoProdutos())
             {
                 prod.ID_SUPERVISOR = supervisor?.SUPERVISOR_ID ?? Guid.Empty;

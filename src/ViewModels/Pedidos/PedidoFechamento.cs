@@ -427,10 +427,13 @@ namespace commerce.ViewModels.Pedidos
                 #region Verificar se admin impede de gravar pedido/orcamento negativo/zerado
 
                 // These are administrator rules, such as refusing orders with a negative or zero
-                // total. The block message comes from the same rule object.
+                // total, and the order's validation. The block message comes from the same rule
+                // object; it is empty when the validation has already shown why.
                 if (!await S.Instance.RegrasDeGravacao().PermiteGravarAsync())
                 {
-                    await this.DisplayAlert(AppResources.Atencao, S.Instance.RegrasDeGravacao().MensagemBloqueio(), AppResources.Ok);
+                    var mensagem = S.Instance.RegrasDeGravacao().MensagemBloqueio();
+                    if (!string.IsNullOrEmpty(mensagem))
+                        await this.DisplayAlert(AppResources.Atencao, mensagem, AppResources.Ok);
                     ReleaseTapLock();
                     return;
                 }

@@ -528,6 +528,10 @@ namespace commerce.ViewModels.Pedidos
                         PardMinValue = S.Instance.Orcamento ? TerminalParams.Instance.getDecimal(_ORC14mobMinValPrestRepres) : TerminalParams.Instance.getDecimal(_PED14mobMinValPrestRepres);
                 }
 
+                // valor total da parcela
+                SubPedido.Negociacao().CalculaTotais(OptFaturamento.Condicao, OptFaturamento.Portador, S.Instance.OpcoesDeTransporte.Frete, out decimal strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out Decimal Total);
+                _parcelas = new PedidoParcelas(SubPedido.SUBPEDIDO).GetParcelas(OptFaturamento.Condicao, Total, true);
+
                 // verifica se alguma parcela está abaixo do minimo estipulado
                 if (S.Instance.Orcamento ? TerminalParams.Instance.getBoolean(_ORCNOW14diadoFatIntervalo, false) : TerminalParams.Instance.getBoolean(_PEDNOW14diadoFatIntervalo, false))
                 {
@@ -543,9 +547,6 @@ namespace commerce.ViewModels.Pedidos
                         }
                     }
                 } else {
-                    // valor total da parcela
-                    SubPedido.Negociacao().CalculaTotais(OptFaturamento.Condicao, OptFaturamento.Portador, S.Instance.OpcoesDeTransporte.Frete, out decimal strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out strip1, out Decimal Total);
-
                     if (((Total / OptFaturamento.Condicao.NPARC).TruncateDigits(2) < PardMinValue))
                     {
                         await GetMessageServices().DisplayAlert(AppResources.Atencao, string.Format(AppResources.PedValorDaParcInf, PardMinValue), AppResources.Ok);
@@ -596,8 +597,10 @@ namespace commerce.ViewModels.Pedidos
                     await GetMessageServices().DisplayAlert(AppResources.Atencao, AppResources.PedidoBloqueadoSolicitacao, AppResources.Ok);
                 }
 
-                // Saving happens before _cs completes, so awaiting callers see the stored options.
+                // Saving happens before _cs completes, so awaiting callers see the stored options
+                // and the sub-order's installments.
                 SubPedido.Atualiza(OptFaturamento);
+                new PedidoParcelas(SubPedido.SUBPEDIDO).AdicionarParcelas(OptFaturamento.Condicao, Total, true);
 
                 _cs.SetResult(true);
                 await GetNavigation().PopModalAsync();

@@ -4,11 +4,13 @@ using System.Threading.Tasks;
 using commerce.DB;
 using commerce.Infrastructure;
 using commerce.Infrastructure.SQLite;
+using commerce.Models.Pedidos;
 using commerce.Pages.Clientes;
 using commerce.Pages.Pedidos;
 using commerce.Resources;
 using commerce.Services;
 using commerce.ViewModels.Rotas;
+using Nextdata.Extensions;
 using Xamarin.Forms;
 
 namespace commerce.ViewModels.Pedidos
@@ -31,31 +33,39 @@ namespace commerce.ViewModels.Pedidos
         }
 
         /// <summary>
-        /// An order (or quote) saved here and not yet sent becomes the open order again, with its
-        /// items, for the same client and price table, and leaves the saved list; one already
-        /// sent, or not found, is refused.
+        /// An order (or quote) saved here and not yet sent becomes the open order again, as the
+        /// backup's order, with its number, options, items and installments; its saved copy is
+        /// replaced when it is saved again (A.S.EmEdicao). One already sent, or not found, is
+        /// refused.
         /// </summary>
         internal static async Task<ReturnMessage> EditarPedido(Guid id, bool orcamento)
         {
             var conn = Util.Database.GetConnection();
             PEDIDO pedido;
-            CLIENTE cliente;
             System.Collections.Generic.List<PEDIDO_PRODUTO> itens;
+            System.Collections.Generic.List<PEDIDO_PARCELA> parcelas;
             using (conn.Lock())
             {
                 pedido = orcamento ? conn.Find<ORCAMENT>(id) : conn.Find<PEDIDO>(id);
                 if (pedido == null || pedido.__ATTRIB__ != SQLiteObject.enuAttrib.New)
                     return new ReturnMessage(1, false, AppResources.NaoPermRemoverPedJaTransmitido);
-                cliente = conn.Find<CLIENTE>(pedido.ID_CLIENTE);
-                if (cliente == null)
+                if (conn.Find<CLIENTE>(pedido.ID_CLIENTE) == null)
                     return new ReturnMessage(2, false, AppResources.PedClienteNaoEncontrado);
                 itens = orcamento ? conn.Table<ORCAMENT_PRODUTO>().Where(i => i.ID_PEDIDO == id).ToList<PEDIDO_PRODUTO>()
                     : conn.Table<PEDIDO_PRODUTO>().Where(i => i.ID_PEDIDO == id).ToList();
+                parcelas = orcamento ? conn.Table<ORCAMENT_PARCELA>().Where(p => p.ID_PEDIDO == id).ToList<PEDIDO_PARCELA>()
+                    : conn.Table<PEDIDO_PARCELA>().Where(p => p.ID_PEDIDO == id).ToList();
             }
-            var sessao = global::A.S.Abre(cliente, orcamento, pedido.ID_TABPRECO);
+            var cabecalho = new PEDIDO_BCK();
+            pedido.CopyProperties(cabecalho);
+            cabecalho.PEDIDOORIGEM = orcamento ? PedidoOrigem.Orcamento : PedidoOrigem.Pedido;
+            PedidoBck.Limpa();
+            PedidoBck.GravaCabecalho(cabecalho);
+            var sessao = global::A.S.Retoma();
             foreach (var item in itens)
                 sessao.Produtos.Add(item);
-            Apaga(id, orcamento);
+            foreach (var parcela in parcelas)
+                sessao.Parcelas.Add(parcela);
             await ((App)Application.Current).trocaMainPage(new PedidoProdutosPage());
             return new ReturnMessage(0, true, null);
         }
@@ -75,7 +85,7 @@ namespace commerce.ViewModels.Pedidos
         /// <summary>
         /// True when a deleted row had already been sent.
         /// </summary>
-        private static bool Apaga(Guid id, bool orcamento)
+        internal static bool Apaga(Guid id, bool orcamento)
         {
             var conn = Util.Database.GetConnection();
             using (conn.Lock())

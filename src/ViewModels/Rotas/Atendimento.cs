@@ -21,17 +21,13 @@ namespace commerce.ViewModels.Rotas
         internal VISITA Visita { get; set; }
 
         /// <summary>
-        /// Opens an order (or a quote) for the client on the order session, once the session's
-        /// credit-limit check lets it, and shows the order's items as the main page. A refusal that
-        /// check has already shown comes back as handled (ErrorCode 2, nothing more to show).
+        /// Opens an order (or a quote) for the client, in the visit, on the order session and
+        /// shows the order's items as the main page.
         /// </summary>
         internal static async Task<ReturnMessage> IniciarPedido(Guid idCliente, bool orcamento)
         {
-            if (await Util.Database.GetAsyncConnection(false).FindAsync<CLIENTE>(idCliente) == null)
+            if (!await A.S.VerificarLimiteCredito(idCliente, orcamento, Instance.Visita))
                 return new ReturnMessage(1, false, AppResources.PedClienteNaoEncontrado);
-            if (!await A.S.VerificarLimiteCredito(idCliente, orcamento))
-                return new ReturnMessage(2, true, null);
-            A.S.Abre(A.S.Instance.Cliente, orcamento, A.S.Instance.IDTabPreco, Instance.Visita);
             await ((App)Application.Current).trocaMainPage(new PedidoProdutosPage());
             return new ReturnMessage(0, true, null);
         }
