@@ -72,8 +72,8 @@ namespace commerce.Util
 		/// Text of a (year-month, week, text) tuple.
 		/// </summary>
 		public const string AN = "Item3";
-		public const string Path_SelectBackCellColor = "SelectBackCellColor";
-		public const string Path_SelectImagePath = "SelectImagePath";
+		public const string Path_SelectBackCellColor = nameof(Models.Pedidos.PedidoProduto.COROPERACAO);
+		public const string Path_SelectImagePath = nameof(Models.Pedidos.PedidoProduto.IMAGESOURCE);
 		/// <summary>
 		/// The button style drawn in the theme's primary colour.
 		/// </summary>

@@ -861,6 +861,11 @@ namespace commerce.ViewModels.Pedidos
             CopiarObsCommand = new Command(CopiarObs_Button_Clicked);
         }
 
+        /// <summary>
+        /// Cancel on the approval page leaves it, approving and refusing nothing.
+        /// </summary>
+        protected override async void Toolbar_CancelCommand(object args) => await GetNavigation().PopAsync();
+
         async void Aprovar_Button_Clicked_B2B()
         {
             if (!AcquireTapLock()) { return; }

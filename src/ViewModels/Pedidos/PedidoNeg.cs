@@ -63,8 +63,13 @@ namespace commerce.ViewModels.Pedidos
         public PEDIDO_NEGOBS MOTIVO
         {
             get { return _motivo; }
-            set { _motivo = value; }
+            set { _motivo = value; NotifyPropertyChanged(nameof(MostrarFotos)); }
         }
+
+        /// <summary>
+        /// The photos tab shows while the chosen reason asks for photos (MINFOTOS, checked on OK).
+        /// </summary>
+        public bool MostrarFotos => MOTIVO?.MINFOTOS > 0;
 
 
         private List<PEDIDO_NEGOBS> _motivosLista;

@@ -557,11 +557,12 @@ namespace commerce.ViewModels.Pedidos
             S.Instance.CalculaTotal();
 
             OnPropertyChanged("Flex");
-            OnPropertyChanged("QuantidadeTotal");
-            OnPropertyChanged("Subtotal");
+            OnPropertyChanged(nameof(Quantidade));
+            OnPropertyChanged(nameof(Total));
             OnPropertyChanged("Desconto");
-            OnPropertyChanged("ComissaoTotal");
-            OnPropertyChanged("Ipi");
+            OnPropertyChanged(nameof(Comissao));
+            OnPropertyChanged(nameof(TotalIPI));
+            OnPropertyChanged(nameof(TotalST));
         }
 
         /// <summary>
