@@ -39,10 +39,10 @@ namespace commerce.Infrastructure
         public DbReadOnlyList()
         {
             // The table name comes from the Table attribute when present, otherwise from the type
-            // name.
+            // name. The FROM list is the one Query is given, so the base holds only the where clause.
             var tableAttribute = typeof(T).GetTypeInfo().GetCustomAttributes<TableAttribute>().FirstOrDefault();
             _tableName = tableAttribute != null ? tableAttribute.Name : typeof(T).Name;
-            _fromStatementBase = string.Format("FROM {0} {1} {2}", _tableName, 3, 6);
+            _fromStatementBase = string.Empty;
         }
 
         private void _ensurePopulated()

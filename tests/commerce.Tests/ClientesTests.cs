@@ -1,7 +1,12 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Reflection;
 using System.Runtime.CompilerServices;
+using System.Threading.Tasks;
+using commerce.Infrastructure;
+using commerce.Pages.Clientes;
+using commerce.Util;
 using commerce.ViewModels.Clientes;
 using Xamarin.Forms;
 using Xunit;
@@ -106,6 +111,31 @@ namespace commerce.Tests
             filtro.Uf = new DB.UF { UF_ID = rj };
             Assert.Equal("Niterói", Assert.Single(filtro.CidadesItemsSource).Item1);
             Assert.Null(filtro.Cidade);
+        }
+    }
+
+    [Collection("Database")]
+    public class ListaClientesTests : IClassFixture<DatabaseFixture>
+    {
+        [Fact]
+        public void The_client_list_loads_the_registered_clients_matching_the_search_in_name_order()
+        {
+            var c = commerce.Util.Database.GetConnection();
+            foreach (var (id, nome, rascunho) in new[] { (1601, "Mercado Santana", 0), (1602, "Banana e Cia", 0), (1603, "Padaria Ana", 1), (1604, "Bazar Luz", 0) })
+                c.InsertOrReplace(new DB.CLIENTE { CLIENTE_ID = id.ToGuid(), RSOCIAL = nome, NOME = nome, RASCUNHO = rascunho });
+            Forms.Init();
+            var pagina = (ClientesPage)RuntimeHelpers.GetUninitializedObject(typeof(ClientesPage));
+            var lista = new Controls.ListView();
+            foreach (var (campo, valor) in new (string, object)[] { ("lockGetDataSource", new object()), ("dataSource", new DbReadOnlyList<DB.CLIENTE>()), ("orderByColumn", TEXTOS.RSOCIAL), ("where", "ana"), ("CLIENTESListView", lista) })
+                typeof(ClientesPage).GetField(campo, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(pagina, valor);
+
+            Assert.True(Forms.Run(async () =>
+            {
+                typeof(ClientesPage).GetMethod("GetDataSource", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pagina, null);
+                while (lista.ItemsSource == null)
+                    await Task.Delay(10);
+            }, TimeSpan.FromSeconds(10)));
+            Assert.Equal(new[] { "Banana e Cia", "Mercado Santana" }, ((IEnumerable<DB.CLIENTE>)lista.ItemsSource).Select(x => x.RSOCIAL));
         }
     }
 }
