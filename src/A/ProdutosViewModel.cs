@@ -221,50 +221,50 @@ namespace A
                     !(x.Value is bool && (bool)x.Value == default(bool)))
                     switch (x.Key)
                     {
-                        case id_tabestoque:
+                        case var _ when x.Key == id_tabestoque:
                             Filtro.Preco = (Guid)x.Value;
                             break;
 
-                        case filtroEstoque:
+                        case var _ when x.Key == filtroEstoque:
                             Filtro.Estoque = Guid.Empty;
                             break;
 
-                        case filtroRepresentada:
+                        case var _ when x.Key == filtroRepresentada:
                             Filtro.Repres = Guid.Empty;
                             break;
 
-                        case filtroMarca:
+                        case var _ when x.Key == filtroMarca:
                             Filtro.Marca = Guid.Empty;
                             break;
-                        case grupo_id:
+                        case var _ when x.Key == grupo_id:
                             Filtro.Grupo = new List<Guid>(1);
                             break;
 
-                        case subgrupo_id:
+                        case var _ when x.Key == subgrupo_id:
                             Filtro.Subgrupo = new List<Guid>(1);
                             break;
 
-                        case filtroKit:
+                        case var _ when x.Key == filtroKit:
                             Filtro.Kit = Guid.Empty;
                             break;
 
-                        case filtroKitTipoItm:
+                        case var _ when x.Key == filtroKitTipoItm:
                             Filtro.KitTipoItm = 0;
                             break;
 
-                        case grupoespecial_id:
+                        case var _ when x.Key == grupoespecial_id:
                             Filtro.GrupoEspecial = Guid.Empty;
                             break;
 
-                        case filtroCaixaAberta:
+                        case var _ when x.Key == filtroCaixaAberta:
                             Filtro.CaixaAberta = false;
                             break;
 
-                        case filtroGenero:
+                        case var _ when x.Key == filtroGenero:
                             Filtro.Genero = new List<Guid>(1);
                             break;
 
-                        case filtroLinha:
+                        case var _ when x.Key == filtroLinha:
                             Filtro.Linha = new List<Guid>(1);
                             break;
 
@@ -272,20 +272,20 @@ namespace A
                             Filtro.Colecao = new List<Guid>(1);
                             break;
 
-                        case ag_codalt:
+                        case var _ when x.Key == ag_codalt:
                             Filtro.Favorito = Guid.Empty;
                             break;
 
-                        case filtroPerfilCliente:
+                        case var _ when x.Key == filtroPerfilCliente:
                             Filtro.PerfilCliente = Guid.Empty;
                             break;
 
-                        case filtroOperacao:
+                        case var _ when x.Key == filtroOperacao:
                             Filtro.Operacao = new List<Guid>(1);
                             break;
 
                         // Null removes the price-range key rather than storing an open range.
-                        case id_Preco:
+                        case var _ when x.Key == id_Preco:
                             Filtro.PrecoIntervalo = null;
                             break;
                     }
@@ -327,13 +327,13 @@ namespace A
         static object locker = new object();
 
         /// <summary>
-        /// Cached under "a()", which Carregar invalidates after each load.
+        /// Cached under its own name, which Carregar invalidates after each load.
         /// </summary>
         public string FiltrosEmUso
         {
             get
             {
-                return Property.Get<string>(MontarFiltrosEmUso, null, "a()");
+                return Property.Get<string>(MontarFiltrosEmUso, null, nameof(FiltrosEmUso));
             }
         }
 
@@ -355,50 +355,50 @@ namespace A
                     !(x.Value is bool && (bool)x.Value == default(bool)))
                     switch (x.Key)
                     {
-                        case filtroEstoque:
+                        case var _ when x.Key == filtroEstoque:
                             f.Add(AppResources.LocalDeEstoque);
                             break;
 
-                        case filtroRepresentada:
+                        case var _ when x.Key == filtroRepresentada:
                             f.Add(AppResources.repres);
                             break;
 
-                        case filtroMarca:
+                        case var _ when x.Key == filtroMarca:
                             f.Add(AppResources.marca);
                             break;
 
-                        case grupo_id:
+                        case var _ when x.Key == grupo_id:
                             f.Add(AppResources.grupo);
                             break;
-                        case subgrupo_id:
+                        case var _ when x.Key == subgrupo_id:
                             f.Add(AppResources.subgrupo);
                             break;
 
-                        case filtroKit:
+                        case var _ when x.Key == filtroKit:
                             f.Add(AppResources.kit);
                             break;
 
-                        case filtroKitTipoItm:
+                        case var _ when x.Key == filtroKitTipoItm:
                             f.Add(AppResources.kitPromo);
                             break;
 
-                        case grupoespecial_id:
+                        case var _ when x.Key == grupoespecial_id:
                             f.Add(AppResources.grupoesp);
                             break;
 
-                        case id_Preco:
+                        case var _ when x.Key == id_Preco:
                             f.Add(AppResources.PrecoIntervalo);
                             break;
 
-                        case filtroCaixaAberta:
+                        case var _ when x.Key == filtroCaixaAberta:
                             f.Add(AppResources.CaixaAberta);
                             break;
 
-                        case filtroGenero:
+                        case var _ when x.Key == filtroGenero:
                             f.Add(AppResources.genero);
                             break;
 
-                        case filtroLinha:
+                        case var _ when x.Key == filtroLinha:
                             f.Add(AppResources.linha);
                             break;
 
@@ -406,15 +406,15 @@ namespace A
                             f.Add(AppResources.colecao);
                             break;
 
-                        case ag_codalt:
+                        case var _ when x.Key == ag_codalt:
                             f.Add(AppResources.Favorito);
                             break;
 
-                        case filtroPerfilCliente:
+                        case var _ when x.Key == filtroPerfilCliente:
                             f.Add(AppResources.PerfilCliente);
                             break;
 
-                        case filtroOperacao:
+                        case var _ when x.Key == filtroOperacao:
                             f.Add(AppResources.Operacao);
                             break;
                     }
@@ -557,24 +557,24 @@ namespace A
                                 if (i.Value is Guid && (Guid)i.Value != Guid.Empty)
                                     switch (i.Key)
                                     {
-                                        case filtroMarca:
+                                        case var _ when i.Key == filtroMarca:
                                             para.Add("PRODUTO.ID_PRODMARCA = ?");
                                             v.Add(i.Value);
                                             break;
-                                        case grupo_id:
+                                        case var _ when i.Key == grupo_id:
                                             para.Add("PRODUTO.ID_PRODGRUPO = ?");
                                             v.Add(i.Value);
                                             break;
-                                        case subgrupo_id:
+                                        case var _ when i.Key == subgrupo_id:
                                             para.Add("PRODUTO.ID_PRODSUBGRUPO = ?");
                                             v.Add(i.Value);
                                             break;
-                                        case filtroRepresentada:
+                                        case var _ when i.Key == filtroRepresentada:
                                             para.Add("PRODUTO.ID_FILREPRESENTACAO = ?");
                                             v.Add(i.Value);
                                             break;
                                         case filtroMixBasico:
-                                        case grupoespecial_id:
+                                        case var _ when i.Key == grupoespecial_id:
                                             para.Add("PRODUTO." + i.Key + " = ?");
                                             v.Add(i.Value);
                                             break;
@@ -582,7 +582,7 @@ namespace A
                                         // the "{0}" marker. The marker is kept at the end so later
                                         // clauses (such as the network pairs) can be chained into
                                         // the same spot.
-                                        case filtroEstoque:
+                                        case var _ when i.Key == filtroEstoque:
                                             var index = para.IndexOf(para.Find(a => a.Contains("{0}")));
                                             if (index < 0)
                                             {
@@ -594,7 +594,7 @@ namespace A
                                         // When an item type is also selected, the kit clause is
                                         // built in the int branch instead, so it is skipped here
                                         // to avoid adding it twice.
-                                        case filtroKit:
+                                        case var _ when i.Key == filtroKit:
                                             if (filtros.ContainsKey(filtroKitTipoItm))
                                                 break;
                                             // One "?" is paired with four copies of the kit id.
@@ -606,11 +606,11 @@ namespace A
                                             v.Add(i.Value);
                                             v.Add(i.Value);
                                             break;
-                                        case filtroGenero:
+                                        case var _ when i.Key == filtroGenero:
                                             para.Add("PRODUTO.ID_PR_GENERO = ?");
                                             v.Add(i.Value);
                                             break;
-                                        case filtroLinha:
+                                        case var _ when i.Key == filtroLinha:
                                             para.Add("PRODUTO.ID_PR_LINHA = ?");
                                             v.Add(i.Value);
                                             break;
@@ -618,7 +618,7 @@ namespace A
                                             para.Add("PRDGRPHIT_PRODGRUPO.ID_PRODGRUPO = ?");
                                             v.Add(i.Value);
                                             break;
-                                        case ag_codalt:
+                                        case var _ when i.Key == ag_codalt:
                                             // The alternate code is inlined as a quoted literal
                                             // rather than bound, so it adds nothing to v.
                                             para.Add("PRODUTO.PR_CODALT = '" + i.Value + "'");
@@ -626,7 +626,7 @@ namespace A
                                         // The stock table id replaces every "{1}" marker in all
                                         // entries built so far. Entries added after this key is
                                         // visited keep their marker.
-                                        case id_tabestoque:
+                                        case var _ when i.Key == id_tabestoque:
                                             para = para.Select(a => a.Replace("{1}", "'" + i.Value + "'")).ToList();
                                             break;
                                     }
@@ -634,16 +634,16 @@ namespace A
                                 else if (i.Value is bool && ((bool)i.Value) == true)
                                     switch (i.Key)
                                     {
-                                        case filtroCaixaAberta:
+                                        case var _ when i.Key == filtroCaixaAberta:
                                             para.Add("PRODUTO.PR_CAIXAABERTA = '1'");
                                             break;
-                                        case filtroAgruparPorCodigoAlt:
+                                        case var _ when i.Key == filtroAgruparPorCodigoAlt:
                                             break;
 
                                         // With no kits for the history filter, the query matches
                                         // only the empty kit id. This keeps the clause well formed
                                         // instead of producing "IN ()".
-                                        case filtroHitorico:
+                                        case var _ when i.Key == filtroHitorico:
                                             var kits = S.Instance.F().C();
                                             if (kits.Count == 0)
                                             {
@@ -666,7 +666,7 @@ namespace A
                                 {
                                     switch (i.Key)
                                     {
-                                        case filtroKitTipoItm:
+                                        case var _ when i.Key == filtroKitTipoItm:
                                             // A type of 0 means "no type", so nothing is added.
                                             // Types 1 and 2 each add one more kit clause with its
                                             // own four values on top of the first.
@@ -702,7 +702,7 @@ namespace A
                                 {
                                     switch (i.Key)
                                     {
-                                        case id_Preco:
+                                        case var _ when i.Key == id_Preco:
                                             // BETWEEN is inclusive, so a range of 10..20 keeps
                                             // products priced exactly 10 or 20.
                                             para.Add("PRODUTO_PRECO.PRECO BETWEEN ? AND ?");
@@ -716,7 +716,7 @@ namespace A
                                 {
                                     switch (i.Key)
                                     {
-                                        case grupo_id:
+                                        case var _ when i.Key == grupo_id:
                                             // One "?" per selected id, e.g. three groups give "IN
                                             // (?,?,?)", and the ids are added to v in list order.
                                             para.Add($"PRODUTO.ID_PRODGRUPO IN ({string.Join(",", ((List<Guid>)i.Value).Select(a => "?").ToList())})");
@@ -724,19 +724,19 @@ namespace A
                                             foreach (Guid gid in (List<Guid>)i.Value)
                                                 v.Add(gid);
                                             break;
-                                        case subgrupo_id:
+                                        case var _ when i.Key == subgrupo_id:
                                             para.Add($"PRODUTO.ID_PRODSUBGRUPO IN ({string.Join(",", ((List<Guid>)i.Value).Select(a => "?").ToList())})");
 
                                             foreach (Guid gid in (List<Guid>)i.Value)
                                                 v.Add(gid);
                                             break;
-                                        case filtroGenero:
+                                        case var _ when i.Key == filtroGenero:
                                             para.Add($"PRODUTO.ID_PR_GENERO IN ({string.Join(",", ((List<Guid>)i.Value).Select(a => "?").ToList())})");
 
                                             foreach (Guid gid in (List<Guid>)i.Value)
                                                 v.Add(gid);
                                             break;
-                                        case filtroLinha:
+                                        case var _ when i.Key == filtroLinha:
                                             para.Add($"PRODUTO.ID_PR_LINHA IN ({string.Join(",", ((List<Guid>)i.Value).Select(a => "?").ToList())})");
 
                                             foreach (Guid gid in (List<Guid>)i.Value)
@@ -767,7 +767,7 @@ namespace A
                                         // for any one of them passes. Ids that match no known
                                         // operation are ignored, and if none match, no clause is
                                         // added.
-                                        case filtroOperacao:
+                                        case var _ when i.Key == filtroOperacao:
                                             List<string> operacoes = new List<string>(5);
                                             foreach (Guid op in (List<Guid>)i.Value)
                                             {
@@ -915,12 +915,12 @@ namespace A
                     else
                         items = items.Query(ESTOQUE_ORDER, DEFAULT_ORDER, string.Join(" AND ", para), order, _order, group, v.ToArray());
 
-                    // Publishes the new list and invalidates the cached "a()" summary so the
+                    // Publishes the new list and invalidates the cached summary so the
                     // in-use filter text is rebuilt from the new filters.
                     ItemsSource = items;
                     OnPropertyChanged("ItemsSource");
-                    Property.Invalidate("a()");
-                    OnPropertyChanged("a()");
+                    Property.Invalidate(nameof(FiltrosEmUso));
+                    OnPropertyChanged(nameof(FiltrosEmUso));
                 }
             });
         }

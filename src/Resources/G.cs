@@ -6,32 +6,31 @@ namespace commerce.Resources
     /// </summary>
     static class G
     {
-        public const string filtroEstoque = nameof(filtroEstoque);
-        public const string filtroRepresentada = nameof(filtroRepresentada);
-        public const string filtroMarca = nameof(filtroMarca);
-        public const string grupo_id = nameof(grupo_id);
-        public const string subgrupo_id = nameof(subgrupo_id);
-        public const string filtroKit = nameof(filtroKit);
-        public const string filtroKitTipoItm = nameof(filtroKitTipoItm);
-        // Used as a PRODUTO column in the query ("PRODUTO." + key).
-        public const string grupoespecial_id = "ID_PRODGRPESP";
+        public static string filtroEstoque => aka.bje.ow();
+        public static string filtroRepresentada => aka.bje.aEE();
+        public static string filtroMarca => aka.bje.aEe();
+        public static string grupo_id => aka.bje.aEF();
+        public static string subgrupo_id => aka.bje.aEf();
+        public static string filtroKit => aka.bje.tx();
+        public static string filtroKitTipoItm => aka.bje.aEG();
+        public static string grupoespecial_id => aka.bje.aEg();
         public const string filtroMixBasico = nameof(filtroMixBasico);
-        public const string filtroCaixaAberta = nameof(filtroCaixaAberta);
-        public const string filtroGenero = nameof(filtroGenero);
-        public const string filtroLinha = nameof(filtroLinha);
+        public static string filtroCaixaAberta => aka.bje.Uf();
+        public static string filtroGenero => aka.bje.aEH();
+        public static string filtroLinha => aka.bje.aEh();
         public const string filtroColecao = nameof(filtroColecao);
-        public const string ag_codalt = nameof(ag_codalt);
-        public const string filtroPerfilCliente = nameof(filtroPerfilCliente);
-        public const string filtroOperacao = nameof(filtroOperacao);
+        public static string ag_codalt => aka.bje.UA();
+        public static string filtroPerfilCliente => aka.bje.aEi();
+        public static string filtroOperacao => aka.bje.Uh();
         public const string filtroGrupoCliente = nameof(filtroGrupoCliente);
         public const string filtroSubgrupoCliente = nameof(filtroSubgrupoCliente);
-        public const string filtroAgruparPorCodigoAlt = nameof(filtroAgruparPorCodigoAlt);
-        public const string filtroAgruparCodAlt = nameof(filtroAgruparCodAlt);
+        public static string filtroAgruparPorCodigoAlt => aka.bje.UE();
+        public static string filtroAgruparCodAlt => aka.bje.aEB();
         public const string filtroApenasItensEmEstoque = nameof(filtroApenasItensEmEstoque);
-        public const string filtroHitorico = nameof(filtroHitorico);
+        public static string filtroHitorico => aka.bje.aEJ();
         public const string cadastro_redes_id = nameof(cadastro_redes_id);
-        public const string id_Preco = nameof(id_Preco);
-        public const string id_tabestoque = nameof(id_tabestoque);
+        public static string id_Preco => aka.bje.aEK();
+        public static string id_tabestoque => aka.bje.aEd();
 
         public const string am = " (asc)";
         public const string the = " (desc)";

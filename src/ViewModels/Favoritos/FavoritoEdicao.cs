@@ -85,8 +85,12 @@ namespace commerce.ViewModels.Favoritos
             FavoritosExtensions.Instance.Favorito_ID = _oFavorito.FAVORITO_ID;
             FavoritosExtensions.Instance.NaoProcurarFavoritos = false;
             global::A.ProdutosViewModel.ProdutoFiltro oResult = Produtos.Filtro;
+            // The stored ids are looked up among the loaded rows, so they are replayed once the
+            // load started here has published them.
+            System.ComponentModel.PropertyChangedEventHandler carregado = null;
+            carregado = (s, e) => { if (e.PropertyName == nameof(Produtos.ItemsSource)) { Produtos.PropertyChanged -= carregado; Device.BeginInvokeOnMainThread(CarregaListaProdutos); } };
+            Produtos.PropertyChanged += carregado;
             Produtos.Filtro.Dictionary = oResult.Dictionary;
-            CarregaListaProdutos();
         }
 
         public void CarregaLista()

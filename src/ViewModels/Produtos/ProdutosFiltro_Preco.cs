@@ -34,6 +34,15 @@ namespace commerce.ViewModels.Produtos
 		}
 		#endregion
 		#region IntervaloSugestaoCommand 
+		// The band each option of the page passes, as the command compares it.
+		public static string Faixa0a10 => aka.bje.bo();
+		public static string Faixa0a50 => aka.bje.Ro();
+		public static string Faixa0a100 => aka.bje.RP();
+		public static string Faixa100a200 => aka.bje.RN();
+		public static string Faixa200a300 => aka.bje.Rn();
+		public static string Faixa300a400 => aka.bje.RO();
+		public static string Faixa400a500 => aka.bje.RL();
+		public static string FaixaAcima500 => aka.bje.Rl();
 		ICommand intervaloSugestaoCommand;
 		public ICommand IntervaloSugestaoCommand
 		{
