@@ -115,16 +115,16 @@ namespace A
 			// instead of making SetResult throw.
 			if (_taskResult.Task.Status == TaskStatus.RanToCompletion) return;
 
-			// Every key is always present, named by the CLIENTE column it filters; an unset filter
-			// is sent as Guid.Empty or an empty string, so the receiver needs no key checks.
+			// Every key is always present; an unset filter is sent as Guid.Empty or an empty
+			// string, so the receiver needs no key checks.
 			var parms = new Dictionary<string, object>();
-			parms.Add(nameof(CLIENTE.ID_ZONA), Zona?.ZONA_ID ?? Guid.Empty);
-			parms.Add(nameof(CLIENTE.ID_UF), Uf?.UF_ID ?? Guid.Empty);
-			parms.Add(nameof(CLIENTE.ID_RAMOATIVIDADE), RamoAtividade?.RAMOATIVIDADE_ID ?? Guid.Empty);
-			parms.Add(nameof(CLIENTE.ID_CLICONCEITO), Conceito?.CLICONCEITO_ID ?? Guid.Empty);
-			parms.Add(nameof(CLIENTE.ID_CATCLI), Catcliente?.CATCLI_ID ?? Guid.Empty);
+			parms.Add("ZONA_ID", Zona?.ZONA_ID ?? Guid.Empty);
+			parms.Add("UF_ID", Uf?.UF_ID ?? Guid.Empty);
+			parms.Add("RAMOATIVIDADE_ID", RamoAtividade?.RAMOATIVIDADE_ID ?? Guid.Empty);
+			parms.Add("CLICONCEITO_ID", Conceito?.CLICONCEITO_ID ?? Guid.Empty);
+			parms.Add("CATCLI_ID", Catcliente?.CATCLI_ID ?? Guid.Empty);
 			parms.Add("CIDADE", Cidade?.Item1 ?? string.Empty);
-			parms.Add(nameof(CLIENTE.ID_HOLDING), Holding?.HOLDING_ID ?? Guid.Empty);
+			parms.Add("HOLDING_ID", Holding?.HOLDING_ID ?? Guid.Empty);
 
 			// The modal is closed before the awaiting caller resumes, so the caller runs with the
 			// filter page already gone.

@@ -118,15 +118,16 @@ namespace commerce.Tests
     public class ListaClientesTests : IClassFixture<DatabaseFixture>
     {
         [Fact]
-        public void The_client_list_loads_the_registered_clients_matching_the_search_in_name_order()
+        public void The_client_list_loads_the_registered_clients_of_the_filter_matching_the_search_in_name_order()
         {
             var c = commerce.Util.Database.GetConnection();
-            foreach (var (id, nome, rascunho) in new[] { (1601, "Mercado Santana", 0), (1602, "Banana e Cia", 0), (1603, "Padaria Ana", 1), (1604, "Bazar Luz", 0) })
-                c.InsertOrReplace(new DB.CLIENTE { CLIENTE_ID = id.ToGuid(), RSOCIAL = nome, NOME = nome, RASCUNHO = rascunho });
+            foreach (var (id, nome, rascunho, zona) in new[] { (1601, "Mercado Santana", 0, 1610), (1602, "Banana e Cia", 0, 1610), (1603, "Padaria Ana", 1, 1610), (1604, "Bazar Luz", 0, 1610), (1605, "Ana Modas", 0, 1611) })
+                c.InsertOrReplace(new DB.CLIENTE { CLIENTE_ID = id.ToGuid(), RSOCIAL = nome, NOME = nome, RASCUNHO = rascunho, ID_ZONA = zona.ToGuid() });
+            var filtro = new Dictionary<string, object> { { TEXTOS.ZONA_ID, 1610.ToGuid() }, { TEXTOS.STATE_ID, Guid.Empty }, { TEXTOS.CIDADE, "" } };
             Forms.Init();
             var pagina = (ClientesPage)RuntimeHelpers.GetUninitializedObject(typeof(ClientesPage));
             var lista = new Controls.ListView();
-            foreach (var (campo, valor) in new (string, object)[] { ("lockGetDataSource", new object()), ("dataSource", new DbReadOnlyList<DB.CLIENTE>()), ("orderByColumn", TEXTOS.RSOCIAL), ("where", "ana"), ("CLIENTESListView", lista) })
+            foreach (var (campo, valor) in new (string, object)[] { ("lockGetDataSource", new object()), ("dataSource", new DbReadOnlyList<DB.CLIENTE>()), ("orderByColumn", TEXTOS.RSOCIAL), ("where", "ana"), ("advWhere", filtro), ("CLIENTESListView", lista) })
                 typeof(ClientesPage).GetField(campo, BindingFlags.NonPublic | BindingFlags.Instance).SetValue(pagina, valor);
 
             Assert.True(Forms.Run(async () =>

@@ -4,7 +4,8 @@ namespace commerce.Util
 {
     /// <summary>
     /// Texts, setting names, columns and SQL pieces of the client list (ClientesPage and its XAML).
-    /// Filter keys are CLIENTE columns, as the filter page hands them back.
+    /// Filter keys are the ones the filter page (A.FiltroClientes) hands back; the list's FROM names
+    /// the CLIENTE columns under them.
     /// </summary>
     public static class TEXTOS
     {
@@ -37,12 +38,13 @@ namespace commerce.Util
         public static readonly GridLength GRID_LENGTH_1 = GridLength.Auto, GRID_LENGTH_2 = GridLength.Star;
         public static readonly FontAttributes FONTE_DESTAQUE = FontAttributes.Bold;
 
-        // filter keys (columns of CLIENTE)
-        public const string ZONA_ID = "ID_ZONA", STATE_ID = "ID_UF", HOLDING_ID = "ID_HOLDING", STRING_4 = "ID_RAMOATIVIDADE";
-        public const string TGRUPOCLIENTE = "ID_CATCLI", WHERE_CORPORATIVO = "ID_CLICONCEITO";
+        // filter keys, as A.FiltroClientes writes them
+        public const string ZONA_ID = "ZONA_ID", STATE_ID = "UF_ID", HOLDING_ID = "HOLDING_ID", STRING_4 = "RAMOATIVIDADE_ID";
+        public const string TGRUPOCLIENTE = "CATCLI_ID", WHERE_CORPORATIVO = "CLICONCEITO_ID";
 
         // SQL over CLIENTE; every ? takes one argument in order
-        public const string TABLE_NAME = "*", QUERY = "CLIENTE";
+        public const string TABLE_NAME = "*", QUERY = "(SELECT *, ID_ZONA AS " + ZONA_ID + ", ID_UF AS " + STATE_ID + ", ID_HOLDING AS " + HOLDING_ID
+            + ", ID_RAMOATIVIDADE AS " + STRING_4 + ", ID_CATCLI AS " + TGRUPOCLIENTE + ", ID_CLICONCEITO AS " + WHERE_CORPORATIVO + " FROM CLIENTE) CLIENTE";
         public const string STRING_2 = "", STRING_3 = " = ?", STMPT = " LIKE ? || '%'", STMPT_NO = " AND ";
         public const string STRING_6 = "(", STRING_7 = " OR ", STRING_8 = ")", STRING_10 = "RASCUNHO = ";
         public const string STATE_ID_FILTER = STATE_ID + STRING_3, PESSOA_IDS_FILTER = WHERE_CORPORATIVO + STRING_3;

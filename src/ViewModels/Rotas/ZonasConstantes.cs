@@ -4,7 +4,7 @@ namespace commerce.ViewModels.Rotas
 {
     /// <summary>
     /// Keys, texts and SQL pieces of the zone screens. Setting keys are stored under their own
-    /// names; filter keys are CLIENTE columns.
+    /// names; filter keys are the client filter's.
     /// </summary>
     static class K
     {
@@ -52,13 +52,14 @@ namespace commerce.ViewModels.Rotas
         public const string tele_erro_coords = "Coordenadas do GPS inválidas. Verifique o GPS e tente novamente.";
         public const string MSG_FORA_TOLERANCIA_GPS = "Você está fora da distância permitida do cliente.";
 
-        public const string ID_MEDICAO = nameof(CLIENTE.ID_ZONA);
-        public const string ID_RAMO = nameof(CLIENTE.ID_RAMOATIVIDADE);
-        public const string ID_PERFILCLIENTE = nameof(CLIENTE.ID_CLICONCEITO);
-        public const string ID_SEGMENTO = nameof(CLIENTE.ID_CATCLI);
-        public const string ID_REDE = nameof(CLIENTE.ID_HOLDING);
+        // The client filter's keys (A.FiltroClientes); the list's FROM names the CLIENTE columns under them.
+        public const string ID_MEDICAO = commerce.Util.TEXTOS.ZONA_ID;
+        public const string ID_RAMO = commerce.Util.TEXTOS.STRING_4;
+        public const string ID_PERFILCLIENTE = commerce.Util.TEXTOS.WHERE_CORPORATIVO;
+        public const string ID_SEGMENTO = commerce.Util.TEXTOS.TGRUPOCLIENTE;
+        public const string ID_REDE = commerce.Util.TEXTOS.HOLDING_ID;
         public const string ID_GRPREDE = nameof(ID_GRPREDE);
-        public const string UF = nameof(CLIENTE.ID_UF);
+        public const string UF = commerce.Util.TEXTOS.STATE_ID;
         public const string CIDADE = nameof(CLIENTE.CIDADE);
         public const string CLIENTE_CAMPO = "CLIENTE.";
         public const string IGUAL_PARAM = " = ?";
@@ -110,7 +111,7 @@ namespace commerce.ViewModels.Rotas
         public const string SQL_QTD_VISITAS_NAO_SINC = "SELECT COUNT(VISITA_ID) FROM VISITA WHERE __ATTRIB__ <> 0 AND DATA_ABERTURA >= DATA";
 
         public const string clie_query_fields = "CLIENTE.*";
-        public const string clie_query_tables = "CLIENTE";
+        public const string clie_query_tables = commerce.Util.TEXTOS.QUERY;
         public const string clie_query_orderby = "CLIENTE.ZONA_ORDEM, CLIENTE.NOME";
         public const string clie_query_orderby_hide_visits = "";
         public const string clie_rede_where = "CLIENTE.ID_HOLDING = ?";
