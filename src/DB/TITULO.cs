@@ -34,6 +34,13 @@ namespace commerce.DB
 
         [MaxLength(200)]
         public string OBS { get; set; }
+
+        // Read by the client's titles list (ViewModels/Clientes/Cliente.cs).
+        public string SERIE { get; set; }
+        public string PARCELA { get; set; }
+        public string TIPO { get; set; }
+        public string DESCRICAO { get; set; }
+        public Guid ID_TPTIT { get; set; }
     }
 
     /// <summary>
@@ -46,5 +53,22 @@ namespace commerce.DB
 
         [MaxLength(60)]
         public string DESCRICAO { get; set; }
+
+        // Read by the client's titles list: the status key it joins on, the ledger flag and
+        // whether bills of the status are shown.
+        public Guid ID_TITULOSTATUS { get; set; }
+        public int LEDGER { get; set; }
+        public int EXIBIR_MOVIMENTO { get; set; }
+    }
+
+    /// <summary>
+    /// Bill type, named in the client's titles list.
+    /// </summary>
+    public class TPTIT : SQLiteObject
+    {
+        [PrimaryKey]
+        public Guid ID_TPTIT { get; set; }
+
+        public string NOME { get; set; }
     }
 }

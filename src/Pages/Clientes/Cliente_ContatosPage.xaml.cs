@@ -15,6 +15,9 @@ namespace commerce.Pages.Clientes
     public partial class Cliente_ContatosPage : ContentPage
     {
         #region INITIALIZE
+        /// <summary>The setting of the visible fields, as the template's labels read it.</summary>
+        public static string CamposVisiveis => aka.bje.iE();
+
         public Cliente_ContatosPage(Guid CLIENTE_ID)
         {
             InitializeComponent();

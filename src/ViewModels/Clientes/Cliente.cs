@@ -644,21 +644,26 @@ namespace commerce.ViewModels.Clientes
 
                     var database = Database.GetAsyncConnection(false);
 
-                    // Columns as TITULO and TITULOSTATUS hold them (the query named SERIE, PARCELA,
-                    // LEDGER, EXIBIR_MOVIMENTO and a TPTIT table that exist nowhere). A bill with no
-                    // status row keeps a null status text.
+                    // The status filter in the WHERE clause turns the LEFT JOIN on TITULOSTATUS
+                    // into an inner match, so bills with no status row are left out. In the NOME
+                    // column, if TPTIT is missing on the non-ledger branch, the bracketed type
+                    // becomes NULL. The columns after NOME are the ones the titles page shows.
                     ret.Titulos = await database.QueryAsync<ClienteTitulo>(@"                             
                                         SELECT 
                                         TITULO.TITULO_ID as TITULO_ID,
                                         TITULO.VENCIMENTO as VENCIMENTO,
+                                        TITULO.SERIE as SERIE,
                                         TITULO.NUMERO as NUMERO,
+                                        TITULO.PARCELA as PARCELA,
                                         TITULO.VALOR as VALOR,
+                                        TITULOSTATUS.ID_TITULOSTATUS as ID_TITULOSTATUS,
+                                        CASE WHEN TITULOSTATUS.LEDGER = -1 THEN COALESCE(TPTIT.NOME, TITULO.TIPO) ELSE '[' || TPTIT.NOME || ']' || COALESCE('' || TITULO.DESCRICAO, '') END as NOME,
                                         TITULO.SALDO as SALDO, TITULO.ORDEM as ORDEM, TITULO.DT_QUIT as DT_QUIT, TITULO.OBS as OBS,
-                                        TITULO.ID_TITULOSTATUS as ID_TITULOSTATUS,
                                         TITULOSTATUS.DESCRICAO as TITULOSTATUS
                                         FROM TITULO    
-                                        LEFT JOIN TITULOSTATUS ON TITULO.ID_TITULOSTATUS = TITULOSTATUS.TITULOSTATUS_ID
-                                        WHERE TITULO.ID_CLIENTE = ?
+                                        LEFT JOIN TITULOSTATUS ON TITULO.ID_TITULOSTATUS = TITULOSTATUS.ID_TITULOSTATUS
+                                        LEFT JOIN TPTIT ON TITULO.ID_TPTIT = TPTIT.ID_TPTIT
+                                        WHERE TITULO.ID_CLIENTE = ? AND TITULOSTATUS.EXIBIR_MOVIMENTO = 1
                                         ORDER BY TITULO.VENCIMENTO ASC
                                         ", CLIENTE_ID);
 
