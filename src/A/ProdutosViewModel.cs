@@ -326,6 +326,28 @@ namespace A
 
         static object locker = new object();
 
+        // The catalogue's select list around the stock sort key ({0}), and its FROM: every alias the
+        // query's pieces name, over the tables of src/DB. {0} is the stock join's condition
+        // (ESTOQUE_CONDICAO as filled) and {1} the price join's (PRECO_CONDICAO).
+        internal const string CAMPOS_PRODUTOS = "PRODUTO.*, PRODUTO_PRECO.PRECO AS PRECO, {0}AS PRODUTO_ESTOQUE_ORDER, PRDGRUPO.DESCRICAO AS GP_DESCRICAO, "
+            + "PRODSUBGRUPO.DESCRICAO AS SBG_DESCRICAO, PRODGENERO.DESCRICAO AS Genero_DESCRICAO, PRODLINHA.DESCRICAO AS Linha_DESCRICAO";
+        internal const string FROM_PRODUTOS = "(SELECT *, ID_MARCA AS ID_PRODMARCA, ID_GRUPO AS ID_PRODGRUPO, ID_SUBG AS ID_PRODSUBGRUPO, ID_REPRES AS ID_FILREPRESENTACAO, "
+            + "ID_PRODGENERO AS ID_PR_GENERO, ID_PRODLINHA AS ID_PR_LINHA, CODIGOALT AS PR_CODALT FROM PRODUTO) PRODUTO"
+            + " LEFT JOIN PRODGRUPO PRDGRUPO ON PRDGRUPO.PRODGRUPO_ID = PRODUTO.ID_GRUPO"
+            + " LEFT JOIN PRODSUBGRUPO ON PRODSUBGRUPO.PRODSUBGRUPO_ID = PRODUTO.ID_SUBG"
+            + " LEFT JOIN PRODGENERO ON PRODGENERO.PRODGENERO_ID = PRODUTO.ID_PRODGENERO"
+            + " LEFT JOIN PRODLINHA ON PRODLINHA.PRODLINHA_ID = PRODUTO.ID_PRODLINHA"
+            + " LEFT JOIN (SELECT *, VALOR AS PRECO FROM PRECO) PRODUTO_PRECO ON PRODUTO_PRECO.ID_PROD = PRODUTO.PRODUTO_ID AND {1}"
+            + " LEFT JOIN PRECO PRECO_TABPRECO_ITENS ON PRECO_TABPRECO_ITENS.PRECO_ID = PRODUTO_PRECO.PRECO_ID"
+            + " LEFT JOIN (SELECT PVR.ID_PRODUTO, SUM(PVR.PvrQtd) AS PvrQtd, SUM(PVR.PvrQtdFrAltDec) AS PvrQtdFrAltDec, SUM(PVR.PvrQtdFrAltInt) AS PvrQtdFrAltInt"
+            + " FROM (SELECT ID_PRODUTO, ID_ESTOQUELOC AS ID_TABESTOQUE, QUANT AS PvrQtd, PvrQtdFrAltDec, PvrQtdFrAltInt FROM ESTOQUE) PVR"
+            + " WHERE {0} GROUP BY PVR.ID_PRODUTO) PVR ON PVR.ID_PRODUTO = PRODUTO.PRODUTO_ID"
+            + " LEFT JOIN (SELECT PRODUTO_ID, CASE BLOCVENDA WHEN 0 THEN '1' ELSE '0' END AS OP_VENDA, CASE BLOCTROCA WHEN 0 THEN '1' ELSE '0' END AS OP_TROCA,"
+            + " CASE BLOCBONIF WHEN 0 THEN '1' ELSE '0' END AS OP_BONIFICACAO, CASE BLOQCOMODATO WHEN 0 THEN '1' ELSE '0' END AS OP_COMODATO,"
+            + " CASE BLOQBRINDE WHEN 0 THEN '1' ELSE '0' END AS OP_BRINDE FROM PRODUTO) PRODUTO_OPERACAO ON PRODUTO_OPERACAO.PRODUTO_ID = PRODUTO.PRODUTO_ID"
+            + " LEFT JOIN (SELECT PRODUTO_ID, ID_PRODCOLECAO AS ID_PRODGRUPO FROM PRODUTO) PRDGRPHIT_PRODGRUPO ON PRDGRPHIT_PRODGRUPO.PRODUTO_ID = PRODUTO.PRODUTO_ID";
+        internal const string ESTOQUE_CONDICAO = "PVR.ID_PRODUTO IS NOT NULL{0}", PRECO_CONDICAO = "PRODUTO_PRECO.ID_TAB = {1}";
+
         /// <summary>
         /// Cached under its own name, which Carregar invalidates after each load.
         /// </summary>
@@ -451,15 +473,22 @@ namespace A
                     // do not change Filtro. List values are still shared with Filtro.
                     var filtros = Filtro.Dictionary;
                     string SQL_ESTOQUE_ORDER = $"PRODUTO_ESTOQUE_ORDER ASC, {DEFAULT_ORDER}";
-                    // The stock-order entry goes first only while a session is open and stock
+                    // The list's first sort, ahead of the chosen or configured order. The
+                    // stock-order entry goes first only while a session is open and stock
                     // checking is enabled. Without an open session the default group/subgroup
                     // order is used.
+                    var ordem = new List<string>();
                     if (S.Instance.Aberto && S.Instance.C().OptEstoque_ConferirEstoque)
-                        para.Add(SQL_ESTOQUE_ORDER);
+                        ordem.Add(SQL_ESTOQUE_ORDER);
                     if (S.Instance.Aberto && S.Instance.J())
-                        para.Add(string.Format("CASE WHEN PRECO_TABPRECO_ITENS.PrecoBase_TabPreco = '{0}' THEN 0 ELSE 1 END ASC", S.Instance.IDTabPreco));
+                        ordem.Add(string.Format("CASE WHEN PRECO_TABPRECO_ITENS.PrecoBase_TabPreco = '{0}' THEN 0 ELSE 1 END ASC", S.Instance.IDTabPreco));
                     else
-                        para.Add(DEFAULT_ORDER);
+                        ordem.Add(DEFAULT_ORDER);
+                    // The stock and price joins' conditions go first in para: they carry the
+                    // "{0}" and "{1}" markers the stock-location and price-table filters fill in,
+                    // and leave para for the FROM before the query is made.
+                    para.Add(ESTOQUE_CONDICAO);
+                    para.Add(PRECO_CONDICAO);
 
 
                     // Opened-box filtering and grouping by alternate code are mutually exclusive.
@@ -506,13 +535,6 @@ namespace A
                         ids_subgrupo.AddRange(S.Instance.E().dd);
                         ids_subgrupo.AddRange(S.Instance.E().dD);
                         filtros[filtroSubgrupoCliente] = ids_subgrupo.Distinct().ToList();
-
-                        // The network pairs are only added when the session has at least one, so
-                        // an empty list never reaches the query.
-                        if (S.Instance.E().dg.Count > 0)
-                        {
-                            filtros[cadastro_redes_id] = S.Instance.E().dg;
-                        }
                     }
 
 
@@ -597,13 +619,7 @@ namespace A
                                         case var _ when i.Key == filtroKit:
                                             if (filtros.ContainsKey(filtroKitTipoItm))
                                                 break;
-                                            // One "?" is paired with four copies of the kit id.
-                                            // Those four values are consumed as one unit, and the
-                                            // v order must stay in step.
                                             para.Add("PRODUTO.ID_KITPROD = ?");
-                                            v.Add(i.Value);
-                                            v.Add(i.Value);
-                                            v.Add(i.Value);
                                             v.Add(i.Value);
                                             break;
                                         case var _ when i.Key == filtroGenero:
@@ -669,28 +685,19 @@ namespace A
                                         case var _ when i.Key == filtroKitTipoItm:
                                             // A type of 0 means "no type", so nothing is added.
                                             // Types 1 and 2 each add one more kit clause with its
-                                            // own four values on top of the first.
+                                            // own value on top of the first.
                                             if (filtros.ContainsKey(filtroKit) && (int)i.Value != default(int))
                                             {
                                                 para.Add("PRODUTO.ID_KITPROD = ?");
-                                                v.Add(filtros[filtroKit]);
-                                                v.Add(filtros[filtroKit]);
-                                                v.Add(filtros[filtroKit]);
                                                 v.Add(filtros[filtroKit]);
                                                 if (((int)i.Value) == 1)
                                                 {
                                                     para.Add("PRODUTO.ID_KITPROD = ?");
                                                     v.Add(filtros[filtroKit]);
-                                                    v.Add(filtros[filtroKit]);
-                                                    v.Add(filtros[filtroKit]);
-                                                    v.Add(filtros[filtroKit]);
                                                 }
                                                 else if (((int)i.Value) == 2)
                                                 {
                                                     para.Add("PRODUTO.ID_KITPROD = ?");
-                                                    v.Add(filtros[filtroKit]);
-                                                    v.Add(filtros[filtroKit]);
-                                                    v.Add(filtros[filtroKit]);
                                                     v.Add(filtros[filtroKit]);
                                                 }
                                             }
@@ -908,12 +915,21 @@ namespace A
                     else
                         order = $"{OrderByColumn}{(OrderByDescendente ? " DESC" : "")}";
 
-                    // Grouped and ungrouped queries pass the default order and the option markers
-                    // in swapped positions.
+                    // The joins take their conditions out of para. A marker left open is closed;
+                    // with no price table chosen, the open order's is used (the FROM's only value,
+                    // so it goes first).
+                    if (para[1].Contains("{1}"))
+                        v.Insert(0, S.Instance.Aberto ? S.Instance.IDTabPreco : Guid.Empty);
+                    string juncao = string.Format(FROM_PRODUTOS, para[0].Replace("{0}", string.Empty), para[1].Replace("{1}", "?"));
+                    para.RemoveRange(0, 2);
+                    string campos = string.Format(CAMPOS_PRODUTOS, ESTOQUE_ORDER);
+                    string ordenacao = string.Join(", ", ordem.Concat(new[] { order }));
+
+                    // Grouped queries also pass the option markers.
                     if (group == string.Empty)
-                        items = items.Query(ESTOQUE_ORDER, _order, string.Join(" AND ", para), order, string.Empty, group, v.ToArray());
+                        items = items.Query(campos, juncao, string.Join(" AND ", para), ordenacao, string.Empty, group, v.ToArray());
                     else
-                        items = items.Query(ESTOQUE_ORDER, DEFAULT_ORDER, string.Join(" AND ", para), order, _order, group, v.ToArray());
+                        items = items.Query(campos, juncao, string.Join(" AND ", para), ordenacao, _order, group, v.ToArray());
 
                     // Publishes the new list and invalidates the cached summary so the
                     // in-use filter text is rebuilt from the new filters.

@@ -36,5 +36,8 @@ namespace commerce.DB
             }
         }
         public decimal QUANT  { get; set; }
+        // The fractional quantities the catalogue's stock order adds to QUANT (A.ProdutosViewModel).
+        public decimal PvrQtdFrAltDec { get; set; }
+        public decimal PvrQtdFrAltInt { get; set; }
     }
 };

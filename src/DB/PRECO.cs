@@ -45,5 +45,7 @@ namespace commerce.DB
         public decimal COMIS { get; set; }
         public decimal QNTMAX { get; set; }
         public int COR { get; set; }
+        // The base price table the catalogue's price-table order reads (A.ProdutosViewModel).
+        public Guid PrecoBase_TabPreco { get; set; }
     }
 }

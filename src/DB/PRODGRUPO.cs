@@ -41,5 +41,7 @@ namespace commerce.DB
         public uint USARSEMANAFAT { get; set; }
         public int ORDEM { get; set; }
         public bool LIBERAKITFECHADO { get; set; }
+        // The description the catalogue's text search reads (A.ProdutosViewModel).
+        public string PK_DESCRICAO { get; set; }
     }
 }

@@ -370,5 +370,18 @@ namespace commerce.DB
         public decimal PREPOSICAO { get; set; }
 
         public decimal PSUGESTAO { get; set; }
+
+        // Named by the catalogue's query (A.ProdutosViewModel): kit, opened box, the codes and the
+        // figures of the configured order.
+        public Guid ID_KITPROD { get; set; }
+        public int PR_CAIXAABERTA { get; set; }
+        public string PR_CODFORNECPRINC { get; set; }
+        public string PR_CODFABRICA { get; set; }
+        public string PR_CODNATURAL { get; set; }
+        public string PR_CODINTERNO { get; set; }
+        public string PR_CODPRINCIPAL { get; set; }
+        public decimal PR_DEC2 { get; set; }
+        public decimal PR_QTBASE { get; set; }
+        public decimal PR_PESO { get; set; }
     }
 }

@@ -70,7 +70,7 @@ namespace commerce.Infrastructure
                     }
                     else
                     {
-                        var query = String.Format("SELECT COUNT(distinct {0}) {1} {2}", _fromStatement, _fromStatementBase);
+                        var query = String.Format("SELECT COUNT(distinct {0}) {1} {2}", _aggregatorColumn, _fromStatement, _fromStatementBase);
                         _count = db.ExecuteScalar<int>(query, _statementParams);
                     }
                 }
@@ -134,8 +134,9 @@ namespace commerce.Infrastructure
                             }
                             else
                             {
-                                query = String.Format("{0} {1} {2} {3} ORDER BY {4} LIMIT {5} OFFSET {6}",
-                                    _selectStatement, _fromStatement, _fromStatementBase, _orderByStatement, extra, _backingData.Count, _tableName, _orderByStatementFrom);
+                                // One row per value of the aggregator column, as the count counts them.
+                                query = String.Format("{0} {1} {2} GROUP BY {8} {3} LIMIT {4} OFFSET {5}",
+                                    _selectStatement, _fromStatement, _fromStatementBase, _orderByStatement, extra, _backingData.Count, _tableName, _orderByStatementFrom, _aggregatorColumn);
                             }
 
                             // Rows are appended in query order. The offset equals the number of

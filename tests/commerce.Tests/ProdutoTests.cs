@@ -96,5 +96,40 @@ namespace commerce.Tests
             Assert.Single(Raw.Query<PROMO>(SQLCommand.SQL_SELECT_PRECOTABELAPROM0, hoje, hoje, prod));
             Assert.Equal(2, Raw.Query<PROMOQNT>(SQLCommand.SQL_SELECT_PRECOTABELAPROMOQNT0, hoje, hoje, prod).Count);
         }
+
+        public class Linha
+        {
+            public decimal PRECO { get; set; }
+            public decimal PRODUTO_ESTOQUE_ORDER { get; set; }
+            public string GP_DESCRICAO { get; set; }
+        }
+
+        /// <summary>
+        /// The catalogue's load reads its filter keys through hidden strings and its rows run Base's
+        /// constructor, so the query is made here from the view model's own select list, FROM and
+        /// join conditions as the load fills them (no stock location, a chosen price table), with the
+        /// group filter's clause; the list is counted, and one row is read through the same query.
+        /// </summary>
+        [Fact]
+        public void The_catalogue_lists_each_product_once_with_the_chosen_tables_price_its_stock_and_group_and_one_row_per_code_when_grouped()
+        {
+            Guid grupo = 1710.ToGuid(), tab = 1730.ToGuid();
+            Raw.InsertOrReplace(new PRODGRUPO { PRODGRUPO_ID = grupo, DESCRICAO = "Bebidas" });
+            foreach (var (id, alt, g) in new[] { (1701, "K1", grupo), (1702, "K1", grupo), (1703, "K2", grupo), (1704, "K3", 1711.ToGuid()) })
+                Raw.InsertOrReplace(new PRODUTO { PRODUTO_ID = id.ToGuid(), CODIGOALT = alt, ID_GRUPO = g });
+            Raw.InsertOrReplace(new ESTOQUE { ESTOQUE_ID = 1720.ToGuid(), ID_PRODUTO = 1701.ToGuid(), ID_ESTOQUELOC = 1721.ToGuid(), QUANT = 3 });
+            Raw.InsertOrReplace(new ESTOQUE { ESTOQUE_ID = 1722.ToGuid(), ID_PRODUTO = 1701.ToGuid(), ID_ESTOQUELOC = 1723.ToGuid(), QUANT = 2 });
+            Raw.InsertOrReplace(new PRECO { PRECO_ID = 1731.ToGuid(), ID_TAB = tab, ID_PROD = 1701.ToGuid(), VALOR = 5 });
+            Raw.InsertOrReplace(new PRECO { PRECO_ID = 1732.ToGuid(), ID_TAB = 1733.ToGuid(), ID_PROD = 1701.ToGuid(), VALOR = 9 });
+
+            string campos = string.Format(ProdutosViewModel.CAMPOS_PRODUTOS, "PvrQtd ");
+            string de = string.Format(ProdutosViewModel.FROM_PRODUTOS, ProdutosViewModel.ESTOQUE_CONDICAO.Replace("{0}", string.Empty), ProdutosViewModel.PRECO_CONDICAO.Replace("{1}", "?"));
+            var lista = new commerce.Infrastructure.DbReadOnlyList<ProdutoLst>();
+            Assert.Equal(3, lista.Query(campos, de, "PRODUTO.ID_PRODGRUPO IN (?)", "GP_DESCRICAO", string.Empty, string.Empty, tab, grupo).Count);
+            Assert.Equal(2, lista.Query(campos, de, "PRODUTO.ID_PRODGRUPO IN (?)", "GP_DESCRICAO", string.Empty, "PR_CODALT", tab, grupo).Count);
+
+            var linha = Raw.Query<Linha>($"SELECT {campos} FROM {de} WHERE PRODUTO.PRODUTO_ID = ?", tab, 1701.ToGuid()).Single();
+            Assert.Equal((5m, 5m, "Bebidas"), (linha.PRECO, linha.PRODUTO_ESTOQUE_ORDER, linha.GP_DESCRICAO));
+        }
     }
 }
