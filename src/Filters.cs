@@ -31,7 +31,8 @@ namespace commerce
 
 		internal List<Infrastructure.Tuple<Guid, Guid>> BrandAndStockBlocked = new List<Infrastructure.Tuple<Guid, Guid>>();
 
-		// The blocked groups, subgroups and brand/stock pairs under the names the catalogue uses.
+		// The client's group and subgroup sets (an order refuses, and the product filter hides, the
+		// groups in them) and the blocked brand/stock pairs, under the names their callers use.
 		internal HashSet<Guid> dB => GroupsAllowedByProvenance;
 		internal HashSet<Guid> dC => GroupsAllowedByActivityBranch;
 		internal HashSet<Guid> dc => GroupsAllowedByConcept;
