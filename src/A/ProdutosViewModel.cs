@@ -221,50 +221,50 @@ namespace A
                     !(x.Value is bool && (bool)x.Value == default(bool)))
                     switch (x.Key)
                     {
-                        case id_tabestoque:
+                        case var _ when x.Key == id_tabestoque:
                             Filtro.Preco = (Guid)x.Value;
                             break;
 
-                        case filtroEstoque:
+                        case var _ when x.Key == filtroEstoque:
                             Filtro.Estoque = Guid.Empty;
                             break;
 
-                        case filtroRepresentada:
+                        case var _ when x.Key == filtroRepresentada:
                             Filtro.Repres = Guid.Empty;
                             break;
 
-                        case filtroMarca:
+                        case var _ when x.Key == filtroMarca:
                             Filtro.Marca = Guid.Empty;
                             break;
-                        case grupo_id:
+                        case var _ when x.Key == grupo_id:
                             Filtro.Grupo = new List<Guid>(1);
                             break;
 
-                        case subgrupo_id:
+                        case var _ when x.Key == subgrupo_id:
                             Filtro.Subgrupo = new List<Guid>(1);
                             break;
 
-                        case filtroKit:
+                        case var _ when x.Key == filtroKit:
                             Filtro.Kit = Guid.Empty;
                             break;
 
-                        case filtroKitTipoItm:
+                        case var _ when x.Key == filtroKitTipoItm:
                             Filtro.KitTipoItm = 0;
                             break;
 
-                        case grupoespecial_id:
+                        case var _ when x.Key == grupoespecial_id:
                             Filtro.GrupoEspecial = Guid.Empty;
                             break;
 
-                        case filtroCaixaAberta:
+                        case var _ when x.Key == filtroCaixaAberta:
                             Filtro.CaixaAberta = false;
                             break;
 
-                        case filtroGenero:
+                        case var _ when x.Key == filtroGenero:
                             Filtro.Genero = new List<Guid>(1);
                             break;
 
-                        case filtroLinha:
+                        case var _ when x.Key == filtroLinha:
                             Filtro.Linha = new List<Guid>(1);
                             break;
 
@@ -272,20 +272,20 @@ namespace A
                             Filtro.Colecao = new List<Guid>(1);
                             break;
 
-                        case ag_codalt:
+                        case var _ when x.Key == ag_codalt:
                             Filtro.Favorito = Guid.Empty;
                             break;
 
-                        case filtroPerfilCliente:
+                        case var _ when x.Key == filtroPerfilCliente:
                             Filtro.PerfilCliente = Guid.Empty;
                             break;
 
-                        case filtroOperacao:
+                        case var _ when x.Key == filtroOperacao:
                             Filtro.Operacao = new List<Guid>(1);
                             break;
 
                         // Null removes the price-range key rather than storing an open range.
-                        case id_Preco:
+                        case var _ when x.Key == id_Preco:
                             Filtro.PrecoIntervalo = null;
                             break;
                     }
@@ -326,14 +326,36 @@ namespace A
 
         static object locker = new object();
 
+        // The catalogue's select list around the stock sort key ({0}), and its FROM: every alias the
+        // query's pieces name, over the tables of src/DB. {0} is the stock join's condition
+        // (ESTOQUE_CONDICAO as filled) and {1} the price join's (PRECO_CONDICAO).
+        internal const string CAMPOS_PRODUTOS = "PRODUTO.*, PRODUTO_PRECO.PRECO AS PRECO, {0}AS PRODUTO_ESTOQUE_ORDER, PRDGRUPO.DESCRICAO AS GP_DESCRICAO, "
+            + "PRODSUBGRUPO.DESCRICAO AS SBG_DESCRICAO, PRODGENERO.DESCRICAO AS Genero_DESCRICAO, PRODLINHA.DESCRICAO AS Linha_DESCRICAO";
+        internal const string FROM_PRODUTOS = "(SELECT *, ID_MARCA AS ID_PRODMARCA, ID_GRUPO AS ID_PRODGRUPO, ID_SUBG AS ID_PRODSUBGRUPO, ID_REPRES AS ID_FILREPRESENTACAO, "
+            + "ID_PRODGENERO AS ID_PR_GENERO, ID_PRODLINHA AS ID_PR_LINHA, CODIGOALT AS PR_CODALT FROM PRODUTO) PRODUTO"
+            + " LEFT JOIN PRODGRUPO PRDGRUPO ON PRDGRUPO.PRODGRUPO_ID = PRODUTO.ID_GRUPO"
+            + " LEFT JOIN PRODSUBGRUPO ON PRODSUBGRUPO.PRODSUBGRUPO_ID = PRODUTO.ID_SUBG"
+            + " LEFT JOIN PRODGENERO ON PRODGENERO.PRODGENERO_ID = PRODUTO.ID_PRODGENERO"
+            + " LEFT JOIN PRODLINHA ON PRODLINHA.PRODLINHA_ID = PRODUTO.ID_PRODLINHA"
+            + " LEFT JOIN (SELECT *, VALOR AS PRECO FROM PRECO) PRODUTO_PRECO ON PRODUTO_PRECO.ID_PROD = PRODUTO.PRODUTO_ID AND {1}"
+            + " LEFT JOIN PRECO PRECO_TABPRECO_ITENS ON PRECO_TABPRECO_ITENS.PRECO_ID = PRODUTO_PRECO.PRECO_ID"
+            + " LEFT JOIN (SELECT PVR.ID_PRODUTO, SUM(PVR.PvrQtd) AS PvrQtd, SUM(PVR.PvrQtdFrAltDec) AS PvrQtdFrAltDec, SUM(PVR.PvrQtdFrAltInt) AS PvrQtdFrAltInt"
+            + " FROM (SELECT ID_PRODUTO, ID_ESTOQUELOC AS ID_TABESTOQUE, QUANT AS PvrQtd, PvrQtdFrAltDec, PvrQtdFrAltInt FROM ESTOQUE) PVR"
+            + " WHERE {0} GROUP BY PVR.ID_PRODUTO) PVR ON PVR.ID_PRODUTO = PRODUTO.PRODUTO_ID"
+            + " LEFT JOIN (SELECT PRODUTO_ID, CASE BLOCVENDA WHEN 0 THEN '1' ELSE '0' END AS OP_VENDA, CASE BLOCTROCA WHEN 0 THEN '1' ELSE '0' END AS OP_TROCA,"
+            + " CASE BLOCBONIF WHEN 0 THEN '1' ELSE '0' END AS OP_BONIFICACAO, CASE BLOQCOMODATO WHEN 0 THEN '1' ELSE '0' END AS OP_COMODATO,"
+            + " CASE BLOQBRINDE WHEN 0 THEN '1' ELSE '0' END AS OP_BRINDE FROM PRODUTO) PRODUTO_OPERACAO ON PRODUTO_OPERACAO.PRODUTO_ID = PRODUTO.PRODUTO_ID"
+            + " LEFT JOIN (SELECT PRODUTO_ID, ID_PRODCOLECAO AS ID_PRODGRUPO FROM PRODUTO) PRDGRPHIT_PRODGRUPO ON PRDGRPHIT_PRODGRUPO.PRODUTO_ID = PRODUTO.PRODUTO_ID";
+        internal const string ESTOQUE_CONDICAO = "PVR.ID_PRODUTO IS NOT NULL{0}", PRECO_CONDICAO = "PRODUTO_PRECO.ID_TAB = {1}";
+
         /// <summary>
-        /// Cached under "a()", which Carregar invalidates after each load.
+        /// Cached under its own name, which Carregar invalidates after each load.
         /// </summary>
         public string FiltrosEmUso
         {
             get
             {
-                return Property.Get<string>(MontarFiltrosEmUso, null, "a()");
+                return Property.Get<string>(MontarFiltrosEmUso, null, nameof(FiltrosEmUso));
             }
         }
 
@@ -355,50 +377,50 @@ namespace A
                     !(x.Value is bool && (bool)x.Value == default(bool)))
                     switch (x.Key)
                     {
-                        case filtroEstoque:
+                        case var _ when x.Key == filtroEstoque:
                             f.Add(AppResources.LocalDeEstoque);
                             break;
 
-                        case filtroRepresentada:
+                        case var _ when x.Key == filtroRepresentada:
                             f.Add(AppResources.repres);
                             break;
 
-                        case filtroMarca:
+                        case var _ when x.Key == filtroMarca:
                             f.Add(AppResources.marca);
                             break;
 
-                        case grupo_id:
+                        case var _ when x.Key == grupo_id:
                             f.Add(AppResources.grupo);
                             break;
-                        case subgrupo_id:
+                        case var _ when x.Key == subgrupo_id:
                             f.Add(AppResources.subgrupo);
                             break;
 
-                        case filtroKit:
+                        case var _ when x.Key == filtroKit:
                             f.Add(AppResources.kit);
                             break;
 
-                        case filtroKitTipoItm:
+                        case var _ when x.Key == filtroKitTipoItm:
                             f.Add(AppResources.kitPromo);
                             break;
 
-                        case grupoespecial_id:
+                        case var _ when x.Key == grupoespecial_id:
                             f.Add(AppResources.grupoesp);
                             break;
 
-                        case id_Preco:
+                        case var _ when x.Key == id_Preco:
                             f.Add(AppResources.PrecoIntervalo);
                             break;
 
-                        case filtroCaixaAberta:
+                        case var _ when x.Key == filtroCaixaAberta:
                             f.Add(AppResources.CaixaAberta);
                             break;
 
-                        case filtroGenero:
+                        case var _ when x.Key == filtroGenero:
                             f.Add(AppResources.genero);
                             break;
 
-                        case filtroLinha:
+                        case var _ when x.Key == filtroLinha:
                             f.Add(AppResources.linha);
                             break;
 
@@ -406,15 +428,15 @@ namespace A
                             f.Add(AppResources.colecao);
                             break;
 
-                        case ag_codalt:
+                        case var _ when x.Key == ag_codalt:
                             f.Add(AppResources.Favorito);
                             break;
 
-                        case filtroPerfilCliente:
+                        case var _ when x.Key == filtroPerfilCliente:
                             f.Add(AppResources.PerfilCliente);
                             break;
 
-                        case filtroOperacao:
+                        case var _ when x.Key == filtroOperacao:
                             f.Add(AppResources.Operacao);
                             break;
                     }
@@ -451,15 +473,22 @@ namespace A
                     // do not change Filtro. List values are still shared with Filtro.
                     var filtros = Filtro.Dictionary;
                     string SQL_ESTOQUE_ORDER = $"PRODUTO_ESTOQUE_ORDER ASC, {DEFAULT_ORDER}";
-                    // The stock-order entry goes first only while a session is open and stock
+                    // The list's first sort, ahead of the chosen or configured order. The
+                    // stock-order entry goes first only while a session is open and stock
                     // checking is enabled. Without an open session the default group/subgroup
                     // order is used.
+                    var ordem = new List<string>();
                     if (S.Instance.Aberto && S.Instance.C().OptEstoque_ConferirEstoque)
-                        para.Add(SQL_ESTOQUE_ORDER);
+                        ordem.Add(SQL_ESTOQUE_ORDER);
                     if (S.Instance.Aberto && S.Instance.J())
-                        para.Add(string.Format("CASE WHEN PRECO_TABPRECO_ITENS.PrecoBase_TabPreco = '{0}' THEN 0 ELSE 1 END ASC", S.Instance.IDTabPreco));
+                        ordem.Add(string.Format("CASE WHEN PRECO_TABPRECO_ITENS.PrecoBase_TabPreco = '{0}' THEN 0 ELSE 1 END ASC", S.Instance.IDTabPreco));
                     else
-                        para.Add(DEFAULT_ORDER);
+                        ordem.Add(DEFAULT_ORDER);
+                    // The stock and price joins' conditions go first in para: they carry the
+                    // "{0}" and "{1}" markers the stock-location and price-table filters fill in,
+                    // and leave para for the FROM before the query is made.
+                    para.Add(ESTOQUE_CONDICAO);
+                    para.Add(PRECO_CONDICAO);
 
 
                     // Opened-box filtering and grouping by alternate code are mutually exclusive.
@@ -506,13 +535,6 @@ namespace A
                         ids_subgrupo.AddRange(S.Instance.E().dd);
                         ids_subgrupo.AddRange(S.Instance.E().dD);
                         filtros[filtroSubgrupoCliente] = ids_subgrupo.Distinct().ToList();
-
-                        // The network pairs are only added when the session has at least one, so
-                        // an empty list never reaches the query.
-                        if (S.Instance.E().dg.Count > 0)
-                        {
-                            filtros[cadastro_redes_id] = S.Instance.E().dg;
-                        }
                     }
 
 
@@ -557,24 +579,24 @@ namespace A
                                 if (i.Value is Guid && (Guid)i.Value != Guid.Empty)
                                     switch (i.Key)
                                     {
-                                        case filtroMarca:
+                                        case var _ when i.Key == filtroMarca:
                                             para.Add("PRODUTO.ID_PRODMARCA = ?");
                                             v.Add(i.Value);
                                             break;
-                                        case grupo_id:
+                                        case var _ when i.Key == grupo_id:
                                             para.Add("PRODUTO.ID_PRODGRUPO = ?");
                                             v.Add(i.Value);
                                             break;
-                                        case subgrupo_id:
+                                        case var _ when i.Key == subgrupo_id:
                                             para.Add("PRODUTO.ID_PRODSUBGRUPO = ?");
                                             v.Add(i.Value);
                                             break;
-                                        case filtroRepresentada:
+                                        case var _ when i.Key == filtroRepresentada:
                                             para.Add("PRODUTO.ID_FILREPRESENTACAO = ?");
                                             v.Add(i.Value);
                                             break;
                                         case filtroMixBasico:
-                                        case grupoespecial_id:
+                                        case var _ when i.Key == grupoespecial_id:
                                             para.Add("PRODUTO." + i.Key + " = ?");
                                             v.Add(i.Value);
                                             break;
@@ -582,7 +604,7 @@ namespace A
                                         // the "{0}" marker. The marker is kept at the end so later
                                         // clauses (such as the network pairs) can be chained into
                                         // the same spot.
-                                        case filtroEstoque:
+                                        case var _ when i.Key == filtroEstoque:
                                             var index = para.IndexOf(para.Find(a => a.Contains("{0}")));
                                             if (index < 0)
                                             {
@@ -594,23 +616,17 @@ namespace A
                                         // When an item type is also selected, the kit clause is
                                         // built in the int branch instead, so it is skipped here
                                         // to avoid adding it twice.
-                                        case filtroKit:
+                                        case var _ when i.Key == filtroKit:
                                             if (filtros.ContainsKey(filtroKitTipoItm))
                                                 break;
-                                            // One "?" is paired with four copies of the kit id.
-                                            // Those four values are consumed as one unit, and the
-                                            // v order must stay in step.
                                             para.Add("PRODUTO.ID_KITPROD = ?");
                                             v.Add(i.Value);
-                                            v.Add(i.Value);
-                                            v.Add(i.Value);
-                                            v.Add(i.Value);
                                             break;
-                                        case filtroGenero:
+                                        case var _ when i.Key == filtroGenero:
                                             para.Add("PRODUTO.ID_PR_GENERO = ?");
                                             v.Add(i.Value);
                                             break;
-                                        case filtroLinha:
+                                        case var _ when i.Key == filtroLinha:
                                             para.Add("PRODUTO.ID_PR_LINHA = ?");
                                             v.Add(i.Value);
                                             break;
@@ -618,7 +634,7 @@ namespace A
                                             para.Add("PRDGRPHIT_PRODGRUPO.ID_PRODGRUPO = ?");
                                             v.Add(i.Value);
                                             break;
-                                        case ag_codalt:
+                                        case var _ when i.Key == ag_codalt:
                                             // The alternate code is inlined as a quoted literal
                                             // rather than bound, so it adds nothing to v.
                                             para.Add("PRODUTO.PR_CODALT = '" + i.Value + "'");
@@ -626,7 +642,7 @@ namespace A
                                         // The stock table id replaces every "{1}" marker in all
                                         // entries built so far. Entries added after this key is
                                         // visited keep their marker.
-                                        case id_tabestoque:
+                                        case var _ when i.Key == id_tabestoque:
                                             para = para.Select(a => a.Replace("{1}", "'" + i.Value + "'")).ToList();
                                             break;
                                     }
@@ -634,16 +650,16 @@ namespace A
                                 else if (i.Value is bool && ((bool)i.Value) == true)
                                     switch (i.Key)
                                     {
-                                        case filtroCaixaAberta:
+                                        case var _ when i.Key == filtroCaixaAberta:
                                             para.Add("PRODUTO.PR_CAIXAABERTA = '1'");
                                             break;
-                                        case filtroAgruparPorCodigoAlt:
+                                        case var _ when i.Key == filtroAgruparPorCodigoAlt:
                                             break;
 
                                         // With no kits for the history filter, the query matches
                                         // only the empty kit id. This keeps the clause well formed
                                         // instead of producing "IN ()".
-                                        case filtroHitorico:
+                                        case var _ when i.Key == filtroHitorico:
                                             var kits = S.Instance.F().C();
                                             if (kits.Count == 0)
                                             {
@@ -666,31 +682,22 @@ namespace A
                                 {
                                     switch (i.Key)
                                     {
-                                        case filtroKitTipoItm:
+                                        case var _ when i.Key == filtroKitTipoItm:
                                             // A type of 0 means "no type", so nothing is added.
                                             // Types 1 and 2 each add one more kit clause with its
-                                            // own four values on top of the first.
+                                            // own value on top of the first.
                                             if (filtros.ContainsKey(filtroKit) && (int)i.Value != default(int))
                                             {
                                                 para.Add("PRODUTO.ID_KITPROD = ?");
-                                                v.Add(filtros[filtroKit]);
-                                                v.Add(filtros[filtroKit]);
-                                                v.Add(filtros[filtroKit]);
                                                 v.Add(filtros[filtroKit]);
                                                 if (((int)i.Value) == 1)
                                                 {
                                                     para.Add("PRODUTO.ID_KITPROD = ?");
                                                     v.Add(filtros[filtroKit]);
-                                                    v.Add(filtros[filtroKit]);
-                                                    v.Add(filtros[filtroKit]);
-                                                    v.Add(filtros[filtroKit]);
                                                 }
                                                 else if (((int)i.Value) == 2)
                                                 {
                                                     para.Add("PRODUTO.ID_KITPROD = ?");
-                                                    v.Add(filtros[filtroKit]);
-                                                    v.Add(filtros[filtroKit]);
-                                                    v.Add(filtros[filtroKit]);
                                                     v.Add(filtros[filtroKit]);
                                                 }
                                             }
@@ -702,7 +709,7 @@ namespace A
                                 {
                                     switch (i.Key)
                                     {
-                                        case id_Preco:
+                                        case var _ when i.Key == id_Preco:
                                             // BETWEEN is inclusive, so a range of 10..20 keeps
                                             // products priced exactly 10 or 20.
                                             para.Add("PRODUTO_PRECO.PRECO BETWEEN ? AND ?");
@@ -716,7 +723,7 @@ namespace A
                                 {
                                     switch (i.Key)
                                     {
-                                        case grupo_id:
+                                        case var _ when i.Key == grupo_id:
                                             // One "?" per selected id, e.g. three groups give "IN
                                             // (?,?,?)", and the ids are added to v in list order.
                                             para.Add($"PRODUTO.ID_PRODGRUPO IN ({string.Join(",", ((List<Guid>)i.Value).Select(a => "?").ToList())})");
@@ -724,19 +731,19 @@ namespace A
                                             foreach (Guid gid in (List<Guid>)i.Value)
                                                 v.Add(gid);
                                             break;
-                                        case subgrupo_id:
+                                        case var _ when i.Key == subgrupo_id:
                                             para.Add($"PRODUTO.ID_PRODSUBGRUPO IN ({string.Join(",", ((List<Guid>)i.Value).Select(a => "?").ToList())})");
 
                                             foreach (Guid gid in (List<Guid>)i.Value)
                                                 v.Add(gid);
                                             break;
-                                        case filtroGenero:
+                                        case var _ when i.Key == filtroGenero:
                                             para.Add($"PRODUTO.ID_PR_GENERO IN ({string.Join(",", ((List<Guid>)i.Value).Select(a => "?").ToList())})");
 
                                             foreach (Guid gid in (List<Guid>)i.Value)
                                                 v.Add(gid);
                                             break;
-                                        case filtroLinha:
+                                        case var _ when i.Key == filtroLinha:
                                             para.Add($"PRODUTO.ID_PR_LINHA IN ({string.Join(",", ((List<Guid>)i.Value).Select(a => "?").ToList())})");
 
                                             foreach (Guid gid in (List<Guid>)i.Value)
@@ -767,7 +774,7 @@ namespace A
                                         // for any one of them passes. Ids that match no known
                                         // operation are ignored, and if none match, no clause is
                                         // added.
-                                        case filtroOperacao:
+                                        case var _ when i.Key == filtroOperacao:
                                             List<string> operacoes = new List<string>(5);
                                             foreach (Guid op in (List<Guid>)i.Value)
                                             {
@@ -908,19 +915,28 @@ namespace A
                     else
                         order = $"{OrderByColumn}{(OrderByDescendente ? " DESC" : "")}";
 
-                    // Grouped and ungrouped queries pass the default order and the option markers
-                    // in swapped positions.
-                    if (group == string.Empty)
-                        items = items.Query(ESTOQUE_ORDER, _order, string.Join(" AND ", para), order, string.Empty, group, v.ToArray());
-                    else
-                        items = items.Query(ESTOQUE_ORDER, DEFAULT_ORDER, string.Join(" AND ", para), order, _order, group, v.ToArray());
+                    // The joins take their conditions out of para. A marker left open is closed;
+                    // with no price table chosen, the open order's is used (the FROM's only value,
+                    // so it goes first).
+                    if (para[1].Contains("{1}"))
+                        v.Insert(0, S.Instance.Aberto ? S.Instance.IDTabPreco : Guid.Empty);
+                    string juncao = string.Format(FROM_PRODUTOS, para[0].Replace("{0}", string.Empty), para[1].Replace("{1}", "?"));
+                    para.RemoveRange(0, 2);
+                    string campos = string.Format(CAMPOS_PRODUTOS, ESTOQUE_ORDER);
+                    string ordenacao = string.Join(", ", ordem.Concat(new[] { order }));
 
-                    // Publishes the new list and invalidates the cached "a()" summary so the
+                    // Grouped queries also pass the option markers.
+                    if (group == string.Empty)
+                        items = items.Query(campos, juncao, string.Join(" AND ", para), ordenacao, string.Empty, group, v.ToArray());
+                    else
+                        items = items.Query(campos, juncao, string.Join(" AND ", para), ordenacao, _order, group, v.ToArray());
+
+                    // Publishes the new list and invalidates the cached summary so the
                     // in-use filter text is rebuilt from the new filters.
                     ItemsSource = items;
                     OnPropertyChanged("ItemsSource");
-                    Property.Invalidate("a()");
-                    OnPropertyChanged("a()");
+                    Property.Invalidate(nameof(FiltrosEmUso));
+                    OnPropertyChanged(nameof(FiltrosEmUso));
                 }
             });
         }
