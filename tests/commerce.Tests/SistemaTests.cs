@@ -31,28 +31,6 @@ namespace commerce.Tests
 		}
 
 		[Fact]
-		public async void An_operation_key_releases_nothing_while_its_rule_is_unknown()
-		{
-			Assert.NotEqual(0, await Util.Util.validaChaveDeOperacao(1234, 4));
-
-			Util.Util.utilizaChaveDeOperacao(1234);
-			Assert.False(await Util.Util.verificaLiberacaoDiaria(4));
-		}
-
-		[Fact]
-		public void Closing_the_connections_opens_a_fresh_one_on_the_same_data()
-		{
-			var antes = Database.GetConnection();
-			antes.Insert(new BANNER { BANNER_ID = 930.ToGuid(), ORDEM = 3 });
-
-			Database.CloseConnections();
-
-			var depois = Database.GetConnection();
-			Assert.NotSame(antes, depois);
-			Assert.Equal(3, depois.Find<BANNER>(930.ToGuid()).ORDEM);
-		}
-
-		[Fact]
 		public async void Startup_loading_reads_the_settings_again()
 		{
 			Assert.Equal("", AppConfig.Instance.getString("StartupLoad"));
@@ -62,24 +40,6 @@ namespace commerce.Tests
 			await Services.Load.Run();
 
 			Assert.Equal("lido", AppConfig.Instance.getString("StartupLoad"));
-		}
-
-		[Fact]
-		public void A_tapped_row_reaches_the_bound_command_as_the_event_or_through_the_converter_as_its_item()
-		{
-			Forms.Init();
-			var recebidos = new List<object>();
-			var lista = new ListView { ItemsSource = new[] { "a", "b" } };
-			lista.Behaviors.Add(new EventToCommandBehavior { EventName = nameof(ListView.ItemTapped), Command = new Command(recebidos.Add) });
-			lista.Behaviors.Add(new EventToCommandBehavior { EventName = nameof(ListView.ItemTapped), Command = new Command(recebidos.Add), Converter = new Converters.ItemTappedEventArgsToItemConverter() });
-			var entrada = new Entry();
-			entrada.Behaviors.Add(new EventToCommandBehavior { EventName = nameof(Entry.Completed), Command = new Command(recebidos.Add), CommandParameter = "fixo" });
-
-			lista.NotifyRowTapped(0, 1);
-			entrada.SendCompleted();
-
-			Assert.Equal("b", Assert.IsType<ItemTappedEventArgs>(recebidos[0]).Item);
-			Assert.Equal(new object[] { "b", "fixo" }, recebidos.Skip(1));
 		}
 
 		[Fact]

@@ -117,7 +117,8 @@ namespace commerce.ViewModels.Mensagens
 			Tipo = MensagemTipo.Inbox;
 			Id = msg.INBOX_ID;
 			Editar = false;
-			Lida = !NaoLida(msg);
+			// A received message is unread while its ATRIB is 1; MarcarComoLida sets it to 0.
+			Lida = msg.ATRIB != 1;
 			FROM = msg.FROM;
 			FROM_FONTATTR = Lida ? FontAttributes.None : FontAttributes.Bold;
 			// Stored semicolons become the display separator. Enviar_Clicked writes STO back

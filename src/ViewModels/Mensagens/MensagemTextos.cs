@@ -13,11 +13,6 @@ namespace commerce.ViewModels.Mensagens
 		/// Recipient names are shown one per line.
 		/// </summary>
 		static readonly string INFORMATIONSEPARATOR2 = Environment.NewLine;
-
-		/// <summary>
-		/// A received message is unread while its ATRIB is 1; MarcarComoLida sets it to 0.
-		/// </summary>
-		internal static bool NaoLida(DB.INBOX msg) => msg.ATRIB == 1;
 	}
 
 	static class CHAR

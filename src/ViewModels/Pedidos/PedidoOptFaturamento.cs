@@ -644,9 +644,9 @@ namespace commerce.ViewModels.Pedidos
         {
             internal static class _Faturamento
             {
-                internal const string sem1_no_mes = "1ª semana do mês";
-                internal const string sem2_no_mes = "2ª semana do mês";
-                internal const string sem3_no_mes = "3ª semana do mês";
+                internal static string sem1_no_mes => AppResources.semana1;
+                internal static string sem2_no_mes => AppResources.semana2;
+                internal static string sem3_no_mes => AppResources.semana3;
                 internal const string sem1_do_mes = "1ª semana de {0:MM/yyyy}";
                 internal const string sem2_do_mes = "2ª semana de {0:MM/yyyy}";
                 internal const string sem3_do_mes = "3ª semana de {0:MM/yyyy}";
