@@ -175,7 +175,6 @@ namespace A
         internal Parametro GetConfiguracao() => configuracao;
         internal Parametro Configuracao => configuracao;
         internal Parametro CFG => configuracao;
-        internal Parametro IDConfig_EmpresaSistema => configuracao;
 
         internal PedidoProdutos g() => Produtos;
         internal PedidoProdutos pedido() => Produtos;

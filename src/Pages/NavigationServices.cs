@@ -64,7 +64,6 @@ namespace commerce.Pages
 				case PageName.ProdutosFiltroPage:					p = new ProdutosFiltroPage();								break;
 				case PageName.ProdutosFiltroPage_Precos:				p = new ProdutosFiltroPage_Precos();						break;
 				case PageName.ClientesPage:							p = new ClientesPage(ClientesTabTrigger.ExibeClientes);		break;
-				case PageName.Cliente_PndListPage:
 				case PageName.Pendentes_ClienteEditListPage:			p = new ClienteEditListPage();								break;
 				case PageName.Pendentes_ClienteEditPage:				p = new ClienteEditPage();									break;
 				case PageName.ClienteDetalhesPage:					p = new Cliente_DetalhesPage();								break;

@@ -29,9 +29,6 @@ namespace commerce.ViewModels.Pedidos
 {
     public class PedidoSubpedidos : Base
     {
-        /// <summary>Raises PropertyChanged for propertyName.</summary>
-        void A(string propertyName) => OnPropertyChanged(propertyName);
-
         private List<Infrastructure.Tuple<Int32, String, decimal, Xamarin.Forms.Color>> _subpedidos = null;
         ICommand _GravaCommand;
 

@@ -48,7 +48,7 @@ namespace commerce.ViewModels.Rotas
         public const string SOLICITACAOCLIENTEEXTRA_CLIENTENORMAL = nameof(SOLICITACAOCLIENTEEXTRA_CLIENTENORMAL);
         public const string SOLICITACAOCLIENTEEXTRA_CLIENTENEGOCIACAO = nameof(SOLICITACAOCLIENTEEXTRA_CLIENTENEGOCIACAO);
         public const string LOCK_ZONAS = "Zonas";
-        public const string ATENCAO = "Atenção";
+        public static string ATENCAO => commerce.Resources.AppResources.Atencao;
         public const string tele_erro_coords = "Coordenadas do GPS inválidas. Verifique o GPS e tente novamente.";
         public const string MSG_FORA_TOLERANCIA_GPS = "Você está fora da distância permitida do cliente.";
 
