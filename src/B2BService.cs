@@ -26,9 +26,9 @@ namespace commerce
                 //Get the configuration
                 try
                 {
-                    var login = UserConfig.Instance.getString("LOGIN");
-                    var password = UserConfig.Instance.getString("PASSWORD");
-                    var schema = UserConfig.Instance.getString("SCHEMA");
+                    var login = UserConfig.Instance.getString(aka.bje.ED());
+                    var password = UserConfig.Instance.getString(aka.bje.Ed());
+                    var schema = UserConfig.Instance.getString(aka.bje.Ef());
 
                     // Logs in with the stored credentials before every request; the argument 3 is
                     // passed through unchanged.
@@ -62,9 +62,9 @@ namespace commerce
                 //Get the configuration
                 try
                 {
-                    var login = UserConfig.Instance.getString("LOGIN");
-                    var password = UserConfig.Instance.getString("PASSWORD");
-                    var schema = UserConfig.Instance.getString("SCHEMA");
+                    var login = UserConfig.Instance.getString(aka.bje.ED());
+                    var password = UserConfig.Instance.getString(aka.bje.Ed());
+                    var schema = UserConfig.Instance.getString(aka.bje.Ef());
 
                     var result = await resolver.AuthenticateAsync(login, password, schema, 3, tokenSource.Token);
                     Log.AppendLog("UpdateSchemaAsync " + result, "LogCommerce", "B2BService", 67);

@@ -65,6 +65,7 @@ namespace A
 						// it becomes null. The match uses ==, so it depends on how Tuple<string>
 						// defines equality.
 						Cidade = CidadesItemsSource.Find(aa => { return aa == Cidade; });
+						OnPropertyChanged(nameof(CidadesItemsSource));
 						OnPropertyChanged(nameof(Uf));
 						OnPropertyChanged(nameof(Cidade));
 					}

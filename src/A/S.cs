@@ -361,10 +361,10 @@ namespace A
 
         /// <summary>
         /// Saves the order, or the quote, in one transaction: the header with the totals and the
-        /// gateway payment of its items (PEDIDO or ORCAMENT), its items (PEDIDO_PRODUTO /
-        /// ORCAMENT_PRODUTO), installments (PEDIDO_PARCELA / ORCAMENT_PARCELA) and answers
-        /// (PEDRESPOSTA / ORCRESPOSTA), in place of the saved copy of an order being edited; then
-        /// the backup is cleared.
+        /// gateway payment of its items, marked as one that can be edited (PODEEDITAR 1; PEDIDO or
+        /// ORCAMENT), its items (PEDIDO_PRODUTO / ORCAMENT_PRODUTO), installments (PEDIDO_PARCELA /
+        /// ORCAMENT_PARCELA) and answers (PEDRESPOSTA / ORCRESPOSTA), in place of the saved copy of
+        /// an order being edited; then the backup is cleared.
         /// </summary>
         internal void grava()
         {
@@ -380,6 +380,7 @@ namespace A
             cab.FLEXNEG = Totais.Total_FlexNeg;
             cab.ASSINATURA = Assinatura;
             cab.TEMPODIGITACAO = cab.DATA - Inicio;
+            cab.PODEEDITAR = 1;
             var pago = Produtos.FirstOrDefault(p => p.PAGAMENTOGATEWAY != commerce.Models.Sistema.Pagamentos.Gateway.None);
             if (pago != null)
             {

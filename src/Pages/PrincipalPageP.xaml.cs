@@ -27,7 +27,7 @@ namespace commerce.Pages {
 		protected override void OnAppearing() {
 			var principal = (this.BindingContext as Principal);
 			if(principal != null)
-				principal.Loaded();
+				principal.carga();
 		}
 	}
 	#endregion PrincipalPage

@@ -128,7 +128,7 @@ namespace commerce.Services
                     {
                         // A photo value may be "upload|filename"; it is split on the last "|"
                         // further down.
-                        produtoFotos = db.Query<Infrastructure.Tuple<string>>("SELECT [Foto] FROM PRODUTO_FOTO ", new object[] { });
+                        produtoFotos = db.Query<Infrastructure.Tuple<string>>("SELECT [ARQUIVO] AS Item1 FROM PRODUTO_FOTO ", new object[] { });
                     }
 
                     if (!db.TableExists<DB.BANNER>())
@@ -137,7 +137,7 @@ namespace commerce.Services
                     }
                     else
                     {
-                        banners = db.Query<Infrastructure.Tuple<System.Guid>>("SELECT [ID_ARQUIVO] FROM [ARQUIVO_VINCULO] ", new object[] { });
+                        banners = db.Query<Infrastructure.Tuple<System.Guid>>("SELECT [ID_ARQUIVO] AS Item1 FROM [ARQUIVO_VINCULO] ", new object[] { });
                     }
 
                 }

@@ -791,6 +791,11 @@ namespace commerce.ViewModels
         }
 
         /// <summary>
+        /// The phone menu's name for Loaded.
+        /// </summary>
+        internal void carga() => Loaded();
+
+        /// <summary>
         /// Shows at most one announcement per call. Each branch that displays an alert returns, and
         /// its flag is set first, so the next call moves on to the next kind. Nothing is announced
         /// when the notice board (pvm_usar_avisos) is in use.

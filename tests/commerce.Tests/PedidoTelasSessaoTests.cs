@@ -2,7 +2,6 @@ using System;
 using System.Linq;
 using commerce.DB;
 using commerce.ViewModels.Pedidos;
-using commerce.ViewModels.Rotas;
 using Nextdata.Extensions;
 using Xunit;
 
@@ -43,18 +42,16 @@ namespace commerce.Tests
         }
 
         [Fact]
-        public void After_saving_the_visit_the_order_was_taken_in_records_it()
+        public void After_saving_the_visit_the_order_saved_last_was_taken_in_records_it()
         {
             var visita = new VISITA { VISITA_ID = 621.ToGuid(), ID_CLIENTE = 7.ToGuid(), DATA = DateTime.Today };
             Conn.Insert(visita);
-            Conn.Insert(new PEDIDO { PEDIDO_ID = 622.ToGuid(), ID_CLIENTE = 7.ToGuid(), ID_VISITA = 621.ToGuid() });
-            Atendimento.Instance.Visita = visita;
+            Conn.Insert(new PEDIDO { PEDIDO_ID = 622.ToGuid(), ID_CLIENTE = 7.ToGuid(), ID_VISITA = 621.ToGuid(), DATA = DateTime.Now.AddDays(1) });
+            Conn.Insert(new PEDIDO { PEDIDO_ID = 623.ToGuid(), ID_CLIENTE = 7.ToGuid(), ID_VISITA = 621.ToGuid(), DATA = DateTime.Now });
 
             PosGravacao.Executar();
 
-            Assert.Null(Atendimento.Instance.Visita);
             Assert.Equal(622.ToGuid(), Conn.Find<VISITA>(621.ToGuid()).ID_PEDIDO);
-            PosGravacao.Executar();
         }
     }
 }

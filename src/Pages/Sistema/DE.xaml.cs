@@ -24,13 +24,13 @@ namespace commerce.Pages.Sistema
 
             TextToSpeechCell.On = UserConfig.Instance.getBoolean("TextToSpeech");
             
-            USUARIOTextCell.Text = UserConfig.Instance.getString("NOMEUSU");
-            SENHATextCell.Text = UserConfig.Instance.getString("SENHAUSU");
-            SERVIDORTextCell.Text = UserConfig.Instance.getString("HOST");
-            PORTATextCell.Text = UserConfig.Instance.getString("PORT");
-            PATHTextCell.Text = UserConfig.Instance.getString("PATH");
-            DBTextCell.Text = UserConfig.Instance.getString("DB");
-            Tema = UserConfig.Instance.getString("TEMAAPP");
+            USUARIOTextCell.Text = UserConfig.Instance.getString(aka.bje.ED());
+            SENHATextCell.Text = UserConfig.Instance.getString(aka.bje.Ed());
+            SERVIDORTextCell.Text = UserConfig.Instance.getString(aka.bje.EE());
+            PORTATextCell.Text = UserConfig.Instance.getString(aka.bje.Ee());
+            PATHTextCell.Text = UserConfig.Instance.getString(aka.bje.EF());
+            DBTextCell.Text = UserConfig.Instance.getString(aka.bje.Ef());
+            Tema = UserConfig.Instance.getString(aka.bje.EG());
         }
 
         public void TextToSpeechOnChanged(object sender, EventArgs e)
@@ -66,9 +66,9 @@ namespace commerce.Pages.Sistema
                         // Login, password and host are read before the drop so they can be written
                         // back afterwards; port, path, database and the speech setting are not
                         // restored here.
-                        var u = UserConfig.Instance.getString("NOMEUSU");
-                        var p = UserConfig.Instance.getString("SENHAUSU");
-                        var host = UserConfig.Instance.getString("HOST");
+                        var u = UserConfig.Instance.getString(aka.bje.ED());
+                        var p = UserConfig.Instance.getString(aka.bje.Ed());
+                        var host = UserConfig.Instance.getString(aka.bje.EE());
                         DataSync.Instance.Cancel();
                         FileSync.Instance.Cancel();
                         // The drop waits until the data sync reports it has stopped, checking once
@@ -80,9 +80,9 @@ namespace commerce.Pages.Sistema
                         }
 
                         await Database.DropDatabase(i => dlg.PercentComplete = i);
-                        UserConfig.Instance.setParam("NOMEUSU", u);
-                        UserConfig.Instance.setParam("SENHAUSU", p);
-                        UserConfig.Instance.setParam("HOST", host);
+                        UserConfig.Instance.setParam(aka.bje.ED(), u);
+                        UserConfig.Instance.setParam(aka.bje.Ed(), p);
+                        UserConfig.Instance.setParam(aka.bje.EE(), host);
                     });
                 }
             }
@@ -106,15 +106,15 @@ namespace commerce.Pages.Sistema
         {
             try
             {
-                UserConfig.Instance?.setParam("NOMEUSU", USUARIOTextCell.Text);
-                UserConfig.Instance?.setParam("SENHAUSU", SENHATextCell.Text);
-                UserConfig.Instance?.setParam("HOST", SERVIDORTextCell.Text);
-                UserConfig.Instance?.setParam("PORT", PORTATextCell.Text);
-                UserConfig.Instance?.setParam("PATH", PATHTextCell.Text);
-                UserConfig.Instance?.setParam("DB", DBTextCell.Text);
+                UserConfig.Instance?.setParam(aka.bje.ED(), USUARIOTextCell.Text);
+                UserConfig.Instance?.setParam(aka.bje.Ed(), SENHATextCell.Text);
+                UserConfig.Instance?.setParam(aka.bje.EE(), SERVIDORTextCell.Text);
+                UserConfig.Instance?.setParam(aka.bje.Ee(), PORTATextCell.Text);
+                UserConfig.Instance?.setParam(aka.bje.EF(), PATHTextCell.Text);
+                UserConfig.Instance?.setParam(aka.bje.Ef(), DBTextCell.Text);
                 // Tema is read in the constructor and written back unchanged, so the stored theme
                 // keeps the value it had when the page opened.
-                UserConfig.Instance?.setParam("TEMAAPP", Tema);
+                UserConfig.Instance?.setParam(aka.bje.EG(), Tema);
             }
             catch (Exception) { } 
 			

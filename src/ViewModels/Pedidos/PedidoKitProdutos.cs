@@ -411,20 +411,12 @@ namespace commerce.ViewModels.Pedidos
     }
 
     /// <summary>
-    /// Opens the price list on a promotional kit's requisites (1) or benefits (2); the phone or
-    /// tablet layout of that list is chosen by the navigation.
+    /// Opens the price list on a promotional kit's requisites (1) or benefits (2) through the
+    /// representative, group and subgroup steps, which offer those that hold the kit's products.
     /// </summary>
     internal static class ListaPrecosDuasJanelas
     {
-        internal static async System.Threading.Tasks.Task AbrirKit(bool isEdit, System.Guid kitId, int tipo)
-        {
-            DB.KITPROM kit;
-            var db = Util.Database.GetConnection(false);
-            using (db.Lock(nameof(AbrirKit)))
-                kit = db.Find<DB.KITPROM>(kitId);
-            var vm = new global::a.aA(isEdit, false);
-            vm.SetKitPromo(kit, tipo);
-            await Xamarin.Forms.DependencyService.Get<Services.INavigationService>().PushAsync(Common.PageName.PedidoListaPrecosPage, vm, true);
-        }
+        internal static System.Threading.Tasks.Task AbrirKit(bool isEdit, System.Guid kitId, int tipo) =>
+            PedidoIncHierarquiaViewModel.PedidoHierarquiaCommandExecute(false, kitId, tipo);
     }
 }

@@ -16,7 +16,8 @@ namespace commerce.ViewModels.Rotas
         internal static Atendimento Instance { get; } = new Atendimento();
 
         /// <summary>
-        /// The visit the next order belongs to; IniciarPedido hands it to the order session.
+        /// The visit the next order belongs to; IniciarPedido hands it to the order session and
+        /// clears it, so a later order started elsewhere is in no visit.
         /// </summary>
         internal VISITA Visita { get; set; }
 
@@ -26,7 +27,9 @@ namespace commerce.ViewModels.Rotas
         /// </summary>
         internal static async Task<ReturnMessage> IniciarPedido(Guid idCliente, bool orcamento)
         {
-            if (!await A.S.VerificarLimiteCredito(idCliente, orcamento, Instance.Visita))
+            var visita = Instance.Visita;
+            Instance.Visita = null;
+            if (!await A.S.VerificarLimiteCredito(idCliente, orcamento, visita))
                 return new ReturnMessage(1, false, AppResources.PedClienteNaoEncontrado);
             await ((App)Application.Current).trocaMainPage(new PedidoProdutosPage());
             return new ReturnMessage(0, true, null);
