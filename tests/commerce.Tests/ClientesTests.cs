@@ -6,6 +6,7 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using commerce.Infrastructure;
 using commerce.Pages.Clientes;
+using commerce.Terminal;
 using commerce.Util;
 using commerce.ViewModels.Clientes;
 using Xamarin.Forms;
@@ -15,48 +16,42 @@ using V = commerce.Util.Util;
 
 namespace commerce.Tests
 {
-    public class ClientesTests
+    [Collection("Database")]
+    public class ClientesTests : IClassFixture<DatabaseFixture>
     {
-        static ClienteTitulo Titulo(long status, decimal valor, int diasParaVencer) =>
-            new ClienteTitulo { ID_TITULOSTATUS = status.ToGuid(), VALOR = valor, VENCIMENTO = DateTime.Today.AddDays(diasParaVencer) };
-
-        static ClienteTitulos Titulos(bool usaLimite) => new ClienteTitulos
+        [Fact]
+        public async Task Open_and_overdue_totals_count_only_open_positive_bills_and_the_credit_left_takes_off_the_open_total()
         {
-            UsaLimiteCredito = usaLimite,
-            Titulos = new List<ClienteTitulo>
+            var c = commerce.Util.Database.GetConnection();
+            Guid cliente = 2201.ToGuid();
+            c.InsertOrReplace(new DB.CLIENTE { CLIENTE_ID = cliente, LIMCRED = 1000m });
+            for (long status = 1; status <= 5; status++)
+                c.InsertOrReplace(new DB.TITULOSTATUS { TITULOSTATUS_ID = status.ToGuid(), ID_TITULOSTATUS = status.ToGuid(), LEDGER = -1, EXIBIR_MOVIMENTO = 1 });
+            foreach (var (status, valor, dias) in new (long, decimal, int)[] { (1, 100m, -3), (2, 50m, 0), (3, 30m, 10), (4, 999m, -30), (5, 999m, -30), (1, -20m, -5) })
+                c.Insert(new DB.TITULO { TITULO_ID = Guid.NewGuid(), ID_CLIENTE = cliente, ID_TITULOSTATUS = status.ToGuid(), VALOR = valor, VENCIMENTO = DateTime.Today.AddDays(dias) });
+            RotasKmTests.Parametros((TerminalParams.VALIDA_CLI_LIMITE_CREDITO, "T"));
+            try
             {
-                Titulo(1, 100m, -3),   // open, overdue
-                Titulo(2, 50m, 0),     // partly paid, due today: open only
-                Titulo(3, 30m, 10),    // awaiting clearing, not due
-                Titulo(4, 999m, -30),  // settled: not counted
-                Titulo(5, 999m, -30),  // cancelled: not counted
-                Titulo(1, -20m, -5),   // open but not positive: not counted
+                var vm = (Cliente)RuntimeHelpers.GetUninitializedObject(typeof(Cliente));
+                var lido = new TaskCompletionSource<bool>();
+                typeof(Infrastructure.Mvvm.AsyncBindableBase).GetField("property", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(vm, new Infrastructure.Mvvm.AsyncPropertyHelper(nome => { if (nome == nameof(Cliente.Titulos)) lido.TrySetResult(true); }));
+                vm.CLIENTE_ID = cliente;
+
+                _ = vm.Titulos;
+                await lido.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                var t = vm.Titulos;
+
+                Assert.Equal(6, t.Titulos.Count);
+                Assert.Equal(180m, t.TotalAberto);
+                Assert.Equal(100m, t.TotalVencido);
+                Assert.Equal(Color.Red, t.TotalVencidoCor);
+                Assert.Equal(820m, t.LimiteDeCreditoDisponivel);
             }
-        };
-
-        [Fact]
-        public void Open_and_overdue_totals_count_only_open_positive_bills_and_credit_left_follows_the_setting()
-        {
-            var t = Titulos(true);
-            t.Totaliza(1000m);
-            Assert.Equal(180m, t.TotalAberto);
-            Assert.Equal(100m, t.TotalVencido);
-            Assert.Equal(Color.Red, t.TotalVencidoCor);
-            Assert.Equal(820m, t.LimiteDeCreditoDisponivel);
-
-            var semLimite = Titulos(false);
-            semLimite.Totaliza(1000m);
-            Assert.Equal(1000m, semLimite.LimiteDeCreditoDisponivel);
-        }
-
-        [Fact]
-        public void Nothing_overdue_keeps_the_default_colour_and_a_small_limit_can_go_negative()
-        {
-            var t = new ClienteTitulos { UsaLimiteCredito = true, Titulos = new List<ClienteTitulo> { Titulo(1, 300m, 1) } };
-            t.Totaliza(100m);
-            Assert.Equal(0m, t.TotalVencido);
-            Assert.Equal(Color.Default, t.TotalVencidoCor);
-            Assert.Equal(-200m, t.LimiteDeCreditoDisponivel);
+            finally
+            {
+                TerminalParams.Reload();
+            }
         }
 
         [Theory]

@@ -35,8 +35,8 @@ namespace commerce.Tests
         }
 
         // TerminalParams loads its rows through a hidden string: the instance is made with the
-        // settings the screen reads.
-        static void Parametros(params (string nome, object valor)[] valores)
+        // settings the code under test reads.
+        internal static void Parametros(params (string nome, object valor)[] valores)
         {
             var p = (TerminalParams)RuntimeHelpers.GetUninitializedObject(typeof(TerminalParams));
             typeof(TerminalParams).GetField("values", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(p, valores.ToDictionary(v => v.nome, v => Convert.ToString(v.valor, CultureInfo.InvariantCulture)));

@@ -677,7 +677,43 @@ namespace commerce.ViewModels.Clientes
                       || TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_LIMITE_CREDITO, false)
                       || TerminalParams.Instance.getBoolean(TerminalParams.VALIDA_CLI_LIMITE_CREDITO_MODULO, false);
 
-                    ret.Totaliza(limiteCredito);
+                    foreach (var titulo in ret.Titulos)
+                    {
+                        if (
+                            titulo.ID_TITULOSTATUS == TituloStatus.Aberto ||
+                            titulo.ID_TITULOSTATUS == TituloStatus.QuitadoParcialmente ||
+                            titulo.ID_TITULOSTATUS == TituloStatus.AguardandoCompensacao)
+                        {
+                            if (titulo.VALOR > 0)
+                            {
+                                // A bill due before today counts as overdue. One due today counts
+                                // only as open, and an overdue bill is counted in both totals.
+                                if (titulo.VENCIMENTO < DateTime.Today)
+                                {
+                                    ret.TotalVencido += titulo.VALOR;
+                                }
+
+                                ret.TotalAberto += titulo.VALOR;
+                            }
+                        }
+                    }
+
+                    if (ret.TotalVencido > 0)
+                    {
+                        ret.TotalVencidoCor = Color.Red;
+                    }
+
+                    // The open total is taken off the limit only when one of these validation
+                    // settings is on. Example: a limit of 1000 and 300 open leaves 700 available;
+                    // with every setting off it stays at 1000.
+                    if (ret.UsaLimiteCredito)
+                    {
+                        ret.LimiteDeCreditoDisponivel = limiteCredito - ret.TotalAberto;
+                    }
+                    else
+                    {
+                        ret.LimiteDeCreditoDisponivel = limiteCredito;
+                    }
 
                     return ret;
                 }, (ITaskListener)null, nameof(Titulos));

@@ -4,7 +4,6 @@ using commerce.Resources;
 using commerce.Util;
 using Nextdata.Extensions;
 using System;
-using A;
 using System.Collections.Generic;
 
 using Xamarin.Forms;
@@ -94,51 +93,5 @@ namespace commerce.ViewModels.Clientes
 		public bool SaldoIsVisible { get => _saldo_is_visible; set => _saldo_is_visible = value; }
         public bool DTQuitIsVisible { get => _dt_quit_is_visible; set => _dt_quit_is_visible = value; }
         public bool ObsIsVisible { get => _obs_is_visible; set => _obs_is_visible = value; }
-
-        /// <summary>
-        /// Totals the listed bills: only open, partly paid and awaiting-clearing bills with a
-        /// positive value count.
-        /// </summary>
-        public void Totaliza(decimal limiteCredito)
-        {
-            var ret = this;
-            foreach (var titulo in ret.Titulos)
-            {
-                if (
-                    titulo.ID_TITULOSTATUS == TituloStatus.Aberto ||
-                    titulo.ID_TITULOSTATUS == TituloStatus.QuitadoParcialmente ||
-                    titulo.ID_TITULOSTATUS == TituloStatus.AguardandoCompensacao)
-                {
-                    if (titulo.VALOR > 0)
-                    {
-                        // A bill due before today counts as overdue. One due today counts
-                        // only as open, and an overdue bill is counted in both totals.
-                        if (titulo.VENCIMENTO < DateTime.Today)
-                        {
-                            ret.TotalVencido += titulo.VALOR;
-                        }
-
-                        ret.TotalAberto += titulo.VALOR;
-                    }
-                }
-            }
-
-            if (ret.TotalVencido > 0)
-            {
-                ret.TotalVencidoCor = Color.Red;
-            }
-
-            // The open total is taken off the limit only when one of these validation
-            // settings is on. Example: a limit of 1000 and 300 open leaves 700 available;
-            // with every setting off it stays at 1000.
-            if (ret.UsaLimiteCredito)
-            {
-                ret.LimiteDeCreditoDisponivel = limiteCredito - ret.TotalAberto;
-            }
-            else
-            {
-                ret.LimiteDeCreditoDisponivel = limiteCredito;
-            }
-        }
     }
 }
