@@ -16,7 +16,7 @@ namespace commerce
 	{
 		internal HashSet<Guid> GroupsAllowedByProvenance;
 		// The sets Initialize leaves unassigned for a client without a business sector, concept
-		// or state start empty (they were null, and the look-ups on them threw).
+		// or state start empty: for such a client they hold no group, subgroup or product.
 		internal HashSet<Guid> GroupsAllowedByActivityBranch = new HashSet<Guid>();
 		internal HashSet<Guid> GroupsAllowedByConcept = new HashSet<Guid>();
 		internal HashSet<Guid> GroupsAllowedByBonification;

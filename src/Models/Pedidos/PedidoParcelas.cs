@@ -202,11 +202,9 @@ namespace commerce.Models.Pedidos
 
                 using (conn.Lock())
                 {
-                    // Item1 is the period type passed to IncDate, Item2 the amount of periods,
-                    // Item3 the due day; rows come back without an ORDER BY, so their order is not
-                    // guaranteed. (The query named a table PGTO_PARCEL, which does not exist, and
-                    // passed the condition id as the period type; the due dates of a condition are
-                    // the VENC_COND_PGTO rows.)
+                    // The condition's due dates are its VENC_COND_PGTO rows: Item1 is the period
+                    // type passed to IncDate, Item2 the amount of periods, Item3 the due day; rows
+                    // come back without an ORDER BY, so their order is not guaranteed.
                     PGTO_PARCEL = (from p in conn.Query<Infrastructure.Tuple<Guid, short, short, short>>(
                                         "SELECT ID_VENC_TIPO_REP AS Item1, QUANTREP AS Item2, DIA_MES AS Item3, ORDEM AS Item4 FROM VENC_COND_PGTO WHERE ID_COND_PGTO = ?", condicao_pagamento.COND_PGTO_ID)
                                        select p)

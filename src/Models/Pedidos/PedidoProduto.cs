@@ -752,8 +752,7 @@ namespace commerce.Models.Pedidos
                 polab.PRECOFLEX = this.PRECOFLEX;
 
                 // Grade slot 0 of QNTGRADE is never copied; only slots 1 to 20 map to QNT_1
-                // through QNT_20 (the columns were named QTDGRD01..20, which the row does not
-                // have), so the array must keep at least 21 entries.
+                // through QNT_20, so the array must keep at least 21 entries.
                 for (int i = 1; i < 21; i++)
                 {
                     var prop = polab.GetType().GetRuntimeProperty($"QNT_{i}");

@@ -556,8 +556,8 @@ namespace commerce.Models.Pedidos
             List<Infrastructure.Tuple<Guid, Guid, Guid>> subgruposXoperacaoBloqueados;
             using (conn.Lock())
             {
-                // The rules are the PRDSGBLQPRDSG rows (the query named a table PRODSUBGRUPOBLOQ,
-                // which does not exist, and columns that did not map to the tuple).
+                // The rules are the PRDSGBLQPRDSG rows: Item1 the sale subgroup, Item2 the
+                // subgroup it blocks, Item3 the operation under which it is blocked.
                 subgruposXoperacaoBloqueados = conn.Query<Infrastructure.Tuple<Guid, Guid, Guid>>("SELECT ID_PRODSUBGRUPO1 AS Item1, ID_PRODSUBGRUPO2 AS Item2, ID_PEDPRODOPERACAO AS Item3 FROM PRDSGBLQPRDSG WHERE ID_PRODSUBGRUPO1 IN (" + oPerParam + ")", subgruposXoperacaoDoPedidoQueRequeremOutroGrupo.Cast<object>().ToArray());
             }
             // A rule applies when the blocked subgroup is present in the order under the blocked

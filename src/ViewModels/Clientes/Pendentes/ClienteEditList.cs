@@ -87,9 +87,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
                 if (await DisplayAlert(Resources.AppResources.msgAlertTitle, "Tem a certeza de que se pretende eliminar este registo?", Resources.AppResources.sim, Resources.AppResources.nao))
                 {
                     CLIENTE_PND o = obj as CLIENTE_PND; var db = Database.GetAsyncConnection(false);
-                    // Children go first: the photos and brands keyed by this id (the tables were
-                    // named F_/C_CLIENTE_PND, which exist nowhere), then the CLIENTE_PND row itself,
-                    // so no linked row outlives its parent.
+                    // Children go first: the photos and brands keyed by this id, then the
+                    // CLIENTE_PND row itself, so no linked row outlives its parent.
                     await db.ExecuteNonQueryAsync($"DELETE FROM {nameof(CLIENTE_PND_FOTO)} WHERE ID_CLIENTEPND = ?", o.CLIENTEPND_ID);
                     await db.ExecuteNonQueryAsync($"DELETE FROM {nameof(CLIENTE_PND_MARCA)} WHERE ID_CLIENTEPND = ?", o.CLIENTEPND_ID);
                     await db.ExecuteNonQueryAsync($"DELETE FROM {nameof(CLIENTE_PND)} WHERE CLIENTEPND_ID = ?", o.CLIENTEPND_ID);

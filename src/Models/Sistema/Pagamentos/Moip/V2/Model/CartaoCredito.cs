@@ -95,7 +95,7 @@ namespace commerce.Models.Sistema.Pagamentos.Moip.V2.Model
 				sb.Append(this.ExpirationMonth);
 				sb.Append("\",\"ExpirationYear\":\"");
 				sb.Append(this.ExpirationYear);
-				// Closes the JSON object (it was left open).
+				// Closes the JSON object.
 				sb.Append("\"}");
 				// The key passed first is PublicKey as it stands at the moment of reading.
 				return EncrypIt(this.PublicKey, sb.ToString());
