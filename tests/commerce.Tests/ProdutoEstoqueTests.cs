@@ -18,8 +18,6 @@ namespace commerce.Tests
             var raw = commerce.Util.Database.GetConnection();
             var prod = 950.ToGuid();
             raw.InsertOrReplace(new PRODGRADE { PRODGRADE_ID = 951.ToGuid(), DESC_1 = "P", DESC_2 = "M", DESC_3 = "G" });
-            // PRODUTO's entity waits on the order session: its table is made here for the columns read.
-            raw.Execute("CREATE TABLE IF NOT EXISTS PRODUTO (PRODUTO_ID varchar(36), ID_PRODGRADE varchar(36))");
             raw.Execute("INSERT INTO PRODUTO (PRODUTO_ID, ID_PRODGRADE) VALUES (?, ?)", prod, 951.ToGuid());
             raw.InsertOrReplace(new ESTOQUELOC { ESTOQUELOC_ID = 952.ToGuid(), DESCRICAO = "Loja", ORDEM = 2 });
             raw.InsertOrReplace(new ESTOQUELOC { ESTOQUELOC_ID = 953.ToGuid(), DESCRICAO = "CD", ORDEM = 1 });

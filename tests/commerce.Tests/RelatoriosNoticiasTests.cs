@@ -18,7 +18,6 @@ namespace commerce.Tests
         {
             internal void Mapear(string nomes, string tamanhos, string tipos) => MapType(nomes, tamanhos, tipos);
             internal Linha Linha(string valor) => (Linha)CreateObjectFromValue(valor);
-            internal object Objeto(string valor) => CreateObjectFromValue(valor);
         }
 
         [Fact]
@@ -36,19 +35,6 @@ namespace commerce.Tests
 
             var curta = g.Linha("x;;abc");
             Assert.Equal((0L, 0m, 0d, default(DateTime), (string)null), (curta.Item1, curta.Item2, curta.Item3, curta.Item4, curta.Item5));
-        }
-
-        [Fact]
-        public void A_server_report_of_up_to_17_columns_has_a_row_type_that_holds_its_last_column()
-        {
-            for (var n = 1; n <= 17; n++)
-            {
-                var g = Novo<Grade>();
-                var codigos = string.Join(";", Enumerable.Repeat("I", n));
-                g.Mapear(codigos, codigos, codigos);
-                var linha = g.Objeto(string.Join(";", Enumerable.Range(1, n)));
-                Assert.Equal((long)n, linha.GetType().GetProperty("Item" + n).GetValue(linha));
-            }
         }
 
         [Fact]

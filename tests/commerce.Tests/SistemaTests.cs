@@ -14,6 +14,9 @@ using Nextdata.Extensions;
 using Xamarin.Forms;
 using Xunit;
 
+// Xamarin.Forms keeps one current application and one main loop, so tests run one at a time.
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
 namespace commerce.Tests
 {
 	public class SistemaTests : IClassFixture<DatabaseFixture>
