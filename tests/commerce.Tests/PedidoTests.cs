@@ -1,5 +1,8 @@
 using System;
+using System.Security.Cryptography;
+using System.Text;
 using commerce.DB;
+using commerce.Models.Sistema.Pagamentos.Moip.V2.Model;
 using Nextdata.Extensions;
 using Xunit;
 using V = commerce.Util.Util;
@@ -27,6 +30,19 @@ namespace commerce.Tests
             Assert.Equal(new DateTime(2031, 1, 6), V.AdicionaDiasUteis(1, sexta, "Olinda", false));
             Assert.Equal(new DateTime(2031, 1, 8), V.AdicionaDiasUteis(2, sexta, "Olinda", true));
             Assert.Equal(sexta, V.AdicionaDiasUteis(0, sexta, "Recife", true));
+        }
+
+        [Fact]
+        public void The_card_hash_is_the_closed_card_json_encrypted_with_the_gateway_key()
+        {
+            using (var rsa = RSA.Create(2048))
+            {
+                var cartao = new CartaoCredito { Number = "4111111111111111", Cvc = 123, ExpirationMonth = 12, ExpirationYear = 2030, PublicKey = rsa.ExportSubjectPublicKeyInfoPem() };
+
+                var json = Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(cartao.Hash), RSAEncryptionPadding.Pkcs1));
+
+                Assert.Equal("{\"number\":\"4111111111111111\",\"cvc\":\"123\",\"expirationMonth\":\"12\",\"ExpirationYear\":\"2030\"}", json);
+            }
         }
     }
 }
