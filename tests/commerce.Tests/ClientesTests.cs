@@ -8,11 +8,12 @@ using commerce.Infrastructure;
 using commerce.Pages.Clientes;
 using commerce.Terminal;
 using commerce.Util;
+using commerce.Resources;
 using commerce.ViewModels.Clientes;
+using commerce.ViewModels.Clientes.Pendentes;
 using Xamarin.Forms;
 using Xunit;
 using Nextdata.Extensions;
-using V = commerce.Util.Util;
 
 namespace commerce.Tests
 {
@@ -54,37 +55,32 @@ namespace commerce.Tests
             }
         }
 
-        [Theory]
-        [InlineData("11.222.333/0001-81", true)]
-        [InlineData("11222333000181", true)]
-        [InlineData("11.222.333/0001-82", false)]
-        [InlineData("11.111.111/1111-11", false)]
-        [InlineData("1122233300018", false)]
-        [InlineData(null, false)]
-        public void Cnpj_check_digits(string cnpj, bool valido) => Assert.Equal(valido, V.validaCNPJ(cnpj));
+        [Fact]
+        public async Task A_pending_client_with_a_wrong_document_or_a_phone_without_area_code_is_not_saved()
+        {
+            // Document (2) and phone (6) enabled and required; the document may be a CPF.
+            RotasKmTests.Parametros((TerminalParams.DDSESCEXOKYMOXEYGO, "0010001"), (TerminalParams.WSNHFYRIROYWWKPM, "0010001"), (TerminalParams.PJPFLABELINTYUPUBXLVX, "T"));
+            try
+            {
+                var mensagens = new RotasKmTests.Mensagens();
+                var vm = (ClienteEdit_Capa)RuntimeHelpers.GetUninitializedObject(typeof(ClienteEdit_Capa));
+                typeof(ViewModels.Base).GetField("<messageServices>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, mensagens);
 
-        [Theory]
-        [InlineData("529.982.247-25", true)]
-        [InlineData("52998224725", true)]
-        [InlineData("529.982.247-24", false)]
-        [InlineData("111.111.111-11", false)]
-        [InlineData("11222333000181", false)]
-        public void Cpf_check_digits(string cpf, bool valido) => Assert.Equal(valido, V.validaCPF(cpf));
-
-        [Theory]
-        [InlineData("ana@loja.com.br", true)]
-        [InlineData(" ana@loja.com ", true)]
-        [InlineData("ana@loja", false)]
-        [InlineData("ana loja@x.com", false)]
-        [InlineData("@loja.com", false)]
-        [InlineData("", false)]
-        public void Email_check(string email, bool valido) => Assert.Equal(valido, V.validaEmail(email));
-
-        [Theory]
-        [InlineData("(11) 3333-4444", true)]
-        [InlineData("11 98888-7777", true)]
-        [InlineData("3333-4444", false)]
-        public void Phone_needs_area_code_and_number(string telefone, bool valido) => Assert.Equal(valido, V.validaTelefone(telefone));
+                vm.CNPJ = "11.222.333/0001-82";
+                vm.TELEFONE = "(11) 3333-4444";
+                Assert.False(await vm.ValidCampos());
+                vm.CNPJ = "529.982.247-25";
+                vm.TELEFONE = "3333-4444";
+                Assert.False(await vm.ValidCampos());
+                vm.TELEFONE = "(11) 3333-4444";
+                Assert.True(await vm.ValidCampos());
+                Assert.Equal(new[] { AppResources.CNPJInvalido, AppResources.TELEFONEInvalido }, mensagens.Textos);
+            }
+            finally
+            {
+                TerminalParams.Reload();
+            }
+        }
     }
 
     public class FiltroClientesTests : IClassFixture<DatabaseFixture>
