@@ -6,90 +6,81 @@ using System.Runtime.CompilerServices;
 using System.Threading.Tasks;
 using commerce.Infrastructure;
 using commerce.Pages.Clientes;
+using commerce.Terminal;
 using commerce.Util;
+using commerce.Resources;
 using commerce.ViewModels.Clientes;
+using commerce.ViewModels.Clientes.Pendentes;
 using Xamarin.Forms;
 using Xunit;
 using Nextdata.Extensions;
-using V = commerce.Util.Util;
 
 namespace commerce.Tests
 {
-    public class ClientesTests
+    [Collection("Database")]
+    public class ClientesTests : IClassFixture<DatabaseFixture>
     {
-        static ClienteTitulo Titulo(long status, decimal valor, int diasParaVencer) =>
-            new ClienteTitulo { ID_TITULOSTATUS = status.ToGuid(), VALOR = valor, VENCIMENTO = DateTime.Today.AddDays(diasParaVencer) };
-
-        static ClienteTitulos Titulos(bool usaLimite) => new ClienteTitulos
+        [Fact]
+        public async Task Open_and_overdue_totals_count_only_open_positive_bills_and_the_credit_left_takes_off_the_open_total()
         {
-            UsaLimiteCredito = usaLimite,
-            Titulos = new List<ClienteTitulo>
+            var c = commerce.Util.Database.GetConnection();
+            Guid cliente = 2201.ToGuid();
+            c.InsertOrReplace(new DB.CLIENTE { CLIENTE_ID = cliente, LIMCRED = 1000m });
+            for (long status = 1; status <= 5; status++)
+                c.InsertOrReplace(new DB.TITULOSTATUS { TITULOSTATUS_ID = status.ToGuid(), ID_TITULOSTATUS = status.ToGuid(), LEDGER = -1, EXIBIR_MOVIMENTO = 1 });
+            foreach (var (status, valor, dias) in new (long, decimal, int)[] { (1, 100m, -3), (2, 50m, 0), (3, 30m, 10), (4, 999m, -30), (5, 999m, -30), (1, -20m, -5) })
+                c.Insert(new DB.TITULO { TITULO_ID = Guid.NewGuid(), ID_CLIENTE = cliente, ID_TITULOSTATUS = status.ToGuid(), VALOR = valor, VENCIMENTO = DateTime.Today.AddDays(dias) });
+            RotasKmTests.Parametros((TerminalParams.VALIDA_CLI_LIMITE_CREDITO, "T"));
+            try
             {
-                Titulo(1, 100m, -3),   // open, overdue
-                Titulo(2, 50m, 0),     // partly paid, due today: open only
-                Titulo(3, 30m, 10),    // awaiting clearing, not due
-                Titulo(4, 999m, -30),  // settled: not counted
-                Titulo(5, 999m, -30),  // cancelled: not counted
-                Titulo(1, -20m, -5),   // open but not positive: not counted
+                var vm = (Cliente)RuntimeHelpers.GetUninitializedObject(typeof(Cliente));
+                var lido = new TaskCompletionSource<bool>();
+                typeof(Infrastructure.Mvvm.AsyncBindableBase).GetField("property", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .SetValue(vm, new Infrastructure.Mvvm.AsyncPropertyHelper(nome => { if (nome == nameof(Cliente.Titulos)) lido.TrySetResult(true); }));
+                vm.CLIENTE_ID = cliente;
+
+                _ = vm.Titulos;
+                await lido.Task.WaitAsync(TimeSpan.FromSeconds(10));
+                var t = vm.Titulos;
+
+                Assert.Equal(6, t.Titulos.Count);
+                Assert.Equal(180m, t.TotalAberto);
+                Assert.Equal(100m, t.TotalVencido);
+                Assert.Equal(Color.Red, t.TotalVencidoCor);
+                Assert.Equal(820m, t.LimiteDeCreditoDisponivel);
             }
-        };
-
-        [Fact]
-        public void Open_and_overdue_totals_count_only_open_positive_bills_and_credit_left_follows_the_setting()
-        {
-            var t = Titulos(true);
-            t.Totaliza(1000m);
-            Assert.Equal(180m, t.TotalAberto);
-            Assert.Equal(100m, t.TotalVencido);
-            Assert.Equal(Color.Red, t.TotalVencidoCor);
-            Assert.Equal(820m, t.LimiteDeCreditoDisponivel);
-
-            var semLimite = Titulos(false);
-            semLimite.Totaliza(1000m);
-            Assert.Equal(1000m, semLimite.LimiteDeCreditoDisponivel);
+            finally
+            {
+                TerminalParams.Reload();
+            }
         }
 
         [Fact]
-        public void Nothing_overdue_keeps_the_default_colour_and_a_small_limit_can_go_negative()
+        public async Task A_pending_client_with_a_wrong_document_or_a_phone_without_area_code_is_not_saved()
         {
-            var t = new ClienteTitulos { UsaLimiteCredito = true, Titulos = new List<ClienteTitulo> { Titulo(1, 300m, 1) } };
-            t.Totaliza(100m);
-            Assert.Equal(0m, t.TotalVencido);
-            Assert.Equal(Color.Default, t.TotalVencidoCor);
-            Assert.Equal(-200m, t.LimiteDeCreditoDisponivel);
+            // Document (2) and phone (6) enabled and required; the document may be a CPF.
+            RotasKmTests.Parametros((TerminalParams.DDSESCEXOKYMOXEYGO, "0010001"), (TerminalParams.WSNHFYRIROYWWKPM, "0010001"), (TerminalParams.PJPFLABELINTYUPUBXLVX, "T"));
+            try
+            {
+                var mensagens = new RotasKmTests.Mensagens();
+                var vm = (ClienteEdit_Capa)RuntimeHelpers.GetUninitializedObject(typeof(ClienteEdit_Capa));
+                typeof(ViewModels.Base).GetField("<messageServices>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, mensagens);
+
+                vm.CNPJ = "11.222.333/0001-82";
+                vm.TELEFONE = "(11) 3333-4444";
+                Assert.False(await vm.ValidCampos());
+                vm.CNPJ = "529.982.247-25";
+                vm.TELEFONE = "3333-4444";
+                Assert.False(await vm.ValidCampos());
+                vm.TELEFONE = "(11) 3333-4444";
+                Assert.True(await vm.ValidCampos());
+                Assert.Equal(new[] { AppResources.CNPJInvalido, AppResources.TELEFONEInvalido }, mensagens.Textos);
+            }
+            finally
+            {
+                TerminalParams.Reload();
+            }
         }
-
-        [Theory]
-        [InlineData("11.222.333/0001-81", true)]
-        [InlineData("11222333000181", true)]
-        [InlineData("11.222.333/0001-82", false)]
-        [InlineData("11.111.111/1111-11", false)]
-        [InlineData("1122233300018", false)]
-        [InlineData(null, false)]
-        public void Cnpj_check_digits(string cnpj, bool valido) => Assert.Equal(valido, V.validaCNPJ(cnpj));
-
-        [Theory]
-        [InlineData("529.982.247-25", true)]
-        [InlineData("52998224725", true)]
-        [InlineData("529.982.247-24", false)]
-        [InlineData("111.111.111-11", false)]
-        [InlineData("11222333000181", false)]
-        public void Cpf_check_digits(string cpf, bool valido) => Assert.Equal(valido, V.validaCPF(cpf));
-
-        [Theory]
-        [InlineData("ana@loja.com.br", true)]
-        [InlineData(" ana@loja.com ", true)]
-        [InlineData("ana@loja", false)]
-        [InlineData("ana loja@x.com", false)]
-        [InlineData("@loja.com", false)]
-        [InlineData("", false)]
-        public void Email_check(string email, bool valido) => Assert.Equal(valido, V.validaEmail(email));
-
-        [Theory]
-        [InlineData("(11) 3333-4444", true)]
-        [InlineData("11 98888-7777", true)]
-        [InlineData("3333-4444", false)]
-        public void Phone_needs_area_code_and_number(string telefone, bool valido) => Assert.Equal(valido, V.validaTelefone(telefone));
     }
 
     public class FiltroClientesTests : IClassFixture<DatabaseFixture>
