@@ -93,11 +93,14 @@ namespace commerce.Tests
             foreach (var (nome, uf, listada) in new[] { ("Santos", sp, "S"), ("Campinas", sp, "S"), ("Osasco", sp, "N"), ("Niterói", rj, "S") })
                 c.Insert(new DB.CIDADES { CIDADE = nome, COD_IBGE = nome.Length.ToString(), UF_ID = uf, F_E_E = listada });
             var filtro = (A.FiltroClientes)RuntimeHelpers.GetUninitializedObject(typeof(A.FiltroClientes));
+            var anunciados = new List<string>();
+            filtro.PropertyChanged += (_, e) => anunciados.Add(e.PropertyName);
 
             filtro.Cidade = new Infrastructure.Tuple<string>("Campinas");
             filtro.Uf = new DB.UF { UF_ID = sp };
             Assert.Equal(new[] { "Campinas", "Santos" }, filtro.CidadesItemsSource.Select(t => t.Item1));
             Assert.Equal("Campinas", filtro.Cidade.Item1);
+            Assert.Contains(nameof(filtro.CidadesItemsSource), anunciados);
 
             filtro.Uf = new DB.UF { UF_ID = rj };
             Assert.Equal("Niterói", Assert.Single(filtro.CidadesItemsSource).Item1);
