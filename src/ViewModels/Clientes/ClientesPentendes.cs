@@ -63,7 +63,7 @@ namespace commerce.ViewModels.Clientes
             }
 
             // The credit check runs against the picked client's id, while the fields below take
-            // the pending registration's own data; then the order's items are shown.
+            // the pending registration's own data.
             await travel.VerificarLimiteCredito(cliente.CLIENTE_ID, false);
 
 			travel.Instance.ClienteCNPJ = ClientePnd.CNPJ;
@@ -71,8 +71,6 @@ namespace commerce.ViewModels.Clientes
 			travel.Instance.ClienteNome = ClientePnd.NOME;
 
 			travel.Instance.ClientePnd = ClientePnd;
-
-			await ((App)Application.Current).trocaMainPage(new commerce.Pages.Pedidos.PedidoProdutosPage());
         }
 
         public ClientesPentendes()

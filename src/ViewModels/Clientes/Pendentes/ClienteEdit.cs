@@ -171,6 +171,9 @@ namespace commerce.ViewModels.Clientes.Pendentes
                     global::A.S.Instance.ClienteNome = Capa.NOME;
 
                     global::A.S.Instance.ClientePnd = await Util.Database.GetAsyncConnection(false).FindAsync<DB.CLIENTE_PND>(Capa.CLIENTEPND_ID);
+
+                    if (clientePnd != null)
+                        await ((App)Application.Current).trocaMainPage(new commerce.Pages.Pedidos.PedidoProdutosPage());
                 }
                 else
                 {
