@@ -494,7 +494,7 @@ namespace commerce.Pages.Clientes
             var nav = DependencyService.Get<INavigationService>();
             var page = new ClienteEdit((Guid)selected.CommandParameter, false);
             await nav.PushModalAsync(PageName.Pendentes_ClienteEditPage, page, true);
-
+            await page.Result();
         }
         public void OnDelete(object sender, System.EventArgs e)
         {
