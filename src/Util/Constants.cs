@@ -26,7 +26,7 @@ namespace commerce.Util
         public const string Diretorio_de_Dados = nameof(Diretorio_de_Dados);
         public const string ImagesDirKey = nameof(ImagesDirKey);
         public const string DATA_HORA_CONTROLE = nameof(DATA_HORA_CONTROLE);
-        public const string SPF_ACEITANDO_TERMOS_TTS = nameof(SPF_ACEITANDO_TERMOS_TTS);
+        public const string SPF_ACEITANDO_TERMOS_TTS = "TextToSpeech";
         public const string BrowserReplaceBaseUrlToken = nameof(BrowserReplaceBaseUrlToken);
         public const string CONFIG_EMAIL_VENDA_HABILITA = nameof(CONFIG_EMAIL_VENDA_HABILITA);
         public const string CONFIG_EMAIL_PARA_ENVIO_HABILITA = nameof(CONFIG_EMAIL_PARA_ENVIO_HABILITA);

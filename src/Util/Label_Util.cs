@@ -1,13 +1,13 @@
 namespace commerce.Util
 {
     /// <summary>
-    /// Texts of the log and of the stored settings: booleans are stored as "T"/"F", as
-    /// TerminalParams reads them.
+    /// Texts of the log and of the stored settings: the user settings store booleans as
+    /// "SIM"/"NAO", the values the options page writes.
     /// </summary>
     internal static class Label_Util
     {
-        public const string LBL_TRUE = "T";
-        public const string LBL_FALSE = "F";
+        public const string LBL_TRUE = "SIM";
+        public const string LBL_FALSE = "NAO";
         public const string LBL_EMPTY = "";
         public const string LBL_ERRO_GENERICO = "Log_ErroGenerico";
         public const string LBL_LOG_INIT = "Log_ErroAoIniciar";
