@@ -52,9 +52,8 @@ namespace commerce.Infrastructure
 		public T12 Item12 { get; set; }
 	}
 
-	public class Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13> : Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11>
+	public class Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12, T13> : Tuple<T1, T2, T3, T4, T5, T6, T7, T8, T9, T10, T11, T12>
 	{
-		public T12 Item12 { get; set; }
 		public T13 Item13 { get; set; }
 	}
 
