@@ -617,7 +617,7 @@ namespace A
                                         // built in the int branch instead, so it is skipped here
                                         // to avoid adding it twice.
                                         case var _ when i.Key == filtroKit:
-                                            if (filtros.ContainsKey(filtroKitTipoItm))
+                                            if (filtros.ContainsKey(filtroKitTipoItm) && (int)filtros[filtroKitTipoItm] != default(int))
                                                 break;
                                             para.Add("PRODUTO.ID_KITPROD = ?");
                                             v.Add(i.Value);
