@@ -212,8 +212,9 @@ namespace A
                         }, StringSplitOptions.RemoveEmptyEntries);
                         if (array[0] == aka.bje.QT())
                         {
-                            // Headers are appended, not replaced. Calling this again on the same
-                            // client adds another value alongside the earlier one.
+                            // Any earlier value is removed first, so calling this again on the same
+                            // client replaces it.
+                            this.client.DefaultRequestHeaders.Remove(aka.bje.Qt());
                             this.client.DefaultRequestHeaders.Add(aka.bje.Qt(), string.Format(aka.bje.QU(), array[0], array[1]));
                         }
                     }
@@ -440,7 +441,7 @@ namespace A
                     // Blocks until the whole body has been written to disk, so a true result means
                     // the file is complete. The token only governs whether the continuation is
                     // scheduled; it is not passed into the read loop itself.
-                    response.Content.ReadAsStreamAsync().ContinueWith(new Func<Task<Stream>, Task>(this.SaveDownloadedStreamAsync), token).Wait();
+                    response.Content.ReadAsStreamAsync().ContinueWith(new Func<Task<Stream>, Task>(this.SaveDownloadedStreamAsync), token).Unwrap().Wait();
                     return true;
                 }
             }
