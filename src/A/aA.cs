@@ -267,7 +267,8 @@ namespace a {
                 return Po;
             }
             set {
-                SetProperty(ref Po, value, nameof(Estoque));
+                if (SetProperty(ref Po, value, nameof(EstoqueIsVisible)))
+                    A(nameof(EstoqueLocalIsVisible));
             }
         }
         public bool EstoqueLocalIsVisible {
