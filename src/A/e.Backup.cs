@@ -54,7 +54,7 @@ namespace A
                 // Runs only when the first call returned a non-empty message.
                 message = await SendBackup(realDbName, deviceId, bckUserName, bckPassword);
 
-                if (string.IsNullOrEmpty(message))
+                if (!string.IsNullOrEmpty(message))
                 {
                     UserDialogs.Instance.Alert(message);
                 }
