@@ -243,11 +243,11 @@ namespace commerce.Controls
                 return;
             // A weak reference keeps this page from keeping the navigation page alive.
             NavPage = new WeakReference<NavigationPage>(navPage);
-            // Removing before adding keeps a single subscription if the parent is set again;
-            // Pushed is only removed here, never added.
+            // Removing before adding keeps a single subscription if the parent is set again.
             navPage.Popped -= OnNavigationPagebPopped;
             navPage.Pushed -= OnNavigationPagebPushed;
             navPage.Popped += OnNavigationPagebPopped;
+            navPage.Pushed += OnNavigationPagebPushed;
         }
 
         void OnNavigationPagebPushed(object sender, NavigationEventArgs e)
