@@ -86,6 +86,17 @@ namespace commerce.Controls
         
         private void HandleChildrenCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.OldItems != null)
+            {
+                foreach (Page _ in e.OldItems)
+                {
+                    if (!Children.Contains(_))
+                    {
+                        _.PropertyChanged -= HandleChildPropertyChanged;
+                        base.Children.Remove(_);
+                    }
+                }
+            }
             AddMissingChildren();
         }
 
@@ -106,7 +117,7 @@ namespace commerce.Controls
                 }
                 else if (_.IsVisible && !base.Children.Contains(_))
                 {
-                    base.Children.Add(_);
+                    base.Children.Insert(Children.Take(Children.IndexOf(_)).Count(base.Children.Contains), _);
                 }
             }
         }
@@ -195,6 +206,17 @@ namespace commerce.Controls
 
         private void HandleCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
+            if (e.OldItems != null)
+            {
+                foreach (ToolbarItem _ in e.OldItems)
+                {
+                    if (!ToolbarItems.Contains(_))
+                    {
+                        _.PropertyChanged -= HandleCollectionChanged;
+                        base.ToolbarItems.Remove(_);
+                    }
+                }
+            }
             HandleCollectionChanged();
         }
 
