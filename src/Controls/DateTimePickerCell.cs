@@ -25,10 +25,10 @@ namespace commerce.Controls
             });
 
         public static readonly BindableProperty TimeProperty =
-            BindableProperty.Create("Time", typeof(TimeSpan), typeof(DateTimePickerCell), TimeSpan.Zero, BindingMode.TwoWay);
+            BindableProperty.Create("Time", typeof(TimeSpan), typeof(DateTimePickerCell), TimeSpan.Zero, BindingMode.TwoWay, propertyChanged: (bindable, oldValue, newValue) => ((DateTimePickerCell)bindable).Time = (TimeSpan)newValue);
 
         public static readonly BindableProperty PickerTypeProperty =
-            BindableProperty.Create("PickerType", typeof(DateTimePickerCellType), typeof(DateTimePickerCell), DateTimePickerCellType.Date, BindingMode.OneWay);
+            BindableProperty.Create("PickerType", typeof(DateTimePickerCellType), typeof(DateTimePickerCell), DateTimePickerCellType.Date, BindingMode.OneWay, propertyChanged: (bindable, oldValue, newValue) => ((DateTimePickerCell)bindable).PickerType = (DateTimePickerCellType)newValue);
 
         public static readonly BindableProperty TextProperty =
             BindableProperty.Create("Text", typeof(string), typeof(DateTimePickerCell), null, BindingMode.OneWay, null, propertyChanged: (bindable, oldValue, newValue) =>
