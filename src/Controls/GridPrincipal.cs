@@ -40,6 +40,8 @@ namespace commerce.Controls
                 var stackLayout = (GridPrincipal)bindable;
 
                 ((Grid)stackLayout).Children.Clear();
+                stackLayout.RowDefinitions.Clear();
+                stackLayout.ColumnDefinitions.Clear();
 
                 if (source != null)
                 {
