@@ -222,10 +222,11 @@ namespace commerce.Controls
 				if (Value != value)
 					SetValue(ValueProperty, value);
 
-				// Zero is shown as empty text so that the placeholder appears.
+				// Zero is shown as empty text so that the placeholder appears, unless the text
+				// already reads as zero.
 				if (value == 0)
 				{
-					if (!string.IsNullOrEmpty(entry.Text))
+					if (!string.IsNullOrEmpty(entry.Text) && (!decimal.TryParse(entry.Text, out var zero) || zero != 0))
 						entry.Text = Translator.EMPTY;
 				}
 				else if (!decimal.TryParse(entry.Text, out var d) || d != value)
