@@ -22,7 +22,7 @@ namespace commerce.Controls
                 var cellsToRemove = new List<Cell>();
                 foreach (var cell in section)
                 {
-                    if (cell.GetType() == typeof(TextDetailViewCell) && !((TextDetailViewCell)cell).IsVisible ||
+                    if (cell is TextDetailViewCell && !((TextDetailViewCell)cell).IsVisible ||
                        (cell.GetType() == typeof(PickerCell) && !((PickerCell)cell).IsVisible) ||
                        (cell.GetType() == typeof(EntryCell) && !((EntryCell)cell).IsVisible) ||
                        (cell.GetType() == typeof(ViewCell) && !((ViewCell)cell).IsVisible) ||
