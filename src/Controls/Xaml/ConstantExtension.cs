@@ -20,10 +20,13 @@ namespace commerce.Controls.Xaml
         public object ProvideValue(IServiceProvider serviceProvider)
         {
             object value = null;
-            // A cache hit returns the stored value, already wrapped as a GridLength where that
-            // applied.
+            // A cache hit returns the stored value, wrapped as a GridLength when the target
+            // property is a GridLength.
             if (keys.ContainsKey(Text))
             {
+                var tp = (serviceProvider.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget)?.TargetProperty as BindableProperty;
+                if (tp != null && tp.ReturnType == typeof(Xamarin.Forms.GridLength))
+                    return new GridLength(Convert.ToDouble(keys[Text]));
                 return keys[Text];
             }
             // Prefixes are matched on a lowercased copy, but the text passed on is cut from Text
@@ -83,15 +86,15 @@ namespace commerce.Controls.Xaml
             }
 
             // When the target property is a GridLength, the number is wrapped as an absolute
-            // GridLength, e.g. 120 becomes GridLength(120), and that wrapped form is what gets
+            // GridLength, e.g. 120 becomes GridLength(120), while the unwrapped value is what gets
             // cached.
             var pvt = serviceProvider.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget;
             if (pvt != null)
             {
                 var bp = (pvt.TargetProperty as BindableProperty);
-                if (bp.ReturnType == typeof(Xamarin.Forms.GridLength))
+                if (bp != null && bp.ReturnType == typeof(Xamarin.Forms.GridLength))
                 {
-                    keys.Add(Text, new GridLength(Convert.ToDouble(value)));
+                    keys.Add(Text, value);
                     return new GridLength(Convert.ToDouble(value));
                 }
             }
