@@ -33,7 +33,7 @@ namespace commerce.Converters
             }
             // The comparison is on the uppercase string form of the GUID, matching the case of the
             // literals.
-            switch (status.ToString())
+            switch (status.ToString().ToUpperInvariant())
             {
                 case "66666666-C0F0-0000-0000-000000000001":
                     return Color.Gray;
