@@ -120,9 +120,8 @@ namespace commerce.DB
             get
             {
                 long cep;
-                // A null CEP throws on Length before the check, so this property needs a non-null
-                // CEP.
-                if (CEP.Length == 8 && long.TryParse(CEP, out cep)) { return string.Format(AppResources.db_cliente_cep_format, long.Parse(CEP)); }
+                // A null CEP skips formatting and is returned as is.
+                if (CEP != null && CEP.Length == 8 && long.TryParse(CEP, out cep)) { return string.Format(AppResources.db_cliente_cep_format, long.Parse(CEP)); }
                 return CEP;
             }
         }
