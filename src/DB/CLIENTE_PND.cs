@@ -57,7 +57,7 @@ namespace commerce.DB
 
                 if (CNPJ.Length == 11)
                 {
-                    cnpjFormat = AppResources.db_cliente_cnpj_format;
+                    cnpjFormat = AppResources.db_cliente_cpf_format;
                 }
 
                 // Leading zeros are dropped by the long parse, so the format must restore width.
