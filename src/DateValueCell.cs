@@ -15,10 +15,6 @@ namespace commerce
             set
             {
                 SetValue(DateProperty, value);
-                if(datePicker.Date != value)
-                {
-                    datePicker.Date = value;
-                }
             }
         }
 
@@ -31,15 +27,6 @@ namespace commerce
             set
             {
                 SetValue(ValueProperty, value);
-                double current = 0d;
-                // The text is rewritten only when it differs numerically, so typing "1.5" is not
-                // replaced by "1.50" while editing.
-                if(!double.TryParse(valueEntry.Text, out current) || current != value)
-                {
-                    // Two decimal places with current culture: 3.456 shows as 3.46 under an
-                    // invariant culture.
-                    valueEntry.Text = value.ToString("0.00");
-                }
             }
         }
 
@@ -75,8 +62,32 @@ namespace commerce
             }
         }
 
-        public static readonly BindableProperty DateProperty = BindableProperty.Create("Date", typeof(DateTime), typeof(DateValueCell), DateTime.Today, BindingMode.TwoWay);
+        // A binding sets the properties without the CLR setters, so the controls follow them here.
+        static void OnDateChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var cell = (DateValueCell)bindable;
+            if(cell.datePicker.Date != (DateTime)newValue)
+            {
+                cell.datePicker.Date = (DateTime)newValue;
+            }
+        }
 
-        public static readonly BindableProperty ValueProperty = BindableProperty.Create("Value", typeof(double), typeof(DateValueCell), 0d, BindingMode.TwoWay);
+        static void OnValueChanged(BindableObject bindable, object oldValue, object newValue)
+        {
+            var cell = (DateValueCell)bindable;
+            double current = 0d;
+            // The text is rewritten only when it differs numerically, so typing "1.5" is not
+            // replaced by "1.50" while editing.
+            if(!double.TryParse(cell.valueEntry.Text, out current) || current != (double)newValue)
+            {
+                // Two decimal places with current culture: 3.456 shows as 3.46 under an
+                // invariant culture.
+                cell.valueEntry.Text = ((double)newValue).ToString("0.00");
+            }
+        }
+
+        public static readonly BindableProperty DateProperty = BindableProperty.Create("Date", typeof(DateTime), typeof(DateValueCell), DateTime.Today, BindingMode.TwoWay, propertyChanged: OnDateChanged);
+
+        public static readonly BindableProperty ValueProperty = BindableProperty.Create("Value", typeof(double), typeof(DateValueCell), 0d, BindingMode.TwoWay, propertyChanged: OnValueChanged);
     }
 }
