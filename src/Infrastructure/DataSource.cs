@@ -242,13 +242,13 @@ namespace commerce.Infrastructure
         }
 
         /// <summary>
-        /// Fills the array from position 0 and loads every row; the array must hold at least Count
-        /// items.
+        /// Fills the array from arrayIndex and loads every row; the array must hold at least Count
+        /// items after arrayIndex.
         /// </summary>
         public void CopyTo(T[] array, int arrayIndex)
         {
             for (int x = 0; x < Count; x++)
-                array[x] = this[x];
+                array[arrayIndex + x] = this[x];
         }
 
         public bool Remove(T item)
