@@ -61,7 +61,8 @@ namespace commerce.Infrastructure.SQLite
 		static Dictionary<Tuple<Type, object>, object> f_Cache = new Dictionary<Tuple<Type, object>, object>();
 		public static void ClearFindCache()
 		{
-			f_Cache.Clear();
+			lock (f_Cache)
+				f_Cache.Clear();
 		}
 
 		public void CacheTable<T>() where T : class, new()
@@ -70,6 +71,7 @@ namespace commerce.Infrastructure.SQLite
 			{
 				// An existing entry is never replaced, so the instance cached first wins over the
 				// freshly read row.
+				lock (f_Cache)
 				if (!f_Cache.ContainsKey(new Tuple<Type, object>(typeof(T), (o as SQLiteObject).PrimaryKey)))
 				{
 					f_Cache.Add(new Tuple<Type, object>(typeof(T), (o as SQLiteObject).PrimaryKey), o);
@@ -80,6 +82,7 @@ namespace commerce.Infrastructure.SQLite
         public T FindInCache<T>(object pk) where T : class, new()
 		{
 			
+			lock (f_Cache)
 			if (f_Cache.ContainsKey(new Tuple<Type, object>(typeof(T), pk)))
 			{
 				return (T)f_Cache[new Tuple<Type, object>(typeof(T), pk)];
