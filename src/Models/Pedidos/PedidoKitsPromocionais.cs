@@ -133,8 +133,8 @@ namespace commerce.Models.Pedidos
             qtdbenefic += S.Instance.Estoque.leEstoqueKitNaoTransmitido(kit.KITPROM_ID, S.Instance.IDPedido, S.Instance.Cliente.CLIENTE_ID);
 
             // The customer's average must lie inside [VLFATINI, VLFATFIM], both ends included. If
-            // both are 0, only an average of exactly 0 passes.
-            if (vlbenefci < kit.VLFATINI || vlbenefci > kit.VLFATFIM)
+            // both are 0, no range is set and any average passes.
+            if ((kit.VLFATINI > 0 || kit.VLFATFIM > 0) && (vlbenefci < kit.VLFATINI || vlbenefci > kit.VLFATFIM))
             {
                 sRet += AppResources.KitPromFatNF;
                 return false;
@@ -408,7 +408,7 @@ namespace commerce.Models.Pedidos
                         // example, 30 out of 120 gives 0.25, which passes a PORCENTAGEM of 0.2.
                         // The ratio is compared as a fraction, so PORCENTAGEM is expected in the 0
                         // to 1 range.
-                        if (!produtosSubGruposVl.ContainsKey(sgrp.ID_PRODSUBGRUPO) || (produtosSubGruposVl[sgrp.ID_PRODSUBGRUPO] / vlrTot) < sgrp.PORCENTAGEM)
+                        if (vlrTot == 0 || !produtosSubGruposVl.ContainsKey(sgrp.ID_PRODSUBGRUPO) || (produtosSubGruposVl[sgrp.ID_PRODSUBGRUPO] / vlrTot) < sgrp.PORCENTAGEM)
                         {
                             var prdGrp = conn.FindAsync<PRODSUBGRUPO>(sgrp.ID_PRODSUBGRUPO).Result?.DESCRICAO ?? AppResources.ND;
 
@@ -447,7 +447,7 @@ namespace commerce.Models.Pedidos
 
                     if (grp.PORCENTAGEM > 0)
                     {
-                        if (!produtosGruposVl.ContainsKey(grp.ID_PRODGRUPO) || (produtosGruposVl[grp.ID_PRODGRUPO] / vlrTot) < grp.PORCENTAGEM)
+                        if (vlrTot == 0 || !produtosGruposVl.ContainsKey(grp.ID_PRODGRUPO) || (produtosGruposVl[grp.ID_PRODGRUPO] / vlrTot) < grp.PORCENTAGEM)
                         {
                             var prdGrp = conn.FindAsync<PRODGRUPO>(grp.ID_PRODGRUPO).Result?.DESCRICAO ?? AppResources.ND;
 
@@ -486,7 +486,7 @@ namespace commerce.Models.Pedidos
 
                     if (grpesp.PORCENTAGEM > 0)
                     {
-                        if (!produtosGruposEspVl.ContainsKey(grpesp.ID_PRODGRUPOESP) || (produtosGruposEspVl[grpesp.ID_PRODGRUPOESP] / vlrTot) < grpesp.PORCENTAGEM)
+                        if (vlrTot == 0 || !produtosGruposEspVl.ContainsKey(grpesp.ID_PRODGRUPOESP) || (produtosGruposEspVl[grpesp.ID_PRODGRUPOESP] / vlrTot) < grpesp.PORCENTAGEM)
                         {
                             var prdGrp = conn.FindAsync<PRODGRPESP>(grpesp.ID_PRODGRUPOESP).Result?.DESCRICAO ?? AppResources.ND;
 
