@@ -60,12 +60,12 @@ namespace commerce.Models.Pedidos
 				txt += this.Data.ToString(AppResources.SIS_DATAFORMAT_CS);
 			}
 
-			// The time comes from Data as well, since Hora is not used here, so it is only shown
-			// when the date is set.
+			// The time comes from Hora, as the order saves it, and it is only shown when the date is
+			// set.
 			if(Hora && this.Data > new DateTime(2000, 1, 1))
 			{
 				if(txt.Length > 0) txt += ", ";
-				txt += this.Data.ToString(AppResources.SIS_HORAFORMAT_CS);
+				txt += (this.Data.Date + this.Hora).ToString(AppResources.SIS_HORAFORMAT_CS);
 			}
 
 			if(Endereco && !string.IsNullOrEmpty(this.Endereco))
