@@ -664,7 +664,7 @@ namespace commerce.Models.Pedidos
                 // DateTime.MinValue.
                 if (DTINIFAT < new DateTime(1980,1,1))
                     DTINIFAT = dtinicial;
-                DTFIMFAT = _produto.DTINIFAT;
+                DTFIMFAT = _produto.DTFIMFAT;
                 if (DTFIMFAT < new DateTime(1980, 1, 1))
                     DTFIMFAT = dtfinal;
             }
