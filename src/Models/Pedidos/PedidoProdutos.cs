@@ -643,11 +643,11 @@ namespace commerce.Models.Pedidos
                     EMBALAGEM = Produto.EMBALAGEM;
                 }
 
-                // An EMBALAGEM of 0 becomes 1 so the modulo below never divides by zero, and every
+                // An EMBALAGEM whose whole part is 0 becomes 1 so the modulo below never divides by zero, and every
                 // whole quantity then passes. Both sides are cast to int, which drops fractions.
                 // With EMBALAGEM 6, 12.5 passes because 12 % 6 == 0, and 13 fails.
                 if (PROD_EMBFECHADA) {
-                    if (EMBALAGEM == 0) {
+                    if ((int)EMBALAGEM == 0) {
                         EMBALAGEM = 1;
                     }
                     if (((int)QUANTIDADE % (int)EMBALAGEM) != 0) {
