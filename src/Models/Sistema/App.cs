@@ -352,7 +352,7 @@ namespace commerce.Models.Sistema
             IsStarted = true;
 
             // Seta o tema
-            SetTheme(UserConfig.Instance.getString(Constants.THEME));
+            await Device.InvokeOnMainThreadAsync(() => SetTheme(UserConfig.Instance.getString(Constants.THEME)));
 
             // Without an operator id the login page replaces everything and no order resume or
             // sync happens.
