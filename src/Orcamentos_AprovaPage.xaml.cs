@@ -37,7 +37,7 @@ namespace commerce
             {
                 // The hint label is hidden only when a refusal reason is already present; an empty
                 // or whitespace-only reason keeps the tap prompt visible.
-                if (string.IsNullOrWhiteSpace(viewmodel.MOTIVORECUSA))
+                if (!string.IsNullOrWhiteSpace(viewmodel.MOTIVORECUSA))
                     MotivoRecusaLabel.IsVisible = false;
             }
         }
