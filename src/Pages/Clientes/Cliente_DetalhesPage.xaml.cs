@@ -237,9 +237,10 @@ namespace commerce.Pages.Clientes {
 					ts.Add(new TextDetailViewCell { Text = ttl.VENCIMENTO.ToString("d"), Detail = ttl.VALOR.ToString("c") });
 			}
 
-			// When no titulo is left over, the whole section is removed from the table.
+			// When there is no titulo at all, the whole section is removed from the table.
 			if (qdt <= 0) {
-				tv.Root.Remove(ts);
+				if (ts.Count == 0)
+					tv.Root.Remove(ts);
 				return;
 			}
 			if (qdt == 1) {
