@@ -342,7 +342,7 @@ namespace commerce.Pages.Pedidos
                     ItemsSource = Strings.pedULTIMAS_COMPRAS
                 };
 
-                dgDet.Columns.Add(new GridTextColumn() { HeaderText = Strings.pedCAMPO_DATA, MappingName = Strings.pedCAMPO_DATA, Format = Strings.pedPESO_FORMATO });
+                dgDet.Columns.Add(new GridTextColumn() { HeaderText = Strings.pedCAMPO_DATA, MappingName = Strings.pedCAMPO_DATA, Format = "d" });
                 dgDet.Columns.Add(new GridTextColumn() { HeaderText = Strings.pedCAMPO_QUANTIDADE, MappingName = Strings.pedCAMPO_QUANTIDADE, Format = Util.Util.EstoqueFormat() });
                 dgDet.Columns.Add(new GridTextColumn() { HeaderText = Strings.pedCAMPO_VALOR, MappingName = Strings.pedCAMPO_VALOR, Format = Strings.pedVALOR });
 
