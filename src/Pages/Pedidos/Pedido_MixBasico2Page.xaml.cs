@@ -60,11 +60,11 @@ namespace commerce.Pages.Pedidos
                 foreach(var rCLI in listMixCLI)
                 {
                     // A mix is hidden once any client row for it has reached the target; only rows
-                    // still below META are shown, and a reached row leaves found false, yet the
-                    // group check below then adds it with zero progress.
-                    if(rMix.MIXBASICO_ID == rCLI.ID_MIXBASICO && rCLI.ATINGIDO < rMix.META)
+                    // still below META are shown, and a reached row still sets found so the
+                    // group check below does not add it with zero progress.
+                    if(rMix.MIXBASICO_ID == rCLI.ID_MIXBASICO)
                     {
-                        if(rMix.ID_PRODGRUPO == idProdGrupo)
+                        if(rMix.ID_PRODGRUPO == idProdGrupo && rCLI.ATINGIDO < rMix.META)
                         {
                             BigMix tMix = new BigMix();
 
