@@ -54,12 +54,12 @@ namespace commerce.Pages.Pedidos
                 {
                     // Only targets the customer has not yet met qualify here; a met target still
                     // sets achou, so it is skipped below rather than listed as zero progress.
-                    if (rMix.MIXBASICO_ID == rMixCli.ID_MIXBASICO && rMixCli.ATINGIDO < rMix.META)
+                    if (rMix.MIXBASICO_ID == rMixCli.ID_MIXBASICO)
                     {
                         // Each product group is listed once: the first qualifying mix row for a
                         // group wins, and later rows for the same group, including other
                         // subgroups, are dropped.
-                        if (!listgrupo.Contains(rMix.ID_PRODGRUPO))
+                        if (rMixCli.ATINGIDO < rMix.META && !listgrupo.Contains(rMix.ID_PRODGRUPO))
                         {
                             BigMix _new = new BigMix();
                             _new.MIX = rMix;
