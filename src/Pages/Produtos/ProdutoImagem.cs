@@ -170,8 +170,8 @@ namespace commerce.Pages.Produtos
       BindingMode.TwoWay
       );
     /// <summary>
-    /// Each non-null Command assignment adds the handler and recognizer again, so reassigning it
-    /// stacks duplicate handlers.
+    /// Each non-null Command assignment attaches the handler and recognizer once, so reassigning it
+    /// does not stack duplicate handlers.
     /// </summary>
     public static readonly BindableProperty CommandProperty = BindableProperty.Create(
       "Command",
@@ -183,10 +183,12 @@ namespace commerce.Pages.Produtos
         ProdutoImagem view = (ProdutoImagem)bindable;
         if (newValue !=null)
         {
+          view.tapImage.Tapped -= view.TapImage_Tapped;
           view.tapImage.Tapped += view.TapImage_Tapped;
           // The command needs a double tap.
           view.tapImage.NumberOfTapsRequired = 2;
-          view.GestureRecognizers.Add(view.tapImage);
+          if (!view.GestureRecognizers.Contains(view.tapImage))
+            view.GestureRecognizers.Add(view.tapImage);
         }
       }
       );
