@@ -41,7 +41,8 @@ namespace commerce.Pages.Produtos
             }
             vm.CarregaDados(ProdutoID);
             // The menu is built once, for the first product shown. Later SetProduto calls from the
-            // previous and next buttons keep the same menu and its handlers.
+            // previous and next buttons keep the same menu and switch it to the new product.
+            Menu?.TrocaProduto(vm.Produto.PRODUTO_ID);
             if (Menu == null)
             {
                 Menu = new Produto_FotoPage_MenuControl(vm.Produto.PRODUTO_ID)
