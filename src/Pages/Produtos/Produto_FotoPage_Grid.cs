@@ -1,6 +1,7 @@
 using aka;
 using System;
 using System.Collections;
+using System.Linq;
 using System.Reflection;
 using Xamarin.Forms;
 
@@ -23,6 +24,11 @@ namespace commerce.Pages.Produtos
             Padding = new Thickness(5, 5);
         }
 
+        private static bool IsColumn(PropertyInfo p)
+        {
+            return p.GetMethod != null && p.GetMethod.IsPublic && !p.GetMethod.IsStatic && p.GetIndexParameters().Length == 0;
+        }
+
         /// <summary>
         /// Set-only. Each assignment clears the grid and rebuilds it completely, so there is no
         /// incremental update.
@@ -40,7 +46,7 @@ namespace commerce.Pages.Produtos
                 if (value != null && value.Count > 0)
                 {
                     RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
-                    foreach (var glProp in value[0].GetType().GetRuntimeProperties())
+                    foreach (var glProp in value[0].GetType().GetRuntimeProperties().Where(IsColumn))
                     {
                         ColumnDefinitions.Add(new ColumnDefinition { Width = GridLength.Auto });
                     }
@@ -65,7 +71,7 @@ namespace commerce.Pages.Produtos
                     {
                         RowDefinitions.Add(new RowDefinition { Height = GridLength.Auto });
                         int ColumnDefinitions_count = 0;
-                        foreach (var glProp in iColl.GetType().GetRuntimeProperties())
+                        foreach (var glProp in iColl.GetType().GetRuntimeProperties().Where(IsColumn))
                         {
                             var lColValue = glProp.GetValue(iColl);
                             // Convert.ToString turns a null property value into an empty string,
