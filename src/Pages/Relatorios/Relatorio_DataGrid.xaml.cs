@@ -53,7 +53,7 @@ namespace commerce.Pages.Relatorios
         /// </summary>
         void GridAutoGeneratingColumns(object sender, AutoGeneratingColumnEventArgs e)
         {
-            if (BindingContext is BaseRelatorioDataGrid viewmodel)
+            if (BindingContext is BaseRelatorioDataGrid viewmodel && viewmodel.Columns != null)
             {
                 var col = viewmodel.Columns.Find(t => t.MappingName == e.Column.MappingName);
                 if (col != null)
