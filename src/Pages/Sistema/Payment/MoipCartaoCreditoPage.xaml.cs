@@ -11,6 +11,7 @@ namespace commerce.Pages.Sistema.Payment
     {
         protected CartaoCredito cartao;
         private readonly TaskCompletionSource<CartaoCredito> tcs = new TaskCompletionSource<CartaoCredito>();
+        private bool closing;
         
         public MoipCartaoCreditoPage(CartaoCredito cartaoCredito = null)
         {
@@ -34,10 +35,12 @@ namespace commerce.Pages.Sistema.Payment
 
         /// <summary>
         /// Pops the modal before completing the task, so awaiting callers resume only after the
-        /// page is gone; TrySetResult ignores a second tap.
+        /// page is gone; a second tap is ignored.
         /// </summary>
         private async void SetResult(CartaoCredito cartaoCredito)
         {
+            if (closing) return;
+            closing = true;
             await Navigation.PopModalAsync();
             tcs.TrySetResult(cartaoCredito);
         }
@@ -45,6 +48,12 @@ namespace commerce.Pages.Sistema.Payment
         public Task<CartaoCredito> Result()
         {
             return tcs.Task;
+        }
+
+        protected override bool OnBackButtonPressed()
+        {
+            SetResult(null);
+            return true;
         }
 
         private void Ok_OnClicked(object sender, System.EventArgs e)
