@@ -179,14 +179,27 @@ namespace commerce.Pages.Sistema
                 tsTelefone.Add(new TextDetailViewCell { Text = commerce.Resources.AppResources.PodeEnviarSMS, Detail = device.PhoneService.CanSendSMS ? commerce.Resources.AppResources.sim : commerce.Resources.AppResources.naodisponivel });
             }
 
-            // The handler stays subscribed to a process-wide event and this class never removes
-            // it, so the page is kept alive and keeps reacting after it closes.
+            // The handler subscribes to a process-wide event; it is removed while the page is not
+            // shown and attached again when it reappears.
             CrossConnectivity.Current.ConnectivityChanged += CrossConnectivity_Current_ConnectivityChanged;
 
             // Both checks are started without awaiting; their results land on the main thread
             // later.
             AtualizaSituacaoDeRede();
             AtualizaSituacaoServidor();
+        }
+
+        protected override void OnAppearing()
+        {
+            base.OnAppearing();
+            CrossConnectivity.Current.ConnectivityChanged -= CrossConnectivity_Current_ConnectivityChanged;
+            CrossConnectivity.Current.ConnectivityChanged += CrossConnectivity_Current_ConnectivityChanged;
+        }
+
+        protected override void OnDisappearing()
+        {
+            CrossConnectivity.Current.ConnectivityChanged -= CrossConnectivity_Current_ConnectivityChanged;
+            base.OnDisappearing();
         }
 
         private void AtualizaSituacaoDeRede()
