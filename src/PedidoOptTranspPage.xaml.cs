@@ -77,7 +77,8 @@ namespace commerce
             }
                 
             S.Instance.OpcoesDeTransporte = pedido;
-            escolhido.SetResult(true);
+            if (!escolhido.TrySetResult(true))
+                return;
 
             Navigation.PopModalAsync();
         }
@@ -95,7 +96,8 @@ namespace commerce
         public void CANCELAR_OnClick(object sender,
                 EventArgs e)
         {
-            escolhido.SetResult(false);
+            if (!escolhido.TrySetResult(false))
+                return;
 
             Navigation.PopModalAsync();
         }
