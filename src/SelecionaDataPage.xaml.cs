@@ -98,17 +98,21 @@ namespace commerce
             return _result.Task;
         }
         /// <summary>
-        /// A second tap after the result is set would make SetResult throw, because a
-        /// TaskCompletionSource accepts only one result.
+        /// A tap after the result is set is ignored, because a TaskCompletionSource accepts only
+        /// one result.
         /// </summary>
         public void CANCELAR_OnClick(object sender, EventArgs e)
         {
+            if (_result.Task.IsCompleted)
+                return;
             // The pop is not awaited, so the result is set while the page may still be closing.
             Navigation.PopModalAsync();
             _result.SetResult(null);
         }
         public void SALVAR_OnClick(object sender, EventArgs e)
         {
+            if (_result.Task.IsCompleted)
+                return;
             Navigation.PopModalAsync();
             _result.SetResult(data);
         }
