@@ -784,6 +784,9 @@ namespace commerce.Services
                 return false;
             }
 
+            bool importFailed = false;
+            try
+            {
             using (var fs = File.OpenRead(file))
             using (var gs = Resolver.Resolve<IGZipStream>().create(fs, false))
             {
@@ -821,9 +824,8 @@ namespace commerce.Services
 
                             try
                             {
-                                // A failing table is skipped without stopping the loop. Later
-                                // tables are still imported, and progress is not advanced for the
-                                // failed one.
+                                // A failing table is logged and stops the loop. The package
+                                // file is kept so it can be imported again later.
                                 Database.importaTabela(cached, reader);
 
                                 // Progress for this phase maps onto 60–100 from the read position
@@ -832,9 +834,11 @@ namespace commerce.Services
                                 // 1000 = 70, and fractions are truncated.
                                 UpdateProgress((int)(60 + 40 * fs.Position / fs.Length), Dicionario.PROCESSANDO_MOVIMENTACOES, Dicionario.VAZIO);
                             }
-                            catch (Exception)
+                            catch (Exception ex)
                             {
-
+                                importFailed = true;
+                                Log.AppendError(ex, Constante.CONFIG_LOG_PADRAO, Constante.LOG_DATASYNC, 837);
+                                throw;
                             }
                         }
 
@@ -854,6 +858,16 @@ namespace commerce.Services
                         }
                     }
                 }
+            }
+            }
+            catch
+            {
+                IsProcessingData = false;
+                if (!importFailed)
+                {
+                    File.Delete(file);
+                }
+                throw;
             }
 
             // The package is removed once read. The next call then returns false until a new file
