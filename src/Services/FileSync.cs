@@ -264,11 +264,14 @@ namespace commerce.Services
         /// </summary>
         private void DownloadFile(CancellationToken token)
         {
-            if (IsRunning)
+            lock (LockDownloadList)
             {
-                return;
+                if (IsRunning)
+                {
+                    return;
+                }
+                IsRunning = true;
             }
-            IsRunning = true;
             Task.Run(async () =>
               {
                   try
