@@ -366,7 +366,7 @@ namespace commerce.Terminal
         {
             bool resultado = false;
 
-            opt = opt.Substring(5);
+            opt = opt.Substring(4);
 
             var db = Database.GetConnection(false);
             using ((db).Lock("Par\u00e2metros Terminal"))
