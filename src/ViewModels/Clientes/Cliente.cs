@@ -60,11 +60,13 @@ namespace commerce.ViewModels.Clientes
         #region Tasks
 
         /// <summary>
-        /// Created once per instance, so the dialog yields a single result. ReturnResult checks for
-        /// RanToCompletion before it sets the result, so later taps or a back press after the first
+        /// Created once per instance, so the dialog yields a single result. ReturnResult marks the
+        /// first call before it closes the modal, so later taps or a back press after the first
         /// answer do nothing.
         /// </summary>
         private TaskCompletionSource<bool> taskCompletionSource = new TaskCompletionSource<bool>();
+
+        private bool resultReturned;
 
         public Cliente()
         {
@@ -243,10 +245,12 @@ namespace commerce.ViewModels.Clientes
                     format = AppResources.db_cliente_cnpj_format;
 
                 }
-                // long.Parse throws when the stored value has non-digit characters such as
-                // punctuation, because no guard is applied here as it is for CEP. Leading zeros
-                // are dropped before formatting.
-                return string.Format(format, long.Parse(cnpj));
+                // A value with non-digit characters such as punctuation is shown as stored.
+                // Leading zeros are dropped before formatting.
+                if (!long.TryParse(cnpj, out long cnpjValue))
+                    return cnpj;
+
+                return string.Format(format, cnpjValue);
             }
         }
 
@@ -743,8 +747,10 @@ namespace commerce.ViewModels.Clientes
         {
             // Ignores any call after the first result, so a double tap or a back press cannot call
             // SetResult twice, which would throw.
-            if (taskCompletionSource.Task.Status == TaskStatus.RanToCompletion)
+            if (resultReturned)
                 return;
+
+            resultReturned = true;
 
             await Navigation.PopModalAsync();
 
