@@ -669,6 +669,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
                             this.CLIENTEPND_ID = CliPND.CLIENTEPND_ID;
                             this.ID_CLIENTE = CliPND.ID_CLIENTE;
                             this.SITUACAO = CliPND.SITUACAO;
+                            this.CODIGO = CliPND.CODIGO;
+                            this.PJ = CliPND.PJ;
                             this.CNPJ = CliPND.CNPJ;
                             this.NOME = CliPND.NOME;
                             this.RSOCIAL = CliPND.RSOCIAL;
@@ -735,7 +737,7 @@ namespace commerce.ViewModels.Clientes.Pendentes
             ID_RAMOATIVIDADE_ISENABLE = EnableCampos[15] && CadastroNovo;
             ID_CLICONCEITO_ISENABLE = EnableCampos[18] && CadastroNovo;
             SUFRAMA_ISENABLE = EnableCampos[16] && CadastroNovo;
-
+            ID_ZONA_ISENABLE = EnableCampos[19] && CadastroNovo;
             OBS_ISENABLE = EnableCampos[17] && CadastroNovo;
         }
 
@@ -946,8 +948,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
                     await this.DisplayAlert(Resources.AppResources.Atencao, Resources.AppResources.OBS + " " + Resources.AppResources.EmBranco, Resources.AppResources.Ok);
                     return false;
                 }
-                // A missing region is reported only when both flag 19 entries are set. No enable
-                // flag for the region is assigned in the constructor.
+                // A missing region is reported only when both flag 19 entries are set. The
+                // constructor sets the region enable flag from the same entry.
                 if (ObrigCampos[19] && EnableCampos[19] && ID_ZONA == null)
                 {
                     await this.DisplayAlert(Resources.AppResources.Atencao, Resources.AppResources.Regiao + " " + Resources.AppResources.EmBranco, Resources.AppResources.Ok);
