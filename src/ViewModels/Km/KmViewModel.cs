@@ -131,6 +131,7 @@ namespace commerce.ViewModels.Km
 		DB.KM _km_;
 		bool isModal;
 		bool isKmIni = true;
+		bool finishing;
 
 
 		public KmViewModel()
@@ -295,8 +296,9 @@ namespace commerce.ViewModels.Km
 		{
 			// Guards against closing twice, for example the back button pressed after OK already
 			// finished.
-			if(taskCompletion.Task.Status != TaskStatus.RanToCompletion)
+			if(!finishing)
 			{
+				finishing = true;
 				await Navigation.PopModalAsync();
 
 			    taskCompletion.SetResult(ret);
