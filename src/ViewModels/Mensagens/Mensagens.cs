@@ -56,9 +56,9 @@ namespace commerce.ViewModels.Mensagens
         public Command SelectCommand { get; private set; }
         private async void Select(Mensagem args)
         {
-            // Only the INBOX selection flag is read here. While it is on, a tap toggles the
-            // message's selection and opens nothing.
-            if (SelectIsVisibleINBOX)
+            // The selection flag of the message's own list is read here. While it is on, a tap
+            // toggles the message's selection and opens nothing.
+            if (args.Tipo == MensagemTipo.Inbox ? SelectIsVisibleINBOX : SelectIsVisibleOUTBOX)
             {
                 args.SELECIONADA = !args.SELECIONADA;
             }
