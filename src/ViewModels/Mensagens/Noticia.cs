@@ -101,7 +101,7 @@ namespace commerce.ViewModels.Mensagens
                 await Application.Current.MainPage.Navigation.PushAsync(new Noticias_DetalhesPage(oMiniNoticia.ID_FLASH));
                 // Reloads after returning from the details page so read state reflects the view
                 // just made.
-                carregaNoticias();
+                carregaNoticias(oFlashcanal);
                 ReleaseTapLock();
             }
         }
