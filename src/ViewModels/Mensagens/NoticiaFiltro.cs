@@ -86,8 +86,7 @@ namespace commerce.ViewModels.Mensagens
 
                 //Precisa para ele atualizar os dados na tela
                 if (oRetorno == null){
-                    CancelText = AppResources.nenhum;
-                    oCanal = null;
+                    CancelText = oCanal != null ? oCanal.DESCRICAO : AppResources.nenhum;
                 }else if (oRetorno.Equals(Books.G())){
                     CancelText = AppResources.nenhum;
                     oCanal = null;
