@@ -214,7 +214,8 @@ namespace commerce.ViewModels.Pedidos
                         // gives 10.00 percent. The flag is raised first so DESCONTO does not
                         // recompute the fixed amount. Both fields are rounded to 2 places, so a
                         // round trip can drift by a cent.
-                        DESCONTO = Math.Round(DESCONTO_VALORFIXO / VALOR_TOTAL * 100m, 2);
+                        if (VALOR_TOTAL != 0m)
+                            DESCONTO = Math.Round(DESCONTO_VALORFIXO / VALOR_TOTAL * 100m, 2);
                         desconto_Invert = false;
                     }
                 }
