@@ -24,10 +24,9 @@ namespace commerce.ViewModels.Pedidos
 			Title = commerce.Resources.AppResources.Total;
 
 			int ctdd = TerminalParams.Instance.getInt(Definicao.QUANTIDADE_CASAS_DECIMAIS_QUANTIDADE);
-			// Zero places gives an integer-only pattern; n places gives n+1 zeros, so 2 gives
-			// "000". Because only '0' digits are used, no decimal separator appears, which makes
-			// the count of zeros a minimum digit width rather than a number of decimals.
-			string strFormat = new String('0', ctdd == 0 ? 0 : ctdd + 1);
+			// Zero places gives an integer-only pattern; n places gives n zeros after the decimal
+			// separator, so 2 gives "0.00".
+			string strFormat = ctdd == 0 ? "0" : "0." + new String('0', ctdd);
 
 			// Rows follow the dictionary's enumeration order, not a fixed operation order. Keys
 			// that match none of the five known operations are skipped without a row.
