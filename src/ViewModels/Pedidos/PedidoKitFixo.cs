@@ -330,12 +330,12 @@ namespace commerce.ViewModels.Pedidos
                     // Converts the absolute amount into a whole percentage of the kit total so it
                     // can be checked against DESCMAX/ACRESMAX. For example, 15 off a total of 200
                     // gives floor(7.5) = 7. For a surcharge, -15 gives floor(-7.5) = -8.
-                    desconto = decimal.Floor(100 * descontoAbs / somaKitprom);
+                    desconto = somaKitprom != 0 ? decimal.Floor(100 * descontoAbs / somaKitprom) : 0;
                     // This spreads the absolute amount evenly over every unit of every item, not
                     // by price. For example, 15 over 30 units gives 0.5 per unit.
                     // AdicionaProdutosDoKit later subtracts this value from each unit price, so it
                     // has to be set before that call.
-                    _descontoAbsUnit = descontoAbs / somaTotKitprom;
+                    _descontoAbsUnit = somaKitprom != 0 && somaTotKitprom != 0 ? descontoAbs / somaTotKitprom : 0;
                     // A small amount can floor to 0 and would then skip validation entirely.
                     // Forcing 0.01 keeps it subject to the discount check.
                     if (desconto == 0 & _descontoAbsUnit != 0)
