@@ -65,6 +65,7 @@ namespace commerce.ViewModels
 		}
 
 		TaskCompletionSource<Filtro> completitionSource;
+		bool resultadoIniciado;
 
 		Guid _tppedidostatus_id;
 
@@ -353,11 +354,12 @@ namespace commerce.ViewModels
 
 		async void SetResult(Filtro ret)
 		{
-			// Guards against a second result: once a result is set, a later tap or back press
+			// Guards against a second result: once a result has started, a later tap or back press
 			// neither pops the modal again nor calls SetResult on the completed source, which
 			// would throw.
-			if (completitionSource.Task.Status == TaskStatus.RanToCompletion)
+			if (resultadoIniciado || completitionSource.Task.Status == TaskStatus.RanToCompletion)
 				return;
+			resultadoIniciado = true;
 
 			// The modal is popped before the result is delivered, so the caller continues only
 			// after this screen has left the stack.
