@@ -866,9 +866,9 @@ namespace commerce.ViewModels
         {
             get
             {
-                // First throws when no grade matches this product. The ?? fallback only covers a
-                // null DESCRICAO.
-                var grade = ProdutosGrades.First(m => m.PRODUTO_ID == PRODUTO_ID.ToString());
+                // When no grade matches this product, or DESCRICAO is null, the ?? fallback gives
+                // the not-available text.
+                var grade = ProdutosGrades.FirstOrDefault(m => m.PRODUTO_ID == PRODUTO_ID.ToString());
                 return grade?.DESCRICAO ?? AppResources.ND;
             }
         }
@@ -892,6 +892,7 @@ namespace commerce.ViewModels
                 if (obj is ProdutoFoto foto)
                 {
                     ProdutoImagem = foto.ProdutoImagem;
+                    Notify(() => ProdutoImagem);
                     Notify(() => ProdutosImagens);
                     // Forces a young-generation collection after switching photos, to release the
                     // previous image sooner.
