@@ -147,7 +147,7 @@ namespace commerce.ViewModels
                         }
                         else if (S.Instance.FiltroComAgrupagmento && S.Instance.Pedido.Any(c => c.CODIGOALT == this.CODIGOALT))
                         {
-                            var prod = S.Instance.Pedido.Single(c => c.CODIGOALT == this.CODIGOALT);
+                            var prod = S.Instance.Pedido.First(c => c.CODIGOALT == this.CODIGOALT);
                             cor = S.CorProdutoOperacao(prod, false);
                         }
                         else
