@@ -546,9 +546,9 @@ namespace commerce.ViewModels.Produtos
                 dic.Add(DocMap.SubGrupoProd, _subgrupo);
                 dic.Add(DocMap.Kit, ID_KITPROMO);
                 DicExtension.Add(dic, DocMap.KitTipo_Tipo_Itm, ID_KITPROMO_tipo);
-                dic.Add(DocMap.CLIENTE_ID, Data.Instance.Orcamento ? Data.Instance.ORCAMENTO.CLIENTE_ID: Data.Instance.PEDIDO.CLIENTE_ID);
+                dic[DocMap.CLIENTE_ID] = Data.Instance.Orcamento ? Data.Instance.ORCAMENTO.CLIENTE_ID: Data.Instance.PEDIDO.CLIENTE_ID;
                 dic.Add(DocMap.MixBasico, ID_MIXBASICO);
-                dic.Add(DocMap.Favorito, ID_FAVORITO);
+                dic[DocMap.Favorito] = ID_FAVORITO;
 
                 if (ItemsControlProduto != null)
                 {
