@@ -257,8 +257,8 @@ namespace a
                     PU = Produto.PrecoTab > Decimal.Zero ? (100 - 100 * PRECOUNIT / Produto.PrecoTab).TruncateDigits(2) : Decimal.Zero;
                     // Because the discount was just refreshed from the new unit price, the ST
                     // price follows it. When the derived discount is zero, the ST price becomes
-                    // zero rather than the table ST price, unlike in the DESCONTO setter.
-                    pB = DESCONTO != Decimal.Zero ? ((Decimal.One - (DESCONTO / 100)) * Produto.PrecoTabST).TruncateDigits(2) : Decimal.Zero;
+                    // the table ST price, as in the DESCONTO setter.
+                    pB = DESCONTO != Decimal.Zero ? ((Decimal.One - (DESCONTO / 100)) * Produto.PrecoTabST).TruncateDigits(2) : Produto.PrecoTabST;
                     T();
                 }
             }
