@@ -25,13 +25,14 @@ namespace commerce.ViewModels.Produtos
 
         /// <summary>
         /// Does nothing unless the screen was opened through Result(). The modal is popped before
-        /// the awaiting caller is resumed; a second call would fault because the task is already
-        /// completed.
+        /// the awaiting caller is resumed; a second call does nothing until Result() opens the
+        /// screen again.
         /// </summary>
         public async void setResult(Promocao promocao)
         {
             if (modal)
             {
+                modal = false;
                 await base.a().PopModalAsync();
                 resultado.SetResult(promocao);
             }
