@@ -219,12 +219,15 @@ namespace commerce.ViewModels.Relatorios
 			return null;
 		}
 
+		bool Fechando = false;
+
 		async void CloseRelatorio(object cliente)
 		{
 			// The modal is only popped while the result is still pending, so a second close does
 			// not pop another page.
-			if (RelatorioResult.Task.Status != TaskStatus.RanToCompletion)
+			if (RelatorioResult.Task.Status != TaskStatus.RanToCompletion && !Fechando)
 			{
+				Fechando = true;
 				await PopModalAsync();
 			}
 
