@@ -35,12 +35,12 @@ namespace commerce.ViewModels.Relatorios.Dashboard
 
                     // Only rows whose Item4 and Item5 are both the default DateTime (year 1) are
                     // kept. Each group becomes (category, list of monthly values), months
-                    // formatted with the current culture's year-month pattern and sorted as
-                    // strings.
+                    // formatted with the current culture's year-month pattern and sorted by
+                    // date.
                     return items.ToList().Where(w => w.Item4.Year == 1 && w.Item5.Year == 1).GroupBy(l => new Tuple<string>(l.Item2)).Select(s => new
-                    Tuple<string, List<Tuple<string, decimal, decimal, decimal>>>(s.Key.Item1, s.Select(ss => new Tuple<string, decimal,
+                    Tuple<string, List<Tuple<string, decimal, decimal, decimal>>>(s.Key.Item1, s.OrderBy(o => o.Item3).Select(ss => new Tuple<string, decimal,
                         decimal, decimal>(ss.Item3.ToString(System.Globalization.DateTimeFormatInfo.CurrentInfo.YearMonthPattern),
-                        ss.Item6, ss.Item7, ss.Item8)).OrderBy(o => o.Item1).ToList()))
+                        ss.Item6, ss.Item7, ss.Item8)).ToList()))
                         .ToList<object>();
                 });
             }
