@@ -145,7 +145,7 @@ namespace commerce.ViewModels.Relatorios.Metas {
                                 d.Item1, d.Item2, d.Item3, new DateTime(d.Item4.Year, d.Item4.Month, 1), d.Item5, d.Item6,
                                 d.Item7, d.Item8, d.Item9, e.Item2))
                         .Where(d => d.Item5.Year == 1 && d.Item6.Year == 1).GroupBy(d =>
-                            new {Vendedor = d.Item2, Meta = d.Item3, Fracao = d.Item10})
+                            new {Vendedor = d.Item2, Meta = d.Item10, Fracao = d.Item3})
                         .Select(d => new
                             {
                                 d.Key.Vendedor, d.Key.Meta, d.Key.Fracao,
