@@ -68,7 +68,8 @@ namespace commerce.ViewModels.Relatorios.Servidor
 						// Field 2 feeds the second series. It is parsed like field 1, and a failed
 						// parse leaves 0.
 						double yVal2 = 0;
-						double.TryParse (parte [2], NumberStyles.Float, CultureInfo.InvariantCulture, out yVal2);
+						if (parte.Length > 2)
+							double.TryParse (parte [2], NumberStyles.Float, CultureInfo.InvariantCulture, out yVal2);
 						ItemSource2.Add (new ChartDataPoint (parte [0], yVal2));
 					}
 				}
