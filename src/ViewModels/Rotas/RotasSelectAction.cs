@@ -45,6 +45,7 @@ namespace commerce.ViewModels.Rotas
         public CLIENTE CLIENTE { get; set; }
 
         private bool cancellable;
+        private bool _acaoEnding;
 
         /// <summary>
         /// Completed exactly once by EndActionTask; Result() awaits it, so the caller blocks until
@@ -204,8 +205,9 @@ namespace commerce.ViewModels.Rotas
         {
             // Guards against a second tap popping the modal twice or calling SetResult twice,
             // which would throw.
-            if (_acaoTask.Task.Status != TaskStatus.RanToCompletion)
+            if (!_acaoEnding && _acaoTask.Task.Status != TaskStatus.RanToCompletion)
             {
+                _acaoEnding = true;
                 // The modal is popped before the result is set, so the caller resumes with this
                 // page already closed.
                 await GetNavigation().PopModalAsync();
