@@ -105,10 +105,10 @@ namespace commerce.ViewModels.Rotas
                     Catcliente = db.Find<CATCLIENTE>(catcli);
 
                 // Setting Uf above already loaded the cities when it changed, so this only runs
-                // when no state was given.
+                // when no state was given or found.
                 if (CidadesItemsSource == null)
                 {
-                    if (uf != Guid.Empty)
+                    if (Uf != null)
                         CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(sSqlGetCidadesByUF, Uf.UF_ID);
                     else
                         CidadesItemsSource = db.Query<commerce.Infrastructure.Tuple<String>>(sSqlGetCidades);
