@@ -257,10 +257,9 @@ namespace commerce.Controls
                 NavPage = new WeakReference<NavigationPage>(nav);
 
                 nav.Popped -= HandlePagePopped;
-                // Pushed is only detached here, never attached, so HandlePagePushed runs only if
-                // attached elsewhere.
                 nav.Pushed -= HandlePagePushed;
                 nav.Popped += HandlePagePopped;
+                nav.Pushed += HandlePagePushed;
             }
         }
 
