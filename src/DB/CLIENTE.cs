@@ -36,7 +36,7 @@ namespace commerce.DB
         public string CNPJ_FORMATADO { get {
                 if (string.IsNullOrEmpty(CNPJ)) return string.Empty;
 
-                // Both known lengths, 14 and 11, pick the same resource format; any other length
+                // A length of 14 takes the CNPJ format and 11 the CPF format; any other length
                 // keeps this default.
                 string cnpjFormat = NdUtils.getCnpj;
                 if (CNPJ.Length == 14)
@@ -46,7 +46,7 @@ namespace commerce.DB
 
                 if (CNPJ.Length == 11)
                 {
-                    cnpjFormat = AppResources.db_cliente_cnpj_format;
+                    cnpjFormat = AppResources.db_cliente_cpf_format;
                 }
 
                 // Parsing to long drops leading zeros, so the format string must pad digits back;

@@ -228,8 +228,8 @@ namespace commerce.ViewModels.Clientes
             {
                 var cnpj = CNPJ;
 
-                // A null or empty value shows ND. A length of 14 or 11 picks the same resource
-                // format. Any other length leaves the format empty, so string.Format returns an
+                // A null or empty value shows ND. A length of 14 picks the CNPJ format and 11 the
+                // CPF format. Any other length leaves the format empty, so string.Format returns an
                 // empty string.
                 if (string.IsNullOrEmpty(cnpj)) return ND;
 
@@ -242,7 +242,7 @@ namespace commerce.ViewModels.Clientes
 
                 if (cnpj.Length == 11)//Cpf
                 {
-                    format = AppResources.db_cliente_cnpj_format;
+                    format = AppResources.db_cliente_cpf_format;
 
                 }
                 // A value with non-digit characters such as punctuation is shown as stored.
