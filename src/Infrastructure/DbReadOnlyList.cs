@@ -265,10 +265,10 @@ namespace commerce.Infrastructure
 
         public void CopyTo(T[] array, int arrayIndex)
         {
-            // Fills the array starting at position 0, which loads every row.
+            // Fills the array starting at arrayIndex, which loads every row.
             for (int i = 0; i < Count; i++)
             {
-                array[i] = this[i];
+                array[arrayIndex + i] = this[i];
             }
         }
 
