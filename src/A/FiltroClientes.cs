@@ -189,11 +189,11 @@ namespace A
 				if (holding != Guid.Empty)
 					Holding = instance.Find<HOLDING>(holding);
 
-                // This is normally still null here only when no state was given; when a state was
+                // This is still null here only when no state was given or found; when a state was
                 // found, the Uf setter has already filled it.
                 if (CidadesItemsSource == null)
 				{
-                    if (uf != Guid.Empty)
+                    if (Uf != null)
                         CidadesItemsSource = instance.Query<commerce.Infrastructure.Tuple<string>>(
                             @"SELECT cidade AS Item1, cod_ibge AS Item2
                                 FROM CIDADES 
