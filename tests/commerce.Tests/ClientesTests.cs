@@ -81,6 +81,34 @@ namespace commerce.Tests
                 TerminalParams.Reload();
             }
         }
+
+        [Fact]
+        public void An_eleven_digit_document_is_shown_as_a_CPF()
+        {
+            Assert.Equal("529.982.247-25", new DB.CLIENTE_PND { CNPJ = "52998224725" }.CNPJ_FORMATADO);
+            Assert.Equal("052.982.247-25", new DB.CLIENTE { CNPJ = "05298224725" }.CNPJ_FORMATADO);
+        }
+
+        [Fact]
+        public void The_details_page_keeps_the_bills_of_a_client_with_no_more_bills_than_the_list_limit()
+        {
+            RotasKmTests.Parametros(("LIST_TITULOS_QTD_ITENS", 3));
+            try
+            {
+                var secao = new TableSection { new TextCell() };
+                var tabela = new TableView { Root = new TableRoot { secao } };
+                secao.BindingContext = new ClienteTitulos { Titulos = new List<ClienteTitulo> { new ClienteTitulo { VALOR = 10m }, new ClienteTitulo { VALOR = 20m } } };
+                var pagina = (Cliente_DetalhesPage)RuntimeHelpers.GetUninitializedObject(typeof(Cliente_DetalhesPage));
+                typeof(Cliente_DetalhesPage).GetMethod("ConfirmarTitulosTableSection_OnBindingContextChanged", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(pagina, new object[] { secao, EventArgs.Empty });
+
+                Assert.Same(secao, Assert.Single(tabela.Root));
+                Assert.Equal(2, secao.Count);
+            }
+            finally
+            {
+                TerminalParams.Reload();
+            }
+        }
     }
 
     public class FiltroClientesTests : IClassFixture<DatabaseFixture>
