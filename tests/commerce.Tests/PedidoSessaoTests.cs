@@ -4,6 +4,8 @@ using System.Linq;
 using A;
 using commerce.DB;
 using commerce.Models.Pedidos;
+using commerce.Sincronizer;
+using commerce.Terminal;
 using commerce.ViewModels.Pedidos;
 using Nextdata.Extensions;
 using Xunit;
@@ -152,6 +154,21 @@ namespace commerce.Tests
             Assert.Equal(hoje.AddDays(1), semCondicao.Single().Data);
             Assert.Equal(80m, semCondicao.Single().Valor);
             Assert.Equal(2, semCondicao.Single().Subpedido);
+        }
+
+        [Fact]
+        public void The_delivery_summary_shows_the_chosen_delivery_time()
+        {
+            RotasKmTests.Parametros((SIS_CLIENTE_DSP_HORAENTREGA.Key, "T"));
+            try
+            {
+                S.DisposeInstance();
+                Assert.Equal("14:30", new PedidoOpcoesDeEntrega { Data = new DateTime(2031, 1, 6), Hora = new TimeSpan(14, 30, 0) }.ToString());
+            }
+            finally
+            {
+                TerminalParams.Reload();
+            }
         }
 
         [Fact]
