@@ -29,12 +29,13 @@ namespace commerce.DB
         public string CNPJ { get; set; }
 
         /// <summary>
-        /// Throws when CNPJ is non-numeric or longer than long can hold, because long.Parse is
-        /// unguarded here, unlike CLIENTE_PND.
+        /// A non-numeric CNPJ, e.g. one stored with punctuation, is returned as stored, as in
+        /// CLIENTE_PND.
         /// </summary>
         [Ignore]
         public string CNPJ_FORMATADO { get {
                 if (string.IsNullOrEmpty(CNPJ)) return string.Empty;
+                if (!long.TryParse(CNPJ, out long cnpj)) return CNPJ;
 
                 // A length of 14 takes the CNPJ format and 11 the CPF format; any other length
                 // keeps this default.
@@ -51,7 +52,7 @@ namespace commerce.DB
 
                 // Parsing to long drops leading zeros, so the format string must pad digits back;
                 // "00123456000199" reaches it as 123456000199.
-                return string.Format(cnpjFormat, long.Parse(CNPJ));
+                return string.Format(cnpjFormat, cnpj);
             } }
 
         [MaxLength(50)]
