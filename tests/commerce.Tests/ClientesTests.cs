@@ -56,6 +56,21 @@ namespace commerce.Tests
         }
 
         [Fact]
+        public async Task A_client_document_stored_with_punctuation_is_shown_as_stored()
+        {
+            Guid cliente = 2202.ToGuid();
+            commerce.Util.Database.GetConnection().InsertOrReplace(new DB.CLIENTE { CLIENTE_ID = cliente, CNPJ = "11.222.333/0001-81" });
+            var vm = (Cliente)RuntimeHelpers.GetUninitializedObject(typeof(Cliente));
+            typeof(Infrastructure.Mvvm.AsyncBindableBase).GetField("property", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, new Infrastructure.Mvvm.AsyncPropertyHelper(_ => { }));
+            vm.CLIENTE_ID = cliente;
+            for (int i = 0; i < 500 && vm.CNPJ == null; i++)
+                await Task.Delay(20);
+
+            Assert.Equal("11.222.333/0001-81", vm.CNPJ_FORMATADO);
+            Assert.Equal("11.222.333/0001-81", commerce.Util.Database.GetConnection().Get<DB.CLIENTE>(cliente).CNPJ_FORMATADO);
+        }
+
+        [Fact]
         public async Task A_pending_client_with_a_wrong_document_or_a_phone_without_area_code_is_not_saved()
         {
             // Document (2) and phone (6) enabled and required; the document may be a CPF.
