@@ -129,6 +129,17 @@ namespace commerce.Tests
         }
 
         [Fact]
+        public void Back_pressed_while_the_km_screen_closes_does_not_close_it_again()
+        {
+            var navegacao = new PopLento();
+            var vm = PedidoTelasTests.NovaVm<KmViewModel>(navegacao, ("isModal", true), ("taskCompletion", new TaskCompletionSource<bool>()));
+            typeof(KmViewModel).GetMethod("Toolbar_CancelCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, new object[] { null });
+            vm.OnBackButtonPressed(null, EventArgs.Empty);
+            navegacao.Fim.SetResult(true);
+            Assert.Equal(1, navegacao.Pops);
+        }
+
+        [Fact]
         public void Gps_distance_is_in_kilometres()
         {
             Assert.Equal(0, Util.Util.Distancia(-23.55, -46.63, -23.55, -46.63), 6);
