@@ -23,10 +23,10 @@ namespace commerce
         {
             InitializeComponent ();
 
-            // Example: with 2 decimal places the format string is "00000", since the pad length is
+            // Example: with 2 decimal places the format string is "#0.00", since the pad length is
             // places plus three.
             int casasDecimais = TerminalParams.Instance.getInt(PARAMETROS.UNIDADEMEDIDA_CASASDECIMAIS);
-            string format = "0".PadRight(casasDecimais + 3, '0');
+            string format = "#0.".PadRight(casasDecimais + 3, '0');
 
             var grupos = new List<PRODGRUPO>();
             SQLiteConnectionWithLock db = Database.GetConnection(false);
