@@ -140,9 +140,7 @@ namespace commerce.ViewModels
 
                         if (produto)
                         {
-                            // Single throws if the open order holds this product more than once;
-                            // the Any check above only guards against none.
-                            var prod = S.Instance.Pedido.Single(c => c.ID_PRODUTO == this.PRODUTO_ID);
+                            var prod = S.Instance.Pedido.First(c => c.ID_PRODUTO == this.PRODUTO_ID);
                             cor = S.CorProdutoOperacao(prod, false);
                         }
                         else if (S.Instance.FiltroComAgrupagmento && S.Instance.Pedido.Any(c => c.CODIGOALT == this.CODIGOALT))
