@@ -131,5 +131,34 @@ namespace commerce.Tests
             var linha = Raw.Query<Linha>($"SELECT {campos} FROM {de} WHERE PRODUTO.PRODUTO_ID = ?", tab, 1701.ToGuid()).Single();
             Assert.Equal((5m, 5m, "Bebidas"), (linha.PRECO, linha.PRODUTO_ESTOQUE_ORDER, linha.GP_DESCRICAO));
         }
+
+        [Fact]
+        public void A_catalogue_row_takes_the_colour_of_the_first_order_line_of_its_product_or_code()
+        {
+            var s = S.Abre(new CLIENTE { CLIENTE_ID = 1750.ToGuid() }, false);
+            try
+            {
+                // Grouped by code, with the product sold and exchanged: two lines of one product and code.
+                s.FiltroComAgrupagmento = true;
+                foreach (var operacao in new[] { commerce.Models.Pedidos.Operacao.Venda, commerce.Models.Pedidos.Operacao.Troca })
+                {
+                    var item = new commerce.Models.Pedidos.PedidoProduto { ID_PEDPRODOPERACAO = operacao };
+                    typeof(commerce.Models.Pedidos.PedidoProduto).GetField("_produto", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(item, new PRODUTO { PRODUTO_ID = 1751.ToGuid(), CODIGOALT = "K5" });
+                    s.Produtos.Add(item);
+                }
+                ProdutoLst Fila(int id)
+                {
+                    var fila = (ProdutoLst)RuntimeHelpers.GetUninitializedObject(typeof(ProdutoLst));
+                    (fila.PRODUTO_ID, fila.CODIGOALT) = (id.ToGuid(), "K5");
+                    return fila;
+                }
+                Assert.Equal(Xamarin.Forms.Color.Gray, Fila(1751).COR);
+                Assert.Equal(Xamarin.Forms.Color.Gray, Fila(1752).COR);
+            }
+            finally
+            {
+                S.DisposeInstance();
+            }
+        }
     }
 }
