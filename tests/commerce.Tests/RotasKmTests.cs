@@ -101,42 +101,31 @@ namespace commerce.Tests
             }
         }
 
-        // Closing the modal takes a while: each pop stays pending until Fim completes.
-        class PopLento : INavigationService
-        {
-            public int Pops;
-            public readonly TaskCompletionSource<bool> Fim = new TaskCompletionSource<bool>();
-            public Task SetMainPageAsync(Common.PageName pageName, object param = null, bool showTitle = true) => Task.CompletedTask;
-            public Task PushAsync(Common.PageName pageName, object param = null, bool showTitle = true) => Task.CompletedTask;
-            public Task PushModalAsync(Common.PageName pageName, object param = null, bool showTitle = true) => Task.CompletedTask;
-            public Task PopAsync() => Task.CompletedTask;
-            public Task PopModalAsync() { Pops++; return Fim.Task; }
-            public Task PopToRootAsync() => Task.CompletedTask;
-        }
-
         [Fact]
         public async Task A_second_tap_while_the_action_picker_closes_pops_nothing_and_the_first_action_is_the_result()
         {
-            var navegacao = new PopLento();
+            var fim = new TaskCompletionSource<bool>();
+            var navegacao = new PedidoTelasTests.Navegacao { Fechando = fim.Task };
             var acao = new TaskCompletionSource<RotasSelectAction.AcaoSelecionada>();
             var vm = PedidoTelasTests.NovaVm<RotasSelectAction>(navegacao, ("_acaoTask", acao));
             var detalhes = typeof(RotasSelectAction).GetMethod("DetalhesCliente", BindingFlags.NonPublic | BindingFlags.Instance);
             detalhes.Invoke(vm, null);
             detalhes.Invoke(vm, null);
-            Assert.Equal(1, navegacao.Pops);
-            navegacao.Fim.SetResult(true);
+            Assert.Equal(1, navegacao.Fechadas);
+            fim.SetResult(true);
             Assert.Equal(RotasSelectAction.AcaoSelecionada.Detalhes, await acao.Task);
         }
 
         [Fact]
         public void Back_pressed_while_the_km_screen_closes_does_not_close_it_again()
         {
-            var navegacao = new PopLento();
+            var fim = new TaskCompletionSource<bool>();
+            var navegacao = new PedidoTelasTests.Navegacao { Fechando = fim.Task };
             var vm = PedidoTelasTests.NovaVm<KmViewModel>(navegacao, ("isModal", true), ("taskCompletion", new TaskCompletionSource<bool>()));
             typeof(KmViewModel).GetMethod("Toolbar_CancelCommand", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, new object[] { null });
             vm.OnBackButtonPressed(null, EventArgs.Empty);
-            navegacao.Fim.SetResult(true);
-            Assert.Equal(1, navegacao.Pops);
+            fim.SetResult(true);
+            Assert.Equal(1, navegacao.Fechadas);
         }
 
         [Fact]
