@@ -48,7 +48,7 @@ namespace commerce.Pages.Sistema
         {
             using (UserDialogs.Instance.Loading(AppResources.AguardeElipsis))
             {
-                await global::A.e.A();
+                await global::A.Backup.Executar();
             }
         }
 

@@ -159,7 +159,7 @@ namespace commerce.ViewModels.Pedidos
         async void BackupSistema()
         {
             using (UserDialogs.Instance.Loading(AppResources.AguardeElipsis))
-                await global::A.e.A();
+                await Backup.Executar();
         }
 
         internal async Task AccessKitPromUser(Guid? idKitProm = null)

@@ -16,13 +16,13 @@ namespace A
     using commerce.Util;
     using Newtonsoft.Json;
 
-    internal static class e
+    internal static class Backup
     {
         /// <summary>
         /// Runs in the background. It stops data sync, backs up one database, waits, then backs up
         /// the other.
         /// </summary>
-        internal static Task A()
+        internal static Task Executar()
         {
             return Task.Run(async () =>
             {
