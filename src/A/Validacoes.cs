@@ -77,7 +77,7 @@ namespace A
             {
                 return true;
             }
-            var ultimaSincronizacao = h.GetDatetime(aka.bje.bx());
+            var ultimaSincronizacao = ControlInfo.GetDatetime(aka.bje.bx());
             // A device that has never synced passes both sync-period rules.
             if ( ultimaSincronizacao != DateTime.MinValue)
             {
@@ -141,7 +141,7 @@ namespace A
                 return true;
             }
 
-            var ultimaSincronizacao = h.GetDatetime(aka.bje.bx());
+            var ultimaSincronizacao = ControlInfo.GetDatetime(aka.bje.bx());
             // A device that has never synced may work regardless of the next-sync time.
             if (ultimaSincronizacao == DateTime.MinValue)
             {
@@ -149,7 +149,7 @@ namespace A
             }
 
             // Work is allowed only once the stored next-sync time has been reached.
-            return DateTime.Now >= h.GetDatetime(aka.bje.Cy());
+            return DateTime.Now >= ControlInfo.GetDatetime(aka.bje.Cy());
         }
 
         internal static bool VerificaVersaoMinima()

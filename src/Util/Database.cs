@@ -12,6 +12,7 @@ using Microsoft.AppCenter.Analytics;
 using commerce.Infrastructure.SQLite;
 using commerce.Util;
 using commerce.DB;
+using A;
 using SQLiteConnectionWithLock = commerce.Infrastructure.SQLite.SQLiteConnectionWithLock;
 using SQLiteAsyncConnection = commerce.Infrastructure.SQLite.SQLiteAsyncConnection;
 
@@ -410,10 +411,10 @@ namespace commerce.Util
             if (x.ContainsKey("ValorInt")) {
                 // Json.NET reads JSON integers as long and ISO dates as DateTime, so these casts
                 // match the boxed types the serializer produces.
-                A.h.SetControlInfo("ValorInt", (long)x["ValorInt"]);
+                ControlInfo.SetControlInfo("ValorInt", (long)x["ValorInt"]);
             }
             if (x.ContainsKey("ValorDateTime")) {
-                A.h.SetControlInfo("ValorDateTime", (DateTime)x["ValorDateTime"]);
+                ControlInfo.SetControlInfo("ValorDateTime", (DateTime)x["ValorDateTime"]);
             }
         }
 #endregion

@@ -9,7 +9,7 @@ using commerce.Util;
 using commerce.ViewModels.Pedidos;
 using static commerce.Terminal.TerminalParams;
 using Validacoes = A.Validacoes;
-using ControlInfo = A.h;
+using ControlInfo = A.ControlInfo;
 using TituloStatus = A.TituloStatus;
 using Nextdata.Extensions;
 using Plugin.TextToSpeech;

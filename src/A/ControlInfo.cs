@@ -5,7 +5,7 @@ using commerce.Util;
 
 namespace A
 {
-    internal static class h
+    internal static class ControlInfo
     {
         private static readonly object locker = new object();
 
