@@ -60,7 +60,7 @@ namespace commerce.Models.Pedidos
         // Its parts under the short names other callers use.
         internal int A() => SUBPEDIDO;
         internal bool A(out string mensagemDeErro) => ValidaRegrasDeDescontoDoSubpedido(out mensagemDeErro);
-        internal global::A.T C() => Negociacao();
+        internal PedidoProdutoNegociacao C() => Negociacao();
         internal Guid E() => EstoqueLocDoSubpedido();
         internal Guid d() => RepresentanteDoSubPedido();
         internal PedidoSubpedidoAssociacoes b() => Pesquisa();
@@ -97,18 +97,18 @@ namespace commerce.Models.Pedidos
             return _pesquisa ?? (_pesquisa = new PedidoSubpedidoAssociacoes(this));
         }
 
-        private global::A.T _produtoNegociacao;
+        private PedidoProdutoNegociacao _produtoNegociacao;
 
 
         /// <summary>
         /// Objeto auxiliar utilizado para criar a tela de opções de faturamento e para validar condições de pagamento.
         /// </summary>
-        /// <returns>O objeto auxiliar <see cref="global::A.T"/> para manipular os dados ligados à tela Opções de faturamento.</returns>
-        internal global::A.T Negociacao()
+        /// <returns>O objeto auxiliar <see cref="PedidoProdutoNegociacao"/> para manipular os dados ligados à tela Opções de faturamento.</returns>
+        internal PedidoProdutoNegociacao Negociacao()
         {
             // The negotiation helper is created once and reused. Totals requested through it are
             // recomputed by its own members and are not cached here.
-            return _produtoNegociacao ?? (_produtoNegociacao = new global::A.T(this));
+            return _produtoNegociacao ?? (_produtoNegociacao = new PedidoProdutoNegociacao(this));
         }
 
         /// <summary>

@@ -10,7 +10,7 @@ namespace A
     using System.Collections.Generic;
     using System.Linq;
 
-    internal class T : Base
+    internal class PedidoProdutoNegociacao : Base
     {
         private WeakReference<PedidoSubpedido> subpedido;
         private List<Guid> operacoesPermitidas;
@@ -32,7 +32,7 @@ namespace A
             }
         }
 
-        internal T(PedidoSubpedido pedido) => 
+        internal PedidoProdutoNegociacao(PedidoSubpedido pedido) => 
 
             this.subpedido = new WeakReference<PedidoSubpedido>(pedido);
 
@@ -188,7 +188,7 @@ namespace A
 
         /// <summary>
         /// This list is built once per instance and cached. Configuration changes made later are
-        /// not seen until a new T is created.
+        /// not seen until a new PedidoProdutoNegociacao is created.
         /// </summary>
         private List<Guid> OperacoesPermitidas
         {
