@@ -454,7 +454,7 @@ namespace commerce.ViewModels.Pedidos
                         switch ((Gateway)sp.OpcoesDeFaturamento().Condicao.GATEWAYPAGAMENTO)
                         {
                             case Gateway.PagSeguro:
-                                gatewayConectado = await global::A.E.A(sp);
+                                gatewayConectado = await PagSeguroPedido.CriePedido(sp);
                                 break;
                             // PayPal is not processed yet. Choosing it always aborts the save with
                             // a notice.

@@ -18,7 +18,7 @@ namespace A
     using commerce.Util;
     using Xamarin.Forms;
 
-    internal class E
+    internal class PagSeguroPedido
     {
         internal static string BD = TerminalParams.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitcggjcj());
         internal static string Bd = TerminalParams.Instance.getString(akangjeogf.igikdgkffbcgga.appcollclgojkjitegggbdcgfi());
@@ -31,7 +31,7 @@ namespace A
         /// Opens a gateway checkout for the sub-order, stores the returned token and date on it,
         /// then waits for the web view result. Returns false on any failure.
         /// </summary>
-        internal static async Task<bool> A(PedidoSubpedido subpedido)
+        internal static async Task<bool> CriePedido(PedidoSubpedido subpedido)
         {
             Log.AppendLog(akangjeogf.igikdgkffbcgga.appcollclgojkjitfbff(), akangjeogf.igikdgkffbcgga.appcollclgojkjitahbfbf(), akangjeogf.igikdgkffbcgga.appcollclgojkjitegac(), 42);
             // The loading dialog is disposed in the finally block, so every return path closes it.
