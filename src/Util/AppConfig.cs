@@ -530,7 +530,7 @@ namespace commerce.Terminal
         public const string bottao_tutorial_auth_token = nameof(bottao_tutorial_auth_token);
         public const string VENDEDOR_ID_ACESSO_VENDAS = nameof(VENDEDOR_ID_ACESSO_VENDAS);
         public const string ID_INSTALACAO = nameof(ID_INSTALACAO);
-        // Price list (a.aA) and its product detail.
+        // Price list (a.PedidoListaPrecosViewModel) and its product detail.
         public const string PED_PROD_ESTOQUEZERAR = nameof(PED_PROD_ESTOQUEZERAR);
         public const string PED_QNTSALTAR = nameof(PED_QNTSALTAR);
         public const string PED_QNTSALTARQTDE = nameof(PED_QNTSALTARQTDE);

@@ -502,7 +502,7 @@ namespace commerce.ViewModels
             // model. Any of them may be empty, meaning unfiltered.
             if (vm.mEtapa == Etapas.Produtos)
             {
-                var viewModel = new global::a.aA(isEdit: false, isTransferencia: false);
+                var viewModel = new global::a.PedidoListaPrecosViewModel(isEdit: false, isTransferencia: false);
 
                 viewModel.Load(vm.mRepres, vm.mGrupo, vm.mSubgrupo, vm.Historico);
 

@@ -405,7 +405,7 @@ namespace commerce.Models.Pedidos
         }
 
         /// <summary>
-        /// The results the price list's add step (a.aA.z) switches on. The ones it handles in its
+        /// The results the price list's add step (a.PedidoListaPrecosViewModel.z) switches on. The ones it handles in its
         /// own way are the validator's codes under the names it gives them; its other cases name
         /// results this validator does not give, and any code without a name here is shown with
         /// its PedidoErros message.

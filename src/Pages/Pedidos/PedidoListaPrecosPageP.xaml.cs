@@ -15,7 +15,7 @@ namespace commerce.Pages.Pedidos
         {
             // Returning true after running BackCommand stops the default navigation, so the view
             // model decides whether to leave.
-            var vm = BindingContext as global::a.aA;
+            var vm = BindingContext as global::a.PedidoListaPrecosViewModel;
 
             if (vm != null)
             {
@@ -31,7 +31,7 @@ namespace commerce.Pages.Pedidos
         {
             base.OnBindingContextChanged();
 
-            var viewModel = BindingContext as global::a.aA;
+            var viewModel = BindingContext as global::a.PedidoListaPrecosViewModel;
 
             if (viewModel != null)
             {

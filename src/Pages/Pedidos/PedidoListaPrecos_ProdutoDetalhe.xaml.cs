@@ -15,7 +15,7 @@ namespace commerce.Pages.Pedidos
     public partial class PedidoListaPrecos_ProdutoDetalhe : ScrollView
     {
         // Captions, colours and formats of the rows built below, and their binding paths into the
-        // price list (a.aA) and its Produto. The product view model carries no category, weight,
+        // price list (a.PedidoListaPrecosViewModel) and its Produto. The product view model carries no category, weight,
         // cash price or stock before orders: those rows name members it does not have and stay empty.
         static class Strings
         {

@@ -19,7 +19,7 @@ namespace commerce.Pages.Pedidos
         /// <summary>A tapped product opens in the price list's detail and sale fields.</summary>
         private void MView_ItemTapped(object sender, commerce.Infrastructure.EventArgs<object> e)
         {
-            (BindingContext as global::a.aA)?.ProdutoDetalhesCommand.Execute(e.Value);
+            (BindingContext as global::a.PedidoListaPrecosViewModel)?.ProdutoDetalhesCommand.Execute(e.Value);
         }
     }
 }

@@ -12,7 +12,7 @@ using commerce.Common;
 
 namespace a
 {
-    partial class aA : commerce.ViewModels.Base
+    partial class PedidoListaPrecosViewModel : commerce.ViewModels.Base
     {
         public async void Adicionar(object args)
         {

@@ -251,7 +251,7 @@ namespace commerce.ViewModels.Pedidos
             }
             else
             {
-                var args = new global::a.aA(false, false);
+                var args = new global::a.PedidoListaPrecosViewModel(false, false);
 
                 args.SetKitPromo(this.currKit, 1);
 
@@ -277,7 +277,7 @@ namespace commerce.ViewModels.Pedidos
             }
             else
             {
-                var args = new global::a.aA(false, false);
+                var args = new global::a.PedidoListaPrecosViewModel(false, false);
 
                 args.SetKitPromo(this.currKit, 2);
 

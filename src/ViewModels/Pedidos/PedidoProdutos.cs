@@ -425,7 +425,7 @@ namespace commerce.ViewModels.Pedidos
 
                     }
                     else
-                        new global::a.aA(true, false).Selecionar(p);
+                        new global::a.PedidoListaPrecosViewModel(true, false).Selecionar(p);
                 }
             }
             ReleaseTapLock();

@@ -14,7 +14,7 @@ using commerce.Terminal;
 
 namespace a
 {
-    internal partial class aA
+    internal partial class PedidoListaPrecosViewModel
     {
         #region Members, Constructors
 

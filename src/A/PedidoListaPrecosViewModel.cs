@@ -41,7 +41,7 @@ using SQLiteConnectionWithLock = commerce.Infrastructure.SQLite.SQLiteConnection
 using SQLiteAsyncConnection = commerce.Infrastructure.SQLite.SQLiteAsyncConnection;
 
 namespace a {
-    internal partial class aA: commerce.ViewModels.Base {
+    internal partial class PedidoListaPrecosViewModel: commerce.ViewModels.Base {
         /// <summary>
         /// The tap lock keeps a double tap from opening two products at once. It is released after
         /// the switch even when item is null or of an unlisted type, so later taps still work.
@@ -466,7 +466,7 @@ namespace a {
 
 namespace a
 {
-    internal partial class aA : commerce.ViewModels.Base
+    internal partial class PedidoListaPrecosViewModel : commerce.ViewModels.Base
     {
         private async void AbrirFiltro()
         {
@@ -559,7 +559,7 @@ namespace a
 
 namespace a
 {
-    internal partial class aA : commerce.ViewModels.Base
+    internal partial class PedidoListaPrecosViewModel : commerce.ViewModels.Base
     {
         /// <summary>
         /// Validates the current product and, when validation allows it, adds it to the order. The
@@ -1007,7 +1007,7 @@ namespace a
     /// The price list's state, settings and commands that the pieces above read, and its
     /// construction by the order screens (new order, kit requisites or benefits, editing a line).
     /// </summary>
-    internal partial class aA : commerce.ViewModels.Base
+    internal partial class PedidoListaPrecosViewModel : commerce.ViewModels.Base
     {
         // Settings keys of the operation colours: the keys A.S.CorProdutoOperacao reads.
         static class Dictionary
@@ -1035,7 +1035,7 @@ namespace a
         /// isEdit: an order line is being changed (after it is saved the list is left).
         /// isTransferencia is kept; no caller opens a transfer yet and nothing here reads it.
         /// </summary>
-        public aA(bool isEdit, bool isTransferencia)
+        public PedidoListaPrecosViewModel(bool isEdit, bool isTransferencia)
         {
             this.isEdit = isEdit;
             this.isTransferencia = isTransferencia;
