@@ -24,10 +24,7 @@ namespace commerce.Controls.Xaml
             // property is a GridLength.
             if (keys.ContainsKey(Text))
             {
-                var tp = (serviceProvider.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget)?.TargetProperty as BindableProperty;
-                if (tp != null && tp.ReturnType == typeof(Xamarin.Forms.GridLength))
-                    return new GridLength(Convert.ToDouble(keys[Text]));
-                return keys[Text];
+                return ParaOAlvo(serviceProvider, keys[Text]);
             }
             // Prefixes are matched on a lowercased copy, but the text passed on is cut from Text
             // in its original casing.
@@ -85,20 +82,26 @@ namespace commerce.Controls.Xaml
                 }
             }
 
-            // When the target property is a GridLength, the number is wrapped as an absolute
-            // GridLength, e.g. 120 becomes GridLength(120), while the unwrapped value is what gets
-            // cached.
+            // The unwrapped value is what gets cached.
+            keys.Add(Text, value);
+            return ParaOAlvo(serviceProvider, value);
+        }
+
+        /// <summary>
+        /// When the target property is a GridLength, the number is wrapped as an absolute
+        /// GridLength, e.g. 120 becomes GridLength(120).
+        /// </summary>
+        static object ParaOAlvo(IServiceProvider serviceProvider, object value)
+        {
             var pvt = serviceProvider.GetService(typeof(IProvideValueTarget)) as IProvideValueTarget;
             if (pvt != null)
             {
                 var bp = (pvt.TargetProperty as BindableProperty);
                 if (bp != null && bp.ReturnType == typeof(Xamarin.Forms.GridLength))
                 {
-                    keys.Add(Text, value);
                     return new GridLength(Convert.ToDouble(value));
                 }
             }
-            keys.Add(Text, value);
             return value;
         }
     }
