@@ -60,9 +60,9 @@ namespace commerce.Pages.Clientes
                 }
             }
             // Completes even when no modal is popped, so a caller awaiting Result() always
-            // resumes; a second call would throw because the task is already completed, so only
-            // the tap lock guards against that.
-            _tcs.SetResult(null);
+            // resumes; a second call (the back press releases the lock first) finds the task
+            // already completed and leaves it as it is.
+            _tcs.TrySetResult(null);
         }
     }
 }
