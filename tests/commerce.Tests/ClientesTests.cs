@@ -98,6 +98,43 @@ namespace commerce.Tests
         }
 
         [Fact]
+        public async Task Brands_not_loaded_refuse_a_new_pending_client_when_brands_are_required_and_let_an_edited_client_save()
+        {
+            RotasKmTests.Parametros((nameof(TerminalParams.acrt_usrm5_motivodesc_obrigatorio), "T"));
+            try
+            {
+                var mensagens = new RotasKmTests.Mensagens();
+                T Vm<T>(T vm) where T : ViewModels.Base
+                {
+                    typeof(ViewModels.Base).GetField("<messageServices>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, mensagens);
+                    typeof(Infrastructure.Mvvm.AsyncBindableBase).GetField("property", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, new Infrastructure.Mvvm.AsyncPropertyHelper(_ => { }));
+                    return vm;
+                }
+
+                // A new pending client confirmed before its brand list has loaded.
+                var nova = Vm(PedidoTelasTests.NovaVm<ClienteEdit_Marcas>(null));
+                Assert.True(Forms.Run(async () =>
+                {
+                    Assert.Null(nova.MARCAS);
+                    Assert.False(await nova.ValidarMarcasAsync());
+                }, TimeSpan.FromSeconds(10)));
+                Assert.Equal(new[] { AppResources.ERROR_nao_e_permitido_descriminar_marca }, mensagens.Textos);
+
+                // Editing a registered client: its id names no pending record, so no brand list loads.
+                var marcas = Vm(PedidoTelasTests.NovaVm<ClienteEdit_Marcas>(null));
+                marcas.ClientePndId = 2203.ToGuid();
+                var edicao = PedidoTelasTests.NovaVm<ClienteEdit>(null, ("<Capa>k__BackingField", Vm(PedidoTelasTests.NovaVm<ClienteEdit_Capa>(null, ("_RSOCIAL", "Loja 2203")))), ("<Marcas>k__BackingField", marcas),
+                    ("<Fotos>k__BackingField", Vm(PedidoTelasTests.NovaVm<ClienteEdit_Foto>(null, ("_DELETED", new List<DB.CLIENTE_PND_FOTO>())))));
+                Assert.True(await edicao.Salvar());
+                Assert.Single(commerce.Util.Database.GetConnection().Query<DB.CLIENTE_PND>("SELECT * FROM CLIENTE_PND WHERE RSOCIAL = ?", "Loja 2203"));
+            }
+            finally
+            {
+                TerminalParams.Reload();
+            }
+        }
+
+        [Fact]
         public void An_eleven_digit_document_is_shown_as_a_CPF()
         {
             Assert.Equal("529.982.247-25", new DB.CLIENTE_PND { CNPJ = "52998224725" }.CNPJ_FORMATADO);

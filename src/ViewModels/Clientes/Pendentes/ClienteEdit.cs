@@ -62,8 +62,8 @@ namespace commerce.ViewModels.Clientes.Pendentes
                     return false;
 
                 // Keeps the IDs of the checked brands (Item3 true). They are handed to the photo
-                // check; when the brand section is hidden the list stays null.
-                marcas = Marcas.MARCAS.Where(x => x.Item3).Select(x => x.Item1).ToList();
+                // check; when the brand section is hidden or its list did not load, the list stays null.
+                marcas = Marcas.MARCAS?.Where(x => x.Item3).Select(x => x.Item1).ToList();
             }
 
             if (Fotos.IsVisible)

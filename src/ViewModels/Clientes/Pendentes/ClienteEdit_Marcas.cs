@@ -137,10 +137,10 @@ namespace commerce.ViewModels.Clientes.Pendentes
         {
 
             // Validation applies only to new registrations, and only when the setting makes it
-            // mandatory.
+            // mandatory. A list that is not loaded has no brand marked.
             if (TerminalParams.Instance.getBoolean(nameof(TerminalParams.acrt_usrm5_motivodesc_obrigatorio), false)
                 && CadastroNovo
-                && !MARCAS.Any(d => d.Item3 == true))
+                && MARCAS?.Any(d => d.Item3 == true) != true)
             {
                 await B().DisplayAlert(AppResources.Atencao,
                     AppResources.ERROR_nao_e_permitido_descriminar_marca, 
