@@ -135,6 +135,21 @@ namespace commerce.Tests
         }
 
         [Fact]
+        public void Back_leaves_a_pending_client_opened_for_viewing_and_asks_first_while_editing()
+        {
+            var navegacao = new PedidoTelasTests.Navegacao();
+            var mensagens = new RotasKmTests.Mensagens();
+            var vm = PedidoTelasTests.NovaVm<ClienteEdit>(navegacao, ("_tcs", new TaskCompletionSource<bool>()));
+            typeof(ViewModels.Base).GetField("<messageServices>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, mensagens);
+
+            Assert.Null(vm.OnBackButtonPressed(null, EventArgs.Empty));
+            _ = vm.Result();
+            Assert.True(vm.OnBackButtonPressed(null, EventArgs.Empty));
+            Assert.Equal(new[] { AppResources.msgAlertSairSemSalvar }, mensagens.Textos);
+            Assert.Equal(0, navegacao.Fechadas);
+        }
+
+        [Fact]
         public void An_eleven_digit_document_is_shown_as_a_CPF()
         {
             Assert.Equal("529.982.247-25", new DB.CLIENTE_PND { CNPJ = "52998224725" }.CNPJ_FORMATADO);

@@ -120,12 +120,13 @@ namespace commerce.ViewModels.Clientes.Pendentes
 
         /// <summary>
         /// Routes the back button through the cancel flow so unsaved edits get the same
-        /// confirmation. Returning true reports the event as handled.
+        /// confirmation. In edit mode returning true reports the event as handled; a page opened
+        /// without Result() leaves through the default back behaviour.
         /// </summary>
         internal override bool? OnBackButtonPressed(object o,EventArgs e)
         {
             Toolbar_CancelCommand(null);
-            return true;
+            return _IsToolbarEdit ? true : base.OnBackButtonPressed(o, e);
         }
 
 
