@@ -11,6 +11,7 @@ using commerce.Util;
 using commerce.Resources;
 using commerce.ViewModels.Clientes;
 using commerce.ViewModels.Clientes.Pendentes;
+using commerce.ViewModels.Services;
 using Xamarin.Forms;
 using Xunit;
 using Nextdata.Extensions;
@@ -147,6 +148,36 @@ namespace commerce.Tests
             Assert.True(vm.OnBackButtonPressed(null, EventArgs.Empty));
             Assert.Equal(new[] { AppResources.msgAlertSairSemSalvar }, mensagens.Textos);
             Assert.Equal(0, navegacao.Fechadas);
+        }
+
+        class Folhas : IMessageServices
+        {
+            public int Abertas;
+            public Task<string> DisplayActionSheet(string title, string cancel, string destruction, params string[] buttons) { Abertas++; return Task.FromResult(buttons[0]); }
+            public Task DisplayAlert(string title, string message, string cancel) => Task.CompletedTask;
+            public Task<bool> DisplayAlert(string title, string message, string accept, string cancel) => Task.FromResult(false);
+        }
+
+        [Fact]
+        public void A_second_new_photo_tap_while_the_photo_is_being_taken_opens_no_second_menu()
+        {
+            RotasKmTests.Parametros((AppResources.Variavel_PedirSubmenu, "T"));
+            try
+            {
+                var folhas = new Folhas();
+                var vm = PedidoTelasTests.NovaVm<ClienteEdit_Foto>(null);
+                typeof(ViewModels.Base).GetField("<messageServices>k__BackingField", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(vm, folhas);
+                Action toque = () => typeof(ClienteEdit_Foto).GetMethod("OnNovaFoto", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(vm, new object[] { null });
+
+                Assert.True(Forms.Run(() => { toque(); toque(); }, TimeSpan.FromSeconds(10)));
+                Assert.Equal(1, folhas.Abertas);
+                Assert.True(Forms.Run(toque, TimeSpan.FromSeconds(10)));
+                Assert.Equal(2, folhas.Abertas);
+            }
+            finally
+            {
+                TerminalParams.Reload();
+            }
         }
 
         [Fact]

@@ -150,9 +150,9 @@ namespace commerce.ViewModels.Clientes.Pendentes
 
                         FOTOS.Add(foto);
                     }
-                });
 
-                ReleaseTapLock();
+                    ReleaseTapLock();
+                });
             }
         }
 
