@@ -620,10 +620,8 @@ namespace a
                     }
                 }
 
-                // Every case except NRLOTEOBG and NRNOTAOBG returns before the add step. Those two
-                // use break, so after their alert the method falls through and adds the product
-                // anyway. Success falls through to the add; a code the switch does not name is
-                // refused first with the validator's own message.
+                // Every case returns before the add step. Success falls through to the add; a code
+                // the switch does not name is refused first with the validator's own message.
                 if (ret != (int)RetornoValidaProduto.ERR_OK && !Enum.IsDefined(typeof(commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno), ret))
                 {
                     await B().DisplayAlert(AppResources.Atencao, PedidoErros.getMensagemErro((RetornoValidaProduto)ret), AppResources.Ok);
@@ -875,11 +873,11 @@ namespace a
                         // empty description goes into both placeholders.
                         string descRepres = (await commerce.Util.Database.GetAsyncConnection(false).FindAsync<REPRES>((Guid)Flex))?.DESCRICAO ?? string.Empty;
                         await B().DisplayAlert(AppResources.Atencao, string.Format(AppResources.PedFabNaoPodeConjunto, descRepres, descRepres), AppResources.Ok);
-                        break;
+                        return;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.NRNOTAOBG:
                         string descGrupo = (await commerce.Util.Database.GetAsyncConnection(false).FindAsync<PRODGRUPO>((Guid)Flex))?.DESCRICAO ?? string.Empty;
                         await B().DisplayAlert(AppResources.Atencao, string.Format(AppResources.PedFabNaoPodeConjunto, descGrupo, descGrupo), AppResources.Ok);
-                        break;
+                        return;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.SERIEFLEX:
                         await B().DisplayAlert(AppResources.Atencao, AppResources.RES_STLPEDIDOS30, AppResources.Ok);
                         return;
