@@ -808,8 +808,8 @@ namespace a
                         }
                         return;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.SUBSTITUIDUPLICA:
-                        // Substituir removes the existing line and validates again. Duplicar
-                        // returns without adding, the same as dismissing the prompt.
+                        // Substituir removes the existing line first; both answers then validate
+                        // again past the inclusion test, so Duplicar adds a second line.
                         if (await B().DisplayAlert(AppResources.Atencao, AppResources.RES_STLPEDIDOS23, AppResources.Substituir, AppResources.Duplicar))
                         {
                             Guid _IDASSINATURA = Guid.Empty;
@@ -817,9 +817,9 @@ namespace a
                                 _IDASSINATURA = ID_KITPROMO;
 
                             global::A.S.Instance.g().Remove(Produto.PRODUTO_ID, OPERACAO, _IDASSINATURA, global::A.S.Instance.D().A());
-                            pF = commerce.Models.Pedidos.PassoValidaProduto.TESTAINCLUSAO;
-                            z();
                         }
+                        pF = commerce.Models.Pedidos.PassoValidaProduto.TESTAINCLUSAO;
+                        z();
                         return;
                     case (int)commerce.Models.Pedidos.PedidoProdutos.ValidaProdutoResultRetorno.CFP:
                         // A configured text, when not empty, overrides the built-in resource
