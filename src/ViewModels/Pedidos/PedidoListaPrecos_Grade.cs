@@ -171,13 +171,13 @@ namespace commerce.ViewModels.Pedidos
 			if (!mbGradeFechada && muiMultiplo > 1)
 			{
 				// verificar multiplo
-				int iMultiplo = 0;
+				decimal iMultiplo = 0;
 				foreach (CustomGrade item in GRADES)
 				{
-					int iValor;
-					// Entries that are not whole numbers (blank, text, or decimals such as 1.5)
-					// count as zero toward the sum.
-					if (Int32.TryParse(item.QNT, out iValor))
+					decimal iValor;
+					// Entries are read as leQuantidades reads them, so the formatted quantities
+					// gravaQuantidades fills in count; blank or text entries count as zero.
+					if (Decimal.TryParse(item.QNT, out iValor))
 						iMultiplo += iValor;
 				}
 
