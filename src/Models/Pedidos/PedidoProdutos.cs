@@ -1042,8 +1042,8 @@ namespace commerce.Models.Pedidos
             if (((ID_PEDPRODOPERACAO == Operacao.Venda) && A.S.Instance.parEmpresa().OptEdtPreco_LimProduto) ||
                     ((ID_PEDPRODOPERACAO == Operacao.Troca) && A.S.Instance.parEmpresa().OptTroca_LimiteProduto) ||
                     ((ID_PEDPRODOPERACAO == Operacao.Bonificacao) && A.S.Instance.parEmpresa().OptBonif_LimiteProduto) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Comodato) && A.S.Instance.parEmpresa().OptComodato_LimiteCliente) ||
-                    ((ID_PEDPRODOPERACAO == Operacao.Brinde) && A.S.Instance.parEmpresa().OptBrinde_LimiteCliente)) {
+                    ((ID_PEDPRODOPERACAO == Operacao.Comodato) && A.S.Instance.parEmpresa().OptComodato_LimiteProduto) ||
+                    ((ID_PEDPRODOPERACAO == Operacao.Brinde) && A.S.Instance.parEmpresa().OptBrinde_LimiteProduto)) {
                 // A kit limit found above takes precedence over the product's own limit.
                 if (kitProm_DescMax != -1) {
                     DescMaxProd = kitProm_DescMax;
