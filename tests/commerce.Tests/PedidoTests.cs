@@ -1,7 +1,9 @@
 using System;
+using System.Reflection;
 using System.Security.Cryptography;
 using System.Text;
 using commerce.DB;
+using commerce.Models.Pedidos;
 using commerce.Models.Sistema.Pagamentos.Moip.V2.Model;
 using Nextdata.Extensions;
 using Xunit;
@@ -30,6 +32,17 @@ namespace commerce.Tests
             Assert.Equal(new DateTime(2031, 1, 6), V.AdicionaDiasUteis(1, sexta, "Olinda", false));
             Assert.Equal(new DateTime(2031, 1, 8), V.AdicionaDiasUteis(2, sexta, "Olinda", true));
             Assert.Equal(sexta, V.AdicionaDiasUteis(0, sexta, "Recife", true));
+        }
+
+        [Fact]
+        public void A_fixed_due_day_condition_falls_on_that_day_of_the_target_month_or_its_last_day()
+        {
+            var tipoDiaFixo = new Guid("CD16BDFAD029F14890319102314BE814");
+            DateTime Vence(DateTime data, int meses, int dia) =>
+                (DateTime)typeof(PedidoParcelas).GetMethod("IncDate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new PedidoParcelas(), new object[] { data, tipoDiaFixo, meses, dia });
+
+            Assert.Equal(new DateTime(2031, 4, 10), Vence(new DateTime(2031, 3, 20), 1, 10));
+            Assert.Equal(new DateTime(2031, 4, 30), Vence(new DateTime(2031, 3, 20), 1, 31));
         }
 
         [Fact]

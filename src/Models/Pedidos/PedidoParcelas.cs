@@ -327,9 +327,9 @@ namespace commerce.Models.Pedidos
                     // day: vencimento 10 from 20 Mar with 1 month gives 10 Apr.
                     sRetorno = (new DateTime(data.Year, data.Month, 1)).AddMonths(numeroDias);
                     sRetorno = sRetorno.AddDays(vencimento - 1);
-                    // Unless the due day equals today's day, the date is pulled back to the last
-                    // day of the preceding month, so 10 Apr above becomes 31 Mar.
-                    if (sRetorno.Day != data.Day)
+                    // A due day past the month's end spills into the next month and is pulled
+                    // back to the month's last day: vencimento 31 with April gives 30 Apr.
+                    if (sRetorno.Day != vencimento)
                     {
                         sRetorno = sRetorno.AddDays(-sRetorno.Day);
                     }
