@@ -248,7 +248,7 @@ namespace commerce.Pages.Pedidos
 										valida = (ocp != null);
 									}
 
-									if (!valida && !temRepresCpgtoNaTabela && mbCondTabP)
+									if (!valida && temRepresCpgtoNaTabela && mbCondTabP)
 									{
 										valida = rpgs.Find(i => i.ID_COND_PGTO == cond.COND_PGTO_ID &&
 																	 (i.ID_ESTOQUELOC == Guid.Empty || i.ID_ESTOQUELOC == Subpedido.E()) &&
