@@ -297,13 +297,13 @@ namespace commerce.Pages.Pedidos
 										}
 									}
 
-									// This only sets valida to true when it is already true, so
-									// the block never changes the outcome.
+									// Blocked when the order's total for a product group exceeds
+									// the rule's VLRMBLQ.
 									if (valida && prgs_mblqs.Any() && prgs_mblqs.Find(i => i.ID_COND_PGTO == cond.COND_PGTO_ID &&
 										(i.ID_ESTOQUELOC == Guid.Empty || i.ID_ESTOQUELOC == Subpedido.E()) &&
 										i.ID_PRODGRUPO != Guid.Empty && i.VLRMBLQ < Subpedido.C().TotalPorProdGrupo(i.ID_PRODGRUPO)) != null)
 									{
-										valida = true;
+										valida = false;
 									}
 
 									// The order ceiling is applied last and only skipped when the
