@@ -229,8 +229,9 @@ namespace commerce.ViewModels.Pedidos
                         CLIENTE cli = await connection.FindAsync<CLIENTE>(_visita.ID_CLIENTE);
                         // The distance check runs only when the client has both coordinates set; a
                         // client at zero latitude or longitude skips it and the save goes ahead.
+                        // With no position fix yet the distance counts as out of range.
                         if(!cli.LATITUDE.IsZero() && !cli.LONGITUDE.IsZero()){
-                            double distancia = Util.Util.A(cli.LATITUDE, cli.LONGITUDE, App.Current.Coords.Latitude, App.Current.Coords.Longitude);
+                            double distancia = App.Current.Coords == null ? double.MaxValue : Util.Util.A(cli.LATITUDE, cli.LONGITUDE, App.Current.Coords.Latitude, App.Current.Coords.Longitude);
                             // With no per-client tolerance, the global setting is divided by 1000
                             // before the comparison, so a setting of 500 gives a limit of 0.5 in
                             // the units returned by Util.A.
