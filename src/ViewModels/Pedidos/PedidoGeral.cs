@@ -253,8 +253,8 @@ namespace commerce.ViewModels.Pedidos
             }
 
             // Ends here whenever no address was resolved, including a cancelled modal and a "no"
-            // on the missing-e-mail prompt.
-            if (string.IsNullOrWhiteSpace(toEmail))
+            // on the missing-e-mail prompt; the seller-only choice goes on with no address.
+            if (string.IsNullOrWhiteSpace(toEmail) && !result.Equals(commerce.Resources.AppResources.emailPedVen))
             {
                 this.ReleaseTapLock();
                 return;
