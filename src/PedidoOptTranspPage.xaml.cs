@@ -36,9 +36,9 @@ namespace commerce
                 mbOptEntrega_Transp = Preferences.getBoolean(aka.bje.x(), false);
             }
 
-            // The pickers are bound to this session object, so each choice is written straight
-            // into it as the user picks.
-            pedido = S.Instance.OpcoesDeTransporte;
+            // The pickers are bound to a copy of the session object, so Cancel leaves it
+            // untouched; OK writes the copy back.
+            pedido = S.Instance.OpcoesDeTransporte.Clone();
             rootOptionsView.BindingContext = pedido;
 
             // Removing the section as well as its cells keeps an empty titled section off the
