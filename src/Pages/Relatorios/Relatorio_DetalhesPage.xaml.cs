@@ -1316,8 +1316,8 @@ namespace commerce.Pages.Relatorios
 				{
 					if (dataSelected)
 					{
-						// dtFim is used as given with "<", so the range covers dtIni up to, but
-						// not including, the dtFim value itself.
+						// dtFim is the day after the chosen last day, so with "<" the range
+						// covers every order of that last day.
 						pedidosPorCli = dbs.Table<PEDIDO_ANT>().Where(x => (x.ID_CLIENTE == cliente.CLIENTE_ID) && (x.DATA >= dtIni) && (x.DATA < dtFim)).ToList();
 					}
 					else
@@ -1426,9 +1426,9 @@ namespace commerce.Pages.Relatorios
 			else
 			{
 				dtIni = ((DateTime[])Item)[0];
-				dtFim = ((DateTime[])Item)[1];
+				dtFim = ((DateTime[])Item)[1].AddDays(1);
 
-				((TextCell)sender).Detail = dtIni.ToString("d") + AppResources.ResourceManager.GetString("a") + dtFim.ToString("d");
+				((TextCell)sender).Detail = dtIni.ToString("d") + AppResources.ResourceManager.GetString("a") + ((DateTime[])Item)[1].ToString("d");
 				using (dbs.Lock())
 				{
 					if (status != null)
