@@ -168,8 +168,12 @@ namespace commerce.ViewModels
                         }
                         else
                         {
-                            this.mm_imgFavorite = ImageSource.FromFile("favoritefull.png");
+                            this.mm_imgFavorite = ImageSource.FromFile(CustomConfig.StarProdutoOff);
                         }
+                    }
+                    else
+                    {
+                        this.mm_imgFavorite = ImageSource.FromFile(CustomConfig.StarProdutoOff);
                     }
                     this.OnPropertyChanged(nameof(IMG_FAVORITE));
                 }

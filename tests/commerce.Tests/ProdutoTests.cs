@@ -160,5 +160,35 @@ namespace commerce.Tests
                 S.DisposeInstance();
             }
         }
+
+        /// <summary>
+        /// The photo page's star while the favourites editor is open: full only for a product in
+        /// the list of its code. The view model is made without its constructor (Base reads a hidden string).
+        /// </summary>
+        [Fact]
+        public void The_photo_pages_star_is_full_only_for_a_product_in_the_favourite_list_of_its_code()
+        {
+            var vm = PedidoTelasTests.NovaVm<ProdutoPageViewModel>(new PedidoTelasTests.Navegacao());
+            string Estrela(int id, string alt)
+            {
+                typeof(ProdutoPageViewModel).GetMethod("CarregaFavorito", BindingFlags.NonPublic | BindingFlags.Instance)
+                    .Invoke(vm, new object[] { new PRODUTO { PRODUTO_ID = id.ToGuid(), CODIGOALT = alt } });
+                return ((Xamarin.Forms.FileImageSource)vm.IMG_FAVORITE).File;
+            }
+            var favoritos = commerce.Extensions.FavoritosExtensions.Instance;
+            try
+            {
+                favoritos.MostrarIconeFavorito = true;
+                favoritos.LFavoritoProdutosMem = new System.Collections.Generic.Dictionary<string, System.Collections.Generic.List<Guid>> { ["K7"] = new() { 1801.ToGuid() } };
+                Assert.Equal("favoritefull.png", Estrela(1801, "K7"));
+                Assert.Equal("star_produto_off.png", Estrela(1802, "K7"));
+                Assert.Equal("favoritefull.png", Estrela(1801, "K7"));
+                Assert.Equal("star_produto_off.png", Estrela(1803, "K8"));
+            }
+            finally
+            {
+                commerce.Extensions.FavoritosExtensions.DisposeInstance();
+            }
+        }
     }
 }
