@@ -157,12 +157,13 @@ namespace commerce.ViewModels
                 this.mm_hasIconFav = Extensions.FavoritosExtensions.Instance.MostrarIconeFavorito;
                 if (mm_hasIconFav)
                 {
-                    // Favourite ids are grouped by CODIGOALT. A product counts as favourite only
-                    // if its id is in the list under its own CODIGOALT.
+                    // Favourite ids are grouped by CODIGOALT (the product id as text when it has
+                    // none). A product counts as favourite only if its id is in the list under its own key.
                     var l_Check = Extensions.FavoritosExtensions.Instance.LFavoritoProdutosMem;
-                    if (l_Check != null && l_Check.Count > 0 && l_Check.ContainsKey(iPRODUTO.CODIGOALT))
+                    var l_Codigo = string.IsNullOrEmpty(iPRODUTO.CODIGOALT) ? iPRODUTO.PRODUTO_ID.ToString() : iPRODUTO.CODIGOALT;
+                    if (l_Check != null && l_Check.Count > 0 && l_Check.ContainsKey(l_Codigo))
                     {
-                        if (l_Check[iPRODUTO.CODIGOALT].Contains(iPRODUTO.PRODUTO_ID))
+                        if (l_Check[l_Codigo].Contains(iPRODUTO.PRODUTO_ID))
                         {
                             this.mm_imgFavorite = ImageSource.FromFile("favoritefull.png");
                         }

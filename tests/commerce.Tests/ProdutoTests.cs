@@ -184,6 +184,11 @@ namespace commerce.Tests
                 Assert.Equal("star_produto_off.png", Estrela(1802, "K7"));
                 Assert.Equal("favoritefull.png", Estrela(1801, "K7"));
                 Assert.Equal("star_produto_off.png", Estrela(1803, "K8"));
+
+                // A product with no code is listed under its id as text.
+                favoritos.LFavoritoProdutosMem[1804.ToGuid().ToString()] = new() { 1804.ToGuid() };
+                Assert.Equal("favoritefull.png", Estrela(1804, null));
+                Assert.Equal("star_produto_off.png", Estrela(1805, ""));
             }
             finally
             {
