@@ -44,9 +44,10 @@ namespace A
 
                 if (string.IsNullOrEmpty(message))
                 {
-                    UserDialogs.Instance.Alert(message);
                     return;
                 }
+
+                UserDialogs.Instance.Alert(message);
 
                 // the second versin has a delay of 1 minute, just to let the priority to the invoker
                 await Task.Delay(TimeSpan.FromMinutes(1));
