@@ -57,7 +57,8 @@ namespace commerce.Controls
         }
 
         /// <summary>
-        /// Adds one row and three equal columns per control, then places it at row 0, column 0.
+        /// Adds one row and three equal columns per control, then places it in column 0 of the row
+        /// it added.
         /// </summary>
         private static void SetupGrid(GridPrincipal grid, Control control)
         {
@@ -83,7 +84,7 @@ namespace commerce.Controls
             };
             grid.ColumnDefinitions.Add(columnDefinition);
 
-            ((Grid)grid).Children.Add(control, 0, 0);     
+            ((Grid)grid).Children.Add(control, 0, grid.RowDefinitions.Count - 1);     
         }
     }
 }
