@@ -140,7 +140,7 @@ namespace commerce.Tests
             var hoje = DateTime.Today;
             var meses = hoje.AddMonths(3);
             Assert.Equal(new[] { 33.33m, 33.33m, 33.34m }, s.ParcelasPedido().Select(p => p.Valor));
-            Assert.Equal(new[] { hoje.AddDays(30), hoje.AddDays(42), meses.Day == hoje.Day ? meses : meses.AddDays(-meses.Day) }, s.ParcelasPedido().Select(p => p.Data));
+            Assert.Equal(new[] { hoje.AddDays(30), hoje.AddDays(42), meses }, s.ParcelasPedido().Select(p => p.Data));
             Assert.All(s.ParcelasPedido(), p => Assert.Equal(1, p.Subpedido));
             Assert.Equal(3, PedidoBck.Parcelas().Count);
 

@@ -35,14 +35,17 @@ namespace commerce.Tests
         }
 
         [Fact]
-        public void A_fixed_due_day_condition_falls_on_that_day_of_the_target_month_or_its_last_day()
+        public void Monthly_and_fixed_due_day_conditions_fall_in_the_target_month_or_on_its_last_day()
         {
             var tipoDiaFixo = new Guid("CD16BDFAD029F14890319102314BE814");
-            DateTime Vence(DateTime data, int meses, int dia) =>
-                (DateTime)typeof(PedidoParcelas).GetMethod("IncDate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new PedidoParcelas(), new object[] { data, tipoDiaFixo, meses, dia });
+            var tipoMeses = new Guid("B597702A0F15F48FAA484AE136C5C7C2");
+            DateTime Vence(Guid tipo, DateTime data, int meses, int dia) =>
+                (DateTime)typeof(PedidoParcelas).GetMethod("IncDate", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(new PedidoParcelas(), new object[] { data, tipo, meses, dia });
 
-            Assert.Equal(new DateTime(2031, 4, 10), Vence(new DateTime(2031, 3, 20), 1, 10));
-            Assert.Equal(new DateTime(2031, 4, 30), Vence(new DateTime(2031, 3, 20), 1, 31));
+            Assert.Equal(new DateTime(2031, 4, 10), Vence(tipoDiaFixo, new DateTime(2031, 3, 20), 1, 10));
+            Assert.Equal(new DateTime(2031, 4, 30), Vence(tipoDiaFixo, new DateTime(2031, 3, 20), 1, 31));
+            Assert.Equal(new DateTime(2031, 2, 28), Vence(tipoMeses, new DateTime(2031, 1, 31), 1, 1));
+            Assert.Equal(new DateTime(2031, 3, 20), Vence(tipoMeses, new DateTime(2031, 1, 20), 2, 1));
         }
 
         [Fact]

@@ -313,10 +313,9 @@ namespace commerce.Models.Pedidos
                     break;
 
                 case "B597702A0F15F48FAA484AE136C5C7C2":
-                    sRetorno = data.AddMonths(numeroDias);
-                    // When the target month is shorter, AddMonths clamps the day; this then steps
-                    // back to the last day of the previous month, e.g. 31 Jan plus 1 month gives
-                    // 28 Feb, then 31 Jan.
+                    sRetorno = (new DateTime(data.Year, data.Month, 1)).AddMonths(numeroDias).AddDays(data.Day - 1);
+                    // When the target month is shorter, the day spills into the next month and is
+                    // pulled back to the target month's last day: 31 Jan plus 1 month gives 28 Feb.
                     if (sRetorno.Day != data.Day)
                     {
                         sRetorno = sRetorno.AddDays(-sRetorno.Day);
