@@ -143,18 +143,18 @@ namespace commerce.ViewModels.Pedidos
 			Application.Current.MainPage.Navigation.PopModalAsync();
 
 			// Reject the Task
-			tcs.SetResult(false);
+			tcs.TrySetResult(false);
 		}
 
 		/// <summary>
 		/// Hardware back/close path: the task is completed only when the tap lock is obtained, so a
-		/// second trigger does not try to set the result again.
+		/// second trigger does not try to set the result again; after Cancel it stays as Cancel set it.
 		/// </summary>
 		internal override bool? OnBackButtonPressed(object sender, EventArgs e)
 		{
 			if (AcquireTapLock()) {
 				// Reject the Task
-				tcs.SetResult(false);
+				tcs.TrySetResult(false);
 			}
 
 			return base.OnBackButtonPressed(sender, e);
