@@ -42,14 +42,14 @@ namespace commerce.ViewModels.Pedidos
         public bool ENABLE_OBSERVACAO
         {
             get{ return _enableObservacao; }
-            set{ _enableObservacao = value;  }
+            set{ SetProperty(ref _enableObservacao, value); }
         }
 
         private bool _enableMotivo = true;
         public bool ENABLE_MOTIVO
         {
             get{ return _enableMotivo; }
-            set{ _enableMotivo = value; }
+            set{ SetProperty(ref _enableMotivo, value); }
         }
 
         private string _observacao;
