@@ -320,7 +320,7 @@ namespace commerce.Util
                 // counter becomes 6, then 10, and the id returned is 10.
                 if(gen != null) {
                     gen.MAXID++;
-                    if(gen.MAXID < @long) {
+                    if(gen.MAXID <= @long) {
                         gen.MAXID = @long + 1;
                     }
                     cod = gen.MAXID.ToGuid();

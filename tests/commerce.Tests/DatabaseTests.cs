@@ -84,6 +84,9 @@ namespace commerce.Tests
             var row = new PRODUTO_RELACIONADO();
             row.GeneratePrimaryKey();
             Assert.Equal(11.ToGuid(), row.PRODUTO_RELACIONADO_ID);
+
+            conn.Insert(new PRODUTO_RELACIONADO { PRODUTO_RELACIONADO_ID = 12.ToGuid() });
+            Assert.Equal(13.ToGuid(), Database.GenId(nameof(PRODUTO_RELACIONADO)));
         }
 
         [Fact]
