@@ -116,6 +116,9 @@ namespace commerce.ViewModels.Pedidos
                 // INFORMACOES SOBRE O MOTIVO SELECIONADO.
                 OBSERVACAO = _pedidoNeg.MOTIVO;
                 MOTIVO = await connection.FindAsync<PEDIDO_NEGOBS>(_pedidoNeg.ID_PEDIDONEGOBS);
+                // The photos stored with this visit on an earlier OK (AssociaVisita).
+                foreach (var foto in await connection.Table<VISITA_FOTO>().Where(w => w.ID_VISITA == _visita.VISITA_ID).ToListAsync())
+                    FOTOS.Add(foto);
             }
             // VERIFICANDO FUNCIONALIDADE DE EDIÇÃO DE INFORMAÇÕES DA VISITA.
             if(!editar){
