@@ -641,12 +641,14 @@ namespace commerce.Util
                     }
                 }
                 // The final partial batch and the commit share one try block, so a failed final
-                // write also skips the commit.
+                // write skips the commit, rolls the table's rows back and reaches the caller.
                 try {
                     sqlConnection.InsertAllOrReplace(lista);
                     sqlConnection.Commit();
                 } catch (Exception ex) {
                     Log.AppendLog(ex.ToString(), "Database.cs", "Startup", 773);
+                    sqlConnection.Rollback();
+                    throw;
                 }
             }
         }

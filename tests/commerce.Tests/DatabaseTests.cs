@@ -104,6 +104,22 @@ namespace commerce.Tests
             Assert.Equal("Varejo", row.DESCRICAO);
             Assert.Equal(SQLiteObject.enuAttrib.Normal, row.__ATTRIB__);
             Assert.Equal("Atacado", Raw.Get<CATCLIENTE>(Guid.Empty).DESCRICAO);
+
+            // While another writer holds the file the final write fails: the table is rolled back
+            // and the failure reaches the sync, which then keeps its package.
+            var refused = Guid.NewGuid();
+            using (var other = new SQLiteConnection(Raw.DatabasePath))
+            {
+                other.Execute("BEGIN IMMEDIATE");
+                using (var reader = new JsonTextReader(new StringReader("[[\"CATCLI_ID\",\"DESCRICAO\"],[\"" + refused + "\",\"Varejo\"]]")))
+                {
+                    reader.Read();
+                    Assert.Throws<SQLiteException>(() => Database.importaTabela(nameof(CATCLIENTE), reader));
+                }
+                other.Execute("ROLLBACK");
+            }
+            Assert.False(Raw.IsInTransaction);
+            Assert.Null(Raw.Find<CATCLIENTE>(refused));
         }
 
         [Fact]
