@@ -38,10 +38,9 @@ namespace commerce.Pages.Rotas
             {
                 var conn = Database.GetConnection(false);
                 ROTA rRota = null;
-                // A route is looked up only when this setting is on. When it is off, rRota stays
-                // null, the list is not reloaded, and only the status pass below runs on whatever
+                // The route of DataDaRota is looked up here. When none matches, rRota stays null,
+                // the list is not reloaded, and only the status pass below runs on whatever
                 // ROTADataSource already holds.
-                if (TerminalParams.Instance.getBoolean("config_usa_esquema_de_cores_para_visitas", false))
                 {
                     using (conn.Lock(nameof(GetDataSource)))
                     {
