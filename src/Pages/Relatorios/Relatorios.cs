@@ -510,7 +510,7 @@ namespace commerce.Pages.Relatorios
 
             int max = 0;
             lock (Util.Database.GetConnection())
-                max = Util.Database.GetConnection().Query<Item>(query, mesRetrasado, vendedorId, vendedorId, mesRetrasado, vendedorId, vendedorId, mesRetrasado, vendedorId, vendedorId, mesRetrasado, vendedorId, vendedorId).Count;
+                max = Util.Database.GetConnection().ExecuteScalar<int>(query, mesRetrasado, vendedorId, vendedorId, mesRetrasado, vendedorId, vendedorId, mesRetrasado, vendedorId, vendedorId, mesRetrasado, vendedorId, vendedorId);
 
             // Unlike the per-client report, a client is added here only to the months in which it
             // has orders. Each dictionary's Count is therefore the number of distinct clients with
