@@ -53,5 +53,21 @@ namespace commerce.Tests
 
             Assert.Equal(622.ToGuid(), Conn.Find<VISITA>(621.ToGuid()).ID_PEDIDO);
         }
+
+        [Fact]
+        public void Cancelling_the_choice_of_an_order_to_import_closes_it_with_no_order_chosen()
+        {
+            var navegacao = new PedidoTelasTests.Navegacao();
+            var vm = PedidoTelasTests.NovaVm<PedidosViewModel>(navegacao, ("mtcsPedidoEscolhido", new System.Threading.Tasks.TaskCompletionSource<PedidoGeral>()));
+            vm.mbModalPage = true;
+            var escolha = vm.Result();
+
+            typeof(PedidosViewModel).GetMethod("Cancelar", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(vm, null);
+            vm.ItemTapped(null);
+
+            Assert.True(escolha.IsCompleted);
+            Assert.Null(escolha.Result);
+            Assert.Equal(1, navegacao.Fechadas);
+        }
     }
 }

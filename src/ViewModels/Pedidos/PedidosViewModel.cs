@@ -287,14 +287,16 @@ namespace commerce.ViewModels.Pedidos
         public Command CancelarCommand { get; private set; }
 
         /// <summary>
-        /// Closes the modal without releasing the tap lock and without completing the selection
-        /// task.
+        /// Closes the modal and completes the selection task with null, nothing chosen, as Back
+        /// does. Like ItemTapped's modal path it keeps the tap lock, so Back during the pop cannot
+        /// complete the task again.
         /// </summary>
         private async void Cancelar()
         {
             if (AcquireTapLock())
             {
                 await PopModalAsync();
+                this.mtcsPedidoEscolhido.SetResult(null);
             }
         }
 
