@@ -69,11 +69,11 @@ namespace commerce
                 // Groups with zero quantity get no row.
                 if (grupoQuant[grupo_ID] != 0)
                 {
-                    // Every group id with a nonzero quantity must exist in PRODGRUPO. Otherwise
-                    // grupo is null and reading DESCRICAO throws.
+                    // A group id missing from PRODGRUPO, such as the empty id of items without a
+                    // group, is shown as ND.
                     var grupo = grupos.Find(c => c.PRODGRUPO_ID == grupo_ID);
                     tableItens.RowDefinitions.Add(new RowDefinition { Height = 20 });
-                    tableItens.Children.Add(new Label { Text = grupo.DESCRICAO, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.White }, 0, linha);
+                    tableItens.Children.Add(new Label { Text = grupo?.DESCRICAO ?? AppResources.ND, VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.White }, 0, linha);
                     tableItens.Children.Add(new Label { Text = grupoQuant[grupo_ID].ToString(format), VerticalOptions = LayoutOptions.FillAndExpand, HorizontalOptions = LayoutOptions.FillAndExpand, BackgroundColor = Color.White }, 1, linha);
                     linha++;
                 }
