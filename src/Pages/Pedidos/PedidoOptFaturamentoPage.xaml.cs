@@ -797,9 +797,9 @@ namespace commerce.Pages.Pedidos
 
 				if (ANOMESPickerCell != null)
 				{
-					// The cast is not null-checked. A missing month selection fails on Item1.
+					// With no month selected (an empty list), the options keep the month they had.
 					Infrastructure.Tuple<int, string> anomes = (Infrastructure.Tuple<int, string>)ANOMESPickerCell.SelectedValue;
-
+					if (anomes != null)
 						optFaturamento.AnoMes = anomes.Item1;
 				}
 
