@@ -1136,6 +1136,7 @@ namespace commerce.ViewModels.Produtos
                 result.Add(bje.aEK(), this.PRECOINTERVALO);
                 result.Add(bje.aEH(), this.GENERO?.Select(x => x.PRODGENERO_ID).ToList() ?? new List<Guid>());
                 result.Add(bje.aEh(), this.LINHA?.Select(x => x.PRODLINHA_ID).ToList() ?? new List<Guid>());
+                result.Add(commerce.Resources.G.filtroColecao, this.COLECAO?.Select(x => x.PRODCOLECAO_ID).ToList() ?? new List<Guid>());
                 result.Add(bje.UA(), this.FAVORITO?.FAVORITO_ID ?? Guid.Empty);
                 result.Add(bje.aEi(), this.PERFILCLIENTE?.CLIENTE_ID ?? Guid.Empty);
                 result.Add(bje.Uh(), this.OPERACAO?.Select(x => x.Item1 ).ToList() ?? new List<Guid>());
