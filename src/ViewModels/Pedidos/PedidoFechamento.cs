@@ -521,7 +521,7 @@ namespace commerce.ViewModels.Pedidos
                         {
                             var typeface = SKTypeface.FromFamilyName("Helvetica");
                             var paint = new SKPaint
-                            { Typeface = typeface, TextSize = 12, IsAntialias = true, Color = new SKColor(255, 255, 255, 255) };
+                            { Typeface = typeface, TextSize = 12, IsAntialias = true, Color = new SKColor(0, 0, 0, 255) };
 
                             canvas.DrawText("Date: " + DateTime.Now.ToShortDateString() + " : " + DateTime.Now, 0, 15, paint);
                             // Coordinates are stamped only when a fix exists and neither axis is
