@@ -167,10 +167,11 @@ namespace commerce.Pages.Rotas
 
                     // ItemsSource and the tab title must be set on the UI thread, because this
                     // method runs inside Task.Run. Parent is cast to TabbedPage, so the page has
-                    // to be hosted inside one.
+                    // to be hosted inside one. Each load hands over a new list of the same items,
+                    // so ItemsSource changes and the list view refreshes for another date.
                     Device.BeginInvokeOnMainThread(() =>
                     {
-                        CLIENTESListView.ItemsSource = ROTADataSource;
+                        CLIENTESListView.ItemsSource = ROTADataSource.ToList();
                         ((TabbedPage)Parent).Title =
                             $@"{AppResources.Rota} {DataDaRota}";
                     });
