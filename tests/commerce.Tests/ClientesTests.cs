@@ -128,6 +128,12 @@ namespace commerce.Tests
                     ("<Fotos>k__BackingField", Vm(PedidoTelasTests.NovaVm<ClienteEdit_Foto>(null, ("_DELETED", new List<DB.CLIENTE_PND_FOTO>())))));
                 Assert.True(await edicao.Salvar());
                 Assert.Single(commerce.Util.Database.GetConnection().Query<DB.CLIENTE_PND>("SELECT * FROM CLIENTE_PND WHERE RSOCIAL = ?", "Loja 2203"));
+
+                // Saving the brands of a list that did not load keeps the brand rows already stored.
+                commerce.Util.Database.GetConnection().Insert(new DB.CLIENTE_PND_MARCA { CLIENTEPNDMARCA_ID = 2204.ToGuid(), ID_CLIENTEPND = 2203.ToGuid(), ID_MARCA = 2205.ToGuid() });
+                Assert.Null(marcas.MARCAS);
+                await marcas.GravarMarcasAsync(2203.ToGuid());
+                Assert.Single(commerce.Util.Database.GetConnection().Query<DB.CLIENTE_PND_MARCA>("SELECT * FROM CLIENTE_PND_MARCA WHERE ID_CLIENTEPND = ?", 2203.ToGuid()));
             }
             finally
             {

@@ -124,11 +124,11 @@ namespace commerce.ViewModels.Clientes.Pendentes
             var CONN = Database.GetAsyncConnection();
 
             // Existing brand rows for the record are deleted first so unticked brands do not
-            // survive the save.
-            await CONN.ExecuteNonQueryAsync(Queries.DELETE_MARCAN_BY_CLIENTE, CLIENTEPND_ID);
+            // survive the save. A list that failed to load has no ticks to save, so the stored
+            // rows are kept.
+            if (MARCAS != null)
+                await CONN.ExecuteNonQueryAsync(Queries.DELETE_MARCAN_BY_CLIENTE, CLIENTEPND_ID);
 
-            // If the list failed to load, the delete above still runs and the record ends up with
-            // no brands.
             if (MARCAS != null)
                 await CONN.InsertOrReplaceAllAsync((from d in MARCAS where d.Item3 == true select new CLIENTE_PND_MARCA { ID_CLIENTEPND = CLIENTEPND_ID, ID_MARCA = d.Item1 }).ToList());
         }
