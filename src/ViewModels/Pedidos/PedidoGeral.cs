@@ -280,8 +280,18 @@ namespace commerce.ViewModels.Pedidos
                 }
 
                 // The reply is expected to be XML whose root text is a status token. A reply that
-                // is not XML makes Parse throw, and no catch here releases the tap lock.
-                var replyValue = XDocument.Parse(reply).Root?.Value;
+                // is not XML is handled like an empty one.
+                string replyValue;
+                try
+                {
+                    replyValue = XDocument.Parse(reply).Root?.Value;
+                }
+                catch (System.Xml.XmlException)
+                {
+                    UserDialogs.Instance.Alert(commerce.Resources.AppResources.ErrConectarComServidor);
+                    this.ReleaseTapLock();
+                    return;
+                }
 
                 switch (replyValue)
                 {
