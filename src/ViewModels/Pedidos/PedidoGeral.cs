@@ -427,8 +427,8 @@ namespace commerce.ViewModels.Pedidos
             else
             {
                 // Produtos runs a database query on every read, so it is checked here once before
-                // navigating.
-                if (this.Produtos == null || this.Produtos.Length == 0)
+                // navigating. PedidoDetalhe is null when the header record is missing.
+                if (this.Produtos == null || this.Produtos.Length == 0 || this.PedidoDetalhe == null)
                 {
                     await this.PageCurrent().DisplayAlert(commerce.Resources.AppResources.Atencao, commerce.Resources.AppResources.ErroAprov, commerce.Resources.AppResources.Ok);
 
@@ -438,8 +438,6 @@ namespace commerce.ViewModels.Pedidos
 
                 Log.AppendLog(string.Format(AppResources.AberturaFormAprov, this.PedidoDetalhe.PEDIDO_ID), commerce.Resources.AppResources.AprovReprov, Constants.sStrNomeArquivo, 1106);
 
-                // PedidoDetalhe returns null when the header record is missing, and that null is
-                // what gets passed to the page.
                 await this.PageCurrent().PushAsync(PageName.Orcamentos_AprovaPage, this.PedidoDetalhe);
             }
 
