@@ -135,10 +135,14 @@ namespace commerce.ViewModels.Pedidos
 		public ICommand Cancelar_ToolCommand { get; set; }
 
 		/// <summary>
-		/// Completes the task with false after starting the pop; the pop is not awaited.
+		/// Completes the task with false after starting the pop; the pop is not awaited. It takes
+		/// the tap lock, so a second Cancel, or OK after it, pops no other page.
 		/// </summary>
 		public void _CancelarCommand()
 		{
+			if (!AcquireTapLock())
+				return;
+
 			// pop modal
 			Application.Current.MainPage.Navigation.PopModalAsync();
 
@@ -224,6 +228,11 @@ namespace commerce.ViewModels.Pedidos
 
             }
 
+
+            // The tap lock is taken once the checks pass, so a second tap while the pop runs pops
+            // no other page.
+            if (!AcquireTapLock())
+                return;
 
             // pop modal
             await Application.Current.MainPage.Navigation.PopModalAsync();
