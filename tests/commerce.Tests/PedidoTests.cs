@@ -53,11 +53,11 @@ namespace commerce.Tests
         {
             using (var rsa = RSA.Create(2048))
             {
-                var cartao = new CartaoCredito { Number = "4111111111111111", Cvc = 123, ExpirationMonth = 12, ExpirationYear = 2030, PublicKey = rsa.ExportSubjectPublicKeyInfoPem() };
+                var cartao = new CartaoCredito { Number = "4111111111111111", Cvc = "012", ExpirationMonth = 12, ExpirationYear = 2030, PublicKey = rsa.ExportSubjectPublicKeyInfoPem() };
 
                 var json = Encoding.UTF8.GetString(rsa.Decrypt(Convert.FromBase64String(cartao.Hash), RSAEncryptionPadding.Pkcs1));
 
-                Assert.Equal("{\"number\":\"4111111111111111\",\"cvc\":\"123\",\"expirationMonth\":\"12\",\"ExpirationYear\":\"2030\"}", json);
+                Assert.Equal("{\"number\":\"4111111111111111\",\"cvc\":\"012\",\"expirationMonth\":\"12\",\"ExpirationYear\":\"2030\"}", json);
             }
         }
     }

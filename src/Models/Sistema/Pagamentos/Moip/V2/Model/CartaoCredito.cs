@@ -9,7 +9,7 @@ namespace commerce.Models.Sistema.Pagamentos.Moip.V2.Model
 		private string _number;
 		private int? _expirationMonth;
 		private int? _expirationYear;
-		private int? _cvc;
+		private string _cvc;
 		private BrandType _brand;
 		private string _first6;
 		private string _last4;
@@ -40,7 +40,7 @@ namespace commerce.Models.Sistema.Pagamentos.Moip.V2.Model
 			set { _expirationYear = value; }
 		}
 
-		public int? Cvc
+		public string Cvc
 		{
 			get { return _cvc; }
 			set { _cvc = value; }
@@ -85,7 +85,7 @@ namespace commerce.Models.Sistema.Pagamentos.Moip.V2.Model
 			get 
 			{
 				// A null Cvc or expiration field appends nothing and leaves empty quotes. For
-				// example, Cvc 123 gives "cvc":"123", and a null Cvc gives "cvc":"".
+				// example, Cvc "012" gives "cvc":"012", and a null Cvc gives "cvc":"".
 				StringBuilder sb = new StringBuilder();
 				sb.Append("{\"number\":\"");
 				sb.Append(this.Number);
