@@ -56,14 +56,14 @@ namespace commerce.ViewModels.Pedidos
         public string OBSERVACAO
         {
             get { return _observacao; }
-            set { _observacao = value; }
+            set { SetProperty(ref _observacao, value); }
         }
 
         private PEDIDO_NEGOBS _motivo;
         public PEDIDO_NEGOBS MOTIVO
         {
             get { return _motivo; }
-            set { _motivo = value; NotifyPropertyChanged(nameof(MostrarFotos)); }
+            set { SetProperty(ref _motivo, value); NotifyPropertyChanged(nameof(MostrarFotos)); }
         }
 
         /// <summary>
