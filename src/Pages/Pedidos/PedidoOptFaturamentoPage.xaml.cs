@@ -372,9 +372,9 @@ namespace commerce.Pages.Pedidos
 
 						var usa_param = false;
 
-						// nmeses starts at -1 and the test below only lowers it, so it can only
-						// stay -1 here. It then becomes 0, which means a single month in the week
-						// loop.
+						// nmeses becomes the largest FATPROG_NMESES of the order's groups whose
+						// minimum the order reaches. With no such group it stays -1 and then becomes
+						// 0, which means a single month in the week loop.
 						int nmeses = -1;
 						foreach (var pg in db.Table<PRODGRUPO>().ToList())
 						{
@@ -393,7 +393,7 @@ namespace commerce.Pages.Pedidos
 
 								if (Instance.H().Min(p => p.C().TotalBruto) >= pg.FATPROG_VLMIN)
 								{
-									if (nmeses > pg.FATPROG_NMESES)
+									if (nmeses < pg.FATPROG_NMESES)
 									{
 										nmeses = pg.FATPROG_NMESES;
 									}
