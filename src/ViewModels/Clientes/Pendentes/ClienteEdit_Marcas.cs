@@ -127,10 +127,11 @@ namespace commerce.ViewModels.Clientes.Pendentes
             // survive the save. A list that failed to load has no ticks to save, so the stored
             // rows are kept.
             if (MARCAS != null)
+            {
                 await CONN.ExecuteNonQueryAsync(Queries.DELETE_MARCAN_BY_CLIENTE, CLIENTEPND_ID);
 
-            if (MARCAS != null)
                 await CONN.InsertOrReplaceAllAsync((from d in MARCAS where d.Item3 == true select new CLIENTE_PND_MARCA { ID_CLIENTEPND = CLIENTEPND_ID, ID_MARCA = d.Item1 }).ToList());
+            }
         }
 
         internal async Task<bool> ValidarMarcasAsync()
