@@ -147,18 +147,18 @@ namespace commerce.ViewModels.Pedidos
 			Application.Current.MainPage.Navigation.PopModalAsync();
 
 			// Reject the Task
-			tcs.TrySetResult(false);
+			tcs.SetResult(false);
 		}
 
 		/// <summary>
 		/// Hardware back/close path: the task is completed only when the tap lock is obtained, so a
-		/// second trigger does not try to set the result again; after Cancel it stays as Cancel set it.
+		/// second trigger, or one after Cancel or OK, does not try to set the result again.
 		/// </summary>
 		internal override bool? OnBackButtonPressed(object sender, EventArgs e)
 		{
 			if (AcquireTapLock()) {
 				// Reject the Task
-				tcs.TrySetResult(false);
+				tcs.SetResult(false);
 			}
 
 			return base.OnBackButtonPressed(sender, e);
