@@ -634,12 +634,6 @@ namespace commerce.Pages.Relatorios
                 return;
             });
 		}
-
-		public class Item
-		{
-			public long CLIENTE_ID { get; set; }
-			public int PEDIDOS { get; set; }
-		}
 		#endregion
 	}
 }
