@@ -302,7 +302,10 @@ namespace commerce.Util
             }
 
             // The static lock, together with the GEN_ID counter, keeps two callers in this process
-            // from receiving the same id.
+            // from receiving the same id. The connection's own lock, taken first as every other
+            // user of the connection takes it, keeps the counter's commit out of another thread's
+            // open transaction, such as a table import.
+            using (GetConnection().Lock())
             lock (ConnLock) {
                 var Instance = GetConnection();
 

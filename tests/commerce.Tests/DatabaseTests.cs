@@ -87,6 +87,21 @@ namespace commerce.Tests
 
             conn.Insert(new PRODUTO_RELACIONADO { PRODUTO_RELACIONADO_ID = 12.ToGuid() });
             Assert.Equal(13.ToGuid(), Database.GenId(nameof(PRODUTO_RELACIONADO)));
+
+            // While a table import holds the connection's lock and its transaction, an id asked
+            // for on another thread waits, so its commit does not end the import midway.
+            var importado = new CATCLIENTE { CATCLI_ID = Guid.NewGuid(), DESCRICAO = "Lote" };
+            System.Threading.Tasks.Task<Guid> id;
+            using (conn.Lock())
+            {
+                conn.BeginTransaction();
+                conn.Insert(importado);
+                id = System.Threading.Tasks.Task.Run(() => Database.GenId(nameof(PRODUTO_RELACIONADO)));
+                Assert.False(id.Wait(500));
+                conn.Rollback();
+            }
+            Assert.Equal(14.ToGuid(), id.Result);
+            Assert.Null(Raw.Find<CATCLIENTE>(importado.CATCLI_ID));
         }
 
         [Fact]
