@@ -665,7 +665,7 @@ namespace commerce.Util
                 foreach (var t in typeof(Database).GetTypeInfo().Assembly.ExportedTypes) {
                     if (t.Namespace == "commerce.DB" && typeof(SQLiteObject).GetTypeInfo().IsAssignableFrom(t.GetTypeInfo())) {
                         try {
-                            sql.Execute($"UPDATE {t.Name} SET AFSUSPENSO_SENT = ?");
+                            sql.Execute($"UPDATE {t.Name} SET AFSUSPENSO_SENT = ?", false);
                         } catch (Exception ex) {
                             Log.AppendError(ex, "Database.cs", "CorrectionsToV252", 885);
                         }
