@@ -690,13 +690,16 @@ ORDER BY
                 {
                     string[] listaPrecoDe = TABPRECO_PRECO_DE.Split(Convert.ToChar(todosSeparador));
 
-                    // Only ID_GRADE2 is checked against the list length, so a larger ID_GRADE1
-                    // would throw an index error.
-                    if (listaPrecoDe.Length >= ID_GRADE2)
+                    // Both grades must fall within the list; a zero ID_GRADE2 means the item has
+                    // only the first grade.
+                    if (listaPrecoDe.Length >= Math.Max(ID_GRADE1, ID_GRADE2))
                     {
                         gradeText += listaPrecoDe[ID_GRADE1 - 1];
-                        gradeText += !string.IsNullOrEmpty(gradeText) ? Constants.sStrVirg : Constants.S;
-                        gradeText += listaPrecoDe[ID_GRADE2 - 1];
+                        if (ID_GRADE2 != 0)
+                        {
+                            gradeText += !string.IsNullOrEmpty(gradeText) ? Constants.sStrVirg : Constants.S;
+                            gradeText += listaPrecoDe[ID_GRADE2 - 1];
+                        }
                     }
                 }
 
