@@ -31,7 +31,7 @@ namespace commerce.ViewModels.Pedidos
         private PEDIDO_NEG _pedidoNeg;
         private List<VISITA_FOTO> _fotosApagadas = new List<VISITA_FOTO>();
 
-        private bool _iSVISIBLE_TOOLBARITENS;
+        private bool _iSVISIBLE_TOOLBARITENS = true;
         public bool ISVISIBLE_TOOLBARITENS
         {
             get { return _iSVISIBLE_TOOLBARITENS; }
