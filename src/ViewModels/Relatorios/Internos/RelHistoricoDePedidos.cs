@@ -40,12 +40,12 @@ namespace commerce.ViewModels.Relatorios.Internos
             Columns = new List<GridColumn> ( );
             #region Código
             {
-                // The code column binds to Item13 and Item2 joined by Delimitador. The count
-                // summary below uses the same composite mapping, so change both together.
+                // The code column binds to Item5, the order number. The count summary below uses
+                // the same mapping, so change both together.
                 var coluna = new GridTextColumn ( )
                 {
                     HeaderText = AppResources.codigo,
-                    MappingName = nameof ( Tuple<int, Guid, DateTime, DateTime, string, decimal, Guid, string, string, string, string, string, string>.Item13 ) + Delimitador + nameof ( Tuple<int, Guid, DateTime, DateTime, string, decimal, Guid, string, string, string, string, string, string>.Item2 ),
+                    MappingName = nameof ( Tuple<int, Guid, DateTime, DateTime, string, decimal, Guid, string, string, string, string, string, string>.Item5 ),
                     Width = 120
                 };
                 Columns.Add ( coluna );
@@ -135,7 +135,7 @@ namespace commerce.ViewModels.Relatorios.Internos
                         new GridSummaryColumn
                         {
                             Name = nameof(Tuple<int,Guid,DateTime,DateTime,string,decimal,Guid, string, string, string, string,  string, string>.Item1),
-                            MappingName = nameof ( Tuple<int, Guid, DateTime, DateTime, string, decimal, Guid, string, string, string, string, string, string>.Item13 ) + Delimitador + nameof ( Tuple<int, Guid, DateTime, DateTime, string, decimal, Guid, string, string, string, string, string, string>.Item2 ),
+                            MappingName = nameof ( Tuple<int, Guid, DateTime, DateTime, string, decimal, Guid, string, string, string, string, string, string>.Item5 ),
                             Format = DataTemplate.NumericoInteiroTemplate,
                             SummaryType = SummaryType.CountAggregate
                         }
