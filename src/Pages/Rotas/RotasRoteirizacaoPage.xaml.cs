@@ -38,9 +38,8 @@ namespace commerce.Pages.Rotas
             {
                 var conn = Database.GetConnection(false);
                 ROTA rRota = null;
-                // The route of DataDaRota is looked up here. When none matches, rRota stays null,
-                // the list is not reloaded, and only the status pass below runs on whatever
-                // ROTADataSource already holds.
+                // The route of DataDaRota is looked up here. When none matches, rRota stays null
+                // and the list is emptied, so the chosen date shows no visits under its title.
                 {
                     using (conn.Lock(nameof(GetDataSource)))
                     {
@@ -107,9 +106,9 @@ namespace commerce.Pages.Rotas
                     }
                 }
 
+                ROTADataSource.Clear();
                 if (rRota != null)
                 {
-                    ROTADataSource.Clear();
                     using (conn.Lock(nameof(GetDataSource)))
                     {
                         // The positional parameters bind in order of the ? marks. Customers come
@@ -160,22 +159,22 @@ namespace commerce.Pages.Rotas
                         // more visits are logged than the maximum.
                         VisitasRestantes = TerminalParams.Instance.getInt("rota_visitas_quantidade_maxima") - conn.ExecuteScalar<int>("SELECT Count(VISITA_ID) FROM VISITA where DATA >= ? and DATA <= ?", DataDaRota, DataDaRota.AddDays(1));
                     }
-
-                    // This orders the list by ORDEM. The subtraction works for small positive
-                    // orders; for extreme values it could overflow.
-                    ROTADataSource.Sort((a, b) => a.ORDEM - b.ORDEM);
-
-                    // ItemsSource and the tab title must be set on the UI thread, because this
-                    // method runs inside Task.Run. Parent is cast to TabbedPage, so the page has
-                    // to be hosted inside one. Each load hands over a new list of the same items,
-                    // so ItemsSource changes and the list view refreshes for another date.
-                    Device.BeginInvokeOnMainThread(() =>
-                    {
-                        CLIENTESListView.ItemsSource = ROTADataSource.ToList();
-                        ((TabbedPage)Parent).Title =
-                            $@"{AppResources.Rota} {DataDaRota}";
-                    });
                 }
+
+                // This orders the list by ORDEM. The subtraction works for small positive
+                // orders; for extreme values it could overflow.
+                ROTADataSource.Sort((a, b) => a.ORDEM - b.ORDEM);
+
+                // ItemsSource and the tab title must be set on the UI thread, because this
+                // method runs inside Task.Run. Parent is cast to TabbedPage, so the page has
+                // to be hosted inside one. Each load hands over a new list of the same items,
+                // so ItemsSource changes and the list view refreshes for another date.
+                Device.BeginInvokeOnMainThread(() =>
+                {
+                    CLIENTESListView.ItemsSource = ROTADataSource.ToList();
+                    ((TabbedPage)Parent).Title =
+                        $@"{AppResources.Rota} {DataDaRota}";
+                });
 
                 // With this setting on, only the first entry that is empty or PENDENTE gets
                 // PENDENTE. This pass runs after the list was handed to the UI, on the same
